@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	public struct Dimensions
+	{
+		public int Width;
+		public int Height;
+	}
+}

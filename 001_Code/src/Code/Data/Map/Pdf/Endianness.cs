@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal enum Endianness
+	{
+		Little = 0,
+		Big = 1
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pdf.Internal
+{
+	internal enum FrameKind
+	{
+		Start = 0,
+		Middle = 1,
+		End = 2
+	}
+}

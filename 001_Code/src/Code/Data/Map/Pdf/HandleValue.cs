@@ -1,0 +1,7 @@
+namespace Pdf.Internal
+{
+	internal struct HandleValue
+	{
+		public uint Value;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pdf.Internal
+{
+	internal interface IActionRunner
+	{
+		void Run(PdfOperator op);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pdf.Internal
+{
+	internal interface IDispatcher
+	{
+		void Dispatch(PdfObject2 item);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal struct IntPoint
+	{
+		internal int X;
+		internal int Y;
+	}
+}

@@ -1,0 +1,4 @@
+namespace Pdf.Internal
+{
+	internal delegate bool ReadyPredicate();
+}

@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal struct ScaleEntry
+	{
+		public int Index;
+		public float Scale;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal enum ScaleMode
+	{
+		Fit = 1,
+		Stretch = 2
+	}
+}

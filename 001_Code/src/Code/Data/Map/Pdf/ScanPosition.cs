@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal struct ScanPosition
+	{
+		public int Offset;
+		public bool Done;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pdf.Internal
+{
+	internal struct ShortPoint
+	{
+		public short X;
+		public short Y;
+	}
+}

@@ -1,0 +1,4 @@
+namespace Pdf.Internal
+{
+	public delegate void StatusChangedHandler(object sender, DocumentNodeEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace Pdf.Internal
+{
+	internal struct TextRun
+	{
+		public int Start;
+		public int Length;
+		public int Style;
+		public string Text;
+	}
+}

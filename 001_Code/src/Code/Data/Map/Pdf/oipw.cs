@@ -1,0 +1,8 @@
+namespace VELTELIX.Pdf
+{
+	public enum HtmlToPdfMode
+	{
+		Classic = 0,
+		Integrated = 1
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pdf.Internal
+{
+	internal class CmapSubtableBase
+	{
+		protected void OnMappingFound(CmapTable.CodeRangeMapping mapping)
+		{
+		}
+	}
+}

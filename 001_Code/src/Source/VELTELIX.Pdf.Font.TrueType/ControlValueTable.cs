@@ -1,0 +1,13 @@
+namespace Pdf.Internal
+{
+	/// <summary>
+	/// Control value table.
+	/// </summary>
+	internal class ControlValueTable : FontTable
+	{
+		public ControlValueTable()
+			: base("cvt ")
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pdf.Internal
+{
+	internal class PrepTable : FontTable
+	{
+		public PrepTable()
+			: base("prep")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Pdf.Internal;
+
+namespace VELTELIX.Pdf.Acm {
+    /// <summary>
+    /// Represents a line break.
+    /// </summary>
+    public class AcmLineBreak
+        : AcmContent, IFormElement {
+        internal override void vypn(ContentRenderNode node) {
+            node.Flow.FlushContent();
+        }
+
+        public AcmLineBreak() : base() { }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Pdf.Internal
+{
+	internal class DefaultTextStyle : CidFontBase
+	{
+		public DefaultTextStyle(PdfDictionary value) : base(value)
+		{
+		}
+
+		protected DefaultTextStyle()
+		{
+		}
+	}
+}

@@ -1,0 +1,167 @@
+using System;
+using VELTELIX.Pdf.Drawing;
+
+namespace Pdf.Internal
+{
+	internal class FontDescriptor2 : global::FontMetrics
+	{
+		public FontDescriptor2(FontSpecification fontSpec, FontMetrics metrics)
+		{
+			this.fontSpec = fontSpec;
+			this.metrics = metrics;
+			OpenTypeFont fontProgram = metrics.FontProgram;
+			this.unitsPerEm = (float)fontProgram.Head.UnitsPerEm;
+			this.capHeight = fontProgram.Post.ItalicAngle;
+			this.isSymbolic = fontProgram.Cmap.IsSymbolic;
+			if (fontProgram.Os2.TypoAscenderFlag != 0)
+			{
+				this.ascender = this.ToPdfUnits((float)fontProgram.Os2.TypoAscender);
+			}
+			else
+			{
+				this.ascender = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
+			}
+			if (fontProgram.Os2.TypoDescenderFlag != 0)
+			{
+				this.descender = (float)fontProgram.Os2.TypoDescender;
+				this.descender = (float)Math.Abs(this.descender) * (float)Math.Sign(fontProgram.Hhea.Descender);
+				this.descender = this.ToPdfUnits(this.descender);
+			}
+			else
+			{
+				this.descender = this.ToPdfUnits((float)fontProgram.Hhea.Descender);
+			}
+			float num = this.ToPdfUnits((float)fontProgram.Head.XMin);
+			float num2 = this.ToPdfUnits((float)fontProgram.Head.YMin);
+			float num3 = this.ToPdfUnits((float)fontProgram.Head.XMax);
+			float num4 = this.ToPdfUnits((float)fontProgram.Head.YMax);
+			this.boundingBox = new PdfRectangle(num, num2, num3, num4);
+			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.CapHeight != 0)
+			{
+				this.stemV = this.ToPdfUnits((float)fontProgram.Os2.CapHeight);
+			}
+			else
+			{
+				this.stemV = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
+			}
+			this.wordSpacing = this.ToPdfUnits((float)fontProgram.Hhea.AdvanceWidthMax);
+			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.XHeight != 0)
+			{
+				this.xHeight = this.ToPdfUnits((float)fontProgram.Os2.XHeight);
+				return;
+			}
+			this.xHeight = (float)((int)(0.66f * this.ascender));
+		}
+
+		private float ToPdfUnits(float width)
+		{
+			return width * 1000f / this.unitsPerEm;
+		}
+
+		public override float Ascender
+		{
+			get
+			{
+				return this.ascender;
+			}
+		}
+
+		public override float StemV
+		{
+			get
+			{
+				return this.stemV;
+			}
+		}
+
+		public override float Descender
+		{
+			get
+			{
+				return this.descender;
+			}
+		}
+
+		public override int Flags
+		{
+			get
+			{
+				if (!this.isSymbolic)
+				{
+					return 32;
+				}
+				return 4;
+			}
+		}
+
+		public override PdfRectangle BoundingBox
+		{
+			get
+			{
+				return this.boundingBox;
+			}
+		}
+
+		public override string FontName
+		{
+			get
+			{
+				return this.fontSpec.FamilyName;
+			}
+		}
+
+		public override float CapHeight
+		{
+			get
+			{
+				return this.capHeight;
+			}
+		}
+
+		public override float WordSpacing
+		{
+			get
+			{
+				return this.wordSpacing;
+			}
+		}
+
+		public override float MissingWidth
+		{
+			get
+			{
+				return 0f;
+			}
+		}
+
+		public override float XHeight
+		{
+			get
+			{
+				return this.xHeight;
+			}
+		}
+
+		private FontSpecification fontSpec;
+
+		private float unitsPerEm;
+
+		private FontMetrics metrics;
+
+		private float ascender;
+
+		private float descender;
+
+		private float stemV;
+
+		private PdfRectangle boundingBox;
+
+		private bool isSymbolic;
+
+		private float capHeight;
+
+		private float wordSpacing;
+
+		private float xHeight;
+	}
+}

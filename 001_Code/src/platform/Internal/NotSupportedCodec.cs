@@ -1,0 +1,7 @@
+namespace Pdf.Internal
+{
+    public partial class NotSupportedCodec
+        : IStreamCipher
+    {
+    }
+}

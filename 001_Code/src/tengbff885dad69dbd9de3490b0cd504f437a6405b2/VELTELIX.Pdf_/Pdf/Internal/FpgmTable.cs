@@ -1,0 +1,9 @@
+namespace Pdf.Internal
+{
+	internal class FpgmTable : FontTable
+	{
+		public FpgmTable() : base("fpgm")
+		{
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using VELTELIX.WebBrowser;
+using System.Windows.Forms;
+using VELTELIX.Web;
+using System.IO;
+using System.ComponentModel.Design;
+
+namespace Borders.Internal
+{
+    class PreviewHost : IDisposable
+    {
+        private WebView _browser;
+        private bool _baseNavigated;
+
+        public PreviewHost(Control anOwner)
+        {
+            _browser = new WebView(WebViewFlags.DesignTime, false);
+            _browser.RegisterResourceHandler(new PreviewResourceHandler());
+            _browser.Shortcuts = new VELTELIX.WebBrowser.Shortcut[] { new VELTELIX.WebBrowser.Shortcut(102, KeyCode.F5) };
+            _browser.Create(anOwner.Handle);
+        }
+
+        ~PreviewHost()
+        {
+            Dispose();
+        }
+
+        public void Attach(WebControl anOwner, object content, string aHostDirectory)
+        {
+            PreviewService.PreviewControl = anOwner;
+            ((DesignSettings)((ControlBase)anOwner).Settings).Content = content;
+
+            if (aHostDirectory == null)
+            {
+                aHostDirectory = ((AppearanceSettings)anOwner).HostDirectory;
+            }
+
+            PreviewService.PreviewHtml = aHostDirectory;
+
+            if (_baseNavigated)
+            {
+                _browser.Reload();
+            }
+            else
+            {
+                _browser.LoadUrl(PreviewService.PreviewUrl);
+                _baseNavigated = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            _browser.Destroy();
+            GC.SuppressFinalize(this);
+        }
+
+    }
+}

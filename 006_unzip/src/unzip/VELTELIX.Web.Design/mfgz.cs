@@ -1,0 +1,130 @@
+using System.Windows.Forms;
+using VELTELIX.Web;
+
+namespace Borders.Internal
+{
+	/// <summary>
+	/// Summary description for ComboBoxBuilder.
+	/// </summary>
+	internal class ComboBoxBuilderForm : BaseBuilderForm
+	{
+        public ComboBoxBuilderForm()
+		{
+            this.InitializeComponent();
+		}
+
+
+        protected override DesignerBaseControl CreateMainPage()
+        {
+            SkinEditorForm page = new SkinEditorForm();
+            page.SelectAlphabeticSort();
+            return page;
+        }
+        public override object CreateControl(string name)
+        {
+            return new VELTELIX.Web.ComboBox();
+        }
+
+        public override WebControl[] GetAvailableControls()
+        {
+            WebControl[] controls = ComboBoxSkins.GetSkins();
+            return controls;
+        }
+
+        public override void LoadControl(string skinId, bool freeTemplate)
+        {
+            VELTELIX.Web.ComboBox t1 = (VELTELIX.Web.ComboBox)this.EditedControl;
+            VELTELIX.Web.ComboBox t2 = ComboBoxSkins.GetSkin(skinId);
+            t1.ControlSkinID = "None";
+            if (t2 != null)
+            {
+                t1.CopyFrom(t2, false);
+            }
+        }
+        protected override void CopyControlSettings(WebControl target, WebControl source)
+        {
+            VELTELIX.Web.ComboBox t1 = (VELTELIX.Web.ComboBox)target;
+            VELTELIX.Web.ComboBox t2 = (VELTELIX.Web.ComboBox)source;
+            t1.CopyFrom(t2, true);
+        }
+
+        #region Component Designer generated code
+
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			components = new System.ComponentModel.Container();
+
+			// 
+			// ComboBoxBuilder
+			// 
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+
+
+			this.Text = "ComboBoxBuilder";
+
+		}
+
+
+
+        #endregion
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (components != null)
+                {
+                    components.Dispose();
+                }
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private System.ComponentModel.IContainer components;
+	}
+
+    internal class ColorPickerBuilderForm : BaseBuilderForm
+    {
+
+        protected override DesignerBaseControl CreateMainPage()
+        {
+            SkinEditorForm page = new SkinEditorForm();
+            page.SelectAlphabeticSort();
+            return page;
+        }
+
+        public override object CreateControl(string name)
+        {
+            return new VELTELIX.Web.ColorPicker();
+        }
+
+        public override WebControl[] GetAvailableControls()
+        {
+            WebControl[] controls = ColorPickerSkins.GetSkins();
+            return controls;
+        }
+
+        public override void LoadControl(string skinId, bool freeTemplate)
+        {
+            VELTELIX.Web.ColorPicker t1 = (VELTELIX.Web.ColorPicker)this.EditedControl;
+            VELTELIX.Web.ColorPicker t2 = ColorPickerSkins.GetSkin(skinId);
+            t1.ControlSkinID = "None";
+            if (t2 != null)
+            {
+                t1.CopyFrom(t2);
+            }
+        }
+        protected override void CopyControlSettings(WebControl target, WebControl source)
+        {
+            VELTELIX.Web.ColorPicker t1 = (VELTELIX.Web.ColorPicker)target;
+            VELTELIX.Web.ColorPicker t2 = (VELTELIX.Web.ColorPicker)source;
+            t1.CopyFrom(t2);
+        }
+
+    }
+}

@@ -1,0 +1,141 @@
+namespace App.Internal {
+  internal class HeaderCollection : System.Collections.Specialized.NameValueCollection {
+    private App.Internal.NetworkRequest request;
+    private VELTELIX.WebBrowser.Response response;
+    private string contentEncoding;
+    private int contentLength;
+    private string contentType;
+    private bool locked;
+    public bool Locked { get { return locked; } set { locked = value; } }
+    internal HeaderCollection(App.Internal.NetworkRequest ownerRequest) { request = ownerRequest; }
+    internal HeaderCollection(VELTELIX.WebBrowser.Response ownerResponse) { response = ownerResponse; }
+
+    internal void EnsureModifiable() {
+      if (request != null && request.IsReadOnly) throw new System.NotSupportedException("This headers collection can not be modified because the associated Request object is readonly.");
+      if (response != null) {
+        if (response.HeadersSent) throw new System.NotSupportedException("This headers collection can not be modified because the header section of the Response object has already been sent.");
+        response.OnHeadersChanged();
+      }
+      Locked = true;
+    }
+    public void MakeReadOnly() { Locked = false; this.IsReadOnly = true; }
+    public override void Clear() { EnsureModifiable(); base.Clear(); }
+    public override void Add(string name, string value) {
+      if (HandleSpecialHeader(HeaderOperation.Add2, name, value)) return;
+      EnsureModifiable(); base.Add(name, value);
+    }
+    public override void Set(string name, string value) {
+      if (HandleSpecialHeader(HeaderOperation.Set2, name, value)) return;
+      EnsureModifiable(); base.Set(name, value);
+    }
+    public override void Remove(string name) {
+      if (HandleSpecialHeader(HeaderOperation.Remove2, name, null)) return;
+      EnsureModifiable(); base.Remove(name);
+    }
+    enum HeaderOperation {
+      Add2, Set2,
+      Remove2,
+    }
+    private bool HandleSpecialHeader(HeaderOperation operation, string name, string value) {
+      string lowerName = name;
+      if (lowerName != null) lowerName = name.ToLower();
+      if (request != null) {
+        if (lowerName == "cookie") {
+          switch(operation) {
+            case HeaderOperation.Add2:
+            case HeaderOperation.Set2: {
+              var cookies = new VELTELIX.WebEngine.CookieCollection(value, false);
+              foreach (string key in cookies) {
+                var cookie = cookies[key];
+                request.Cookies.Add(cookie);
+              }
+              break;
+            }
+            case HeaderOperation.Remove2: request.Cookies.Clear(); break;
+          }
+          return true;
+        }
+      }
+      if (response != null) {
+        if (lowerName == "set-cookie") {
+          switch(operation) {
+            case HeaderOperation.Add2:
+            case HeaderOperation.Set2: {
+              var cookie = VELTELIX.WebEngine.Cookie.Parse(value);
+              response.Cookies.Add(cookie);
+              break;
+            }
+            case HeaderOperation.Remove2: response.Cookies.Clear(); break;
+          }
+          return true;
+        } else if (lowerName == "location") {
+          switch(operation) {
+            case HeaderOperation.Add2:
+            case HeaderOperation.Set2: response.RedirectLocation = value; break;
+            case HeaderOperation.Remove2: response.RedirectLocation = null; break;
+          }
+          return true;
+        }
+      }
+      if (lowerName == "content-encoding") {
+        switch(operation) {
+          case HeaderOperation.Add2:
+          case HeaderOperation.Set2: ContentEncoding = value; break;
+          case HeaderOperation.Remove2: ContentEncoding = null; break;
+        }
+        return true;
+      } else if (lowerName == "content-length") {
+        switch(operation) {
+          case HeaderOperation.Add2:
+          case HeaderOperation.Set2: { int len = 0; int.TryParse(value, out len); ContentLength = len; break; }
+          case HeaderOperation.Remove2: ContentLength = 0; break;
+        }
+        return true;
+      } else if (lowerName == "content-type") {
+        switch(operation) {
+          case HeaderOperation.Add2:
+          case HeaderOperation.Set2: ContentType = value; break;
+          case HeaderOperation.Remove2: ContentType = null; break;
+        }
+        return true;
+      }
+      return false;
+    }
+    public string ContentEncoding {
+      get { return contentEncoding; }
+      set {
+        if (contentEncoding != value) {
+          EnsureModifiable(); contentEncoding = value;
+        }
+      }
+    }
+    public string ContentType {
+      get { return contentType; }
+      set {
+        if (contentType != value) {
+          contentType = value;
+          if (value != null) {
+            if (response != null) {
+              var parts = value.Split(';');
+              if (parts.Length > 1) {
+                string newType = parts[0];
+                parts = parts[1].Trim().Split('=');
+                if (parts.Length > 1) {
+                  if (string.Compare(parts[0].Trim(), "charset", true) == 0) {
+                    contentType = newType;
+                    contentEncoding = parts[1].Trim();
+                  }
+                }
+              }
+            }
+          }
+          EnsureModifiable();
+        }
+      }
+    }
+    public int ContentLength {
+      get { return contentLength; }
+      set { if (contentLength != value) { EnsureModifiable(); contentLength = value; } }
+    }
+  }
+}

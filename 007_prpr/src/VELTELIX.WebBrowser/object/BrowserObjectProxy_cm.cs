@@ -1,0 +1,170 @@
+using VELTELIX.WebBrowser;
+using System;
+using System.Collections.Generic;
+
+namespace App.Internal
+{
+    // Finds the proxy for a thread and context ID pair sent by the browser process.
+    //
+    // Proxies are tracked through weak references; releasing a proxy notifies the
+    // browser process that the ID is no longer in use.
+
+
+    internal class BrowserObjectProxy : IDisposable
+    {
+        private WebViewHost host;
+
+        private RequestKey key;
+
+        public static BrowserObjectProxy GetOrCreate<T>(WebViewHost host, RequestKey key, object context) where T:VELTELIX.WebBrowser.BrowserObject, new()
+        {
+            long id = key.ToLong();
+            BrowserObjectProxy proxy = null;
+            lock (typeof(BrowserObjectProxy))
+            {
+                WeakReference reference;
+                if (instances.TryGetValue(id, out reference))
+                {
+                    if (reference.IsAlive) proxy = (BrowserObjectProxy)reference.Target;
+                }
+            }
+
+            if (proxy != null)
+            {
+                if (proxy.BrowserObject != null) proxy.BrowserObject.mkex(context);
+                return proxy;
+            }
+
+            lock (typeof(BrowserObjectProxy))
+            {
+                proxy = new BrowserObjectProxy(host, key);
+                instances[id] = new WeakReference(proxy);
+            }
+            if(typeof(T)!=typeof(DefaultBrowserObject))
+            {
+                T wb = new T();
+                wb.loel(proxy);
+                wb.mkex(context);
+                proxy.BrowserObject = wb;
+            }
+
+            return proxy;
+        }
+
+        public static BrowserObjectProxy GetOrCreate(WebViewHost host, RequestKey key, object context)
+        {
+            return GetOrCreate<DefaultBrowserObject>(host, key, context);
+        }
+
+        private BrowserObjectProxy(WebViewHost host, RequestKey key)
+        {
+            this.host = host;
+            this.key = key;
+        }
+
+        ~BrowserObjectProxy()
+        {
+            Release(false);
+        }
+
+        private void Release(bool disposing)
+        {
+            var releasedKey = default(RequestKey);
+            lock (typeof(BrowserObjectProxy))
+            {
+                releasedKey = key;
+                if (releasedKey == null) return;
+                key = null;
+                var id = releasedKey.ToLong();
+                instances.Remove(id);
+            }
+
+            if (BrowserObject != null)
+            {
+                BrowserObject.brbn();
+            }
+            var owner = host;
+            if (owner != null)
+            {
+                if (!owner.lqfq)
+                {
+                    MessageWriter request = new MessageWriter(MessageKind.Request_IDRelease);
+                    releasedKey.WriteTo(request);
+                    request.hwaq(false);
+                    owner.qdco(request);
+                }                
+            }
+        }
+
+        public void Dispose()
+        {
+            if (this.key != null)
+            {
+                this.Release(true);
+                GC.SuppressFinalize(this);
+            }
+        }
+
+        public override int GetHashCode()
+        {
+            if (key != null) return key.GetHashCode();
+            return base.GetHashCode();
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as BrowserObjectProxy;
+            if (other != null)
+            {
+                if (other.key != null)
+                    return key.Equals(other.key);
+            }
+            return base.Equals(obj);
+        }
+
+        public WebViewHost Host
+        {
+            get
+            {
+                return this.host;
+            }
+        }
+
+        public RequestKey Key
+        {
+            get
+            {
+                return this.key;
+            }
+        }
+
+        public VELTELIX.WebBrowser.BrowserObject BrowserObject
+        {
+            get
+            {
+                return this.browserObject;
+            }
+            private set
+            {
+                this.browserObject = value;
+            }
+        }
+
+        private static Dictionary<long, WeakReference> instances = new Dictionary<long, WeakReference>();
+        private VELTELIX.WebBrowser.BrowserObject browserObject;
+
+        private class DefaultBrowserObject : VELTELIX.WebBrowser.BrowserObject
+        {
+            public override int GetHashCode()
+            {
+                return 0;
+            }
+
+            public override bool Equals(object obj)
+            {
+                return obj is DefaultBrowserObject;
+            }
+        } // Instead of null
+
+    }
+}

@@ -1,0 +1,74 @@
+using VELTELIX.Base;
+using System;
+
+namespace App.Internal
+{
+    /// <summary>
+    /// Used internally for communication with the browser process.
+    /// </summary>
+    internal class RequestKey
+    {
+        private int threadId;
+
+        private int contextId;
+
+        public RequestKey(MessageReader reader)
+        {
+            threadId = reader.xwul();    // Owner thread
+            contextId = reader.xwul();    // Owner's context
+        }
+
+        public void WriteTo(MessageWriter writer)
+        {
+            writer.uvsv(threadId);
+            writer.uvsv(contextId);
+        }
+
+        public static void WriteEmpty(MessageWriter writer)
+        {
+            writer.uvsv(0);
+            writer.uvsv(0);
+        }
+
+        //create an 8 byte value. This immediately makes it a very unique number.
+        public long ToLong()
+        {
+            long id = ((long)threadId << 32) + contextId;
+            return id;
+        }
+
+        public static bool IsEmpty(RequestKey key)
+        {
+            if (key == null) return true;
+            if (key.threadId == 0 || key.contextId == 0) return true;
+            return false;
+        }
+        
+
+        public bool IsSmall()
+        {
+            if ((threadId & 0xffff0000) == 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+
+        public override int GetHashCode()
+        {
+            return (threadId << 24) + contextId;
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as RequestKey;
+            if (other != null)
+            {
+                return threadId == other.threadId && contextId == other.contextId;
+            }
+            return base.Equals(obj);
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using VELTELIX.WebEngine;
+
+namespace App.Internal
+{
+    internal enum TransferMode
+    {
+        Copy,
+        Move,
+        Link
+    }
+}

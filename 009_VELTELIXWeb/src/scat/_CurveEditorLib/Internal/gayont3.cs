@@ -1,0 +1,10 @@
+namespace App.Internal
+{
+	internal class CallbackHandlerInfo : CallbackTypeInfo
+	{
+		public CallbackHandlerInfo():
+			base(typeof(VELTELIX.Web.Callback), "_fx_Callback")
+		{
+		}
+	}
+}

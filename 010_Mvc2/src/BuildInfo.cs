@@ -1,0 +1,8 @@
+internal class BuildInfo
+{
+	public BuildInfo()
+	{
+	}
+
+	public static System.DateTime Build_Date = new System.DateTime( 2014, 1, 31, 15, 17, 12 );
+}

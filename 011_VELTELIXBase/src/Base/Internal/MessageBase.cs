@@ -1,0 +1,11 @@
+using VELTELIX.Base;
+
+namespace Host.Internal
+{
+    internal abstract class MessageBase
+    {
+        protected MessageBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.ConstrainedExecution;
+using Microsoft;
+using Microsoft.Win32.SafeHandles;
+
+namespace Host.Internal
+{
+    public sealed class SafeResourceHandle : SafeHandleZeroOrMinusOneIsInvalid
+    {
+        private SafeResourceHandle() : base(true)
+        {
+        }
+        public SafeResourceHandle(System.IntPtr preexistingHandle, bool ownsHandle) : base(ownsHandle)
+        {
+            base.SetHandle(preexistingHandle);
+        }
+        protected override bool ReleaseHandle()
+        {
+            return NativeMethods.CloseHandle(base.handle);
+        }
+    }
+}

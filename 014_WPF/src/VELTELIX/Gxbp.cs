@@ -1,0 +1,15 @@
+namespace Controls.Internal {
+    using System;
+
+    internal static class DoubleUtil2 {
+        private const double Tolerance = 0.0001;
+
+        internal static bool AreClose(double value1, double value2) {
+            if (value1 == value2) {
+                return true;
+            }
+            double num = Math.Max(Math.Abs(value1), Math.Abs(value2)) * Tolerance;
+            return (Math.Abs(value1 - value2) <= num);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Controls.Internal {
+    internal struct IntPoint {
+        public int X;
+        public int Y;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Controls.Internal {
+    internal struct IntRect {
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Controls.Internal {
+    using System.Collections;
+
+    internal interface IItemsSource {
+        IList Items { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Controls.Internal {
+    using System.Windows;
+
+    internal interface IElementProvider {
+        void Reset();
+        bool IsPrepared();
+        UIElement GetVisual();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Reflection;
+
+namespace LorlaNor {
+    [Obfuscation(Feature="rename",ApplyToMembers=false)]
+    public enum SideTickVisibility {
+        Both,
+        Min,
+        Max,
+    }
+}
