@@ -2,7 +2,9 @@ using VELTELIX.Base;
 using Pdf.Internal;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Drawing;
+#if PDFVIEWER_WEBVIEW // PdfViewerCore needs 007's WebView: issue 7 (HtmlToPdf/WebView) brings it in
 using VELTELIX.WebBrowser;
+#endif
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,6 +12,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Text;
 
+#if PDFVIEWER_WEBVIEW
 namespace Pdf.Internal
 {
     // Hosts a WebView that renders PDF documents for the PDF viewer control.
@@ -655,6 +658,7 @@ namespace Pdf.Internal
         }
     }
 }
+#endif
 namespace Pdf.Internal
 {
     internal class PdfAConverter

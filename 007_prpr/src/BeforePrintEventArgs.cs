@@ -191,29 +191,29 @@ namespace VELTELIX.WebBrowser
 			this.action = CertificateMode.Cancel;
 		}
 
-		internal void Serialize(MessageWriter writer)
+		internal void Serialize(Host.Internal.TypedRecordHandle writer)
 		{
-			writer.uvsv((int)this.action);
+			writer.WriteInt((int)this.action);
 			if (this.action != CertificateMode.Cancel)
 			{
-				writer.rgqe(this.currentPrinterSettings.PrinterName, false);
-				writer.hwaq(this.currentPrinterSettings.Collate);
-				writer.uvsv((int)this.currentPrinterSettings.Copies);
-				writer.uvsv((int)this.currentPrinterSettings.Duplex);
-				writer.hwaq(this.currentPrinterSettings.PrintRange == PrintRange.Selection);
-				writer.uvsv(this.currentPrinterSettings.FromPage);
-				writer.uvsv(this.currentPrinterSettings.ToPage);
+				writer.WriteString(this.currentPrinterSettings.PrinterName, false);
+				writer.WriteBool(this.currentPrinterSettings.Collate);
+				writer.WriteInt((int)this.currentPrinterSettings.Copies);
+				writer.WriteInt((int)this.currentPrinterSettings.Duplex);
+				writer.WriteBool(this.currentPrinterSettings.PrintRange == PrintRange.Selection);
+				writer.WriteInt(this.currentPrinterSettings.FromPage);
+				writer.WriteInt(this.currentPrinterSettings.ToPage);
 				PageSettings pageSettings = this.currentPageSettings;
-				writer.hwaq(pageSettings.Color);
-				writer.hwaq(pageSettings.Landscape);
+				writer.WriteBool(pageSettings.Color);
+				writer.WriteBool(pageSettings.Landscape);
 				int num = this.resolution;
-				writer.uvsv(num);
+				writer.WriteInt(num);
 				PaperSize paperSize = pageSettings.PaperSize;
-				writer.uvsv(paperSize.RawKind);
+				writer.WriteInt(paperSize.RawKind);
 				int num2 = this.ToDeviceUnits(paperSize.Width, num);
 				int num3 = this.ToDeviceUnits(paperSize.Height, num);
-				writer.uvsv(num2);
-				writer.uvsv(num3);
+				writer.WriteInt(num2);
+				writer.WriteInt(num3);
 				System.Drawing.RectangleF printableArea = pageSettings.PrintableArea;
 				int num4 = this.ToDeviceUnits(printableArea.Left, num);
 				int num5 = this.ToDeviceUnits(printableArea.Top, num);
@@ -239,16 +239,16 @@ namespace VELTELIX.WebBrowser
 				{
 					num7 = num3 - num5;
 				}
-				writer.uvsv(num4);
-				writer.uvsv(num5);
-				writer.uvsv(num6);
-				writer.uvsv(num7);
+				writer.WriteInt(num4);
+				writer.WriteInt(num5);
+				writer.WriteInt(num6);
+				writer.WriteInt(num7);
 				Margins margins = pageSettings.Margins;
-				writer.uvsv(this.ToMicrometers(margins.Left));
-				writer.uvsv(this.ToMicrometers(margins.Top));
-				writer.uvsv(this.ToMicrometers(margins.Right));
-				writer.uvsv(this.ToMicrometers(margins.Bottom));
-				writer.rgqe(this.currentPrinterSettings.PrintFileName, false);
+				writer.WriteInt(this.ToMicrometers(margins.Left));
+				writer.WriteInt(this.ToMicrometers(margins.Top));
+				writer.WriteInt(this.ToMicrometers(margins.Right));
+				writer.WriteInt(this.ToMicrometers(margins.Bottom));
+				writer.WriteString(this.currentPrinterSettings.PrintFileName, false);
 			}
 		}
 

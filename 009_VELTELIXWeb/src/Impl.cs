@@ -454,7 +454,7 @@ namespace App.Internal {
 
 #region [File DesignerServices.cs]
 
-    internal class DesignerServices {
+    internal partial class DesignerServices {
         public DesignerServices() {
         }
 
@@ -493,7 +493,9 @@ namespace App.Internal {
 				stateSerializer = (IStateSerializer) GetService(typeof(IStateSerializer));
                 remoteStore=(IRemoteStore)GetService(typeof(IRemoteStore));
                 dataBindingHost=(IDataBindingHost)GetService(typeof(IDataBindingHost));
+#if WEB_MORE // names a control type of a later 009 issue
                 webPageHost.Configure(new PostedFileServiceProvider());
+#endif
                 webPageHost.Stop();
             }catch(System.Exception ex) {
                 Logger.Write(ex.ToString());
@@ -571,6 +573,7 @@ namespace App.Internal {
             return services.GetService(serviceType);
         }
 
+#if WEB_MORE // names a control type of a later 009 issue
         private class PostedFileServiceProvider: IServiceProvider {
             public object GetService(System.Type serviceType) {
                 if(serviceType==typeof(VELTELIX.Web.AJAXPostedFile)){
@@ -579,6 +582,7 @@ namespace App.Internal {
                 return null;
             }
         }
+#endif
     }
 #endregion
 

@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELTELIX.Web;
 using System.Collections;
+using Control = System.Web.UI.Control;
 
 namespace App.Internal
 {

@@ -20,6 +20,8 @@ namespace App.Internal {
         ReadWrite = 1,
         Phase2 = 2,
         Phase3 = 3,
+        Top = 2,
+        Bottom = 3,
     }
     
     public interface IDesignerEditor {
@@ -32,17 +34,25 @@ namespace App.Internal {
         
         bool EditExpandDirection(IWindowsFormsEditorService editorService, ref VELTELIX.Web.ExpandDirection direction, VELTELIX.Web.ExpandDirection defaultDirection, Type ownerType);
         
+#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed);
+#endif
         
+#if WEB_NAV // names a control type of a later 009 issue
         bool EditTreeViewLines(TypeEditContext context, IStyledRenderer renderer, IWindowsFormsEditorService editorService, VELTELIX.Web.TreeViewLineImages lineImages);
+#endif
         
+#if WEB_DATA // names a control type of a later 009 issue
         bool EditGridColumns(TypeEditContext context, IWindowsFormsEditorService editorService, VELTELIX.Web.GridColumnCollection columns);
+#endif
         
         bool EditStringArray(TypeEditContext context, IStyledRenderer renderer, IWindowsFormsEditorService editorService, ref string[] values);
         
         void AttachComponent(IComponent component);
         
+#if WEB_MORE // names a control type of a later 009 issue
         void SetEditor(VELTELIX.Web.Editor editor);
+#endif
     }
     
     public interface IWebPageHost {
@@ -77,7 +87,9 @@ namespace App.Internal {
         
         string GetScriptPath();
         
+#if WEB_DATA // names a control type of a later 009 issue
         string FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value);
+#endif
         
         void RegisterControl(Control control);
         
@@ -85,15 +97,21 @@ namespace App.Internal {
         
         void Stop();
         
+#if WEB_MORE // names a control type of a later 009 issue
         void SetEmoticons(string path, VELTELIX.Web.Emoticon[] emoticons);
+#endif
         
         object InvokeMethod(string methodName, object[] args);
         
+#if WEB_MORE // names a control type of a later 009 issue
         ICallbackControl CreateState();
+#endif
         
         string GetHtmlOf(Control control, string html);
         
+#if WEB_MORE // names a control type of a later 009 issue
         string ResolveDownload(VELTELIX.Web.Downloader downloader, string path);
+#endif
         
         void RegisterCallback(Guid id, Type type, string name, NameValueCollection parameters);
         
@@ -127,13 +145,17 @@ namespace App.Internal {
         
         void Log(string message);
         
+#if WEB_MORE // names a control type of a later 009 issue
         void GenerateCaptcha(VELTELIX.Web.Captcha captcha, out string code, out string imageUrl);
+#endif
         
         bool IsValid(string value);
         
         void SetCookie(string name, string value, bool persistent);
         
+#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.ASPXToPDF CreateConverter();
+#endif
     }
     
     public interface IControlInitializer {
@@ -342,9 +364,13 @@ namespace App.Internal {
         
         string BuildScript(Control control, string name, string argument);
         
+#if WEB_MORE // names a control type of a later 009 issue
         string BuildDownloadScript(VELTELIX.Web.Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters);
+#endif
         
+#if WEB_MORE // names a control type of a later 009 issue
         string BuildTemplateScript(VELTELIX.Web.ClientTemplate template, string name);
+#endif
         
         string GetDisplayText(bool encode);
         
@@ -354,7 +380,9 @@ namespace App.Internal {
         
         object ReadValue(object source, string name);
         
+#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.Callback CreateCallback();
+#endif
     }
     
     public interface IStateSerializer {
@@ -394,11 +422,15 @@ namespace App.Internal {
     
     public interface INavigatorRenderer : IStyledRenderer {
         
+#if WEB_NAV // names a control type of a later 009 issue
         void AddGroup(VELTELIX.Web.NavigationItemGroup group);
+#endif
         
         object GetItemValue(object item, string name);
         
+#if WEB_NAV // names a control type of a later 009 issue
         void AttachNavigator(VELTELIX.Web.BaseNavigator navigator, bool attach);
+#endif
         
         void ClearItems();
         
@@ -452,7 +484,9 @@ namespace App.Internal {
         
         void SetPageIndex(int pageIndex);
         
+#if WEB_DATA // names a control type of a later 009 issue
         void RenderCell(HtmlTextWriter writer, VELTELIX.Web.GridColumn column, VELTELIX.Web.GridItem item);
+#endif
         
         Control GetHeaderControl();
         
@@ -460,11 +494,17 @@ namespace App.Internal {
         
         void SetHeaders(string[] headers);
         
+#if WEB_DATA // names a control type of a later 009 issue
         void GetItemValues(VELTELIX.Web.GridItem item, out object[] values, out string[] texts);
+#endif
         
+#if WEB_DATA // names a control type of a later 009 issue
         void SetColumns(VELTELIX.Web.GridColumn[] columns);
+#endif
         
+#if WEB_DATA // names a control type of a later 009 issue
         void SetItemValues(VELTELIX.Web.GridItem item, object[] values, string[] texts, bool[] changed);
+#endif
         
         int PageIndex {
             get;
@@ -507,7 +547,9 @@ namespace App.Internal {
         
         string GetFileName(string name, int index);
         
+#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.AJAXPostedFile[] GetPostedFiles(string[] names);
+#endif
     }
     
     public interface IHoverRenderer : IStyledRenderer {
@@ -594,7 +636,9 @@ namespace App.Internal {
         
         void Subscribe();
         
+#if WEB_MORE // names a control type of a later 009 issue
         string GetCallbackScript(VELTELIX.Web.CallbackEventHandler handler);
+#endif
     }
     
     public interface ISplitRenderer : IStyledRenderer {
@@ -764,7 +808,9 @@ namespace App.Internal {
         
         object GetValue(string key);
         
+#if WEB_MORE // names a control type of a later 009 issue
         ProviderEntry[] GetItems(string key);
+#endif
         
         string[] GetKeys(string prefix, int count);
     }
@@ -899,7 +945,9 @@ namespace VELTELIX.Web {
         Year = 2,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void CallbackEventHandler(object sender, CallbackEventArgs e);
+#endif
     
     public enum CallbackPanelUpdateMode {
         
@@ -975,7 +1023,9 @@ namespace VELTELIX.Web {
         TextBoxClick = 2,
     }
     
+#if WEB_DATA // names a control type of a later 009 issue
     public delegate void DayRenderEventHandler(object sender, DayRenderEventArgs e);
+#endif
     
     public enum DialogState {
         
@@ -986,7 +1036,9 @@ namespace VELTELIX.Web {
         Minimized = 2,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void DownloadEventHandler(object sender, DownloadEventArgs e);
+#endif
     
     public enum DragDropScope {
         
@@ -1195,7 +1247,9 @@ namespace VELTELIX.Web {
         EnabledAlways = 2,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void FileExplorerEventHandler(object sender, FileExplorerEventArgs e);
+#endif
     
     public enum FloaterGlideMode {
         
@@ -1230,11 +1284,17 @@ namespace VELTELIX.Web {
         DateTime = 5,
     }
     
+#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridColumnEventHandler(object sender, GridColumnEventArgs e);
+#endif
     
+#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridCommandEventHandler(object sender, GridCommandEventArgs e);
+#endif
     
+#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridItemEventHandler(object sender, GridItemEventArgs e);
+#endif
     
     public enum ImageZoomEffectType {
         
@@ -1261,7 +1321,9 @@ namespace VELTELIX.Web {
         Div = 2,
     }
     
+#if WEB_DATA // names a control type of a later 009 issue
     public delegate void ListItemEventHandler(object sender, ListItemEventArgs e);
+#endif
     
     public enum MaskedEditSegmentType {
         
@@ -1296,9 +1358,13 @@ namespace VELTELIX.Web {
         Custom = 3,
     }
     
+#if WEB_NAV // names a control type of a later 009 issue
     public delegate void MultiPageEventHandler(object sender, MultiPageEventArgs args);
+#endif
     
+#if WEB_NAV // names a control type of a later 009 issue
     public delegate void NavigationItemEventHandler(object sender, NavigationItemEventArgs e);
+#endif
     
     [System.FlagsAttribute()]
     public enum NavigationItemSearchOptions {
@@ -1365,7 +1431,9 @@ namespace VELTELIX.Web {
         Backward = 2,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void ProgressTaskEventHandler(object sender, ProgressTaskEventArgs e);
+#endif
     
     public enum RatingPrecision {
         
@@ -1407,7 +1475,9 @@ namespace VELTELIX.Web {
         None = 4,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void SlideItemEventHandler(object sender, SlideItemEventArgs e);
+#endif
     
     public enum SlideMenuEffect {
         
@@ -1440,7 +1510,9 @@ namespace VELTELIX.Web {
         Descending = 2,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void SpellCheckerEventHandler(object sender, SpellCheckerEventArgs e);
+#endif
     
     public enum SplitterButtonAlignment {
         
@@ -1484,7 +1556,9 @@ namespace VELTELIX.Web {
         None = 3,
     }
     
+#if WEB_MORE // names a control type of a later 009 issue
     public delegate void ToolBarEventHandler(object sender, ToolBarEventArgs e);
+#endif
     
     public enum ToolBarItemTextAlign {
         
@@ -1530,11 +1604,17 @@ namespace VELTELIX.Web {
         Right = 2,
     }
     
+#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeCheckStateChangedEventHandler(object sender, TreeNodeCheckStateChangedEventArgs e);
+#endif
     
+#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeMovedEventHandler(object sender, TreeNodeMovedEventArgs e);
+#endif
     
+#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeRenamedEventHandler(object sender, TreeNodeRenameEventArgs e);
+#endif
     
     public enum TreeViewSingleExpandMode {
         

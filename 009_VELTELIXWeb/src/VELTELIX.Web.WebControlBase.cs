@@ -231,7 +231,7 @@ namespace VELTELIX.Web {
         }
 
         protected void UpdateDesignMode() {
-            this.designMode = DesignerServices.PropertyFilterHost.lroi(this);
+            this.designMode = DesignerServices.PropertyFilterHost.IsAttached(this);
         }
 
         protected internal bool HasState() {
@@ -313,7 +313,7 @@ namespace VELTELIX.Web {
         }
 
         internal bool CheckRuntime() {
-            return DesignerServices.PropertyFilterHost.vclc();
+            return DesignerServices.PropertyFilterHost.IsDesignMode();
         }
 
         protected internal virtual string GetFallbackContent() {

@@ -118,9 +118,9 @@ string IPanelControl.Key{get{return this.skinOverride;}}
 bool IPanelControl.HasTitle{get{return this.IsEnabled;}}
 void IPanelControl.Register(String value)
 {
-	DesignerServices.CssHelpers.Register(value);
+	DesignerServices.CssHelpers.SetDefault(value);
 	this.OnStyleRefresh();
-	this.CssBlock=DesignerServices.CssHelpers.TrimCssBlock(this.CssBlock);
+	this.CssBlock=DesignerServices.CssHelpers.GetDefault(this.CssBlock);
 }
 protected virtual void OnStyleRefresh() {}
 void IPanelControl.SetValues(String[] value) {WriteState()[2]=value; }
@@ -210,7 +210,7 @@ protected virtual PropertyDescriptorCollection FilterProperties(PropertyDescript
 /// </devdoc>
 protected virtual PropertyDescriptor FilterProperty2(PropertyDescriptor desc)
 {
-	if(DesignerServices.PropertyFilterHost.IsRuntime()) return desc;
+	if(!DesignerServices.PropertyFilterHost.IsDesignMode()) return desc;
 	string propFilter=GetBaseFilterNames();
 	propFilter="|"+propFilter;
 	if(propFilter.IndexOf("|"+desc.Name+"|")>=0) return null;

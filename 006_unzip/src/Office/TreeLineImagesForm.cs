@@ -417,12 +417,12 @@ namespace Borders.Internal
 		private String GetImageUrl(ImageKind kind)
 		{
 			String url = imageUrls[(int)kind];	// Does the user replace it?
-			if (!StringUtility.IsNotEmpty(url))
+			if (!StringUtility.IsNonEmpty(url))
 			{
 				if (defaultUrls == null)	// Haven't fetched the default image paths?
 				{
 					// Remember these and fetch the default image paths
-					defaultUrls = DesignHost.ImageStore.GetDefaultImageUrls(cbPlusMinusOnly.Checked);
+					defaultUrls = App.Internal.DesignerServices.LineImages.ProperUrlForType(cbPlusMinusOnly.Checked);
 				}
 				url = defaultUrls[(int)kind];
 			}
@@ -438,15 +438,15 @@ namespace Borders.Internal
 			Stream stream = null;
 			try
 			{
-				path = DesignHost.ImageStore.NormalizeImagePath(path, false);
+				path = App.Internal.DesignerServices.StringResolver.GetLocalizedText(path, false);
 				if (path != null && path.IndexOf(".") < 0)
 				{
 					// No dot in the file name, use resource name
-					stream = DesignHost.ImageStore.GetResourceStream(path);
+					stream = App.Internal.DesignerServices.StringResolver.OpenResource(path);
 				}
 				else
 				{
-					path = services.ResolveUrl(path, context);
+					path = services.GetStyleName(path, context);
 					stream = (new WebClient ()).OpenRead(path);
 				}
 				return System.Drawing.Image.FromStream(stream);
@@ -671,7 +671,7 @@ namespace Borders.Internal
 					selectedSlot = slot;
 					pbImages.Invalidate();
 					String url = imageUrls[(int)slot.Kind];
-					bool changed = DesignHost.ImageStore.EditImageUrl
+					bool changed = App.Internal.DesignerServices.StringResolver.EditText
 						(context, service, ref url);
 					selectedSlot = null;
 					pbImages.Invalidate();
@@ -787,19 +787,19 @@ namespace Borders.Internal
 		private void SetImageFolder(String folder)
 		{
 			imageFolder = folder;
-			if (StringUtility.IsNotEmpty(folder))
+			if (StringUtility.IsNonEmpty(folder))
 			{
 				// Show folder
 				lblFolder.Text = folder;
-				((ComponentHolder)context).BaseFolder = folder;
-				((ComponentHolder)context).BaseFolderProperty = "ImageFolder";
+				((ComponentHolder)context).ImageDirectoryOverride = folder;
+				((ComponentHolder)context).ExtraPath = "ImageFolder";
 			}
 			else
 			{
 				// Clear the image
 				lblFolder.Text = String.Empty;
-				((ComponentHolder)context).BaseFolder = null;
-				((ComponentHolder)context).BaseFolderProperty = null;
+				((ComponentHolder)context).ImageDirectoryOverride = null;
+				((ComponentHolder)context).ExtraPath = null;
 			}
 		}
 
@@ -821,13 +821,13 @@ namespace Borders.Internal
 
 		private void btnFolder_Click(object sender, System.EventArgs e)
 		{
-			folderBrowserDialog1.SelectedPath = ((ComponentHolder)context).AppRootPath ;
+			folderBrowserDialog1.SelectedPath = ((ComponentHolder)context).ResolvedRootPath ;
 
 			if (folderBrowserDialog1.ShowDialog(this) == DialogResult.OK)
 			{
 				// Convert the selected path to a virtual path regarding the application root directory
-				String path = PathUtility.ToVirtualPath(folderBrowserDialog1.SelectedPath, ((ComponentHolder)context).AppRootPath);
-				if (StringUtility.IsNotEmpty(path))
+				String path = App.Internal.PathHelper.MakeAppRelative(folderBrowserDialog1.SelectedPath, ((ComponentHolder)context).ResolvedRootPath);
+				if (StringUtility.IsNonEmpty(path))
 				{
 					if (path.StartsWith("~"))
 					{
@@ -891,7 +891,7 @@ namespace Borders.Internal
 				this.location = location;
 			}
 
-			public void DropDownControl(Control control)
+			public void DropDownControl(System.Windows.Forms.Control control)
 			{
 				Form formTemp = new Form();
 				formTemp.FormBorderStyle = FormBorderStyle.None;

@@ -27,7 +27,7 @@ namespace Borders.Internal
 
             // register the preview service with the design host
             PreviewService taxonomyCache = PreviewService.GetInstance();
-            DesignHost.inys.yhue(taxonomyCache);
+            App.Internal.DesignerServices.inys.yhue(taxonomyCache);
                    
             BaseBuilderForm dialog = null;
             if (controlType == "Dialog")
@@ -138,27 +138,27 @@ namespace Borders.Internal
 
         public override Object CreateControl(string sj)
         {
-            return new ToolBar();
+            return new VELTELIX.Web.ToolBar();
         }
 
         protected override WebControl CloneControl(WebControl sx)
         {
-            ToolBar oblist = new ToolBar();
+            VELTELIX.Web.ToolBar oblist = new VELTELIX.Web.ToolBar();
 
-            ((CalendarAdapter)oblist).rohe(sx);
+            ((CalendarAdapter)oblist).AddChild(sx);
             return oblist;
         }
         public override WebControl[] GetAvailableControls()
         {
-            WebControl[] controls = ToolBarSamples.aauc();
+            WebControl[] controls = ToolBarSamples.GetToolBars();
 
             return controls;
         }
 
         public override void LoadControl(string te, bool tf)
         {
-            ToolBar oBlist = (ToolBar)EditedControl;
-            ToolBar node = ToolBarSamples.aaua(te);
+            VELTELIX.Web.ToolBar oBlist = (VELTELIX.Web.ToolBar)EditedControl;
+            VELTELIX.Web.ToolBar node = ToolBarSamples.FindToolBar(te);
 
             oBlist.ControlSkinID = "None";
 
@@ -170,8 +170,8 @@ namespace Borders.Internal
 
         protected override void CopyControlSettings(WebControl ug, WebControl uh)
         {
-            ToolBar oBlist = (ToolBar)ug;
-            ToolBar item = (ToolBar)uh;
+            VELTELIX.Web.ToolBar oBlist = (VELTELIX.Web.ToolBar)ug;
+            VELTELIX.Web.ToolBar item = (VELTELIX.Web.ToolBar)uh;
 
 
             oBlist.hbtw(item, true);

@@ -27,22 +27,22 @@ namespace VELTELIX.WebBrowser {
       type = PostDataItemType.Byte;
     }
 
-    internal void WriteTo(App.Internal.MessageWriter writer) {
-      writer.WriteInt32((int)type);
+    internal void WriteTo(Host.Internal.TypedRecordHandle writer) {
+      writer.WriteInt((int)type);
       if (type == PostDataItemType.File) {
         writer.WriteString(filePath, false);
       } else if (type == PostDataItemType.Byte) {
         var data = rawData;
         if (data == null && proxy != null) {
-          writer.WriteInt32(-1);
+          writer.WriteInt(-1);
           proxy.Key.WriteTo(writer);
         } else {
           if (!isFormData) {
             if (formDataBytes == null) formDataBytes = BuildFormData(formFields);
             data = formDataBytes;
           }
-          if (data == null) writer.WriteInt32(0);
-          else { writer.WriteInt32(data.Length); writer.WriteBytes(data); }
+          if (data == null) writer.WriteInt(0);
+          else { writer.WriteInt(data.Length); writer.WriteBytes(data); }
         }
       } else {
         proxy.Key.WriteTo(writer);
@@ -79,11 +79,11 @@ namespace VELTELIX.WebBrowser {
     private byte[] GetRawData() {
       if (type == PostDataItemType.Byte) {
         if (rawData == null && proxy != null) {
-          var writer = new App.Internal.MessageWriter(App.Internal.MessageType.GetPostData);
+          var writer = new Host.Internal.TypedRecordHandle(Host.Internal.ObjectKind.GetPostData);
           proxy.Key.WriteTo(writer);
           var reader = webView.SendMessage(writer, true);
           if (reader != null) {
-            int length = reader.ReadInt32();
+            int length = reader.ReadInt();
             rawData = reader.ReadBytes(length);
           }
         }
@@ -122,9 +122,9 @@ namespace VELTELIX.WebBrowser {
         string k = fields.Keys[i];
         string v = fields[k];
         if (sb.Length > 0) sb.Append("&");
-        sb.Append(App.Internal.UrlHelper.UrlEncode(k));
+        sb.Append(System.Net.WebUtility.UrlEncode(k));
         sb.Append("=");
-        sb.Append(App.Internal.UrlHelper.UrlEncode(v));
+        sb.Append(System.Net.WebUtility.UrlEncode(v));
       }
       return System.Text.Encoding.UTF8.GetBytes(sb.ToString());
     }

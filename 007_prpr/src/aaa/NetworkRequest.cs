@@ -40,20 +40,20 @@ namespace App.Internal
 			}
 		}
 
-		public NetworkRequest(WebViewHost host, MessageReader reader)
+		public NetworkRequest(WebView host, Host.Internal.RecordEnvelope reader)
 		{
-			this.requestId = reader.xqfp();
-			bool readOnly = reader.xqfs();
-			this.url = reader.kkda();
-			this.baseUrl = reader.kkda();
-			this.method = reader.kkda();
-			this.resourceKind = (ResourceKind)reader.xwul();
-			string referrer = reader.kkda();
-			this.headerOptions = reader.xwul();
-			while (reader.xqfs())
+			this.requestId = reader.ReadLong();
+			bool readOnly = reader.ReadBool();
+			this.url = reader.ReadString();
+			this.baseUrl = reader.ReadString();
+			this.method = reader.ReadString();
+			this.resourceKind = (ResourceKind)reader.ReadInt();
+			string referrer = reader.ReadString();
+			this.headerOptions = reader.ReadInt();
+			while (reader.ReadBool())
 			{
-				string name = reader.kkda();
-				string value = reader.kkda();
+				string name = reader.ReadString();
+				string value = reader.ReadString();
 				if (name == "Cookie")
 				{
 					this.cookies = new VELTELIX.WebEngine.CookieCollection(value, this.isReadOnly);
@@ -71,26 +71,26 @@ namespace App.Internal
 			{
 				this.headers.Locked = false;
 			}
-			int num = reader.xwul();
+			int num = reader.ReadInt();
 			if (num > 0)
 			{
 				this.postData = new PostDataCollection(this);
 				int num2 = 0;
 				while (num2 < num)
 				{
-					PostDataItemType postDataItemType = (PostDataItemType)reader.xwul();
+					PostDataItemType postDataItemType = (PostDataItemType)reader.ReadInt();
 					PostDataItem postDataItem = null;
 					if (postDataItemType == PostDataItemType.File)
 					{
-						string filePath = reader.kkda();
+						string filePath = reader.ReadString();
 						postDataItem = new PostDataItem(filePath);
 					}
 					else
 					{
-						int num3 = reader.xwul();
+						int num3 = reader.ReadInt();
 						RequestKey key = new RequestKey(reader);
 						BrowserObjectProxy data = BrowserObjectProxy.GetOrCreate(host, key, null);
-						postDataItem = new PostDataItem(host.GetWebView(), num3, data);
+						postDataItem = new PostDataItem(host, num3, data);
 					}
 					this.postData.Add(postDataItem);
 					num2++;
@@ -210,17 +210,17 @@ namespace App.Internal
 			}
 		}
 
-		internal void WriteTo(MessageWriter writer)
+		internal void WriteTo(Host.Internal.TypedRecordHandle writer)
 		{
 			if (this.urlChanged || this.methodChanged)
 			{
-				writer.uvsv(1);
-				writer.rgqe(this.url, false);
-				writer.rgqe(this.method, false);
+				writer.WriteInt(1);
+				writer.WriteString(this.url, false);
+				writer.WriteString(this.method, false);
 			}
 			if ((this.headers != null && this.headers.Locked) || this.CookiesModified())
 			{
-				writer.uvsv(2);
+				writer.WriteInt(2);
 				string[] array = (this.headers == null) ? new string[0] : this.headers.AllKeys;
 				int num = array.Length;
 				if (this.cookies != null && this.cookies.Count > 0)
@@ -239,28 +239,28 @@ namespace App.Internal
 				{
 					num++;
 				}
-				writer.uvsv(num);
+				writer.WriteInt(num);
 				for (int i = 0; i < array.Length; i++)
 				{
 					string text = array[i];
 					string text2 = this.headers[text];
-					writer.rgqe(text, false);
-					writer.rgqe(text2, false);
+					writer.WriteString(text, false);
+					writer.WriteString(text2, false);
 				}
 				if (this.headers != null && this.headers.ContentType != null)
 				{
-					writer.rgqe("Content-Type", false);
-					writer.rgqe(this.headers.ContentType, false);
+					writer.WriteString("Content-Type", false);
+					writer.WriteString(this.headers.ContentType, false);
 				}
 				if (this.headers != null && this.headers.ContentLength > 0)
 				{
-					writer.rgqe("Content-Length", false);
-					writer.rgqe(this.headers.ContentLength.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+					writer.WriteString("Content-Length", false);
+					writer.WriteString(this.headers.ContentLength.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
 				}
 				if (this.headers != null && this.headers.ContentEncoding != null)
 				{
-					writer.rgqe("Content-Encoding", false);
-					writer.rgqe(this.headers.ContentEncoding, false);
+					writer.WriteString("Content-Encoding", false);
+					writer.WriteString(this.headers.ContentEncoding, false);
 				}
 				if (this.cookies != null && this.cookies.Count > 0)
 				{
@@ -272,23 +272,23 @@ namespace App.Internal
 						{
 							stringBuilder.Append(";");
 						}
-						stringBuilder.Append(cookie.lwda(true));
+						stringBuilder.Append(cookie.Serialize(true));
 					}
-					writer.rgqe("Cookie", false);
-					writer.rgqe(stringBuilder.ToString(), false);
+					writer.WriteString("Cookie", false);
+					writer.WriteString(stringBuilder.ToString(), false);
 				}
-				writer.uvsv(this.headerOptions);
+				writer.WriteInt(this.headerOptions);
 			}
 			if (this.postData != null && this.postData.Locked)
 			{
-				writer.uvsv(3);
-				writer.uvsv(this.postData.Count);
+				writer.WriteInt(3);
+				writer.WriteInt(this.postData.Count);
 				for (int k = 0; k < this.postData.Count; k++)
 				{
 					this.postData[k].WriteTo(writer);
 				}
 			}
-			writer.uvsv(0);
+			writer.WriteInt(0);
 		}
 
 		private bool CookiesModified()
@@ -297,7 +297,7 @@ namespace App.Internal
 			{
 				return false;
 			}
-			if (this.cookies.vnvy())
+			if (this.cookies.HasChanges())
 			{
 				return true;
 			}
@@ -305,7 +305,7 @@ namespace App.Internal
 			{
 				string name = (string)obj;
 				VELTELIX.WebEngine.Cookie cookie = this.cookies[name];
-				if (cookie.mhmc)
+				if (cookie.isModified)
 				{
 					return true;
 				}

@@ -8,6 +8,11 @@ namespace App.Internal
 
         Prompt = 1,
 
+        // As a print action (BeforePrintEventArgs): show the print dialog / print with the given settings.
+        ShowDialog = 1,
+
+        Print = 2,
+
         Cancel = 3
     }
 }

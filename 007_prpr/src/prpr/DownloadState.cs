@@ -39,7 +39,13 @@ namespace VELTELIX.WebBrowser {
         RenderCrash, 
         EngineCrash, 
         EngineShutdown, 
-        WebViewCrash
+        WebViewCrash,
+        /// <summary>The reason is not known (the view was closed by its owner).</summary>
+        Unknown,
+        /// <summary>The engine the view ran on was stopped.</summary>
+        EngineStopped,
+        /// <summary>The view is not closed.</summary>
+        NotClosed = -1
     }
     public delegate object WebViewCallback(WebView webView, Object args);
 }

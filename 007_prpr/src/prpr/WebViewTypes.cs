@@ -77,6 +77,8 @@ namespace VELTELIX.WebBrowser
 
     public enum PostDataItemType
     {
+        /// <summary>Data held by the engine (its kind not known to the client).</summary>
+        Unknown = -1,
         Empty = 0,
         Byte = 1,
         File = 2,

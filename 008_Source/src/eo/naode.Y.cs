@@ -7,7 +7,7 @@ namespace Host.Internal
 	/// <summary>
 	/// Represents a Mojo message.
 	/// </summary>
-	internal class TypedRecord : ossh
+	internal class TypedRecord : Record
 	{
 		public TypedRecord( ObjectKind kind, int id ) : base( id ) {
 			this.kind = kind;
@@ -20,25 +20,25 @@ namespace Host.Internal
         /// <summary>
         /// Gets the length of this message after serialization.
         /// </summary>
-        public override int GetSerializedSize() {
-            return base.GetSerializedSize() + 4;
+        public override int GetSize() {
+            return base.GetSize() + 4;
         }
 
         /// <summary>
         /// Implements the deserialization logic.
         /// </summary>
-        public override void Deserialize( ossd reader ) {
-            base.Deserialize( reader );
-            kind = (ObjectKind)reader.aidr();
-            reader.bdlg( 4 );
+        public override void Read( ReadCursor reader ) {
+            base.Read( reader );
+            kind = (ObjectKind)reader.ReadInt();
+            reader.Skip( 4 );
         }
 
         /// <summary>
 		/// Implements the serialization logic.
 		/// </summary>
-		public override void Serialize( ossn writer ) {
-			base.Serialize( writer );
-			writer.uvsv( (int)Kind );
+		public override void Write( PayloadWriter writer ) {
+			base.Write( writer );
+			writer.WriteInt( (int)Kind );
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace Host.Internal
 		public ObjectKind Kind { get { return kind; } }
 
         public override String ToString() {
-            return String.Format( "Type = {0}, Id = {1}", Kind, vybw );
+            return String.Format( "Type = {0}, Id = {1}", Kind, Value );
         } 
 
 		private ObjectKind kind;
@@ -57,7 +57,7 @@ namespace Host.Internal
 	/// <summary>
 	/// Encapsulates the creation logic of the Mojo requests.
 	/// </summary>
-	internal class TypedRecordHandle : osso<TypedRecord>
+	internal class TypedRecordHandle : RecordSerializer<TypedRecord>
 	{
 		private TypedRecordHandle( ObjectKind kind, int id ) : base( new TypedRecord( kind, id ) ) {
 		}
@@ -66,7 +66,7 @@ namespace Host.Internal
 		/// Creates a request based on a response.
 		/// </summary>
 		public static TypedRecordHandle FromMessage( RecordEnvelope message ) {
-			TypedRecordHandle handle = new TypedRecordHandle( message.Kind, ((Keyed<TypedRecord>)message).vybw );
+			TypedRecordHandle handle = new TypedRecordHandle( message.Kind, ((RecordHolder<TypedRecord>)message).Value );
 			return handle;
 		}
 
@@ -78,17 +78,17 @@ namespace Host.Internal
 		/// <summary>
 		/// The type of this message.
 		/// </summary>
-		public ObjectKind Kind { get { return gqaq.Kind; } }
+		public ObjectKind Kind { get { return Record.Kind; } }
 
         public override String ToString() {
-            return gqaq.ToString();
+            return Record.ToString();
         }
 	}
 
 	/// <summary>
 	/// Represents a Mojo message in an engine channel.
 	/// </summary>
-	internal class RecordEnvelope : ossr<TypedRecord>
+	internal class RecordEnvelope : PayloadReader<TypedRecord>
 	{
         public RecordEnvelope() { }
 
@@ -97,15 +97,15 @@ namespace Host.Internal
 		/// <summary>
 		/// The message type.
 		/// </summary>
-		public ObjectKind Kind { get { return gqaq.Kind; } }
+		public ObjectKind Kind { get { return Record.Kind; } }
 
-        public override bool IsEmpty() {
+        public override bool IsTerminated() {
             return Kind == ObjectKind.None;
         }
 
 		public RecordEnvelope Clone() {
-			byte[] data = lmdc();
-			return new RecordEnvelope( gqaq, data );
+			byte[] data = Data;
+			return new RecordEnvelope( Record, data );
 		}
 
 		/// <summary>
@@ -117,13 +117,13 @@ namespace Host.Internal
 		}
 
         public override String ToString() {
-            return gqaq.ToString();
+            return Record.ToString();
         }
 	}
 
 	internal class MessageDispatcher
 	{
-        public MessageDispatcher( Action<RecordEnvelope> handler ) {
+        public MessageDispatcher( System.Action<RecordEnvelope> handler ) {
             this.handler = handler;
         }
 
@@ -168,6 +168,6 @@ namespace Host.Internal
 
 		private int depth;
         private System.Collections.Generic.List<RecordEnvelope> pending;
-        private Action<RecordEnvelope> handler;
+        private System.Action<RecordEnvelope> handler;
     }
 }

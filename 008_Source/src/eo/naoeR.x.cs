@@ -8,7 +8,7 @@ namespace Host.Internal
 		void Refresh();
 	}
 
-	internal delegate void MessageHandler( VELTELIX.WebEngine.Engine engine, MessageChannel channel, RecordEnvelope m );
+	internal delegate void MessageHandler( VELTELIX.WebEngine.Engine engine, ChannelBase channel, RecordEnvelope m );
 
     internal interface IResettable
     {

@@ -162,7 +162,26 @@ namespace Host.Internal
         Kind144 = 1053,
         Kind145 = 2000,
         Kind146 = 2000,
-        Kind147 = 2001
+        Kind147 = 2001,
+
+        // The requests a WebView sends to its engine and the engine's messages back (the WebView/engine path of
+        // VELTELIX.WebBrowser). The native engine's numbers for them are not in the source; they take this range.
+        CreateView = 3001,
+        DestroyView = 3002,
+        LoadUrl = 3003,
+        LoadContent = 3004,
+        Stop = 3005,
+        EvalScript = 3006,
+        Resize = 3007,
+        GetContentSize = 3008,
+        RendererCommand = 3009,
+        ResourceReply = 3010,
+        GetPostData = 3011,
+        Request_IDRelease = 3012,
+        GeneratePdf = 3013,
+        Request_Navigate = 3101,
+        LoadCompleted = 3102,
+        LoadFailed = 3103
     }
 
     [Flags]

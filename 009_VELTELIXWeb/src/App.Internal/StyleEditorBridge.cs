@@ -86,7 +86,7 @@ namespace App.Internal {
                 }
 
                 if (unencapsulatedProvider == null)
-                    unencapsulatedProvider = DesignerServices.PropertyFilterHost.GetServiceProvider();
+                    unencapsulatedProvider = DesignerServices.PropertyFilterHost.GetSite();
 
                 if (unencapsulatedProvider == null) {
                     if (ctx.Container is IServiceProvider)

@@ -101,6 +101,7 @@ namespace App.Internal {
         public System.Web.UI.Page OwnerPage {
             get { return Component is System.Web.UI.Control ? ((System.Web.UI.Control)Component).Page : null; }
         }
+#if WEB_NAV // names a control type of a later 009 issue
         /// <summary>
         /// Gets the navigation item of the underlying object
         /// </summary>
@@ -126,6 +127,7 @@ namespace App.Internal {
                 return null;
             }
         }
+#endif
     }
 
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -390,8 +392,10 @@ namespace App.Internal {
             string url = null;
             if (e.Value is string)
                 url = (string)e.Value;
+#if WEB_NAV // names a control type of a later 009 issue
             else if (e.Value is VELTELIX.Web.NavigationItemImages)
                 url = ((VELTELIX.Web.NavigationItemImages)e.Value).Url;
+#endif
             if (!StringHelpers.IsNonEmpty(url)) return;
             System.IO.Stream stream = null;
             try {
@@ -535,6 +539,7 @@ namespace App.Internal {
         }
     }
 
+#if WEB_NAV // names a control type of a later 009 issue
     /// <summary>
     /// Defines an editor to select the ID of an item in the specified navigator.
     /// </summary>
@@ -583,6 +588,7 @@ namespace App.Internal {
         }
     }
 
+#endif
     /// <summary>
     /// Defines an editor for the direction in which a menu or popup opens.
     /// </summary>
@@ -594,6 +600,7 @@ namespace App.Internal {
         protected override object EditValueCore(TypeEditContext context, object value) {
             editorService = (System.Windows.Forms.Design.IWindowsFormsEditorService)context.ServiceProvider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
             if (editorService == null) return value;
+#if WEB_NAV // names a control type of a later 009 issue
             if (context.Navigator != null && context.CurrentNavigationItem != null
                 && context.CurrentNavigationItem is VELTELIX.Web.MenuItem) {
                 var item = (VELTELIX.Web.MenuItem)context.CurrentNavigationItem;
@@ -606,6 +613,8 @@ namespace App.Internal {
                     return value;
                 return temp;
             }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.DatePicker)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
                 if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
@@ -620,12 +629,15 @@ namespace App.Internal {
                     return temp;
                 return value;
             }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.TemplatedPopup)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
                 if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Auto,
                 typeof(VELTELIX.Web.TemplatedPopup))) return temp;
                 return value;
             }
+#endif
             return value;
         }
     }
@@ -649,7 +661,7 @@ namespace App.Internal {
     internal class DateTimeValueEditor : System.ComponentModel.Design.DateTimeEditor {
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value) {
             if (value is System.DateTime)
-                value = DesignerServices.PropertyFilterHost.EditDateTime(context, provider, (System.DateTime)value);
+                value = DesignerServices.PropertyFilterHost.ConvertDate(context, provider, (System.DateTime)value);
             else
                 value = base.EditValue(context, provider, value);
             return value;
@@ -665,7 +677,7 @@ namespace App.Internal {
         }
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value) {
             if (value is VELTELIX.Web.NavigatorAutoSelectSource)
-                return DesignerServices.PropertyFilterHost.EditAutoSelectSource(context, provider, (VELTELIX.Web.NavigatorAutoSelectSource)value);
+                return DesignerServices.PropertyFilterHost.ConvertAutoSelect(context, provider, (VELTELIX.Web.NavigatorAutoSelectSource)value);
             return base.EditValue(context, provider, value);
         }
     }

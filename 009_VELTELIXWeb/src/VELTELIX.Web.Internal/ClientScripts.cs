@@ -45,7 +45,7 @@ namespace App.Internal
 				if (headerRendered == false)
 				{
 					headerRendered = true;
-					DesignerServices.CssHelpers.qfbk(writer,initScripts);
+					DesignerServices.CssHelpers.RenderList(writer,initScripts);
 
 					string styleKeys = "";
 					try
@@ -81,11 +81,13 @@ namespace App.Internal
 
 					ScriptFileBase cultureScript = CultureScripts.WriteCultureScript(page,writer,forceRender);
 
+#if WEB_MORE // names a control type of a later 009 issue
 					if (scriptKeys!=null)
 					{
 						foreach (string key in scriptKeys.Keys)
 							EmoticonRegistry.eusg(writer,key,false);
 					}
+#endif
 
 					writer.Write(ClientScripts.ScriptBlockEnd);
 

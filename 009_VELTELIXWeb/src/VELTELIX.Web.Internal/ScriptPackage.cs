@@ -58,8 +58,8 @@ namespace App.Internal
 					StringReader mapReader = new StringReader(mapText);
 					nameMap.Load(mapReader);
 
-					nameMap.Prefixed.uppk(ScriptLibrary.avot);
-					nameMap.Plain.uppk(ScriptLibrary.avot);
+					nameMap.Prefixed.uppk(ScriptLibrary.m_overriddenNames);
+					nameMap.Plain.uppk(ScriptLibrary.m_overriddenNames);
 				}
 
 				// read the source code bytes

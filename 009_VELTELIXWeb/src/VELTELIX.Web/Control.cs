@@ -198,7 +198,7 @@ namespace VELTELIX.Web {
 			return (IStyledRenderer)_cached_impl;
 		}
 		protected void UpdateDesignModeFlag() {
-			_design_mode = DesignerServices.PropertyFilterHost.lroi(this);
+			_design_mode = DesignerServices.PropertyFilterHost.IsAttached(this);
 		}
 		protected internal bool HasState() {
 			return _design_mode;
@@ -263,7 +263,7 @@ namespace VELTELIX.Web {
 			return DesignerServices.inys != null && DesignerServices.inys.vcag != null;
 		}
 		internal bool IsDesignTimeMode() {
-			return DesignerServices.PropertyFilterHost.vclc();
+			return DesignerServices.PropertyFilterHost.IsDesignMode();
 		}
 		/// <summary>Returns the HTML that is written in place of the control at design time.</summary>
 		/// <returns>The design time HTML.</returns>
@@ -457,7 +457,7 @@ namespace VELTELIX.Web {
 			try {
 				bool changed = false;
 				BorderImagesConverter.ykiy = useBorderImages;
-				changed = DesignerServices.inyt.CanAcceptValue(ctl, context);
+				changed = DesignerServices.DesignerEditor.CanAcceptValue(ctl, context);
 				if(changed) {
 					if(designer is ControlDesignerBase) {
 						((ControlDesignerBase)designer).eskk();
@@ -501,7 +501,7 @@ namespace VELTELIX.Web {
 						return GetBitmapSize(stream);
 					}
 				}
-				stream = DesignerServices.inyo.rynx(url);
+				stream = DesignerServices.StringResolver.OpenResource(url);
 				return GetBitmapSize(stream);
 			} catch {
 				return Size.Empty;
@@ -553,7 +553,7 @@ namespace VELTELIX.Web {
 			set {
 				Site = value;
 				if(value != null && value.DesignMode) {
-					uite.ywsc(value);
+					SiteHelper.ywsc(value);
 				}
 			}
 		}

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Web.UI.Design;
 using VELTELIX.Web;
+using Control = System.Windows.Forms.Control;
 
 
 namespace App.Internal
@@ -326,7 +327,7 @@ namespace App.Internal
 					component = (IComponent)((ITypeResolver)(context.Instance)).Resolve(typeof(IComponent));
 
 				if (component == null)
-					component = DesignerServices.PropertyFilterHost.euxi();
+					component = DesignerServices.PropertyFilterHost.GetRootControl();
 
 				if (builderForm.ShowDialog(null) == DialogResult.OK)
 				{

@@ -132,7 +132,7 @@ namespace App.Internal
         {
             foreach (string content in contents)
                 writer.Write(content);
-            DesignerServices.CssHelpers.WriteStyles(writer, styles);
+            DesignerServices.CssHelpers.RenderList(writer, styles);
         }
 
         private ArrayList keys = new ArrayList();

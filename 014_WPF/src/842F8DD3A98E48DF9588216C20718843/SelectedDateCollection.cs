@@ -23,7 +23,7 @@ namespace Controls.Internal
 			{
 				return;
 			}
-			if (calendar.SelectionMode == LorlaNor.CalendarSelectionMode.SingleDate && Count == 1)
+			if (calendar.SelectionMode == System.Windows.Controls.SelectionMode.Single && Count == 1)
 			{
 				return;
 			}

@@ -981,6 +981,7 @@ namespace LorlaNor{
         public static RoutedUICommand NewTabItemCommand;
 
         private Menu m_itemsContainer;
+        private bool updatingItemTabStripPlacement;
         private FrameworkElement m_dropDownTarget;
         internal bool isInitialized;
     }

@@ -198,10 +198,10 @@ namespace LorlaNor
             track = this.GetTemplateChild(PartTrack) as Track;
             if (track != null)
             {
-                BindingHelper.BindTwoWay(this, DelayProperty, track.DecreaseRepeatButton, RepeatButton.DelayProperty);
-                BindingHelper.BindTwoWay(this, IntervalProperty, track.DecreaseRepeatButton, RepeatButton.IntervalProperty);
-                BindingHelper.BindTwoWay(this, DelayProperty, track.IncreaseRepeatButton, RepeatButton.DelayProperty);
-                BindingHelper.BindTwoWay(this, IntervalProperty, track.IncreaseRepeatButton, RepeatButton.IntervalProperty);
+                BindingHelper.BindTwoWay(this, DelayProperty, track.DecreaseRepeatButton, System.Windows.Controls.Primitives.RepeatButton.DelayProperty);
+                BindingHelper.BindTwoWay(this, IntervalProperty, track.DecreaseRepeatButton, System.Windows.Controls.Primitives.RepeatButton.IntervalProperty);
+                BindingHelper.BindTwoWay(this, DelayProperty, track.IncreaseRepeatButton, System.Windows.Controls.Primitives.RepeatButton.DelayProperty);
+                BindingHelper.BindTwoWay(this, IntervalProperty, track.IncreaseRepeatButton, System.Windows.Controls.Primitives.RepeatButton.IntervalProperty);
                 BindingHelper.BindTwoWay(this, RangeBase.MinimumProperty, track, Track.MinimumProperty);
                 BindingHelper.BindTwoWay(this, RangeBase.MaximumProperty, track, Track.MaximumProperty);
                 BindingHelper.BindTwoWay(this, RangeBase.ValueProperty, track, Track.ValueProperty);

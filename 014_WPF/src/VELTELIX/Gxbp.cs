@@ -11,5 +11,9 @@ namespace Controls.Internal {
             double num = Math.Max(Math.Abs(value1), Math.Abs(value2)) * Tolerance;
             return (Math.Abs(value1 - value2) <= num);
         }
+
+        internal static bool IsZero(double value) { return Math.Abs(value) < 10.0 * 2.2204460492503131E-16; }
+
+        internal static bool IsPositive(double value) { return value > 0 && !IsZero(value); }
     }
 }

@@ -742,6 +742,7 @@ namespace Pdf.Internal
             return clone;
         }
 
+#if PDFBOOKMARKS // bookmarks (PdfBookmark): issue 8 brings them in
         internal void SetOutlines(PdfBookmark bookmark, int level)
         {
             if (!bookmark.ofbk)
@@ -781,6 +782,7 @@ namespace Pdf.Internal
             }
         }
 
+#endif
         internal void MergeAcroForm(PdfDocumentCore source, System.Collections.Generic.Dictionary<PdfObject2, PdfObject2> objectMap)
         {
             new PdfAcroFormCopier(source, this, objectMap).
@@ -861,6 +863,7 @@ namespace Pdf.Internal
                     child.RemapReferences(objectMap);
             }
 
+#if PDFBOOKMARKS
             public void AddChildren(PdfBookmarkCollection bookmarks)
             {
                 if (children.Length > 0)
@@ -880,6 +883,7 @@ namespace Pdf.Internal
                     bookmark.ngkx()["Parent"] = new PdfReference(dictionary);
             }
 
+#endif
             public bool UpdateCount(int added)
             {
                 document.objectTable.MarkDirty(dictionary);
@@ -1099,6 +1103,7 @@ namespace Pdf.Internal
             }
         }
 
+#if HTMLTOPDF // links to HTML elements of converted pages: issue 7 brings it in
         internal Dictionary<PdfDictionary, PdfDestination> CollectLinkDestinations(HtmlToPdfResult[] results)
         {
             var destinations = new Dictionary<PdfDictionary, PdfDestination>();
@@ -1142,6 +1147,7 @@ namespace Pdf.Internal
             return destinations;
         }
 
+#endif
         /// <summary>
         /// Returns all pages. This method may cause all pages to be parsed fully.
         /// </summary>

@@ -24,11 +24,11 @@ namespace Borders.Internal
 		public override void LoadControl(string skinName, bool apply)
 		{
 			VELTELIX.Web.Splitter target = (VELTELIX.Web.Splitter)EditedControl;
-			VELTELIX.Web.Splitter source = SplitterRegistry.FindSplitter(skinName);
+			VELTELIX.Web.Splitter source = SplitterRegistry.GetSplitter(skinName);
 			target.ControlSkinID = "None";
 			if (source != null)
 			{
-				target.hbtw(source, true);
+				target.CopyFrom(source, true);
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace Borders.Internal
 		{
 			VELTELIX.Web.Splitter target = (VELTELIX.Web.Splitter)targetControl;
 			VELTELIX.Web.Splitter source = (VELTELIX.Web.Splitter)sourceControl;
-            target.hbtw(source, true);
+            target.CopyFrom(source, true);
         }
 	}
 }

@@ -464,11 +464,11 @@ namespace Borders.Internal
 				return "-";
 			}
 			string text = item.Text;
-			if (StringUtility.HasText(text) == false)
+			if (StringUtility.IsNonEmpty(text) == false)
 			{
 				text = item.CommandName;
 			}
-			if (StringUtility.HasText(text) == false)
+			if (StringUtility.IsNonEmpty(text) == false)
 			{
 				text = item.Type.ToString() + " Item";
 			}
@@ -530,7 +530,7 @@ namespace Borders.Internal
 		{
 			if (lkPropHelp.Tag != null)
 			{
-				HelpLauncher.ShowHelp(this, lkPropHelp.Tag + ".html", "Reference");
+				HelpLauncher.ShowHelpTopic(this, lkPropHelp.Tag + ".html", "Reference");
 			}
 		}
 
@@ -722,7 +722,7 @@ namespace Borders.Internal
 				{
 					if (toolBar.ControlSkinID == null || toolBar.ControlSkinID == string.Empty)
 					{
-						if (((AppearanceSettings)EditedToolBar).HasStyleSettings == false)
+						if (((AppearanceSettings)EditedToolBar).IsReady == false)
 						{
 							if (templatePromptShown == false)
 							{

@@ -7,7 +7,6 @@ namespace Borders.Internal
     using System.IO;
     using System.Resources;
     using System.Windows.Forms;
-    using EO;
     using VELTELIX.Web;
     using System.Linq;
 
@@ -60,10 +59,10 @@ namespace Borders.Internal
         protected override VELTELIX.Web.WebControl CloneControl(VELTELIX.Web.WebControl source)
         {
             VELTELIX.Web.BaseNavigator navigator = (VELTELIX.Web.BaseNavigator) source;
-            VELTELIX.Web.BaseNavigator navigator2 = global::NavigatorFactory.psww(this.kind);
+            VELTELIX.Web.BaseNavigator navigator2 = NavigatorFactory.CreateNavigator(this.kind);
             navigator2.ControlStyle.BackColor = navigator2.BackColor;
-            ((ControlInitializer) navigator2).rohe(navigator);
-            this.itemMap = ((INavigatorModel) navigator).nexi(navigator2);
+            ((ControlInitializer) navigator2).AddChild(navigator);
+            this.itemMap = ((INavigatorModel) navigator).BuildMap(navigator2);
             return navigator2;
         }
 
@@ -114,7 +113,7 @@ namespace Borders.Internal
             get
             {
                 if(this.SourceControl != null)
-                    return ((INavigatorModel) this.SourceControl).uacp();
+                    return ((INavigatorModel) this.SourceControl).IsEnabled();
 
                 return false;
             }
@@ -124,7 +123,7 @@ namespace Borders.Internal
         {
             INavigatorModel model = (INavigatorModel) target;
             VELTELIX.Web.BaseNavigator navigator2 = (VELTELIX.Web.BaseNavigator) source;
-            model.uact(navigator2, this.itemMap);
+            model.Attach(navigator2, this.itemMap);
         }
 
         protected override DesignerBaseControl CreateMainPage()
@@ -134,7 +133,7 @@ namespace Borders.Internal
 
         public override void LoadControl(string id, bool skinOnly)
         {
-            VELTELIX.Web.BaseNavigator navigator = MenuFactory.aauc(this.Kind).get_hplw(id);
+            VELTELIX.Web.BaseNavigator navigator = MenuFactory.GetSkins(this.Kind)[id];
             if(skinOnly)
             {
                 this.Navigator.ControlSkinID = id;
@@ -143,41 +142,41 @@ namespace Borders.Internal
             }
             else
             {
-                if (this.NavigatorModel.okyw.Count > 0)
+                if (this.NavigatorModel.Items3.Count > 0)
                 {
                     DialogResult result = MessageBox.Show(this, this.FormatMessage("Your {0} is not empty. {0} Builder can clear or keep your {0} items. If you choose to keep your {0} items, {0} Builder will still replace your look items with look items from the template {0}. In that case you may need to adjust each of your existing {0} item's LookID property to achieve the same appearance as the template {0}. Click Yes to clear your {0} items and continue, click No to continue but keep your {0} items, click Cancel to abort."), this.Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                     if (result == DialogResult.Yes)
                     {
-                        this.NavigatorModel.okyw.Clear();
+                        this.NavigatorModel.Items3.Clear();
                     }
                     else if (result != DialogResult.No)
                     {
                         return;
                     }
                 }
-                else if (!this.NavigatorModel.uxad.ppqi() && MessageBoxes.QuestionBox.Ask(this, "Create from template will clear all your current item looks, continue?", "Create From Template") != DialogResult.Yes)
+                else if (!this.NavigatorModel.Looks.AllVisible() && MessageBoxes.QuestionBox.Ask(this, "Create from template will clear all your current item looks, continue?", "Create From Template") != DialogResult.Yes)
                 {
                     return;
                 }
 
                 if (navigator != null)
                 {
-                    this.NavigatorModel.nexh(navigator, false);
-                    this.NavigatorModel.uxad.Clear();
-                    foreach (NavigationItem lookItem in ((INavigatorModel) navigator).uxad)
+                    this.NavigatorModel.ApplyState(navigator, false);
+                    this.NavigatorModel.Looks.Clear();
+                    foreach (NavigationItem lookItem in ((INavigatorModel) navigator).Looks)
                     {
-                        this.NavigatorModel.uxad.Add((NavigationItem) ((NavigationItemAdapter) lookItem).pxvq());
+                        this.NavigatorModel.Looks.Add((NavigationItem) ((NavigationItemAdapter) lookItem).GetStyle());
                     }
-                    if (this.NavigatorModel.okyw.Count == 0)
+                    if (this.NavigatorModel.Items3.Count == 0)
                     {
-                        foreach (NavigationItem item in ((INavigatorModel) navigator).okyw)
+                        foreach (NavigationItem item in ((INavigatorModel) navigator).Items3)
                         {
-                            ((IList) this.NavigatorModel.okyw).Add((NavigationItem) ((NavigationItemAdapter) item).pxvq());
+                            ((IList) this.NavigatorModel.Items3).Add((NavigationItem) ((NavigationItemAdapter) item).GetStyle());
                         }
                     }
                     else
                     {
-                        this.NavigatorModel.nexn(this.NavigatorModel.jrfk, ((INavigatorModel) navigator).jrfk, true);
+                        this.NavigatorModel.MergeGroups(this.NavigatorModel.RootGroup, ((INavigatorModel) navigator).RootGroup, true);
                     }
                 }
                 this.Navigator.ControlSkinID = "None";
@@ -214,7 +213,7 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls()
         {
-            NavigationItemList templates = MenuFactory.aauc(this.Kind);
+            NavigationItemList templates = MenuFactory.GetSkins(this.Kind);
             VELTELIX.Web.WebControl[] array = new VELTELIX.Web.WebControl[templates.Count];
             templates.CopyTo(array, 0);
             return array;
@@ -260,7 +259,7 @@ namespace Borders.Internal
             {
                 return null;
             }
-            return MenuFactory.aaub(this.Kind);
+            return MenuFactory.GetSkinNames(this.Kind);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls()
         {
-            return ProgressBarFactory.aauc();
+            return ProgressBarFactory.GetProgressBars();
         }
 
         public override bool IsFreeLicenseAvailable()
@@ -30,18 +30,18 @@ namespace Borders.Internal
         public override void LoadControl(string id, bool skinOnly)
         {
             VELTELIX.Web.ProgressBar bar = (VELTELIX.Web.ProgressBar) EditedControl;
-            VELTELIX.Web.ProgressBar template = ProgressBarFactory.aaua(id);
+            VELTELIX.Web.ProgressBar template = ProgressBarFactory.GetProgressBar(id);
             bar.ControlSkinID = "None";
             if (template != null)
             {
-                bar.hbtw(template);
+                bar.CopyFrom(template);
             }
         }
 
         protected override void CopyControlSettings(VELTELIX.Web.WebControl target, VELTELIX.Web.WebControl source)
         {
             VELTELIX.Web.ProgressBar bar = (VELTELIX.Web.ProgressBar) target;
-            bar.hbtw((VELTELIX.Web.ProgressBar) source);
+            bar.CopyFrom((VELTELIX.Web.ProgressBar) source);
         }
     }
 }

@@ -19,24 +19,24 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls()
         {
-            return RatingFactory.aauc();
+            return RatingFactory.GetAllRatings();
         }
 
         public override void LoadControl(string id, bool skinOnly)
         {
             VELTELIX.Web.Rating rating = (VELTELIX.Web.Rating) EditedControl;
-            VELTELIX.Web.Rating template = RatingFactory.aaua(id);
+            VELTELIX.Web.Rating template = RatingFactory.GetRating(id);
             rating.ControlSkinID = "None";
             if (template != null)
             {
-                rating.hbtw(template);
+                rating.CopyFrom(template);
             }
         }
 
         protected override void CopyControlSettings(VELTELIX.Web.WebControl target, VELTELIX.Web.WebControl source)
         {
             VELTELIX.Web.Rating rating = (VELTELIX.Web.Rating) target;
-            rating.hbtw((VELTELIX.Web.Rating) source);
+            rating.CopyFrom((VELTELIX.Web.Rating) source);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Borders.Internal
             {
                 slider = new VELTELIX.Web.RangeSlider();
             }
-            ((ControlInitializer) slider).rohe(source);
+            ((ControlInitializer) slider).AddChild(source);
             return slider;
         }
 
@@ -44,24 +44,24 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls()
         {
-            return SliderFactory.aauc(FormattedControlName == "RangeSlider");
+            return SliderFactory.GetSliders(FormattedControlName == "RangeSlider");
         }
 
         public override void LoadControl(string id, bool skinOnly)
         {
             VELTELIX.Web.SliderBase slider = (VELTELIX.Web.SliderBase) EditedControl;
-            VELTELIX.Web.SliderBase template = SliderFactory.aaua(id, FormattedControlName == "RangeSlider");
+            VELTELIX.Web.SliderBase template = SliderFactory.GetSlider(id, FormattedControlName == "RangeSlider");
             slider.ControlSkinID = "None";
             if (template != null)
             {
-                slider.nexh(template);
+                slider.CopyFrom(template);
             }
         }
 
         protected override void CopyControlSettings(VELTELIX.Web.WebControl target, VELTELIX.Web.WebControl source)
         {
             VELTELIX.Web.SliderBase slider = (VELTELIX.Web.SliderBase) target;
-            slider.nexh((VELTELIX.Web.SliderBase) source);
+            slider.CopyFrom((VELTELIX.Web.SliderBase) source);
         }
     }
 }

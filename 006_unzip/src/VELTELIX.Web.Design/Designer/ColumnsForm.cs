@@ -703,7 +703,7 @@ namespace Borders.Internal
 			if(this.optionsControl is VELTELIX.Web.DatePicker)
 			{
 				VELTELIX.Web.DatePicker dp = (VELTELIX.Web.DatePicker)this.optionsControl;
-				VELTELIX.Web.Calendar cal = CalendarSamples.GetCalendar(((MenuItem)sender).Text);
+				VELTELIX.Web.Calendar cal = CalendarSamples.GetSkin(((System.Windows.Forms.MenuItem)sender).Text);
 				if(cal != null) dp.ApplyCalendar(cal, false);
 				dp.ControlSkinID = "None";
 
@@ -776,7 +776,7 @@ namespace Borders.Internal
 				DesignHost.Instance.RefreshControl(this.selectionService, dtColumn.DatePicker, this.mediator.Context);
 
 				// Show calendars.
-				string[] names = CalendarSamples.GetCalendarNames();
+				string[] names = CalendarSamples.GetSkinIds();
 				this.ctxMenuCalendars.MenuItems.Clear();
 				foreach(string cn in names) 
 					this.ctxMenuCalendars.MenuItems.Add(cn, new EventHandler(ctxMenu_Click));

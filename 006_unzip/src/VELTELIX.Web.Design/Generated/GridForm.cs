@@ -79,7 +79,7 @@ namespace Borders.Internal
 		protected override WebControl CloneControl(WebControl c)
 		{
 			VELTELIX.Web.Grid grid = new VELTELIX.Web.Grid();
-			((CalendarAdapter)grid).CreateControlHierarchy(c);
+			((CalendarAdapter)grid).AddChild(c);
 			return grid;
 		}
 
@@ -99,7 +99,7 @@ namespace Borders.Internal
 		public override void LoadControl(string name, bool preview)
 		{
 			VELTELIX.Web.Grid grid = this.Grid;
-			VELTELIX.Web.Grid scheme = GridCatalog.GetGridScheme(name);
+			VELTELIX.Web.Grid scheme = GridCatalog.GetGrid(name);
 			if(scheme != null)
 			{
 				grid.CopyFromEx(scheme, false, false);
@@ -120,7 +120,7 @@ namespace Borders.Internal
 		//====================================================================================
 		public override VELTELIX.Web.WebControl[] GetAvailableControls()
 		{
-			VELTELIX.Web.WebControl[] controls = GridCatalog.GetGridControls();
+			VELTELIX.Web.WebControl[] controls = GridCatalog.GetAllGrids();
 			return controls;
 		}
 	}

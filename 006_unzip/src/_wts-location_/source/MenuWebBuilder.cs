@@ -319,6 +319,10 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.ColorPicker) this.Host.CreateControl(null);
                 }
+                else
+                {
+                    control = (VELTELIX.Web.WebControl) this.Host.CreateControl(this.GetMenuType());
+                }
                 control.DesignOptions.ApplicationRoot = this.txtRootDir.Text.Trim();
                 string cssFile = this.txtCssFiles.Text.Trim();
                 if (cssFile != string.Empty)
@@ -339,7 +343,7 @@ namespace Borders.Internal
                 using (StreamReader reader = new StreamReader(this.txtPath.Text))
                 {
                     string xmlText = reader.ReadToEnd();
-                    System.Web.UI.Control c = DesignHost.Instance.FromText(xmlText);
+                    System.Web.UI.Control c = App.Internal.DesignerServices.PropertyFilterHost.FindControl(xmlText);
                     TemplateKind menuType = NavigatorFactory.GetKind(c);
                     if ((menuType == TemplateKind.PageContextMenu) || (menuType == TemplateKind.ContextMenu))
                     {

@@ -163,7 +163,7 @@ namespace Borders.Internal
                     rect = new Rectangle(0, 0, this.rectPopup.Left, this.rectPopup.Bottom);
                     break;
 
-                case ExpandDirection.Left:
+                case ExpandDirection.BottomLeft:
                     rect = new Rectangle(0, this.rectPopup.Top, this.rectPopup.Left, rect.Height - this.rectPopup.Top);
                     break;
 
@@ -175,7 +175,7 @@ namespace Borders.Internal
                     rect = new Rectangle(this.rectPopup.Right, 0, rect.Width - this.rectPopup.Right, this.rectPopup.Bottom);
                     break;
 
-                case ExpandDirection.Right:
+                case ExpandDirection.BottomRight:
                     rect = new Rectangle(this.rectPopup.Right, this.rectPopup.Top, rect.Width - this.rectPopup.Right, rect.Height - this.rectPopup.Top);
                     break;
 
@@ -209,7 +209,7 @@ namespace Borders.Internal
                 {
                     return ExpandDirection.TopLeft;
                 }
-                return ExpandDirection.Left;
+                return ExpandDirection.BottomLeft;
             }
             if (pt.X < this.rectPopup.Right)
             {
@@ -227,7 +227,7 @@ namespace Borders.Internal
             {
                 return ExpandDirection.TopRight;
             }
-            return ExpandDirection.Right;
+            return ExpandDirection.BottomRight;
         }
 
         private void pbClient_MouseDown(object sender, MouseEventArgs e)

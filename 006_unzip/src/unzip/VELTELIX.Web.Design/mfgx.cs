@@ -229,7 +229,7 @@ namespace Borders.Internal
                 MessageBox.Show(this, "You have selected a free template. Free template must be used as is without any customization. Customizing a free template either triggers the license message, or has no effect at all.",
                     "Free Template", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 skinId = skinId.Substring(0, skinId.Length - FreeSuffix.Length);
-                builder.LoadControl(skinId, ((Control.ModifierKeys & Keys.Control) == 0));
+                builder.LoadControl(skinId, ((System.Windows.Forms.Control.ModifierKeys & Keys.Control) == 0));
             }
             else
             {
@@ -271,7 +271,7 @@ namespace Borders.Internal
                                 this.previewHandle,
                                 control,
                                 this.EditedControl, Host.ResolvedRootPath);
-                            this.helpTopic = ((AppearanceSettings)control).HelpTopic;
+                            this.helpTopic = ((AppearanceSettings)control).Title;
                         }
                     }
                 }
@@ -296,7 +296,7 @@ namespace Borders.Internal
                     "Please select a skin.");
                 return;
             }
-            HelpLauncher.ShowTopic(this,
+            HelpLauncher.ShowHelpTopic(this,
                 this.helpTopic, "VELTELIX.Web Help");
         }
         protected override bool CanValidate()

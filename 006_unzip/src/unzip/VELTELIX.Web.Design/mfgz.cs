@@ -27,14 +27,14 @@ namespace Borders.Internal
 
         public override WebControl[] GetAvailableControls()
         {
-            WebControl[] controls = ComboBoxSkins.GetSkins();
+            WebControl[] controls = ComboBoxSkins.GetComboBoxesSorted();
             return controls;
         }
 
         public override void LoadControl(string skinId, bool freeTemplate)
         {
             VELTELIX.Web.ComboBox t1 = (VELTELIX.Web.ComboBox)this.EditedControl;
-            VELTELIX.Web.ComboBox t2 = ComboBoxSkins.GetSkin(skinId);
+            VELTELIX.Web.ComboBox t2 = ComboBoxSkins.GetComboBox(skinId);
             t1.ControlSkinID = "None";
             if (t2 != null)
             {
@@ -105,14 +105,14 @@ namespace Borders.Internal
 
         public override WebControl[] GetAvailableControls()
         {
-            WebControl[] controls = ColorPickerSkins.GetSkins();
+            WebControl[] controls = ColorPickerSkins.GetPickersSorted();
             return controls;
         }
 
         public override void LoadControl(string skinId, bool freeTemplate)
         {
             VELTELIX.Web.ColorPicker t1 = (VELTELIX.Web.ColorPicker)this.EditedControl;
-            VELTELIX.Web.ColorPicker t2 = ColorPickerSkins.GetSkin(skinId);
+            VELTELIX.Web.ColorPicker t2 = ColorPickerSkins.GetPicker(skinId);
             t1.ControlSkinID = "None";
             if (t2 != null)
             {

@@ -12,11 +12,11 @@ namespace App.Internal
 
     internal class BrowserObjectProxy : IDisposable
     {
-        private WebViewHost host;
+        private WebView host;
 
         private RequestKey key;
 
-        public static BrowserObjectProxy GetOrCreate<T>(WebViewHost host, RequestKey key, object context) where T:VELTELIX.WebBrowser.BrowserObject, new()
+        public static BrowserObjectProxy GetOrCreate<T>(WebView host, RequestKey key, object context) where T:VELTELIX.WebBrowser.BrowserObject, new()
         {
             long id = key.ToLong();
             BrowserObjectProxy proxy = null;
@@ -51,12 +51,12 @@ namespace App.Internal
             return proxy;
         }
 
-        public static BrowserObjectProxy GetOrCreate(WebViewHost host, RequestKey key, object context)
+        public static BrowserObjectProxy GetOrCreate(WebView host, RequestKey key, object context)
         {
             return GetOrCreate<DefaultBrowserObject>(host, key, context);
         }
 
-        private BrowserObjectProxy(WebViewHost host, RequestKey key)
+        private BrowserObjectProxy(WebView host, RequestKey key)
         {
             this.host = host;
             this.key = key;
@@ -88,9 +88,9 @@ namespace App.Internal
             {
                 if (!owner.lqfq)
                 {
-                    MessageWriter request = new MessageWriter(MessageKind.Request_IDRelease);
+                    global::Host.Internal.TypedRecordHandle request = new global::Host.Internal.TypedRecordHandle(global::Host.Internal.ObjectKind.Request_IDRelease);
                     releasedKey.WriteTo(request);
-                    request.hwaq(false);
+                    request.WriteBool(false);
                     owner.qdco(request);
                 }                
             }
@@ -122,7 +122,7 @@ namespace App.Internal
             return base.Equals(obj);
         }
 
-        public WebViewHost Host
+        public WebView Host
         {
             get
             {

@@ -12,22 +12,22 @@ namespace App.Internal
 
         private int contextId;
 
-        public RequestKey(MessageReader reader)
+        public RequestKey(Host.Internal.RecordEnvelope reader)
         {
-            threadId = reader.xwul();    // Owner thread
-            contextId = reader.xwul();    // Owner's context
+            threadId = reader.ReadInt();    // Owner thread
+            contextId = reader.ReadInt();    // Owner's context
         }
 
-        public void WriteTo(MessageWriter writer)
+        public void WriteTo(Host.Internal.TypedRecordHandle writer)
         {
-            writer.uvsv(threadId);
-            writer.uvsv(contextId);
+            writer.WriteInt(threadId);
+            writer.WriteInt(contextId);
         }
 
-        public static void WriteEmpty(MessageWriter writer)
+        public static void WriteEmpty(Host.Internal.TypedRecordHandle writer)
         {
-            writer.uvsv(0);
-            writer.uvsv(0);
+            writer.WriteInt(0);
+            writer.WriteInt(0);
         }
 
         //create an 8 byte value. This immediately makes it a very unique number.

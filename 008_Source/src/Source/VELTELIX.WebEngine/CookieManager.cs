@@ -7,8 +7,8 @@ namespace VELTELIX.WebEngine
     /// </summary>
     public sealed class CookieManager
     {
-        readonly Host.Internal.ChromiumEngine engine;
-        internal CookieManager( Host.Internal.ChromiumEngine engine ) { this.engine = engine; }
+        readonly Engine engine;
+        internal CookieManager( Engine engine ) { this.engine = engine; }
         /// <summary>
         /// Returns all cookies from a given URL.
         /// </summary>

@@ -171,7 +171,7 @@ namespace VELTELIX.WebEngine
                 case CursorType.ZoomOut: sb.Append("zoom-out"); break;
                 case CursorType.Grab: sb.Append("grab"); break;
                 case CursorType.Custom:
-                    string url = Host.Internal.osqy.oduq( this.mimeType, this.data );
+                    string url = Host.Internal.DataUri.Create( this.mimeType, this.data );
                     sb.AppendFormat("url('{0}')", url);
                     if (this.hotSpotX >= 0 && this.hotSpotY >= 0)
                     {

@@ -126,7 +126,7 @@ namespace VELTELIX.WebEngine
             set { this.SetProxyEx(value, null); }
         }
 
-        void SetProxyEx(ProxyInfo value, Action<RecordEnvelope> callback)
+        void SetProxyEx(ProxyInfo value, System.Action<RecordEnvelope> callback)
         {
             _proxyoptions = value;
             if (engine == null)
@@ -137,7 +137,7 @@ namespace VELTELIX.WebEngine
             {
                 engine.SendRequest(ObjectKind.Kind40, (m) =>
                 {
-                    m.WriteInt32((int)MutableField.PXY);
+                    m.WriteInt((int)MutableField.PXY);
                     ApplyProxy(m, value);
                 }, callback);
             }

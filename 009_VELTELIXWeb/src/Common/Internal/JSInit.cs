@@ -661,7 +661,7 @@ namespace App.Internal
 
 		public string SerializeValue(object value)
 		{
-			return ObjectScripter.Serialize(this, value);
+			return ObjectScripter.SerializeValue(this, value);
 		}
 
 		private static void AppendExternalScript(ScriptPackage module, TextWriter writer, bool first)

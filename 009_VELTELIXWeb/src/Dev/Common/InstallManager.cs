@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using System.Globalization;
 using App.Internal;
+using Host.Internal;
 
 namespace App.Internal
 {
@@ -12,7 +13,7 @@ namespace App.Internal
     {
     }
 
-    class LicenseChecker: IStartupTask
+    class LicenseChecker: LicenseProviderBase
     {
         #region fields and constructors
         System.DateTime lastUpdate;
@@ -21,6 +22,9 @@ namespace App.Internal
         static bool invalidLicense = false;
         int minUpdateMinutes = 2880;
         int maxUpdateMinutes = 1440 * 10;
+
+        /// <summary>Licence server base URL: appSetting "VELTELIX.Web.LicenseServer"; by default this machine (a stand-in that always refuses).</summary>
+        static string LicenseServerUrl { get { return System.Configuration.ConfigurationManager.AppSettings["VELTELIX.Web.LicenseServer"] ?? "http://127.0.0.1:8089/"; } }
 
         public LicenseChecker()
         {
@@ -81,11 +85,11 @@ namespace App.Internal
 
         System.IO.Stream OpenServerStream(string data)
         {
-            string url = "http://www.vendor.example/";
+            string url = LicenseServerUrl;
             url += "eo_web.ashx?id=PRODUCT-ID-PLACEHOLDER";
             if (data != null)
             {
-                url += "&data=" + System.Web.HttpUtility.UrlEncode(TextCodec.hdew(data));
+                url += "&data=" + System.Web.HttpUtility.UrlEncode(TextCodec.Encode(data));
             }
 
             System.Net.WebRequest request = System.Net.HttpWebRequest.Create(url);
@@ -118,7 +122,7 @@ namespace App.Internal
             }
             while (i > 0);
 
-            String decoded = TextCodec.ohrx(builder.ToString());
+            String decoded = TextCodec.Decode(builder.ToString());
 
             return decoded.Split(new char[] { '|' });
         }	
@@ -127,7 +131,7 @@ namespace App.Internal
 
         #region IStartupTask members
 
-        internal override bool NeedsLicense(object control)
+        internal override bool ShouldValidate(object control)
         {
             // Don't start the process if not in the web context.
             if (System.Web.HttpContext.Current == null || System.Web.HttpContext.Current.Server == null || System.Web.HttpContext.Current.Request == null)
@@ -156,6 +160,7 @@ namespace App.Internal
             if (control != null)
             {
                 System.Type type = control.GetType();
+#if WEB_MORE // names a control type of a later 009 issue
                 if (type == typeof(VELTELIX.Web.ProgressBar))
                 {
                     return false;
@@ -164,10 +169,12 @@ namespace App.Internal
                 {
                     return false;
                 }
+#endif
                 if (type == typeof(VELTELIX.Web.ScriptManager))
                 {
                     return false;
                 }
+#if WEB_MORE // names a control type of a later 009 issue
                 if (type == typeof(VELTELIX.Web.ControlFrame))
                 {
                     return false;
@@ -184,6 +191,7 @@ namespace App.Internal
                 {
                     return false;
                 }
+#endif
             }
             
             return true;
@@ -194,7 +202,7 @@ namespace App.Internal
             LoadLicenseFiles();
         }
 
-        internal override bool CheckDomain(object control, string componentCode, LicenseFeature[] features, bool includeAll, out bool hostMismatch)
+        internal override bool ValidateLicense(object control, string componentCode, LicenseFeature[] features, bool includeAll, out bool hostMismatch)
         {
             hostMismatch = false;
             string host = System.Web.HttpContext.Current.Request.Url.Host.ToUpper();
@@ -204,18 +212,18 @@ namespace App.Internal
             }
             for (int i = 0; i < features.Length; i++)
             {
-                if (!features[i].fdvg && !includeAll)
+                if (features[i].IsExpired && !includeAll)
                 {
                     continue;
                 }
-                if (LicenseManager.rymn(features[i].vtwj, componentCode))
+                if (features[i].Version == componentCode)
                 {
                     // No host restriction: a matching component code is enough.
-                    if (features[i].vinz == null)
+                    if (features[i].Host == null)
                     {
                         return true;
                     }
-                    string hostString = features[i].vinz;
+                    string hostString = features[i].Host;
                     int j = host.IndexOf(hostString);
                     if (j < 0 || j + hostString.Length != host.Length)
                     {
@@ -247,7 +255,7 @@ namespace App.Internal
             return false;
         }
 
-        internal override System.Type GetControlType(string name)
+        internal override System.Type GetLicenseType(string name)
         {
             if (name == "VELTELIX.Web")
             {
@@ -267,13 +275,17 @@ namespace App.Internal
                             case 'M':
                                 if (name == "Menu")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Menu);                                    
+#endif
                                 }
                                 break;
                             case 'G':
                                 if (name == "Grid")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Grid);                                    
+#endif
                                 }
                                 break;
                         }
@@ -284,19 +296,25 @@ namespace App.Internal
                             case 'S':
                                 if (name == "SlideMenu")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SlideMenu);                                    
+#endif
                                 }
                                 break;
                             case 'M':
                                 if (name == "MultiPage")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.MultiPage);                                    
+#endif
                                 }
                                 break;
                             case 'I':
                                 if (name == "ImageZoom")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ImageZoom);                                    
+#endif
                                 }
                                 break;
                         }
@@ -307,19 +325,25 @@ namespace App.Internal
                             case 'S':
                                 if (name == "Slide Menu")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SlideMenu);                                    
+#endif
                                 }
                                 break;
                             case 'M':
                                 if (name == "MaskedEdit")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.MaskedEdit);                                    
+#endif
                                 }
                                 break;
                             case 'D':
                                 if (name == "Downloader")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Downloader);                                    
+#endif
                                 }
                                 break;
                         }
@@ -330,37 +354,49 @@ namespace App.Internal
                             case 'r':
                                 if (name == "TabStrip")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.TabStrip);                                    
+#endif
                                 }
                                 break;
                             case 'i':
                                 if (name == "TreeView")
                                 {
+#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.TreeView);                                    
+#endif
                                 }
                                 break;
                             case 'd':
                                 if (name == "Calendar")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Calendar);                                    
+#endif
                                 }
                                 break;
                             case 'a':
                                 if (name == "Callback")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Callback);                                    
+#endif
                                 }
                                 break;
                             case 't':
                                 if (name == "Splitter")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Splitter);                                    
+#endif
                                 }
                                 break;
                             case 'B':
                                 if (name == "ComboBox")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ComboBox);                                    
+#endif
                                 }
                                 break;
                         }
@@ -371,13 +407,17 @@ namespace App.Internal
                             case 'P':
                                 if (name == "ProgressBar")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ProgressBar);                                    
+#endif
                                 }
                                 break;
                             case 'C':
                                 if (name == "ColorPicker")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ColorPicker);                                    
+#endif
                                 }
                                 break;
                         }
@@ -388,25 +428,33 @@ namespace App.Internal
                             case 'A':
                                 if (name == "AJAXUploader")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.AJAXUploader);                                    
+#endif
                                 }
                                 break;
                             case 'S':
                                 if (name == "SpellChecker")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SpellChecker);                                   
+#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "FileExplorer")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.FileExplorer);                                    
+#endif
                                 }
                                 break;
                             case 'C':
                                 if (name == "ControlFrame")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ControlFrame);                                    
+#endif
                                 }
                                 break;
                         }
@@ -417,31 +465,41 @@ namespace App.Internal
                             case 'D':
                                 if (name == "Dialog")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Dialog);                                    
+#endif
                                 }
                                 break;
                             case 'E':
                                 if (name == "Editor")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Editor);                                   
+#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "Flyout")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Flyout);                                    
+#endif
                                 }
                                 break;
                             case 'R':
                                 if (name == "Rating")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Rating);                                    
+#endif
                                 }
                                 break;
                             case 'S':
                                 if (name == "Slider")
                                 {
+#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SliderBase);                                    
+#endif
                                 }
                                 break;
                         }
@@ -452,19 +510,25 @@ namespace App.Internal
                             case 'C':
                                 if (name == "Captcha")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Captcha);                                    
+#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "Floater")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Floater);                                   
+#endif
                                 }
                                 break;
                             case 'T':
                                 if (name == "ToolTip")
                                 {
+#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ToolTip);                                    
+#endif
                                 }
                                 break;
                         }
@@ -472,19 +536,25 @@ namespace App.Internal
                     case 18:
                         if (name == "FileExplorerHolder")
                         {
+#if WEB_MORE // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.FileExplorerHolder);                            
+#endif
                         }
                         break;
                     case 5:
                         if (name == "Slide")
                         {
+#if WEB_MORE // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.Slide);                            
+#endif
                         }
                         break;
                     case 13:
                         if (name == "EditableLabel")
                         {
+#if WEB_DATA // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.EditableLabel);                            
+#endif
                         }
                         break;
                 }
@@ -492,7 +562,7 @@ namespace App.Internal
             return null;
         }
 
-        internal override String[] GetBlacklist()
+        internal override String[] GetKeys()
         {
             return blacklist;
         }
@@ -525,12 +595,12 @@ namespace App.Internal
                 try
                 {
                     string content = sr.ReadToEnd();
-                    LicenseFile licenseFile = LicenseFile.nacv(content);
+                    LicenseInfo licenseFile = LicenseInfo.LoadFromXml(content);
                     if (licenseFile == null)
                     {
                         throw new System.Exception("License file '" + fileName + "' is invalid.");
                     }
-                    global::LicenseChecker.rbmc.abqr(licenseFile, false);
+                    Host.Internal.LicenseManager.Standard.AddLicense(licenseFile, false);
                 }
                 finally
                 {
@@ -543,7 +613,7 @@ namespace App.Internal
             Logger.sijx("Leave LoadLicenseFiles");
         }
 
-        internal override void SendReport(String data)
+        internal override void SetKey(String data)
         {
             OpenServerStream(data);
         }
@@ -572,7 +642,7 @@ namespace App.Internal
                 {
                     value = request.HandlerPath.Substring(i + 5);
                     value = System.Web.HttpUtility.UrlDecode(value);
-                    value = TextCodec.ohrx(value);
+                    value = TextCodec.Decode(value);
                     WebControlsModule.FormatServiceValue(value);
                     response.End();
                     return;
@@ -594,7 +664,7 @@ namespace App.Internal
                 i = request.HandlerPath.IndexOf("idq");
                 if (i > 0)
                 {
-                    String[] licenseIds = global::LicenseChecker.rbmc.abqs();
+                    String[] licenseIds = Host.Internal.LicenseManager.Standard.GetLicenseKeys();
                     if (licenseIds != null)
                     {
                         for(int j = 0 ; j < licenseIds.Length; j++)
@@ -621,7 +691,7 @@ namespace App.Internal
                     testString.Append("|");
                 }
                 VirtualUrlRegistry.SetResponseHeaders(response, "text/plain", false);
-                key = TextCodec.hdew(testString.ToString());
+                key = TextCodec.Encode(testString.ToString());
                 bytes = new System.Text.ASCIIEncoding().GetBytes(key);
                 response.OutputStream.Write(bytes, 0, bytes.Length);
                 response.End();

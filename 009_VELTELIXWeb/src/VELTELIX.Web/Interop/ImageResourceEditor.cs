@@ -298,7 +298,7 @@ namespace App.Internal {
 				}
 
 				string fileext = Path.GetExtension(name);
-				ImageResponseWriter.pgit( response, buffer, fileext);
+				ImageResponseWriter.WriteImage( response, buffer, fileext);
 			}
 		}
 		#endregion

@@ -288,7 +288,7 @@ namespace VELTELIX.Web {
 				if (image==null||image.Length < 5) {
 					return null;
 				}
-				return DesignerServices.CssHelpers.ExtractUrl(image);
+				return DesignerServices.CssHelpers.GetAlias(image);
 			}
 			set {
 				if (value == null||value == string.Empty) {
@@ -410,7 +410,7 @@ namespace VELTELIX.Web {
 		private bool isDetached;
 		internal void ApplyBackgroundImage (WebControl control,bool designMode) {
 			if (designMode) {
-				DesignerServices.CssHelpers.ApplyDesignTimeImage(this);
+				DesignerServices.CssHelpers.SetStyle(this);
 				return;
 			}
 			if (inlineStyle != null||this.CssText != null) {
@@ -421,7 +421,7 @@ namespace VELTELIX.Web {
 						this.InlineStyle.SetBackgroundImage(script);
 					}
 					else {
-						string resolved=DesignerServices.CssHelpers.ResolveImageUrl((IStyledRenderer)control.GetState(),image);
+						string resolved=DesignerServices.CssHelpers.GetRenderedName((IStyledRenderer)control.GetState(),image);
 						this.InlineStyle.SetBackgroundImage(resolved);
 						control.RegisterCssClass(resolved);
 					}

@@ -33,13 +33,13 @@ namespace App.Internal {
 				}
 			}
 			if (images != null) {
-				IScopeHandle scope=DesignerServices.PropertyFilterHost.OpenScope(control);
+				IScopeHandle scope=DesignerServices.PropertyFilterHost.CreateScope(control);
 				try {
 					if (!scope.IsOpen()) {
 						return value;
 					}
 					string[] imageUrls=images.ImageArray;
-					if (DesignerServices.BorderImageDialogs.EditImages(context,(IStyledRenderer)images.SourceImages.GetState(),editorService,ref imageUrls)) {
+					if (DesignerServices.DesignerEditor.EditStringArray(context,(IStyledRenderer)images.SourceImages.GetState(),editorService,ref imageUrls)) {
 						scope.Close();
 						images.ImageArray=imageUrls;
 						context.TypeContext.OnComponentChanged();

@@ -9,5 +9,5 @@ if(text!=null){writer.Write(text);}atLineStart=false;}public void WriteLine(stri
  WriteCollection<T>(string title,ICollection<T>items){WriteLine(title);this.Indent();foreach(var item in
 items){this.Dump(item);}this.Unindent();}public void Dump(object value){if(value==null){
 WriteLine("(null)");return;}var typeName=value.GetType().ToString();var dumpable=value as Dumpable;if(dumpable==
-null){WriteLine(typeName);}else{WriteIndented(typeName+": ");dumpable.WriteTo(this);}}public override string ToString
+null){WriteLine(typeName);}else{WriteIndented(typeName+": ");dumpable.DumpTo(this);}}public override string ToString
 (){writer.Flush();return writer.ToString();}}}

@@ -195,7 +195,7 @@ namespace LorlaNor
 		{
 			if (Focus() && ContainingMonth != null && ContainingMonth.OwnerCalendar != null)
 			{
-				ContainingMonth.OwnerCalendar.vwcd(this, button);
+				ContainingMonth.OwnerCalendar.HandleDayButtonClick(this, button);
 			}
 		}
 

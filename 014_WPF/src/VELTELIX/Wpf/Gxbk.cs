@@ -5,6 +5,8 @@ namespace Controls.Internal {
         Phase2,
         Phase3,
         Phase4,
-        Phase5
+        Phase5,
+        // Names the callers use: major/minor tickmarks of horizontal and vertical linear scales and of circular scales.
+        Vertical = Phase0, VerticalReversed = Phase1, Horizontal = Phase2, HorizontalReversed = Phase3, RangeTick = Phase4, Tick = Phase5
     }
 }

@@ -81,6 +81,10 @@ namespace Controls.Internal
                 part.RemoveHandler(evt, handler);
             }
         }
+        // Names the callers use for FindPart / AddPartHandler / RemovePartHandler.
+        public FrameworkElement GetPart(string name) { return FindPart(name); }
+        public void AddHandler(string name, RoutedEvent evt, RoutedEventHandler handler) { AddPartHandler(name, evt, handler); }
+        public void RemoveHandler(string name, RoutedEvent evt, RoutedEventHandler handler) { RemovePartHandler(name, evt, handler); }
         #endregion Methods
    }
 }

@@ -1,4 +1,4 @@
-using LorlaNor.Internal.Support;
+
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
@@ -15,7 +15,7 @@ namespace LorlaNor.Primitives
     [DefaultProperty("Child")]
     [DefaultEvent("Opened")]
     [Localizability(LocalizationCategory.None)]
-    public partial class Popup : FrameworkElement, IAddChild, Ks
+    public partial class Popup : FrameworkElement, IAddChild
     {
         private sealed class PopupHandle : SafeHandle
         {

@@ -314,6 +314,7 @@ namespace msetup
 			public static ToolBoxHost Load(RegistryKey key,string keyName)
 			{
 				if(key == null)return null;
+				keyName = System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(keyName); // Mono's registry hands subkey names back lowercased
 				if(!IsValidKeyName(keyName))return null;
 				ToolBoxHost host = new ToolBoxHost();
 			

@@ -69,7 +69,7 @@ namespace Borders.Internal
             {
                 c = new VELTELIX.Web.Calendar();
             }
-            ((CalendarAdapter) c).SetControlProperties(control);
+            ((CalendarAdapter) c).AddChild(control);
             return c;
         }
 
@@ -89,7 +89,7 @@ namespace Borders.Internal
             else
             {
                 DateTime minValue = new DateTime(1, 1, 1);
-                VELTELIX.Web.Calendar calendar = CalendarSamples.LoadCalendarTemplate(skinName);
+                VELTELIX.Web.Calendar calendar = CalendarSamples.GetSkin(skinName);
                 if (calendar != null)
                 {
                     myGrid.CopyFrom(calendar, false);
@@ -117,7 +117,7 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls()
         {
-            return CalendarSamples.GetCalendarSkins();
+            return CalendarSamples.GetSortedSkins();
         }
 
         public override string[] GetTemplateIds()
@@ -150,7 +150,7 @@ namespace Borders.Internal
             {
                 return null;
             }
-            return CalendarSamples.GetCalendarCssClasses();
+            return CalendarSamples.GetDefaultSkinIds();
         }
     }
 }

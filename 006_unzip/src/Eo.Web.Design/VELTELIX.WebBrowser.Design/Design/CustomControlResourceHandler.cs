@@ -78,7 +78,7 @@ namespace Borders.Internal
             }
             catch (Exception error)
             {
-                Logger.Write(error.Message);
+                Logger.Log(error.Message);
                 SendError(400);
             }
         }

@@ -12,7 +12,7 @@ namespace Borders.Internal
         private WebView _browser;
         private bool _baseNavigated;
 
-        public PreviewHost(Control anOwner)
+        public PreviewHost(System.Windows.Forms.Control anOwner)
         {
             _browser = new WebView(WebViewFlags.DesignTime, false);
             _browser.RegisterResourceHandler(new PreviewResourceHandler());
@@ -28,11 +28,11 @@ namespace Borders.Internal
         public void Attach(WebControl anOwner, object content, string aHostDirectory)
         {
             PreviewService.PreviewControl = anOwner;
-            ((DesignSettings)((ControlBase)anOwner).Settings).Content = content;
+            ((DesignSettings)((ControlBase)anOwner).Options).Value = content;
 
             if (aHostDirectory == null)
             {
-                aHostDirectory = ((AppearanceSettings)anOwner).HostDirectory;
+                aHostDirectory = ((AppearanceSettings)anOwner).Caption;
             }
 
             PreviewService.PreviewHtml = aHostDirectory;

@@ -33,7 +33,7 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls() {
             VELTELIX.Web.WebControl[] controls;
-            controls = MaskCatalog.aauc();
+            controls = MaskCatalog.GetAllListBoxes();
             return controls;
         }
 
@@ -41,10 +41,10 @@ namespace Borders.Internal
             VELTELIX.Web.ListBox listBox;
             listBox = ((VELTELIX.Web.ListBox)base.EditedControl);
             VELTELIX.Web.ListBox template;
-            template = MaskCatalog.aaua(name);
+            template = MaskCatalog.GetListBox(name);
             listBox.ControlSkinID = "None";
             if ((template!=null))
-                listBox.nexh(template,false);
+                listBox.CopyFrom(template,false);
 
         }
 
@@ -55,7 +55,7 @@ namespace Borders.Internal
             VELTELIX.Web.ListBox sourceList;
             targetList = ((VELTELIX.Web.ListBox)(target));
             sourceList = ((VELTELIX.Web.ListBox)(source));
-            targetList.nexh(sourceList,true);
+            targetList.CopyFrom(sourceList,true);
         }
 
         protected override void Dispose(bool disposing) {

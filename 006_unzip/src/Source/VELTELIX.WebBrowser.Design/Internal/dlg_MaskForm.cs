@@ -167,7 +167,7 @@ namespace Borders.Internal
             void AddInteger(VELTELIX.Web.MaskedEditSegmentCollection segments,int minValue,int maxValue) {
                 VELTELIX.Web.MaskedEditSegment s;
                 s = new VELTELIX.Web.MaskedEditSegment();
-                s.SegmentType = VELTELIX.Web.MaskedEditSegmentType.IntegerMask;
+                s.SegmentType = VELTELIX.Web.MaskedEditSegmentType.Number;
                 s.MinValue = minValue;
                 s.MaxValue = maxValue;
                 segments.Add(s);
@@ -176,7 +176,7 @@ namespace Borders.Internal
             void AddList(VELTELIX.Web.MaskedEditSegmentCollection segments,string choices) {
                 VELTELIX.Web.MaskedEditSegment s;
                 s = new VELTELIX.Web.MaskedEditSegment();
-                s.SegmentType = VELTELIX.Web.MaskedEditSegmentType.List;
+                s.SegmentType = VELTELIX.Web.MaskedEditSegmentType.Choice;
                 s.Choices = choices;
                 segments.Add(s);
             }

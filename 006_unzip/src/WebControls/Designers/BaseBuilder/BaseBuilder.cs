@@ -533,10 +533,15 @@ namespace Borders.Internal
                 if (HasDesignService)
                     return DesignRootPath;
                 else if (_controlToDesign != null)
-                    return ((HostedControl)_controlToDesign).HomePlace;
+                    return ((HostedControl)_controlToDesign).Caption;
                 else 
                     return null;
             }
+        }
+
+        public PreviewOptions PreviewOptions
+        {
+            get { return new PreviewOptions(ResolvedRootPath); }
         }
 
         public string FormatMessage(string f)

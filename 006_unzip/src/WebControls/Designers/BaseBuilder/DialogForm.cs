@@ -18,17 +18,17 @@ namespace Borders.Internal
 
 		public override VELTELIX.Web.WebControl[] GetAvailableControls()
 		{
-            return DialogFactory.CreateSamples();
+            return DialogFactory.GetPresets();
   		}
         
         public override void LoadControl(string skinName,bool singleObject)
         {
             VELTELIX.Web.Dialog skin = (VELTELIX.Web.Dialog)this.EditedControl;
-            VELTELIX.Web.Dialog control = DialogFactory.ByName(skinName);
+            VELTELIX.Web.Dialog control = DialogFactory.GetPreset(skinName);
             skin.ControlSkinID = "None";
             if (control != null)
             {
-                skin.MergeWith(control, true);
+                skin.CopyFrom(control, true);
                 skin.InitialState = default(VELTELIX.Web.DialogState);
             }
         }
@@ -37,7 +37,7 @@ namespace Borders.Internal
         {
             VELTELIX.Web.Dialog original = (VELTELIX.Web.Dialog)target;
             VELTELIX.Web.Dialog template2 = (VELTELIX.Web.Dialog)template;
-            original.MergeWith(template2, true);
+            original.CopyFrom(template2, true);
         }
         
 		#region Constructor

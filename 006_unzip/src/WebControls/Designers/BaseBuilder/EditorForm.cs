@@ -19,29 +19,29 @@ namespace Borders.Internal
         protected override VELTELIX.Web.WebControl CloneControl(VELTELIX.Web.WebControl obj)
         {
             VELTELIX.Web.Editor editor = new VELTELIX.Web.Editor();
-            ((ControlInitializer)editor).InitializeFrom(obj);
+            ((ControlInitializer)editor).AddChild(obj);
             return editor;
         }
 
 		public override VELTELIX.Web.WebControl[] GetAvailableControls()
 		{
-            return EditorFactory.CreateSamples();
+            return EditorFactory.GetPresets();
   		}
         
         public override void LoadControl(string skinName,bool singleObject)
         {
             VELTELIX.Web.Editor editor = (VELTELIX.Web.Editor)this.EditedControl;
-            VELTELIX.Web.Editor skin = EditorFactory.ByName(skinName);
+            VELTELIX.Web.Editor skin = EditorFactory.GetPreset(skinName);
             editor.ControlSkinID = "None";
             if (skin != null)
-                editor.MergeWith(skin);
+                editor.CopyFrom(skin);
         }
         
         protected override void CopyControlSettings(VELTELIX.Web.WebControl target, VELTELIX.Web.WebControl template)
         {
             VELTELIX.Web.Editor original = (VELTELIX.Web.Editor)target;
             VELTELIX.Web.Editor template2 = (VELTELIX.Web.Editor)template;
-            original.MergeWith(template2);
+            original.CopyFrom(template2);
         }
         
 		#region Constructor

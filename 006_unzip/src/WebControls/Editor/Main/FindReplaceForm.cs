@@ -87,12 +87,12 @@ namespace Borders.Internal
    		
    		private void llbHelp_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
    		{
-   			HelpLauncher.ShowHelp(this, "Web/Editor/customize_dialog.html", "Customize Dialog");
+   			HelpLauncher.ShowHelpTopic(this, "Web/Editor/customize_dialog.html", "Customize Dialog");
    		}
 
 		private void btnCopy_Click(object sender, System.EventArgs e)
 		{
-			Clipboard.SetDataObject(VELTELIX.Web.EditorDialogContent.GetDialogContent(_dlgNames[this.cbList.SelectedIndex*2+1], _editor),true);
+			Clipboard.SetDataObject(VELTELIX.Web.EditorDialogContent.GetDialogHtml(_dlgNames[this.cbList.SelectedIndex*2+1], _editor),true);
 			this.Close();			
 			MessageBox.Show(this, string.Format("Default definition for dialog '{0}' has been copied to the clipboard.", _dlgNames[this.cbList.SelectedIndex*2]),this.Text,
 					  MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -32,7 +32,7 @@ namespace Borders.Internal
         {
             try
             {
-                System.Web.UI.Control control = DesignHost.inys.yhud(source);
+                System.Web.UI.Control control = App.Internal.DesignerServices.inys.yhud(source);
                 control.ID = "preview";
                 if (source is ControlBase)
                 {
@@ -40,11 +40,11 @@ namespace Borders.Internal
                     if (control is ControlBase)
                     {
                         ControlBase previewBase = (ControlBase) control;
-                        DesignSettings settings = sourceBase.tyzc;
-                        previewBase.tyzc.lsnx = settings.lsnx;
+                        DesignSettings settings = sourceBase.Options;
+                        ((DesignSettings) previewBase.Options).Value = settings.Value;
                     }
                 }
-                PreviewRenderContext renderContext = DesignHost.inys.vcag;
+                PreviewRenderContext renderContext = App.Internal.DesignerServices.inys.vcag;
                 HtmlTextWriter writer = renderContext.jclj;
                 string s = null;
                 if (fullPage)
@@ -52,7 +52,7 @@ namespace Borders.Internal
                     DesignOptions options = null;
                     if (source is ControlBase)
                     {
-                        options = ((ControlBase) source).tyzc;
+                        options = ((ControlBase) source).Options;
                     }
                     writer.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
                     writer.Write("<HTML><HEAD><style type=\"text/css\">");
@@ -72,13 +72,13 @@ namespace Borders.Internal
                     }
                     writer.Write("<div id=\"eo_root\"></div>");
                     writer.Write("<script language='javascript' type='text/javascript'>");
-                    ScriptWriter.covd(writer);
+                    App.Internal.ScriptLibrary.WriteNamespaceInit(writer);
                     writer.Write("var _eo_preview_mode = 1;");
                     if (options != null)
                     {
                         if (!options.BackColor.IsEmpty)
                         {
-                            writer.Write(string.Format("var _eo_preview_BackColor = '{0}';", VELTELIX.Web.InlineStyle.eush(options.BackColor)));
+                            writer.Write(string.Format("var _eo_preview_BackColor = '{0}';", VELTELIX.Web.InlineStyle.ColorToString(options.BackColor)));
                         }
                         else
                         {
@@ -144,12 +144,12 @@ namespace Borders.Internal
             return RenderPreview(PreviewControl, false);
         }
 
-        public IDisposable CreateScope(System.Windows.Forms.Control owner)
+        public override IDisposable CreateScope(System.Windows.Forms.Control owner)
         {
             return new PreviewHost(owner);
         }
 
-        public void ApplyScope(IDisposable scope, WebControl control, object value, string name)
+        public override void ApplyScope(IDisposable scope, WebControl control, object value, string name)
         {
             ((PreviewHost) scope).Attach(control, value, name);
         }

@@ -14,11 +14,11 @@ namespace Borders.Internal
     {
         private bool RunEditor(System.Web.UI.Control control, object options)
         {
-            this.EnsurePreviewService();
-            EditSession session = DesignHost.inyq.euxf(control);
+            this.Reset();
+            EditSession session = App.Internal.DesignerServices.PropertyFilterHost.CreateScope(control);
             try
             {
-                if (!session.hlez())
+                if (!session.IsOpen())
                 {
                     return false;
                 }
@@ -28,7 +28,7 @@ namespace Borders.Internal
                     BaseNavigator navigator = (BaseNavigator) control;
                     NavigatorBuilderForm navigatorForm = new NavigatorBuilderForm();
                     navigatorForm.ShowInTaskbar = false;
-                    navigatorForm.Attach(navigator, NavigatorFactory.rmjd(navigator));
+                    navigatorForm.Attach(navigator, NavigatorFactory.GetKind(navigator));
                     changed = navigatorForm.ShowDialog() == DialogResult.OK;
                 }
                 else if (control is VELTELIX.Web.Calendar)
@@ -61,7 +61,7 @@ namespace Borders.Internal
                     if (options != null)
                     {
                         GridColumnCollection target = (bool) options ? grid.ColumnTemplates : grid.Columns;
-                        GridColumnCollection copy = (GridColumnCollection) ((CollectionCloner) target).pxvq();
+                        GridColumnCollection copy = (GridColumnCollection) ((CollectionCloner) target).GetStyle();
                         using (GridColumnsForm columnsForm = new GridColumnsForm(control.Site, -1))
                         {
                             columnsForm.Columns = copy;
@@ -156,7 +156,7 @@ namespace Borders.Internal
                 }
                 if (changed)
                 {
-                    session.ypqk();
+                    session.Close();
                 }
                 return changed;
             }
@@ -169,12 +169,12 @@ namespace Borders.Internal
             }
         }
 
-        public bool EditControl(System.Web.UI.Control control, object options)
+        public bool CanAcceptValue(System.Web.UI.Control control, object options)
         {
             return this.RunEditor(control, options);
         }
 
-        public string GetDesignerName(ISite site)
+        public string GetDisplayName(ISite site)
         {
             return new SiteNameResolver(site).lbkz;
         }
@@ -191,10 +191,10 @@ namespace Borders.Internal
             return false;
         }
 
-        public void EnsurePreviewService()
+        public void Reset()
         {
             PreviewService previewService = PreviewService.GetInstance();
-            DesignHost.inys.yhue(previewService);
+            App.Internal.DesignerServices.inys.yhue(previewService);
         }
 
         public VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed)
@@ -277,21 +277,21 @@ namespace Borders.Internal
             return template;
         }
 
-        public bool EditTreeViewLineImages(DesignContext context, EditorServices services, IWindowsFormsEditorService service, TreeViewLineImages images)
+        public bool EditTreeViewLines(DesignContext context, EditorServices services, IWindowsFormsEditorService service, TreeViewLineImages images)
         {
             return TreeLineImagesForm.ShowEditor(context, services, service, images);
         }
 
         public bool EditGridColumns(DesignContext context, IWindowsFormsEditorService service, GridColumnCollection columns)
         {
-            using (GridColumnsForm form = new GridColumnsForm(((ComponentHolder) context).lroj.Site, -1))
+            using (GridColumnsForm form = new GridColumnsForm(((ComponentHolder) context).Component.Site, -1))
             {
                 form.Columns = columns;
                 return (service.ShowDialog(form) == DialogResult.OK);
             }
         }
 
-        public bool EditStringList(DesignContext context, EditorServices services, IWindowsFormsEditorService service, ref string[] names)
+        public bool EditStringArray(DesignContext context, EditorServices services, IWindowsFormsEditorService service, ref string[] names)
         {
             using (BorderImageEditor form = new BorderImageEditor(context, services, service, names))
             {
@@ -304,9 +304,9 @@ namespace Borders.Internal
             return false;
         }
 
-        public void EnsureWebHandler(System.ComponentModel.IComponent component)
+        public void AttachComponent(System.ComponentModel.IComponent component)
         {
-            string path = this.GetDesignerName(component.Site);
+            string path = this.GetDisplayName(component.Site);
             if ((path != null) && (path != string.Empty))
             {
                 string filename = System.IO.Path.Combine(path, "web.config");
@@ -340,7 +340,7 @@ namespace Borders.Internal
             }
         }
 
-        public void ShowHtmlEditor(VELTELIX.Web.Editor editor)
+        public void SetEditor(VELTELIX.Web.Editor editor)
         {
             using (CustomDialogForm form = new CustomDialogForm(editor))
             {

@@ -59,8 +59,8 @@ namespace VELTELIX.Web
                 this._NewPropValues = new Hashtable();
             }
             Hashtable ht = new Hashtable();
-            DesignerServices.CssHelpers.ParseCssText(ht, cssText);
-            DesignerServices.CssHelpers.Merge(this._NewPropValues, ht, null);
+            DesignerServices.CssHelpers.SaveState(ht, cssText);
+            DesignerServices.CssHelpers.MergeState(this._NewPropValues, ht, null);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -70,7 +70,7 @@ namespace VELTELIX.Web
             {
                 this._NewPropValues = new Hashtable();
             }
-            DesignerServices.CssHelpers.Set(this._NewPropValues, propName, propValue);
+            DesignerServices.CssHelpers.SaveStateValue(this._NewPropValues, propName, propValue);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -130,13 +130,13 @@ namespace VELTELIX.Web
 
         private static void ParseCssText(InlineStyle style, string cssText)
         {
-            DesignerServices.CssHelpers.ParseCssText(style.propValues, cssText);
+            DesignerServices.CssHelpers.SaveState(style.propValues, cssText);
             style.OnChanged(null);
         }
 
         public void Add(string propName, string propValue)
         {
-            DesignerServices.CssHelpers.Set(this.propValues, propName, propValue);
+            DesignerServices.CssHelpers.SaveStateValue(this.propValues, propName, propValue);
             this.OnChanged(propName);
         }
 
@@ -150,7 +150,7 @@ namespace VELTELIX.Web
         {
             get
             {
-                return DesignerServices.CssHelpers.Get(this.propValues, propName);
+                return DesignerServices.CssHelpers.LoadString(this.propValues, propName);
             }
             set
             {
@@ -163,20 +163,20 @@ namespace VELTELIX.Web
         {
             if ((this.propValues.Count > 0) || this.HasImportant())
             {
-                return DesignerServices.CssHelpers.GetCssText(this.propValues, this._NewPropValues);
+                return DesignerServices.CssHelpers.DiffState(this.propValues, this._NewPropValues);
             }
             return string.Empty;
         }
 
         public override string ToString()
         {
-            return DesignerServices.CssHelpers.WriteCssText(this.propValues);
+            return DesignerServices.CssHelpers.SerializeState(this.propValues);
         }
 
         public static InlineStyle operator +(InlineStyle style1, InlineStyle style2)
         {
             InlineStyle style3 = new InlineStyle();
-            DesignerServices.CssHelpers.Merge(style1.propValues, style2.propValues, style3.propValues);
+            DesignerServices.CssHelpers.MergeState(style1.propValues, style2.propValues, style3.propValues);
             return style3;
         }
 
@@ -198,7 +198,7 @@ namespace VELTELIX.Web
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetHashCode()
         {
-            return DesignerServices.CssHelpers.GetHashCode(this.propValues);
+            return DesignerServices.CssHelpers.CountEntries(this.propValues);
         }
 
         public static bool operator ==(InlineStyle style1, InlineStyle style2)
@@ -211,7 +211,7 @@ namespace VELTELIX.Web
             {
                 return false;
             }
-            return DesignerServices.CssHelpers.EqualsProperty(style1.propValues, style2.propValues);
+            return DesignerServices.CssHelpers.StatesEqual(style1.propValues, style2.propValues);
         }
 
         public static bool operator !=(InlineStyle style1, InlineStyle style2)
@@ -267,10 +267,10 @@ namespace VELTELIX.Web
             Hashtable values = new Hashtable();
             foreach (string str in propNames)
             {
-                string str2 = DesignerServices.CssHelpers.Get(this.propValues, str);
+                string str2 = DesignerServices.CssHelpers.LoadString(this.propValues, str);
                 if (str2 != null)
                 {
-                    DesignerServices.CssHelpers.Set(values, str, str2);
+                    DesignerServices.CssHelpers.SaveStateValue(values, str, str2);
                 }
             }
             return new InlineStyle(values);

@@ -232,8 +232,8 @@ namespace App.Internal {
 
 					if (url == null) {
 						if (DesignerServices.inyn!=null) {
-							if (DesignerServices.inyn.oqbp) 
-								url = DesignerServices.inyn.ouqf() + "?id=" +  id.ToString();
+							if (DesignerServices.inyn.UsesHandler) 
+								url = DesignerServices.inyn.GetHandlerUrl() + "?id=" +  id.ToString();
 							else 
 								url = HandlerUrlPrefix +  id.ToString();
 						} else url = HandlerUrlPrefix +  id.ToString();

@@ -109,7 +109,7 @@ namespace App.Internal
 			{
 				if(i > startIndex) builder.Append(',');
 
-				string item = ObjectScripter.mkvb(library, values[i]);
+				string item = ObjectScripter.SerializeValue(library, values[i]);
 				if(item != "null" && item != string.Empty)
 				{
 					builder.Append(item);

@@ -31,7 +31,7 @@ namespace Controls.Internal {
                 return; //Not a valid date
 
             //Collect all the previous added dates (for unselect)
-            if (this.calendar.SelectionMode == CalendarSelectionMode.SingleDate && this.calendar.selectedDateList.Count > 0) {
+            if (this.calendar.SelectionMode == System.Windows.Controls.SelectionMode.Single && this.calendar.selectedDateList.Count > 0) {
                 foreach (DateTime d in this.calendar.selectedDateList)
                     if (date != d)
                         this.datesToDeselect.Add(d);

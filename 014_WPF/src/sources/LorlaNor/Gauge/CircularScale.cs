@@ -181,7 +181,7 @@ namespace LorlaNor.Gauge
 
         public static readonly DependencyProperty ShowRingsProperty = RadialPanel.ShowRingsProperty.AddOwner( typeof( CircularScale ) );
 
-        readonly RingPanel _radialPanel;
+        readonly RadialPanel _radialPanel;
         readonly CircularLineElement _ringBands;
         readonly CircularRangeBar _rangeBarRingPanel;
         CircularScaleRenderer _labelHost;
@@ -390,7 +390,7 @@ namespace LorlaNor.Gauge
             }
         }
 
-        internal RingPanel ScalePanel
+        internal RadialPanel ScalePanel
         {
             get
             {
@@ -468,7 +468,7 @@ namespace LorlaNor.Gauge
         {
             _visualChildren = new UIElementCollection( this, this );
 
-            _radialPanel = new RingPanel { ClipToBounds = false };
+            _radialPanel = new RadialPanel { ClipToBounds = false };
             _rangeBarRingPanel = new CircularRangeBar();
             _ringBands = new CircularLineElement();
 
@@ -530,7 +530,7 @@ namespace LorlaNor.Gauge
             }
 
             RingDefinition rd = rings[ ring ];
-            return rd.RingInfo;
+            return rd.LayoutInfo;
         }
 
         protected override int VisualChildrenCount
@@ -609,8 +609,8 @@ namespace LorlaNor.Gauge
 
         internal Point GetOriginPoint( Size renderSize )
         {
-            double cx = OriginX.UnitType == UnitType.Pixel ? OriginX.Value : OriginX.EffectivePercentValue * renderSize.Width;
-            double cy = OriginY.UnitType == UnitType.Pixel ? OriginY.Value : OriginY.EffectivePercentValue * renderSize.Height;
+            double cx = OriginX.UnitType == UnitType.Fixed ? OriginX.Value : OriginX.EffectivePercentValue * renderSize.Width;
+            double cy = OriginY.UnitType == UnitType.Fixed ? OriginY.Value : OriginY.EffectivePercentValue * renderSize.Height;
 
             return new Point( cx, cy );
         }

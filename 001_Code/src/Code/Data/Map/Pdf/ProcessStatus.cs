@@ -11,6 +11,10 @@ namespace Pdf.Internal
 		Blocked = 5,
 		Cancelled = 6,
 		Completed = 7,
-		Failed = 8
+		Failed = 8,
+		// Resource categories (ResourceManager): ColorSpace, Pattern and XObject beside the states above.
+		ColorSpace = 9,
+		Pattern = 10,
+		XObject = 11
 	}
 }

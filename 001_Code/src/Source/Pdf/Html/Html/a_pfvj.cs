@@ -379,6 +379,7 @@ namespace Pdf.Internal
                 }
             }
         }
+#if HTMLTOPDF // the HTML-to-PDF side (StructContentMap: HtmlDocument/HtmlBox): issue 7 brings it in
         internal static void AppendParentTreeEntries(PdfDocumentCore document, StructTreeRebuilder.StructContentMap pg)
         {
             var k = document.Catalog.GetDictionary<PdfDictionary>(StructTreeRootName, false);
@@ -497,6 +498,7 @@ namespace Pdf.Internal
             }
         }
 
+#endif
         private class MarkedContentRef
         {
             public PdfDictionary Page;
@@ -598,6 +600,7 @@ namespace Pdf.Internal
             }
         }
 
+#if HTMLTOPDF
         internal class StructContentMap
         {
             private class ContentIndex
@@ -731,5 +734,6 @@ namespace Pdf.Internal
                 }
             }
         }
+#endif
     }
 }

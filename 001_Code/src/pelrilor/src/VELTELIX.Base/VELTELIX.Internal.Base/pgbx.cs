@@ -8,9 +8,9 @@ namespace Pdf.Internal
 		string m_FontTag;
 		string m_BaseFont;
 		FontSpecification m_NormalFontDescriptor;
-		FontMetrics m_FontMetrics;
+		global::FontMetrics m_FontMetrics;
 
-		protected abstract FontMetrics CreateMetrics ();
+		protected abstract global::FontMetrics CreateMetrics ();
         protected abstract CharCodec CreateToUnicodeMap();
         public abstract float GetCharWidth(int charCode);
 
@@ -93,7 +93,7 @@ namespace Pdf.Internal
 		/// Gets the font metrics.
 		/// </summary>
 		/// <value>The font metrics.</value>
-		public FontMetrics Metrics {
+		public global::FontMetrics Metrics {
 			get {
 				if(m_FontMetrics == null)
 				{

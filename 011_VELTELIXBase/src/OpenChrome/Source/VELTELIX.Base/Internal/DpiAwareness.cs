@@ -128,7 +128,7 @@ namespace Host.Internal
                     entries.RemoveRange(0, DiagnosticHelper.EntryLimit / 2);
                 }
 
-                DiagnosticTools.AddLine(text);
+                // DiagnosticTools.AddLine(text): DiagnosticTools (log sessions for the vendor tooling) is out of the build, see VELTELIX.Base.csproj
                 if (RuntimeSettings.RunAsCustomTest)
                 {
                     Console.WriteLine(text);
@@ -201,7 +201,7 @@ namespace Host.Internal
         private List<LogEntry> entries = new List<LogEntry>();
     }
 
-    internal class DiagnosticHelper
+    internal partial class DiagnosticHelper
     {
         private const int DefaultEntryLimit = 50000;
 
@@ -321,7 +321,7 @@ namespace Host.Internal
             }
             catch
             {
-                if (DebugMonitorLauncher.Enabled)
+                if (false /* DebugMonitorLauncher.Enabled: the debug monitor is out of the build, see VELTELIX.Base.csproj */)
                 {
                     list.Add(new ProcessInfo(id, IpcNaming.InstanceId));
                 }
@@ -348,7 +348,7 @@ namespace Host.Internal
                 {
                     LoadableCache<DumpKind, object>.CacheEntry entry = (LoadableCache<DumpKind, object>.CacheEntry)entryObject;
                     ConvertibleBase<DumpKind>.ConvertibleDefault request = (ConvertibleBase<DumpKind>.ConvertibleDefault)requestObject;
-                    if (request.Record.Kind != 0)
+                    if (request.Record.TypedValue != 0)
                     {
                         return;
                     }

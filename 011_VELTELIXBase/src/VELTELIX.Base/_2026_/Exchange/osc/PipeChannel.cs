@@ -250,7 +250,7 @@ namespace Host.Internal {
                 AttachPipe(pipe);
             } else {
                 PipeOptions retryOptions = CreateRetryOptions();
-                if (retryOptions.WaitForServer) {
+                if (retryOptions.Enabled) {
                     ThreadPool.QueueUserWorkItem(state => ConnectClient(attributes, pipePath, retryOptions));
                 } else {
                     ConnectClient(attributes, pipePath, retryOptions);
@@ -262,8 +262,8 @@ namespace Host.Internal {
             SafeSystemHandle pipe = null;
             DateTime deadline = DateTime.Now.AddMilliseconds(options.Timeout);
             int errorCode = 0;
-            for (int i = 0; i < options.RetryCount && DateTime.Now <= deadline; i++) {
-                if (NativeMethods.WaitNamedPipe(pipePath, options.WaitTimeout)) {
+            for (int i = 0; i < options.MaxRetries && DateTime.Now <= deadline; i++) {
+                if (NativeMethods.WaitNamedPipe(pipePath, options.PollInterval)) {
                     // GENERIC_READ | GENERIC_WRITE, OPEN_EXISTING,
                     // FILE_FLAG_OVERLAPPED | SECURITY_SQOS_PRESENT | SECURITY_IDENTIFICATION
                     IntPtr clientHandle = NativeMethods2.CreateFileW(pipePath, 0xC0000000u, 0u, IntPtr.Zero, 3u, 0x40110000u, IntPtr.Zero);
@@ -281,13 +281,13 @@ namespace Host.Internal {
                 } else {
                     errorCode = Marshal.GetLastWin32Error();
                     if (errorCode == 2) {//ERROR_FILE_NOT_FOUND
-                        if (!options.WaitForServer) { break; }
+                        if (!options.Enabled) { break; }
                     } else {
                         //keep going
                     }
                 }
 
-                RandomDelay.RandomSleep(options.RetryDelay);
+                RandomDelay.RandomSleep(options.RetryInterval);
 
             }
 

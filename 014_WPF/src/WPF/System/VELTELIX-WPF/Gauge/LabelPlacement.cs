@@ -17,6 +17,9 @@ namespace LorlaNor.Gauge
         /// Label's top-left corner is at TickPoint + LabelOffset.
         /// This is the defalut value.
         /// </summary>
-        BottomRight
+        BottomRight,
+
+        /// <summary>The default placement (top or left).</summary>
+        Default = TopLeft
     }
 }

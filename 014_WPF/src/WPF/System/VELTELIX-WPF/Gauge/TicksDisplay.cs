@@ -18,5 +18,8 @@ namespace LorlaNor.Gauge
         /// Both major and minor ticks are displayed.
         /// </summary>
         Minor,
+
+        /// <summary>No ticks are shown.</summary>
+        None,
     }
 }

@@ -149,8 +149,8 @@ namespace Controls.Internal
             presenter.SetValue(FrameworkElement.DataContextProperty, tick.Value);
             if (isTick)
             {
-                BindingHelper.BindTwoWay(options, CircularTickOptions.TypeProperty, presenter, TickmarkPresenter.TickTypeProperty);
-                BindingHelper.BindTwoWay(options, Options.StyleProperty, presenter, TickmarkPresenter.TickStyleProperty);
+                BindingHelper.BindTwoWay(options, CircularTickOptions.TypeProperty, presenter, TickmarkPresenter.TickmarkTypeProperty);
+                BindingHelper.BindTwoWay(options, Options.StyleProperty, presenter, TickmarkPresenter.ShapeStyleProperty);
             }
             else
             {
@@ -179,7 +179,7 @@ namespace Controls.Internal
             presenter.ClearValue(UIElement.RenderTransformProperty);
             presenter.ClearValue(ContentPresenter.ContentTemplateProperty);
             presenter.ClearValue(ContentPresenter.ContentTemplateSelectorProperty);
-            presenter.ClearValue(TickmarkPresenter.TickStyleProperty);
+            presenter.ClearValue(TickmarkPresenter.ShapeStyleProperty);
             presenter.ClearValue(TickmarkPresenter.LabelStyleProperty);
             presenter.ClearValue(TickmarkPresenter.LabelStringFormatProperty);
         }

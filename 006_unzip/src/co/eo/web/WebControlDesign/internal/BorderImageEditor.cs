@@ -463,7 +463,7 @@ namespace Borders.Internal
 
 					TreeLineImagesForm.DropDownEditorService services = new TreeLineImagesForm.DropDownEditorService( this , screenPt);
 					string strFileName = m_borderImages[clickedArea];
-					if( BorderImageTools.BorderImageStore.EditBorderImageByMinorFile( m_designer , services , ref strFileName))
+					if( App.Internal.DesignerServices.StringResolver.EditText( m_designer , services , ref strFileName))
 					{
 						m_borderImages[clickedArea] = strFileName;
 
@@ -579,14 +579,14 @@ namespace Borders.Internal
 
 		private void SetBuiltInImages( string imageName)
 		{
-			string[] strs = BorderImageTools.BorderImageStore.GetBorderImageByStyle( imageName);
+			string[] strs = App.Internal.DesignerServices.StringResolver.SplitText( imageName);
 			SetImages( strs);
 			m_pbWindow.Invalidate();
 		}
 
 		private void btnHelp_Click(object sender, System.EventArgs e)
 		{
-			HelpLauncher.LaunchHelp( this , "VELTELIX.Web.WebControl.BorderImages.html" , Text);
+			HelpLauncher.ShowHelpTopic( this , "VELTELIX.Web.WebControl.BorderImages.html" , Text);
 		}
 
 		private void menuItem3_Click(object sender, System.EventArgs e)

@@ -25,7 +25,7 @@ namespace VELTELIX.WebEngine
 		/// </summary>
 		public static void CleanUpCacheFolders(string cacheFolder, CacheFolderCleanUpPolicy policy)
 		{
-			ChromiumEngine.CleanUpCacheFolders2(cacheFolder, policy);
+			EngineSetting.InvokeStatic("CleanUpCacheFolders2", cacheFolder, policy);
 		}
 
 		/// <summary>
@@ -138,6 +138,14 @@ namespace VELTELIX.WebEngine
 		internal abstract string GetHostVersion();
 
 		internal abstract RecordEnvelope SendRequest(TypedRecordHandle request, ResponseCallback callback);
+
+		internal abstract Cookie[] ReadCookies(string url, bool includeHttpOnly);
+
+		internal abstract bool WriteCookie(string url, Cookie cookie);
+
+		internal abstract void DeleteCookies(string url, string name);
+
+		internal abstract void FlushCookieStore();
 
 		/// <summary>
 		/// Stops all engines when the process exits.
@@ -344,7 +352,7 @@ namespace VELTELIX.WebEngine
 		{
 			lock (typeof(Engine))
 			{
-				Engine engine = new ChromiumEngine(identityCache, isDefaultEngine);
+				Engine engine = EngineSetting.CreateEngine(identityCache, isDefaultEngine);
 				if (string.IsNullOrEmpty(engineName))
 				{
 					engineName = $"Engine {engine.id}";
@@ -602,7 +610,7 @@ namespace VELTELIX.WebEngine
 			System.Threading.ThreadPool.QueueUserWorkItem(StopCallback);
 		}
 
-		internal void OnEngineMessage(MessageChannel channel, RecordEnvelope message)
+		internal void OnEngineMessage(ChannelBase channel, RecordEnvelope message)
 		{
 			MessageHandler handler = messageHandler;
 			if (handler != null)
@@ -615,7 +623,7 @@ namespace VELTELIX.WebEngine
 		{
 			TypedRecordHandle arg = new TypedRecordHandle(kind);
 			buildRequest(arg);
-			ResponseCallback receiveResult = delegate(RawResponse response)
+			ResponseCallback receiveResult = delegate(IResponse response)
 			{
 				RecordEnvelope arg2 = (RecordEnvelope)response;
 				onResult?.Invoke(arg2);

@@ -19,8 +19,10 @@ namespace App.Internal
                 return false;
             if (!StringHelpers.IsNonEmpty(control.ID))
                 return false;
+#if WEB_MORE // names a control type of a later 009 issue
             if (control is Callback || control is CallbackPanel)
                 return false;
+#endif
             if (control is System.Web.UI.WebControls.Content ||
                 control is System.Web.UI.WebControls.ContentPlaceHolder)
                 return false;
@@ -68,6 +70,7 @@ namespace App.Internal
             }
         }
     }
+#if WEB_MORE // names a control type of a later 009 issue
     class CallbackDesigner : System.Web.UI.Design.ControlDesigner
     {
         public override string GetDesignTimeHtml()
@@ -233,6 +236,8 @@ namespace App.Internal
             return base.GetDesignTimeHtml();
         }
     }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
     class ColorPickerDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -325,6 +330,7 @@ namespace App.Internal
             base.OnComponentChanged(sender, ce);
         }
     }
+#endif
     class CustomItemDesigner : System.Web.UI.Design.ContainerControlDesigner
     {
         public override string GetDesignTimeHtml(System.Web.UI.Design.DesignerRegionCollection regions)
@@ -332,6 +338,7 @@ namespace App.Internal
             return ControlDesignerBase.GetRegionHtml(this, regions, "_CustomItem", "Custom Item Content");
         }
     }
+#if WEB_MORE // names a control type of a later 009 issue
     class DialogDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -488,6 +495,8 @@ namespace App.Internal
             DesignerServices.DialogServices.CustomizeDialogs((Editor)Component);
         }
     }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
     class ListBoxDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -567,6 +576,8 @@ namespace App.Internal
             return base.GetDesignTimeHtml();
         }
     }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
     class FileExplorerDesigner : ControlFrameDesigner
     {
         public override string GetDesignTimeHtml()
@@ -578,6 +589,8 @@ namespace App.Internal
             return CreateMessageHtml(message);
         }
     }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
     class GridDesigner : ControlDesignerBase
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -645,4 +658,5 @@ namespace App.Internal
             return columns;
         }
     }
+#endif
 }

@@ -304,7 +304,7 @@ namespace Borders.Internal
 			{
 				if (!(webUI.ControlSkinID != null && webUI.ControlSkinID != string.Empty))
 				{
-					if (!((AppearanceSettings)webUI).HasAppearanceSettings)
+					if (!((AppearanceSettings)webUI).IsReady)
 					{
 						if(!templatePrompted)
 						{
@@ -336,7 +336,7 @@ namespace Borders.Internal
 		private void lkPropHelp_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			if (lkPropHelp.Tag != null)
-				HelpLauncher.ShowHelp(this, lkPropHelp.Tag.ToString()+".html","Reference");
+				HelpLauncher.ShowHelpTopic(this, lkPropHelp.Tag.ToString()+".html","Reference");
 		}
 
 		private void theGrid_SelectedGridItemChanged(object sender, System.Windows.Forms.SelectedGridItemChangedEventArgs e)
@@ -346,7 +346,7 @@ namespace Borders.Internal
 
 		private void StartFromTemplate(object sender, System.EventArgs e)
 		{
-			Host.ActivateTab("tabSkin", true);
+			Host.SelectTab("tabSkin", true);
 		}
 		public override void ClearControl()
 		{

@@ -45,7 +45,7 @@ namespace Pdf.Internal
             }
             return null;
         }
-        protected override FontMetrics CreateMetrics()
+        protected override global::FontMetrics CreateMetrics()
         {
             PdfDictionary descriptor = this.descendantFont.GetDictionary<PdfDictionary>("FontDescriptor", true);
             return new DescriptorMetrics(descriptor);

@@ -45,7 +45,7 @@ namespace Pdf.Internal
                 return this.program;
             }
         }
-        protected override FontMetrics CreateMetrics()
+        protected override global::FontMetrics CreateMetrics()
         {
             if (this.Program != null)
             {

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+namespace Pdf.Internal
+{
+    // A set of objects (visited objects, font glyph ids, excluded keys ...).
+    internal class ObjectSet<T> : HashSet<T>
+    {
+        public ObjectSet()
+        {
+        }
+
+        public ObjectSet(IEnumerable<T> items)
+            : base(items)
+        {
+        }
+
+        // Adds an item.
+        public void xkvi(T item)
+        {
+            this.Add(item);
+        }
+
+        // Removes an item.
+        public void rkdj(T item)
+        {
+            this.Remove(item);
+        }
+
+        // Returns true if the set holds the item.
+        public bool lpog(T item)
+        {
+            return this.Contains(item);
+        }
+    }
+}

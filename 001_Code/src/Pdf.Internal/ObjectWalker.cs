@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+
+namespace Pdf.Internal
+{
+    // Walks a graph of PDF objects (dictionary entries, array items, reference targets), each
+    // object once. The filter is called for every object; returning false stops the walk below it.
+    internal class ObjectWalker
+    {
+        private FilterPredicate filter;
+        private HashSet<PdfObject2> visited = new HashSet<PdfObject2>();
+
+        public ObjectWalker(FilterPredicate filter)
+        {
+            this.filter = filter;
+        }
+
+        // Walks every object of a document.
+        public void gqxz(PdfDocumentCore document)
+        {
+            this.gqxz(document.GetObjects());
+            this.gqxz(document.GetTrailers());
+        }
+
+        public void gqxz(IEnumerable<PdfObject2> objects)
+        {
+            List<PdfObject2> list = new List<PdfObject2>(objects);
+            foreach (PdfObject2 obj in list) this.gqxz(obj);
+        }
+
+        public void gqxz(PdfObject2 root)
+        {
+            if (root == null) return;
+            Stack<PdfObject2> pending = new Stack<PdfObject2>();
+            pending.Push(root);
+            while (pending.Count > 0)
+            {
+                PdfObject2 obj = pending.Pop();
+                if (obj == null || !this.visited.Add(obj)) continue;
+                if (this.filter != null && !this.filter(obj)) continue;
+                PdfReference reference = obj as PdfReference;
+                if (reference != null)
+                {
+                    if (reference.Resolved != null) pending.Push(reference.Resolved);
+                    continue;
+                }
+                PdfDictionary dictionary = obj as PdfDictionary;
+                if (dictionary != null)
+                {
+                    foreach (KeyValuePair<string, PdfObject2> entry in dictionary) pending.Push(entry.Value);
+                    continue;
+                }
+                PdfArray array = obj as PdfArray;
+                if (array != null)
+                {
+                    foreach (PdfObject2 item in array) pending.Push(item);
+                }
+            }
+        }
+
+        // Returns true if the walk reached the object.
+        public bool gqya(PdfObject2 obj)
+        {
+            return this.visited.Contains(obj);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Drawing;
+using Pdf.Internal;
+
+namespace VELTELIX.Pdf.Drawing
+{
+    /// <summary>
+    /// A rectangle given by its lower-left and upper-right corners, as PDF rectangles are
+    /// ([llx lly urx ury], e.g. MediaBox, FontBBox, BBox).
+    /// </summary>
+    public class PdfRectangle : PdfFloatArray, ICloneable
+    {
+        public PdfRectangle()
+            : base(4)
+        {
+        }
+
+        public PdfRectangle(float left, float bottom, float right, float top)
+            : base(4, new float[] { left, bottom, right, top })
+        {
+        }
+
+        public PdfRectangle(float[] values)
+            : base(4, values)
+        {
+        }
+
+        public float Left { get { return this.fery()[0]; } set { this.fery()[0] = value; this.ferx(); } }
+        public float Bottom { get { return this.fery()[1]; } set { this.fery()[1] = value; this.ferx(); } }
+        public float Right { get { return this.fery()[2]; } set { this.fery()[2] = value; this.ferx(); } }
+        public float Top { get { return this.fery()[3]; } set { this.fery()[3] = value; this.ferx(); } }
+
+        public float Width
+        {
+            get { return this.Right - this.Left; }
+        }
+
+        public float Height
+        {
+            get { return this.Top - this.Bottom; }
+        }
+
+        // The rectangle as a PDF array.
+        internal PdfArray fesb()
+        {
+            return new PdfArray(this.fery());
+        }
+
+        public static implicit operator RectangleF(PdfRectangle rect)
+        {
+            return new RectangleF(rect.Left, rect.Bottom, rect.Width, rect.Height);
+        }
+
+        public PdfRectangle Clone()
+        {
+            return hfhy<PdfRectangle>(this);
+        }
+
+        object ICloneable.Clone()
+        {
+            return this.Clone();
+        }
+
+        public override string ToString()
+        {
+            return this.yhnf(new string[] { "Left", "Bottom", "Right", "Top" });
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using App.Internal;
+
+namespace Borders.Internal
+{
+    /// <summary>
+    /// The designer side of the design host: gives the builder pages their preview panels (through the
+    /// registered preview service) and serves the preview requests of the preview browser with the
+    /// content VELTELIX.Web renders at design time.
+    /// </summary>
+    internal class DesignHost
+    {
+        private static readonly DesignHost instance = new DesignHost();
+
+        public static DesignHost Instance
+        {
+            get { return instance; }
+        }
+
+        private HostServiceBase Service
+        {
+            get { return PreviewService.GetInstance(); }
+        }
+
+        /// <summary>Creates a preview browser inside the panel; disposing the handle closes it.</summary>
+        public IDisposable CreatePreview(System.Windows.Forms.Control panel)
+        {
+            return this.Service.CreateScope(panel);
+        }
+
+        public void RenderPreview(IDisposable preview, VELTELIX.Web.WebControl control, string rootPath)
+        {
+            this.Service.ApplyScope(preview, control, null, rootPath);
+        }
+
+        /// <summary>Shows a template control with the content of the edited control.</summary>
+        public void RenderPreview(IDisposable preview, VELTELIX.Web.WebControl template, VELTELIX.Web.WebControl edited, string rootPath)
+        {
+            this.Service.ApplyScope(preview, template, edited, rootPath);
+        }
+
+        public void UpdatePreview(IDisposable preview, VELTELIX.Web.WebControl control, PreviewOptions options)
+        {
+            this.Service.ApplyScope(preview, control, null, options.RootPath);
+        }
+
+        /// <summary>Starts serving one preview request: VELTELIX.Web renders into a fresh context.</summary>
+        public void BeginRequest(string url, string hostDirectory)
+        {
+            DesignerServices.inys.vcag = new PreviewRenderContext();
+        }
+
+        public void EndRequest()
+        {
+            DesignerServices.inys.vcag = null;
+        }
+
+        /// <summary>Writes the resource VELTELIX.Web registered under the id (eo_web.ashx?id=...) into the current context.</summary>
+        public void SelectContent(string id)
+        {
+            VirtualUrlRegistry.ProcessVirtualUrl(id);
+        }
+
+        public PreviewRenderContext CurrentContext
+        {
+            get { return DesignerServices.inys.vcag; }
+        }
+    }
+
+    /// <summary>What a builder page passes with a preview update.</summary>
+    internal class PreviewOptions
+    {
+        public PreviewOptions(string rootPath)
+        {
+            this.RootPath = rootPath;
+        }
+
+        /// <summary>Web application root the preview resolves "~/" paths against.</summary>
+        public string RootPath { get; private set; }
+    }
+
+    /// <summary>The preview service a design host hands its preview panels to.</summary>
+    internal abstract class HostServiceBase
+    {
+        public abstract IDisposable CreateScope(System.Windows.Forms.Control owner);
+
+        public abstract void ApplyScope(IDisposable scope, VELTELIX.Web.WebControl control, object value, string name);
+    }
+}

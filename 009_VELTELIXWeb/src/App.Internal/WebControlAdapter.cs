@@ -1,0 +1,341 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using VELTELIX.Web;
+
+namespace App.Internal
+{
+    /// <summary>
+    /// Server-side renderer ("adapter") of a VELTELIX.Web control: the control forwards its life cycle
+    /// (init, load, pre-render, render) to it. The base class registers the client script modules the
+    /// control needs, writes the page-wide script header once, the licence flag of the control and,
+    /// when the control runs without a licence, the trial notice. Renderers of the single controls derive
+    /// from it (the DesignerServices engine picks the one named by the control, see DesignerServices.ipnb).
+    /// </summary>
+    internal class WebControlAdapter : IStyledRenderer
+    {
+        /// <summary>Script module every client-side control uses (Init, see JSInit.cs).</summary>
+        internal const string InitModuleId = "32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6";
+
+        internal const string TrialNoticeText = "VELTELIX.Web Controls - Trial Version";
+
+        private System.Web.UI.Control host;
+        private ArrayList scriptFeatures;
+        private string cssBlock;
+        private bool headerRendered;
+        private bool? trialEligible;
+
+        /// <summary>Gets the control this adapter renders.</summary>
+        public System.Web.UI.Control HostControl
+        {
+            get { return host; }
+        }
+
+        /// <summary>Turns a client ID into a name usable in a script identifier.</summary>
+        public static string SanitizeId(string clientId)
+        {
+            if (clientId == null)
+                return string.Empty;
+            StringBuilder sb = new StringBuilder(clientId.Length);
+            foreach (char c in clientId)
+                sb.Append(char.IsLetterOrDigit(c) || c == '_' ? c : '_');
+            return sb.ToString();
+        }
+
+        /// <summary>Adds a client script module (by the GUID JSInit.cs lists) the control needs.</summary>
+        protected void AddScriptFeature(string moduleId)
+        {
+            if (scriptFeatures == null)
+                scriptFeatures = new ArrayList();
+            if (!scriptFeatures.Contains(moduleId))
+                scriptFeatures.Add(moduleId);
+        }
+
+        /// <summary>Whether the control is inside an ASP.NET AJAX UpdatePanel (its scripts then go to a hidden field).</summary>
+        public bool IsInsideUpdatePanel()
+        {
+            for (System.Web.UI.Control c = host == null ? null : host.Parent; c != null; c = c.Parent)
+            {
+                if (c.GetType().Name == "UpdatePanel")
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>Writes the pending generated CSS of the control (nothing pending in the base adapter).</summary>
+        public virtual void FlushStyleBuilder()
+        {
+        }
+
+        #region Licence
+
+        /// <summary>
+        /// Whether this control runs under the licence check: a control on a page served through the web
+        /// (see App.Internal.LicenseChecker: not in design mode, not for the licence-exempt controls).
+        /// </summary>
+        protected bool TrialEligible
+        {
+            get
+            {
+                if (trialEligible == null)
+                    trialEligible = DesignerServices.Licensing.NeedsLicense(host);
+                return trialEligible.Value;
+            }
+        }
+
+        /// <summary>Whether a licence covers this control; without one the control runs as a trial.</summary>
+        protected bool IsLicenseValid
+        {
+            get { return !TrialEligible || DesignerServices.Licensing.IsLicensed(host); }
+        }
+
+        /// <summary>
+        /// Writes what every control writes ahead of its markup: the page script header, the control's script
+        /// modules and, for a control without a licence, the trial notice. Returns whether the control is licensed.
+        /// </summary>
+        protected bool PrepareRender(HtmlTextWriter writer)
+        {
+            bool licensed = IsLicenseValid;
+            if (headerRendered)
+                return licensed;
+            headerRendered = true;
+            Page page = host == null ? null : host.Page;
+            ClientScripts.EnsureEmitter();
+            if (page != null)
+            {
+                AddScriptFeature(InitModuleId);
+                foreach (string moduleId in scriptFeatures)
+                    ClientScripts.RegisterControl(moduleId, host);
+                ClientScripts.RenderScripts(page, writer, true);
+            }
+            if (!licensed)
+                RenderTrialNotice(writer);
+            return licensed;
+        }
+
+        protected virtual void RenderTrialNotice(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_trial_notice");
+            writer.AddStyleAttribute("font-family", "Verdana");
+            writer.AddStyleAttribute("font-size", "11px");
+            writer.AddStyleAttribute("color", "#c00000");
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            writer.Write(HttpUtility.HtmlEncode(TrialNoticeText));
+            writer.RenderEndTag();
+        }
+
+        #endregion
+
+        #region IStyledRenderer
+
+        public virtual void ApplyControl(System.Web.UI.Control control)
+        {
+            host = control;
+        }
+
+        public virtual void BeginRender()
+        {
+        }
+
+        public virtual void EndRender()
+        {
+        }
+
+        /// <summary>Runs the control's client-state registration for this render.</summary>
+        public virtual void BindHandler(EventHandler handler, bool add)
+        {
+            if (handler != null)
+                handler(host, EventArgs.Empty);
+        }
+
+        /// <summary>Switches the page to one combined script file (ScriptManager.CombineJSFiles).</summary>
+        public virtual void ClearState()
+        {
+            ClientScripts.EnsureEmitter();
+            ClientScripts.EnableCallbackMode();
+        }
+
+        public virtual void RenderHeader(HtmlTextWriter writer)
+        {
+            PrepareRender(writer);
+        }
+
+        public virtual void Prepare()
+        {
+        }
+
+        public virtual string GetStyleName(string name, bool resolve)
+        {
+            if (!StringHelpers.IsNonEmpty(name))
+                return name;
+            if (ResourceRegistry.Instance == null)
+                DesignerServices.GetService(typeof(IStringResolver));
+            string resource = ResourceRegistry.Instance.RenderResource(host, name, true);
+            if (resource != null)
+                return resource;
+            if (resolve && host != null && PathHelper.IsAppRelative(name))
+                return host.ResolveClientUrl(name);
+            return name;
+        }
+
+        public virtual string GetStyleName(string name, TypeEditContext context)
+        {
+            return GetStyleName(name, false);
+        }
+
+        public virtual string GetStyleName(string name, string defaultName, bool resolve)
+        {
+            return GetStyleName(StringHelpers.IsNonEmpty(name) ? name : defaultName, resolve);
+        }
+
+        public virtual string GetStyleName(string name)
+        {
+            return GetStyleName(name, true);
+        }
+
+        public virtual string GetStyleName(string name, string defaultName)
+        {
+            return GetStyleName(name, defaultName, true);
+        }
+
+        public virtual string GetClientScript(string name)
+        {
+            return null;
+        }
+
+        /// <summary>Takes the control's CSS block (WebControl.CssBlock), written with the control's style sheet.</summary>
+        public virtual void SetClientScript(string script)
+        {
+            cssBlock = script;
+        }
+
+        public virtual void ResetClientScript()
+        {
+            cssBlock = null;
+        }
+
+        public virtual void RenderBody(HtmlTextWriter writer)
+        {
+        }
+
+        /// <summary>Writes the control's style sheet: its CSS block, into the page head when there is an eo head control.</summary>
+        public virtual void RenderFooter(HtmlTextWriter writer)
+        {
+            if (!StringHelpers.IsNonEmpty(cssBlock))
+                return;
+            string css = cssBlock.TrimStart().StartsWith("<") ? cssBlock : "<style type=\"text/css\">" + cssBlock + "</style>";
+            if (host == null || !HeadControl.RegisterStyle(host, host.ClientID, css))
+                writer.Write(css);
+        }
+
+        public virtual void RenderContent(HtmlTextWriter writer)
+        {
+        }
+
+        public virtual void RenderOptional(HtmlTextWriter writer, bool render)
+        {
+            throw new NotSupportedException("RenderOptional belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void RenderAttributes(HtmlTextWriter writer)
+        {
+            throw new NotSupportedException("RenderAttributes belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void ApplyElementStyle(ElementStyle style, string name)
+        {
+            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void ApplyElementStyle(HtmlTextWriter writer, ElementStyle style)
+        {
+            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void ApplyElementStyle(HtmlTextWriter writer, ElementStyle style, bool inline)
+        {
+            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void Validate()
+        {
+            throw new NotSupportedException("Validate belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void RenderScripts(HtmlTextWriter writer)
+        {
+            ClientScripts.EnsureEmitter();
+            ClientScripts.RenderScripts(host.Page, writer, true);
+        }
+
+        public virtual bool HasContent()
+        {
+            return false;
+        }
+
+        public virtual string GetTagName()
+        {
+            throw new NotSupportedException("GetTagName belongs to a control of a later 009 issue.");
+        }
+
+        public virtual string GetId()
+        {
+            throw new NotSupportedException("GetId belongs to a control of a later 009 issue.");
+        }
+
+        public virtual string GetCssText()
+        {
+            throw new NotSupportedException("GetCssText belongs to a control of a later 009 issue.");
+        }
+
+        /// <summary>The client script that posts the control back with the given argument.</summary>
+        public virtual string BuildScript(System.Web.UI.Control control, string name, string argument)
+        {
+            return control.Page.ClientScript.GetPostBackEventReference(control, argument);
+        }
+
+#if WEB_MORE // names a control type of a later 009 issue
+        public virtual string BuildDownloadScript(Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters)
+        {
+            throw new NotSupportedException("BuildDownloadScript belongs to the Downloader (009 issue 4/4).");
+        }
+
+        public virtual string BuildTemplateScript(ClientTemplate template, string name)
+        {
+            throw new NotSupportedException("BuildTemplateScript belongs to ClientTemplate (009 issue 4/4).");
+        }
+
+        public virtual Callback CreateCallback()
+        {
+            throw new NotSupportedException("CreateCallback belongs to Callback (009 issue 4/4).");
+        }
+#endif
+
+        public virtual string GetDisplayText(bool encode)
+        {
+            throw new NotSupportedException("GetDisplayText belongs to a control of a later 009 issue.");
+        }
+
+        public virtual bool IsRendered(System.Web.UI.WebControls.WebControl control)
+        {
+            throw new NotSupportedException("IsRendered belongs to a control of a later 009 issue.");
+        }
+
+        public virtual void Reset()
+        {
+            headerRendered = false;
+            trialEligible = null;
+        }
+
+        /// <summary>Reads a field of a data item (data binding).</summary>
+        public virtual object ReadValue(object source, string name)
+        {
+            return DataBinder.Eval(source, name);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Net;
+using System.Web;
+using System.Web.UI;
+
+namespace App.Internal
+{
+    /// <summary>
+    /// The runtime engine (IWebPageHost, DesignerServices.Engine). <see cref="VELTELIX.Web.Runtime"/> is the
+    /// only HTTP module and handler: the module hooks the application's requests and hands those for a
+    /// virtual URL ("eo_web.ashx?id=...") to <see cref="VirtualUrlRegistry.TryProcessRequest"/>, which
+    /// runs the registered CachedResource handler (scripts, images, ...); the handler does the same for the
+    /// requests routed to it by web.config.
+    /// </summary>
+    internal class WebPageHost : IWebPageHost
+    {
+        private bool started;
+        private IServiceProvider serviceProvider;
+
+        /// <summary>Registers the resource handlers (script modules, images, licence) once.</summary>
+        public void Start()
+        {
+            if (started)
+                return;
+            lock (this)
+            {
+                if (started)
+                    return;
+                started = true;
+                DesignerServices.GetService(typeof(ITextFormatter));   // script modules
+                DesignerServices.GetService(typeof(IStringResolver));  // embedded images
+                object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
+            }
+        }
+
+        public void Stop()
+        {
+        }
+
+        public bool IsActive
+        {
+            get { return started; }
+        }
+
+        public bool IsEnabled()
+        {
+            return started;
+        }
+
+        public void Configure(IServiceProvider provider)
+        {
+            serviceProvider = provider;
+        }
+
+        /// <summary>The module's Init: starts the runtime and serves virtual URLs before page handling starts.</summary>
+        public void ProcessInitHttpModuleEvent(bool init, HttpApplication application)
+        {
+            Start();
+            if (init)
+                application.PostResolveRequestCache += new EventHandler(OnPostResolveRequestCache);
+        }
+
+        private void OnPostResolveRequestCache(object sender, EventArgs e)
+        {
+            HttpApplication application = (HttpApplication)sender;
+            if (VirtualUrlRegistry.TryProcessRequest(application, false))
+                application.CompleteRequest();
+        }
+
+        /// <summary>The handler's ProcessRequest: serves the virtual URL routed to the runtime handler.</summary>
+        public void HandleStaticResourceRequest(HttpContext context)
+        {
+            Start();
+            if (!VirtualUrlRegistry.TryProcessRequest(context.ApplicationInstance, true))
+                throw new HttpException(404, "Resource not found: " + context.Request.RawUrl);
+        }
+
+        public IAsyncResult HandleStaticResourceRequestAsync(HttpContext context, AsyncCallback callback)
+        {
+            Start();
+            return VirtualUrlRegistry.BeginProcessRequest(context.ApplicationInstance, callback);
+        }
+
+        public void HandEndStaticResourceRequestAsync(IAsyncResult result)
+        {
+            VirtualUrlRegistry.EndProcessRequest(result);
+        }
+
+        /// <summary>Runtime.AddLicense: adds a licence key or licence text.</summary>
+        public void AddLicense(string license)
+        {
+            DesignerServices.Licensing.AddLicense(license);
+        }
+
+        /// <summary>Adds the licences a service provider (a licence context) holds for the runtime type.</summary>
+        public void AddLicense(IServiceProvider provider)
+        {
+            System.ComponentModel.LicenseContext context = provider.GetService(typeof(System.ComponentModel.LicenseContext)) as System.ComponentModel.LicenseContext;
+            if (context == null)
+                return;
+            string key = context.GetSavedLicenseKey(typeof(VELTELIX.Web.Runtime), null);
+            if (key != null)
+                AddLicense(key);
+        }
+
+        /// <summary>Runtime.ResetState: clears the per-request render state of the control's page.</summary>
+        public void ResetState(System.Web.UI.Control control)
+        {
+            ContextStore.pmuw(true);
+        }
+
+        /// <summary>Invokes "Type.Method" of this assembly (Runtime's internal IExt entry).</summary>
+        public object LoadAndInvoke(string format, object[] parameters)
+        {
+            int dot = format.LastIndexOf('.');
+            Type type = typeof(WebPageHost).Assembly.GetType(format.Substring(0, dot), true);
+            return type.InvokeMember(format.Substring(dot + 1),
+                System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Static |
+                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, null, parameters);
+        }
+
+        public System.Web.UI.Control CreatePreviewControl(Page page)
+        {
+            throw new NotSupportedException("The design-time preview page needs Visual Studio.");
+        }
+
+        public void RenderPreviewControl(Page page, System.Web.UI.Control control)
+        {
+            throw new NotSupportedException("The design-time preview page needs Visual Studio.");
+        }
+
+        #region IWebPageHost
+
+        void IWebPageHost.ProcessApplication(bool starting, HttpApplication application) { ProcessInitHttpModuleEvent(starting, application); }
+        void IWebPageHost.ApplyStyle(string styleName) { AddLicense(styleName); }
+        void IWebPageHost.ApplyStyle(IServiceProvider provider) { AddLicense(provider); }
+        System.Web.UI.Control IWebPageHost.CreateControl(Page page) { return CreatePreviewControl(page); }
+        void IWebPageHost.AddControlTo(Page page, System.Web.UI.Control control) { RenderPreviewControl(page, control); }
+        void IWebPageHost.ProcessRequest(HttpContext context) { HandleStaticResourceRequest(context); }
+        IAsyncResult IWebPageHost.BeginProcess(HttpContext context, AsyncCallback callback) { return HandleStaticResourceRequestAsync(context, callback); }
+        void IWebPageHost.EndProcess(IAsyncResult result) { HandEndStaticResourceRequestAsync(result); }
+        void IWebPageHost.RegisterControl(System.Web.UI.Control control) { ResetState(control); }
+        object IWebPageHost.InvokeMethod(string methodName, object[] args) { return LoadAndInvoke(methodName, args); }
+        Hashtable IWebPageHost.GetSettings(bool create) { return ContextStore.pmuw(false); }
+
+        // Members whose jobs come with the controls of the later 009 issues.
+        string IWebPageHost.GetCssClass() { throw Later(); }
+        string IWebPageHost.GetScriptPath() { throw Later(); }
+        string IWebPageHost.GetHtmlOf(System.Web.UI.Control control, string html) { throw Later(); }
+        void IWebPageHost.RegisterCallback(Guid id, Type type, string name, NameValueCollection parameters) { throw Later(); }
+        void IWebPageHost.WriteDownload(HttpRequest request, HttpResponse response, string fileName, int size, NameValueCollection parameters) { throw Later(); }
+        IAsyncResult IWebPageHost.BeginDownload(HttpContext context, AsyncCallback callback, object state) { throw Later(); }
+        void IWebPageHost.EndDownload(IAsyncResult result) { throw Later(); }
+        bool IWebPageHost.TryParse(string text, out string first, out string second, out string third) { throw Later(); }
+        long IWebPageHost.ToNumber(string address) { throw Later(); }
+        IPAddress IWebPageHost.ToAddress(long number) { throw Later(); }
+        string IWebPageHost.Encode(string text) { throw Later(); }
+        DateTime IWebPageHost.GetTimestamp() { throw Later(); }
+        int IWebPageHost.GetCount(bool reset) { throw Later(); }
+        string IWebPageHost.JoinParts(string text, params char[] separators) { throw Later(); }
+        string IWebPageHost.TrimParts(string text, params char[] separators) { throw Later(); }
+        string IWebPageHost.Escape(string text) { throw Later(); }
+        void IWebPageHost.WriteHeader(object source, HttpResponse response, string header) { throw Later(); }
+        void IWebPageHost.PadText(string text, string padding, int length) { throw Later(); }
+        void IWebPageHost.Log(string message) { Logger.Write(message); }
+        bool IWebPageHost.IsValid(string value) { throw Later(); }
+        void IWebPageHost.SetCookie(string name, string value, bool persistent) { throw Later(); }
+
+        private static Exception Later()
+        {
+            return new NotSupportedException("This engine member belongs to a control of a later 009 issue.");
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace Host.Internal
+{
+    /// <summary>Base class of the loggers.</summary>
+    internal abstract class LoggerBase
+    {
+    }
+}

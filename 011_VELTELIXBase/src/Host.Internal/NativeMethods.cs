@@ -1,0 +1,185 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+
+namespace Host.Internal
+{
+    /// <summary>
+    /// Win32 functions and structures used by the base classes (kernel32, user32, gdi32).
+    /// </summary>
+    internal class NativeMethods
+    {
+        public static readonly IntPtr InvalidHandleValue = new IntPtr(-1);
+
+        [Flags]
+        public enum PageProtection : uint
+        {
+            ReadOnly = 0x02,
+            ReadWrite = 0x04,
+        }
+
+        [Flags]
+        public enum FileMapAccess : uint
+        {
+            Write = 0x0002,
+            Read = 0x0004,
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct NativeRect
+        {
+            public int tuwz;
+            public int Top;
+            public int jpxz;
+            public int tuxa;
+
+            public int jkls()
+            {
+                return jpxz - tuwz;
+            }
+
+            public int cllz()
+            {
+                return tuxa - Top;
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct NativePoint2
+        {
+            public int xcms;
+            public int xcmw;
+        }
+
+        [DllImport("kernel32.dll", EntryPoint = "LoadLibraryW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr ertp(string fileName);
+
+        [DllImport("kernel32.dll", EntryPoint = "GetProcAddress", CharSet = CharSet.Ansi, SetLastError = true)]
+        public static extern IntPtr ertr(HandleRef module, string procName);
+
+        [DllImport("kernel32.dll")]
+        public static extern int GetCurrentProcessId();
+
+        [DllImport("kernel32.dll")]
+        public static extern uint GetCurrentThreadId();
+
+        [DllImport("kernel32.dll")]
+        public static extern IntPtr GetCurrentProcess();
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool ProcessIdToSessionId(int processId, out int sessionId);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool CloseHandle(IntPtr handle);
+
+        [DllImport("kernel32.dll", EntryPoint = "UnmapViewOfFile", SetLastError = true)]
+        public static extern bool FreeHandle(IntPtr baseAddress);
+
+        [DllImport("kernel32.dll", EntryPoint = "CreateEventW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr CreateEvent(IntPtr eventAttributes, bool manualReset, bool initialState, string name);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool SetEvent(IntPtr handle);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern int WaitForMultipleObjects(int count, IntPtr[] handles, bool bWaitAll, int milliseconds);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern int MsgWaitForMultipleObjectsEx(int count, IntPtr[] handles, int milliseconds, uint wakeMask, uint flags);
+
+        [DllImport("kernel32.dll", EntryPoint = "WaitNamedPipeW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern bool WaitNamedPipe(string pipeName, int timeout);
+
+        /// <summary>Waits until an instance of the named pipe is free (WaitNamedPipe).</summary>
+        [DllImport("kernel32.dll", EntryPoint = "WaitNamedPipeW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern bool ertg(string pipeName, int timeout);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool ReadFile(IntPtr file, IntPtr buffer, int bytesToRead, IntPtr bytesRead, IntPtr overlapped);
+
+        [DllImport("kernel32.dll", EntryPoint = "CreateFileMappingW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr CreateFileMapping(IntPtr file, ref SecurityDescriptor.SecurityAttributes attributes, PageProtection protect, uint maximumSizeHigh, uint maximumSizeLow, string name);
+
+        [DllImport("kernel32.dll", EntryPoint = "OpenFileMappingW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr OpenFileMapping(FileMapAccess desiredAccess, bool inheritHandle, string name);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern IntPtr MapViewOfFile(IntPtr fileMappingObject, FileMapAccess desiredAccess, uint fileOffsetHigh, uint fileOffsetLow, UIntPtr numberOfBytesToMap);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool TerminateProcess(IntPtr process, uint exitCode);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool DuplicateHandle(IntPtr sourceProcess, IntPtr sourceHandle, IntPtr targetProcess, out IntPtr targetHandle, uint desiredAccess, bool inheritHandle, uint options);
+
+        /// <summary>Fills a block of memory with zeros (RtlZeroMemory).</summary>
+        [DllImport("kernel32.dll", EntryPoint = "RtlZeroMemory")]
+        public static extern void erws(IntPtr destination, int length);
+
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetCurrentThread();
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern IntPtr OpenThread(uint desiredAccess, bool inheritHandle, uint threadId);
+
+        /// <summary>The id of the calling thread.</summary>
+        public static IntPtr ertk()
+        {
+            return new IntPtr(GetCurrentThreadId());
+        }
+
+        /// <summary>A waitable handle (SYNCHRONIZE) of the thread with the given id: it is signaled when the thread ends.</summary>
+        public static IntPtr ertl(IntPtr threadId)
+        {
+            return OpenThread(0x00100000u, false, (uint)threadId.ToInt64());
+        }
+
+        /// <summary>Closes a handle returned by <see cref="ertl"/>.</summary>
+        public static bool ertm(IntPtr handle)
+        {
+            return CloseHandle(handle);
+        }
+
+        [DllImport("user32.dll", EntryPoint = "SetTimer", SetLastError = true)]
+        public static extern IntPtr ertu(IntPtr hWnd, IntPtr idEvent, uint elapse, IntPtr timerProc);
+
+        [DllImport("user32.dll", EntryPoint = "KillTimer", SetLastError = true)]
+        public static extern bool ertv(IntPtr hWnd, IntPtr idEvent);
+
+        [DllImport("user32.dll", EntryPoint = "GetDC")]
+        public static extern IntPtr ervg(IntPtr hWnd);
+
+        [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
+        public static extern int ervh(IntPtr hWnd, IntPtr hDC);
+
+        [DllImport("user32.dll", EntryPoint = "DrawTextW", CharSet = CharSet.Unicode)]
+        public static extern int erwj(IntPtr hDC, string text, int count, ref NativeRect rect, uint format);
+
+        [DllImport("user32.dll", EntryPoint = "GetWindowRect", SetLastError = true)]
+        public static extern bool erup(IntPtr hWnd, out NativeRect rect);
+
+        [DllImport("user32.dll", EntryPoint = "GetClientRect", SetLastError = true)]
+        public static extern bool eruo(IntPtr hWnd, out NativeRect rect);
+
+        [DllImport("user32.dll", EntryPoint = "RegisterWindowMessageW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern uint RegisterWindowMessage(string message);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint processId);
+
+        [DllImport("user32.dll", EntryPoint = "PostMessageW", SetLastError = true)]
+        public static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>Throws (or only logs, when <paramref name="throwError"/> is false) the last Win32 error with the given message.</summary>
+        public static void ReportLastError(string message, bool throwError = true)
+        {
+            int errorCode = Marshal.GetLastWin32Error();
+            string text = string.Format("{0} Error code = {1}", message, errorCode);
+            DiagnosticHelper.WriteLine(text);
+            if (throwError)
+            {
+                throw new Win32Exception(errorCode, text);
+            }
+        }
+    }
+}

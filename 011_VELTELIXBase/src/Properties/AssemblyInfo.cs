@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+// The products built on VELTELIX.Base use its internal classes (Host.Internal: IPC records, logger, caches, licensing).
+[assembly: InternalsVisibleTo("VELTELIX.Pdf")]
+[assembly: InternalsVisibleTo("VELTELIX.WebBrowser")]
+[assembly: InternalsVisibleTo("VELTELIX.WebEngine")]
+[assembly: InternalsVisibleTo("VELTELIX.Web")]
+[assembly: InternalsVisibleTo("VELTELIX.Web.Design")]
+[assembly: InternalsVisibleTo("Enterprise.Tests")]
