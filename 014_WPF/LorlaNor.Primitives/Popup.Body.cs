@@ -36,6 +36,7 @@ namespace LorlaNor.Primitives
 
         readonly System.Windows.Controls.Primitives.Popup window;
         readonly PopupHost host;
+        UIElement dropDownOwner;
 
         public Popup()
         {
@@ -43,10 +44,15 @@ namespace LorlaNor.Primitives
             AddLogicalChild(host);
             host.BindToPopup(this);
             window = new System.Windows.Controls.Primitives.Popup { AllowsTransparency = true, StaysOpen = true, Child = new PopupRoot(host) };
-            foreach (DependencyProperty property in new[] { PlacementProperty, PlacementTargetProperty, HorizontalOffsetProperty, VerticalOffsetProperty })
+            foreach (DependencyProperty property in new[] { PlacementProperty, HorizontalOffsetProperty, VerticalOffsetProperty })
                 window.SetBinding(property, new Binding { Source = this, Path = new PropertyPath(property) });
             window.Opened += (s, e) => OnOpened(e);
-            window.Closed += (s, e) => OnClosed(e);
+            window.Closed += (s, e) =>
+            {
+                if (IsOpen)
+                    SetCurrentValue(IsOpenProperty, false);
+                OnClosed(e);
+            };
             window.PreviewKeyDown += (s, e) =>
             {
                 if (KeyDismissEnabled && e.Key == Key.Escape)
@@ -96,7 +102,10 @@ namespace LorlaNor.Primitives
         void OnIsOpenChanged(bool isOpen)
         {
             if (isOpen)
+            {
+                window.PlacementTarget = PlacementTarget ?? dropDownOwner ?? VisualTreeHelper.GetParent(this) as UIElement;
                 window.IsOpen = true;
+            }
             else
                 CompleteClose();
         }
@@ -116,10 +125,11 @@ namespace LorlaNor.Primitives
                 AddLogicalChild(newChild);
         }
 
-        /// <summary>Attaches the pop-up to the element it drops down from (null detaches and closes it).</summary>
+        /// <summary>Attaches the pop-up to the element it drops down from, the placement target when none
+        /// is set (null detaches and closes it).</summary>
         internal void DropDown(UIElement owner)
         {
-            PlacementTarget = owner;
+            dropDownOwner = owner;
             if (owner == null)
                 IsOpen = false;
         }
@@ -135,8 +145,6 @@ namespace LorlaNor.Primitives
         /// <summary>Places the pop-up at an offset from the top-left of its placement target (or its parent).</summary>
         internal void SetOffsetAndTarget(Point offset)
         {
-            if (PlacementTarget == null)
-                PlacementTarget = VisualTreeHelper.GetParent(this) as UIElement;
             Placement = PlacementMode.Relative;
             HorizontalOffset = offset.X;
             VerticalOffset = offset.Y;
@@ -174,6 +182,7 @@ namespace LorlaNor.Primitives
         sealed class PopupRoot : FrameworkElement
         {
             readonly PopupHost host;
+        UIElement dropDownOwner;
 
             internal PopupRoot(PopupHost host)
             {

@@ -5,11 +5,16 @@ using System.Windows;
 namespace VELTELIX.Base
 {
     /// <summary>
-    /// Keeps the themed elements that have been initialized, so that a theme change can reach them.
+    /// Keeps the themed elements that have been initialized and gives each the theme style of its
+    /// own type when WPF's default-style lookup would not find it (a control that keeps its base
+    /// class's DefaultStyleKey, e.g. DropDown, CheckBox, DropDownButton).
     /// </summary>
     public static class ThemeManager
     {
+        const string ThemeUri = "/LorlaNor;component/Themes/Generic.xaml";
+
         static readonly List<WeakReference> s_Elements = new List<WeakReference>();
+        static ResourceDictionary s_Theme;
 
         public static void Register(FrameworkElement element)
         {
@@ -18,6 +23,14 @@ namespace VELTELIX.Base
                 s_Elements.RemoveAll(r => !r.IsAlive);
                 s_Elements.Add(new WeakReference(element));
             }
+            Type type = element.GetType();
+            if (Equals(element.GetValue(Controls.Internal.ThemeHelper.GetDefaultStyleKeyProperty()), type) || element.ReadLocalValue(FrameworkElement.StyleProperty) != DependencyProperty.UnsetValue)
+                return;
+            if (s_Theme == null)
+                s_Theme = (ResourceDictionary)Application.LoadComponent(new Uri(ThemeUri, UriKind.Relative));
+            Style style = s_Theme[type] as Style;
+            if (style != null)
+                element.Style = style;
         }
     }
 }

@@ -174,6 +174,13 @@ namespace StandIn
             lock (postData) postData[key] = data;
         }
 
+        internal byte[] TakePostData(long key)
+        {
+            byte[] data;
+            lock (postData) postData.TryGetValue(key, out data);
+            return data;
+        }
+
         /// <summary>
         /// Sends a message to the WebView side and returns the ResourceReply it answered with, if any.
         /// </summary>

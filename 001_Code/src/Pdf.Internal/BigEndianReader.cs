@@ -45,6 +45,24 @@ namespace Pdf.Internal
             return BitConverter.ToInt64(this.ReadReversed(8), 0);
         }
 
+        // The stream read.
+        public Stream itdy
+        {
+            get { return this.BaseStream; }
+        }
+
+        // True at the end of the stream.
+        public bool itdz
+        {
+            get { return this.BaseStream.Position >= this.BaseStream.Length; }
+        }
+
+        // Reads a tag.
+        public string mkkn(int length)
+        {
+            return this.ReadString(length);
+        }
+
         // FWORD / SHORT.
         public short mkkh()
         {
@@ -105,14 +123,14 @@ namespace Pdf.Internal
             base.Write(bytes);
         }
 
-        public void WriteInt16(short value)
+        public void WriteInt16(int value)
         {
-            this.WriteReversed(BitConverter.GetBytes(value));
+            this.WriteReversed(BitConverter.GetBytes((short)value));
         }
 
-        public void WriteUInt16(ushort value)
+        public void WriteUInt16(int value)
         {
-            this.WriteReversed(BitConverter.GetBytes(value));
+            this.WriteReversed(BitConverter.GetBytes((ushort)value));
         }
 
         public void WriteInt32(int value)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Pdf.Internal
 {
     // A set of keys (structure elements, marked content ids) used while rebuilding structure trees.
-    internal class KeySet<T> : HashSet<T>
+    internal class KeySet<T> : ObjectSet<T>
     {
     }
 }

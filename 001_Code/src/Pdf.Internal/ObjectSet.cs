@@ -14,6 +14,13 @@ namespace Pdf.Internal
         {
         }
 
+        public T[] ToArray()
+        {
+            T[] items = new T[this.Count];
+            this.CopyTo(items);
+            return items;
+        }
+
         // Adds an item.
         public void xkvi(T item)
         {

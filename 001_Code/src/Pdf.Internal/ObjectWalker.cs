@@ -46,7 +46,8 @@ namespace Pdf.Internal
                 PdfDictionary dictionary = obj as PdfDictionary;
                 if (dictionary != null)
                 {
-                    foreach (KeyValuePair<string, PdfObject2> entry in dictionary) pending.Push(entry.Value);
+                    // The entries as stored (the dictionary's enumerator hands out resolved values).
+                    foreach (string key in dictionary.GetKeys()) pending.Push(dictionary[key]);
                     continue;
                 }
                 PdfArray array = obj as PdfArray;

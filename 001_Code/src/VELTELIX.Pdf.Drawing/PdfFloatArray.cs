@@ -34,6 +34,34 @@ namespace VELTELIX.Pdf.Drawing
         {
         }
 
+        public float[] GetValues()
+        {
+            return this.ToFloatArray();
+        }
+
+        public void SetValues(float[] newValues)
+        {
+            if (newValues != null) Array.Copy(newValues, this.values, Math.Min(newValues.Length, this.values.Length));
+            this.ferx();
+        }
+
+        // True if every value is 0.
+        public bool IsEmpty
+        {
+            get
+            {
+                foreach (float value in this.values)
+                    if (value != 0) return false;
+                return true;
+            }
+        }
+
+        // Sets a value field to the given value (not a copy), owned by the given object.
+        internal static void Swap<T>(ref T field, T value, BaseObject owner) where T : PdfFloatArray
+        {
+            BaseObject.SetChild<T>(ref field, value, owner);
+        }
+
         public float[] ToFloatArray()
         {
             return (float[])this.values.Clone();

@@ -29,6 +29,13 @@ namespace VELTELIX.Pdf.Drawing
         {
         }
 
+        internal float a { get { return this.fery()[0]; } }
+        internal float b { get { return this.fery()[1]; } }
+        internal float c { get { return this.fery()[2]; } }
+        internal float d { get { return this.fery()[3]; } }
+        internal float e { get { return this.fery()[4]; } }
+        internal float f { get { return this.fery()[5]; } }
+
         public static PdfMatrix NewIdentity()
         {
             return new PdfMatrix();
@@ -107,7 +114,7 @@ namespace VELTELIX.Pdf.Drawing
             return result;
         }
 
-        public static explicit operator System.Drawing.Drawing2D.Matrix(PdfMatrix matrix)
+        public static implicit operator System.Drawing.Drawing2D.Matrix(PdfMatrix matrix)
         {
             float[] m = matrix.fery();
             return new System.Drawing.Drawing2D.Matrix(m[0], m[1], m[2], m[3], m[4], m[5]);

@@ -39,6 +39,11 @@ namespace VELTELIX.Pdf
             get { return this.typeName; }
         }
 
+        internal PdfDictionary GetDict()
+        {
+            return this.dictionary;
+        }
+
         internal PdfDictionary ngkx()
         {
             return this.GetDictionary();

@@ -11,10 +11,8 @@ namespace VELTELIX.WebBrowser
     /// </summary>
     public class NavigationTask : WaitableTask, INavigationResult
     {
-        private static int lastId;
         private static Dictionary<int, NavigationTask> pending = new Dictionary<int, NavigationTask>();
 
-        private int id;
         private WebView webView;
         private string url;
         private ErrorCode errorCode;
@@ -24,8 +22,7 @@ namespace VELTELIX.WebBrowser
         {
             this.webView = webView;
             this.url = url;
-            id = Interlocked.Increment(ref lastId);
-            lock (pending) pending[id] = this;
+            lock (pending) pending[ID] = this;
         }
 
         /// <summary>
@@ -37,8 +34,6 @@ namespace VELTELIX.WebBrowser
             lock (pending) pending.TryGetValue(id, out task);
             return task;
         }
-
-        public int ID { get { return id; } }
 
         public WebView WebView { get { return webView; } }
 
@@ -64,9 +59,31 @@ namespace VELTELIX.WebBrowser
             Finish();
         }
 
+        /// <summary>
+        /// The task failed with an exception (the view or its engine went away), not with a network error.
+        /// </summary>
+        internal bool dswo()
+        {
+            return Exception != null;
+        }
+
+        /// <summary>
+        /// Throws the exception the task failed with.
+        /// </summary>
+        internal void dswq()
+        {
+            throw new Exception(Exception.Message, Exception);
+        }
+
+        internal void Abort(Exception error)
+        {
+            lock (pending) pending.Remove(ID);
+            SetException(error);
+        }
+
         private void Finish()
         {
-            lock (pending) pending.Remove(id);
+            lock (pending) pending.Remove(ID);
             SetResult(this);
         }
     }

@@ -218,7 +218,7 @@ namespace VELTELIX.WebBrowser
 
         private void Post(TypedRecordHandle m, NavigationTask task)
         {
-            if (SendMessage(m, true) == null) task.Fail(ErrorCode.Canceled);
+            if (SendMessage(m, true) == null) task.Abort(new Exception("The WebView is closed or its engine is not running."));
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace VELTELIX.WebBrowser
             ThreadPool.QueueUserWorkItem(delegate
             {
                 try { task.SetResult(EvalScript(script, true)); }
-                catch (Exception ex) { task.SetError(ex); }
+                catch (Exception ex) { task.SetException(ex); }
             });
             return task;
         }

@@ -37,7 +37,7 @@ namespace VELTELIX.WebBrowser {
           writer.WriteInt(-1);
           proxy.Key.WriteTo(writer);
         } else {
-          if (!isFormData) {
+          if (isFormData) {
             if (formDataBytes == null) formDataBytes = BuildFormData(formFields);
             data = formDataBytes;
           }
@@ -69,7 +69,7 @@ namespace VELTELIX.WebBrowser {
     public byte[] Data {
       get {
         if (type != PostDataItemType.Byte) return null;
-        if (!isFormData) {
+        if (isFormData) {
           if (formDataBytes == null) formDataBytes = BuildFormData(formFields);
           return formDataBytes;
         }

@@ -275,7 +275,7 @@ namespace App.Internal
 
         private readonly OutputContext context;
 
-        private RenderHost(OutputContext context)
+        public RenderHost(OutputContext context)
         {
             this.context = context;
         }
@@ -299,21 +299,6 @@ namespace App.Internal
         public OutputContext GetCurrentContext()
         {
             return context;
-        }
-
-        /// <summary>Renders a virtual URL's resource into the given stream, outside a web request.</summary>
-        public static void Render(string url, Stream output)
-        {
-            current = new RenderHost(new OutputContext(url, output));
-            try
-            {
-                int i = url.IndexOf("id=", StringComparison.OrdinalIgnoreCase);
-                VirtualUrlRegistry.ProcessVirtualUrl(url.Substring(i + 3, 36));
-            }
-            finally
-            {
-                current = null;
-            }
         }
     }
 

@@ -113,6 +113,30 @@ namespace App.Internal
             return IsAppRelative(path) && HttpRuntime.AppDomainAppVirtualPath != null ? VirtualPathUtility.ToAbsolute(path) : path;
         }
 
+        /// <summary>Makes a physical file path relative to the application root ("~/..."); other paths stay as they are.</summary>
+        public static string MakeAppRelative(string physicalPath, string rootPath)
+        {
+            if (physicalPath == null || !StringHelpers.IsNonEmpty(rootPath))
+                return physicalPath;
+            string root = Path.GetFullPath(rootPath).TrimEnd(Path.DirectorySeparatorChar, '/') + Path.DirectorySeparatorChar;
+            string full = Path.GetFullPath(physicalPath);
+            if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                return physicalPath;
+            return "~/" + NormalizePath(full.Substring(root.Length));
+        }
+
+        /// <summary>Maps an app-relative path ("~/images") onto the application root folder; a relative path joins the base path.</summary>
+        public static string ResolveUrl(string rootPath, string basePath, string path)
+        {
+            if (path == null)
+                return rootPath;
+            if (IsAppRelative(path))
+                return rootPath == null ? path : Path.Combine(rootPath, path.Substring(path.Length > 1 ? 2 : 1));
+            if (IsRooted(path) || path.IndexOf("://") > 0)
+                return path;
+            return Path.Combine(basePath ?? rootPath ?? string.Empty, path);
+        }
+
         /// <summary>Resolves a file in a directory (app-relative or absolute) to a URL.</summary>
         public static string ResolveControlUrl(System.Web.UI.Control control, string directory, string fileName)
         {

@@ -26,6 +26,7 @@ namespace App.Internal
         private ArrayList scriptFeatures;
         private string cssBlock;
         private bool headerRendered;
+        private bool modulesRegistered;
         private bool? trialEligible;
 
         /// <summary>Gets the control this adapter renders.</summary>
@@ -65,6 +66,13 @@ namespace App.Internal
             return false;
         }
 
+        /// <summary>Whether the control renders for a designer (its design-mode flag, see Control.UpdateDesignModeFlag).</summary>
+        public bool IsDesignMode()
+        {
+            IContainerControl container = host as IContainerControl;
+            return container != null && container.HasState();
+        }
+
         /// <summary>Writes the pending generated CSS of the control (nothing pending in the base adapter).</summary>
         public virtual void FlushStyleBuilder()
         {
@@ -102,18 +110,26 @@ namespace App.Internal
             if (headerRendered)
                 return licensed;
             headerRendered = true;
-            Page page = host == null ? null : host.Page;
-            ClientScripts.EnsureEmitter();
-            if (page != null)
+            if (host != null && host.Page != null)
             {
-                AddScriptFeature(InitModuleId);
-                foreach (string moduleId in scriptFeatures)
-                    ClientScripts.RegisterControl(moduleId, host);
-                ClientScripts.RenderScripts(page, writer, true);
+                RegisterScriptModules();
+                ClientScripts.RenderScripts(host.Page, writer, true);
             }
             if (!licensed)
                 RenderTrialNotice(writer);
             return licensed;
+        }
+
+        /// <summary>Registers the control's script modules with the page (before the form renders its script blocks).</summary>
+        private void RegisterScriptModules()
+        {
+            if (modulesRegistered || host == null || host.Page == null)
+                return;
+            modulesRegistered = true;
+            ClientScripts.EnsureEmitter();
+            AddScriptFeature(InitModuleId);
+            foreach (string moduleId in scriptFeatures)
+                ClientScripts.RegisterControl(moduleId, host);
         }
 
         protected virtual void RenderTrialNotice(HtmlTextWriter writer)
@@ -144,9 +160,10 @@ namespace App.Internal
         {
         }
 
-        /// <summary>Runs the control's client-state registration for this render.</summary>
+        /// <summary>Pre-render: registers the control's script modules, then runs its client-state registration.</summary>
         public virtual void BindHandler(EventHandler handler, bool add)
         {
+            RegisterScriptModules();
             if (handler != null)
                 handler(host, EventArgs.Empty);
         }
@@ -171,9 +188,7 @@ namespace App.Internal
         {
             if (!StringHelpers.IsNonEmpty(name))
                 return name;
-            if (ResourceRegistry.Instance == null)
-                DesignerServices.GetService(typeof(IStringResolver));
-            string resource = ResourceRegistry.Instance.RenderResource(host, name, true);
+            string resource = DesignerServices.StringResolver.ResolveText(host, name, true);
             if (resource != null)
                 return resource;
             if (resolve && host != null && PathHelper.IsAppRelative(name))
@@ -327,6 +342,7 @@ namespace App.Internal
         public virtual void Reset()
         {
             headerRendered = false;
+            modulesRegistered = false;
             trialEligible = null;
         }
 

@@ -31,6 +31,7 @@ namespace App.Internal
                 started = true;
                 DesignerServices.GetService(typeof(ITextFormatter));   // script modules
                 DesignerServices.GetService(typeof(IStringResolver));  // embedded images
+                ResourceRegistry.ReleaseAll();                          // their virtual URLs
                 object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
             }
         }
@@ -121,12 +122,12 @@ namespace App.Internal
                 System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, null, parameters);
         }
 
-        public System.Web.UI.Control CreatePreviewControl(Page page)
+        public VELTELIX.Web.Control CreatePreviewControl(Page page)
         {
             throw new NotSupportedException("The design-time preview page needs Visual Studio.");
         }
 
-        public void RenderPreviewControl(Page page, System.Web.UI.Control control)
+        public void RenderPreviewControl(Page page, VELTELIX.Web.Control control)
         {
             throw new NotSupportedException("The design-time preview page needs Visual Studio.");
         }
@@ -137,7 +138,7 @@ namespace App.Internal
         void IWebPageHost.ApplyStyle(string styleName) { AddLicense(styleName); }
         void IWebPageHost.ApplyStyle(IServiceProvider provider) { AddLicense(provider); }
         System.Web.UI.Control IWebPageHost.CreateControl(Page page) { return CreatePreviewControl(page); }
-        void IWebPageHost.AddControlTo(Page page, System.Web.UI.Control control) { RenderPreviewControl(page, control); }
+        void IWebPageHost.AddControlTo(Page page, System.Web.UI.Control control) { RenderPreviewControl(page, (VELTELIX.Web.Control)control); }
         void IWebPageHost.ProcessRequest(HttpContext context) { HandleStaticResourceRequest(context); }
         IAsyncResult IWebPageHost.BeginProcess(HttpContext context, AsyncCallback callback) { return HandleStaticResourceRequestAsync(context, callback); }
         void IWebPageHost.EndProcess(IAsyncResult result) { HandEndStaticResourceRequestAsync(result); }

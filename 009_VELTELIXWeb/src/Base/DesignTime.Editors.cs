@@ -75,9 +75,9 @@ namespace App.Internal {
             get {
                 if (StringHelpers.IsNonEmpty(_ScriptBaseDirectory))
                     return _ScriptBaseDirectory;
-                if (IsInDesignMode && DesignerServices.Host != null) {
+                if (IsInDesignMode && DesignerServices.DesignerEditor != null) {
                     System.ComponentModel.ISite site = _Component != null ? _Component.Site : null;
-                    return DesignerServices.Host.GetRootPath(site);
+                    return DesignerServices.DesignerEditor.GetDisplayName(site);
                 }
                 return null;
             }
@@ -414,7 +414,7 @@ namespace App.Internal {
                             if (resp != null) ((System.IDisposable)resp).Dispose();
                         }
                     } else { //Resource Assembly
-                        stream = DesignerServices.Images.OpenResourceStream(url);
+                        stream = DesignerServices.StringResolver.OpenResource(url);
                         __PaintImage(stream, e);
                     }
                 }
@@ -429,7 +429,7 @@ namespace App.Internal {
         private void __PaintImage(System.IO.Stream s, System.Drawing.Design.PaintValueEventArgs e) {
             var image = new System.Drawing.Bitmap(s);
             try {
-                DesignerServices.Images.DrawImageInBounds(e.Graphics, image, e.Bounds);
+                DesignerServices.StringResolver.DrawImage(e.Graphics, image, e.Bounds);
             } finally {
                 if (image != null) ((System.IDisposable)image).Dispose();
             }
@@ -438,7 +438,7 @@ namespace App.Internal {
             editorService = (System.Windows.Forms.Design.IWindowsFormsEditorService)context.ServiceProvider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
             if (editorService != null) {
                 string url = value != null ? value.ToString() : null;
-                if (DesignerServices.Images.EditImageUrl(context, editorService, ref url))
+                if (DesignerServices.StringResolver.EditText(context, editorService, ref url))
                     return ResolveValue(url, value);
             }
             return value;
@@ -608,7 +608,7 @@ namespace App.Internal {
                 //Top level items open downwards.
                 if (item.Level <= 0) defaultValue = VELTELIX.Web.ExpandDirection.Bottom;
                 VELTELIX.Web.ExpandDirection temp = item.SubMenu.ExpandDirection;
-                if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, defaultValue,
+                if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, defaultValue,
                     typeof(VELTELIX.Web.Menu))==false)
                     return value;
                 return temp;
@@ -617,14 +617,14 @@ namespace App.Internal {
 #if WEB_DATA // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.DatePicker)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
-                if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
+                if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
                 typeof(VELTELIX.Web.DatePicker)))
                     return temp;
                 return value;
             }
             if ((context.Component is VELTELIX.Web.ColorPicker)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
-                if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
+                if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
                 typeof(VELTELIX.Web.ColorPicker)))
                     return temp;
                 return value;
@@ -633,7 +633,7 @@ namespace App.Internal {
 #if WEB_MORE // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.TemplatedPopup)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
-                if (DesignerServices.Host.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Auto,
+                if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Auto,
                 typeof(VELTELIX.Web.TemplatedPopup))) return temp;
                 return value;
             }

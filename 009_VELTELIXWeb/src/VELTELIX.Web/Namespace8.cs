@@ -114,7 +114,7 @@ namespace App.Internal
         public System.Web.UI.Control FindParent(System.Web.UI.Control control)
         {
             IStyleProvider styleProvider=control as IStyleProvider;
-            if (styleProvider != null) return styleProvider.GetStyle();
+            if (styleProvider != null) return (System.Web.UI.Control)styleProvider.GetStyle();
             //Serialize it because we found ControlParser doesn't work well.
             string s = ResolveName(control, string.Empty);
             IDesignerHost host = GetDesignerHost(control);
@@ -244,6 +244,7 @@ namespace App.Internal
 
         public VELTELIX.Web.NavigatorAutoSelectSource ConvertAutoSelect(System.ComponentModel.ITypeDescriptorContext context,IServiceProvider provider, VELTELIX.Web.NavigatorAutoSelectSource value)
         {
+#if WEB_NAV // names a control type of a later 009 issue
             if (provider != null)
             {
                 System.Windows.Forms.Design.IWindowsFormsEditorService frmSvc =  (System.Windows.Forms.Design.IWindowsFormsEditorService)provider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
@@ -259,6 +260,7 @@ namespace App.Internal
                     }
                 }
             }
+#endif
             return value;
         }
 

@@ -228,7 +228,7 @@ namespace VELTELIX.Web
             protected override object ResolveSelectedValue(App.Internal.TypeEditContext context, App.Internal.DropDownListEditor.ListItem effect_State, object value)
             {
                 Effect info = new Effect();
-                info.Type = (EffectType)Enum.Parse(typeof(EffectType), effect_State.EleValue, true);
+                info.Type = (EffectType)Enum.Parse(typeof(EffectType), effect_State.Text, true);
                 return info;
             }
         }

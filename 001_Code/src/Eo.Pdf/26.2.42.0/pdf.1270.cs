@@ -151,12 +151,12 @@ internal class HandleWaiter
                 slice = 100;
             }
 
-            int result = NativeWait.WaitForHandles(handles, slice);
+            int result = handle.WaitOne(slice) ? 0 : 258;
             switch (result)
             {
                 case 0: return true; // WAIT_OBJECT_0
                 case 1:
-                    ThreadUtil.Sleep(0);
+                    Thread.Sleep(0);
                     break;
                 case 258: // WAIT_TIMEOUT
                     break;

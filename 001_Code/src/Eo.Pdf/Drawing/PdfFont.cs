@@ -5,6 +5,7 @@ using System.Drawing;
 
 namespace VELTELIX.Pdf.Drawing
 {
+    using FontMetrics = global::Pdf.Internal.FontMetrics;
     /// <summary>
     /// Represents a font used to draw text.    
     /// </summary>

@@ -213,11 +213,11 @@ namespace VELTELIX.Pdf.Contents
         {
             get
             {
-                return this.graphicsState.TextState.CharSpacing;
+                return this.graphicsState.TextState.CharacterSpacing;
             }
             set
             {
-                this.graphicsState.TextState.CharSpacing = value;
+                this.graphicsState.TextState.CharacterSpacing = value;
             }
         }
 
@@ -230,7 +230,7 @@ namespace VELTELIX.Pdf.Contents
             }
             set
             {
-                this.graphicsState.TextState.WordSpacing = value;
+                this.graphicsState.TextState.WordSpacing = value.GetValueOrDefault();
             }
         }
 
@@ -278,7 +278,7 @@ namespace VELTELIX.Pdf.Contents
         {
             get
             {
-                return this.graphicsState.TextState.Rise;
+                return this.graphicsState.TextState.Rise.GetValueOrDefault();
             }
             set
             {
@@ -413,7 +413,7 @@ namespace VELTELIX.Pdf.Contents
             bool flag = this.graphicsState.IsDefault;
             if (!flag)
             {
-                GraphicsState.Push(this.graphicsState);
+                GraphicsState.Save(this.graphicsState);
             }
             this.currentState = GraphicsState.Current;
             bool flag2 = this.ShouldWriteState();

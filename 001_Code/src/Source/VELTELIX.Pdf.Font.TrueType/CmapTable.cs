@@ -19,6 +19,11 @@ namespace Pdf.Internal
 		public Format4Subtable segmentTable;
 		public Format12Subtable groupTable;
 
+		// The names FontMetrics and FontDescriptor2 use.
+		public bool IsSymbolic { get { return this.HasDefaultEncoding; } }
+		public Format4Subtable Format4 { get { return this.segmentTable; } }
+		public Format12Subtable Format12 { get { return this.groupTable; } }
+
 		public CmapTable()
 			: base("cmap")
 		{

@@ -8,6 +8,7 @@ namespace Pdf.Internal
         private Dictionary<A,PdfObject2> _Map;
         private PdfArray _PairList;
         private PdfArray _Limits;
+        private List<NameTreeNode<A>> _ChildCatalogs=new List<NameTreeNode<A>>();
         private bool _Inherited;
         abstract protected A ReadKey(PdfObject2 obj);
         abstract protected PdfObject2 WrapKey(object key);

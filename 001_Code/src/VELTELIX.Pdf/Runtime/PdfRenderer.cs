@@ -252,7 +252,7 @@ namespace Pdf.Internal
                 this.webView.EvalScript(text, true);
                 return;
             }
-            this.webView.Engine.wxrt(oeur.EatMemory, new Action<oeut>(command.WriteValue), null);
+            oeut request = new oeut(oeur.EatMemory); command.WriteValue(request); this.webView.knpz(request, false);
         }
 
         public object InvokeCallback(WebViewCallback callback, object args)
@@ -307,7 +307,7 @@ namespace Pdf.Internal
                     navigationTask = this.webView.LoadHtml(urlOrHtml, text);
                     Log.rsyt(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
                     break;
-                case AlignMode.awrn:
+                case AlignMode.End:
                     {
                         string text2;
                         string text3;
@@ -657,7 +657,7 @@ namespace Pdf.Internal
         private Size MeasureContent()
         {
             this.UpdateLayout();
-            BinaryReader br = new BinaryReader(this.SendCommand(null, StepKind.akdo, null, false));
+            BinaryReader br = new BinaryReader(this.SendCommand(null, StepKind.Third, null, false));
             int width = br.ReadInt32();
             int height = br.ReadInt32();
             this.contentSize = new Size(width, height);
@@ -777,7 +777,7 @@ namespace Pdf.Internal
                 context.Style = RectangleIndex.ReadIndex(binaryReader);
                 box.ApplyFragments(context.Style);
             }
-            htmlBox.Arrange(url, baseUrl, new Size?(this.contentSize), new RenderContext());
+            htmlBox.Arrange(url, baseUrl, new Size?(this.contentSize), new ClipContext());
             htmlBox.IndexAnchors(url);
             htmlBox.BuildClipRegions(layoutSize);
             LayoutSpan[] array = null;
@@ -854,7 +854,7 @@ namespace Pdf.Internal
                     reply.bhwd(UnitScale.ScaleDown(span.Start));
                     reply.bhwd(UnitScale.ScaleDown(span.Length));
                     reply.bhwd(UnitScale.ScaleDown(span.Marker));
-                    reply.yvoi(span.ighi);
+                    reply.yvoi(span.SourceStart);
                     reply.yvoi(span.SourceEnd);
                 }
             }
@@ -936,7 +936,7 @@ namespace Pdf.Internal
                     writer.job.pdfResult.Options = writer.job.pageInfo;
                     if (writer.job.pagination.Paginator != null)
                     {
-                        writer.job.pdfResult.nlag = writer.job.pagination.Paginator.nlag();
+                        writer.job.pdfResult.Spans = writer.job.pagination.Paginator.nlag();
                     }
                     writer.job.pdfResult.Document = writer.job.document;
                 }

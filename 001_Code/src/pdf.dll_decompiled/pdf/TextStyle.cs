@@ -188,7 +188,7 @@ namespace Pdf.Internal
 					}
 					if (pdfDictionary != null)
 					{
-						this.fontResourceName = content.GetResourceScope().AddResource(ProcessStatus.Blocked, pdfDictionary);
+						this.fontResourceName = content.GetResourceScope().GetOrAddResourceName(ProcessStatus.Blocked, pdfDictionary);
 					}
 				}
 			}

@@ -44,6 +44,18 @@ namespace Borders.Internal
             this.Service.ApplyScope(preview, control, null, options.RootPath);
         }
 
+        /// <summary>A preview panel that follows the control selected in a form (grid column editors).</summary>
+        public IDisposable TrackSelection(System.Windows.Forms.Control panel)
+        {
+            return this.CreatePreview(panel);
+        }
+
+        /// <summary>Shows the selected control in the preview made by TrackSelection.</summary>
+        public void RefreshControl(IDisposable selection, VELTELIX.Web.WebControl control, string rootPath)
+        {
+            this.Service.ApplyScope(selection, control, null, rootPath);
+        }
+
         /// <summary>Starts serving one preview request: VELTELIX.Web renders into a fresh context.</summary>
         public void BeginRequest(string url, string hostDirectory)
         {

@@ -36,6 +36,12 @@ namespace Borders.Internal
             this.site = site;
         }
 
+        /// <summary>The root path the previews of the site's forms resolve against.</summary>
+        public string Context
+        {
+            get { return this.lbkz; }
+        }
+
         /// <summary>The web application's physical root path, or null outside a web project.</summary>
         public string lbkz
         {

@@ -103,7 +103,12 @@ namespace Borders.Internal
         {
             BaseBuilderForm host = this.Host;
             if (host != null && host.HasDesignService)
-                grid.Site = host.DesignService.Site;
+                SetGridSite(grid, host.DesignService.Site);
+        }
+
+        public static void SetGridSite(PropertyGrid grid, ISite site)
+        {
+            grid.Site = site;
         }
 
         /// <summary>Shows the description of the selected property and a link to its reference topic.</summary>

@@ -555,7 +555,7 @@ namespace Borders.Internal
 		//====================================================================================
 		private void menuItem_Click(object sender, System.EventArgs e)
 		{
-			System.Windows.Forms.MenuItem item = (MenuItem)sender;
+			System.Windows.Forms.MenuItem item = (System.Windows.Forms.MenuItem)sender;
 			string className = "EO.Web."+item.Text;
 
 			// Create column.

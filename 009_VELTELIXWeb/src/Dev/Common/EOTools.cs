@@ -274,7 +274,7 @@ namespace App.Internal
         [EditorBrowsable(EditorBrowsableState.Never)]
         static public string GetHelpDirectory()
         {
-            string a = DesignerServices.PropertyFilterHost.euxk();
+            string a = DesignerServices.PropertyFilterHost.GetNamingContainerId();
             if (!string.IsNullOrEmpty(a))
             {
                 return a;

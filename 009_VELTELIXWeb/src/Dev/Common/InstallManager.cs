@@ -18,6 +18,8 @@ namespace App.Internal
         #region fields and constructors
         System.DateTime lastUpdate;
         const string BlacklistName = "blacklist";
+        // Virtual URL id of the blacklist resource (the product id of the original was not kept in the tree).
+        const string BlacklistId = "87AE8028-BBE6-4D0A-9B71-C2CC92980B36";
         volatile bool updating = false;
         static bool invalidLicense = false;
         int minUpdateMinutes = 2880;
@@ -29,7 +31,7 @@ namespace App.Internal
         public LicenseChecker()
         {
             VirtualUrlRegistry.RegisterHandler(new BlacklistHandler());
-            VirtualUrlRegistry.GetUrl(BlacklistName, string.Empty, "PRODUCT-ID-PLACEHOLDER");
+            VirtualUrlRegistry.GetUrl(BlacklistName, string.Empty, BlacklistId);
             int i = new System.Random().Next(maxUpdateMinutes - minUpdateMinutes);
             this.lastUpdate = System.DateTime.Now - new System.TimeSpan(0, 0, i, 0, 0);
         }
@@ -86,7 +88,7 @@ namespace App.Internal
         System.IO.Stream OpenServerStream(string data)
         {
             string url = LicenseServerUrl;
-            url += "eo_web.ashx?id=PRODUCT-ID-PLACEHOLDER";
+            url += "eo_web.ashx?id=" + BlacklistId;
             if (data != null)
             {
                 url += "&data=" + System.Web.HttpUtility.UrlEncode(TextCodec.Encode(data));

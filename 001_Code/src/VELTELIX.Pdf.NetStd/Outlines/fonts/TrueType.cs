@@ -17,6 +17,10 @@ namespace Pdf.Internal {
         // https://docs.microsoft.com/en-us/typography/opentype/spec/os2
         // OS/2
         public ushort Os2Version; // Offset    Length    Description
+        public ushort Version { get { return this.Os2Version; } }
+        // fsSelection bit 7 (USE_TYPO_METRICS): the typographic ascender/descender are the ones to use.
+        public int TypoAscenderFlag { get { return this.SelectionFlags & 0x80; } }
+        public int TypoDescenderFlag { get { return this.SelectionFlags & 0x80; } }
         public short AverageCharWidth; // 2        2        Average Character Width
         public ushort WeightClass; // 4        2        Weight Class
         public ushort WidthClass; // 6        2        Width Class
@@ -141,6 +145,7 @@ namespace Pdf.Internal {
         }
 
         public HorizontalMetric[] Metrics;
+        public HorizontalMetric[] HMetrics { get { return this.Metrics; } }
         public short[] LeftSideBearings;
         bool merged;
 

@@ -133,7 +133,7 @@ namespace Pdf.Internal {
         /// <summary>
         /// Precalculate some attributes.
         /// </summary>
-        public void Arrange(String pageUrl, string baseUrl, Size? pageSize, RenderContext context) {
+        public void Arrange(String pageUrl, string baseUrl, Size? pageSize, ClipContext context) {
             if (pageSize.HasValue)
                 this.bounds = new System.Drawing.Rectangle(default(System.Drawing.Point), UnitScale.ScaleUp(pageSize.Value) );
             this.bounds = context.yifb(this.bounds);
@@ -265,6 +265,8 @@ namespace Pdf.Internal {
         Region clipRegion;
 
         public bool Marked;
+        // Set while a page break runs through this box (a table whose rows repeat).
+        public bool rfex;
         bool excludeFromOverlap;
 
         public bool IsVisible { get { return isVisible; } }

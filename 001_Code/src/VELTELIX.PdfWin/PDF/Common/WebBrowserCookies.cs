@@ -5,6 +5,7 @@ using System.Net;
 using System.IO;
 using VELTELIX.Base;
 using Pdf.Internal;
+using Host.Internal;
 namespace Pdf.Internal
 {
     class CookieUtil
@@ -30,7 +31,7 @@ namespace Pdf.Internal
             }
             return result;
         }
-        public static void WriteCookies(BinaryWriterAdapter writer, CookieCollection cookies)
+        public static void WriteCookies(IStringSink writer, CookieCollection cookies)
         {
             if (cookies == null || cookies.Count == 0) { writer.Write(false); return; }
             writer.Write(true);

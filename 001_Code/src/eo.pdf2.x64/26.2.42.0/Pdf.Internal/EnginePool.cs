@@ -8,7 +8,7 @@ namespace Pdf.Internal
     {
         public EnginePool(ConversionOptions options)
         {
-            options = options;
+            this.options = options;
             hosts = new List<PdfEngineHost>();
         }
         

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 namespace Pdf.Internal
 {
-    internal class GeometryUtil : GeometryBase
+    internal class GeometryUtil
     {
         public static int Scale(int value, float factor)
         {

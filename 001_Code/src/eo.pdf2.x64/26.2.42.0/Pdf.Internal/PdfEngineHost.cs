@@ -37,7 +37,7 @@ namespace Pdf.Internal
             }
 
             if (VELTELIX.Pdf.HtmlToPdf.DisableGPU)
-                engine.Options.SetFeatureState(VELTELIX.WebEngine.EngineFeature.GPU, VELTELIX.WebEngine.EngineFeatureState.ForceDisabled);
+                engine.Options.SetFeatureState(VELTELIX.WebEngine.EngineFeature.GPU, VELTELIX.WebEngine.EngineFeatureState.Disabled);
             string args = engine.Options.ExtraCommandLineArgs;
             if (string.IsNullOrEmpty(args))
                 args = string.Empty;
@@ -47,7 +47,7 @@ namespace Pdf.Internal
             engine.Options.ExtraCommandLineArgs = args;
             if (owner.Options.dolg != null)
                 engine.Options.Proxy = owner.Options.dolg;
-            (engine as EngineInternals).bdpj = true;
+            (engine as VELTELIX.WebEngine.EngineInternals).bdpj = true;
             engine.Stopped += new VELTELIX.WebEngine.EngineEventHandler(engine_Stopped);
             recycleLimit = BaseRecycleCount + TimeJitter.bvah(BaseRecycleCount);
         }

@@ -66,7 +66,7 @@ namespace Pdf.Internal
                     {
                         webView = new VELTELIX.WebBrowser.WebView(WebViewMode.Headless, offscreen);
                         webView.Engine = engine;
-                        WebViewOptions options = engine.Options.crjz();
+                        WebViewOptions options = engine.Options.GetDefaultWebViewOptions();
                         if (options == null)
                             options = new WebViewOptions();
                         if (disableJavaScript)

@@ -32,6 +32,10 @@ namespace Pdf.Internal
         /// </summary>
         internal int ExtraIndex = -1;
 
+        // Offset after the object in the written file (ListIndex: offset of the object).
+        internal int mumi = -1;
+        internal int ListEndIndex { get { return mumi; } }
+
         /// <summary>
         /// Used internally.
         /// </summary>
@@ -145,7 +149,7 @@ namespace Pdf.Internal
         {
             if (objectKey == null)
             {
-                PdfObjectKey inf = document.objectTable.obnq();
+                PdfObjectKey inf = document.objectTable.AllocateObject();
                 this.SetOwner(inf);
             }
         }

@@ -4,5 +4,7 @@ namespace Pdf.Internal
 	{
 		public int Index;
 		public float Scale;
+		// TJ adjustment after the run of Index characters (PdfTextContent.runs).
+		public float Adjustment;
 	}
 }

@@ -7,6 +7,7 @@ using Pdf.Internal;
 
 namespace VELTELIX.Pdf.Contents
 {
+	using FontMetrics = global::Pdf.Internal.FontMetrics;
 	/// <summary>
 	/// Represents a text content.
 	/// </summary>
@@ -233,7 +234,7 @@ namespace VELTELIX.Pdf.Contents
             {
                 if(font.GetFontInfo() is FontMetrics)
                 {
-					context.Source.AddText(metrics, encoded);
+					context.Source.RecordGlyphs(metrics, encoded);
 				}
 			}
 		}

@@ -584,7 +584,7 @@ namespace Pdf.Internal
 
 						// Adjust the drdoc.
 						if (drres.Options != null)
-							drres.Options.Shift(-it.Length);
+							drres.Options.ShiftVertically(-it.Length);
 					}
 				}
 			}
@@ -637,8 +637,8 @@ namespace Pdf.Internal
 		private VELTELIX.Pdf.PdfPage AddPdfpage(VELTELIX.Pdf.PdfDocument doc)
 		{
 			VELTELIX.Pdf.PdfPage page = doc.Pages.Add();
-			int w = (int)Math.Round((double)VELTELIX.Pdf.Acm.AcmUnit.ToPoints(options.PageSize.Width));
-			int h = (int)Math.Round((double)VELTELIX.Pdf.Acm.AcmUnit.ToPoints(options.PageSize.Height));
+			int w = (int)Math.Round((double)(options.PageSize.Width * 72f));
+			int h = (int)Math.Round((double)(options.PageSize.Height * 72f));
 			page.MediaBox = new VELTELIX.Pdf.Drawing.PdfRectangle(0, 0, w, h);
 			page.CropBox = new VELTELIX.Pdf.Drawing.PdfRectangle(0, 0, w, h);
 			page._Commit();

@@ -179,7 +179,9 @@ namespace Pdf.Internal
                     fntData = GetGdiFontData(hFont, ref isTtc);
 
                     // Try loading TTF directly
+#if HTMLTOPDF // font data of TrueType collections is taken from an HTML conversion: issue 7 brings it in
                     if (isTtc) fntData = ExtractFontData(fontKey);
+#endif
 
                     if (fntData == null)
                         throw new Exception(
@@ -254,6 +256,7 @@ namespace Pdf.Internal
         // the font and then extracting the embedded
         // font file from the result.
         //----------------------------------------------
+#if HTMLTOPDF
         private static byte[] ExtractFontData(FontSpecification fontKey)
         {
             // Create the html
@@ -281,6 +284,8 @@ namespace Pdf.Internal
 
             return null;
         }
+
+#endif
 
         private static FontMetrics ParseFontData(FontSpecification fontKey, byte[] fntData)
         {

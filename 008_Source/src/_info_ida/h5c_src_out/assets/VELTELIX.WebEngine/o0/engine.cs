@@ -8,7 +8,7 @@ namespace VELTELIX.WebEngine
 	/// <summary>
 	/// Represents a browser engine.
 	/// </summary>
-	public abstract class Engine
+	public abstract class Engine : EngineInternals
 	{
 		/// <summary>
 		/// Contains all engine instances and their IDs.
@@ -347,6 +347,39 @@ namespace VELTELIX.WebEngine
 		{
 			return CreateInternal(name, null, false);
 		}
+
+		/// <summary>
+		/// Creates a named engine (not the default one) with a copy of the given options.
+		/// </summary>
+		internal static Engine wxrj(string engineName, EngineOptions engineOptions, bool isDefaultEngine)
+		{
+			Engine engine = CreateInternal(engineName, null, isDefaultEngine);
+			if (engineOptions != null)
+			{
+				engine.options = engineOptions.Clone();
+				engine.options.engine = engine;
+			}
+			return engine;
+		}
+
+		/// <summary>
+		/// A short description of the engine for logs.
+		/// </summary>
+		internal string ypve()
+		{
+			return string.Format("ID={0} Name={1} {2}", id, name, GetHostVersion());
+		}
+
+		/// <summary>
+		/// Whether the engine's process is killed when it does not exit on Stop (set for HTML to PDF engines).
+		/// </summary>
+		bool EngineInternals.bdpj
+		{
+			get { return killOnStop; }
+			set { killOnStop = value; }
+		}
+
+		private bool killOnStop;
 
 		internal static Engine CreateInternal(string engineName, IdentityCache identityCache, bool isDefaultEngine)
 		{

@@ -114,7 +114,7 @@ namespace Pdf.Internal
         /// <summary>
         /// 创建字体描述信息。
         /// </summary>
-        public FontMetrics CreateProgramMetrics()
+        public global::FontMetrics CreateProgramMetrics()
         {
             return new ProgramMetrics(this.fontProgram);
         }

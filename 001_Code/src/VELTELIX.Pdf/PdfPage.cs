@@ -1,0 +1,163 @@
+using System.Drawing;
+using Pdf.Internal;
+using VELTELIX.Pdf.Contents;
+using VELTELIX.Pdf.Drawing;
+
+namespace VELTELIX.Pdf
+{
+    /// <summary>
+    /// A page of a document. Its size is given in inches; its contents (text, paths, images)
+    /// are drawn in PDF points (1/72 inch) from the lower-left corner of the page.
+    /// </summary>
+    public class PdfPage : PdfContentContainer
+    {
+        internal PdfPage(PdfDictionary dictionary, ResourceManager parentResources)
+            : base(dictionary, parentResources, "Page")
+        {
+        }
+
+        /// <summary>
+        /// Creates a page of letter size (8.5 x 11 inches).
+        /// </summary>
+        public PdfPage()
+            : this(CreatePageDictionary(PdfPageSizes.Letter), null)
+        {
+        }
+
+        /// <summary>
+        /// Creates a page of the given size in inches.
+        /// </summary>
+        public PdfPage(SizeF size)
+            : this(CreatePageDictionary(size), null)
+        {
+        }
+
+        private static PdfDictionary CreatePageDictionary(SizeF size)
+        {
+            PdfDictionary dictionary = PdfDictionary.Create("Page", null);
+            dictionary["MediaBox"] = new PdfArray(new float[] { 0, 0, size.Width * 72f, size.Height * 72f });
+            return dictionary;
+        }
+
+        // Reads a rectangle entry of the page or of the page tree nodes it inherits from.
+        private PdfRectangle GetInheritedBox(string key)
+        {
+            for (PdfDictionary node = this.ngkx(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
+            {
+                PdfArray box = node.GetDictionary<PdfArray>(key, false);
+                if (box != null && box.Count >= 4)
+                {
+                    float[] v = box.ToFloatArray();
+                    return new PdfRectangle(System.Math.Min(v[0], v[2]), System.Math.Min(v[1], v[3]), System.Math.Max(v[0], v[2]), System.Math.Max(v[1], v[3]));
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Gets or sets the media box of the page in points.
+        /// </summary>
+        public PdfRectangle MediaBox
+        {
+            get { return this.GetInheritedBox("MediaBox") ?? new PdfRectangle(0, 0, PdfPageSizes.Letter.Width * 72f, PdfPageSizes.Letter.Height * 72f); }
+            set { this.ngkx()["MediaBox"] = value.fesb(); }
+        }
+
+        /// <summary>
+        /// Gets or sets the crop box of the page in points (the media box when not set).
+        /// </summary>
+        public PdfRectangle CropBox
+        {
+            get { return this.GetInheritedBox("CropBox") ?? this.MediaBox; }
+            set { this.ngkx()["CropBox"] = value.fesb(); }
+        }
+
+        /// <summary>
+        /// Gets or sets the size of the page in inches.
+        /// </summary>
+        public PdfSize Size
+        {
+            get
+            {
+                PdfRectangle box = this.MediaBox;
+                return new PdfSize(box.Width / 72f, box.Height / 72f);
+            }
+            set
+            {
+                PdfRectangle box = this.MediaBox;
+                this.MediaBox = new PdfRectangle(box.Left, box.Bottom, box.Left + value.Width * 72f, box.Bottom + value.Height * 72f);
+                if (this.ngkx().HasKey("CropBox")) this.ngkx()["CropBox"] = null;
+            }
+        }
+
+        // Scale of the page's raster output (device pixels per point, see RenderContext).
+        internal int jfuf
+        {
+            get { return 1; }
+        }
+
+        // The root content of the page.
+        internal PdfContent oluz()
+        {
+            return this.GetRootContent();
+        }
+
+        // Maps a box given relative to the page's media box origin to default user space
+        // (toPage false), or back (toPage true).
+        internal RectangleF TransformBox(RectangleF box, bool toPage)
+        {
+            PdfRectangle media = this.MediaBox;
+            float sign = toPage ? -1f : 1f;
+            return new RectangleF(box.X + sign * media.Left, box.Y + sign * media.Bottom, box.Width, box.Height);
+        }
+
+        // Starts content that is placed relative to the page's media box: on pages whose media
+        // box does not start at the origin the contents are moved to it.
+        internal void BeginPageContent(PdfContentCollection contents)
+        {
+            PdfRectangle media = this.MediaBox;
+            this.pageContentStart = contents.Count;
+            this.pageContentOffset = new PointF(media.Left, media.Bottom);
+        }
+
+        // Ends the content started with BeginPageContent.
+        internal void EndPageContent(PdfContentCollection contents)
+        {
+            if (this.pageContentOffset.X == 0 && this.pageContentOffset.Y == 0) return;
+            PdfContent moved = new PdfContent();
+            moved.GfxMatrix = new PdfMatrix(1, 0, 0, 1, this.pageContentOffset.X, this.pageContentOffset.Y);
+            while (contents.Count > this.pageContentStart)
+            {
+                PdfContent item = contents[this.pageContentStart];
+                contents.RemoveAt(this.pageContentStart);
+                moved.Contents.Add(item);
+            }
+            contents.Add(moved);
+        }
+
+        // Records the glyphs the page's text uses (as rendering does, without the trial mark):
+        // used before the page is copied into another document.
+        internal void RecordFonts()
+        {
+            using (RenderContext context = new RenderContext(this.Document.GetDocumentImpl().Surface))
+            {
+                this.GetRootContent().Draw(context);
+            }
+        }
+
+        private int pageContentStart;
+        private PointF pageContentOffset;
+    }
+
+    /// <summary>
+    /// Common page sizes in inches.
+    /// </summary>
+    public static class PdfPageSizes
+    {
+        public static readonly SizeF A3 = new SizeF(11.69f, 16.54f);
+        public static readonly SizeF A4 = new SizeF(8.27f, 11.69f);
+        public static readonly SizeF A5 = new SizeF(5.83f, 8.27f);
+        public static readonly SizeF Letter = new SizeF(8.5f, 11f);
+        public static readonly SizeF Legal = new SizeF(8.5f, 14f);
+    }
+}

@@ -1,0 +1,13 @@
+namespace VELTELIX.WebEngine
+{
+    /// <summary>
+    /// Engine settings the HTML to PDF engine pool changes (VELTELIX.Pdf's PdfEngineHost).
+    /// </summary>
+    internal interface EngineInternals
+    {
+        /// <summary>
+        /// Kill the engine's process when it does not exit on Stop.
+        /// </summary>
+        bool bdpj { get; set; }
+    }
+}

@@ -1,0 +1,98 @@
+namespace StandIn
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Text;
+    using VELTELIX.WebEngine;
+
+    /// <summary>
+    /// The engine's cookies, in memory, matched to URLs by domain, path, secure flag and expiry.
+    /// </summary>
+    internal class CookieJar
+    {
+        private readonly List<Cookie> cookies = new List<Cookie>();
+
+        public Cookie[] Get(string url, bool includeHttpOnly)
+        {
+            Uri uri = url == null ? null : new Uri(url);
+            List<Cookie> result = new List<Cookie>();
+            lock (cookies)
+            {
+                cookies.RemoveAll(c => c.Expires != DateTime.MinValue && c.Expires < DateTime.Now);
+                foreach (Cookie c in cookies)
+                {
+                    if (!includeHttpOnly && c.HttpOnly) continue;
+                    if (uri == null || Matches(c, uri)) result.Add(Copy(c));
+                }
+            }
+            return result.ToArray();
+        }
+
+        public bool Set(string url, Cookie cookie)
+        {
+            if (string.IsNullOrEmpty(cookie.Name)) return false;
+            Uri uri = new Uri(url);
+            Cookie stored = Copy(cookie);
+            if (string.IsNullOrEmpty(stored.Domain)) stored.Domain = uri.Host;
+            else if (!DomainMatches(stored.Domain, uri.Host)) return false;
+            if (string.IsNullOrEmpty(stored.Path)) stored.Path = "/";
+            lock (cookies)
+            {
+                cookies.RemoveAll(c => c.Name == stored.Name && SameDomain(c.Domain, stored.Domain) && c.Path == stored.Path);
+                if (stored.Expires == DateTime.MinValue || stored.Expires > DateTime.Now) cookies.Add(stored);
+            }
+            return true;
+        }
+
+        public void Delete(string url, string name)
+        {
+            Uri uri = url == null ? null : new Uri(url);
+            lock (cookies) cookies.RemoveAll(c => (name == null || c.Name == name) && (uri == null || Matches(c, uri)));
+        }
+
+        /// <summary>
+        /// The Cookie header for a request to the URL (null if no cookie matches).
+        /// </summary>
+        public string GetHeader(Uri uri)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (Cookie c in Get(uri.AbsoluteUri, true))
+            {
+                if (sb.Length > 0) sb.Append("; ");
+                sb.Append(c.Name).Append('=').Append(c.Value);
+            }
+            return sb.Length == 0 ? null : sb.ToString();
+        }
+
+        private static Cookie Copy(Cookie c)
+        {
+            Cookie copy = new Cookie(c.Name, c.Value);
+            copy.Domain = c.Domain;
+            copy.Path = c.Path;
+            copy.Secure = c.Secure;
+            copy.HttpOnly = c.HttpOnly;
+            if (c.Expires != DateTime.MinValue) copy.Expires = c.Expires;
+            return copy;
+        }
+
+        private static bool Matches(Cookie c, Uri uri)
+        {
+            if (c.Secure && uri.Scheme != Uri.UriSchemeHttps) return false;
+            if (!DomainMatches(c.Domain, uri.Host)) return false;
+            string path = string.IsNullOrEmpty(c.Path) ? "/" : c.Path;
+            return uri.AbsolutePath.StartsWith(path, StringComparison.Ordinal);
+        }
+
+        private static bool DomainMatches(string domain, string host)
+        {
+            string d = domain.TrimStart('.');
+            return string.Equals(host, d, StringComparison.OrdinalIgnoreCase)
+                || host.EndsWith("." + d, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool SameDomain(string a, string b)
+        {
+            return string.Equals((a ?? "").TrimStart('.'), (b ?? "").TrimStart('.'), StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

@@ -1,0 +1,282 @@
+namespace StandIn
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Drawing;
+    using System.Text;
+    using System.Text.RegularExpressions;
+    using HtmlAgilityPack;
+
+    /// <summary>
+    /// A loaded page: its URL, title and text blocks, laid out plainly with a fixed font metric
+    /// (a character is half the font size wide, a line 1.25 times its height).
+    /// </summary>
+    internal class Page
+    {
+        private static readonly HashSet<string> BlockTags = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "p", "div", "h1", "h2", "h3", "h4", "h5", "h6", "li", "ul", "ol", "tr", "table", "section", "article",
+            "header", "footer", "nav", "aside", "main", "pre", "blockquote", "form", "hr", "dl", "dt", "dd",
+            "address", "figure", "figcaption", "fieldset", "legend", "caption", "body", "html", "center"
+        };
+
+        private static readonly HashSet<string> HiddenTags = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "head", "script", "style", "title", "noscript", "template", "meta", "link"
+        };
+
+        private const int BodyMargin = 8;
+
+        public readonly string Url;
+        public readonly string Title;
+        public readonly string Html;
+        public readonly int HttpStatusCode;
+        public readonly List<Block> Blocks = new List<Block>();
+        private readonly HtmlDocument document;
+
+        internal class Block
+        {
+            public string Tag;
+            public string Text;
+            public float FontSize;
+            public bool Bold;
+            public string Id;
+            public bool PageBreakAfter;
+            public RectangleF Box;
+            public List<string> Lines;
+            public List<float> LineTops;
+        }
+
+        public Page(string url, string html, int httpStatusCode)
+        {
+            Url = url;
+            Html = html ?? string.Empty;
+            HttpStatusCode = httpStatusCode;
+            document = new HtmlDocument();
+            document.LoadHtml(Html);
+            HtmlNode titleNode = document.DocumentNode.SelectSingleNode("//title");
+            Title = titleNode == null ? string.Empty : Collapse(HtmlEntity.DeEntitize(titleNode.InnerText)).Trim();
+            StringBuilder text = new StringBuilder();
+            string tag = "p";
+            HtmlNode owner = null;
+            Collect(document.DocumentNode, text, ref tag, ref owner);
+            Flush(text, tag, owner);
+        }
+
+        /// <summary>
+        /// A page of plain text (text/plain responses): one block per line.
+        /// </summary>
+        public static Page FromText(string url, string text, int httpStatusCode)
+        {
+            StringBuilder html = new StringBuilder("<html><body>");
+            foreach (string line in text.Replace("\r", "").Split('\n'))
+                html.Append("<div>").Append(HtmlDocument.HtmlEncode(line)).Append("</div>");
+            return new Page(url, html.Append("</body></html>").ToString(), httpStatusCode);
+        }
+
+        private void Collect(HtmlNode node, StringBuilder text, ref string tag, ref HtmlNode owner)
+        {
+            foreach (HtmlNode child in node.ChildNodes)
+            {
+                if (child.NodeType == HtmlNodeType.Text)
+                {
+                    text.Append(HtmlEntity.DeEntitize(((HtmlTextNode)child).Text));
+                    continue;
+                }
+                if (child.NodeType != HtmlNodeType.Element || HiddenTags.Contains(child.Name)) continue;
+                if (IsHidden(child)) continue;
+                if (child.Name == "br")
+                {
+                    Flush(text, tag, owner);
+                    continue;
+                }
+                if (!BlockTags.Contains(child.Name))
+                {
+                    if (child.Name == "td" || child.Name == "th") text.Append(' ');
+                    if (owner == null && !string.IsNullOrEmpty(child.Id)) owner = child;
+                    Collect(child, text, ref tag, ref owner);
+                    continue;
+                }
+                Flush(text, tag, owner);
+                string inner = child.Name;
+                HtmlNode innerOwner = child;
+                Collect(child, text, ref inner, ref innerOwner);
+                Flush(text, inner, innerOwner);
+                tag = node.Name;
+                owner = null;
+            }
+        }
+
+        private static bool IsHidden(HtmlNode element)
+        {
+            string style = element.GetAttributeValue("style", string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
+            return style.Contains("display:none") || element.Attributes.Contains("hidden");
+        }
+
+        private void Flush(StringBuilder text, string tag, HtmlNode owner)
+        {
+            string s = Collapse(text.ToString()).Trim();
+            text.Length = 0;
+            if (s.Length == 0) return;
+            Block block = new Block();
+            if (owner != null)
+            {
+                block.Id = string.IsNullOrEmpty(owner.Id) ? null : owner.Id;
+                string style = owner.GetAttributeValue("style", string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
+                block.PageBreakAfter = style.Contains("page-break-after:always") || style.Contains("break-after:page");
+            }
+            block.Tag = tag.ToLowerInvariant();
+            block.Text = s;
+            block.FontSize = FontSizeOf(block.Tag);
+            block.Bold = block.Tag.Length == 2 && block.Tag[0] == 'h' && char.IsDigit(block.Tag[1]);
+            Blocks.Add(block);
+        }
+
+        private static float FontSizeOf(string tag)
+        {
+            switch (tag)
+            {
+                case "h1": return 32;
+                case "h2": return 24;
+                case "h3": return 19;
+                default: return 16;
+            }
+        }
+
+        private static string Collapse(string s)
+        {
+            return Regex.Replace(s, @"\s+", " ");
+        }
+
+        /// <summary>
+        /// The page's text, a line per block.
+        /// </summary>
+        public string Text
+        {
+            get
+            {
+                StringBuilder sb = new StringBuilder();
+                foreach (Block b in Blocks)
+                {
+                    if (sb.Length > 0) sb.Append('\n');
+                    sb.Append(b.Text);
+                }
+                return sb.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Wraps text into lines of at most the given number of characters, breaking at spaces.
+        /// </summary>
+        public static List<string> Wrap(string text, int maxChars)
+        {
+            List<string> lines = new List<string>();
+            if (maxChars < 1) maxChars = 1;
+            StringBuilder line = new StringBuilder();
+            foreach (string word in text.Split(' '))
+            {
+                string w = word;
+                while (w.Length > maxChars)
+                {
+                    if (line.Length > 0) { lines.Add(line.ToString()); line.Length = 0; }
+                    lines.Add(w.Substring(0, maxChars));
+                    w = w.Substring(maxChars);
+                }
+                if (line.Length > 0 && line.Length + 1 + w.Length > maxChars) { lines.Add(line.ToString()); line.Length = 0; }
+                if (line.Length > 0) line.Append(' ');
+                line.Append(w);
+            }
+            if (line.Length > 0) lines.Add(line.ToString());
+            return lines;
+        }
+
+        /// <summary>
+        /// The size of the laid-out content in a viewport of the given width (CSS pixels).
+        /// </summary>
+        public Size GetContentSize(int viewportWidth)
+        {
+            int width = Math.Max(viewportWidth, 1);
+            float bottom = Layout(width);
+            return new Size(width, Blocks.Count == 0 ? 0 : (int)Math.Ceiling(bottom) + BodyMargin);
+        }
+
+        /// <summary>
+        /// Lays the blocks out in a viewport of the given width: sets each block's box and its lines' tops
+        /// (CSS pixels) and returns the bottom of the last block.
+        /// </summary>
+        public float Layout(int viewportWidth)
+        {
+            float y = BodyMargin;
+            float width = Math.Max(viewportWidth - 2 * BodyMargin, 1);
+            foreach (Block b in Blocks)
+            {
+                float lineHeight = b.FontSize * 1.25f;
+                b.Lines = Wrap(b.Text, (int)(width / (b.FontSize / 2)));
+                b.LineTops = new List<float>();
+                foreach (string line in b.Lines)
+                {
+                    b.LineTops.Add(y);
+                    y += lineHeight;
+                }
+                b.Box = new RectangleF(BodyMargin, b.LineTops[0], width, b.Lines.Count * lineHeight);
+                y += b.FontSize / 2;
+            }
+            return y;
+        }
+
+        private static readonly Regex ElementById = new Regex(
+            @"^document\.getElementById\(\s*['""]([^'""]+)['""]\s*\)\.(innerText|textContent|innerHTML|outerHTML|value|id|tagName)$");
+
+        /// <summary>
+        /// The value of a script the stand-in can compute from the page (a property of the document, location,
+        /// window or an element found by ID); found is false for any other script, which it can not run.
+        /// </summary>
+        public object Evaluate(string script, Size viewport, out bool found)
+        {
+            found = true;
+            string s = (script ?? string.Empty).Trim().TrimEnd(';').Trim();
+            if (s.StartsWith("return ")) s = s.Substring(7).Trim();
+            switch (s)
+            {
+                case "document.title": return Title;
+                case "document.URL":
+                case "document.location.href":
+                case "location.href":
+                case "window.location.href": return Url;
+                case "document.readyState": return "complete";
+                case "document.body.innerText":
+                case "document.body.textContent":
+                case "document.documentElement.innerText": return Text;
+                case "document.documentElement.outerHTML": return document.DocumentNode.OuterHtml;
+                case "document.body.innerHTML":
+                    {
+                        HtmlNode body = document.DocumentNode.SelectSingleNode("//body");
+                        return body == null ? string.Empty : body.InnerHtml;
+                    }
+                case "document.body.scrollHeight":
+                case "document.documentElement.scrollHeight": return (double)GetContentSize(viewport.Width).Height;
+                case "document.body.scrollWidth":
+                case "document.documentElement.scrollWidth": return (double)GetContentSize(viewport.Width).Width;
+                case "window.innerWidth": return (double)viewport.Width;
+                case "window.innerHeight": return (double)viewport.Height;
+            }
+            Match m = ElementById.Match(s);
+            if (m.Success)
+            {
+                HtmlNode e = document.GetElementbyId(m.Groups[1].Value);
+                if (e == null) return null;
+                switch (m.Groups[2].Value)
+                {
+                    case "innerHTML": return e.InnerHtml;
+                    case "outerHTML": return e.OuterHtml;
+                    case "value": return e.GetAttributeValue("value", string.Empty);
+                    case "id": return e.Id;
+                    case "tagName": return e.Name.ToUpperInvariant();
+                    default: return Collapse(HtmlEntity.DeEntitize(e.InnerText)).Trim();
+                }
+            }
+            found = false;
+            return null;
+        }
+    }
+}

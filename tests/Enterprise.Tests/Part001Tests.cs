@@ -1,0 +1,204 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using VELTELIX.Pdf;
+using VELTELIX.Pdf.Contents;
+using VELTELIX.Pdf.Drawing;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    // VELTELIX.Pdf document model (issue 5): results are checked with poppler's pdfinfo / pdftotext / pdffonts.
+    public class Part001Tests
+    {
+        private const string TrialMark = "Created with VELTELIX.Pdf for .NET trial version.";
+
+        private static string TempFile(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "Part001Tests");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        private static string PdfInfo(string file) { return Run("pdfinfo", "\"" + file + "\""); }
+        private static string PdfText(string file) { return Run("pdftotext", "-layout \"" + file + "\" -"); }
+
+        private static PdfDocument CreateDocument()
+        {
+            PdfDocument doc = new PdfDocument();
+            PdfPage page = doc.Pages.Add();
+            page.Size = new PdfSize(PdfPageSizes.A4.Width, PdfPageSizes.A4.Height);
+            PdfTextLayer text = new PdfTextLayer();
+            text.Font = new PdfFont("DejaVu Sans", 18);
+            text.Contents.Add(new PdfTextContent("Hello VELTELIX") { Offset = new PdfPoint(72, 720) });
+            page.Contents.Add(text);
+            page.Contents.Add(PdfPathContent.Line(new PointF(72, 700), new PointF(520, 700)));
+            page.Contents.Add(PdfPathContent.Rectangle(new RectangleF(72, 500, 200, 150), PdfPathPaintMode.Stroke));
+            using (Bitmap bitmap = new Bitmap(8, 8))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.SteelBlue);
+                page.Contents.Add(new PdfImageContent(new PdfImage(bitmap), new RectangleF(300, 500, 120, 120)));
+            }
+            doc.Pages.Add(new PdfPage(PdfPageSizes.Letter));
+            return doc;
+        }
+
+        [Fact]
+        public void CreateDrawAndSaveToFileAndStream()
+        {
+            string file = TempFile("created.pdf");
+            PdfDocument doc = CreateDocument();
+            doc.Save(file);
+            string info = PdfInfo(file);
+            Assert.Contains("Pages:           2", info);
+            Assert.Contains("595.44 x 841.68 pts (A4)", info);
+            string text = PdfText(file);
+            Assert.Contains("Hello VELTELIX", text);
+            // Without a licence every page carries the trial mark.
+            Assert.Equal(2, text.Split(new[] { TrialMark }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("/Subtype /Image", Encoding.ASCII.GetString(File.ReadAllBytes(file)));
+
+            using (MemoryStream stream = new MemoryStream())
+            {
+                doc.Save(stream);
+                Assert.StartsWith("%PDF-1.", Encoding.ASCII.GetString(stream.ToArray(), 0, 8));
+            }
+        }
+
+        // A hand-made PDF: the content stream is ASCII85 + Flate encoded, the page size is inherited from the page tree.
+        private static byte[] HandMadePdf()
+        {
+            byte[] content = Encoding.ASCII.GetBytes("BT /F1 24 Tf 72 100 Td (Hand made) Tj ET");
+            string body;
+            using (MemoryStream zipped = new MemoryStream())
+            {
+                zipped.WriteByte(0x78); zipped.WriteByte(0x9C);
+                using (var deflate = new System.IO.Compression.DeflateStream(zipped, System.IO.Compression.CompressionMode.Compress, true))
+                    deflate.Write(content, 0, content.Length);
+                zipped.Write(new byte[4], 0, 4); // Adler-32 left zero: readers need not check it
+                body = Ascii85(zipped.ToArray());
+            }
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new int[6];
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Filter [/ASCII85Decode /FlateDecode] /Length " + body.Length + " >>\nstream\n" + body + "\nendstream",
+            };
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets[i] = pdf.Length;
+                pdf.AppendFormat("{0} 0 obj\n{1}\nendobj\n", i + 1, objects[i]);
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 6\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++) pdf.AppendFormat("{0:D10} 00000 n \n", offsets[i]);
+            pdf.AppendFormat("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n{0}\n%%EOF\n", xref);
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        private static string Ascii85(byte[] data)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int offset = 0; offset < data.Length; offset += 4)
+            {
+                int count = Math.Min(4, data.Length - offset);
+                uint tuple = 0;
+                for (int i = 0; i < 4; i++) tuple = (tuple << 8) | (uint)(i < count ? data[offset + i] : 0);
+                char[] chars = new char[5];
+                for (int i = 4; i >= 0; i--) { chars[i] = (char)(tuple % 85 + '!'); tuple /= 85; }
+                text.Append(chars, 0, count + 1);
+            }
+            return text.Append("~>").ToString();
+        }
+
+        [Fact]
+        public void LoadReadSizesAddPageAndSaveAgain()
+        {
+            string created = TempFile("load-created.pdf");
+            CreateDocument().Save(created);
+            PdfDocument loaded = new PdfDocument(created);
+            Assert.Equal(2, loaded.Pages.Count);
+            Assert.Equal(8.27f, loaded.Pages[0].Size.Width, 2);
+            Assert.Equal(11f, loaded.Pages[1].Size.Height, 2);
+            loaded.Pages.Add(new PdfPage(PdfPageSizes.A5));
+            string edited = TempFile("load-edited.pdf");
+            loaded.Save(edited);
+            Assert.Contains("Pages:           3", PdfInfo(edited));
+            Assert.Contains("Hello VELTELIX", PdfText(edited));
+
+            PdfDocument handMade = new PdfDocument(new MemoryStream(HandMadePdf()));
+            Assert.Single(handMade.Pages);
+            Assert.Equal(300f / 72f, handMade.Pages[0].Size.Width, 3);
+            handMade.Pages.Add();
+            string savedHandMade = TempFile("handmade.pdf");
+            handMade.Save(savedHandMade);
+            string info = PdfInfo(savedHandMade);
+            Assert.Contains("Pages:           2", info);
+            Assert.Contains("300 x 200 pts", info);
+            Assert.Contains("Hand made", PdfText(savedHandMade));
+        }
+
+        [Fact]
+        public void LoadingSomethingElseThanPdfFails()
+        {
+            Assert.ThrowsAny<Exception>(() => new PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes("not a pdf file"))));
+        }
+
+        [Fact]
+        public void MergeTwoDocuments()
+        {
+            string first = TempFile("merge-first.pdf");
+            CreateDocument().Save(first);
+            PdfDocument second = new PdfDocument(new MemoryStream(HandMadePdf()));
+            PdfDocument merged = PdfDocument.Merge(new PdfDocument(first), second);
+            Assert.Equal(3, merged.Pages.Count);
+            string file = TempFile("merged.pdf");
+            merged.Save(file);
+            Assert.Contains("Pages:           3", PdfInfo(file));
+            string text = PdfText(file);
+            Assert.Contains("Hello VELTELIX", text);
+            Assert.Contains("Hand made", text);
+        }
+
+        [Fact]
+        public void EmbedTrueTypeFontFromFontFile()
+        {
+            Assert.True(File.Exists("/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf"));
+            PdfDocument doc = new PdfDocument();
+            PdfPage page = doc.Pages.Add();
+            PdfTextLayer text = new PdfTextLayer();
+            text.Font = new PdfFont("DejaVu Serif", 14);
+            text.Contents.Add(new PdfTextContent("Serif text") { Offset = new PdfPoint(72, 600) });
+            page.Contents.Add(text);
+            string file = TempFile("font.pdf");
+            doc.Save(file);
+            string fonts = Run("pdffonts", "\"" + file + "\"");
+            Assert.Matches(@"[A-Z]{6}\+DejaVu Serif\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", fonts);
+            Assert.Contains("Serif text", PdfText(file));
+        }
+    }
+}

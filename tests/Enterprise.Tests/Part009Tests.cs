@@ -1,0 +1,193 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using App.Internal;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>Tests of 009, VELTELIX.Web: the core (state bag, runtime, renderers and the trial licence).</summary>
+    public class Part009Tests
+    {
+        private const string InitScriptId = "32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6";
+
+        [Fact]
+        public void StateBag_SaveLoadRoundTrip()
+        {
+            SerializableStateBag bag = new SerializableStateBag(-3, 4);
+            bag[-3] = "server only";
+            bag[0] = "client id";
+            bag.SetInt(1, 7, 0);
+            bag[2] = new string[] { "a", "b" };
+            bag.SetInt(3, 0, 0); // the default value is not stored
+
+            SerializableStateBag loaded = new SerializableStateBag(-3, 4);
+            loaded.LoadState(bag.SaveState());
+
+            Assert.Equal("server only", SerializableStateBag.GetString(loaded, -3));
+            Assert.Equal("client id", SerializableStateBag.GetString(loaded, 0));
+            Assert.Equal(7, SerializableStateBag.GetInt(loaded, 1, 0));
+            Assert.Equal(new string[] { "a", "b" }, (string[])loaded[2]);
+            Assert.Null(loaded[3]);
+            Assert.Equal(int.MinValue, SerializableStateBag.GetInt(loaded, 3));
+            // The client-side array starts at slot 0.
+            Assert.Equal(-3, loaded.Offset);
+            Assert.Equal("client id", loaded.GetValues()[-loaded.Offset]);
+            Assert.Throws<ArgumentOutOfRangeException>(() => loaded[4] = 1);
+        }
+
+        [Fact]
+        public void StateBag_SavesOnlyChangesMadeWhileTracking()
+        {
+            SerializableStateBag bag = new SerializableStateBag(0, 3);
+            bag[0] = "declared in markup";
+            Assert.Equal("declared in markup", SerializableStateBag.GetString(LoadInto(bag.SaveState()), 0));
+
+            bag.SetTrackChanges(true);
+            Assert.Null(bag.SaveState());
+            bag[1] = "set after tracking";
+            SerializableStateBag saved = LoadInto(bag.SaveState());
+            Assert.Null(saved[0]);
+            Assert.Equal("set after tracking", saved[1]);
+
+            // Loaded state stays in the saved state of the next round; MarkAllDirty saves everything.
+            saved.SetTrackChanges(true);
+            saved.LoadState(bag.SaveState());
+            Assert.Equal("set after tracking", LoadInto(saved.SaveState())[1]);
+            bag.MarkAllDirty();
+            Assert.Equal("declared in markup", LoadInto(bag.SaveState())[0]);
+        }
+
+        private static SerializableStateBag LoadInto(string state)
+        {
+            SerializableStateBag bag = new SerializableStateBag(0, 3);
+            bag.LoadState(state);
+            return bag;
+        }
+
+        [Fact]
+        public void Runtime_ServesScriptModuleAndImageByVirtualUrl()
+        {
+            using (SiteHost site = new SiteHost())
+            {
+                string contentType;
+                byte[] script = site.Get("eo_web.ashx?id=" + InitScriptId, out contentType);
+                Assert.Equal("application/x-javascript", contentType);
+                string text = Encoding.ASCII.GetString(script);
+                Assert.Contains("VELTELIX.Web Script Library", text);
+                // The module's symbols got their short names and the module reports itself loaded.
+                Assert.DoesNotContain("$$", text);
+                Assert.Contains("=function(obj,id,type,data)", text);
+                Assert.Contains("._fx_Loaded(\"i\");", text);
+
+                // A built-in image ("Blank"): the placeholder GIF.
+                byte[] image = site.Get("eo_web.ashx?id=DEF6B367-A60D-4f60-BE29-99C8A5D3FD0D", out contentType);
+                Assert.Equal("image/gif", contentType);
+                Assert.Equal("GIF89a", Encoding.ASCII.GetString(image, 0, 6));
+            }
+        }
+
+        [Fact]
+        public void CustomItem_RendersThroughItsAdapterWithTrialNotice()
+        {
+            using (SiteHost site = new SiteHost())
+            {
+                string contentType;
+                string page = Encoding.UTF8.GetString(site.Get("Default.aspx", out contentType));
+                // ScriptManager: the page script header and the script module by its virtual URL.
+                Assert.Contains("<script type=\"text/javascript\" src=\"eo_web.ashx?id=32f403c0-44d7-4d40-ac53-1a5c3b1dcaa6\">", page);
+                Assert.Contains("name=\"eo_version\"", page);
+                // CustomItem has no licence here (127.0.0.1 is not localhost): the adapter writes the trial notice.
+                Assert.Contains("class=\"eo_trial_notice\"", page);
+                Assert.Contains("VELTELIX.Web Controls - Trial Version", page);
+            }
+        }
+
+        /// <summary>
+        /// The example site (examples/WebSite) served on 127.0.0.1 by the xsp4 stand-in (stubs/XspHost), with
+        /// the VELTELIX.Web build of this test run in its bin folder.
+        /// </summary>
+        private sealed class SiteHost : IDisposable
+        {
+            private readonly string root = Path.Combine(Path.GetTempPath(), "veltelix-site-" + Guid.NewGuid().ToString("N"));
+            private readonly Process process;
+            private readonly int port;
+
+            public SiteHost()
+            {
+                string repo = Path.GetDirectoryName(typeof(Part009Tests).Assembly.Location);
+                while (!File.Exists(Path.Combine(repo, "Enterprise.slnx")))
+                    repo = Path.GetDirectoryName(repo);
+                string bin = Path.Combine(root, "bin");
+                Directory.CreateDirectory(bin);
+                foreach (string file in Directory.GetFiles(Path.Combine(repo, "examples", "WebSite")))
+                    File.Copy(file, Path.Combine(root, Path.GetFileName(file)));
+                string build = Path.GetDirectoryName(typeof(VELTELIX.Web.Runtime).Assembly.Location);
+                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll" })
+                    File.Copy(Path.Combine(build, name), Path.Combine(bin, name));
+
+                string host = Path.Combine(root, "XspHost.exe");
+                Run("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"");
+
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                process = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --root \"" + root + "\" --port " + port + " --address 127.0.0.1")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                });
+                process.OutputDataReceived += delegate { };
+                process.ErrorDataReceived += delegate { };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+            }
+
+            private static void Run(string file, string arguments)
+            {
+                using (Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
+                {
+                    p.WaitForExit();
+                    Assert.Equal(0, p.ExitCode);
+                }
+            }
+
+            public byte[] Get(string path, out string contentType)
+            {
+                DateTime until = DateTime.Now.AddSeconds(60);
+                while (true)
+                {
+                    try
+                    {
+                        using (WebClient client = new WebClient())
+                        {
+                            byte[] data = client.DownloadData("http://127.0.0.1:" + port + "/" + path);
+                            contentType = client.ResponseHeaders[HttpResponseHeader.ContentType];
+                            return data;
+                        }
+                    }
+                    catch (WebException ex)
+                    {
+                        if (ex.Status != WebExceptionStatus.ConnectFailure || DateTime.Now > until || process.HasExited)
+                            throw;
+                        Thread.Sleep(300);
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+                try { process.Kill(); } catch (InvalidOperationException) { }
+                process.WaitForExit(5000);
+                process.Dispose();
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            }
+        }
+    }
+}
