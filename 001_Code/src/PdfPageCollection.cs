@@ -6,7 +6,7 @@ using Pdf.Internal;
 
 namespace VELTELIX.Pdf {
 	//包含的页面列表。
-	public class PdfPageCollection : BaseObjectCollection<PdfPage>, ITreeNode {
+	public partial class PdfPageCollection : BaseObjectCollection<PdfPage>, ITreeNode {
 		private PdfDictionary pagesDictionary;
 		private Dictionary<PdfObjectKey, PdfPage> pagesByKey = new Dictionary<PdfObjectKey, PdfPage>();
 

@@ -126,6 +126,7 @@ namespace VELTELIX.Pdf.Tools
             xmlWriter.WriteEndDocument();
             xmlWriter.Flush();
 
+            Directory.CreateDirectory(Path.GetDirectoryName(m_SettingFile)); // html2pdf/ is not there on the first run
             System.IO.File.WriteAllText(m_SettingFile, strBuilder.ToString(), Encoding.Unicode);
         }
     }

@@ -187,7 +187,7 @@ namespace VELTELIX.Web {
 			return (INavigatorRenderer)this.GetState();
 		}
 
-		protected Orientation GetEffectiveOrientation()
+		protected internal Orientation GetEffectiveOrientation()
 		{
 			if (this.Orientation == Orientation.Auto)
 			{
@@ -1090,7 +1090,7 @@ namespace VELTELIX.Web {
 		protected internal override string GetFallbackContent()
 		{
 			this.UpdateDesignMode();
-			DesignerServices.PropertyFilterHost.Prepare(this, (IStyledRenderer)this.GetState());
+			DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)this.GetState());
 
 			StringBuilder sb = new StringBuilder();
 			System.IO.StringWriter sw = new System.IO.StringWriter(sb);
@@ -1267,7 +1267,7 @@ namespace VELTELIX.Web {
 			using (StreamReader sr = new StreamReader(skinFile))
 			{
 				string xml = sr.ReadToEnd();
-				BaseNavigator n = (BaseNavigator)DesignerServices.PropertyFilterHost.Deserialize(xml, typeof(BaseNavigator), path);
+				BaseNavigator n = (BaseNavigator)DesignerServices.PropertyFilterHost.FindControl(xml);
 				NavigatorType j = ControlKindResolver.GetNavigatorType(n);
 				j = ControlKindResolver.GetBaseType(j);
 				if (expectedType != j)
@@ -1561,14 +1561,14 @@ namespace VELTELIX.Web {
 				}
 				else
 				{
-					item.MergeFrom(item2);
+					item.Insert(item2);
 				}
 			}
 
 			if (skin.RootItem.HasSubItems())
 				this.MergeSkinGroups(this.RootGroup2, skin.RootGroup2);
 
-			this.RootItem.Styles.Merge(7, skin.RootItem.Styles, false);
+			this.RootItem.Styles.MergeStyle(7, skin.RootItem.Styles, false);
 
 			if (!StringHelpers.IsNonEmpty(this.CssFile))
 				this.CssFile = skin.CssFile;
@@ -1753,7 +1753,11 @@ namespace VELTELIX.Web {
 			if (!exact)
 				path = PathHelper.StripQueryString(path);
 			else
+			{
+#if WEB_MORE // ObjectStateUtil comes with the 009 issue 14 files
 				path = ObjectStateUtil.StripState(path);
+#endif
+			}
 
 			string sNav = item.NavigateUrl;
 			if (sNav != null && sNav != string.Empty)

@@ -524,6 +524,18 @@ namespace App.Internal {
             }
         }
 
+#if WEB_NAV // names a control type of a later 009 issue
+        /// <summary>Built-in TreeView line images (see TreeViewLineImages).</summary>
+        public static TreeImageDefaults LineImages {
+            get { return TreeImageDefaults.Instance; }
+        }
+
+        /// <summary>Built-in TreeView check box images (see TreeViewCheckBoxImages).</summary>
+        public static TreeImageDefaults inyo {
+            get { return TreeImageDefaults.Instance; }
+        }
+#endif
+
         public static IPropertyResolver PropertyFilterHost {
             get{
                 EnsureInitialized();

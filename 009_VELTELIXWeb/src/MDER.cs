@@ -54,17 +54,17 @@ namespace App.Internal
 				picker.ColorModel = i == 0? ColorModel.RGB : ColorModel.HSB;
 				picker.TextBoxStyle.CssText = "border-right: #7f9db9 1px solid; border-top: #7f9db9 1px solid; border-left: #7f9db9 1px solid; border-bottom: #7f9db9 1px solid";
 				picker.PopupStyle.CssText = "background-color:white;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;font-family:Verdana;font-size:10pt;padding-bottom:10px;padding-left:10px;padding-right:10px;padding-top:10px;";
-				picker.PopupLayoutTemplate = i == 0? new DelegateTemplateBuilder(delegate(Control container)
+				picker.PopupLayoutTemplate = i == 0? new DelegateTemplateBuilder(delegate(System.Web.UI.Control container)
 				{
 					BuildPopupLayout(container, true);
-				}, null) : new DelegateTemplateBuilder(delegate(Control container)
+				}, null) : new DelegateTemplateBuilder(delegate(System.Web.UI.Control container)
 				{
 					BuildPopupLayout(container, false);
 				}, null);
 			}
 		}
 
-		private static void BuildPopupLayout(Control container, bool rgb)
+		private static void BuildPopupLayout(System.Web.UI.Control container, bool rgb)
 		{
 			container.Controls.Add(new LiteralControl(@"
 					<TABLE cellspacing=""2"" cellpadding=""0"">

@@ -2,6 +2,7 @@
  using System.ComponentModel;
  using System.Drawing;
  using System.Drawing.Design;
+ using System.Web.UI;
 
  using App.Internal;
  

@@ -439,6 +439,8 @@ namespace App.Internal {
         string GetTemplateText();
         
         void RenderItems(HtmlTextWriter writer);
+        
+        string GetLinkSuffix(bool frame);
     }
     
     public interface IOutputRenderer : IStyledRenderer {
@@ -943,6 +945,9 @@ namespace VELTELIX.Web {
         Month = 1,
         
         Year = 2,
+        
+        /// <summary>No week numbers (the callers' name).</summary>
+        Disabled = None,
     }
     
 #if WEB_MORE // names a control type of a later 009 issue
@@ -1543,6 +1548,8 @@ namespace VELTELIX.Web {
         RightIcon = 2,
         
         None = 3,
+        
+        NotSet = -1,
     }
     
     public enum SubMenuPositionConfine {

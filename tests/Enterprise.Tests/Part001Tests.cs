@@ -169,6 +169,13 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadingAnEncryptedDocumentIsRefused()
+        {
+            string pdf = Encoding.ASCII.GetString(HandMadePdf()).Replace("/Size 6 /Root 1 0 R", "/Size 6 /Root 1 0 R /Encrypt << /Filter /Standard /V 1 /R 2 >>");
+            Assert.Throws<NotSupportedException>(() => new PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf))));
+        }
+
+        [Fact]
         public void MergeTwoDocuments()
         {
             string first = TempFile("merge-first.pdf");

@@ -10,7 +10,7 @@ namespace VELTELIX.Pdf
     /// A PDF document: created empty, or loaded from a file or a stream; its pages can be
     /// changed and it is saved to a file or a stream. Documents can be merged.
     /// </summary>
-    public class PdfDocument : BaseObject
+    public partial class PdfDocument : BaseObject
     {
         private FormDocument impl;
 
@@ -134,5 +134,6 @@ namespace VELTELIX.Pdf
     {
         None,
         PDF_A,
+        PDF_UA,
     }
 }

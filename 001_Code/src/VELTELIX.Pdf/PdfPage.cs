@@ -9,7 +9,7 @@ namespace VELTELIX.Pdf
     /// A page of a document. Its size is given in inches; its contents (text, paths, images)
     /// are drawn in PDF points (1/72 inch) from the lower-left corner of the page.
     /// </summary>
-    public class PdfPage : PdfContentContainer
+    public partial class PdfPage : PdfContentContainer
     {
         internal PdfPage(PdfDictionary dictionary, ResourceManager parentResources)
             : base(dictionary, parentResources, "Page")
@@ -145,6 +145,54 @@ namespace VELTELIX.Pdf
             }
         }
 
+        // The resources of the page or of the page tree node it inherits them from.
+        private PdfDictionary GetInheritedResources()
+        {
+            for (PdfDictionary node = this.ngkx(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
+            {
+                PdfDictionary resources = node.GetDictionary<PdfDictionary>("Resources", false);
+                if (resources != null) return resources;
+            }
+            return null;
+        }
+
+        // The page's content streams as stored in its dictionary.
+        private byte[] GetStoredContent()
+        {
+            System.IO.MemoryStream output = new System.IO.MemoryStream();
+            PdfObject2 contents = this.ngkx()["Contents"].Resolved;
+            PdfArray list = contents as PdfArray ?? new PdfArray(contents == null ? new PdfObject2[0] : new PdfObject2[] { contents });
+            foreach (PdfObject2 item in list)
+            {
+                PdfStream stream = item.Resolved as PdfStream;
+                if (stream == null) continue;
+                byte[] data = stream.DecodedData;
+                output.Write(data, 0, data.Length);
+                output.WriteByte((byte)'\n');
+            }
+            return output.ToArray();
+        }
+
+        /// <summary>
+        /// Draws another page (of this or another document) onto this page, moved by (dx, dy) points:
+        /// the source page's stored content becomes a form XObject of this document (its resources
+        /// are copied along). The page must be in a document.
+        /// </summary>
+        internal void DrawPage(PdfPage source, float dx, float dy)
+        {
+            PdfDocument document = this.Document;
+            if (document == null) throw new System.InvalidOperationException("The page must be added to a document first.");
+            PdfDocumentCore core = document.GetDocumentImpl().Core;
+            PdfStream form = PdfDictionary.Create<PdfStream>("XObject", "Form");
+            form["BBox"] = source.MediaBox.fesb();
+            PdfDictionary resources = source.GetInheritedResources();
+            if (resources != null) form["Resources"] = ObjectGraphCopier.Copy(resources, core);
+            form["Filter"] = new PdfName("FlateDecode");
+            form.DecodedData = source.GetStoredContent();
+            core.AddObject(form);
+            this.Contents.Add(new PdfFormContent(form, dx, dy));
+        }
+
         private int pageContentStart;
         private PointF pageContentOffset;
     }
@@ -159,5 +207,21 @@ namespace VELTELIX.Pdf
         public static readonly SizeF A5 = new SizeF(5.83f, 8.27f);
         public static readonly SizeF Letter = new SizeF(8.5f, 11f);
         public static readonly SizeF Legal = new SizeF(8.5f, 14f);
+
+        /// <summary>
+        /// Gets a page size by its name (A3, A4, A5, Letter, Legal; any case).
+        /// </summary>
+        public static SizeF FromName(string name)
+        {
+            switch ((name ?? string.Empty).Trim().ToUpperInvariant())
+            {
+                case "A3": return A3;
+                case "A4": return A4;
+                case "A5": return A5;
+                case "LETTER": return Letter;
+                case "LEGAL": return Legal;
+                default: throw new System.ArgumentException(string.Format("Unknown page size '{0}'.", name), "name");
+            }
+        }
     }
 }

@@ -354,6 +354,7 @@ namespace Borders.Internal
 		}
 		#endregion
 
+#if WEB_NAV // names a control type of a later 009 issue
 		public static bool ShowEditor(DesignContext context, EditorServices services, IWindowsFormsEditorService editorService, TreeViewLineImages lineImages) 
 		{
 			using (TreeLineImagesForm form = new TreeLineImagesForm())
@@ -413,6 +414,8 @@ namespace Borders.Internal
 			}
 			return false;
 		}
+#endif
+
 
 		private String GetImageUrl(ImageKind kind)
 		{
@@ -422,7 +425,9 @@ namespace Borders.Internal
 				if (defaultUrls == null)	// Haven't fetched the default image paths?
 				{
 					// Remember these and fetch the default image paths
+#if WEB_NAV // names a member of a later 009 issue
 					defaultUrls = App.Internal.DesignerServices.LineImages.ProperUrlForType(cbPlusMinusOnly.Checked);
+#endif
 				}
 				url = defaultUrls[(int)kind];
 			}

@@ -30,6 +30,7 @@ namespace Borders.Internal
             App.Internal.DesignerServices.inys.yhue(taxonomyCache);
                    
             BaseBuilderForm dialog = null;
+#if WEB_MORE // names a control type of a later 009 issue
             if (controlType == "Dialog")
             {
                 dialog = new DialogBuilder();
@@ -40,6 +41,10 @@ namespace Borders.Internal
                 dialog = new ProgressBarBuilder();
                 dialog.Configure(null, "ProgressBar");
             }
+#else
+            if (false) { }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
             else if (controlType == "Calendar")
             {
                 dialog = new CalendarBuilderForm2();
@@ -50,6 +55,8 @@ namespace Borders.Internal
                 dialog = new CalendarBuilderForm();
                 dialog.Configure(null, "Grid");
             }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
             else if (controlType == "Splitter")
             {
                 dialog = new SplitterEditorProvider();
@@ -65,6 +72,8 @@ namespace Borders.Internal
                 dialog = new EditorBuilder();
                 dialog.Configure(null, "Editor");
             }            
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
             else if (controlType == "ColorPicker")
             {
                 dialog = new ColorPickerBuilderForm();
@@ -85,8 +94,10 @@ namespace Borders.Internal
                 dialog = new RatingBuilder();
                 dialog.Configure(null, "Rating");
             }
+#endif
             else
             {
+#if WEB_NAV // names a control type of a later 009 issue
                 TemplateKind uiType = 0;
 
                 try
@@ -106,6 +117,10 @@ namespace Borders.Internal
                 ide3.Attach(null, uiType);
 
                 dialog = ide3;
+#else
+                MessageBoxes.ErrorBox.Show("Unsupported parameter: " + controlType);
+                return;
+#endif
             }
 
             //show form
@@ -124,6 +139,7 @@ namespace Borders.Internal
         }
     }
 
+#if WEB_MORE // names a control type of a later 009 issue
     class ToolBarDemo : BaseBuilderForm
     {
         public ToolBarDemo()
@@ -177,4 +193,5 @@ namespace Borders.Internal
             oBlist.hbtw(item, true);
         }
     }
+#endif
 }

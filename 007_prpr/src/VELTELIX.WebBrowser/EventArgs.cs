@@ -9,10 +9,6 @@ namespace VELTELIX.WebBrowser
 
     public delegate void CertificateErrorHandler(object sender, CertificateErrorEventArgs e);
 
-    public delegate void BeforePrintHandler(object sender, BeforePrintEventArgs e);
-
-    public delegate void AfterPrintHandler(object sender, AfterPrintEventArgs e);
-
     /// <summary>
     /// Raised before the view loads a request; the handler may change its headers, cookies or post data.
     /// </summary>
@@ -77,8 +73,6 @@ namespace VELTELIX.WebBrowser
         public string FunctionName { get; private set; }
 
         public object[] Arguments { get; private set; }
-
-        public object ReturnValue { get; set; }
     }
 
     /// <summary>
@@ -172,8 +166,6 @@ namespace VELTELIX.WebBrowser
         internal LaunchUrlEventArgs(string url) { Url = url; }
 
         public string Url { get; private set; }
-
-        public bool UseOSHandler { get; set; }
     }
 
     /// <summary>
@@ -181,13 +173,16 @@ namespace VELTELIX.WebBrowser
     /// </summary>
     public class FileDialogEventArgs : EventArgs
     {
-        internal FileDialogEventArgs(FileDialogMode mode, string defaultFileName) { Mode = mode; DefaultFileName = defaultFileName; }
+        internal FileDialogEventArgs(FileDialogMode mode) { Mode = mode; }
 
         public FileDialogMode Mode { get; private set; }
 
-        public string DefaultFileName { get; private set; }
+        internal string[] FileNames { get; private set; }
 
-        public bool Handled { get; set; }
+        /// <summary>
+        /// Answers the dialog with the chosen files instead of showing it.
+        /// </summary>
+        public void Continue(string[] fileNames) { FileNames = fileNames; }
     }
 
     // The events below belong to the windowed browser (frames, dialogs, downloads, new windows); the stand-in

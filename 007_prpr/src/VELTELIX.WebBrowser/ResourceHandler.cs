@@ -47,9 +47,7 @@ namespace VELTELIX.WebBrowser
     /// </summary>
     public class ResourceHandlerContext
     {
-        internal ResourceHandlerContext(WebView webView) { WebView = webView; }
-
-        public WebView WebView { get; private set; }
+        internal ResourceHandlerContext() { }
 
         public Request Request { get; internal set; }
 

@@ -53,8 +53,6 @@ namespace VELTELIX.WebBrowser
 
         public bool HeadersSent { get { return ywtn; } }
 
-        internal bool IsEnded { get { return ended; } }
-
         private HeaderCollection HeaderSet
         {
             get

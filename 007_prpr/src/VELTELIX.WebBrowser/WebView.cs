@@ -15,7 +15,7 @@ namespace VELTELIX.WebBrowser
     /// renderer commands) to the engine with Engine.SendRequest and gets the engine's messages (requests to
     /// serve, load completed or failed) through Engine.messageHandler.
     /// </summary>
-    public class WebView : IDisposable
+    public class WebView
     {
         private const int CallTimeoutMs = 300 * 1000;
 
@@ -87,14 +87,6 @@ namespace VELTELIX.WebBrowser
                 engine = value;
             }
         }
-
-        public WebViewMode Mode { get { return mode; } }
-
-        public WebViewFlags Flags { get { return flags; } }
-
-        public bool IsCreated { get { return created && !lqfq; } }
-
-        public bool IsDestroyed { get { return lqfq; } }
 
         /// <summary>
         /// The URL of the page loaded.
@@ -358,11 +350,6 @@ namespace VELTELIX.WebBrowser
             Close(WebViewCloseReason.Normal);
         }
 
-        public void Dispose()
-        {
-            Destroy();
-        }
-
         internal void Close(WebViewCloseReason reason)
         {
             lock (this)
@@ -485,7 +472,7 @@ namespace VELTELIX.WebBrowser
 
         private Response Serve(ResourceHandler handler, Request request)
         {
-            ResourceHandlerContext context = new ResourceHandlerContext(this);
+            ResourceHandlerContext context = new ResourceHandlerContext();
             context.Request = request;
             context.Response = new Response();
             Exception error = null;

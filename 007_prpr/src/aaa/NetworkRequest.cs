@@ -272,7 +272,7 @@ namespace App.Internal
 						{
 							stringBuilder.Append(";");
 						}
-						stringBuilder.Append(cookie.Serialize(true));
+						stringBuilder.Append(cookie.Serialize(false));
 					}
 					writer.WriteString("Cookie", false);
 					writer.WriteString(stringBuilder.ToString(), false);

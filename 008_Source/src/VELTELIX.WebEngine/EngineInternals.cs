@@ -9,5 +9,10 @@ namespace VELTELIX.WebEngine
         /// Kill the engine's process when it does not exit on Stop.
         /// </summary>
         bool bdpj { get; set; }
+
+        /// <summary>
+        /// The name of the engine's JavaScript API object in pages ("eoapi" unless EngineOptions.EOAPIVarName says otherwise).
+        /// </summary>
+        string tjdr { get; }
     }
 }

@@ -118,6 +118,12 @@ namespace App.Internal
             RaiseComponentChanged(null, null, null);
         }
 
+        /// <summary>The product line shown under a control in the designer.</summary>
+        internal static string GetPoweredByHtml()
+        {
+            return "<div style=\"font-family:Verdana;font-size:9px;color:#808080\">VELTELIX.Web Controls</div>";
+        }
+
         protected string RenderDesignTimeHtml(System.Web.UI.Control control, string image)
         {
             if (control == null)
@@ -125,6 +131,12 @@ namespace App.Internal
             string html = "<div style=\"font-family:Verdana;font-size:11px;border:1px solid #808080;padding:2px\">" +
                 System.Web.HttpUtility.HtmlEncode(control.GetType().Name + " - " + control.ID) + "</div>";
             return html;
+        }
+
+        /// <summary>Design-time HTML of a named template of the control (none in the base).</summary>
+        protected virtual string GetTemplateHtml(string templateName)
+        {
+            return string.Empty;
         }
 
         /// <summary>Design-time HTML of a container: an editable region holding the control's content.</summary>

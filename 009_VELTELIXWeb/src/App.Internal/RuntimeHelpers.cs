@@ -95,6 +95,19 @@ namespace App.Internal
             return path != null && (path.StartsWith("/") || path.StartsWith("\\") || Path.IsPathRooted(path));
         }
 
+        /// <summary>The path without its query string.</summary>
+        public static string StripQueryString(string path)
+        {
+            int i = path == null ? -1 : path.IndexOf('?');
+            return i < 0 ? path : path.Substring(0, i);
+        }
+
+        /// <summary>Whether the path is a full URL ("http://..."), a drive path ("c:\...") or rooted ("/...").</summary>
+        public static bool IsAbsoluteUrlOrPath(string path)
+        {
+            return path != null && (path.IndexOf("://") > 0 || path.IndexOf(":\\") > 0 || path.StartsWith("/") || path.StartsWith("\\"));
+        }
+
         public static string NormalizePath(string path)
         {
             return path == null ? null : path.Replace('\\', '/');

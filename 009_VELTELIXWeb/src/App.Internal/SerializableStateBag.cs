@@ -85,6 +85,12 @@ namespace App.Internal
             this[index] = value == defaultValue ? null : (object)value;
         }
 
+        /// <summary>Sets an integer slot; Int32.MinValue (the unset value GetInt reads) clears it.</summary>
+        public void SetInt(int index, int value)
+        {
+            SetInt(index, value, int.MinValue);
+        }
+
         public void SetString(int index, string value, string defaultValue)
         {
             this[index] = value == defaultValue ? null : value;

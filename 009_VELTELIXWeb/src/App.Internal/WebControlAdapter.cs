@@ -15,7 +15,7 @@ namespace App.Internal
     /// when the control runs without a licence, the trial notice. Renderers of the single controls derive
     /// from it (the DesignerServices engine picks the one named by the control, see DesignerServices.ipnb).
     /// </summary>
-    internal class WebControlAdapter : IStyledRenderer
+    internal partial class WebControlAdapter : IStyledRenderer
     {
         /// <summary>Script module every client-side control uses (Init, see JSInit.cs).</summary>
         internal const string InitModuleId = "32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6";
@@ -28,6 +28,7 @@ namespace App.Internal
         private bool headerRendered;
         private bool modulesRegistered;
         private bool? trialEligible;
+        private bool scriptsConfigured;
 
         /// <summary>Gets the control this adapter renders.</summary>
         public System.Web.UI.Control HostControl
@@ -156,13 +157,56 @@ namespace App.Internal
         {
         }
 
+        /// <summary>Load: on a postback, hands the control's entry of the posted client states to ApplyPostback.</summary>
         public virtual void EndRender()
         {
+            if (host == null || host.Page == null || !host.Page.IsPostBack || host.Page.Request == null)
+                return;
+            StateEntry entry = FindPostedState(host.Page.Request.Form[PostedStatesField], host.ClientID);
+            if (entry != null)
+                ApplyPostback(entry);
+        }
+
+        /// <summary>Hidden field the client scripts post the control states in: a StateEntry whose children are named by client ID.</summary>
+        internal const string PostedStatesField = "__eo_obj_states";
+
+        internal static StateEntry FindPostedState(string posted, string clientId)
+        {
+            StateEntry root = StateEntry.Parse(posted);
+            if (root == null)
+                return null;
+            foreach (StateEntry child in root.Children)
+            {
+                if (child.Name == clientId)
+                    return child;
+            }
+            return null;
+        }
+
+        /// <summary>Registers the script modules and style sheet of the control (once, at pre-render).</summary>
+        protected virtual void ConfigureScripts()
+        {
+        }
+
+        /// <summary>Applies the state the control's client script posted back.</summary>
+        protected virtual void ApplyPostback(StateEntry entry)
+        {
+        }
+
+        /// <summary>Whether the control's markup is rendered in full on the server (rather than built by its client script).</summary>
+        internal virtual bool NeedsFullRender()
+        {
+            return true;
         }
 
         /// <summary>Pre-render: registers the control's script modules, then runs its client-state registration.</summary>
         public virtual void BindHandler(EventHandler handler, bool add)
         {
+            if (!scriptsConfigured)
+            {
+                scriptsConfigured = true;
+                ConfigureScripts();
+            }
             RegisterScriptModules();
             if (handler != null)
                 handler(host, EventArgs.Empty);
@@ -344,6 +388,7 @@ namespace App.Internal
             headerRendered = false;
             modulesRegistered = false;
             trialEligible = null;
+            scriptsConfigured = false;
         }
 
         /// <summary>Reads a field of a data item (data binding).</summary>

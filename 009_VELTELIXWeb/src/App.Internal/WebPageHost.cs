@@ -168,6 +168,9 @@ namespace App.Internal
         void IWebPageHost.Log(string message) { Logger.Write(message); }
         bool IWebPageHost.IsValid(string value) { throw Later(); }
         void IWebPageHost.SetCookie(string name, string value, bool persistent) { throw Later(); }
+#if WEB_DATA // names a control type of a later 009 issue
+        string IWebPageHost.FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value) { throw Later(); }
+#endif
 
         private static Exception Later()
         {

@@ -27,3 +27,40 @@ $$D{_fx_InitObject}(obj,postBack,initArgs,inUpdatePanel){
   obj.initialized=true;
   return obj;
 };
+// Client states posted back: a control registers a function returning its state entry (see
+// App.Internal.StateEntry: [length]"name:value" or [length]"name!value"[count][children]); on submit
+// the entries go into the hidden field __eo_obj_states as the children of the root entry "s".
+$$V{g_States}={
+  list:{},
+  hooked:false,
+  entry:function(name,value,children){
+    var v=unescape(encodeURIComponent(value==null?'':String(value))).replace(/:/g,'\\col').replace(/!/g,'\\exc');
+    var h=name+(children?'!':':')+v;
+    var s=this.len(h)+h;
+    if(children){s+=this.len(children.length);for(var i=0;i<children.length;i++)s+=this.len(children[i].length)+children[i];}
+    return s;
+  },
+  len:function(n){
+    if(n<128)return String.fromCharCode(n);
+    return String.fromCharCode(128,(n>>>24)&255,(n>>>16)&255,(n>>>8)&255,n&255);
+  },
+  register:function(id,fn){
+    this.list[id]=fn;
+    if(this.hooked)return;
+    this.hooked=true;
+    var self=this;
+    var form=document.forms[0];
+    if(!form)return;
+    var write=function(){
+      var field=form.elements['__eo_obj_states'];
+      if(!field){field=document.createElement('input');field.type='hidden';field.name='__eo_obj_states';form.appendChild(field);}
+      var children=[];
+      for(var k in self.list){var e=self.list[k]();if(e!=null)children.push(e);}
+      var root=self.entry('s','',children);
+      field.value=root.substring(1);
+    };
+    form.addEventListener('submit',write);
+    var submit=form.submit;
+    form.submit=function(){write();submit.call(form);};
+  }
+};

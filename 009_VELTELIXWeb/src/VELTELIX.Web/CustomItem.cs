@@ -92,7 +92,7 @@ namespace VELTELIX.Web {
 			get {
 #if WEB_NAV // names a control type of a later 009 issue
 				if(ownerItem != null && ownerItem.navigator != null) {
-					return ownerItem.navigator.jinx;
+					return ownerItem.navigator.DataItem;
 				}
 #endif
 				return null;
@@ -111,7 +111,7 @@ namespace VELTELIX.Web {
 				if(ownerItem == null || ownerItem.navigator == null) {
 					return base.ID;
 				}
-				System.Web.UI.Control region = ownerItem.navigator.ivrm();
+				System.Web.UI.Control region = ownerItem.navigator.GetHostControl();
 				return "_ci" + (region.Controls.IndexOf(this)).ToString();
 #else
 				return base.ID;

@@ -106,7 +106,7 @@ namespace VELTELIX.Web
         /// <param name="properColonViewStateOnly">
         /// Whether to allow programmatically adding "raw" text or white space
         /// into MultiPage.</param>
-        private static bool IsValidChild(Control child,
+        private static bool IsValidChild(System.Web.UI.Control child,
             bool properColonViewStateOnly)
         {
             if (child == null)
@@ -126,7 +126,7 @@ namespace VELTELIX.Web
         }
 
 
-        internal static void ValidateChild(Control child,
+        internal static void ValidateChild(System.Web.UI.Control child,
             bool properColonViewStateOnly)
         {
             if (!IsValidChild(child, properColonViewStateOnly))
@@ -137,7 +137,7 @@ namespace VELTELIX.Web
                     "'PageView'.", child.GetType().Name));
         }
 
-        internal static void ValidateChild(Control child)
+        internal static void ValidateChild(System.Web.UI.Control child)
         {
             ValidateChild(child, false);
         }
@@ -513,7 +513,7 @@ namespace VELTELIX.Web
             {
                 if (this.NamingContainer != null)
                 {
-                    Control[] stripCtrls = ControlSearch.FindControlsOfType(
+                    System.Web.UI.Control[] stripCtrls = ControlSearch.FindControlsOfType(
                         this.NamingContainer, typeof(TabStrip));
 
                     foreach (TabStrip strip in stripCtrls)

@@ -25,7 +25,7 @@ namespace VELTELIX.Web
         /// <see cref="PageView"/> class.
         /// </summary>
         public PageView()
-            : base(HtmlTextWriterTag.Table)
+            : base(HtmlTextWriterTag.Table, typeof(IStyledRenderer))
         {
         }
 

@@ -21,7 +21,7 @@ namespace VELTELIX.Web
         /// <param name="child">
         /// A compatible ASP.NET server control to add to the collection.
         /// </param>
-        public override void Add(Control child)
+        public override void Add(System.Web.UI.Control child)
         {
             MultiPage.ValidateChild(child, Owner.Page == null);
             if (!(child is PageView))
@@ -42,7 +42,7 @@ namespace VELTELIX.Web
         /// <param name="child">
         /// A compatible ASP.NET server control to add to the collection.
         /// </param>
-        public override void AddAt(int index, Control child)
+        public override void AddAt(int index, System.Web.UI.Control child)
         {
             MultiPage.ValidateChild(child);
 

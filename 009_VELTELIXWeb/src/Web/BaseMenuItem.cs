@@ -17,7 +17,7 @@ namespace VELTELIX.Web
 	{
 		private NavigationItemImages _leftIcon;
 		private NavigationItemImages _rightIcon;
-		private SubMenuIconSource _translateOutlineValue;
+		private SubMenuIconSource _translateOutlineValue = SubMenuIconSource.NotSet;
 		private MenuItemImages _image;
 		private PairedStateNode _vs;
 
@@ -183,11 +183,11 @@ namespace VELTELIX.Web
 		{
 			get
 			{
-				return NullableBool.Intersect(jiob, 48);
+				return NullableBool.Intersect(this.flags, 48);
 			}
 			set
 			{
-				NullableBool.WriteBits(ref this.jiob, 48, value);
+				NullableBool.WriteBits(ref this.flags, 48, value);
 				this.SyncFlags();
 			}
 		}

@@ -426,7 +426,7 @@ namespace App.Internal
 
 		private class ColorComboBinding : ColorPickerBinding
 		{
-			private ComboBox borderSelectionCombo;
+			private System.Windows.Forms.ComboBox borderSelectionCombo;
 
 			public ColorComboBinding(object page)
 				: base(page, edgesColorPickerButtonField, edgesColorComboField, null, edgesUpdateColorPreviewMethod)

@@ -39,14 +39,10 @@ namespace Host.Internal
     public abstract class DialogBase
     {
         /// <summary>Options of a control.</summary>
-        [Flags]
         public enum CreateOptions
         {
             /// <summary>The control is created visible.</summary>
             tjlr = 0,
-
-            /// <summary>The control is created hidden.</summary>
-            Hidden = 1,
         }
 
         /// <summary>Predefined control classes (their atoms).</summary>
@@ -335,12 +331,7 @@ namespace Host.Internal
                 {
                     writer.Write((byte)0);
                 }
-                uint itemStyle = WS_CHILD | item.style;
-                if ((item.options & CreateOptions.Hidden) == 0)
-                {
-                    itemStyle |= WS_VISIBLE;
-                }
-                writer.Write(itemStyle);
+                writer.Write(WS_CHILD | WS_VISIBLE | item.style);
                 writer.Write(0u);
                 writer.Write((short)item.x);
                 writer.Write((short)item.y);

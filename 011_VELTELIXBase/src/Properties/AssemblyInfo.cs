@@ -7,3 +7,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("VELTELIX.Web")]
 [assembly: InternalsVisibleTo("VELTELIX.Web.Design")]
 [assembly: InternalsVisibleTo("Enterprise.Tests")]
+// The engine stand-in (stubs/StandInEngine) answers the WebView's requests in VELTELIX.Base's internal record types.
+[assembly: InternalsVisibleTo("StandInEngine")]

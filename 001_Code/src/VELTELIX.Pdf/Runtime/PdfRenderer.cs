@@ -1347,7 +1347,6 @@ namespace Pdf.Internal
                             result = PdfRenderer.DumpPdf(result);
                             this.document = new PdfDocument(result);
                             this.document.pybh(this.metadata);
-                            this.document.pyax().tnqv.hskv();
                             if (!this.owner.renderOptions.GeneratePageImages)
                             {
                                 reply.bhwf(false);
@@ -1440,7 +1439,6 @@ namespace Pdf.Internal
                             stream = PdfRenderer.DumpPdf(stream);
                             this.document = new PdfDocument(stream);
                             this.document.pybh(null);
-                            this.document.pyax().tnqv.hskv();
                             break;
                         }
                 }

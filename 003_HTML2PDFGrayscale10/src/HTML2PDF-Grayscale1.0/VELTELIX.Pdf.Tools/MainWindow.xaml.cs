@@ -206,7 +206,7 @@ namespace VELTELIX.Pdf.Tools
             Action del2 = new Action(
                 delegate()
                 {
-                    WebRequest request = WebRequest.Create("http://www.google-analytics.com/collect");
+                    WebRequest request = WebRequest.Create(UpdaterService.AnalyticsUrl); // a setting: this machine, not the vendor
                     request.Method = "POST";
                     string szPostdata = String.Format("v=1&tid=UA-XXXXXXX-X&cid={0}&t=pageview&dh=pdftools.example&dp=/EOPdfTools&dt=EOPdfTools", userId.ToString("D"));
                     byte[] data = Encoding.ASCII.GetBytes(szPostdata);
@@ -238,7 +238,7 @@ namespace VELTELIX.Pdf.Tools
             AsyncCallback call2 = new AsyncCallback(
                 delegate(IAsyncResult ar)
                 {
-                    del2.EndInvoke(ar);
+                    try { del2.EndInvoke(ar); } catch (Exception) { } // the page-view post may find no listener
                 }
                 );
 

@@ -59,7 +59,7 @@ namespace Borders.Internal
         /// <summary>Starts serving one preview request: VELTELIX.Web renders into a fresh context.</summary>
         public void BeginRequest(string url, string hostDirectory)
         {
-            DesignerServices.inys.vcag = new PreviewRenderContext();
+            DesignerServices.inys.vcag = new PreviewRenderContext(url, new System.IO.MemoryStream());
         }
 
         public void EndRequest()

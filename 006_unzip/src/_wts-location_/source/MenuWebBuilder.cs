@@ -271,6 +271,7 @@ namespace Borders.Internal
             else
             {
                 VELTELIX.Web.WebControl control = null;
+#if WEB_NAV // names a control type of a later 009 issue
                 if (this.Host is NavigatorBuilderForm)
                 {
                     BaseNavigator navigator = null;
@@ -287,10 +288,16 @@ namespace Borders.Internal
                     navigator.Width = System.Web.UI.WebControls.Unit.Parse("200px");
                     control = navigator;
                 }
+#else
+                if (false) { }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is CalendarBuilderForm2)
                 {
                     control = (VELTELIX.Web.Calendar) this.Host.CreateControl(this.GetMenuType());
                 }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
                 else if (this.Host is ProgressBarBuilder)
                 {
                     control = (VELTELIX.Web.ProgressBar) this.Host.CreateControl(null);
@@ -299,10 +306,14 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Dialog) this.Host.CreateControl(null);
                 }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is CalendarBuilderForm)
                 {
                     control = (VELTELIX.Web.Grid) this.Host.CreateControl(null);
                 }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
                 else if (this.Host is SplitterEditorProvider)
                 {
                     control = (VELTELIX.Web.Splitter) this.Host.CreateControl(null);
@@ -315,10 +326,13 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Editor) this.Host.CreateControl(null);
                 }
+#endif
+#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is ColorPickerBuilderForm)
                 {
                     control = (VELTELIX.Web.ColorPicker) this.Host.CreateControl(null);
                 }
+#endif
                 else
                 {
                     control = (VELTELIX.Web.WebControl) this.Host.CreateControl(this.GetMenuType());
@@ -337,6 +351,7 @@ namespace Borders.Internal
 
         private void OnLoadCommand(object sender, EventArgs e)
         {
+#if WEB_NAV // names a control type of a later 009 issue
             NavigatorBuilderForm service = (NavigatorBuilderForm) this.Host;
             try
             {
@@ -366,6 +381,7 @@ namespace Borders.Internal
             {
                 MessageBoxes.ErrorBox.Show(this, exception.Message);
             }
+#endif
         }
 
         private void OnBrowseRootCommand(object sender, EventArgs e)

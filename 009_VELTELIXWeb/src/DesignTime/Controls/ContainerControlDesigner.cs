@@ -65,7 +65,7 @@ internal class PlaceholderTextDesigner : System.Web.UI.Design.ContainerControlDe
 
         public override string GetDesignTimeHtml(DesignerRegionCollection regions)
         {
-            string result = ControlDesignerBase.RenderDesignTimeHtml(this, regions, "_Content", "Content");
+            string result = ControlDesignerBase.GetRegionHtml(this, regions, "_Content", "Content");
             return result;
         }
     }

@@ -12,7 +12,7 @@ namespace App.Internal
         public override UITypeEditorEditStyle GetEditStyle(
             ITypeDescriptorContext context)
         {
-            if (FeatureFlags.IsDesignerUIDisabled)
+            if (FeatureFlags.IsReferenceMissing)
             {
                 return UITypeEditorEditStyle.None;
             }

@@ -9,7 +9,7 @@ internal class PageViewDesigner : ContainerControlDesigner
     {
         public override string GetDesignTimeHtml(DesignerRegionCollection regions)
         {
-            string result = ControlDesignerBase.RenderDesignTimeHtml(this, regions, "_PageView", "PageView Content");
+            string result = ControlDesignerBase.GetRegionHtml(this, regions, "_PageView", "PageView Content");
 
             Regex re = new Regex("width=\"(\\S*?)\"");
             Match m = re.Match(result);

@@ -20,7 +20,7 @@ namespace App.Internal
             if (context.Instance is TreeViewLineImages)
             {
                 TreeViewLineImages u1 = (TreeViewLineImages)context.Instance;
-                if (DesignerServices.StyleEditorHost.EditStyle(context, (IStyledRenderer)u1.OwnerView.GetState(), edSvc, u1))
+                if (DesignerServices.DesignerEditor.EditTreeViewLines(context, (IStyledRenderer)u1.OwnerView.GetState(), edSvc, u1))
                 {
                     if (value is string[])
                     {
@@ -37,7 +37,7 @@ namespace App.Internal
                 if (value is TreeViewLineImages)
                 {
                     TreeViewLineImages u1 = (TreeViewLineImages)value;
-                    if (DesignerServices.StyleEditorHost.EditStyle(context, (IStyledRenderer)u1.OwnerView.GetState(), edSvc, u1))
+                    if (DesignerServices.DesignerEditor.EditTreeViewLines(context, (IStyledRenderer)u1.OwnerView.GetState(), edSvc, u1))
                     {
                         return u1.Clone();
                     }

@@ -269,7 +269,7 @@ namespace VELTELIX.Web {
 			protected override object ResolveSelectedValue(App.Internal.TypeEditContext context, App.Internal.DropDownListEditor.ListItem item, object value) {
 				if(context != null && context.Instance is TreeView) {
 					TreeView c = (TreeView) context.Instance;
-					c.CheckBoxImages.Visible = item.rapl == "Visible";
+					c.CheckBoxImages.Visible = item.Text == "Visible";
 					context.TypeContext.OnComponentChanged();
 				}
 				return value;			

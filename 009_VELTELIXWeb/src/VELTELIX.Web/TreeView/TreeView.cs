@@ -826,7 +826,7 @@ protected override void OnLoad(EventArgs e)
 
 	if(_populateItemHandler!=null)
 	{
-		WriteState()[(int)StateKey.LoadState] = GetLifecycle().GetLoadState();
+		WriteState()[(int)StateKey.LoadState] = GetLifecycle().GetTemplateText();
 	}
 }
 

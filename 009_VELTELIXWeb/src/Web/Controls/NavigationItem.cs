@@ -84,7 +84,7 @@ namespace VELTELIX.Web {
         /// <summary>
         /// Gets or sets whether the text appears on the item should continue as one line or wrap into multiple lines. This property has acutal effect only when the entire item's width is explictly specified, which means, the item width does not vary by text width.
         /// </summary>
-        [DefaultValue(NullableBool.Null)]
+        [DefaultValue(typeof(NullableBool), "Null")]
         [DescriptionAttribute("Specifies whether the text appears on the item should continue as one line or wrap into multiple lines.")]
         public NullableBool NoWrap {
             get { return (NullableBool)SerializableStateBag.GetInt(this.GetState(), 4, (int)NullableBool.Null); }

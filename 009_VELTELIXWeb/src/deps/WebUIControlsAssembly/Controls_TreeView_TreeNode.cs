@@ -573,11 +573,11 @@ namespace VELTELIX.Web
 		{
 			base.Insert(item, mode);
 			TreeNode node = (TreeNode)item;
-			this.ImageUrl = FieldWithDefault(this.ImageUrl, node.ImageUrl);
-			this.ExpandedImageUrl = FieldWithDefault(this.ExpandedImageUrl, node.ExpandedImageUrl);
-			this.CollapsedImageUrl = FieldWithDefault(this.CollapsedImageUrl, node.CollapsedImageUrl);
-			this.LineImageUrl = FieldWithDefault(this.LineImageUrl, node.LineImageUrl);
-			this.TextMargin = FieldWithDefault( this.TextMargin , node.TextMargin );
+			this.ImageUrl = MergeValue(this.ImageUrl, node.ImageUrl);
+			this.ExpandedImageUrl = MergeValue(this.ExpandedImageUrl, node.ExpandedImageUrl);
+			this.CollapsedImageUrl = MergeValue(this.CollapsedImageUrl, node.CollapsedImageUrl);
+			this.LineImageUrl = MergeValue(this.LineImageUrl, node.LineImageUrl);
+			this.TextMargin = MergeValue( this.TextMargin , node.TextMargin );
 		}
 
 		/// <summary>
@@ -611,7 +611,7 @@ namespace VELTELIX.Web
 				LineImageUrl = navigator.ResolveImagePath( LineImageUrl );
 				if(NullableBool.True == this.ShowCheckBox)
 				{
-					((TreeView)this.navigator).CheckBoxImages.ClearDefaultUrl();
+					((TreeView)this.navigator).CheckBoxImages.MarkDirty();
 				}
 			}
 		}

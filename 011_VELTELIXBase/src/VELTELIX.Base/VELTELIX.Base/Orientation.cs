@@ -11,6 +11,11 @@ namespace VELTELIX.Base
         /// <summary>
         /// Vertical orientation.
         /// </summary>
-        Vertical
+        Vertical,
+
+        /// <summary>
+        /// Landscape page orientation (pages wider than high).
+        /// </summary>
+        Landscape
     }
 }

@@ -28,21 +28,13 @@ namespace VELTELIX.Base
         /// <summary>Gets whether the runtime has been shut down (the application domain is unloading).</summary>
         public static bool HasShutdown { get; internal set; }
 
-        /// <summary>Occurs when an error is reported through <see cref="HandleError"/>.</summary>
-        public static event ExceptionEventHandler Exception;
-
-        /// <summary>Reports an error: it is logged and raised through <see cref="Exception"/>.</summary>
+        /// <summary>Reports an error: it is written to the log.</summary>
         /// <param name="source">The object the error occurred on, or null.</param>
         /// <param name="error">The error.</param>
         /// <param name="background">True when the error occurred on a background thread (nobody can catch it).</param>
         internal static void HandleError(object source, Exception error, bool background)
         {
             DiagnosticHelper.Log("{0} error{1}: {2}", background ? "Background" : "Runtime", source != null ? " in " + source.GetType().FullName : string.Empty, error);
-            ExceptionEventHandler handler = Exception;
-            if (handler != null)
-            {
-                handler(source, new ExceptionEventArgs(error));
-            }
         }
 
         /// <summary>Registers a callback that writes a part of the runtime state into a diagnostic dump.</summary>

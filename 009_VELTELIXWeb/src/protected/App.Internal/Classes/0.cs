@@ -21,6 +21,7 @@ namespace App.Internal
         private CssBlock2 pendingStyles;
         private CssBlock2 pendingSkinStyles;
         private TreeNodeScript pendingNodeScript;
+        private ArrayList pendingResources;
 
         public void AddGroup(NavigationItemGroup group)
         {
@@ -425,9 +426,9 @@ namespace App.Internal
 
         private static void WriteStyleBlock(CssBlock2 block, Page page, HtmlTextWriter writer, BaseNavigator navigator)
         {
-            IRenderOutput output = null;
-            if (DesignerServices.Current != null)
-                output = DesignerServices.Current.Output;
+            OutputContext output = null;
+            if (DesignerServices.inys != null)
+                output = DesignerServices.inys.yhuf();
             if (output != null)
             {
                 output.Writer.Write(block.Css);
@@ -503,7 +504,7 @@ namespace App.Internal
         private static bool CollectStyles(CssStyleRegistry registry, NavigationItem item)
         {
             bool found = false;
-            ElementStyle[] styles = item.Styles.AllStyles;
+            ElementStyle[] styles = item.Styles.StyleArray;
             for (int i = 0; i < styles.Length; i++)
             {
                 if (styles[i] != null)
@@ -530,7 +531,7 @@ namespace App.Internal
             return found;
         }
 
-        private static bool UsesTargetFrame(Control control)
+        private static bool UsesTargetFrame(System.Web.UI.Control control)
         {
             return control is Menu && StringHelpers.IsNonEmpty(((Menu)control).TargetFrame);
         }
@@ -544,6 +545,12 @@ namespace App.Internal
         {
             BaseNavigator navigator = (BaseNavigator)HostControl;
             Page page = navigator.Page;
+            if (page != null)
+            {
+                // item clicks post back through __doPostBack; posted client states raise the server events
+                page.ClientScript.GetPostBackEventReference(navigator, string.Empty);
+                page.RegisterRequiresPostBack(navigator);
+            }
             RenderCssFile(navigator, UsesTargetFrame(navigator));
             AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
             AddScriptFeature("07112A06-6CEB-4A35-B9DE-2B5621D4AC71");
@@ -605,6 +612,194 @@ namespace App.Internal
             }
         }
 
+        /// <summary>Script modules a target frame (frame = true) or a secure page loads to show the menu's submenus.</summary>
+        public string GetLinkSuffix(bool frame)
+        {
+            return ClientScripts.ScriptRoot;
+        }
+
+        /// <summary>Key of the style registry of the control or skin: a name usable in CSS class names.</summary>
+        private static string ClientIdKey(string key)
+        {
+            return SanitizeId(key);
+        }
+
+        /// <summary>Images the deferred style block uses: written with the items so the browser loads them early.</summary>
+        private void AddResources(string[] urls)
+        {
+            if (urls == null)
+                return;
+            if (pendingResources == null)
+                pendingResources = new ArrayList();
+            pendingResources.AddRange(urls);
+        }
+
+        /// <summary>Opens the wrapper of the control (the positioning box its submenus open in).</summary>
+        public override string GetId()
+        {
+            return "<div style=\"position:relative;display:inline-block\">";
+        }
+
+        /// <summary>Closes the wrapper <see cref="GetId"/> opened.</summary>
+        public override string GetCssText()
+        {
+            return "</div>";
+        }
+
+        /// <summary>Opens the control's element (the id attribute is already added); the client script finds it by
+        /// its data-eo-type attribute.</summary>
+        public override void RenderOptional(HtmlTextWriter writer, bool isTree)
+        {
+            BaseNavigator navigator = (BaseNavigator)HostControl;
+            writer.AddAttribute("data-eo-type", ControlKindResolver.GetNavigatorType(navigator).ToString());
+            writer.AddAttribute("data-eo-postback", navigator.Page == null ? string.Empty : navigator.UniqueID);
+            if (navigator is ContextMenu)
+            {
+                ContextMenu contextMenu = (ContextMenu)navigator;
+                System.Web.UI.Control target = StringHelpers.IsNonEmpty(contextMenu.ContextControlID) && navigator.NamingContainer != null
+                    ? navigator.NamingContainer.FindControl(contextMenu.ContextControlID) : null;
+                writer.AddAttribute("data-eo-target", target != null ? target.ClientID : contextMenu.ContextControlID ?? string.Empty);
+                writer.AddStyleAttribute("position", "absolute");
+                writer.AddStyleAttribute("display", "none");
+                writer.AddStyleAttribute("z-index", "1000");
+            }
+            if (navigator is TabStrip && StringHelpers.IsNonEmpty(navigator.MultiPageID) && navigator.NamingContainer != null)
+            {
+                System.Web.UI.Control multiPage = navigator.NamingContainer.FindControl(navigator.MultiPageID);
+                if (multiPage != null)
+                    writer.AddAttribute("data-eo-multipage", multiPage.ClientID);
+            }
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+        }
+
+        /// <summary>Writes the items (every level; the client script shows the submenus) and closes the control's element.</summary>
+        public override void RenderAttributes(HtmlTextWriter writer)
+        {
+            BaseNavigator navigator = (BaseNavigator)HostControl;
+            bool horizontal = navigator.GetEffectiveOrientation() == VELTELIX.Web.Orientation.Horizontal;
+            RenderGroup(writer, navigator, ((INavigationBuilder)navigator).RootGroup, 0, horizontal);
+            writer.RenderEndTag();
+        }
+
+        private void RenderGroup(HtmlTextWriter writer, BaseNavigator navigator, NavigationItemGroup group, int level, bool horizontal)
+        {
+            bool tree = navigator is TreeView;
+            string groupClass = StyleClass(group.Style);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_grp", groupClass));
+            if (level > 0)
+            {
+                NavigationItem owner = group.Owner;
+                if (!owner.Expanded)
+                    writer.AddStyleAttribute("display", "none");
+                if (tree)
+                    writer.AddStyleAttribute("padding-left", "16px");
+                else
+                {
+                    writer.AddStyleAttribute("position", "absolute");
+                    writer.AddStyleAttribute("z-index", (1000 + level).ToString(CultureInfo.InvariantCulture));
+                    writer.AddStyleAttribute(level == 1 && horizontal ? "top" : "left", "100%");
+                    writer.AddStyleAttribute(level == 1 && horizontal ? "left" : "top", "0px");
+                    writer.AddStyleAttribute("white-space", "nowrap");
+                    if (!StringHelpers.IsNonEmpty(groupClass))
+                        writer.AddStyleAttribute("background-color", "#ffffff");
+                }
+            }
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            foreach (NavigationItem item in group.Items2)
+            {
+                if (item.Visible)
+                    RenderItem(writer, navigator, item, level, horizontal && level == 0 && !tree);
+            }
+            writer.RenderEndTag();
+        }
+
+        private void RenderItem(HtmlTextWriter writer, BaseNavigator navigator, NavigationItem item, int level, bool inline)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_item", StyleClass(item.Selected ? item.SelectedStyle : item.NormalStyle)));
+            writer.AddAttribute("data-eo-path", item.Path);
+            writer.AddAttribute("data-eo-index", item.Index.ToString(CultureInfo.InvariantCulture));
+            AddStyleAttribute(writer, "data-eo-normal", item.NormalStyle);
+            AddStyleAttribute(writer, "data-eo-hover", item.HoverStyle);
+            AddStyleAttribute(writer, "data-eo-selected", item.SelectedStyle);
+            if (StringHelpers.IsNonEmpty(item.NavigateUrl))
+                writer.AddAttribute("data-eo-url", navigator.ResolveUrl(item.NavigateUrl));
+            else if (RaisesServerEvent(navigator, item))
+                writer.AddAttribute("data-eo-postback", "1");
+            if (StringHelpers.IsNonEmpty(item.PageViewID))
+                writer.AddAttribute("data-eo-pageview", item.PageViewID);
+            if (item.Selected)
+                writer.AddAttribute("data-eo-sel", "1");
+            writer.AddStyleAttribute("position", "relative");
+            writer.AddStyleAttribute("cursor", "pointer");
+            writer.AddStyleAttribute("display", inline ? "inline-block" : "block");
+            if (!(navigator is TreeView) && !HasStyle(item.NormalStyle))
+                writer.AddStyleAttribute("padding", "2px 8px");
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            if (navigator is TreeView)
+            {
+                TreeNode node = (TreeNode)item;
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_toggle");
+                writer.AddStyleAttribute("display", "inline-block");
+                writer.AddStyleAttribute("width", "14px");
+                writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                if (item.HasSubItems() && item.SubItems2.Count > 0)
+                    writer.Write(item.Expanded ? "-" : "+");
+                writer.RenderEndTag();
+                if (node.ShowCheckBox == NullableBool.True || (node.ShowCheckBox == NullableBool.Null && ((TreeView)navigator).ShowCheckBoxes))
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                    writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_check");
+                    if (node.CheckState != CheckState.Unchecked)
+                        writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                    writer.AddAttribute("data-eo-checkstate", ((int)node.CheckState).ToString(CultureInfo.InvariantCulture));
+                    writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                    writer.RenderEndTag();
+                }
+            }
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_text");
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
+            writer.Write(((IEditableNavigation)item).Text3);
+            writer.RenderEndTag();
+            if (item.HasSubItems() && item.SubItems2.Count > 0)
+                RenderGroup(writer, navigator, item.Group2, level + 1, inline);
+            writer.RenderEndTag();
+        }
+
+        /// <summary>An item posts back when it, a group above it or the control says RaisesServerEvent.</summary>
+        private static bool RaisesServerEvent(BaseNavigator navigator, NavigationItem item)
+        {
+            for (NavigationItem current = item; current != null; current = current.ParentNavigationItem)
+            {
+                if (current.RaisesServerEvent != NullableBool.Null)
+                    return current.RaisesServerEvent == NullableBool.True;
+                NavigationItem parent = current.ParentNavigationItem;
+                if (parent != null && parent.HasSubItems() && parent.Group2.RaisesServerEvent != NullableBool.Null)
+                    return parent.Group2.RaisesServerEvent == NullableBool.True;
+            }
+            return navigator.RaisesServerEvent;
+        }
+
+        private static bool HasStyle(ElementStyle style)
+        {
+            return style != null && StringHelpers.IsNonEmpty(StyleClass(style));
+        }
+
+        /// <summary>The CSS class of a style: its own class and the class generated for its inline CSS (see CssStyleRegistry).</summary>
+        private static string StyleClass(ElementStyle style)
+        {
+            if (style == null)
+                return null;
+            string generated = ((ICaptionedItem)style).Caption;
+            return StringHelpers.IsNonEmpty(generated) ? generated : style.CssClass;
+        }
+
+        private static void AddStyleAttribute(HtmlTextWriter writer, string name, ElementStyle style)
+        {
+            string css = StyleClass(style);
+            if (StringHelpers.IsNonEmpty(css))
+                writer.AddAttribute(name, css);
+        }
+
         public void RenderEmpty(HtmlTextWriter writer, bool empty)
         {
             return;
@@ -615,7 +810,9 @@ namespace App.Internal
             BaseNavigator navigator = (BaseNavigator)HostControl;
             Page page = HostControl.Page;
             CustomItemRenderer.PaintControl(HostControl, writer);
+#if WEB_MORE // CallbackRenderer comes with the 009 issue 14 files
             if (!CallbackRenderer.IsRequestCallback)
+#endif
             {
                 if (pendingStyles != null)
                     WriteStyleBlock(pendingStyles, page, writer, navigator);
@@ -627,7 +824,13 @@ namespace App.Internal
                     }
                 }
             }
-            bool clientReady = RenderClientHeader(writer);
+            if (pendingResources != null)
+            {
+                foreach (string url in pendingResources)
+                    writer.Write("<img src=\"" + System.Web.HttpUtility.HtmlAttributeEncode(url) + "\" style=\"display:none\" alt=\"\" />");
+                pendingResources = null;
+            }
+            bool clientReady = PrepareRender(writer);
             NavigatorType type = ControlKindResolver.GetNavigatorType(navigator);
             string script = GetScriptBuffer();
             ClientScripts.RenderControl(this, clientReady, TrialEligible, writer, null, null, type.ToString(), script);
@@ -918,6 +1121,7 @@ namespace App.Internal
 
         public string GetTemplateText()
         {
+#if WEB_MORE // TreeView populate-on-demand runs through ActionCallback (009 issue 14)
             if (callbackClientId == null)
             {
                 ActionCallback callbackControl = new ActionCallback();
@@ -930,6 +1134,7 @@ namespace App.Internal
                 }
                 callbackClientId = callbackControl.ClientID;
             }
+#endif
             return callbackClientId;
         }
 
@@ -949,6 +1154,7 @@ namespace App.Internal
             return line;
         }
 
+#if WEB_MORE
         private void OnNodeExecute(object sender, CallbackEventArgs e)
         {
             string parameter = e.Parameter;
@@ -981,6 +1187,7 @@ namespace App.Internal
                 this.FlushNodeScript();
             }
         }
+#endif
 
         private void FlushNodeScript()
         {

@@ -344,12 +344,14 @@ namespace Pdf.Internal
 				if (!options.NoLink)
 					this.RenderBrowserLinks(result, layouter, _drres.Cache);
 
+#if PDFBOOKMARKS // bookmarks (PdfBookmark, HtmlElement.CreateBookmark): issue 8 brings them in
 				// Bookmarks.
 				if (options.AutoBookmark)
 				{
 					VELTELIX.Pdf.HtmlElement[] elems = result.HtmlDocument.GetElementsByTagName(new System.Text.RegularExpressions.Regex("H[1-6]", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
 					this.AddBookmarks(result.PdfDocument.Bookmarks, elems, 1, 0, elems.Length);
 				}
+#endif
 
 				// unlock document
 				result.PdfDocument.UnlockDocument(_drres.Cache);
@@ -459,6 +461,7 @@ namespace Pdf.Internal
 			}
 		}
 
+#if PDFBOOKMARKS
 		// Add bookmars.
 		private void AddBookmarks(
 			VELTELIX.Pdf.PdfBookmarkCollection bookmarks, VELTELIX.Pdf.HtmlElement[] elems,
@@ -498,6 +501,7 @@ namespace Pdf.Internal
 			}
 		}
 
+#endif
 		// Calc the given pixel position into inch.
 		private float _PixelToInch(int px)
 		{

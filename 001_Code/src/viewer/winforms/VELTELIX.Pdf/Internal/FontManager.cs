@@ -214,7 +214,9 @@ namespace Pdf.Internal
                     {
                         // Otherwise, the font specification decides
                         // whether the font is embedded.
-                        this.embedFont = font.Descriptor.IsStandardFont();
+                        // (also when the font data is another family's: the machine substituted the font)
+                        this.embedFont = font.Descriptor.IsStandardFont() ||
+                            !string.Equals(font.FontProgram.FamilyName, font.Descriptor.FamilyName, StringComparison.OrdinalIgnoreCase);
                     }
 
                     if (this.embedFont)

@@ -17,7 +17,9 @@ namespace App.Internal
 		private int estimatedRowCount = 0;
 		private string cellBorderStyle = null;
 		private string rowBorderStyle = null;
+#if WEB_MORE // Callback: 009 issue 14
 		private Web.Callback callbackControl = null;
+#endif
 		private const int NoIndex = -1;
 		private object[][] modelValues = null;
 		private string[][] modelStyles = null;
@@ -98,14 +100,18 @@ namespace App.Internal
 			// Initialize the scroll-client first, because the scroll client information
 			// will be needed by the child instances (they will be rendered after the grid)
 			//
+#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null || !callbackControl.IsCallbackByMe)
+#endif
 				RenderContent(writer, interactive);
 
 			//
 			// Render all the child instances
 			//
+#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl != null && interactive)
 				callbackControl.RenderControl(writer);
+#endif
 		}
 
 		private void RenderContent(System.Web.UI.HtmlTextWriter writer, bool interactive)
@@ -1943,6 +1949,7 @@ namespace App.Internal
 
 		public System.Web.UI.Control GetTemplateControl()
 		{
+#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null)
 			{
 				Web.Callback callback = new ActionCallback();
@@ -1954,17 +1961,23 @@ namespace App.Internal
 			}
 
 			return callbackControl;
+#else
+			throw new NotSupportedException("The grid's callback mode needs Callback (009 issue 14).");
+#endif
 		}
 
 		public void ExpandAll()
 		{
+#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl != null)
 			{
 				Owner.Controls.Remove(callbackControl);
 				callbackControl = null;
 			}
+#endif
 		}
 
+#if WEB_MORE // Callback: 009 issue 14
 		private void OnCallbackExecute(object sender, Web.CallbackEventArgs e)
 		{
 			string genDef, genVal, genType, genStyle;
@@ -1988,13 +2001,18 @@ namespace App.Internal
 
 			e.Writer.Write(s);					
 		}
+#endif
 
 		bool INavigationRenderer.IsExpanded()
 		{
+#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null)
 				return false;
 
 			return callbackControl.IsCallbackByMe;
+#else
+			return false;
+#endif
 		}
 
 		void INavigationRenderer.SplitNodes(out System.Collections.ArrayList changed,

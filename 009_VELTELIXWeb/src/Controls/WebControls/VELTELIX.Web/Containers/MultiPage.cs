@@ -24,10 +24,10 @@ namespace App.Internal {
             MultiPage _mpg = (MultiPage)HostControl;
 
             bool _bRes = true;
-            bool _isDesignMode = DesignerServices.PropertyFilterHost.IsDesignMode(_mpg);
+            bool _isDesignMode = IsDesignMode();
             if (! _isDesignMode) {
                 RenderHeader(output);
-                _bRes = RenderScriptFiles(output);
+                _bRes = PrepareRender(output);
             }
 
             //

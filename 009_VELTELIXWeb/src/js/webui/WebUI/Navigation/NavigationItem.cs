@@ -1119,7 +1119,7 @@ namespace VELTELIX.Web
 				}
 				if(descriptor.Name=="ItemID"){
 					if(SpecialLookIDs.IsSpecialLookId(this.ItemID)){
-						descriptor=App.Internal.DesignerServices.PropertyFilterHost.MakeReadOnly(descriptor);
+						descriptor=App.Internal.DesignerServices.PropertyFilterHost.UnwrapDescriptor(descriptor);
 					}
 				}
 			}
@@ -1129,7 +1129,7 @@ namespace VELTELIX.Web
 					return null;
 				}
 			}
-			return App.Internal.DesignerServices.PropertyFilterHost.Wrap(descriptor,(object)this);
+			return App.Internal.DesignerServices.PropertyFilterHost.WrapDescriptor(descriptor,(object)this);
 		}
 		protected virtual string GetSkippedProperties(){
 			return "SubGroup|SubMenu|";
@@ -1204,31 +1204,31 @@ namespace VELTELIX.Web
 		internal void Insert(NavigationItem source){
 			this.Insert(source,App.Internal.NavigationMode.Full);
 		}
-		internal static int Merge(int value,int defaultValue){
+		internal static int MergeValue(int value,int defaultValue){
 			if(value==Int32.MinValue){
 				value=defaultValue;
 			}
 			return value;
 		}
-		internal static Color Merge(Color value,Color defaultValue){
+		internal static Color MergeValue(Color value,Color defaultValue){
 			if(value==Color.Empty){
 				value=defaultValue;
 			}
 			return value;
 		}
-		internal static ExpandDirection Merge(ExpandDirection value,ExpandDirection defaultValue){
+		internal static ExpandDirection MergeValue(ExpandDirection value,ExpandDirection defaultValue){
 			if(value==0){
 				value=defaultValue;
 			}
 			return value;
 		}
-		internal static NullableBool Merge(NullableBool value,NullableBool defaultValue){
+		internal static NullableBool MergeValue(NullableBool value,NullableBool defaultValue){
 			if(value==NullableBool.Null){
 				value=defaultValue;
 			}
 			return value;
 		}
-		internal static string Merge(string value,string defaultValue){
+		internal static string MergeValue(string value,string defaultValue){
 			if(!App.Internal.StringHelpers.IsNonEmpty(value)){
 				value=defaultValue;
 			}

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
-using VELTELIX.Web.Design;
 namespace VELTELIX.Web
 {
     public class DateTimeColumn : GridColumn

@@ -1,5 +1,4 @@
 using System.Web.UI;
-using VELTELIX.Web.Design;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Web.UI.WebControls;

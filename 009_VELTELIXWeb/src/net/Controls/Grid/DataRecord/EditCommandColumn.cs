@@ -2,7 +2,6 @@ using System.Web.UI;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Web.UI.WebControls;
-using VELTELIX.Web.Design;
 namespace VELTELIX.Web
 {
     public class EditCommandColumn : GridColumn

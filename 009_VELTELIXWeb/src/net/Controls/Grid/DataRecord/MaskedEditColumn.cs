@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI;
-using VELTELIX.Web.Design;
 using System.ComponentModel;
 using System.Web.UI.WebControls;
 using System.ComponentModel.Design;

@@ -6,7 +6,6 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Web;
 using System.Web.UI.HtmlControls;
-using VELTELIX.Web.Design;
 namespace VELTELIX.Web
 {
     public class TextBoxColumn : GridColumn

@@ -381,6 +381,11 @@ namespace VELTELIX.WebEngine
 
 		private bool killOnStop;
 
+		string EngineInternals.tjdr
+		{
+			get { return options.EOAPIVarName; }
+		}
+
 		internal static Engine CreateInternal(string engineName, IdentityCache identityCache, bool isDefaultEngine)
 		{
 			lock (typeof(Engine))

@@ -406,7 +406,7 @@ namespace VELTELIX.Web
 			}
 			this.ownerItem.navigator.RaiseItemCreated(navigationItem);
 			navigationItem.CreateCustomItem(false);
-			navigationItem.BindDataItem(dataItem, dataContainer, dataBindings, level);
+			navigationItem.BindData(dataItem, dataContainer, dataBindings, level);
 			navigationItem.IsHighlighted = true;
 			return navigationItem;
 		}
@@ -628,7 +628,7 @@ namespace VELTELIX.Web
 					}
 				}
 			}
-			return DesignerServices.PropertyFilterHost.Filter(property, this);
+			return DesignerServices.PropertyFilterHost.WrapDescriptor(property, this);
 		}
 
 		string[] INameListSource.GetNames()
@@ -637,7 +637,7 @@ namespace VELTELIX.Web
 			if (navigator != null)
 			{
 				ArrayList arrayList = new ArrayList();
-				arrayList.AddRange(navigator.GetViewStateTypes().GetKeys());
+				arrayList.AddRange(navigator.GetViewStateTypes().GetSortedNames());
 				arrayList.Remove("None");
 				arrayList.Insert(0, "None");
 				return (string[])arrayList.ToArray(typeof(string));

@@ -1,0 +1,10 @@
+namespace VELTELIX.Pdf.Tools
+{
+    /// <summary>
+    /// What an ItemControl shows.
+    /// </summary>
+    public enum ItemType
+    {
+        Resource
+    }
+}

@@ -1,0 +1,251 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Host.Internal;
+using VELTELIX.WebBrowser;
+using VELTELIX.WebEngine;
+using Xunit;
+using Cookie = VELTELIX.WebEngine.Cookie;
+using CookieManager = VELTELIX.WebEngine.CookieManager;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// VELTELIX.WebEngine / VELTELIX.WebBrowser on the in-process stand-in engine (stubs/StandInEngine), chosen by
+    /// the setting VELTELIX.WebEngine.Engine (here its environment variable).
+    /// </summary>
+    public class Part007Tests : IDisposable
+    {
+        private readonly Engine engine;
+
+        public Part007Tests()
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            engine = Engine.Create("Part007 " + Guid.NewGuid().ToString("N"));
+        }
+
+        public void Dispose()
+        {
+            engine.Stop(false);
+        }
+
+        private WebView CreateView()
+        {
+            WebView view = new WebView(WebViewMode.Headless, false);
+            view.Engine = engine;
+            view.Create(IntPtr.Zero);
+            return view;
+        }
+
+        [Fact]
+        public void Engine_StartsAndStops_RaisingItsEvents()
+        {
+            int started = 0, stopped = 0;
+            engine.Started += delegate { started++; };
+            engine.Stopped += delegate { stopped++; };
+
+            engine.Start();
+            Assert.Equal(EngineState.Running, engine.State);
+            Assert.Same(engine, Engine.FromName(engine.Name));
+            engine.Stop(false);
+
+            Assert.Equal(EngineState.Stopped, engine.State);
+            Assert.Equal(1, started);
+            Assert.Equal(1, stopped);
+            Assert.Null(Engine.FromName(engine.Name));
+            Assert.Throws<Exception>(() => engine.Start());
+        }
+
+        [Fact]
+        public void HeadlessWebView_LoadsHtmlAndAUrl_ReportingUrlAndTitle()
+        {
+            WebView view = CreateView();
+            NavigationTask html = view.LoadHtml("<html><head><title>Local page</title></head><body><h1>Heading</h1><p>Some text</p></body></html>", "http://localhost/base/");
+            Assert.True(html.WaitOne(10000));
+            Assert.Equal("Local page", view.Title);
+            Assert.Equal("http://localhost/base/", view.Url);
+            Assert.Equal("Heading\nSome text", view.EvalScript("document.body.innerText", false));
+
+            using (HttpListener server = Serve("<html><head><title>Served page</title></head><body><p>From the server</p></body></html>", out string url))
+            {
+                NavigationTask load = view.LoadUrl(url);
+                Assert.True(load.WaitOne(10000));
+                Assert.Equal(ErrorCode.OK, load.ErrorCode);
+                Assert.Equal(200, load.HttpStatusCode);
+                Assert.Equal(url, view.Url);
+                Assert.Equal("Served page", view.Title);
+            }
+            view.Destroy();
+        }
+
+        [Fact]
+        public void BeforeRequestLoad_HeadersAndCookiesReachTheServer()
+        {
+            WebView view = CreateView();
+            view.BeforeRequestLoad += (s, e) =>
+            {
+                e.Request.Headers.Add("X-Report", "q3");
+                e.Request.Cookies.Add(new Cookie("user", "ann"));
+            };
+            using (HttpListener server = Serve(request => "<title>" + request.Headers["X-Report"] + " " + request.Headers["Cookie"] + "</title>", out string url))
+            {
+                Assert.True(view.LoadUrl(url).WaitOne(10000));
+                Assert.Equal("q3 user=ann", view.Title);
+            }
+        }
+
+        [Fact]
+        public void ResourceHandler_ServesACustomSchemeRequest()
+        {
+            WebView view = CreateView();
+            view.RegisterResourceHandler(new PreviewHandler());
+            Request seen = null;
+            view.BeforeRequestLoad += (s, e) => seen = e.Request;
+
+            NavigationTask task = view.LoadUrl("eoprv://localhost/main.html");
+
+            Assert.True(task.WaitOne(10000));
+            Assert.Equal(ErrorCode.OK, task.ErrorCode);
+            Assert.Equal("Preview of /main.html", view.Title);
+            Assert.Equal(ResourceType.MainFrame, seen.ResourceType);
+            Assert.Equal("eoprv://localhost/main.html", seen.Url);
+        }
+
+        private class PreviewHandler : ResourceHandler
+        {
+            public PreviewHandler() : base(90, 10240) { }
+
+            public override bool Match(Request request)
+            {
+                return request.Url.StartsWith("eoprv://");
+            }
+
+            public override void ProcessRequest(Request request, Response response)
+            {
+                byte[] html = Encoding.UTF8.GetBytes("<html><head><title>Preview of " + new Uri(request.Url).AbsolutePath + "</title></head><body>x</body></html>");
+                response.ContentType = "text/html";
+                response.ContentLength = html.Length;
+                response.Write(html);
+            }
+        }
+
+        [Fact]
+        public void CookieManager_SetsGetsAndDeletesCookies()
+        {
+            engine.Start();
+            CookieManager cookies = engine.CookieManager;
+
+            Cookie session = new Cookie("session", "42");
+            session.Path = "/app/";
+            Assert.True(cookies.SetCookie("http://localhost/app/", session));
+            Cookie other = new Cookie("theme", "dark");
+            other.Domain = "localhost";
+            Assert.True(cookies.SetCookie(other));
+            Assert.Throws<ArgumentException>(() => cookies.SetCookie(new Cookie("nodomain", "1")));
+
+            Cookie[] found = cookies.GetCookies("http://localhost/app/page", true);
+            Assert.Equal(2, found.Length);
+            Assert.Equal("42", Array.Find(found, c => c.Name == "session").Value);
+            Assert.Empty(cookies.GetCookies("http://localhost/elsewhere", true).Where(c => c.Name == "session"));
+
+            cookies.DeleteCookies("http://localhost/app/", "session");
+            found = cookies.GetCookies("http://localhost/app/page", true);
+            Assert.Single(found);
+            Assert.Equal("theme", found[0].Name);
+        }
+
+        [Fact]
+        public void LoadFailed_FiresForAUrlThatCanNotLoad()
+        {
+            WebView view = CreateView();
+            LoadFailedEventArgs failure = null;
+            view.LoadFailed += (s, e) => failure = e;
+            string missing = new Uri(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html")).AbsoluteUri;
+
+            NavigationTask task = view.LoadUrl(missing);
+
+            Assert.True(task.WaitOne(10000));
+            Assert.NotNull(failure);
+            Assert.Same(task, failure.Task);
+            Assert.Equal(ErrorCode.FileNotFound, failure.ErrorCode);
+            Assert.Equal(ErrorCode.FileNotFound, task.ErrorCode);
+        }
+
+        [Fact]
+        public void Page_PrintsToPdfBytes_OfTheRequestedPageSize()
+        {
+            WebView view = CreateView();
+            Assert.True(view.LoadHtml("<html><body><h1>Quarterly report</h1><p>First paragraph.</p><p>Second paragraph.</p></body></html>").WaitOne(10000));
+
+            TypedRecordHandle command = new TypedRecordHandle(ObjectKind.GeneratePdf);
+            foreach (float value in new float[] { 612, 792, 36, 36, 36, 36 }) command.WriteFloat(value);
+            RecordEnvelope answer = view.knpz(command, true);
+
+            Assert.Equal(0, answer.ReadInt());
+            byte[] pdf = answer.ReadBytes(answer.ReadInt());
+            string file = Path.Combine(Path.GetTempPath(), "part007-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(file, pdf);
+            try
+            {
+                string text = Run("pdftotext", "\"" + file + "\" -");
+                Assert.Contains("Quarterly report", text);
+                Assert.Contains("First paragraph.", text);
+                Assert.Contains("Second paragraph.", text);
+                Assert.Matches(@"Page size:\s+612 x 792 pts", Run("pdfinfo", "\"" + file + "\""));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        private static string Run(string program, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(program, arguments);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+
+        private static HttpListener Serve(string html, out string url)
+        {
+            return Serve(request => html, out url);
+        }
+
+        private static HttpListener Serve(Func<HttpListenerRequest, string> page, out string url)
+        {
+            int port = new Random().Next(20000, 60000);
+            url = "http://127.0.0.1:" + port + "/page.html";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            ThreadPool.QueueUserWorkItem(delegate
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        byte[] body = Encoding.UTF8.GetBytes(page(context.Request));
+                        context.Response.ContentType = "text/html; charset=utf-8";
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            });
+            return listener;
+        }
+    }
+}
