@@ -256,7 +256,7 @@ namespace VELTELIX.Web{
 			base.OnPreRender(e);
 			UpdateDesignMode();
 			
-			if(!HasState() || DesignerServices.DesignContext.Current!=null){
+			if(!HasState() || WebControlBase.IsRuntimeActive()){
 				Page.RegisterRequiresPostBack(this);
 				ApplyElementStyle(stateNode.State,(int)StateIndex.TextBoxStyleIndex);
 				GetRenderer().Validate();
@@ -268,7 +268,7 @@ namespace VELTELIX.Web{
 			
 			UpdateDesignMode();
 			
-			bool renderStatic=HasState() && DesignerServices.DesignContext.Current==null;
+			bool renderStatic=HasState() && !WebControlBase.IsRuntimeActive();
 			
 			RenderStyleSheet(writer);
 			
@@ -312,7 +312,7 @@ namespace VELTELIX.Web{
 				writer.AddAttribute("value",textBuilder.ToString());
 			}
 			else{
-				if(Segments.Count==0 && DesignerServices.DesignContext.Current==null){
+				if(Segments.Count==0 && !WebControlBase.IsRuntimeActive()){
 					throw new Exception(String.Format("MaskedEdit {0}'s Segments collection is empty. Please define at least one segment.",ID));
 				}
 				
@@ -448,9 +448,9 @@ namespace VELTELIX.Web{
 		
 		protected internal override string GetFallbackContent() {
 			
-			DesignerServices.PropertyFilterHost.Attach ( this, (IStyledRenderer)GetState() );
+			DesignerServices.PropertyFilterHost.RegisterRenderer ( this, (IStyledRenderer)GetState() );
 			
-			MaskedEdit copy=(MaskedEdit)DesignerServices.DesignContext.CreateCopy(this);
+			MaskedEdit copy=(MaskedEdit)DesignerServices.inys.yhud(this);
 			CopyStyleAndId(this,copy);
 			copy.UpdateDesignMode();
 			

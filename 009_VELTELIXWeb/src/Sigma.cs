@@ -34,7 +34,7 @@ namespace App.Internal {
         
         bool EditExpandDirection(IWindowsFormsEditorService editorService, ref VELTELIX.Web.ExpandDirection direction, VELTELIX.Web.ExpandDirection defaultDirection, Type ownerType);
         
-#if WEB_MORE // names a control type of a later 009 issue
+#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue
         VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed);
 #endif
         
@@ -368,7 +368,7 @@ namespace App.Internal {
         string BuildDownloadScript(VELTELIX.Web.Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters);
 #endif
         
-#if WEB_MORE // names a control type of a later 009 issue
+#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue
         string BuildTemplateScript(VELTELIX.Web.ClientTemplate template, string name);
 #endif
         

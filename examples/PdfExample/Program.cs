@@ -58,6 +58,9 @@ namespace PdfExample
             string mergedFile = Path.Combine(dir, "merged.pdf");
             merged.Save(mergedFile);
             Console.WriteLine("Saved {0} with {1} pages", mergedFile, merged.Pages.Count);
+
+            // 4. Lay out styled contents with the ACM layout (AcmExample.cs).
+            AcmExample.Run(dir);
             return 0;
         }
     }

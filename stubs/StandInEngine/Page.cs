@@ -224,6 +224,56 @@ namespace StandIn
             return y;
         }
 
+        private static readonly Regex CallArguments = new Regex(@"null|""(?:[^""\\]|\\.)*""|'(?:[^'\\]|\\.)*'|-?\d+");
+
+        /// <summary>
+        /// The answer of VELTELIX.Pdf's form script (PdfRenderer.CollectFormData), computed from the page's first
+        /// form as the script does: [action URL, method, names, values] of its inputs (text, email, hidden,
+        /// password, checked checkboxes and radios, the submit button named (or any), an image button's x/y).
+        /// </summary>
+        private object[] CollectFormData(string script)
+        {
+            int call = script.LastIndexOf("})(");
+            MatchCollection args = CallArguments.Matches(script.Substring(call + 3));
+            string buttonName = args.Count > 1 ? Unquote(args[1].Value) : null;
+            string x = args.Count > 2 && args[2].Value != "null" ? args[2].Value : null;
+            string y = args.Count > 3 && args[3].Value != "null" ? args[3].Value : null;
+            List<object> names = new List<object>(), values = new List<object>();
+            string action = null, method = null;
+            HtmlNode form = document.DocumentNode.SelectSingleNode("//form");
+            if (form != null)
+            {
+                string target = form.GetAttributeValue("action", string.Empty);
+                Uri baseUri, resolved;
+                action = Uri.TryCreate(Url, UriKind.Absolute, out baseUri) && Uri.TryCreate(baseUri, HtmlEntity.DeEntitize(target), out resolved) ? resolved.AbsoluteUri : Url;
+                method = form.GetAttributeValue("method", "get").ToLowerInvariant();
+                foreach (HtmlNode input in form.Descendants("input"))
+                {
+                    string type = input.GetAttributeValue("type", "text").ToLowerInvariant();
+                    string name = input.GetAttributeValue("name", string.Empty);
+                    string value = HtmlEntity.DeEntitize(input.GetAttributeValue("value", string.Empty));
+                    bool isChecked = input.Attributes.Contains("checked");
+                    if (type == "text" || type == "email" || type == "hidden" || type == "password" || ((type == "checkbox" || type == "radio") && isChecked))
+                    {
+                        names.Add(name); values.Add(value);
+                    }
+                    else if ((type == "submit" || type == "image") && (buttonName == null || name == buttonName))
+                    {
+                        if (type == "submit" || name.Length > 0) { names.Add(name); values.Add(value); }
+                        if (type == "image" && x != null) { names.Add(name.Length > 0 ? name + ".x" : "x"); values.Add(x); }
+                        if (type == "image" && y != null) { names.Add(name.Length > 0 ? name + ".y" : "y"); values.Add(y); }
+                    }
+                }
+            }
+            return new object[] { action, method, names.ToArray(), values.ToArray() };
+        }
+
+        private static string Unquote(string literal)
+        {
+            if (literal == "null" || literal.Length < 2) return null;
+            return Regex.Unescape(literal.Substring(1, literal.Length - 2));
+        }
+
         private static readonly Regex ElementById = new Regex(
             @"^document\.getElementById\(\s*['""]([^'""]+)['""]\s*\)\.(innerText|textContent|innerHTML|outerHTML|value|id|tagName)$");
 
@@ -260,6 +310,7 @@ namespace StandIn
                 case "window.innerWidth": return (double)viewport.Width;
                 case "window.innerHeight": return (double)viewport.Height;
             }
+            if (s.Contains("var collectFormData = function(doc)")) return CollectFormData(s);
             Match m = ElementById.Match(s);
             if (m.Success)
             {

@@ -147,6 +147,13 @@ namespace StandIn
             if (value is string) { answer.WriteInt(1); answer.WriteString((string)value, false); }
             else if (value is double) { answer.WriteInt(2); answer.WriteDouble((double)value); }
             else if (value is bool) { answer.WriteInt(3); answer.WriteBool((bool)value); }
+            else if (value is object[])
+            {
+                object[] items = (object[])value;
+                answer.WriteInt(4);
+                answer.WriteInt(items.Length);
+                foreach (object item in items) WriteValue(answer, item);
+            }
             else answer.WriteInt(0);
         }
 

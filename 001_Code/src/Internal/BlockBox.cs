@@ -210,7 +210,7 @@ namespace Pdf.Internal
             {
                 if ((line.Bounds.Width < width.Value))
                 {
-                    if (FindPageFlow().ytdi(line.Page))
+                    if (FindPageFlow().IsPageVisited(line.Page))
                     {
                         return false;
                     }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using EO;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
@@ -266,7 +265,7 @@ namespace Pdf.Internal
 					width * 4f
 				}, 0);
 			}
-			pdfPathContent.Action = PdfPathPaintAction.Stroke;
+			pdfPathContent.PaintMode = PdfPathPaintMode.Stroke;
 			pdfPathContent.StrokingColor = new PdfColor(line.Color);
 			return pdfPathContent;
 		}

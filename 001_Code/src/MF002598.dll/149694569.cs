@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using EO;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
@@ -132,7 +131,6 @@ namespace Pdf.Internal
 		private PointF TransformPoint(PointF point)
 		{
 			point = this.block.ToAbsolutePoint(point);
-			point = this.content.iwgv(point);
 			return point;
 		}
 

@@ -503,7 +503,7 @@ null;
                 for (int index = 0; index < items.Count; index++)
                 {
                     LayoutBox2 item = items[index];
-                    if (item.Kind != Magnification.Trailing)
+                    if (item.Kind != Magnification.Sized)
                         continue;
                     if (item.Lines == null || item.Lines.Length == 0)
                         continue;
@@ -639,7 +639,7 @@ null, Magnification.Zoom400, null));
                     item.SetContainerAndBounds(line, new RectangleF(0, y, line.Width,
 0));
                     nested.LayoutBlock(line, y);
-                    nested = nested.Content.iwgk().Context;
+                    nested = nested.Content.iwgk().Flow;
                     index++;
                     item = items[index];
                     line = nested.CurrentLine.Parent;

@@ -53,12 +53,13 @@ namespace VELTELIX.Base
             return null;
         }
 
-        // Returns true if this object is the given object or one of its ancestors.
+        // Returns true if this object is the given object or lies inside it (the given object is
+        // this object or one of its ancestors).
         internal bool pbbl(BaseObject other)
         {
-            for (BaseObject item = other; item != null; item = item.owner)
+            for (BaseObject item = this; item != null; item = item.owner)
             {
-                if (item == this) return true;
+                if (item == other) return true;
             }
             return false;
         }
@@ -69,7 +70,7 @@ namespace VELTELIX.Base
             for (BaseObject item = first; item != null; item = item.owner)
             {
                 T candidate = item as T;
-                if (candidate != null && candidate.pbbl(second)) return candidate;
+                if (candidate != null && second.pbbl(candidate)) return candidate;
             }
             return null;
         }

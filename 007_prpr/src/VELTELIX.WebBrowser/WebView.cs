@@ -49,8 +49,6 @@ namespace VELTELIX.WebBrowser
             VELTELIX.WebEngine.Engine.messageHandler += OnEngineMessage;
         }
 
-        public WebView() : this(WebViewMode.Normal, false) { }
-
         public WebView(WebViewMode mode, bool offscreen)
         {
             this.mode = mode;

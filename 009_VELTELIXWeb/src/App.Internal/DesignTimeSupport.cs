@@ -133,6 +133,29 @@ namespace App.Internal
             return html;
         }
 
+        /// <summary>A design-time box with a message (a control with nothing to show yet).</summary>
+        protected string CreateMessageHtml(string message)
+        {
+            return CreatePlaceHolderDesignTimeHtml(message);
+        }
+
+        protected string CreatePlaceholderHtml(string message)
+        {
+            return CreatePlaceHolderDesignTimeHtml(message);
+        }
+
+        /// <summary>The hint under a control's design-time view.</summary>
+        protected string GetEditHintHtml()
+        {
+            return "<div style=\"font-family:Verdana;font-size:9px;color:#808080\">Right click the control to edit it.</div>";
+        }
+
+        /// <summary>The product notice under a control's design-time view.</summary>
+        internal static string GetDesignTimeNotice()
+        {
+            return "<div style=\"font-family:Verdana;font-size:9px;color:#808080\">VELTELIX.Web Controls</div>";
+        }
+
         /// <summary>Design-time HTML of a named template of the control (none in the base).</summary>
         protected virtual string GetTemplateHtml(string templateName)
         {

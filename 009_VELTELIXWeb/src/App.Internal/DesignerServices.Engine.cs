@@ -187,6 +187,14 @@ namespace App.Internal
     {
         internal const string DefaultHandlerPath = "~/eo_web.ashx";
 
+#if WEB_DATA // names a control type of a later 009 issue
+        /// <summary>The text of a masked edit segment as its mask takes it; marks the segment valid or not.</summary>
+        public string ouqn(VELTELIX.Web.MaskedEditSegment segment, string text)
+        {
+            return MaskSegmentProcessor.GetSegmentText(segment, text);
+        }
+#endif
+
         /// <summary>Starts the runtime on first use (every control's constructor calls it).</summary>
         public void ouqd(bool designMode, object context)
         {
@@ -299,6 +307,26 @@ namespace App.Internal
         public OutputContext GetCurrentContext()
         {
             return context;
+        }
+
+        /// <summary>A copy of a control to render for a preview: a new instance with the control's readable and writable properties.</summary>
+        public System.Web.UI.Control yhud(System.Web.UI.Control control)
+        {
+            System.Web.UI.Control copy = (System.Web.UI.Control)Activator.CreateInstance(control.GetType());
+            foreach (System.ComponentModel.PropertyDescriptor property in System.ComponentModel.TypeDescriptor.GetProperties(control))
+            {
+                if (property.IsReadOnly || !property.IsBrowsable)
+                    continue;
+                try
+                {
+                    property.SetValue(copy, property.GetValue(control));
+                }
+                catch (Exception)
+                {
+                    // properties that cannot be copied as they are keep their defaults on the copy
+                }
+            }
+            return copy;
         }
     }
 

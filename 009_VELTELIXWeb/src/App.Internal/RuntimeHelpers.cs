@@ -42,6 +42,34 @@ namespace App.Internal
             return sb.ToString();
         }
 
+        /// <summary>Reverses <see cref="Escape"/> (and \uXXXX escapes) on the text of a JavaScript string literal.</summary>
+        public static string Unescape(string text)
+        {
+            if (text == null || text.IndexOf('\\') < 0)
+                return text;
+            StringBuilder sb = new StringBuilder(text.Length);
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (c != '\\' || i + 1 >= text.Length)
+                {
+                    sb.Append(c);
+                    continue;
+                }
+                char e = text[++i];
+                switch (e)
+                {
+                    case 'r': sb.Append('\r'); break;
+                    case 'n': sb.Append('\n'); break;
+                    case 't': sb.Append('\t'); break;
+                    case 'x': sb.Append((char)Convert.ToInt32(text.Substring(i + 1, 2), 16)); i += 2; break;
+                    case 'u': sb.Append((char)Convert.ToInt32(text.Substring(i + 1, 4), 16)); i += 4; break;
+                    default: sb.Append(e); break;
+                }
+            }
+            return sb.ToString();
+        }
+
         /// <summary>A quoted JavaScript string literal, or null when the text is null.</summary>
         public static string xmiz(string text)
         {

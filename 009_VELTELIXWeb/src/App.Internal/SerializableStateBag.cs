@@ -101,6 +101,16 @@ namespace App.Internal
             this[index] = object.Equals(value, defaultValue) ? null : value;
         }
 
+        public void SetOrClear<T>(int index, T value, T defaultValue)
+        {
+            this[index] = object.Equals(value, defaultValue) ? null : (object)value;
+        }
+
+        public void SetOrClear<T>(int index, T value)
+        {
+            SetOrClear<T>(index, value, default(T));
+        }
+
         /// <summary>Writes the changed slots (all slots when change tracking is off) to a string; null when there is nothing to save.</summary>
         public string SaveState()
         {
@@ -108,7 +118,9 @@ namespace App.Internal
             System.Collections.ArrayList saved = new System.Collections.ArrayList();
             for (int i = 0; i < values.Length; i++)
             {
-                if (trackChanges ? dirty[i] : values[i] != null)
+                // a slot holding a part (IPartProvider: a group, a style, a collection ...) only points the client
+                // script at it; the part's own state is saved by its StateNode (StateNode.SaveState children)
+                if ((trackChanges ? dirty[i] : values[i] != null) && !(values[i] is IPartProvider))
                 {
                     indices.Add(i + min);
                     saved.Add(values[i]);

@@ -28,6 +28,12 @@ namespace App.Internal
             get { return StepKind.None; }
         }
 
+        /// <summary>The text style (color and font) of the control, for template text rendered at design time.</summary>
+        protected string Styles
+        {
+            get { return ((IPanelControl)host).GetContent(); }
+        }
+
         /// <summary>The script modules the control's define call waits for: none beyond the page's modules.</summary>
         protected string GetScriptBuffer()
         {
@@ -63,6 +69,23 @@ namespace App.Internal
         protected bool IsIESelector(HtmlTextWriter writer)
         {
             return PrepareRender(writer);
+        }
+
+        /// <summary>Whether the request is an ASP.NET AJAX partial postback (an UpdatePanel refresh).</summary>
+        protected static bool IsInAsyncPostBack()
+        {
+            HttpContext context = HttpContext.Current;
+            return context != null && context.Request.Headers["X-MicrosoftAjax"] == "Delta=true";
+        }
+
+        /// <summary>Element styles are written inline (WriteStyle): no per-element style sheet to write.</summary>
+        internal void RenderStyleSheetForElementIfNeeded(HtmlTextWriter writer, string clientId)
+        {
+        }
+
+        /// <summary>Element styles are written inline (WriteStyle): no style sheet link script to write.</summary>
+        internal void RenderScriptToLinkElementStyleSheetIfNeeded(HtmlTextWriter writer)
+        {
         }
 
         /// <summary>Nothing is buffered between the script configuration and the render in this adapter.</summary>

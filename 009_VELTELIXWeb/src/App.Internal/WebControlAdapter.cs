@@ -172,7 +172,15 @@ namespace App.Internal
 
         internal static StateEntry FindPostedState(string posted, string clientId)
         {
-            StateEntry root = StateEntry.Parse(posted);
+            // the field holds the entry's bytes in base64 (as ObjectStateUtil.ParseState reads it): the length bytes
+            // of the format would not survive a form post (line-break normalization, request validation)
+            if (string.IsNullOrEmpty(posted))
+                return null;
+            byte[] bytes = Convert.FromBase64String(posted);
+            char[] chars = new char[bytes.Length];
+            for (int i = 0; i < chars.Length; i++)
+                chars[i] = (char)bytes[i];
+            StateEntry root = StateEntry.Parse(new string(chars));
             if (root == null)
                 return null;
             foreach (StateEntry child in root.Children)
@@ -260,9 +268,10 @@ namespace App.Internal
             return GetStyleName(name, defaultName, true);
         }
 
+        /// <summary>The URL of an image (a built-in image name or a path) as the page uses it.</summary>
         public virtual string GetClientScript(string name)
         {
-            return null;
+            return GetStyleName(name, true);
         }
 
         /// <summary>Takes the control's CSS block (WebControl.CssBlock), written with the control's style sheet.</summary>
@@ -294,29 +303,31 @@ namespace App.Internal
         {
         }
 
+        /// <summary>Opens the control's own element (its tag with the control's attributes) around the content a renderer writes.</summary>
         public virtual void RenderOptional(HtmlTextWriter writer, bool render)
         {
-            throw new NotSupportedException("RenderOptional belongs to a control of a later 009 issue.");
+            ((IPanelControl)host).RenderHeader(writer);
         }
 
+        /// <summary>Closes the control's own element opened by RenderOptional.</summary>
         public virtual void RenderAttributes(HtmlTextWriter writer)
         {
-            throw new NotSupportedException("RenderAttributes belongs to a control of a later 009 issue.");
+            ((IPanelControl)host).RenderFooter(writer);
         }
 
+        /// <summary>Element styles are written inline where they apply (WriteStyle): nothing to register.</summary>
         public virtual void ApplyElementStyle(ElementStyle style, string name)
         {
-            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
         }
 
         public virtual void ApplyElementStyle(HtmlTextWriter writer, ElementStyle style)
         {
-            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
+            WriteStyle(writer, style, true, null);
         }
 
         public virtual void ApplyElementStyle(HtmlTextWriter writer, ElementStyle style, bool inline)
         {
-            throw new NotSupportedException("ApplyElementStyle belongs to a control of a later 009 issue.");
+            WriteStyle(writer, style, true, null);
         }
 
         public virtual void Validate()
@@ -340,14 +351,16 @@ namespace App.Internal
             throw new NotSupportedException("GetTagName belongs to a control of a later 009 issue.");
         }
 
+        /// <summary>What a control's markup starts with ahead of its own tag: nothing beyond the header (PrepareRender).</summary>
         public virtual string GetId()
         {
-            throw new NotSupportedException("GetId belongs to a control of a later 009 issue.");
+            return string.Empty;
         }
 
+        /// <summary>What a control's markup ends with: no generated style sheet (element styles are inline).</summary>
         public virtual string GetCssText()
         {
-            throw new NotSupportedException("GetCssText belongs to a control of a later 009 issue.");
+            return string.Empty;
         }
 
         /// <summary>The client script that posts the control back with the given argument.</summary>
@@ -362,10 +375,15 @@ namespace App.Internal
             throw new NotSupportedException("BuildDownloadScript belongs to the Downloader (009 issue 4/4).");
         }
 
+#endif
+#if WEB_MORE || WEB_DATA // ClientTemplate comes in with the data controls (issue 13)
+        /// <summary>The text of a client template for the control's client script (the default text when the template is empty).</summary>
         public virtual string BuildTemplateScript(ClientTemplate template, string name)
         {
-            throw new NotSupportedException("BuildTemplateScript belongs to ClientTemplate (009 issue 4/4).");
+            return GetTemplateText(template, name);
         }
+#endif
+#if WEB_MORE // names a control type of a later 009 issue
 
         public virtual Callback CreateCallback()
         {

@@ -29,14 +29,14 @@ $$D{_fx_InitObject}(obj,postBack,initArgs,inUpdatePanel){
 };
 // Client states posted back: a control registers a function returning its state entry (see
 // App.Internal.StateEntry: [length]"name:value" or [length]"name!value"[count][children]); on submit
-// the entries go into the hidden field __eo_obj_states as the children of the root entry "s".
+// the entries go into the hidden field __eo_obj_states as the children of the root entry "s", in base64.
 $$V{g_States}={
   list:{},
   hooked:false,
   entry:function(name,value,children){
     var v=unescape(encodeURIComponent(value==null?'':String(value))).replace(/:/g,'\\col').replace(/!/g,'\\exc');
     var h=name+(children?'!':':')+v;
-    var s=this.len(h)+h;
+    var s=this.len(h.length)+h;
     if(children){s+=this.len(children.length);for(var i=0;i<children.length;i++)s+=this.len(children[i].length)+children[i];}
     return s;
   },
@@ -57,7 +57,7 @@ $$V{g_States}={
       var children=[];
       for(var k in self.list){var e=self.list[k]();if(e!=null)children.push(e);}
       var root=self.entry('s','',children);
-      field.value=root.substring(1);
+      field.value=btoa(root);
     };
     form.addEventListener('submit',write);
     var submit=form.submit;

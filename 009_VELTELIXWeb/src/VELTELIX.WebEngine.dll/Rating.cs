@@ -324,7 +324,7 @@ namespace VELTELIX.Web
 			this.Precision= source.Precision;
 			this.Orientation= source.Orientation; 
 			this.Value = source.Value;
-			this.BorderImages.Import(source.BorderImages);
+			this.BorderImages.CopyFrom(source.BorderImages);
 			if(this.BorderColor == System.Drawing.Color.Empty) {
 				this.BorderColor = source.BorderColor;
 			}
@@ -340,9 +340,9 @@ namespace VELTELIX.Web
 			return (IImageRenderer)GetState();
 		}
 	  protected internal override string GetFallbackContent() {
-	    DesignerServices.PropertyFilterHost.Apply(this, (IStyledRenderer)GetState());
+	    DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 	    
-		Rating tempRate = (Rating)DesignerServices.ControlCloner.CreateInstance(this);
+		Rating tempRate = (Rating)DesignerServices.inys.yhud(this);
 			CopyStyleAndId(this, tempRate);
       tempRate.UpdateDesignMode();
 			string result = tempRate.GetLifecycle().GetTagName9();
@@ -356,10 +356,10 @@ namespace VELTELIX.Web
 			if(!String.IsNullOrEmpty(skinID) && (skinID != "None")) {
 				Rating skinControl = RatingPresets.GetRating(skinID);
 				if(skinControl != null) {
-					this.FullStarImageUrl = NavigationItem.FillProp(this.FullStarImageUrl, skinControl.FullStarImageUrl);
-					this.EmptyStarImageUrl = NavigationItem.FillProp(this.EmptyStarImageUrl, skinControl.EmptyStarImageUrl);
-					this.FullStarHoverImageUrl = NavigationItem.FillProp(this.FullStarHoverImageUrl, skinControl.FullStarHoverImageUrl);
-					this.EmptyStarHoverImageUrl = NavigationItem.FillProp(this.EmptyStarHoverImageUrl, skinControl.EmptyStarHoverImageUrl);
+					this.FullStarImageUrl = StringHelpers.FillProp(this.FullStarImageUrl, skinControl.FullStarImageUrl);
+					this.EmptyStarImageUrl = StringHelpers.FillProp(this.EmptyStarImageUrl, skinControl.EmptyStarImageUrl);
+					this.FullStarHoverImageUrl = StringHelpers.FillProp(this.FullStarHoverImageUrl, skinControl.FullStarHoverImageUrl);
+					this.EmptyStarHoverImageUrl = StringHelpers.FillProp(this.EmptyStarHoverImageUrl, skinControl.EmptyStarHoverImageUrl);
 				}
 			}
 	  }

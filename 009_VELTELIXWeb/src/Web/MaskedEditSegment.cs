@@ -195,7 +195,7 @@ namespace VELTELIX.Web
 			get
 			{
 				string text = SerializableStateBag.GetString(ReadState(), 1, (string)null);
-				if (( ownerCollection != null ) && ( ownerCollection.Owner != null ) && !ownerCollection.Owner.IsSynced() && ( DesignerServices.inys.vcag == null ))
+				if (( ownerCollection != null ) && ( ownerCollection.Owner != null ) && !ownerCollection.Owner.IsSynced() && !WebControlBase.IsRuntimeActive())
 				{
 					text = DesignerServices.inyn.ouqn(this, text);
 				}

@@ -431,7 +431,7 @@ namespace App.Internal
 			public ColorComboBinding(object page)
 				: base(page, edgesColorPickerButtonField, edgesColorComboField, null, edgesUpdateColorPreviewMethod)
 			{
-				borderSelectionCombo = (ComboBox)edgesSelectionComboField.GetValue(page);
+				borderSelectionCombo = (System.Windows.Forms.ComboBox)edgesSelectionComboField.GetValue(page);
 			}
 
 			public override void OnClick(object sender, EventArgs e)

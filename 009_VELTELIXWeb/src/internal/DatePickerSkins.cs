@@ -7,6 +7,7 @@ namespace App.Internal
 	using System.Collections;
 	using System.Drawing;
 	using VELTELIX.Web;
+	using Calendar = VELTELIX.Web.Calendar;
 
 	public class DatePickerSkins
 	{

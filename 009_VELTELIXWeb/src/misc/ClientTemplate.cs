@@ -18,7 +18,7 @@ namespace VELTELIX.Web {
 	[DefaultProperty("Text")]
 	[TypeConverter(typeof(ClientTemplateConverter))]
 	[ParseChildren(false)]
-	public class ClientTemplate :Control, App.Internal.IEnabledState{
+	public class ClientTemplate :System.Web.UI.Control, App.Internal.IEnabledState{
 		private string _Markup;
 		private string _Text;
 		/// <summary>
@@ -92,7 +92,7 @@ namespace VELTELIX.Web {
 			public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 			{
 				bool changed=false;
-				object result=App.Internal.DesignerServices.ClientTemplateEditing.EditValue(context,provider,value as ClientTemplate, ref changed);
+				object result=App.Internal.DesignerServices.DesignerEditor.EditClientTemplate(context,provider,value as ClientTemplate, ref changed);
 				if(changed)
 				{
 					context.OnComponentChanged();

@@ -24,7 +24,7 @@ namespace VELTELIX.Pdf.Acm
 			}
 
 			// Only a container can hold other content
-			if (!(this.Owner is global::Pdf.Internal.IFormElement))
+			if (this.Owner is global::Pdf.Internal.IFormElement)
 			{
 				throw new Exception(string.Format("A {0} object can not contain other content object.", this.Owner.GetType().Name));
 			}

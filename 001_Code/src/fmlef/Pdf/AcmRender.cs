@@ -128,7 +128,7 @@ namespace VELTELIX.Pdf.Acm
       block.iwgr();
 
       int firstPageIndex = this.pageFlow.CurrentPage.Index;
-      int lastPageIndex = this.pageFlow.CurrentLine.dljy.Index;
+      int lastPageIndex = this.pageFlow.CurrentLine.Page.Index;
 
       for (int j = firstPageIndex; j <= lastPageIndex; j++)
       {

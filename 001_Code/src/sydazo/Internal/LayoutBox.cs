@@ -101,6 +101,26 @@ namespace Pdf.Internal
             }
         }
         /// <summary>
+        /// Height of the group: its content's ascent and descent with the paddings.
+        /// </summary>
+        public float Height
+        {
+            get
+            {
+                return y1;
+            }
+        }
+        /// <summary>
+        /// Offset of the baseline from the top of this group.
+        /// </summary>
+        public float ytdd
+        {
+            get
+            {
+                return y0;
+            }
+        }
+        /// <summary>
         /// Index of this instance in its parent.
         /// </summary>
         public int IndexInParent

@@ -72,8 +72,7 @@ namespace VELTELIX.Pdf.Acm
             if (((pdfField.Annotation == null) && TryGetLocation(node, out box, out location)))
             {
                 PdfWidgetAnnotation annotation = new PdfWidgetAnnotation(pdfField);
-                location = AdjustLocation(location);
-                location = (box.Container).ToPageCoordinates(location);
+                location = (box.Container).ConvertToUnits(location);
                 float width = AcmUnit.ToPoints(LayoutWidth);
                 float height = AcmUnit.ToPoints(LayoutHeight);
                 annotation.Bounds = (PdfRectangle)(new RectangleF(location.X, location.Y, width, height));

@@ -60,8 +60,8 @@ namespace VELTELIX.Pdf.Acm
                 for (int j = 0; (j < rectangles.Length); j = (j + 1))
                 {
                     RectangleF rectangle = rectangles[j];
-                    PointF location = AdjustLocation(rectangle.Location);
-                    RectangleF bounds = run.Context.ToPageCoordinates(new RectangleF(location, rectangle.Size));
+                    RectangleF bounds = run.Context.ConvertToUnits(rectangle);
+                    bounds = new RectangleF(bounds.X, bounds.Y + bounds.Height, bounds.Width, -bounds.Height);
                     PdfLinkAnnotation link = new PdfLinkAnnotation(bounds, action, destination, null);
                     page.GetAnnotations().Add(link);
                 }

@@ -40,7 +40,7 @@ namespace VELTELIX.Pdf.Acm
             {
                 return;
             }
-            AcmStyle style = GetEffectiveStyle();
+            AcmStyle style = iwgj();
             PdfPathContent pathContent = new PdfPathContent();
             PdfSubPath subPath = new PdfSubPath();
             float x = bounds.Left;
@@ -62,7 +62,7 @@ namespace VELTELIX.Pdf.Acm
             subPath.Segments.Add(new PdfPathCurveSegment(new PdfPoint((centerX - offsetX), bottom),
             new PdfPoint(x, (centerY + offsetY)), new PdfPoint(x, centerY)));
             pathContent.Path.SubPaths.Add(subPath);
-            pathContent.Action = PdfPathPaintAction.Stroke;
+            pathContent.PaintMode = PdfPathPaintMode.Stroke;
             pathContent.StrokingColor = (PdfColor)style.ForegroundColor;
             pathContent.LineWidth = new float?(Math.Min(width, height) / 10);
             page.Contents.Add(pathContent);

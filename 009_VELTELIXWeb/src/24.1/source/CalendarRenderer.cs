@@ -109,7 +109,7 @@ namespace App.Internal
             {
                 if (fullRender)
                 {
-                    if (DesignerServices.DesignContext.Current == null)
+                    if (!WebControlBase.IsRuntimeActive())
                     {
                         return typeof(PopupCalendar);
                     }
@@ -160,7 +160,7 @@ namespace App.Internal
             writer.Write("<tr><td");
             if (!fullRender)
             {
-                if (DesignerServices.PropertyFilterHost.IsDesignTime())
+                if (DesignerServices.PropertyFilterHost.IsDesignMode())
                 {
                     narrowImageCell = true;
                 }
@@ -611,7 +611,7 @@ namespace App.Internal
         protected override void ConfigureScripts()
         {
             base.ConfigureScripts();
-            if (!DesignerServices.PropertyFilterHost.IsFiltered(HostControl) || (DesignerServices.DesignContext.Current != null))
+            if (!DesignerServices.PropertyFilterHost.IsAttached(HostControl) || WebControlBase.IsRuntimeActive())
             {
                 this.RenderCssFile(CalendarControl, false);
                 this.AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");

@@ -35,7 +35,7 @@ namespace App.Internal
             }
 
             MaskedEditSegmentCollection segments = maskedEdit.Segments;
-            IScopeHandle scope = DesignerServices.PropertyFilterHost.OpenEditScope(maskedEdit);
+            IScopeHandle scope = DesignerServices.PropertyFilterHost.CreateScope(maskedEdit);
             try
             {
                 if (!scope.IsOpen())
@@ -61,7 +61,7 @@ namespace App.Internal
 
         public override void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.ShouldIgnoreComponentChange(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
             {
                 return;
             }

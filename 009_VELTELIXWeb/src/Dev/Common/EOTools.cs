@@ -94,6 +94,13 @@ namespace App.Internal
     /// </summary>
     public class StringHelpers
     {
+        /// <summary>The value when it is set, else the fallback (a skin's value fills the unset properties).</summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public static string FillProp(string value, string fallback)
+        {
+            return IsNonEmpty(value) ? value : fallback;
+        }
+
         [EditorBrowsable(EditorBrowsableState.Never)]
         public static bool IsNonEmpty(string value)
         {

@@ -1086,9 +1086,9 @@ namespace VELTELIX.Web {
         }
 
         protected internal override string GetFallbackContent() {
-            DesignerServices.PropertyFilterHost.SetServerLoadEventAsRaised(this, (IStyledRenderer)GetState());
+            DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 
-            ListBox copiedControl = (ListBox)DesignerServices.RenderHelper.GetControlToRender(this);
+            ListBox copiedControl = (ListBox)DesignerServices.inys.yhud(this);
             CopyStyleAndId(this, copiedControl);
 
             copiedControl.UpdateDesignMode();
@@ -1289,7 +1289,7 @@ namespace VELTELIX.Web {
 
             ApplyBoxStyle(this, userControl, registerAsStyleSheet);
 
-            DesignOptions.CopyStyleAndBehavior(userControl.DesignOptions, copyBehavior);
+            DesignOptions.CopyFrom(userControl.DesignOptions, copyBehavior);
         }
 
         private void ApplyBoxStyle(ListBox newBox, ListBox userControl, bool registerAsStyleSheet) {

@@ -114,6 +114,18 @@ namespace VELTELIX.Web
             return stateNode;
         }
 
+        /// <summary>Dates are kept in their client form (DateToString): the client script reads them.</summary>
+        private DateTime GetDate(int slot, DateTime defaultValue)
+        {
+            string text = SerializableStateBag.GetString(ReadState(), slot);
+            return StringHelpers.IsNonEmpty(text) ? StringToDate(text) : defaultValue;
+        }
+
+        private void SetDate(int slot, DateTime value, DateTime defaultValue)
+        {
+            WriteState()[slot] = value == defaultValue ? null : DateToString(value);
+        }
+
         private IHtmlItem GetRenderer()
         {
             return (IHtmlItem)GetState();
@@ -130,24 +142,24 @@ namespace VELTELIX.Web
         [Description("Gets or sets the date that determines the month the calendar shows.")]
         public DateTime VisibleDate
         {
-            get { return SerializableStateBag.GetValue<DateTime>(ReadState(), (int)CalendarSlot.VisibleDate, DateTime.MinValue); }
-            set { WriteState().SetOrClear((int)CalendarSlot.VisibleDate, value, DateTime.MinValue); }
+            get { return GetDate((int)CalendarSlot.VisibleDate, DateTime.MinValue); }
+            set { SetDate((int)CalendarSlot.VisibleDate, value, DateTime.MinValue); }
         }
 
         [Category("Behavior")]
         [Description("Gets or sets the earliest date that can be selected.")]
         public DateTime MinValidDate
         {
-            get { return SerializableStateBag.GetValue<DateTime>(ReadState(), (int)CalendarSlot.MinValidDate, DateTime.MinValue); }
-            set { WriteState().SetOrClear((int)CalendarSlot.MinValidDate, value, DateTime.MinValue); }
+            get { return GetDate((int)CalendarSlot.MinValidDate, DateTime.MinValue); }
+            set { SetDate((int)CalendarSlot.MinValidDate, value, DateTime.MinValue); }
         }
 
         [Category("Behavior")]
         [Description("Gets or sets the latest date that can be selected.")]
         public DateTime MaxValidDate
         {
-            get { return SerializableStateBag.GetValue<DateTime>(ReadState(), (int)CalendarSlot.MaxValidDate, DateTime.MaxValue); }
-            set { WriteState().SetOrClear((int)CalendarSlot.MaxValidDate, value, DateTime.MaxValue); }
+            get { return GetDate((int)CalendarSlot.MaxValidDate, DateTime.MaxValue); }
+            set { SetDate((int)CalendarSlot.MaxValidDate, value, DateTime.MaxValue); }
         }
 
         [Category("Appearance")]
@@ -543,7 +555,7 @@ namespace VELTELIX.Web
         [Description("Gets or sets the names of the days of the week, Sunday first.")]
         public string[] DayNames
         {
-            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.DayNames); }
+            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.DayNames) ?? CultureInfo.CurrentCulture.DateTimeFormat.DayNames; }
             set { WriteState()[(int)CalendarSlot.DayNames] = value; }
         }
 
@@ -551,7 +563,7 @@ namespace VELTELIX.Web
         [Description("Gets or sets the abbreviated names of the days of the week, Sunday first.")]
         public string[] AbbreviatedDayNames
         {
-            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.AbbreviatedDayNames); }
+            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.AbbreviatedDayNames) ?? CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedDayNames; }
             set { WriteState()[(int)CalendarSlot.AbbreviatedDayNames] = value; }
         }
 
@@ -559,7 +571,7 @@ namespace VELTELIX.Web
         [Description("Gets or sets the names of the months.")]
         public string[] MonthNames
         {
-            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.MonthNames); }
+            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.MonthNames) ?? CultureInfo.CurrentCulture.DateTimeFormat.MonthNames; }
             set { WriteState()[(int)CalendarSlot.MonthNames] = value; }
         }
 
@@ -567,7 +579,7 @@ namespace VELTELIX.Web
         [Description("Gets or sets the abbreviated names of the months.")]
         public string[] AbbreviatedMonthNames
         {
-            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.AbbreviatedMonthNames); }
+            get { return (string[])SerializableStateBag.GetValue(ReadState(), (int)CalendarSlot.AbbreviatedMonthNames) ?? CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedMonthNames; }
             set { WriteState()[(int)CalendarSlot.AbbreviatedMonthNames] = value; }
         }
 

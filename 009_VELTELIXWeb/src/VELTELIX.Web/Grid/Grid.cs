@@ -97,7 +97,7 @@ namespace VELTELIX.Web
         internal int _first_column_index_in_collection;
 
         public Grid()
-            : base(HtmlTextWriterTag.Table, typeof(INavigationRenderer))
+            : base(HtmlTextWriterTag.Div, typeof(INavigationRenderer))
         {
             stateNode = new PairedStateNode(base.GetPart(), 0, (int)GridSlot.SlotCount);
             columns = new GridColumnCollection(this, false);
@@ -698,10 +698,10 @@ namespace VELTELIX.Web
         /// <summary>Occurs on the postback when the client switched to another page.</summary>
         public event EventHandler PageIndexChanged { add { Events.AddHandler(PageIndexChangedKey, value); } remove { Events.RemoveHandler(PageIndexChangedKey, value); } }
 
-        /// <summary>The client function the command links of the columns call (see Grid.js).</summary>
+        /// <summary>The client function the command links of the columns and the pager buttons call (see Grid.js).</summary>
         internal static string FindScriptHandleToCall(bool newClientScriptSystem)
         {
-            return "eo_Grid_Command";
+            return ScriptLibrary.GetFunctionSymbol("_fx_eo_Grid_Dispatcher");
         }
 
         internal bool UseNewClientScriptSystem()
@@ -762,7 +762,7 @@ namespace VELTELIX.Web
                     if (dataItem != null && StringHelpers.IsNonEmpty(field))
                         values[col + 3] = DataBinder.Eval(dataItem, field);
                 }
-                items.Add(new GridItem(this, i, values, null, null));
+                items.Add(new GridItem(this, -1, values, new string[columns.Count], null));
             }
         }
 
@@ -972,7 +972,7 @@ namespace VELTELIX.Web
         void IGridRenderer.SetRowCount(int rowCount)
         {
             for (int i = items.Count; i < rowCount; i++)
-                items.Add(new GridItem(this, i, new object[columns.Count + 3], null, null));
+                items.Add(new GridItem(this, -1, new object[columns.Count + 3], new string[columns.Count], null));
         }
 
         void IGridRenderer.SetRange(int start, int count)
@@ -998,11 +998,38 @@ namespace VELTELIX.Web
                 CreateItems();
             }
             ((IGridRenderer)this).Refresh();
+            ((INavigationRenderer)GetState()).SetSelected(pager, false);
             base.OnPreRender(e);
+        }
+
+        /// <summary>
+        /// The grid's element carries what its client script needs of the columns: per column its kind (t: text box,
+        /// e: edit command, d: delete command, b: button, s: static), sort order and button texts, as
+        /// "kind|sortOrder|text1|text2" joined by newlines.
+        /// </summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            System.Text.StringBuilder description = new System.Text.StringBuilder();
+            foreach (GridColumn column in columns)
+            {
+                string kind = "s", text1 = null, text2 = null;
+                if (column is TextBoxColumn) kind = "t";
+                else if (column is EditCommandColumn) { kind = "e"; text1 = ((EditCommandColumn)column).EditText; text2 = ((EditCommandColumn)column).UpdateText; }
+                else if (column is DeleteCommandColumn) { kind = "d"; text1 = ((DeleteCommandColumn)column).DeleteText; }
+                else if (column is ButtonColumn) { kind = "b"; text1 = ((ButtonColumn)column).ButtonText; text2 = ((ButtonColumn)column).CommandName; }
+                if (description.Length > 0)
+                    description.Append('\n');
+                description.Append(kind + "|" + (int)column.SortOrder + "|" + text1 + "|" + text2);
+            }
+            writer.AddAttribute("data-eo-columns", description.ToString());
+            writer.AddAttribute("data-eo-pages", TotalPages.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.AddAttribute("data-eo-uid", UniqueID);
         }
 
         protected override void RaiseServerEvent(string eventName, EventArgs eventArguments)
         {
+            Console.Error.WriteLine("DBG RaiseServerEvent " + eventName);
             object key = null;
             switch (eventName)
             {
@@ -1021,6 +1048,7 @@ namespace VELTELIX.Web
         /// <summary>The client posts back with "" (changes only) or "c:{item index}:{command name}" (a ButtonColumn).</summary>
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
+            Console.Error.WriteLine("DBG RaisePostBackEvent " + eventArgument);
             RaiseAllServerEvents();
             foreach (GridColumn column in columns)
             {

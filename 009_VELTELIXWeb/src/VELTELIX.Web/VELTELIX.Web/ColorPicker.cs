@@ -169,8 +169,8 @@ namespace VELTELIX.Web
 
 		protected internal override string GetFallbackContent()
 		{
-			DesignerServices.PropertyFilterHost.Attach( this , (IStyledRenderer)GetState() );
-			ColorPicker copy = (ColorPicker)DesignerServices.DesignContext.CreateRenderCopy( this );
+			DesignerServices.PropertyFilterHost.RegisterRenderer( this , (IStyledRenderer)GetState() );
+			ColorPicker copy = (ColorPicker)DesignerServices.inys.yhud( this );
 			CopyStyleAndId( this , copy );
 			copy.UpdateDesignMode();
 			return copy.GetRenderer().GetTagName3();
@@ -191,7 +191,7 @@ namespace VELTELIX.Web
 		protected override void RenderBody( HtmlTextWriter writer )
 		{
 			UpdateDesignMode();
-			if ( HasState() && DesignerServices.DesignContext.Current == null )
+			if ( HasState() && !WebControlBase.IsRuntimeActive() )
 				return;
 			GetRenderer().RenderHeader( writer );
 			RenderStyleSheet( writer );
@@ -244,7 +244,7 @@ namespace VELTELIX.Web
 			string target = TargetControl;
 			if ( StringHelpers.IsNonEmpty( target ) )
 			{
-				Control control = NamingContainer.FindControl( target );
+				System.Web.UI.Control control = NamingContainer.FindControl( target );
 				if ( !( control is System.Web.UI.WebControls.TextBox )
 					&& !( control is System.Web.UI.WebControls.Label )
 					&& !( control is System.Web.UI.WebControls.Panel ) )
@@ -1061,7 +1061,7 @@ namespace VELTELIX.Web
 
 		#region Client side coloring
 
-		internal void AddChildControl( Control control )
+		internal void AddChildControl( System.Web.UI.Control control )
 		{
 			GetRenderer().AddControl( control );
 		}

@@ -494,7 +494,7 @@ namespace VELTELIX.Web
         ///  <see cref="GridColumn"/> object represents a column in a grid. However,
         ///  most of the rendering job is done by this object itself.
         /// </summary>
-        protected internal virtual Control GetContainer()
+        protected internal virtual System.Web.UI.Control GetContainer()
         {
             if (this._render == null)
             {
@@ -718,7 +718,7 @@ namespace VELTELIX.Web
 
         }
 
-        internal class ColumnContainer : Control, INamingContainer
+        internal class ColumnContainer : System.Web.UI.Control, INamingContainer
         {
             private GridColumn _col;
 
@@ -947,7 +947,7 @@ namespace VELTELIX.Web
         protected internal override void RenderCell(HtmlTextWriter writer, GridItem item)
         {
             bool newClientScriptSystem = this.Grid.UseNewClientScriptSystem();
-            string script = string.Format("{0}(null, '{1}', 'cmd', [{2}, '{3}']);", Grid.FindScriptHandleToCall(newClientScriptSystem), item.Grid.ClientID, item.Index, DesignerServices.CallbackArg.FormatString(this.CommandName, false));
+            string script = string.Format("{0}(null, '{1}', 'cmd', [{2}, '{3}']);", Grid.FindScriptHandleToCall(newClientScriptSystem), item.Grid.ClientID, item.Index, ScriptEscaper.Escape(this.CommandName));
             if (this.ButtonType == System.Web.UI.WebControls.ButtonColumnType.LinkButton)
             {
                 writer.Write("<a href=\"javascript:{0}\" ", script);

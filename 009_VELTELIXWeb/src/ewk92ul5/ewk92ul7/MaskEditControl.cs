@@ -62,7 +62,7 @@ namespace App.Internal
 		protected override void ConfigureScripts()
 		{
 			base.ConfigureScripts();
-			if(!DesignerServices.PropertyFilterHost.lroi(HostControl) || 
+			if(!DesignerServices.PropertyFilterHost.IsAttached(HostControl) || 
 				DesignerServices.inys.vcag!=null)
 			{
 				RenderCssFile(MaskedEdit,false);
@@ -93,7 +93,7 @@ namespace App.Internal
 				}
 			}
 			
-			ResourceHost.jyde(writer);
+			ResourceHost.Render2(writer);
 			writer.RenderBeginTag(HtmlTextWriterTag.Input);
 			writer.RenderEndTag();
 			

@@ -504,7 +504,7 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
     [Description("Returns the container control for the drop down."),
     Browsable(false),
     DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    public Control DropDownContainer
+    public System.Web.UI.Control DropDownContainer
     {
         get
         {
@@ -512,7 +512,7 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
             return this.dropDownContainer;
         }
     }
-    Control dropDownContainer;
+    System.Web.UI.Control dropDownContainer;
 
     /// <summary>
     /// Gets or sets the name of the client side JavaScript function to be called when the ComboBox receives focus.
@@ -575,7 +575,7 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
             throw new Exception("DropDownTemplate must be set.");
         }
 
-        Control dropDownContainer = new NamingContainerControl2();
+        System.Web.UI.Control dropDownContainer = new NamingContainerControl2();
         this.Controls.Add(dropDownContainer);
         this.dropDownContainer = dropDownContainer;
         this.DropDownTemplate.InstantiateIn(dropDownContainer);
@@ -699,8 +699,8 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
 
     protected internal override string GetFallbackContent()
     {
-        DesignerServices.PropertyFilterHost.Register(this, (IStyledRenderer)this.GetState());
-        ComboBox copy = (ComboBox)DesignerServices.ControlFactory.CreateInstance(this);
+        DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)this.GetState());
+        ComboBox copy = (ComboBox)DesignerServices.inys.yhud(this);
         this.CopyStyleAndId(this, copy);
         copy.UpdateDesignMode();
         string html = copy.GetRenderer().GetTagName4();

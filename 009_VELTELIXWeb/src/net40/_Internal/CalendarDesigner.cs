@@ -42,7 +42,7 @@ namespace App.Internal {
 			VELTELIX.Web.Control.ShowEditDialog(this,false);
 		}
 		public override void OnComponentChanged(object sender,ComponentChangedEventArgs ce) {
-			if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this,sender,ce)) {
+			if (DesignerServices.PropertyFilterHost.OnComponentChanged(this,sender,ce)) {
 				return;
 			}
 			base.OnComponentChanged(sender,ce);

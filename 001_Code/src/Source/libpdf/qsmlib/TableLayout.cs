@@ -91,7 +91,7 @@ namespace Pdf.Internal
 				}
 			}
 
-			var rh = row.GetStyle().Height;
+			var rh = row.iwgj().Height;
 			if (rh.HasValue)
 			{
 				var old = owner.GetPosition();
@@ -110,7 +110,7 @@ namespace Pdf.Internal
 			while (rowMarks.Count > row.Index) rowMarks.RemoveAt(row.Index);
 			rowMarks.Add(lastRowMark);
 
-			for (int i = 0; i != l.Length; i++)
+			for (int i = 0; i < pc.Length; i++)
 			{
 				if (l[i] != null)
 				{
@@ -136,14 +136,14 @@ namespace Pdf.Internal
 		protected override float LayoutBlock(LayoutBlock block, float y)
 		{
 			var table = (AcmTable)Content;
-			var dl = table.Parent.GetRenderNode();
+			var dl = table.Parent.iwgk();
 			var env = dl.Flow;
 			var old = env.GetPosition();
 			env.SetPosition(new PositionedMark(block, y));
-			table.Arrange(table.Parent.GetRenderNode());
+			table.Arrange(table.Parent.iwgk());
 			table.CompleteLayout();
 			env.SetPosition(old);
-			var calc = new LayoutPass(table.GetRenderNode().Flow, null);
+			var calc = new LayoutPass(table.iwgk().Flow, null);
 			calc.Layout();
 			return calc.TotalHeight;
 		}

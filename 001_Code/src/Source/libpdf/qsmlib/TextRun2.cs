@@ -45,7 +45,7 @@ namespace Pdf.Internal
 		public void Draw(PdfTextLayer sec)
 		{
 			if (String.IsNullOrEmpty(text)) return;
-			if (content.GetStyle().Display.Value != AcmDisplay.Visible) return;
+			if (content.iwgj().Display.Value != AcmDisplay.Visible) return;
 
 			var item = new PdfTextContent();
 			item.SaveGfxState = false;
@@ -53,7 +53,6 @@ namespace Pdf.Internal
 			var pt = row.Container.ToAbsolutePoint(new PointF(row.Bounds.X + row.ContentLeft + xpos, row.Bounds.Top + row.LineWidth));
 			item.PositionMode = PdfTextPositionMode.Offset;
 			item.NonStrokingColor = color;
-			pt = this.content.TransformPoint(pt);
 			pt.Y = this.row.Container.Page.Size.Height - pt.Y;
 			pt = AcmUnit.ToPoints(pt);
 
@@ -133,7 +132,7 @@ namespace Pdf.Internal
 						if (pr.Content != last)
 						{
 							last = pr.Content;
-							var style = last.GetStyle();
+							var style = last.iwgj();
 							var fontName = style.FontName;
 							var fontSize = style.FontSize;
 							var fontStyle = style.FontStyle;

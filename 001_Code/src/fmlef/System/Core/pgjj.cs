@@ -99,7 +99,6 @@ namespace Pdf.Internal
           int newHeight = (int)Math.Round((double)AcmUnit.oykj(sizeF.Value.Height));
           page.MediaBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
           page.CropBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
-          page.kkww();
         }
       }
       RectangleF rect = new RectangleF(0, 0, pageSize.Width, pageSize.Height);

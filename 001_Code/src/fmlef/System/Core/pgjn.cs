@@ -121,6 +121,12 @@ namespace Pdf.Internal
       return this.pageRuns;
     }
 
+    // The line (item of the parent's flow) an inline content starts in.
+    public LayoutBox2 GetStartItem()
+    {
+      return this.parent.Flow.GetItem(this.startState.vuce);
+    }
+
     public float MeasureLeadingSpace()
     {
       float size = 0;

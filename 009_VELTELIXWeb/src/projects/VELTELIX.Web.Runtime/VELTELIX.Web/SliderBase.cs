@@ -614,7 +614,7 @@ namespace VELTELIX.Web
 
         protected internal override string GetFallbackContent()
         {
-            DesignerServices.PropertyFilterHost.euxj(this, (IStyledRenderer)GetState());
+            DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 
             SliderBase wc = (SliderBase)DesignerServices.inys.yhud(this);
             CopyStyleAndId(this, wc);
@@ -691,7 +691,7 @@ namespace VELTELIX.Web
             this.Width = beforeSet.Width;
             this.Height = beforeSet.Height;
 
-            this.DesignOptions.pipk(beforeSet.DesignOptions, true);
+            this.DesignOptions.CopyFrom(beforeSet.DesignOptions, true);
 
             this.Labels.Clear();
             foreach (SliderLabel label in beforeSet.Labels)

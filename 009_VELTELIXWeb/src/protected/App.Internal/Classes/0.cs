@@ -541,17 +541,10 @@ namespace App.Internal
             extraScriptRequested = true;
         }
 
-        public void ClearItems()
+        /// <summary>The client script modules of the control, registered at pre-render before the page lists its modules.</summary>
+        protected override void ConfigureScripts()
         {
             BaseNavigator navigator = (BaseNavigator)HostControl;
-            Page page = navigator.Page;
-            if (page != null)
-            {
-                // item clicks post back through __doPostBack; posted client states raise the server events
-                page.ClientScript.GetPostBackEventReference(navigator, string.Empty);
-                page.RegisterRequiresPostBack(navigator);
-            }
-            RenderCssFile(navigator, UsesTargetFrame(navigator));
             AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
             AddScriptFeature("07112A06-6CEB-4A35-B9DE-2B5621D4AC71");
             AddScriptFeature("F6CD03FB-1FCF-4498-8B45-8D9691B13212");
@@ -578,6 +571,13 @@ namespace App.Internal
                     AddMenuScripts(navigator, type);
                     break;
             }
+        }
+
+        public void ClearItems()
+        {
+            BaseNavigator navigator = (BaseNavigator)HostControl;
+            Page page = navigator.Page;
+            RenderCssFile(navigator, UsesTargetFrame(navigator));
             bool hasImages = false;
             CssBlock2 block = BuildStyleBlock(navigator, ref hasImages);
             if (!HasContent())
@@ -651,6 +651,8 @@ namespace App.Internal
         public override void RenderOptional(HtmlTextWriter writer, bool isTree)
         {
             BaseNavigator navigator = (BaseNavigator)HostControl;
+            if (navigator.ID != null) // else the control's AddIdAttribute added it
+                writer.AddAttribute(HtmlTextWriterAttribute.Id, navigator.ClientID);
             writer.AddAttribute("data-eo-type", ControlKindResolver.GetNavigatorType(navigator).ToString());
             writer.AddAttribute("data-eo-postback", navigator.Page == null ? string.Empty : navigator.UniqueID);
             if (navigator is ContextMenu)
@@ -662,6 +664,11 @@ namespace App.Internal
                 writer.AddStyleAttribute("position", "absolute");
                 writer.AddStyleAttribute("display", "none");
                 writer.AddStyleAttribute("z-index", "1000");
+                if (!StringHelpers.IsNonEmpty(StyleClass(((INavigationBuilder)navigator).RootGroup.Style)))
+                {
+                    writer.AddStyleAttribute("background-color", "#ffffff");
+                    writer.AddStyleAttribute("border", "1px solid #999999");
+                }
             }
             if (navigator is TabStrip && StringHelpers.IsNonEmpty(navigator.MultiPageID) && navigator.NamingContainer != null)
             {
@@ -685,6 +692,12 @@ namespace App.Internal
         {
             bool tree = navigator is TreeView;
             string groupClass = StyleClass(group.Style);
+            if (!StringHelpers.IsNonEmpty(groupClass) && level > 0)
+            {
+                NavigationItem look = ResolveLook(navigator, group.Owner, level - 1);
+                if (look != null && look.HasSubItems())
+                    groupClass = StyleClass(look.Group2.Style);
+            }
             writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_grp", groupClass));
             if (level > 0)
             {
@@ -715,12 +728,15 @@ namespace App.Internal
 
         private void RenderItem(HtmlTextWriter writer, BaseNavigator navigator, NavigationItem item, int level, bool inline)
         {
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_item", StyleClass(item.Selected ? item.SelectedStyle : item.NormalStyle)));
+            NavigationItem look = ResolveLook(navigator, item, level);
+            ElementStyle normal = Effective(item.NormalStyle, look == null ? null : look.NormalStyle);
+            ElementStyle selected = Effective(item.SelectedStyle, look == null ? null : look.SelectedStyle);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_item", StyleClass(item.Selected ? selected : normal)));
             writer.AddAttribute("data-eo-path", item.Path);
             writer.AddAttribute("data-eo-index", item.Index.ToString(CultureInfo.InvariantCulture));
-            AddStyleAttribute(writer, "data-eo-normal", item.NormalStyle);
-            AddStyleAttribute(writer, "data-eo-hover", item.HoverStyle);
-            AddStyleAttribute(writer, "data-eo-selected", item.SelectedStyle);
+            AddStyleAttribute(writer, "data-eo-normal", normal);
+            AddStyleAttribute(writer, "data-eo-hover", Effective(item.HoverStyle, look == null ? null : look.HoverStyle));
+            AddStyleAttribute(writer, "data-eo-selected", selected);
             if (StringHelpers.IsNonEmpty(item.NavigateUrl))
                 writer.AddAttribute("data-eo-url", navigator.ResolveUrl(item.NavigateUrl));
             else if (RaisesServerEvent(navigator, item))
@@ -732,7 +748,7 @@ namespace App.Internal
             writer.AddStyleAttribute("position", "relative");
             writer.AddStyleAttribute("cursor", "pointer");
             writer.AddStyleAttribute("display", inline ? "inline-block" : "block");
-            if (!(navigator is TreeView) && !HasStyle(item.NormalStyle))
+            if (!(navigator is TreeView) && !HasStyle(normal))
                 writer.AddStyleAttribute("padding", "2px 8px");
             writer.RenderBeginTag(HtmlTextWriterTag.Div);
             if (navigator is TreeView)
@@ -777,6 +793,42 @@ namespace App.Internal
                     return parent.Group2.RaisesServerEvent == NullableBool.True;
             }
             return navigator.RaisesServerEvent;
+        }
+
+        /// <summary>The look item whose styles an item without styles of its own shows: its LookID, else its group's
+        /// DefaultItemLookID, else the top-level look (top items) or the default look.</summary>
+        private static NavigationItem ResolveLook(BaseNavigator navigator, NavigationItem item, int level)
+        {
+            string id = item.LookID;
+            if ((!StringHelpers.IsNonEmpty(id) || id == "Auto") && item.ParentNavigationItem != null && item.ParentNavigationItem.HasSubItems())
+                id = item.ParentNavigationItem.Group2.DefaultItemLookID;
+            if (!StringHelpers.IsNonEmpty(id) || id == "Auto")
+                id = null;
+            // the control's own looks first, then those of its built-in skin (ControlSkinID)
+            BaseNavigator skin = StringHelpers.IsNonEmpty(navigator.ControlSkinID) ? SkinCatalog.GetSkins(navigator)[navigator.ControlSkinID] : null;
+            foreach (BaseNavigator source in new BaseNavigator[] { navigator, skin })
+            {
+                if (source == null)
+                    continue;
+                LookItemCollection looks = ((INavigationBuilder)source).Looks;
+                NavigationItem look = id != null ? looks.GetItemByID(id) : null;
+                if (look == null && level == 0)
+                {
+                    look = looks.GetItemByID("_TopLevelItem");
+                    if (look != null && !HasStyle(look.NormalStyle))
+                        look = null; // a skin without a top-level look styles its top items with the default look
+                }
+                if (look == null)
+                    look = looks.GetItemByID("_Default");
+                if (look != null && look != item)
+                    return look;
+            }
+            return null;
+        }
+
+        private static ElementStyle Effective(ElementStyle own, ElementStyle look)
+        {
+            return HasStyle(own) || look == null ? own : look;
         }
 
         private static bool HasStyle(ElementStyle style)

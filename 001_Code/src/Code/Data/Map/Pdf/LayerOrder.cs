@@ -2,8 +2,12 @@ namespace Pdf.Internal
 {
 	internal enum LayerOrder
 	{
-		Back = 0,
-		Middle = 1,
-		Front = 2
+		// None (the default): the edge of an inline box is not at the edge of a line. Back: the
+		// box's outline continues into its neighbour at that edge; Front: it opens there.
+		None = 0,
+		Back = 1,
+		Middle = 2,
+		Front = 3,
+		ivpp = Middle
 	}
 }

@@ -51,8 +51,8 @@ namespace App.Internal
 			//
 			// Nothing to register at design time without a page
 			//
-			if (DesignerServices.PropertyFilterHost.IsDesignMode(this.HostControl) &&
-				DesignerServices.Current.Page == null)
+			if (DesignerServices.PropertyFilterHost.IsAttached(this.HostControl) &&
+				this.HostControl.Page == null)
 			{
 				return;
 			}
@@ -83,7 +83,7 @@ namespace App.Internal
             AddScriptFeature("A2A2F939-8ABC-4B8F-A8E3-94C5FC3D2DA8");
             AddScriptFeature("32C4FB66-3CB8-412B-9AF8-290BCD5D3807");
 
-			if (DesignerServices.Current != null && DesignerServices.Current.Page != null)
+			if (Web.WebControlBase.IsRuntimeActive() && this.HostControl.Page != null)
 				EnsureItems();
 
 			ResetScripts();
@@ -333,7 +333,7 @@ namespace App.Internal
 					estimatedRowCount = rowCount;
 				}
 
-				if (!GridRenderer.ScrollsVertically(grid.ScrollBars) || DesignerServices.PropertyFilterHost.IsInAsyncPostBack())
+				if (!GridRenderer.ScrollsVertically(grid.ScrollBars) || IsInAsyncPostBack())
 				{
 					estimatedRowCount = Math.Min(estimatedRowCount, rowCount);
 				}
@@ -871,7 +871,7 @@ namespace App.Internal
 					fakeRow = 5;
 				}
 
-				if (DesignerServices.PropertyFilterHost.IsInAsyncPostBack())
+				if (IsInAsyncPostBack())
 				{
 					fakeRow = 4;
 				}
@@ -1195,6 +1195,7 @@ namespace App.Internal
 			//
 			// Ignore this call if !EnableViewState
 			//
+			Console.Error.WriteLine("DBG ApplyPostback " + entry.Children.Length);
 			if (!Owner.EnableViewState)
 				return;
 

@@ -10,8 +10,8 @@ namespace App.Internal
         protected override void ConfigureScripts()
         {
             base.ConfigureScripts();
-            if (DesignerServices.PropertyFilterHost.IsDesignTime(HostControl)
-                && DesignerServices.DesignHost.Current == null)
+            if (DesignerServices.PropertyFilterHost.IsAttached(HostControl)
+                && !VELTELIX.Web.WebControlBase.IsRuntimeActive())
             {
                 return;
             }
@@ -61,7 +61,7 @@ namespace App.Internal
 
         private void RenderBody(System.Web.UI.HtmlTextWriter writer)
         {
-            bool designMode = IsDesignMode() && DesignerServices.DesignHost.Current == null;
+            bool designMode = IsDesignMode() && !VELTELIX.Web.WebControlBase.IsRuntimeActive();
             var picker = Picker;
             if (picker.Width == System.Web.UI.WebControls.Unit.Empty)
             {

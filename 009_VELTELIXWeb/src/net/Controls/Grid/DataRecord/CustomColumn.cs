@@ -33,11 +33,11 @@ namespace VELTELIX.Web
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Description("Gets an instance of the editor control created based on EditorTemplate.")]
-        public Control EditorInstance
+        public System.Web.UI.Control EditorInstance
         {
             get
             {
-                Control ctrl = base.GetContainer();
+                System.Web.UI.Control ctrl = base.GetContainer();
                 if (!this._editorCreated)
                 {
                     ctrl.Controls.Clear();
@@ -71,7 +71,7 @@ namespace VELTELIX.Web
         /// <summary>
         /// Use EditorInstance instead to get the created control instance.
         /// </summary>
-        protected internal override Control GetContainer()
+        protected internal override System.Web.UI.Control GetContainer()
         {
             return EditorInstance;
         }

@@ -86,10 +86,10 @@ namespace VELTELIX.Web
         }
         #region override protected methods.
 
-        protected internal override Control GetContainer()
+        protected internal override System.Web.UI.Control GetContainer()
         {
             this.EnsureDatePicker();
-            Control ctrl = base.GetContainer();
+            System.Web.UI.Control ctrl = base.GetContainer();
             if (!ctrl.Controls.Contains(this.datePicker))
             {
                 ctrl.Controls.Add(this.datePicker);

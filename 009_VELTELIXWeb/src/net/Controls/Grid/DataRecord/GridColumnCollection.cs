@@ -127,6 +127,19 @@ namespace VELTELIX.Web
             return ((IList)this).IndexOf(column);
         }
 
+        /// <summary>The index of the column with the given name; -1 (or an exception when required) if there is none.</summary>
+        public int GetColumnIndex(string name, bool required)
+        {
+            for (int i = 0; i < this.Count; i++)
+            {
+                if (this[i].Name == name)
+                    return i;
+            }
+            if (required)
+                throw new ArgumentException("The grid has no column named '" + name + "'.");
+            return -1;
+        }
+
         object IList.this[int index]
         {
             get

@@ -96,10 +96,10 @@ namespace VELTELIX.Web
 
         #region override protected methods.
 
-        protected internal override Control GetContainer()
+        protected internal override System.Web.UI.Control GetContainer()
         {
             this.EnsureMaskedEdit();
-            Control ctrl = base.GetContainer();
+            System.Web.UI.Control ctrl = base.GetContainer();
             if (!ctrl.Controls.Contains(this.maskedEdit))
             {
                 ctrl.Controls.Add(this.maskedEdit);

@@ -152,7 +152,7 @@ namespace VELTELIX.WebEngine
 		/// </summary>
 		internal static void RegisterShutdownHook()
 		{
-			ProcessHooks.Hooks.RegisterHandler(new VELTELIX.Base.Action(StopAll), ProcessHooks.HookKind.ProcessExit);
+			CleanupRegistry.CleanupActions.Register(new VELTELIX.Base.Action(StopAll), CleanupRegistry.CleanupStage.Normal);
 		}
 
 		/// <summary>

@@ -9,6 +9,18 @@ namespace App.Internal
 {
     class ControlIdEditor : SortedDropDownEditor
     {
+        private readonly Type[] types;
+
+        public ControlIdEditor()
+        {
+        }
+
+        /// <summary>An editor listing only the controls of the given types.</summary>
+        public ControlIdEditor(Type[] types)
+        {
+            this.types = types;
+        }
+
         protected override UITypeEditorEditStyle ResolveEditStyle(TypeEditContext context)
         {
             return context.IsInDesignMode ? UITypeEditorEditStyle.DropDown : UITypeEditorEditStyle.None;
@@ -23,6 +35,8 @@ namespace App.Internal
             if (control is Callback || control is CallbackPanel)
                 return false;
 #endif
+            if (types != null && Array.Find(types, t => t.IsInstanceOfType(control)) == null)
+                return false;
             if (control is System.Web.UI.WebControls.Content ||
                 control is System.Web.UI.WebControls.ContentPlaceHolder)
                 return false;
@@ -272,7 +286,7 @@ namespace App.Internal
         }
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -325,7 +339,7 @@ namespace App.Internal
         }
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -376,7 +390,7 @@ namespace App.Internal
 
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -424,7 +438,7 @@ namespace App.Internal
 
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -458,7 +472,7 @@ namespace App.Internal
         }
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -537,7 +551,7 @@ namespace App.Internal
 
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -631,7 +645,7 @@ namespace App.Internal
         }
         public override void OnComponentChanged(object sender, System.ComponentModel.Design.ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.HandleComponentChanged(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
                 return;
             base.OnComponentChanged(sender, ce);
         }
@@ -647,7 +661,7 @@ namespace App.Internal
             var editService = (System.Windows.Forms.Design.IWindowsFormsEditorService)context.ServiceProvider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
             var columns = (GridColumnCollection)value;
             var editedColumns = (GridColumnCollection)((IStyleProvider)columns).GetStyle();
-            if (DesignerServices.DialogServices.EditGridColumns(context, editService, editedColumns))
+            if (DesignerServices.DesignerEditor.EditGridColumns(context, editService, editedColumns))
             {
                 context.TypeContext.OnComponentChanging();
                 columns.Clear();

@@ -1,0 +1,41 @@
+//alias=m
+// Menu, ContextMenu (and SlideMenu): a submenu opens while the pointer is on its item; clicking an item goes to
+// its URL or posts back. A ContextMenu opens at the pointer on a right click on its target element.
+(function(){
+  var nav=window.eo_nav;
+  function hookItems(control){
+    control.addEventListener('mouseover',function(e){
+      var item=nav.itemOf(control,e.target);if(!item)return;
+      nav.setLook(item,'hover');
+      var group=nav.groupOf(item);if(group)group.style.display='block';
+    });
+    control.addEventListener('mouseout',function(e){
+      var item=nav.itemOf(control,e.target);if(!item)return;
+      if(e.relatedTarget&&item.contains(e.relatedTarget))return;
+      nav.setLook(item,item.getAttribute('data-eo-sel')=='1'?'selected':'normal');
+      var group=nav.groupOf(item);if(group)group.style.display='none';
+    });
+    control.addEventListener('click',function(e){
+      var item=nav.itemOf(control,e.target);if(!item)return;
+      e.stopPropagation();
+      if(nav.activate(control,item)&&control.getAttribute('data-eo-target'))control.style.display='none';
+    });
+  }
+  nav.each('Menu',function(control){
+    hookItems(control);
+    var targetId=control.getAttribute('data-eo-target');
+    if(targetId==null)return;
+    // a ContextMenu: absolute, hidden; shown where the target is right-clicked
+    document.body.appendChild(control);
+    var target=targetId?document.getElementById(targetId):document;
+    if(!target)return;
+    target.addEventListener('contextmenu',function(e){
+      e.preventDefault();
+      control.style.left=(e.pageX)+'px';
+      control.style.top=(e.pageY)+'px';
+      control.style.display='block';
+    });
+    document.addEventListener('click',function(){control.style.display='none';});
+  });
+  nav.each('SlideMenu',hookItems);
+})();

@@ -1,0 +1,199 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Text.RegularExpressions;
+using VELTELIX.Pdf;
+using VELTELIX.Pdf.Acm;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    // VELTELIX.Pdf ACM layout (issue 6): AcmRender lays out styled contents into pages; results are checked
+    // with poppler's pdftotext / pdffonts and the page content streams.
+    public class Part001AcmTests
+    {
+        private static string TempFile(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "Part001AcmTests");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        // The text of one page (1-based), words joined by single spaces.
+        private static string PageText(string file, int page)
+        {
+            string text = Run("pdftotext", string.Format("-f {0} -l {0} \"{1}\" -", page, file));
+            return Regex.Replace(text, @"\s+", " ").Trim();
+        }
+
+        private static int PageCount(string file)
+        {
+            return int.Parse(Regex.Match(Run("pdfinfo", "\"" + file + "\""), @"Pages:\s+(\d+)").Groups[1].Value);
+        }
+
+        // The decoded (Flate) streams of the file.
+        private static string Streams(string file)
+        {
+            byte[] data = File.ReadAllBytes(file);
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(data);
+            StringBuilder result = new StringBuilder();
+            foreach (Match m in Regex.Matches(raw, "stream\r?\n"))
+            {
+                int start = m.Index + m.Length;
+                int end = raw.IndexOf("endstream", start, StringComparison.Ordinal);
+                try
+                {
+                    using (MemoryStream input = new MemoryStream(data, start + 2, end - start - 2))
+                    using (DeflateStream inflate = new DeflateStream(input, CompressionMode.Decompress))
+                    using (StreamReader reader = new StreamReader(inflate, Encoding.GetEncoding("ISO-8859-1")))
+                    {
+                        result.Append(reader.ReadToEnd()).Append('\n');
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return result.ToString();
+        }
+
+        // The left edge (points) of the first word on the pages that starts with the given text.
+        private static float WordLeft(string file, string word)
+        {
+            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
+            Match m = Regex.Match(boxes, "xMin=\"([0-9.]+)\"[^>]*>" + Regex.Escape(word) + "<");
+            Assert.True(m.Success, word);
+            return float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
+        private static string Sentences(int count)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < count; i++) text.Append("Sentence " + i + " of a paragraph long enough to fill a page. ");
+            return text.ToString();
+        }
+
+        [Fact]
+        public void StyledParagraphsWrapAndFlowOntoTheNextPage()
+        {
+            PdfDocument doc = new PdfDocument();
+            AcmText red = new AcmText("Red twenty point text.");
+            red.Style.ForegroundColor = Color.Red;
+            red.Style.FontSize = 20;
+            AcmParagraph styled = new AcmParagraph(new AcmText("Plain, "), new AcmBold(new AcmText("bold")), new AcmText(", "),
+                new AcmItalic(new AcmText("italic")), new AcmText(" and "), new AcmBold(new AcmItalic(new AcmText("both"))), new AcmText(". "), red);
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(styled, new AcmParagraph(new AcmText(Sentences(100))));
+            string file = TempFile("styled.pdf");
+            doc.Save(file);
+
+            Assert.Equal(2, PageCount(file));
+            string page1 = PageText(file, 1);
+            string page2 = PageText(file, 2);
+            Assert.StartsWith("Plain, bold, italic and both. Red twenty point text. Sentence 0 of a paragraph", page1);
+            // The paragraph is wrapped into lines 6.5 inches wide and goes on on the second page, in order.
+            Assert.Contains("Sentence 50 of a paragraph", page1);
+            Assert.DoesNotContain("Sentence 99 ", page1);
+            Assert.Contains("Sentence 99 of a paragraph long enough to fill a page.", page2);
+            string lines = Run("pdftotext", "-layout \"" + file + "\" -");
+            Assert.Contains("\n", lines.Substring(lines.IndexOf("Sentence 0", StringComparison.Ordinal), 120));
+
+            string fonts = Run("pdffonts", "\"" + file + "\"");
+            Assert.Contains("Bold ", fonts);
+            Assert.Contains("Italic ", fonts);
+            Assert.Contains("BoldItalic", fonts.Replace(" ", ""));
+            // Red in 20 points, the rest black in 12 points.
+            string streams = Streams(file);
+            Assert.Matches(@"1 0 0 rg /F\d+ 20 Tf", streams);
+            Assert.Matches(@"0 0 0 rg /F\d+ 12 Tf", streams);
+        }
+
+        [Fact]
+        public void PageBreakStartsANewPage()
+        {
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc).Render(new AcmParagraph(new AcmText("Before the break.")), new AcmPageBreak(), new AcmParagraph(new AcmText("After the break.")));
+            string file = TempFile("pagebreak.pdf");
+            doc.Save(file);
+            Assert.Equal(2, PageCount(file));
+            Assert.StartsWith("Before the break.", PageText(file, 1));
+            Assert.StartsWith("After the break.", PageText(file, 2));
+        }
+
+        [Fact]
+        public void TableCellsStandInColumnsAndRows()
+        {
+            AcmTable table = new AcmTable(1.5f, 0f);
+            for (int r = 0; r < 2; r++)
+            {
+                AcmTableCell first = new AcmTableCell(new AcmText("R" + r + "C0"));
+                AcmTableCell second = new AcmTableCell(new AcmText("R" + r + "C1 " + (r == 0 ? Sentences(2) : "short")));
+                first.Style.Border = new AcmBorder(0.01f, AcmLineStyle.Solid, Color.Black);
+                table.Children.Add(new AcmTableRow(first, second));
+            }
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(table, new AcmParagraph(new AcmText("After the table.")));
+            string file = TempFile("table.pdf");
+            doc.Save(file);
+
+            Assert.StartsWith("R0C0 R0C1 Sentence 0", Regex.Replace(Run("pdftotext", "-layout \"" + file + "\" -"), @"\s+", " ").Trim());
+            string text = Regex.Replace(Run("pdftotext", "-layout \"" + file + "\" -"), @"\s+", " ");
+            Assert.Contains("R1C0 R1C1 short After the table.", text);
+            // The second column (width 0: the rest of the 6.5 inches) starts 1.5 inches after the first.
+            Assert.Equal(72f + 1.5f * 72f, WordLeft(file, "R0C1"), 1);
+            Assert.Equal(WordLeft(file, "R0C1"), WordLeft(file, "R1C1"), 1);
+            // The first row is as tall as its wrapped second cell: the second row starts a line below its last line.
+            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
+            float lastLineTop = float.Parse(Regex.Matches(boxes, "yMin=\"([0-9.]+)\"[^>]*>page.<")[1].Groups[1].Value, CultureInfo.InvariantCulture);
+            float row2Top = float.Parse(Regex.Match(boxes, "yMin=\"([0-9.]+)\"[^>]*>R1C0<").Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.True(row2Top > lastLineTop + 10f);
+        }
+
+        [Fact]
+        public void PaddingAndBorderInsetTheText()
+        {
+            AcmParagraph boxed = new AcmParagraph(new AcmText("Boxed"));
+            boxed.Style.Padding = new AcmPadding(0.25f);
+            boxed.Style.Border = new AcmBorder(0.05f, AcmLineStyle.Solid, Color.Blue);
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(new AcmText("Plain")), boxed);
+            string file = TempFile("boxed.pdf");
+            doc.Save(file);
+
+            // Padding and border width move the text 0.3 inches to the right.
+            Assert.Equal(WordLeft(file, "Plain") + 0.3f * 72f, WordLeft(file, "Boxed"), 1);
+            // The border is stroked in blue, 0.05 inches (3.6 points) wide.
+            string streams = Streams(file);
+            Assert.Contains("0 0 1 RG", streams);
+            Assert.Contains("3.6 w", streams);
+        }
+
+        [Fact]
+        public void TextHoldsNoOtherContents()
+        {
+            Exception e = Assert.ThrowsAny<Exception>(() => new AcmText("leaf").Children.Add(new AcmText("child")));
+            Assert.Contains("can not contain other content", e.Message);
+        }
+    }
+}
