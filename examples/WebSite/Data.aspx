@@ -91,7 +91,11 @@
         <div id="calendarEvents"><asp:Label ID="lblCalendar" runat="server" EnableViewState="false" /></div>
 
         <h2>DatePicker</h2>
-        <eo:DatePicker ID="DatePicker1" runat="server" ControlSkinID="Windows" PickerFormat="yyyy-MM-dd" />
+        <eo:DatePicker ID="DatePicker1" runat="server" PickerFormat="yyyy-MM-dd" PopupImageUrl="00040001">
+            <CalendarStyle CssText="background-color:white;border:1px solid black;padding:4px;font-family:Verdana;font-size:11px" />
+            <TitleStyle CssText="background-color:#316ac5;color:white;font-weight:bold;text-align:center" />
+            <DayStyle CssText="padding:1px 4px;text-align:center" />
+        </eo:DatePicker>
         <div id="datePickerEvents"><asp:Label ID="lblDatePicker" runat="server" EnableViewState="false" /></div>
 
         <p><input type="submit" id="submitButton" value="Submit" /></p>

@@ -47,13 +47,7 @@ namespace Pdf.Internal
                 annot["Border"] = new PdfArray(new float[] { 0, 0, 0 });
                 if (target != null && target.Page != null)
                 {
-                    PdfArray dest = new PdfArray();
-                    dest.Add(target.Page.ngkx());
-                    dest.Add(new PdfName("XYZ"));
-                    dest.Add(new PdfNumber(target.X * 72f));
-                    dest.Add(new PdfNumber(target.Page.MediaBox.Height - target.Y * 72f));
-                    dest.Add(new PdfNumber(0));
-                    annot["Dest"] = dest;
+                    annot["Dest"] = target.CreateDestination().flcq();
                 }
                 else
                 {

@@ -35,10 +35,10 @@ namespace App.Internal
             get { return options; }
         }
 
-        /// <summary>The offline render host (design-time preview); null when pages are served by ASP.NET.</summary>
+        /// <summary>The offline render host, else the design-time host (preview); its vcag is null when pages are served by ASP.NET.</summary>
         public static RenderHost inys
         {
-            get { return RenderHost.Current; }
+            get { return RenderHost.Current ?? RenderHost.Designer; }
         }
 
         /// <summary>Gives the offline output context, when a page is rendered outside a web request.</summary>
@@ -273,6 +273,36 @@ namespace App.Internal
         {
             get { return writer; }
         }
+
+        private HtmlTextWriter htmlWriter;
+
+        /// <summary>An HtmlTextWriter over the output (the designer's preview renders controls with it).</summary>
+        public HtmlTextWriter jclj
+        {
+            get { return htmlWriter ?? (htmlWriter = new HtmlTextWriter(writer)); }
+        }
+
+        /// <summary>The text written so far, when the output is a MemoryStream.</summary>
+        public string jcli
+        {
+            get
+            {
+                if (htmlWriter != null) htmlWriter.Flush();
+                writer.Flush();
+                MemoryStream memory = stream as MemoryStream;
+                return memory == null ? null : writer.Encoding.GetString(memory.ToArray());
+            }
+        }
+
+        public string ContentType
+        {
+            get { return irff; }
+        }
+
+        public MemoryStream Content
+        {
+            get { return stream as MemoryStream; }
+        }
     }
 
     /// <summary>The host of offline rendering: holds the output context of the resource being rendered on this thread.</summary>
@@ -281,7 +311,11 @@ namespace App.Internal
         [ThreadStatic]
         private static RenderHost current;
 
-        private readonly OutputContext context;
+        /// <summary>The design-time host of this process (DesignerServices.inys outside offline renders).</summary>
+        internal static readonly RenderHost Designer = new RenderHost(null);
+
+        private OutputContext context;
+        private object service;
 
         public RenderHost(OutputContext context)
         {
@@ -293,10 +327,17 @@ namespace App.Internal
             get { return current; }
         }
 
-        /// <summary>Set while an offline render runs.</summary>
-        public object vcag
+        /// <summary>Set while an offline render (or a preview of the designer) runs.</summary>
+        public OutputContext vcag
         {
             get { return context; }
+            set { context = value; }
+        }
+
+        /// <summary>Registers the designer's preview service with this host.</summary>
+        public void yhue(object service)
+        {
+            this.service = service;
         }
 
         public OutputContext yhuf()

@@ -193,6 +193,15 @@ namespace VELTELIX.Pdf
 
         public float Y { get; set; }
 
+        /// <summary>
+        /// A destination that goes to this location.
+        /// </summary>
+        public PdfDestination CreateDestination()
+        {
+            if (Page == null) throw new System.InvalidOperationException("The location is on no page of a document.");
+            return new PdfDestination(Page, Page.MediaBox.Height - Y * 72f);
+        }
+
         // The same location on the pages of target, pageIndex pages later.
         internal PdfPageLocation Attach(PdfDocument target, int pageIndex)
         {

@@ -5,6 +5,7 @@ using Pdf.Internal;
 
 namespace VELTELIX.Pdf.Acm
 {
+    using FontMetrics = global::Pdf.Internal.FontMetrics;
     public abstract class AcmField
         : AcmInlineBlock, IFormElement
     {

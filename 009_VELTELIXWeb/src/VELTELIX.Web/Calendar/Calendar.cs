@@ -938,6 +938,24 @@ namespace VELTELIX.Web
                 VisibleDate = SelectedDate != DateTime.MinValue ? SelectedDate : DateTime.Today;
         }
 
+        /// <summary>
+        /// The calendar's element carries what its client script needs to tell the date of a day cell: the first
+        /// visible month, the first day of the week, the selected dates and (DatePicker) the picker's format.
+        /// </summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            FirstDayOfWeek firstDay = FirstDayOfWeek;
+            if (firstDay == FirstDayOfWeek.Default)
+                firstDay = (FirstDayOfWeek)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            writer.AddAttribute("data-eo-visible", DateToString(VisibleDate));
+            writer.AddAttribute("data-eo-firstday", ((int)firstDay).ToString(CultureInfo.InvariantCulture));
+            writer.AddAttribute("data-eo-selected", selectedDates.ToString());
+            writer.AddAttribute("data-eo-uid", UniqueID);
+            if (this is DatePicker)
+                writer.AddAttribute("data-eo-format", ((DatePicker)this).PickerFormat);
+        }
+
         protected internal override string GetFallbackContent()
         {
             return GetRenderer().GetClientId();
@@ -952,6 +970,18 @@ namespace VELTELIX.Web
         }
 
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
+        {
+            RaiseSelectionChanged();
+        }
+
+        /// <summary>The renderer applies the posted client state at load (SetMessage): a changed selection raises SelectionChanged then.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            RaiseSelectionChanged();
+        }
+
+        private void RaiseSelectionChanged()
         {
             if (selectionChanged)
             {
@@ -968,8 +998,6 @@ namespace VELTELIX.Web
             {
                 selectedDates.CopyFrom(posted);
                 selectionChanged = true;
-                if (Page != null)
-                    Page.RegisterRequiresRaiseEvent(this);
             }
         }
 

@@ -1029,7 +1029,6 @@ namespace VELTELIX.Web
 
         protected override void RaiseServerEvent(string eventName, EventArgs eventArguments)
         {
-            Console.Error.WriteLine("DBG RaiseServerEvent " + eventName);
             object key = null;
             switch (eventName)
             {
@@ -1045,10 +1044,22 @@ namespace VELTELIX.Web
             }
         }
 
+        /// <summary>
+        /// On a postback that carries the grid's client state (its renderer applied it at load), the grid raises its
+        /// events in the postback event phase (the page's RaisePostBackEvent with this grid).
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (Page != null && Page.IsPostBack && WebControlAdapter.FindPostedState(Page.Request.Form[WebControlAdapter.PostedStatesField], ClientID) != null)
+                Page.RegisterRequiresRaiseEvent(this);
+        }
+
         /// <summary>The client posts back with "" (changes only) or "c:{item index}:{command name}" (a ButtonColumn).</summary>
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
-            Console.Error.WriteLine("DBG RaisePostBackEvent " + eventArgument);
+            if (eventArgument == null && Page.Request.Form["__EVENTTARGET"] == UniqueID)
+                eventArgument = Page.Request.Form["__EVENTARGUMENT"];
             RaiseAllServerEvents();
             foreach (GridColumn column in columns)
             {

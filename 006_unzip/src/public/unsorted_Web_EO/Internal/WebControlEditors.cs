@@ -211,7 +211,7 @@ namespace Borders.Internal
             App.Internal.DesignerServices.inys.yhue(previewService);
         }
 
-#if WEB_MORE // names a control type of a later 009 issue
+#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue (as IDesignerEditor)
         public VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed)
         {
             changed = false;

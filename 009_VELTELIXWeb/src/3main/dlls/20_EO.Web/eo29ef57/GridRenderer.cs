@@ -1195,7 +1195,6 @@ namespace App.Internal
 			//
 			// Ignore this call if !EnableViewState
 			//
-			Console.Error.WriteLine("DBG ApplyPostback " + entry.Children.Length);
 			if (!Owner.EnableViewState)
 				return;
 

@@ -1,0 +1,194 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using VELTELIX.Pdf;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// HtmlToPdf (001, issue 7) through its own pipeline: HtmlToPdfConverter, PdfRenderer, the engine pool and a
+    /// WebView of the in-process stand-in engine (stubs/StandInEngine, chosen by VELTELIX_WEBENGINE_ENGINE),
+    /// whose printed pages are read back and placed on the output pages. Checked with poppler's pdftotext/pdfinfo.
+    /// </summary>
+    public class Part001HtmlToPdfTests
+    {
+        private const string Page = "<html><head><title>Quarterly report</title></head><body>"
+            + "<h1>Quarterly Report</h1><p id='intro'>Sales rose in every region.</p><p>Costs stayed flat.</p></body></html>";
+
+        static Part001HtmlToPdfTests()
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+        }
+
+        private static HtmlToPdfOptions NewOptions()
+        {
+            HtmlToPdfOptions options = new HtmlToPdfOptions();
+            options.PageSize = PdfPageSizes.A4;
+            options.OutputArea = new RectangleF(1f, 1f, 6.27f, 9.69f);
+            options.MaxLoadWaitTime = 20000;
+            return options;
+        }
+
+        private static string TempPdf()
+        {
+            return Path.Combine(Path.GetTempPath(), "part001h2p_" + Guid.NewGuid().ToString("N") + ".pdf");
+        }
+
+        private static string Run(string tool, string args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, args);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+                return output;
+            }
+        }
+
+        private static string Text(string pdf, int page = 0)
+        {
+            string range = page > 0 ? string.Format("-f {0} -l {0} ", page) : string.Empty;
+            return Run("pdftotext", range + "-layout \"" + pdf + "\" -");
+        }
+
+        [Fact]
+        public void ConvertHtml_ToFile_PrintsTheTextOnThePageSizeAskedFor_WithTheTrialMark()
+        {
+            string pdf = TempPdf();
+            HtmlToPdfResult result = HtmlToPdf.ConvertHtml(Page, pdf, NewOptions());
+
+            string text = Text(pdf);
+            Assert.Contains("Quarterly Report", text);
+            Assert.Contains("Sales rose in every region.", text);
+            Assert.Contains("Costs stayed flat.", text);
+            Assert.Contains("trial version", text);
+            Assert.Contains("Page size:       596 x 842 pts (A4)", Run("pdfinfo", "\"" + pdf + "\""));
+            Assert.Equal(0, result.StartPageIndex);
+            Assert.Equal(0, result.EndPageIndex);
+        }
+
+        [Fact]
+        public void ConvertUrl_OfAPageServedOnThisMachine_AndOfAFileUrl()
+        {
+            HttpListener listener = new HttpListener();
+            int port = 18000 + new Random().Next(2000);
+            string url = string.Format("http://127.0.0.1:{0}/report/", port);
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Thread server = new Thread(() =>
+            {
+                HttpListenerContext context = listener.GetContext();
+                byte[] body = Encoding.UTF8.GetBytes("<html><body><p>Served over HTTP</p></body></html>");
+                context.Response.ContentType = "text/html; charset=utf-8";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            server.Start();
+            string fromHttp = TempPdf();
+            try
+            {
+                HtmlToPdf.ConvertUrl(url, fromHttp, NewOptions());
+            }
+            finally
+            {
+                server.Join(5000);
+                listener.Close();
+            }
+            Assert.Contains("Served over HTTP", Text(fromHttp));
+
+            string file = Path.Combine(Path.GetTempPath(), "part001h2p_" + Guid.NewGuid().ToString("N") + ".html");
+            File.WriteAllText(file, "<html><body><p>Read from a file</p></body></html>");
+            string fromFile = TempPdf();
+            HtmlToPdf.ConvertUrl(new Uri(file).AbsoluteUri, fromFile, NewOptions());
+            Assert.Contains("Read from a file", Text(fromFile));
+        }
+
+        [Fact]
+        public void ConvertHtml_IntoAnExistingDocumentTwice_AppendsThePages()
+        {
+            PdfDocument doc = new PdfDocument();
+            HtmlToPdfResult first = HtmlToPdf.ConvertHtml("<p>First conversion</p>", doc, NewOptions());
+            HtmlToPdfResult second = HtmlToPdf.ConvertHtml("<p>Second conversion</p>", doc, NewOptions());
+
+            Assert.Same(doc, first.PdfDocument);
+            Assert.Same(doc, second.PdfDocument);
+            Assert.Equal(first.EndPageIndex + 1, second.StartPageIndex);
+            Assert.Equal(second.EndPageIndex + 1, doc.Pages.Count);
+            string pdf = TempPdf();
+            doc.Save(pdf);
+            Assert.Contains("First conversion", Text(pdf, 1));
+            Assert.Contains("Second conversion", Text(pdf, second.StartPageIndex + 1));
+        }
+
+        [Fact]
+        public void HeaderAndFooter_AreOnEachPage()
+        {
+            StringBuilder html = new StringBuilder("<html><body>");
+            for (int i = 0; i < 80; i++) html.AppendFormat("<p>Line {0} of a long page</p>", i);
+            html.Append("</body></html>");
+            HtmlToPdfOptions options = NewOptions();
+            options.HeaderHtmlFormat = "Report header page {page_number}";
+            options.FooterHtmlFormat = "Confidential footer";
+
+            string pdf = TempPdf();
+            HtmlToPdfResult result = HtmlToPdf.ConvertHtml(html.ToString(), pdf, options);
+
+            int pages = result.EndPageIndex + 1;
+            Assert.True(pages >= 2, "the page should need more than one PDF page");
+            for (int page = 1; page <= pages; page++)
+            {
+                string text = Text(pdf, page);
+                Assert.Contains("Report header page " + page, text);
+                Assert.Contains("Confidential footer", text);
+            }
+        }
+
+        [Fact]
+        public void Result_HtmlDocument_FindsAnElementById()
+        {
+            HtmlToPdfResult result = HtmlToPdf.ConvertHtml(Page, new PdfDocument(), NewOptions());
+
+            HtmlElement intro = result.HtmlDocument.GetElementById("intro");
+            Assert.NotNull(intro);
+            Assert.Equal("P", intro.TagName);
+            Assert.Contains("Sales rose", intro.InnerText);
+            Assert.Equal(0, intro.Location.PageIndex);
+            Assert.Null(result.HtmlDocument.GetElementById("missing"));
+        }
+
+        [Fact]
+        public void ConvertUrl_ThatCannotLoad_RaisesLoadFailed()
+        {
+            HtmlToPdfException e = Assert.Throws<HtmlToPdfException>(
+                () => HtmlToPdf.ConvertUrl("http://127.0.0.1:9/nothing-listens-here", new PdfDocument(), NewOptions()));
+            Assert.Equal(HtmlToPdfErrorCode.LoadFailed, e.ErrorCode);
+        }
+
+        [Fact]
+        public void Options_SerializedAndRestored_GiveTheSameConversion()
+        {
+            HtmlToPdfOptions options = NewOptions();
+            options.PageSize = PdfPageSizes.Letter;
+            options.OutputArea = new RectangleF(0.5f, 0.5f, 7.5f, 10f);
+            options.FooterHtmlFormat = "Footer of page {page_number}";
+            HtmlToPdfOptions restored = new HtmlToPdfOptions();
+            HtmlToPdfOptions.Deserialize(options.Serialize(), restored);
+
+            string a = TempPdf(), b = TempPdf();
+            HtmlToPdf.ConvertHtml(Page, a, options);
+            HtmlToPdf.ConvertHtml(Page, b, restored);
+
+            Assert.Equal(Text(a), Text(b));
+            Assert.Contains("Page size:       612 x 792 pts (letter)", Run("pdfinfo", "\"" + b + "\""));
+            Assert.Contains("Footer of page 1", Text(b));
+        }
+    }
+}
