@@ -57,6 +57,14 @@
     protected override void OnPreRender(EventArgs e)
     {
         base.OnPreRender(e);
+        if (IsPostBack)
+        {
+            lblMaskedEdit.Text = "MaskedEdit: " + MaskedEdit1.Text + (MaskedEditValidator1.IsValid ? " (valid)" : " (invalid)");
+            lblInputs.Text = "ListBox: " + (ListBox1.SelectedItem == null ? "" : ListBox1.SelectedItem.Value)
+                + "; Rating: " + Rating1.Value
+                + "; ColorPicker: " + System.Drawing.ColorTranslator.ToHtml(ColorPicker1.Value)
+                + "; EditableLabel: " + EditableLabel1.Value;
+        }
         if (DatePicker1.SelectedDate != DateTime.MinValue)
             lblDatePicker.Text = "DatePicker: " + DatePicker1.SelectedDate.ToString("yyyy-MM-dd");
     }
@@ -97,6 +105,36 @@
             <DayStyle CssText="padding:1px 4px;text-align:center" />
         </eo:DatePicker>
         <div id="datePickerEvents"><asp:Label ID="lblDatePicker" runat="server" EnableViewState="false" /></div>
+
+        <h2>MaskedEdit</h2>
+        <eo:MaskedEdit ID="MaskedEdit1" runat="server">
+            <eo:MaskedEditSegment SegmentType="Mask" Mask="000-0000" IsRequired="true" />
+        </eo:MaskedEdit>
+        <eo:MaskedEditValidator ID="MaskedEditValidator1" runat="server" ControlToValidate="MaskedEdit1" ErrorMessage="Invalid phone number" />
+        <div id="maskedEditEvents"><asp:Label ID="lblMaskedEdit" runat="server" EnableViewState="false" /></div>
+
+        <h2>ListBox</h2>
+        <eo:ListBox ID="ListBox1" runat="server" Width="150px" Height="80px">
+            <Items>
+                <eo:ListBoxItem Text="Red" Value="r" />
+                <eo:ListBoxItem Text="Green" Value="g" />
+                <eo:ListBoxItem Text="Blue" Value="b" />
+            </Items>
+        </eo:ListBox>
+
+        <h2>Rating</h2>
+        <eo:Rating ID="Rating1" runat="server" />
+
+        <h2>ColorPicker</h2>
+        <eo:ColorPicker ID="ColorPicker1" runat="server" Width="30px" Height="20px" />
+
+        <h2>EditableLabel</h2>
+        <eo:EditableLabel ID="EditableLabel1" runat="server" Value="Click to edit" />
+
+        <h2>ImageZoom</h2>
+        <eo:ImageZoom ID="ImageZoom1" runat="server" SmallImageUrl="~/App_Data/small.png" BigImageUrl="~/App_Data/big.png" />
+
+        <div id="inputValues"><asp:Label ID="lblInputs" runat="server" EnableViewState="false" /></div>
 
         <p><input type="submit" id="submitButton" value="Submit" /></p>
     </form>

@@ -330,9 +330,9 @@ namespace App.Internal
             WriteStyle(writer, style, true, null);
         }
 
+        /// <summary>Pre-render check of the control's element styles: nothing to prepare (they are written inline).</summary>
         public virtual void Validate()
         {
-            throw new NotSupportedException("Validate belongs to a control of a later 009 issue.");
         }
 
         public virtual void RenderScripts(HtmlTextWriter writer)
@@ -412,6 +412,8 @@ namespace App.Internal
         /// <summary>Reads a field of a data item (data binding).</summary>
         public virtual object ReadValue(object source, string name)
         {
+            if (source == null || !StringHelpers.IsNonEmpty(name))
+                return null;
             return DataBinder.Eval(source, name);
         }
 

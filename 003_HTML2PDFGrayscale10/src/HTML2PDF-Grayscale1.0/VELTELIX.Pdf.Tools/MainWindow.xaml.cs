@@ -248,7 +248,7 @@ namespace VELTELIX.Pdf.Tools
         public static void GetPageLayoutSettings()
         {
             HtmlToPdf.Options.PageSize = PdfPageSizes.FromName(Config.PageSize);
-            HtmlToPdf.Options.MaxLoadWaitTime = Config.MaxLoadWaitTime;
+            HtmlToPdf.Options.MaxLoadWaitTime = Config.MaxLoadWaitTime > 0 ? Config.MaxLoadWaitTime : new HtmlToPdfOptions().MaxLoadWaitTime; // 0 (the default): the library's own limit, not "time out at once"
             HtmlToPdf.Options.OutputArea = new System.Drawing.RectangleF(
                 Config.PageMarginLeft,
                 Config.PageMarginTop,

@@ -704,7 +704,7 @@ namespace Borders.Internal
 			{
 				VELTELIX.Web.DatePicker dp = (VELTELIX.Web.DatePicker)this.optionsControl;
 				VELTELIX.Web.Calendar cal = CalendarSamples.GetSkin(((System.Windows.Forms.MenuItem)sender).Text);
-				if(cal != null) dp.ApplyCalendar(cal, false);
+				if(cal != null) dp.CopyFrom(cal, false);
 				dp.ControlSkinID = "None";
 
 				// Notify grid and preview panel.

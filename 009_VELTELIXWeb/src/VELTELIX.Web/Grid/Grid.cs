@@ -1088,6 +1088,29 @@ namespace VELTELIX.Web
             }
         }
 
+        /// <summary>The columns' sort orders travel with the grid's view state (the columns come from the markup).</summary>
+        protected override object SaveViewState()
+        {
+            int[] sortOrders = new int[columns.Count];
+            for (int i = 0; i < sortOrders.Length; i++)
+                sortOrders[i] = (int)columns[i].SortOrder;
+            return new Pair(base.SaveViewState(), sortOrders);
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            Pair state = savedState as Pair;
+            if (state == null || !(state.Second is int[]))
+            {
+                base.LoadViewState(savedState);
+                return;
+            }
+            base.LoadViewState(state.First);
+            int[] sortOrders = (int[])state.Second;
+            for (int i = 0; i < sortOrders.Length && i < columns.Count; i++)
+                columns[i].SortOrder = (SortOrder)sortOrders[i];
+        }
+
         protected internal override string GetFallbackContent()
         {
             return ((INavigationRenderer)GetState()).GetTagName7();
