@@ -1159,7 +1159,7 @@ namespace VELTELIX.Web {
 		/// <summary>
 		/// Overridden by derived classes. Called when it is about to render the content area.
 		/// </summary>
-		protected virtual void OnRenderContent(Control content, HtmlTextWriter w) {
+		protected virtual void OnRenderContent(System.Web.UI.Control content, HtmlTextWriter w) {
 			
 		}
 

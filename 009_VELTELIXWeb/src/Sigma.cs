@@ -1563,9 +1563,7 @@ namespace VELTELIX.Web {
         None = 3,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void ToolBarEventHandler(object sender, ToolBarEventArgs e);
-#endif
     
     public enum ToolBarItemTextAlign {
         

@@ -59,11 +59,15 @@
         base.OnPreRender(e);
         if (IsPostBack)
         {
+            Validate();
             lblMaskedEdit.Text = "MaskedEdit: " + MaskedEdit1.Text + (MaskedEditValidator1.IsValid ? " (valid)" : " (invalid)");
             lblInputs.Text = "ListBox: " + (ListBox1.SelectedItem == null ? "" : ListBox1.SelectedItem.Value)
                 + "; Rating: " + Rating1.Value
                 + "; ColorPicker: " + System.Drawing.ColorTranslator.ToHtml(ColorPicker1.Value)
-                + "; EditableLabel: " + EditableLabel1.Value;
+                + "; EditableLabel: " + EditableLabel1.Value
+                + "; ComboBox: " + ComboBox1.Text
+                + "; Slider: " + Slider1.Value
+                + "; RangeSlider: " + RangeSlider1.LowValue + "-" + RangeSlider1.HighValue;
         }
         if (DatePicker1.SelectedDate != DateTime.MinValue)
             lblDatePicker.Text = "DatePicker: " + DatePicker1.SelectedDate.ToString("yyyy-MM-dd");
@@ -83,7 +87,7 @@
         <eo:ScriptManager ID="ScriptManager1" runat="server" />
         <h2>Grid</h2>
         <eo:Grid ID="Grid1" runat="server" Width="460px" Height="210px" AllowPaging="true" PageSize="5" ItemHeight="22"
-            DataKeyField="ID" GridLines="Both" OnItemChanged="Grid1_ItemChanged" OnItemDeleted="Grid1_ItemDeleted">
+            DataKeyField="ID" GridLines="Both" GridLineColor="#C0C0C0" OnItemChanged="Grid1_ItemChanged" OnItemDeleted="Grid1_ItemDeleted">
             <Columns>
                 <eo:StaticColumn HeaderText="ID" DataField="ID" Width="40" AllowSort="true" />
                 <eo:TextBoxColumn HeaderText="Name" DataField="Name" Width="160" AllowSort="true" />
@@ -122,6 +126,19 @@
             </Items>
         </eo:ListBox>
 
+        <h2>ComboBox</h2>
+        <eo:ComboBox ID="ComboBox1" runat="server" Width="150px">
+            <DropDownTemplate>
+                <div style="background-color:white;border:1px solid #808080;width:150px">
+                    <div>Small</div><div>Medium</div><div>Large</div>
+                </div>
+            </DropDownTemplate>
+        </eo:ComboBox>
+
+        <h2>Slider and RangeSlider</h2>
+        <eo:Slider ID="Slider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" />
+        <eo:RangeSlider ID="RangeSlider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" />
+
         <h2>Rating</h2>
         <eo:Rating ID="Rating1" runat="server" />
 
@@ -132,7 +149,7 @@
         <eo:EditableLabel ID="EditableLabel1" runat="server" Value="Click to edit" />
 
         <h2>ImageZoom</h2>
-        <eo:ImageZoom ID="ImageZoom1" runat="server" SmallImageUrl="~/App_Data/small.png" BigImageUrl="~/App_Data/big.png" />
+        <eo:ImageZoom ID="ImageZoom1" runat="server" SmallImageUrl="~/ZoomSmall.svg" BigImageUrl="~/ZoomBig.svg" AlternateText="A sun" />
 
         <div id="inputValues"><asp:Label ID="lblInputs" runat="server" EnableViewState="false" /></div>
 

@@ -324,6 +324,16 @@ namespace VELTELIX.Pdf.Acm
         {
         }
 
+        // A destination at the top of the first part of this content (links to it: AcmLink.TargetContent).
+        internal PdfDestination CreateDestination()
+        {
+            CellBorderBuilder[] runs = this.renderNode == null ? null : this.renderNode.GetPageRuns();
+            if (runs == null || runs.Length == 0) throw new InvalidOperationException("A link can only point to a content that has been rendered.");
+            RectangleF[] rectangles = runs[0].GetRectangles();
+            float top = rectangles.Length > 0 ? rectangles[0].Top : 0f;
+            return new PdfDestination(runs[0].Context.Page, runs[0].Context.ConvertToUnits(new PointF(0, top)).Y);
+        }
+
         #endregion
     }
 }

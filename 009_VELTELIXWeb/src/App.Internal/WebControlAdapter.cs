@@ -160,8 +160,20 @@ namespace App.Internal
         /// <summary>Load: on a postback, hands the control's entry of the posted client states to ApplyPostback.</summary>
         public virtual void EndRender()
         {
-            if (host == null || host.Page == null || !host.Page.IsPostBack || host.Page.Request == null)
+            ApplyPostedState();
+        }
+
+        private bool postedStateApplied;
+
+        /// <summary>
+        /// Applies the control's posted client state once: at load, or earlier when the control's own post data
+        /// handling needs it (ListBox.LoadPostData runs before load).
+        /// </summary>
+        internal void ApplyPostedState()
+        {
+            if (postedStateApplied || host == null || host.Page == null || !host.Page.IsPostBack || host.Page.Request == null)
                 return;
+            postedStateApplied = true;
             StateEntry entry = FindPostedState(host.Page.Request.Form[PostedStatesField], host.ClientID);
             if (entry != null)
                 ApplyPostback(entry);

@@ -144,6 +144,8 @@ namespace VELTELIX.Web
 		protected override void AddAttributesToRender(HtmlTextWriter writer)
 		{
 			base.AddAttributesToRender(writer);
+			if (StringHelpers.IsNonEmpty(BigImageUrl))
+				writer.AddAttribute("data-eo-big", ResolveUrl(BigImageUrl));
 			string strSmallImageUrl = SmallImageUrl;
 			if (StringHelpers.IsNonEmpty(strSmallImageUrl))
 			{

@@ -119,11 +119,9 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ColorPicker),"_fx_ColorPicker"),
 #endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBar),"_fx_ToolBar"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBarItem),"_fx_ToolBarItem"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBarItemCollection),"_fx_Items"),
-#endif
 
 #if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.FileExplorer),"_fx_Explorer"),
@@ -140,9 +138,7 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ControlFrame),"_fx_WebControl"),
 #endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolTip),"_fx_ToolTip"),
-#endif
 
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Rating),"_fx_Rating"),

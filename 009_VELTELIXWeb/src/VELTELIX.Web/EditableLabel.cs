@@ -59,6 +59,13 @@ namespace VELTELIX.Web
             FireUnload(writer);
         }
 
+        /// <summary>The label's element carries its text for the client script (EditableLabel.js), which shows and edits it.</summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute("data-eo-value", Value ?? string.Empty);
+        }
+
         protected override void RegisterClientState()
         {
             base.RegisterClientState();

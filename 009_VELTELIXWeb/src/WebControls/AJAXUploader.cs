@@ -890,7 +890,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
         }
     }
 
-    internal class FinalFileListEditor : mdeg
+    internal class FinalFileListEditor : ControlIdEditor
     {
         public FinalFileListEditor() : base(new Type[]{typeof(AJAXPostedFileList)})
         {

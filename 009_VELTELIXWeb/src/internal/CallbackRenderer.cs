@@ -12,6 +12,7 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Web.UI.Design;
 using VELTELIX.Web;
+using Control = System.Web.UI.Control;
 namespace App.Internal{
 		internal class CallbackRenderer:WebControlAdapter,ICallbackSource,IStyledRenderer{
             private string callbackId;
@@ -112,7 +113,7 @@ namespace App.Internal{
               }
              }
     }
-            protected override void EndRender(){
+            public override void EndRender(){
              base.EndRender();
              if(IsCallbackActive){
               if(!IsPostBackCallback){

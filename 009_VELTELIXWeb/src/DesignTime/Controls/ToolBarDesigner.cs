@@ -46,7 +46,7 @@ internal class ToolBarDesigner : ControlDesignerBase
 
         public override void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.ShouldIgnoreComponentChange(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
             {
                 return;
             }

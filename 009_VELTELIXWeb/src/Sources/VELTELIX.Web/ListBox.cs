@@ -1179,6 +1179,7 @@ namespace VELTELIX.Web {
 
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection) {
             EnsureChildControls();
+            ((WebControlAdapter)GetState()).ApplyPostedState();
 
 #if WEB_MORE // Callback: 009 issue 14
             if (_callback.IsCallbackByMe) {

@@ -709,6 +709,50 @@ namespace VELTELIX.Web
             return true;
         }
 
+        /// <summary>
+        /// Copies another grid's settings (the designer's builder and the grid presets): its appearance and behaviour
+        /// settings, styles, item style sets and column templates; copyAll also takes its columns and its paging and
+        /// selection state, copyItems its items.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void CopyFromEx(Grid source, bool copyAll, bool copyItems)
+        {
+            SerializableStateBag sourceState = source.ReadState();
+            int[] stateSlots = { (int)GridSlot.CurrentPageIndex, (int)GridSlot.RecordCountValue, (int)GridSlot.EditItemIndex,
+                (int)GridSlot.EditCellIndex, (int)GridSlot.SelectedItemIndex, (int)GridSlot.SelectedCellIndex };
+            for (int i = 0; sourceState != null && i < (int)GridSlot.SlotCount; i++)
+            {
+                if (copyAll || Array.IndexOf(stateSlots, i) < 0)
+                    WriteState()[i] = sourceState[i];
+            }
+            for (int i = 0; i < styles.Length; i++)
+            {
+                if (source.styles[i] != null)
+                    GetStyle(i).Assign(source.styles[i]);
+            }
+            source.itemStyles.CopyItemsTo(itemStyles);
+            CopyColumns(source.columnTemplates, columnTemplates);
+            if (copyAll)
+                CopyColumns(source.columns, columns);
+            if (copyItems)
+            {
+                items.Clear();
+                foreach (GridItem item in source.items)
+                    items.Add(new GridItem(this, -1, (object[])item.values.Clone(), item.styleSetIds == null ? new string[columns.Count] : (string[])item.styleSetIds.Clone(), null));
+            }
+        }
+
+        private static void CopyColumns(GridColumnCollection from, GridColumnCollection to)
+        {
+            to.Clear();
+            foreach (GridColumn column in from)
+            {
+                GridColumn copy = (GridColumn)Activator.CreateInstance(column.GetType());
+                GridColumn.CopyFrom(copy, column);
+                to.Add(copy);
+            }
+        }
+
         #region Data binding
 
         public override void DataBind()

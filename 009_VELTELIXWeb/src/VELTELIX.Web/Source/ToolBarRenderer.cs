@@ -16,7 +16,7 @@ namespace App.Internal
         {
             base.ConfigureScripts();
 
-            if(!DesignerServices.PropertyFilterHost.IsDesignTime(HostControl) || DesignerServices.DesignSession.Current != null)
+            if(!IsDesignMode() || DesignerServices.inys.vcag != null)
             {
                 RenderCssFile(this.ToolBar, false);
                 AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");//TOOLBAR_SCRIPT
@@ -73,7 +73,7 @@ namespace App.Internal
             tw.Write(GetId());
 
             bool renderFullWidth=false;
-            if(browserInfo!=null && browserInfo.Type==StepKind.Step1 && browserInfo.Version>6)
+            if(Browser==StepKind.Step1)
             {
                 Unit width=this.ToolBar.Width;
                 if(width.Type==UnitType.Percentage && width.Value==100)

@@ -133,7 +133,7 @@ namespace VELTELIX.Web
 		/// Gets or sets whether indicator image should be repeated or moved. 
 		/// </summary>
 		[
-		DefaultValue(NullableBool.Null),
+		DefaultValue(typeof(NullableBool), "Null"),
 		Description("Gets or sets whether indicator image should be repeated or moved."),
 		NotifyParentProperty(true),
 		RefreshProperties(RefreshProperties.Repaint)

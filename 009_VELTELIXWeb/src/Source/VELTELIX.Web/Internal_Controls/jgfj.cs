@@ -15,7 +15,7 @@ namespace App.Internal
 
 	using VELTELIX.Base ;
 	using VELTELIX.Base.UI ;
-	using VELTELIX.Base.UI.Design ;
+	// using VELTELIX.Base.UI.Design ; (a namespace of the designer assembly, not used here)
 	using VELTELIX.Web ;
 
 	internal class DialogRenderer : WebControlAdapter , ITextRenderer , IStyledRenderer, IDialogRenderer {

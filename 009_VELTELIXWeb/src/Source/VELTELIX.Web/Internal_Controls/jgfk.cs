@@ -11,7 +11,7 @@ namespace App.Internal
 
 	using VELTELIX.Base ;
 	using VELTELIX.Base.UI ;
-	using VELTELIX.Base.UI.Design ;
+	// using VELTELIX.Base.UI.Design ; (a namespace of the designer assembly, not used here)
 	using VELTELIX.Web ;
 
 	internal class RegisteredDialog : VELTELIX.Web.Dialog , IStateOwner {}

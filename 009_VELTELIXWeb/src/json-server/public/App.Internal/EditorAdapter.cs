@@ -6,6 +6,7 @@ using System.IO;
 using System.Web.UI.WebControls;
 using System.Drawing;
 using VELTELIX.Web;
+using Control = System.Web.UI.Control;
 
 namespace App.Internal{
     internal class EditorAdapter : WebControlAdapter , IMenuRenderer , IStyledRenderer{

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using VELTELIX.Web;
+using Control = System.Web.UI.Control;
 
 namespace App.Internal{
     internal class FileExplorerAdapter : WebControlAdapter , ICallbackRenderer, IStyledRenderer {

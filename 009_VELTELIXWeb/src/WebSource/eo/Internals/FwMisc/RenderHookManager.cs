@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Control = System.Web.UI.Control;
 using System.IO;
 using System.Collections;
 using System.Text;

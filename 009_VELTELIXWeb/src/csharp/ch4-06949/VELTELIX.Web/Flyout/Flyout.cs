@@ -54,7 +54,7 @@ namespace VELTELIX.Web
     /// <summary>
     /// Initialize a new instance of Flyout
     /// </summary>
-    public Flyout() : base( typeof( FlyoutRenderer ), true )
+    public Flyout() : base( typeof( FlyoutControl ), true )
     {
       stateNode = new PairedStateNode( base.GetPart(), (int)FlyoutMode.Hidden, (int)FlyoutMode.Shown );
     }

@@ -1,0 +1,18 @@
+//alias=me
+// MaskedEdit, plainest form. The server (App.Internal.MaskEditControl) writes a text box; its text goes back as
+// the control's entry of the posted client states (MaskEditControl.ApplyPostback -> MaskedEdit.WriteText), where
+// the segments take it and the MaskedEditValidator checks it.
+$$D{_fx_MaskEditWrapper}(a){this.d=a;};
+$$D{_fx_MaskEditSegmentWrapper}(a){this.d=a;};
+(function(){
+  function start(){
+    var list=document.querySelectorAll('input[type=hidden][id$="_hidden"]');
+    for(var i=0;i<list.length;i++)(function(hidden){
+      var id=hidden.id.substring(0,hidden.id.length-7),box=document.getElementById(id);
+      if(!box||box.tagName!='INPUT'||box.eoMasked)return;
+      box.eoMasked=true;
+      $$G{g_States}.register(id,function(){return $$G{g_States}.entry(id,box.value);});
+    })(list[i]);
+  }
+  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+})();

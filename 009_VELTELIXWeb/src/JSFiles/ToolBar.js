@@ -1,0 +1,30 @@
+//alias=tb
+// ToolBar, plainest form. The server (App.Internal.ToolBarRenderer) writes the tool bar as a table whose items are
+// divs "{id}_i{n}"; the table carries the hover/down styles and, with AutoPostBack, the control's UniqueID
+// (ToolBar.AddAttributesToRender). Hovering an item shows its hover style; a click posts back with the item's index
+// (ToolBar.RaisePostBackEvent -> ItemClick).
+$$D{_fx_ToolBar}(a){this.d=a;};
+$$D{_fx_ToolBarItem}(a){this.d=a;};
+$$L{_fx_Items}=$$L{_fx_Items}||function(a){this.d=a;};
+(function(){
+  function init(table){
+    var hover=table.getAttribute('data-eo-hover'),down=table.getAttribute('data-eo-down'),target=table.getAttribute('data-eo-postback');
+    for(var n=0;;n++){
+      var item=document.getElementById(table.id+'_i'+n);if(!item)break;
+      (function(item,n){
+        var normal=item.getAttribute('style')||'';
+        if(hover){
+          item.addEventListener('mouseover',function(){item.setAttribute('style',hover);});
+          item.addEventListener('mouseout',function(){item.setAttribute('style',normal);});
+        }
+        if(down)item.addEventListener('mousedown',function(){item.setAttribute('style',down);});
+        if(target)item.addEventListener('click',function(){__doPostBack(target,String(n));});
+      })(item,n);
+    }
+  }
+  function start(){
+    var list=document.querySelectorAll('table[data-eo-hover]');
+    for(var i=0;i<list.length;i++)if(!list[i].eoToolBar){list[i].eoToolBar=1;init(list[i]);}
+  }
+  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+})();
