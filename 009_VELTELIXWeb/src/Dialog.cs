@@ -71,7 +71,7 @@ namespace VELTELIX.Web {
 		/// Overridden. Renders a copy of the dialog and returns its HTML.
 		/// </summary>
 		protected internal override string GetFallbackContent() {
-			DesignerServices.PropertyFilterHost.euxj(this, (IStyledRenderer)GetState());
+			DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 			Dialog copy = (Dialog)DesignerServices.inys.yhud(this);
 			CopyStyleAndId(this, copy);
 			_cmdButtons.Clear();
@@ -506,7 +506,7 @@ namespace VELTELIX.Web {
 		/// </summary>
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public Control ContentContainer {
+		public System.Web.UI.Control ContentContainer {
 			get {
 				if (_contentTemplate != null) {					
 					EnsureChildControls();					
@@ -540,7 +540,7 @@ namespace VELTELIX.Web {
 		/// </summary>
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public Control FooterContainer {
+		public System.Web.UI.Control FooterContainer {
 			get {
 				if (_footerTemplate != null) {				
 					EnsureChildControls();					
@@ -891,7 +891,7 @@ namespace VELTELIX.Web {
 			Controls.Clear();
 
 			if (!(this is MsgBox)) {
-				Control cc = new NamingContainerControl2();
+				System.Web.UI.Control cc = new NamingContainerControl2();
 				Controls.Add(cc);
 				if (!StringHelpers.IsNonEmpty(ContentUrl)) {
 					if (ContentTemplate != null) {
@@ -993,8 +993,20 @@ namespace VELTELIX.Web {
 		/// <summary>
 		/// Overridden. Renders the Dialog
 		/// </summary>
+		/// <summary>Client data for Dialog.js: the initial state, the show button's client id, the post back target.</summary>
+		protected override void AddAttributesToRender(HtmlTextWriter writer) {
+			base.AddAttributesToRender(writer);
+			if (!HasState()) {
+				writer.AddAttribute("data-eo-dialog", ((int)InitialState).ToString());
+				if (StringHelpers.IsNonEmpty(ShowButton))
+					writer.AddAttribute("data-eo-show", ShowButton);
+				if (Page != null)
+					writer.AddAttribute("data-eo-postback", UniqueID);
+			}
+		}
+
 		protected override void RenderBody(HtmlTextWriter w) {
-			if (!DesignerServices.PropertyFilterHost.lroi(this))
+			if (!DesignerServices.PropertyFilterHost.IsAttached(this))
 			{
 				GetRenderer().RenderHeader(w);
 				RenderDialog(w);
@@ -1083,7 +1095,7 @@ namespace VELTELIX.Web {
 			}
 
 			if (StringHelpers.IsNonEmpty(_showButton)) {
-				Control realOne = NamingContainer.FindControl(_showButton);
+				System.Web.UI.Control realOne = NamingContainer.FindControl(_showButton);
 				if (realOne is System.Web.UI.WebControls.WebControl) {
 					System.Web.UI.WebControls.WebControl wc = (System.Web.UI.WebControls.WebControl)realOne;
 					wc.Attributes["onclick"] = "return false;";
@@ -1121,8 +1133,8 @@ namespace VELTELIX.Web {
 
 		private string ObtainButtonInfoInContentOrFooter(string id, out string commandName) {
 			commandName = null;
-			Control me = Controls[0];
-			Control sub = me.FindControl(id);
+			System.Web.UI.Control me = Controls[0];
+			System.Web.UI.Control sub = me.FindControl(id);
 			if (sub != null) {
 				commandName = ObtainCommandName(sub);
 				return sub.ClientID;
@@ -1140,7 +1152,7 @@ namespace VELTELIX.Web {
 			return null;
         }
 
-		private string ObtainCommandName(Control b) {
+		private string ObtainCommandName(System.Web.UI.Control b) {
 			if (b is System.Web.UI.WebControls.Button) return ((System.Web.UI.WebControls.Button)b).CommandName;
 			if (b is System.Web.UI.WebControls.LinkButton) return ((System.Web.UI.WebControls.LinkButton)b).CommandName;			
 			if (b is System.Web.UI.WebControls.ImageButton) return ((System.Web.UI.WebControls.ImageButton)b).CommandName;
@@ -1151,7 +1163,7 @@ namespace VELTELIX.Web {
 		#region IRenderableBlock Members
 
 		void IRenderableBlock.RenderStart(HtmlTextWriter w) {
-			Control me = Controls[0];			
+			System.Web.UI.Control me = Controls[0];			
 			OnRenderContent(me, w);			
 			me.RenderControl(w);
 		}
@@ -1216,7 +1228,7 @@ namespace VELTELIX.Web {
 		public void CopyFrom(Dialog skin, bool restore) {
 			ApplySkinProperties(this, skin, restore);
 
-			BorderImages.yegr(skin.BorderImages);
+			BorderImages.CopyFrom(skin.BorderImages);
 			ContentHtml = skin.ContentHtml;
 			FooterHtml = skin.FooterHtml;
 			HorizontalAlign = skin.HorizontalAlign;
@@ -1360,7 +1372,7 @@ namespace VELTELIX.Web {
 				Dialog dw = context.Component as Dialog;
 				if (dw == null) return;
 
-				Control p = dw.NamingContainer;
+				System.Web.UI.Control p = dw.NamingContainer;
 				ArrayList l = new ArrayList();
 				l.AddRange(ControlSearch.FindControlsOfType(p, typeof(System.Web.UI.WebControls.Button)));
 				l.AddRange(ControlSearch.FindControlsOfType(p, typeof(System.Web.UI.WebControls.LinkButton)));

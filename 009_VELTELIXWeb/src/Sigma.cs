@@ -364,9 +364,7 @@ namespace App.Internal {
         
         string BuildScript(Control control, string name, string argument);
         
-#if WEB_MORE // names a control type of a later 009 issue
         string BuildDownloadScript(VELTELIX.Web.Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters);
-#endif
         
 #if WEB_MORE || WEB_DATA // names a control type of a later 009 issue
         string BuildTemplateScript(VELTELIX.Web.ClientTemplate template, string name);
@@ -950,9 +948,7 @@ namespace VELTELIX.Web {
         Disabled = None,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void CallbackEventHandler(object sender, CallbackEventArgs e);
-#endif
     
     public enum CallbackPanelUpdateMode {
         
@@ -1041,9 +1037,7 @@ namespace VELTELIX.Web {
         Minimized = 2,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void DownloadEventHandler(object sender, DownloadEventArgs e);
-#endif
     
     public enum DragDropScope {
         

@@ -1,5 +1,26 @@
 <%@ Page Language="C#" %>
 <script runat="server">
+    void CallbackPanel1_Execute(object sender, VELTELIX.Web.CallbackEventArgs e)
+    {
+        lblPanel.Text = "Refreshed by callback: " + e.Parameter;
+    }
+
+    void btnMsgBox_Click(object sender, EventArgs e)
+    {
+        MsgBox1.Show("Notice", "The message box is open.", null, new VELTELIX.Web.MsgBoxButton("OK"));
+    }
+
+    void MsgBox1_ButtonClick(object sender, CommandEventArgs e)
+    {
+        lblMsgBox.Text = "MsgBox closed";
+    }
+
+    protected void Page_PreRender(object sender, EventArgs e)
+    {
+        if (IsPostBack)
+            lblSplitter.Text = "Left pane: " + Splitter1.LeftPane.InitialSize + "px";
+    }
+
     void ToolBar1_ItemClick(object sender, VELTELIX.Web.ToolBarEventArgs e)
     {
         lblToolBar.Text = "ItemClick: " + e.Item.CommandName;
@@ -23,6 +44,26 @@
             </Items>
         </eo:ToolBar>
         <asp:Label runat="server" ID="lblToolBar" />
+        <h3>CallbackPanel</h3>
+        <input type="button" id="btnCallback" value="Refresh panel" onclick="eo_Callback('CallbackPanel1', 'hello')" />
+        <eo:CallbackPanel runat="server" ID="CallbackPanel1" OnExecute="CallbackPanel1_Execute" Width="300px" Height="40px">
+            <asp:Label runat="server" ID="lblPanel" Text="Initial content" />
+        </eo:CallbackPanel>
+        <h3>Dialog and MsgBox</h3>
+        <input type="button" id="btnDialog" value="Open dialog" />
+        <eo:Dialog runat="server" ID="Dialog1" ShowButton="btnDialog" CloseButtonUrl="00020312" HeaderHtml="A dialog" Width="300px" Height="100px" BackColor="White" BorderStyle="Solid" BorderWidth="1px">
+            <ContentTemplate>The dialog's content.</ContentTemplate>
+        </eo:Dialog>
+        <asp:Button runat="server" ID="btnMsgBox" Text="Show message box" OnClick="btnMsgBox_Click" />
+        <eo:MsgBox runat="server" ID="MsgBox1" OnButtonClick="MsgBox1_ButtonClick" Width="250px" BackColor="White" BorderStyle="Solid" BorderWidth="1px" />
+        <asp:Label runat="server" ID="lblMsgBox" />
+        <h3>Splitter</h3>
+        <eo:Splitter runat="server" ID="Splitter1" Width="400px" Height="80px" BorderStyle="Solid" BorderWidth="1px">
+            <eo:SplitterPane runat="server" ID="LeftPane" Width="200px" Height="80px">Left pane</eo:SplitterPane>
+            <eo:SplitterPane runat="server" ID="RightPane" Width="194px" Height="80px">Right pane</eo:SplitterPane>
+        </eo:Splitter>
+        <asp:Button runat="server" ID="btnSplitter" Text="Submit" />
+        <asp:Label runat="server" ID="lblSplitter" />
         <h3>ToolTip</h3>
         <span id="tipTarget" runat="server" style="border-bottom:1px dotted">Hover me</span>
         <eo:ToolTip runat="server" ID="ToolTip1" TriggerId="tipTarget" HeaderHtml="Tip" BodyHtml="This is the tool tip." />

@@ -81,6 +81,14 @@ namespace VELTELIX.Pdf.Acm
             this.bottom = new AcmLineInfo(width, style, color);
         }
 
+        /// <summary>
+        /// Creates a solid border of the given colour and width on all four sides.
+        /// </summary>
+        public AcmBorder(Color color, float width)
+            : this(width, AcmLineStyle.Solid, color)
+        {
+        }
+
         public AcmLineInfo Left
         {
             get { return this.left; }

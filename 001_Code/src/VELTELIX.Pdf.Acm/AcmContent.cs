@@ -305,17 +305,26 @@ namespace VELTELIX.Pdf.Acm
         {
         }
 
-        // Draws the border of each part of the content (one part per page or column it is on).
+        // Draws the background and the border of each part of the content (one part per page or column it is on).
         internal virtual void AddToDocument(ContentRenderNode node)
         {
             AcmStyle style = this.iwgj();
-            if (!style.Border.IsVisible || style.Display != AcmDisplay.Visible) return;
+            bool background = !style.BackgroundColor.IsEmpty && style.BackgroundColor.A > 0;
+            if (!(background || style.Border.IsVisible) || style.Display != AcmDisplay.Visible) return;
             CellBorderBuilder[] runs = node.GetPageRuns();
             if (runs == null) return;
             foreach (CellBorderBuilder run in runs)
             {
                 PdfContent group = new PdfContent();
-                run.MarginGeometry.DrawBorder(group, style.Border, 0, 0, 0, 0);
+                if (background)
+                {
+                    PdfPathContent fill = new PdfPathContent();
+                    fill.PaintMode = PdfPathPaintMode.Fill;
+                    fill.NonStrokingColor = style.BackgroundColor;
+                    run.FillGeometry.EmitBorderPath(fill, 0, 0, 0, 0, 0, 0);
+                    group.Contents.Add(fill);
+                }
+                if (style.Border.IsVisible) run.MarginGeometry.DrawBorder(group, style.Border, 0, 0, 0, 0);
                 run.Context.Page.Contents.Add(group);
             }
         }

@@ -16,6 +16,13 @@ namespace VELTELIX.Pdf.Acm
             this.margin = margin;
         }
 
+        public AcmPageLayout(SizeF pageSize, AcmPadding margin, AcmColumn[] columns)
+        {
+            this.pageSize = pageSize;
+            this.margin = margin;
+            this.columns = columns;
+        }
+
         public AcmPadding Margin
         {
             get { return this.margin; }

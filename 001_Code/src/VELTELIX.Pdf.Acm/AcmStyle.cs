@@ -18,6 +18,8 @@ namespace VELTELIX.Pdf.Acm
         private float? fontSize;
         private FontStyle? fontStyle;
         private Color foregroundColor;
+        private Color backgroundColor;
+        private float? lineHeight;
         private AcmHorizontalAlign? horizontalAlign;
         private AcmVerticalAlign? verticalAlign;
         private AcmDisplay? display;
@@ -71,6 +73,24 @@ namespace VELTELIX.Pdf.Acm
         {
             get { return this.foregroundColor; }
             set { this.foregroundColor = value; }
+        }
+
+        /// <summary>
+        /// The colour the box of a block is filled with (inside its border; Color.Empty: none).
+        /// </summary>
+        public Color BackgroundColor
+        {
+            get { return this.backgroundColor; }
+            set { this.backgroundColor = value; }
+        }
+
+        /// <summary>
+        /// The height of a line of text in inches; unset or 0: the line height of the font.
+        /// </summary>
+        public float? LineHeight
+        {
+            get { return this.lineHeight; }
+            set { this.lineHeight = value; }
         }
 
         public AcmHorizontalAlign? HorizontalAlign
@@ -181,7 +201,7 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // Merges two styles: the values set in style win, the others come from baseStyle - all of them
-        // (a named style), or only the inherited ones (font, colour, alignment, spacing, display) when
+        // (a named style), or only the inherited ones (font, colour, line height, alignment, spacing, display) when
         // inheritedOnly (the parent's style). Returns a new style.
         internal static AcmStyle emci(AcmStyle baseStyle, AcmStyle style, bool inheritedOnly)
         {
@@ -194,8 +214,10 @@ namespace VELTELIX.Pdf.Acm
             if (result.horizontalAlign == null) result.horizontalAlign = baseStyle.horizontalAlign;
             if (result.paragraphSpacing == null) result.paragraphSpacing = baseStyle.paragraphSpacing;
             if (result.display == null) result.display = baseStyle.display;
+            if (result.lineHeight == null) result.lineHeight = baseStyle.lineHeight;
             if (inheritedOnly) return result;
             if (result.verticalAlign == null) result.verticalAlign = baseStyle.verticalAlign;
+            if (result.backgroundColor.IsEmpty) result.backgroundColor = baseStyle.backgroundColor;
             if (result.width == null) result.width = baseStyle.width;
             if (result.height == null) result.height = baseStyle.height;
             if (result.top == null) result.top = baseStyle.top;

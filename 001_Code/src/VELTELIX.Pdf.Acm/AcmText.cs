@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
 using VELTELIX.Pdf.Drawing;
 using Pdf.Internal;
 
@@ -12,6 +15,7 @@ namespace VELTELIX.Pdf.Acm
     public class AcmText : AcmContent, IFormElement
     {
         private string text;
+        private bool autoTrim = true;
 
         public AcmText(string text)
         {
@@ -22,6 +26,63 @@ namespace VELTELIX.Pdf.Acm
         {
             get { return this.text; }
             set { this.text = value; }
+        }
+
+        /// <summary>
+        /// Whether white space at the start of the text is dropped where the text starts a line of its block
+        /// (first in the block or after a block or a line break), and at its end where it ends the block.
+        /// </summary>
+        public bool AutoTrim
+        {
+            get { return this.autoTrim; }
+            set { this.autoTrim = value; }
+        }
+
+        // True if no inline content comes before (after) this one on its line in its block.
+        private bool AtBlockEdge(bool start)
+        {
+            for (AcmContent content = this; content.Parent != null && !content.IsBlock; content = content.Parent)
+            {
+                int index = content.ofbm + (start ? -1 : 1);
+                if (index < 0 || index >= content.Parent.Children.Count) continue;
+                AcmContent sibling = content.Parent.Children[index];
+                return sibling.IsBlock || (start && sibling is AcmLineBreak);
+            }
+            return true;
+        }
+
+        // The width of the laid-out text: its widest line, in points.
+        internal float iwgt()
+        {
+            float width = 0;
+            foreach (RectangleF rectangle in this.GetLaidOutRectangles())
+            {
+                width = Math.Max(width, rectangle.Width);
+            }
+            return AcmUnit.oykj(width);
+        }
+
+        // The height of the laid-out text: the height of its lines, in points.
+        internal float rihy()
+        {
+            float height = 0;
+            foreach (RectangleF rectangle in this.GetLaidOutRectangles())
+            {
+                height += rectangle.Height;
+            }
+            return AcmUnit.oykj(height);
+        }
+
+        private RectangleF[] GetLaidOutRectangles()
+        {
+            ContentRenderNode node = this.iwgk();
+            CellBorderBuilder[] runs = node == null ? null : node.GetPageRuns();
+            List<RectangleF> rectangles = new List<RectangleF>();
+            if (runs != null)
+            {
+                foreach (CellBorderBuilder run in runs) rectangles.AddRange(run.GetRectangles());
+            }
+            return rectangles.ToArray();
         }
 
         // A length in glyph space units (1/1000 em) of a font of the given size (points), in inches.
@@ -45,11 +106,14 @@ namespace VELTELIX.Pdf.Acm
             float size = font.Size;
             float ascent = hrel(size, metrics.Metrics.Ascender);
             float descent = hrel(size, -metrics.Metrics.Descender);
-            float lineHeight = ascent + descent + hrel(size, metrics.Metrics.LineGap);
+            float lineHeight = style.LineHeight > 0 ? style.LineHeight.Value : ascent + descent + hrel(size, metrics.Metrics.LineGap);
             float spaceWidth = hrel(size, metrics.GetSpaceWidth());
 
             ContentFlow flow = node.Flow;
-            string[] lines = this.text.Replace("\r\n", "\n").Split('\n');
+            string text = this.text.Replace("\r\n", "\n");
+            if (this.autoTrim && this.AtBlockEdge(true)) text = text.TrimStart(' ', '\t');
+            if (this.autoTrim && this.AtBlockEdge(false)) text = text.TrimEnd(' ', '\t');
+            string[] lines = text.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
                 if (i > 0) flow.FlushContent();

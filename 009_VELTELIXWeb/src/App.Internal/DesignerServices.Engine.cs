@@ -183,7 +183,7 @@ namespace App.Internal
     }
 
     /// <summary>Web.config settings of the runtime: the handler path (eo_web.ashx by default) and script options.</summary>
-    internal class RuntimeOptions
+    internal partial class RuntimeOptions
     {
         internal const string DefaultHandlerPath = "~/eo_web.ashx";
 

@@ -8,7 +8,6 @@ using VELTELIX.Web;
 
 namespace App.Internal
 {
-#if WEB_MORE // Callback, CallbackPanel: their files come in with the rest of issue 14
     /// <summary>A control that raises callbacks (Callback, CallbackPanel): what CallbackRenderer asks of it.</summary>
     public interface ICallbackControl
     {
@@ -39,7 +38,6 @@ namespace App.Internal
         void SetArgs(string key, string script, bool wrapInScriptTag);
     }
 
-#endif
 
     /// <summary>A renderer hooked into the page's output (callback responses, ASPXToPDF).</summary>
     internal interface IValidatable
@@ -49,7 +47,6 @@ namespace App.Internal
         bool WriteTo(HttpResponse response, string html);
     }
 
-#if WEB_MORE // MessageBoxSpec (MDEY.cs) comes in with the rest of issue 14
     /// <summary>A dialog rendered in pieces by its renderer.</summary>
     public interface IRenderableBlock
     {
@@ -60,7 +57,6 @@ namespace App.Internal
         MessageBoxSpec GetStateProvider();
     }
 
-#endif
 
     /// <summary>Editor parts its renderer places.</summary>
     public interface IControlHost

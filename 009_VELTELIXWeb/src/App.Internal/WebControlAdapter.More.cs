@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using VELTELIX.Web;
 
@@ -7,6 +8,8 @@ namespace App.Internal
     /// <summary>Members the renderers of 009 issue 14 (tool bar, tool tip, containers, AJAX controls) call.</summary>
     internal partial class WebControlAdapter
     {
+        private const string PrerenderKey = "eo_RenderHookManager";
+
         /// <summary>Whether the control's client script is to be written (= PrepareRender).</summary>
         protected bool IsDesignerMode(HtmlTextWriter writer)
         {
@@ -19,10 +22,148 @@ namespace App.Internal
             return PrepareRender(writer);
         }
 
+        /// <summary>Same as IsDesignerMode.</summary>
+        protected bool ShouldRenderInline(HtmlTextWriter writer)
+        {
+            return PrepareRender(writer);
+        }
+
         /// <summary>Writes an element style's class and style attributes into the open tag of an item.</summary>
         protected void RenderINPUTTag(HtmlTextWriter writer, ElementStyle style, bool designMode)
         {
             WriteStyle(writer, style, true, null);
+        }
+
+        /// <summary>Renders a control as a plain web control: its tag around its children.</summary>
+        internal static void RenderWebControl(System.Web.UI.WebControls.WebControl control, HtmlTextWriter writer, bool designMode)
+        {
+            control.RenderBeginTag(writer);
+            IContainerControl container = control as IContainerControl;
+            if (container != null)
+                container.RenderContent(writer);
+            else
+                control.RenderControl(writer);
+            control.RenderEndTag(writer);
+        }
+
+        /// <summary>
+        /// The page's output hook (callback responses, ASPXToPDF) for the current request's page, or null. It is
+        /// made by <see cref="Prerender"/>: a callback control (or ASPXToPDF) registers with it at load.
+        /// </summary>
+        internal static RenderHookManager GetPrerenderHandler()
+        {
+            HttpContext context = HttpContext.Current;
+            return context == null ? null : (RenderHookManager)context.Items[PrerenderKey];
+        }
+
+        /// <summary>The page's output hook, made on first use; registers the control with it.</summary>
+        internal RenderHookManager Prerender
+        {
+            get
+            {
+                RenderHookManager manager = GetPrerenderHandler();
+                if (manager == null && HttpContext.Current != null && HostControl.Page != null)
+                {
+                    manager = new RenderHookManager(HostControl.Page);
+                    HttpContext.Current.Items[PrerenderKey] = manager;
+                }
+                if (manager != null)
+                {
+                    manager.RegisterControl(HostControl);
+                    if (HostControl is ICallbackControl)
+                        manager.GetRenderSettings(true);
+                }
+                return manager;
+            }
+        }
+
+        /// <summary>Writes an element style (class and inline style, with an extra class) into an open tag.</summary>
+        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode)
+        {
+            WriteStyle(writer, style, true, null);
+        }
+
+        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle)
+        {
+            WriteStyle(writer, style, true, null);
+        }
+
+        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle, string extraClass)
+        {
+            WriteStyle(writer, style, true, extraClass);
+        }
+
+        /// <summary>The text a renderer writes before its element (= GetId: nothing here).</summary>
+        protected string mbly(bool runtime, bool withStyles)
+        {
+            return GetId();
+        }
+
+        private static readonly byte[] ticketKey = NewTicketKey();
+
+        private static byte[] NewTicketKey()
+        {
+            byte[] key = new byte[32];
+            using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+                rng.GetBytes(key);
+            return key;
+        }
+
+        /// <summary>A download ticket: the text, signed with this application's key (HMAC-SHA256), in URL-safe base64.</summary>
+        internal static string EncryptTicket(string text)
+        {
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(text);
+            byte[] mac;
+            using (System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(ticketKey))
+                mac = hmac.ComputeHash(data);
+            byte[] all = new byte[mac.Length + data.Length];
+            Buffer.BlockCopy(mac, 0, all, 0, mac.Length);
+            Buffer.BlockCopy(data, 0, all, mac.Length, data.Length);
+            return Convert.ToBase64String(all).Replace('+', '-').Replace('/', '_');
+        }
+
+        /// <summary>The text of a ticket made by EncryptTicket; throws when the ticket was not made here.</summary>
+        internal static string DecryptTicket(string ticket)
+        {
+            byte[] all = Convert.FromBase64String(ticket.Replace('-', '+').Replace('_', '/'));
+            if (all.Length < 32)
+                throw new HttpException(403, "Invalid download ticket.");
+            byte[] data = new byte[all.Length - 32];
+            Buffer.BlockCopy(all, 32, data, 0, data.Length);
+            byte[] mac;
+            using (System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(ticketKey))
+                mac = hmac.ComputeHash(data);
+            for (int i = 0; i < 32; i++)
+            {
+                if (mac[i] != all[i])
+                    throw new HttpException(403, "Invalid download ticket.");
+            }
+            return System.Text.Encoding.UTF8.GetString(data);
+        }
+
+        /// <summary>A file download ticket's file path and save-as name ("path|name").</summary>
+        internal static void SplitTicket(string ticket, out string path, out string fileName)
+        {
+            string text = DecryptTicket(ticket);
+            int bar = text.IndexOf('|');
+            path = bar < 0 ? text : text.Substring(0, bar);
+            fileName = bar < 0 || bar == text.Length - 1 ? null : text.Substring(bar + 1);
+        }
+
+        private static DynamicDownloadHandler downloadHandler;
+
+        /// <summary>The download handler ("dl" virtual URL), registered on first use.</summary>
+        internal static DynamicDownloadHandler DownloadHandler
+        {
+            get
+            {
+                lock (typeof(DynamicDownloadHandler))
+                {
+                    if (downloadHandler == null)
+                        downloadHandler = new DynamicDownloadHandler(null);
+                    return downloadHandler;
+                }
+            }
         }
     }
 }

@@ -381,13 +381,25 @@ namespace App.Internal
             return control.Page.ClientScript.GetPostBackEventReference(control, argument);
         }
 
-#if WEB_MORE // names a control type of a later 009 issue
+        /// <summary>
+        /// The URL of a Downloader's dynamic download: a ticket "id&amp;type&amp;name&amp;key&amp;value..." for the download
+        /// handler ("dl", DynamicDownloadHandler.SendDynamicContent). Without a type the handler waits for the
+        /// content the Download event registers under the id.
+        /// </summary>
         public virtual string BuildDownloadScript(Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters)
         {
-            throw new NotSupportedException("BuildDownloadScript belongs to the Downloader (009 issue 4/4).");
+            StringBuilder data = new StringBuilder(id.ToString());
+            data.Append('&').Append(type == null ? string.Empty : HttpUtility.UrlEncode(type.AssemblyQualifiedName));
+            data.Append('&').Append(HttpUtility.UrlEncode(name ?? string.Empty));
+            if (parameters != null)
+            {
+                foreach (string key in parameters)
+                    data.Append('&').Append(HttpUtility.UrlEncode(key)).Append('&').Append(HttpUtility.UrlEncode(parameters[key]));
+            }
+            return DownloadHandler.CreateDynamicUrl(downloader, EncryptTicket(data.ToString()));
         }
 
-#endif
+
 #if WEB_MORE || WEB_DATA // ClientTemplate comes in with the data controls (issue 13)
         /// <summary>The text of a client template for the control's client script (the default text when the template is empty).</summary>
         public virtual string BuildTemplateScript(ClientTemplate template, string name)

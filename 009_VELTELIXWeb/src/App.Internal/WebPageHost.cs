@@ -33,6 +33,7 @@ namespace App.Internal
                 DesignerServices.GetService(typeof(IStringResolver));  // embedded images
                 ResourceRegistry.ReleaseAll();                          // their virtual URLs
                 object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
+                object downloads = WebControlAdapter.DownloadHandler;  // Downloader's "dl" handler (issue 14)
             }
         }
 

@@ -63,11 +63,9 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeNodeGroup),"_fx_TreeNodeGroup"),
 #endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Callback),"_fx_Callback"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.CallbackPanel),"_fx_Callback"),
 			new CallbackTypeInfo(typeof(ActionCallback),"_fx_Callback"),
-#endif
 
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Calendar),"_fx_Calendar"),
@@ -91,9 +89,9 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ProgressBar),"_fx_ProgressBar"),
 #endif
 
+			new CallbackTypeInfo(typeof(VELTELIX.Web.Dialog),"_fx_Dialog"),
 #if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploader),"_fx_AJAXUploader"),
-			new CallbackTypeInfo(typeof(VELTELIX.Web.Dialog),"_fx_Dialog"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploaderProgressDialog),"_fx_UploaderProgressDialog"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellCheckerDialog),"_fx_SpellCheckerDialog"),
 #endif
@@ -103,8 +101,8 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEditSegment),"_fx_MaskEditSegmentWrapper"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEditSegmentCollection),"_fx_Items"),
 #endif
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Splitter),"_fx_Splitter"),
+#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellChecker),"_fx_SpellChecker"),
 #endif
 

@@ -432,7 +432,7 @@ namespace VELTELIX.Web
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public static CallbackPanel Current
         {
-            get { return DesignerServices.Default.GetCurrentControl() as CallbackPanel; }
+            get { return CallbackRenderer.CurrentCallbackControl as CallbackPanel; }
         }
 
 		/// <summary>

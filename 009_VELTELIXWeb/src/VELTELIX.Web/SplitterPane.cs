@@ -22,7 +22,7 @@ namespace VELTELIX.Web
     [Description("Represents a resizable pane is a splitter control.")]
     [ToolboxData(@"<{0}:SplitterPane runat=""server"" Width='100px' Height='180px'></{0}:SplitterPane>")]
     [ToolboxBitmap(typeof(SplitterPane), "SplitterPane.bmp")]
-    public class SplitterPane : WebControl, ISplitterPane
+    public class SplitterPane : System.Web.UI.WebControls.WebControl, ISplitterPane
     {
         private int _inputWidth = 0, _inputHeight = 0;
         private SplitterPaneState _state = SplitterPaneState.Visible;

@@ -78,7 +78,7 @@ namespace VELTELIX.Web
 					object[] objs = new object[count];
 					for(int i = 0; i < objs.Length; i++) {
 						string element = pp[i + 1];
-						element = DesignerServices.StringTools.ClearEscape(element, new char[]{ 's' });
+						element = new CharEscaper(new char[] { 's' }).Decode(element);
 						objs[i] = ParseData(element);
 					}
 					return objs;
@@ -92,8 +92,8 @@ namespace VELTELIX.Web
 		void IPostBackEventHandler.RaisePostBackEvent(string eventArgument) {
 			if(_command != null) {
 				string[] parts = eventArgument.Split(new char[] { 's'});
-				string eventName = DesignerServices.StringTools.ClearEscape(parts[0], new char[] { 's' });
-				object data = ParseData(DesignerServices.StringTools.ClearEscape(parts[1], new char[] { 's' }));
+				string eventName = new CharEscaper(new char[] { 's' }).Decode(parts[0]);
+				object data = ParseData(new CharEscaper(new char[] { 's' }).Decode(parts[1]));
 				CommandEventArgs ea = new CommandEventArgs(eventName, data);
 				_command(this, ea);
 			}

@@ -13,6 +13,7 @@ using System.Drawing.Design;
 using System.Web.UI.Design;
 using VELTELIX.Web;
 using Control = System.Web.UI.Control;
+using WebControl = System.Web.UI.WebControls.WebControl;
 namespace App.Internal{
 		internal class CallbackRenderer:WebControlAdapter,ICallbackSource,IStyledRenderer{
             private string callbackId;
@@ -46,7 +47,7 @@ namespace App.Internal{
              WebControl webControl=HostControl as WebControl;
              if(HostControl.Page==null)
               return;
-             if(DesignerServices.PropertyFilterHost.IsDesignMode(HostControl)){
+             if(DesignerServices.PropertyFilterHost.IsAttached(HostControl)){
               if(webControl!=null){
                WebControlAdapter.RenderWebControl(webControl,writer,true);
               }

@@ -33,7 +33,7 @@ internal class SplitterDesigner : PlaceholderTextDesigner
             base.Initialize(component);
 
             System.Web.UI.Control c = this.Component as System.Web.UI.Control;
-            DesignerServices.PropertyFilterHost.GetSkinData(c, (IStyledRenderer)((IContainerControl)c).GetState());
+            DesignerServices.PropertyFilterHost.RegisterRenderer(c, (IStyledRenderer)((IContainerControl)c).GetState());
         }
         
         public override DesignerVerbCollection Verbs

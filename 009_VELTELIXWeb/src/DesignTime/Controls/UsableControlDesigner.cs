@@ -9,7 +9,7 @@ namespace App.Internal
         public override string GetDesignTimeHtml()
         {
             System.Web.UI.Control usableControl = this.Component as System.Web.UI.Control;
-            DesignerServices.PropertyFilterHost.GetSkinData(usableControl, (IStyledRenderer)((IContainerControl)usableControl).GetState());
+            DesignerServices.PropertyFilterHost.RegisterRenderer(usableControl, (IStyledRenderer)((IContainerControl)usableControl).GetState());
             return this.CreatePlaceHolderDesignTimeHtml();
         }
     }

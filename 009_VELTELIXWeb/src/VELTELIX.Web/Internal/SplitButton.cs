@@ -30,8 +30,8 @@ namespace App.Internal
 		protected override void ConfigureScripts()
 		{
 			base.ConfigureScripts();
-			if (DesignerServices.PropertyFilterHost.IsDesignMode(this.HostControl) &&
-				DesignerServices.DesignSurface.Current == null)
+			if (DesignerServices.PropertyFilterHost.IsAttached(this.HostControl) &&
+				DesignerServices.inys.vcag == null)
 				return;
 
 			RenderCssFile(this.Splitter, false);
@@ -81,7 +81,7 @@ namespace App.Internal
 				CheckUnit(rightPane.Height, clearState);
 			}
 
-			WriteHeader(output, true);
+			RenderOptional(output, true);
 			output.WriteLine("<table id=\"{0}_t\" style=\"border:none;border-spacing:0px;border-collapse:collapse;\">",
 				splitter.ClientID);
 			if (splitter.Orientation == VELTELIX.Web.Orientation.Horizontal)
@@ -125,7 +125,7 @@ namespace App.Internal
 			output.WriteLine("</table>");
 			RenderAttributes(output);
 
-			if (IsDesignMode() && DesignerServices.DesignSurface.Current == null)
+			if (IsDesignMode() && DesignerServices.inys.vcag == null)
 				return;
 
 			bool hasClientEvents = NeedClientSide(output);

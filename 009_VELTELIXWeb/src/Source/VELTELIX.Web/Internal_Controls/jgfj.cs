@@ -33,7 +33,7 @@ namespace App.Internal
 		{
 			base.ConfigureScripts();
 			#region Include Scripts & Style Sheets
-			if (!(DesignerServices.PropertyFilterHost.lroi(HostControl) && DesignerServices.inys.vcag == null))
+			if (!(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.inys.vcag == null))
 			{
 				RenderCssFile(DialogControl,false) ;
 				AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
@@ -44,6 +44,7 @@ namespace App.Internal
 				AddScriptFeature("46E80DAE-E41E-4ABE-B4C8-10D3936A5D97");
 				AddScriptFeature("BE4FC493-3396-4151-BB41-B6BB20E37BCF");
 				AddScriptFeature("EEDAF886-DA85-4135-9A5F-A76A3C02E6EA") ;
+#if WEB_MORE // names a control type of a later 009 issue
 				if (DialogControl is AJAXUploaderProgressDialog )
 				{
 					AddScriptFeature("FF7E7371-EA62-4D1E-B326-4030B887EE4D");
@@ -53,6 +54,7 @@ namespace App.Internal
 					AddScriptFeature("2F3A4F4D-8C6F-4FB3-8162-48CF202E59D1");
 					AddScriptFeature("04B6D6AB-4703-4C64-A762-1A9D09B7077E");
 				}
+#endif
 			}
 			#endregion Include Scripts & Style Sheets
 		}
@@ -473,8 +475,11 @@ namespace App.Internal
 				for( int i = 0 ;  i < messageSpec.Buttons.Length ; i ++ )
 				{
 					MsgBoxButton btn = messageSpec.Buttons[ i ] ;
+					string command = btn.CommandName ?? i.ToString() ;
 					string call = string.Format(
-						"onclick=\"{0}(event, '{1}', {2});\"" , dispatcher , box.ClientID , i ) ;
+						"onclick=\"{0}(event, '{1}', {2});\" data-eo-cmd=\"{3}\"" , dispatcher , box.ClientID , i , System.Web.HttpUtility.HtmlAttributeEncode( command ) ) ;
+					if( isModuleDialogResponse && box.Page != null )
+						box.Page.ClientScript.RegisterForEventValidation( box.UniqueID , command ) ;
 				
 					w.Write(
 						"<td style=\"padding-right:{0}px\">"

@@ -57,9 +57,10 @@ namespace App.Internal
 
 		private void OnPreRender( object sender , EventArgs e )
 		{
+			// Mono's System.Web names the method HasRenderMethodDelegate
 			bool hasRenderDelegate = 
 				(bool)typeof( Control ).InvokeMember( 
-				"HasRenderDelegate" , 
+				typeof( Control ).GetMethod( "HasRenderDelegate" , BindingFlags.Instance | BindingFlags.NonPublic ) != null ? "HasRenderDelegate" : "HasRenderMethodDelegate" , 
 				BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod , 
 				null , page , new object []{ } );
 			if ( hasRenderDelegate )

@@ -84,7 +84,6 @@ namespace App.Internal
             }
         }
     }
-#if WEB_MORE // names a control type of a later 009 issue
     class CallbackDesigner : System.Web.UI.Design.ControlDesigner
     {
         public override string GetDesignTimeHtml()
@@ -154,7 +153,7 @@ namespace App.Internal
                 var callbackControl = (ICallbackControl)Component;
                 var control = (Control)callbackControl;
                 var triggers = callbackControl.Triggers2;
-                using (var handle = DesignerServices.PropertyFilterHost.BeginChange(control))
+                using (var handle = DesignerServices.PropertyFilterHost.CreateScope(control))
                 {
                     if (!handle.IsOpen())
                         return;
@@ -239,6 +238,7 @@ namespace App.Internal
             }
         }
     }
+#if WEB_MORE // names a control type of a later 009 issue
     class CaptchaDesigner : ControlDesignerBase
     {
         public override string GetDesignTimeHtml()
@@ -352,7 +352,6 @@ namespace App.Internal
             return ControlDesignerBase.GetRegionHtml(this, regions, "_CustomItem", "Custom Item Content");
         }
     }
-#if WEB_MORE // names a control type of a later 009 issue
     class DialogDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -443,6 +442,7 @@ namespace App.Internal
             base.OnComponentChanged(sender, ce);
         }
     }
+#if WEB_MORE // names a control type of a later 009 issue
     class EditorDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs

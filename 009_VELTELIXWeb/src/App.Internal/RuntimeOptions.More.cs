@@ -1,0 +1,33 @@
+using System;
+using System.Web;
+using System.Web.UI;
+
+namespace App.Internal
+{
+    /// <summary>Runtime members of the download and PDF controls (Downloader, ASPXToPDF; 009 issue 14).</summary>
+    internal partial class RuntimeOptions
+    {
+        /// <summary>The configured handler URL (web.config eo/handler path) when one other than eo_web.ashx is set, else null.</summary>
+        public string ouqf()
+        {
+            return UsesHandler ? GetHandlerUrl() : null;
+        }
+
+        /// <summary>Marks the response as a file download named fileName (Content-Disposition: attachment).</summary>
+        public void ouri(object browser, HttpResponse response, string fileName)
+        {
+            string encoded = HttpUtility.UrlPathEncode(fileName ?? string.Empty);
+            response.AddHeader("Content-Disposition", "attachment; filename=\"" + encoded + "\"; filename*=UTF-8''" + encoded);
+        }
+
+        /// <summary>The ASPXToPDF control of the page being processed, or null.</summary>
+        public VELTELIX.Web.ASPXToPDF ourr()
+        {
+            Page page = HttpContext.Current == null ? null : HttpContext.Current.Handler as Page;
+            if (page == null)
+                return null;
+            System.Web.UI.Control[] found = ControlSearch.FindControlsOfType(page, typeof(VELTELIX.Web.ASPXToPDF));
+            return found.Length > 0 ? (VELTELIX.Web.ASPXToPDF)found[0] : null;
+        }
+    }
+}
