@@ -493,9 +493,7 @@ namespace App.Internal {
 				stateSerializer = (IStateSerializer) GetService(typeof(IStateSerializer));
                 remoteStore=(IRemoteStore)GetService(typeof(IRemoteStore));
                 dataBindingHost=(IDataBindingHost)GetService(typeof(IDataBindingHost));
-#if WEB_MORE // names a control type of a later 009 issue
                 webPageHost.Configure(new PostedFileServiceProvider());
-#endif
                 webPageHost.Stop();
             }catch(System.Exception ex) {
                 Logger.Write(ex.ToString());
@@ -585,7 +583,6 @@ namespace App.Internal {
             return services.GetService(serviceType);
         }
 
-#if WEB_MORE // names a control type of a later 009 issue
         private class PostedFileServiceProvider: IServiceProvider {
             public object GetService(System.Type serviceType) {
                 if(serviceType==typeof(VELTELIX.Web.AJAXPostedFile)){
@@ -594,7 +591,6 @@ namespace App.Internal {
                 return null;
             }
         }
-#endif
     }
 #endregion
 

@@ -378,9 +378,7 @@ namespace App.Internal {
         
         object ReadValue(object source, string name);
         
-#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.Callback CreateCallback();
-#endif
     }
     
     public interface IStateSerializer {
@@ -547,9 +545,7 @@ namespace App.Internal {
         
         string GetFileName(string name, int index);
         
-#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.AJAXPostedFile[] GetPostedFiles(string[] names);
-#endif
     }
     
     public interface IHoverRenderer : IStyledRenderer {
@@ -1430,9 +1426,7 @@ namespace VELTELIX.Web {
         Backward = 2,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void ProgressTaskEventHandler(object sender, ProgressTaskEventArgs e);
-#endif
     
     public enum RatingPrecision {
         

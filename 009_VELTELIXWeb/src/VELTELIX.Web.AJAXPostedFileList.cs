@@ -141,7 +141,7 @@ namespace VELTELIX.Web {
         }
 
         protected override void Render(HtmlTextWriter writer) {
-            if (!DesignerServices.PropertyFilterHost.lroi(this)) {
+            if (!DesignerServices.PropertyFilterHost.IsAttached(this)) {
                 if (!this.viewStateSaved) {
                     if (!StringHelpers.IsNonEmpty(this.SessionVarName)) {
                         throw new Exception(string.Format("ViewState is not enabled on AJAXPostedFileList '{0}' or one of its parent control. AJAXPostedFileList requires ViewState to be enabled, or SessionVarName to be set to function properly.", this.ID));

@@ -102,7 +102,7 @@ namespace VELTELIX.Web
             return parts;
         }
 
-        public  Downloader() : base(typeof(App.Internal.IStyledRenderer))
+        public  Downloader() : base(typeof(App.Internal.DownloaderRenderer))
         {
             parts = new App.Internal.PairedStateNode(base.GetPart(), (int)SettingSlot.FilePathSlot, (int)SettingSlot.ReservedSlot);
             MarkViewStateChanged();

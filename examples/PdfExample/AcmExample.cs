@@ -8,7 +8,7 @@ using VELTELIX.Pdf.Acm;
 namespace PdfExample
 {
     // Lays out styled contents with AcmRender (ACM layout): styled paragraphs that wrap and flow onto
-    // the next page, a page break, padding and a border, and a table.
+    // the next page, links, a form field, a page break, padding and a border, and a table.
     internal static class AcmExample
     {
         public static void Run(string dir)
@@ -45,7 +45,17 @@ namespace PdfExample
                 table.Children.Add(row);
             }
 
-            render.Render(new AcmParagraph(title), styled, new AcmParagraph(new AcmText(longText.ToString())),
+            // A link to a web page, a link to the table, and a text field of the document's form.
+            AcmLink web = new AcmLink(new AcmText("example.com"));
+            web.TargetUri = "http://www.example.com/";
+            AcmLink toTable = new AcmLink(new AcmText("the table"));
+            toTable.TargetContent = table;
+            AcmTextBox name = new AcmTextBox();
+            name.Name = "name";
+            name.Text = "Your name";
+            AcmParagraph links = new AcmParagraph(new AcmText("Links: "), web, new AcmText(" and "), toTable, new AcmText(" on page 3. Name: "), name);
+
+            render.Render(new AcmParagraph(title), styled, links, new AcmParagraph(new AcmText(longText.ToString())),
                 new AcmPageBreak(), new AcmParagraph(new AcmText("This page starts after a page break.")), boxed, table);
             string file = Path.Combine(dir, "acm.pdf");
             doc.Save(file);

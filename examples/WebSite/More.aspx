@@ -21,6 +21,27 @@
             lblSplitter.Text = "Left pane: " + Splitter1.LeftPane.InitialSize + "px";
     }
 
+    protected void Page_Init(object sender, EventArgs e)
+    {
+        System.IO.Directory.CreateDirectory(Server.MapPath("~/App_Data/uploads"));
+    }
+
+    void Uploader1_FileUploaded(object sender, EventArgs e)
+    {
+        foreach (VELTELIX.Web.AJAXPostedFile file in Uploader1.PostedFiles)
+            lblUploaded.Text += "Uploaded: " + file.ClientFileName + " (" + file.Length + " bytes) ";
+    }
+
+    void btnCaptcha_Click(object sender, EventArgs e)
+    {
+        lblCaptcha.Text = Captcha1.IsValid ? "Captcha: accepted" : "Captcha: rejected";
+    }
+
+    void btnPdf_Click(object sender, EventArgs e)
+    {
+        ASPXToPDF1.RenderAsPDF("More.pdf");
+    }
+
     void ToolBar1_ItemClick(object sender, VELTELIX.Web.ToolBarEventArgs e)
     {
         lblToolBar.Text = "ItemClick: " + e.Item.CommandName;
@@ -64,6 +85,18 @@
         </eo:Splitter>
         <asp:Button runat="server" ID="btnSplitter" Text="Submit" />
         <asp:Label runat="server" ID="lblSplitter" />
+        <h3>AJAXUploader and ProgressBar</h3>
+        <eo:AJAXUploader runat="server" ID="Uploader1" TempFileLocation="~/App_Data/uploads" Width="400px" OnFileUploaded="Uploader1_FileUploaded" />
+        <asp:Label runat="server" ID="lblUploaded" />
+        <h3>Captcha</h3>
+        <eo:Captcha runat="server" ID="Captcha1" ErrorMessage="The text does not match the image." />
+        <asp:Button runat="server" ID="btnCaptcha" Text="Check" OnClick="btnCaptcha_Click" />
+        <asp:Label runat="server" ID="lblCaptcha" />
+        <h3>Downloader</h3>
+        <eo:Downloader runat="server" ID="Downloader1" FilePath="~/App_Data/sample.txt" SaveAsFileName="sample.txt" />
+        <h3>ASPXToPDF</h3>
+        <eo:ASPXToPDF runat="server" ID="ASPXToPDF1" />
+        <asp:Button runat="server" ID="btnPdf" Text="Save this page as PDF" OnClick="btnPdf_Click" />
         <h3>ToolTip</h3>
         <span id="tipTarget" runat="server" style="border-bottom:1px dotted">Hover me</span>
         <eo:ToolTip runat="server" ID="ToolTip1" TriggerId="tipTarget" HeaderHtml="Tip" BodyHtml="This is the tool tip." />

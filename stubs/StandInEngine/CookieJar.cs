@@ -1,3 +1,4 @@
+// Part of the stand-in for the native Chromium engine of VELTELIX.WebEngine (see StandInEngine.cs).
 namespace StandIn
 {
     using System;

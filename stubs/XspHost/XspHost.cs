@@ -88,7 +88,9 @@ class ListenerWorkerRequest : SimpleWorkerRequest
     }
 
     public override string GetHttpVerbName() { return context.Request.HttpMethod; }
-    public override string GetHttpVersion() { return "HTTP/" + context.Request.ProtocolVersion; }
+    // HTTP/1.0 to System.Web: the response is buffered and sent whole with its length (FlushResponse), so a handler's
+    // intermediate Flush must not make System.Web chunk-encode the body itself.
+    public override string GetHttpVersion() { return "HTTP/1.0"; }
     public override string GetRawUrl() { return context.Request.RawUrl; }
     public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
     public override string GetQueryString() { return context.Request.Url.Query.TrimStart('?'); }

@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Acm;
+using VELTELIX.Pdf.Drawing;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -16,6 +17,8 @@ namespace Enterprise.Tests
     // with poppler's pdftotext / pdffonts and the page content streams.
     public class Part001AcmTests
     {
+        private const string TrialMark = "Created with VELTELIX.Pdf for .NET trial version. https://www.pdfvendor.example.";
+
         private static string TempFile(string name)
         {
             string dir = Path.Combine(Path.GetTempPath(), "Part001AcmTests");
@@ -187,6 +190,77 @@ namespace Enterprise.Tests
             string streams = Streams(file);
             Assert.Contains("0 0 1 RG", streams);
             Assert.Contains("3.6 w", streams);
+        }
+
+        // The word's box from pdftotext -bbox (points from the top of the page): xMin, yMin, xMax, yMax.
+        private static float[] WordBox(string file, string word)
+        {
+            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
+            Match m = Regex.Match(boxes, "xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"([0-9.]+)\">" + Regex.Escape(word) + "<");
+            Assert.True(m.Success, word);
+            float[] box = new float[4];
+            for (int i = 0; i < 4; i++) box[i] = float.Parse(m.Groups[i + 1].Value, CultureInfo.InvariantCulture);
+            return box;
+        }
+
+        [Fact]
+        public void LinksCoverTheirTextAndPointToAUrlOrAContent()
+        {
+            AcmParagraph target = new AcmParagraph(new AcmText("Target heading"));
+            AcmLink web = new AcmLink(new AcmText("web link"));
+            web.TargetUri = "http://www.example.com/";
+            AcmLink inner = new AcmLink(new AcmText("inner"));
+            inner.TargetContent = target;
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(
+                new AcmParagraph(new AcmText("See the "), web, new AcmText(" and the "), inner, new AcmText(" one.")), new AcmPageBreak(), target);
+            string file = TempFile("links.pdf");
+            doc.Save(file);
+
+            Assert.Equal("See the web link and the inner one.", PageText(file, 1).Replace(TrialMark, "").Trim());
+            Assert.StartsWith("Target heading", PageText(file, 2));
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            Assert.Contains("/URI (http://www.example.com/)", raw);
+            // The inner link goes to the top of the content area of page 2 (1 inch margin: 792 - 72).
+            Assert.Matches(@"/Dest \[\d+ 0 R /XYZ 0 720 0\]", raw);
+
+            PdfDocument loaded = new PdfDocument(file);
+            Assert.Equal(2, loaded.Pages[0].Annotations.Count);
+            PdfRectangle webBounds = loaded.Pages[0].Annotations[0].Bounds;
+            PdfRectangle innerBounds = loaded.Pages[0].Annotations[1].Bounds;
+            if (webBounds.Left > innerBounds.Left) { PdfRectangle t = webBounds; webBounds = innerBounds; innerBounds = t; }
+            // Each link's rectangle spans its words (PDF y from the bottom of the 792 point page).
+            float[] first = WordBox(file, "web"), last = WordBox(file, "link");
+            Assert.Equal(first[0], webBounds.Left, 1);
+            Assert.Equal(last[2], webBounds.Right, 1);
+            Assert.InRange(792f - (first[1] + first[3]) / 2, webBounds.Bottom, webBounds.Top);
+            Assert.Equal(WordBox(file, "inner")[0], innerBounds.Left, 1);
+            Assert.Equal(WordBox(file, "inner")[2], innerBounds.Right, 1);
+        }
+
+        [Fact]
+        public void TextBoxBecomesAFormFieldInTheLine()
+        {
+            AcmTextBox box = new AcmTextBox();
+            box.Name = "name";
+            box.Text = "John";
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(new AcmText("Name: "), box, new AcmText(" (as in the passport)")));
+            string file = TempFile("field.pdf");
+            doc.Save(file);
+
+            Assert.Contains("Form:            AcroForm", Run("pdfinfo", "\"" + file + "\""));
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            Assert.Contains("/FT /Tx", raw);
+            Assert.Contains("/T (name)", raw);
+            Assert.Contains("/V (John)", raw);
+            // The field stands in the line after "Name: ", 2 x 0.25 inches by default, and the text after it moves on.
+            PdfRectangle bounds = new PdfDocument(file).Pages[0].Annotations[0].Bounds;
+            float[] label = WordBox(file, "Name:");
+            Assert.Equal(144f, bounds.Width, 1);
+            Assert.Equal(18f, Math.Abs(bounds.Height), 1);
+            Assert.InRange(bounds.Left - label[2], 2f, 5f);
+            Assert.InRange(WordBox(file, "(as")[0] - bounds.Right, 2f, 5f);
         }
 
         [Fact]

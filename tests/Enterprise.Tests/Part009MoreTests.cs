@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -17,6 +18,145 @@ namespace Enterprise.Tests
     /// </summary>
     public class Part009MoreTests
     {
+        [Fact]
+        public void CallbackPanel_RefreshesItsContentWithoutPostBack()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var before = d.getElementById('lblPanel').textContent;
+                        d.getElementById('btnCallback').click();
+                        var n = 0, t = setInterval(function () {
+                            var panel = d.getElementById('CallbackPanel1');
+                            if (panel.getAttribute('data-eo-updated') || ++n > 100) {
+                                clearInterval(t);
+                                done(before + ' -> ' + d.getElementById('lblPanel').textContent + ' (page loads: ' + step + ')');
+                            }
+                        }, 100);
+                    }");
+                Assert.Equal("Initial content -> Refreshed by callback: hello (page loads: 1)", result);
+            }
+        }
+
+        [Fact]
+        public void DialogAndMsgBox_OpenAndClose()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var dialog = d.getElementById('Dialog1');
+                        result = w.getComputedStyle(dialog).display;
+                        d.getElementById('btnDialog').click();
+                        result += '/' + w.getComputedStyle(dialog).display;
+                        d.getElementById('Dialog1_close').click();
+                        result += '/' + w.getComputedStyle(dialog).display;
+                        d.getElementById('btnMsgBox').click();
+                    } else if (step == 1) {
+                        var box = d.getElementById('MsgBox1');
+                        result += ' ' + w.getComputedStyle(box).display + ' ' + d.getElementById('MsgBox1_headerHtml').textContent;
+                        box.querySelector('input[type=button]').click();
+                    } else done(result + ' ' + w.getComputedStyle(d.getElementById('MsgBox1')).display + ' ' + d.getElementById('lblMsgBox').textContent);");
+                Assert.Equal("none/table/none table Notice none MsgBox closed", result);
+            }
+        }
+
+        [Fact]
+        public void Splitter_DragResizesPanesAndPostsTheirSize()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var bar = d.getElementById('Splitter1_b'), left = d.getElementById('LeftPane'), right = d.getElementById('RightPane');
+                        result = left.offsetWidth + '+' + right.offsetWidth;
+                        bar.dispatchEvent(new w.MouseEvent('mousedown', {bubbles: true, clientX: 100, clientY: 10}));
+                        d.dispatchEvent(new w.MouseEvent('mousemove', {bubbles: true, clientX: 150, clientY: 10}));
+                        d.dispatchEvent(new w.MouseEvent('mouseup', {bubbles: true, clientX: 150, clientY: 10}));
+                        result += ' -> ' + left.offsetWidth + '+' + right.offsetWidth;
+                        d.getElementById('btnSplitter').click();
+                    } else done(result + ' ' + d.getElementById('lblSplitter').textContent);");
+                Assert.Equal("200+194 -> 250+144 Left pane: 250px", result);
+            }
+        }
+
+        [Fact]
+        public void AJAXUploader_UploadReachesServerWhileProgressBarReports()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var input = d.getElementById('Uploader1_f_0');
+                        var dt = new w.DataTransfer();
+                        dt.items.add(new w.File(['hello uploader world'], 'hello.txt', {type: 'text/plain'}));
+                        input.files = dt.files;
+                        input.dispatchEvent(new w.Event('change'));
+                        var bar = d.getElementById('Uploader1_ProgressBar_ind');
+                        w.addEventListener('beforeunload', function () {
+                            result = bar.getAttribute('data-eo-value') + '% ' + d.getElementById('Uploader1_pt').textContent;
+                        });
+                        d.getElementById('Uploader1_UploadButton').click();
+                    } else done(result + ' | ' + d.getElementById('lblUploaded').textContent);");
+                Assert.Equal("100% 20 / 20 bytes | Uploaded: hello.txt (20 bytes)", result);
+            }
+        }
+
+        [Fact]
+        public void Captcha_ImageServedAndWrongAnswerRejected()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var img = d.getElementById('Captcha1_img');
+                        result = img.naturalWidth + 'x' + img.naturalHeight;
+                        d.getElementById('Captcha1_i').value = 'wrong';
+                        d.getElementById('btnCaptcha').click();
+                    } else done(result + ' ' + d.getElementById('lblCaptcha').textContent + ' ' + (d.body.innerText.indexOf('The text does not match the image.') >= 0));");
+                Assert.Equal("150x50 Captcha: rejected true", result);
+            }
+        }
+
+        [Fact]
+        public void Downloader_SendsTheFileAndRefusesAForgedTicket()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    var src = d.getElementById('Downloader1_df').getAttribute('src');
+                    var x = new w.XMLHttpRequest();
+                    x.open('GET', src, false); x.send();
+                    var forged = new w.XMLHttpRequest();
+                    forged.open('GET', src.replace(/dlp=../, 'dlp=AA'), false); forged.send();
+                    done(x.status + ' ' + x.getResponseHeader('Content-Disposition').split(';')[1].trim() + ' ' + x.responseText.trim() + ' | forged: ' + forged.responseText.length + ' bytes');");
+                Assert.Equal("200 filename=\"sample.txt\" VELTELIX.Web Downloader sample file. | forged: 0 bytes", result);
+            }
+        }
+
+        [Fact]
+        public void ASPXToPDF_SendsThePageAsPdf()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string page = site.GetPage();
+                NameValueCollection form = new NameValueCollection();
+                foreach (string name in new string[] { "__VIEWSTATE", "__EVENTVALIDATION" })
+                    form[name] = WebUtility.HtmlDecode(Regex.Match(page, "name=\"" + name + "\" id=\"" + name + "\" value=\"([^\"]*)\"").Groups[1].Value);
+                form["btnPdf"] = "Save this page as PDF";
+                using (WebClient client = new WebClient())
+                {
+                    byte[] pdf = client.UploadValues(site.Url, form);
+                    Assert.Contains("attachment; filename=\"More.pdf\"", client.ResponseHeaders["Content-Disposition"]);
+                    string text = site.PdfText(pdf);
+                    Assert.Contains("CallbackPanel", text);
+                    Assert.Contains("Initial content", text);
+                    Assert.Contains("VELTELIX.Web Controls - Trial Version", text);
+                }
+            }
+        }
+
         [Fact]
         public void ToolBar_ItemClickPostsBack()
         {
@@ -57,10 +197,18 @@ namespace Enterprise.Tests
                     repo = Path.GetDirectoryName(repo);
                 string bin = Path.Combine(root, "bin");
                 Directory.CreateDirectory(bin);
-                foreach (string file in Directory.GetFiles(Path.Combine(repo, "examples", "WebSite")))
-                    File.Copy(file, Path.Combine(root, Path.GetFileName(file)));
+                string site = Path.Combine(repo, "examples", "WebSite");
+                foreach (string file in Directory.GetFiles(site, "*", SearchOption.AllDirectories))
+                {
+                    string relative = file.Substring(site.Length + 1);
+                    if (relative.StartsWith("bin" + Path.DirectorySeparatorChar))
+                        continue;
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, relative)));
+                    File.Copy(file, Path.Combine(root, relative));
+                }
                 string build = Path.GetDirectoryName(typeof(VELTELIX.Web.Runtime).Assembly.Location);
-                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll" })
+                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll", "NLayer.dll", "VELTELIX.Pdf.dll", "VELTELIX.Pdf.dll.config",
+                    "libgdifontdata.so", "VELTELIX.WebBrowser.dll", "VELTELIX.WebEngine.dll", "StandInEngine.dll", "HtmlAgilityPack.dll" })
                     File.Copy(Path.Combine(build, name), Path.Combine(bin, name));
                 string host = Path.Combine(root, "XspHost.exe");
                 Run("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"");
@@ -114,12 +262,18 @@ namespace Enterprise.Tests
                 }
             }
 
-            /// <summary>The markup of a navigation control (its element up to the script its renderer writes after it).</summary>
-            public string Element(string page, string id)
+            /// <summary>The page's URL.</summary>
+            public string Url
             {
-                int start = page.IndexOf("<div id=\"" + id + "\"", StringComparison.Ordinal);
-                Assert.True(start >= 0, "no element " + id);
-                return page.Substring(start, page.IndexOf("<script", start, StringComparison.Ordinal) - start);
+                get { return "http://127.0.0.1:" + port + "/More.aspx"; }
+            }
+
+            /// <summary>The text of a PDF (poppler's pdftotext).</summary>
+            public string PdfText(byte[] pdf)
+            {
+                string file = Path.Combine(root, "out.pdf");
+                File.WriteAllBytes(file, pdf);
+                return Run("pdftotext", "\"" + file + "\" -");
             }
 
             /// <summary>

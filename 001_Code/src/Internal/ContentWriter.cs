@@ -34,6 +34,11 @@ namespace Pdf.Internal {
 			return b;
 		}
 
+		// The content written so far (as GetBytes).
+		public byte[] yqhq() {
+			return this.GetBytes();
+		}
+
 		//输出到指定的流
 		public int WriteTo(Stream output) {
 			byte[] b = this.GetBytes();

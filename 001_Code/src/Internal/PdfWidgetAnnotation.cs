@@ -42,8 +42,8 @@ namespace Pdf.Internal
         /// </summary>
         internal VELTELIX.Pdf.Drawing.PdfFont TextFont
         {
-            get { return field.Font; }
-            set { field.Font = value; }
+            get { return this.field.Font; }
+            set { this.field.Font = value; }
         }
     }
 }

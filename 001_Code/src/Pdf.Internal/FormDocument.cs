@@ -7,7 +7,7 @@ namespace Pdf.Internal
 {
     // The inside of a PdfDocument: the object store (PdfDocumentCore), the page tree and the
     // fonts the document's text uses. It saves the document and appends other documents' pages.
-    internal class FormDocument : BaseObject
+    internal partial class FormDocument : BaseObject
     {
         private PdfDocumentCore core;
         private PdfPageCollection pages;
@@ -68,6 +68,7 @@ namespace Pdf.Internal
         // page contents and saves the whole document.
         public void Save(Stream stream)
         {
+            this.WriteInteractive();
             foreach (PdfPage page in this.pages) page.Render();
             this.fontManager.FinalizeFonts();
             this.pages.SyncKids(true);

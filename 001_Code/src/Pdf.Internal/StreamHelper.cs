@@ -14,6 +14,7 @@ namespace Pdf.Internal
     {
         private PdfObject2 recoveredObject;
         private PdfDictionary encryptDictionary;
+        private PdfArray documentId;
 
         public StreamHelper(PdfDocumentCore document, RewindableStream reader)
             : base(document, reader)
@@ -137,7 +138,25 @@ namespace Pdf.Internal
             }
             if (objects == 0) throw new Exception("No PDF objects found in the input.");
             if (this.encryptDictionary != null)
-                throw new NotSupportedException("The document is encrypted; opening password-protected documents is not supported yet.");
+            {
+                // Issue 8: an encrypted document opens with its password (standard handler, AES); the strings and
+                // streams of every object are decrypted with the object's key.
+                security.Authenticate(this.encryptDictionary, this.documentId);
+                foreach (PdfObject2 obj in new List<PdfObject2>(this.Document.GetObjects()))
+                {
+                    if (obj == this.encryptDictionary || obj.IndirectObject == null || (obj is PdfStream && ((PdfStream)obj).TypeName == "XRef")) continue;
+                    Decrypt(obj, security, obj.IndirectObject.mumg, obj.IndirectObject.lixe);
+                }
+            }
+        }
+
+        private static void Decrypt(PdfObject2 value, PdfDocumentSecurity security, int number, int generation)
+        {
+            if (value is PdfString || value is PdfStream) value.Encrypt(security, number, generation);
+            if (value is PdfDictionary)
+                foreach (KeyValuePair<string, PdfObject2> entry in (PdfDictionary)value) Decrypt(entry.Value, security, number, generation);
+            else if (value is PdfArray)
+                foreach (PdfObject2 item in (PdfArray)value) Decrypt(item, security, number, generation);
         }
 
         private void OnObjectRead(PdfObject2 obj)
@@ -151,6 +170,7 @@ namespace Pdf.Internal
         private void RegisterTrailer(PdfDictionary trailer)
         {
             this.Document.RegisterTrailer(trailer);
+            if (trailer["ID"].Resolved is PdfArray) this.documentId = (PdfArray)trailer["ID"].Resolved;
             PdfObject2 encrypt = trailer["Encrypt"];
             if (encrypt is PdfDictionary) this.encryptDictionary = (PdfDictionary)encrypt;
             else if (encrypt is PdfReference)

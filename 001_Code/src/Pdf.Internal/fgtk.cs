@@ -45,6 +45,14 @@ namespace Pdf.Internal
     internal static class CookieStringIO
     {
         /// <summary>
+        /// Writes raw bytes to a stream (form field appearances, issue 8).
+        /// </summary>
+        public static void xkuj(Stream stream, byte[] data)
+        {
+            stream.Write(data, 0, data.Length);
+        }
+
+        /// <summary>
         /// Reads a string written by fgtk.wvmd (null when empty).
         /// </summary>
         public static string ebst(BinaryReader reader)

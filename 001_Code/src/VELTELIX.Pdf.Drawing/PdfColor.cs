@@ -39,6 +39,49 @@ namespace VELTELIX.Pdf.Drawing
             return new PdfColor(color);
         }
 
+        // An RGB colour (components 0..1).
+        public PdfColor(float red, float green, float blue)
+            : this(new PdfColorSpace.DeviceRGB(), new float[] { red, green, blue })
+        {
+        }
+
+        // A gray (0 black .. 1 white).
+        public PdfColor(float gray)
+            : this(new PdfColorSpace.DeviceGray(), new float[] { gray })
+        {
+        }
+
+        // The colour of a PDF colour array (1 gray, 3 RGB or 4 CMYK components, e.g. the MK BG/BC entries
+        // of a form field); null for no or an empty array.
+        internal static PdfColor htcv(PdfArray array)
+        {
+            if (array == null) return null;
+            float[] values = array.ToFloatArray();
+            switch (values.Length)
+            {
+                case 1: return new PdfColor(values[0]);
+                case 3: return new PdfColor(values[0], values[1], values[2]);
+                case 4: return new PdfColor(new PdfColorSpace.DeviceCMYK(), values);
+                default: return null;
+            }
+        }
+
+        // The colour as a System.Drawing colour (gray, RGB and CMYK; black for other colour spaces).
+        public static explicit operator System.Drawing.Color(PdfColor color)
+        {
+            float[] v = color.components ?? new float[0];
+            Func<float, int> b = x => Math.Max(0, Math.Min(255, (int)Math.Round(x * 255)));
+            if (color.IsEmpty) return System.Drawing.Color.Empty;
+            switch (color.colorSpace.Type)
+            {
+                case PdfColorSpaceType.DeviceGray: return System.Drawing.Color.FromArgb(b(v[0]), b(v[0]), b(v[0]));
+                case PdfColorSpaceType.DeviceRGB: return System.Drawing.Color.FromArgb(b(v[0]), b(v[1]), b(v[2]));
+                case PdfColorSpaceType.DeviceCMYK:
+                    return System.Drawing.Color.FromArgb(b((1 - v[0]) * (1 - v[3])), b((1 - v[1]) * (1 - v[3])), b((1 - v[2]) * (1 - v[3])));
+                default: return System.Drawing.Color.Black;
+            }
+        }
+
         public PdfColorSpace ColorSpace
         {
             get { return this.colorSpace; }

@@ -90,6 +90,20 @@ namespace VELTELIX.Pdf.Drawing
             this.Prepend(new PdfMatrix(1, 0, 0, 1, dx, dy));
         }
 
+        // Rotates by the angle in degrees (counter-clockwise), before the transformation (as Translate).
+        public void Rotate(float degrees)
+        {
+            double radians = degrees * Math.PI / 180;
+            float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
+            this.Prepend(new PdfMatrix(cos, sin, -sin, cos, 0, 0));
+        }
+
+        // The matrix as a PDF array.
+        internal PdfArray fesb()
+        {
+            return new PdfArray(this.fery());
+        }
+
         public void Scale(float sx, float sy)
         {
             this.Prepend(new PdfMatrix(sx, 0, 0, sy, 0, 0));

@@ -8,7 +8,7 @@ namespace VELTELIX.Pdf.Drawing
     /// A rectangle given by its lower-left and upper-right corners, as PDF rectangles are
     /// ([llx lly urx ury], e.g. MediaBox, FontBBox, BBox).
     /// </summary>
-    public class PdfRectangle : PdfFloatArray, ICloneable
+    public partial class PdfRectangle : PdfFloatArray, ICloneable
     {
         public PdfRectangle()
             : base(4)

@@ -52,13 +52,38 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// Gets the document this object belongs to; null if it is not in a document.
         /// </summary>
-        public PdfDocument Document
+        public virtual PdfDocument Document
         {
             get { return this.FindAncestor<PdfDocument>(); }
         }
 
         // Writes the object's state into its dictionary before the document is saved.
         internal virtual void BuildContent()
+        {
+        }
+
+        // Forms and annotations (issue 8): the dictionary under the names their files use, the nearest owner
+        // of a type, and the writing of their dictionaries before the document is saved.
+        internal PdfDictionary GetRawDictionary()
+        {
+            return this.dictionary;
+        }
+
+        internal PdfDictionary GetPdfDictionary()
+        {
+            return this.dictionary;
+        }
+
+        internal T FindParent<T>() where T : class
+        {
+            return this.FindAncestor<T>();
+        }
+
+        internal virtual void PopulateDictionary()
+        {
+        }
+
+        internal virtual void WriteFields()
         {
         }
     }

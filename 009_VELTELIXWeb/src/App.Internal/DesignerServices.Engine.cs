@@ -88,6 +88,11 @@ namespace App.Internal
         /// <summary>Opens a compiled client script module ("JSFiles\Name.js.jm").</summary>
         public static Stream wtyd(string name)
         {
+            if (!name.EndsWith(".js.jm", StringComparison.OrdinalIgnoreCase))
+            {
+                // other packed data (e.g. "Captcha\Voices.A.mp3"): the embedded resource of that path
+                return typeof(DesignerServices).Assembly.GetManifestResourceStream("VELTELIX.Web." + name.Replace('\\', '.'));
+            }
             string module = Path.GetFileName(name.Replace('\\', '/'));
             module = module.Substring(0, module.Length - ".js.jm".Length);
             string source = null;
@@ -429,7 +434,7 @@ namespace App.Internal
     }
 
     /// <summary>Receiving end of the usage reports the licence checker sends: records them in the runtime trace.</summary>
-    internal static class WebControlsModule
+    internal static partial class WebControlsModule
     {
         public static void FormatServiceValue(string value)
         {

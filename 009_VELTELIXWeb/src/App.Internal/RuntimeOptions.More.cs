@@ -31,3 +31,16 @@ namespace App.Internal
         }
     }
 }
+
+namespace App.Internal
+{
+    internal static partial class WebControlsModule
+    {
+        /// <summary>A new instance of a service the engine was configured with (AJAXPostedFile for the uploads).</summary>
+        public static object GetRegisteredService(Type type)
+        {
+            WebPageHost host = DesignerServices.WebPageHost as WebPageHost;
+            return host == null || host.Services == null ? null : host.Services.GetService(type);
+        }
+    }
+}

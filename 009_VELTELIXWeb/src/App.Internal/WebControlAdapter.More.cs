@@ -165,5 +165,21 @@ namespace App.Internal
                 }
             }
         }
+
+        private static AjaxUploadHandler uploadHandler;
+
+        /// <summary>The AJAXUploader's handler ("upload" virtual URL), registered on first use.</summary>
+        internal static AjaxUploadHandler UploadHandler
+        {
+            get
+            {
+                lock (typeof(AjaxUploadHandler))
+                {
+                    if (uploadHandler == null)
+                        uploadHandler = new AjaxUploadHandler();
+                    return uploadHandler;
+                }
+            }
+        }
     }
 }

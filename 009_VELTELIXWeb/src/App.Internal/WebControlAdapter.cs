@@ -407,13 +407,12 @@ namespace App.Internal
             return GetTemplateText(template, name);
         }
 #endif
-#if WEB_MORE // names a control type of a later 009 issue
 
+        /// <summary>A callback control the control adds to itself (e.g. the Captcha's image refresh).</summary>
         public virtual Callback CreateCallback()
         {
-            throw new NotSupportedException("CreateCallback belongs to Callback (009 issue 4/4).");
+            return new ActionCallback();
         }
-#endif
 
         public virtual string GetDisplayText(bool encode)
         {

@@ -34,6 +34,7 @@ namespace App.Internal
                 ResourceRegistry.ReleaseAll();                          // their virtual URLs
                 object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
                 object downloads = WebControlAdapter.DownloadHandler;  // Downloader's "dl" handler (issue 14)
+                object uploads = WebControlAdapter.UploadHandler;      // AJAXUploader's "upload" handler (issue 14)
             }
         }
 
@@ -49,6 +50,12 @@ namespace App.Internal
         public bool IsEnabled()
         {
             return started;
+        }
+
+        /// <summary>The services the engine was configured with (posted upload files, see DesignerServices.Initialize).</summary>
+        internal IServiceProvider Services
+        {
+            get { return serviceProvider; }
         }
 
         public void Configure(IServiceProvider provider)

@@ -85,14 +85,12 @@ namespace App.Internal
 #endif
 
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ProgressBar),"_fx_ProgressBar"),
-#endif
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Dialog),"_fx_Dialog"),
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploader),"_fx_AJAXUploader"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploaderProgressDialog),"_fx_UploaderProgressDialog"),
+#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellCheckerDialog),"_fx_SpellCheckerDialog"),
 #endif
 
@@ -166,9 +164,7 @@ namespace App.Internal
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ListBox),"_fx_ListBox"),
 #endif
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Captcha),"_fx_Captcha"),
-#endif
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(FeatureControl),"_fx_Void"),
 #endif

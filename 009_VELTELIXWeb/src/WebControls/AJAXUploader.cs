@@ -70,7 +70,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
     IUploadRenderer UICore { get { return (IUploadRenderer)GetState(); } }
 
     protected internal override string GetFallbackContent(){
-        PropertyFilterHost.euxj(this, (IStyledRenderer)GetState());
+        DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
         AJAXUploader ext = (AJAXUploader)DesignerServices.inys.yhud(this);
         CopyStyleAndId(this, ext);
         string s = ext.UICore.GetTagName12();
@@ -104,10 +104,22 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
             throw new Exception(String.Format("{0}.TempFileLocation can not be empty. While uploading, VELTELIX.Web AJAXUploader writes the uploaded contents into temporary files in that directory.", this.ID));
         }
     }
+    /// <summary>Client data for Uploader.js: the upload handler's URL and the upload key (temp location, size limit).</summary>
+    protected override void AddAttributesToRender(HtmlTextWriter writer)
+    {
+        base.AddAttributesToRender(writer);
+        if (!DesignerServices.PropertyFilterHost.IsAttached(this) && StringHelpers.IsNonEmpty(TempFileLocation))
+        {
+            writer.AddAttribute("data-eo-uploader", UICore.GetFileName(TempFileLocation, MaxDataSize));
+            writer.AddAttribute("data-eo-handler", ResolveUrl("~/eo_web.ashx?id=4EF2A06E-5171-4166-82A6-242BD1985E8A"));
+            writer.AddAttribute("data-eo-postback", UniqueID);
+        }
+    }
+
     protected override void RenderBody(System.Web.UI.HtmlTextWriter writer)
     {
         string lastTempFileLocation = TempFileLocation;
-        bool runtime = !PropertyFilterHost.lroi(this);
+        bool runtime = !DesignerServices.PropertyFilterHost.IsAttached(this);
         if (runtime)
         {
             _GetPostedFileListControl();
@@ -122,7 +134,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
         }
         UICore.SetEnabled(runtime);
 
-        bool bInTable = runtime || PropertyFilterHost.ucor();
+        bool bInTable = runtime || DesignerServices.PropertyFilterHost.IsDesignMode();
         if (!bInTable)
         {
             base.RenderBeginTag(writer);
@@ -538,7 +550,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
     }
     AJAXPostedFile[] _DownloadPostedFiles(){
         AJAXPostedFile[] files;
-        bool runtime = !PropertyFilterHost.lroi(this);
+        bool runtime = !DesignerServices.PropertyFilterHost.IsAttached(this);
 
         if (runtime)
         {
@@ -677,7 +689,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
             if (parts.Length != 2) throw new Exception(property + " must be in the form of ToolBarID:CommandName.");
             
             buttonFullID = parts[0];
-            Control ctl = this.NamingContainer.FindControl(buttonFullID);
+            System.Web.UI.Control ctl = this.NamingContainer.FindControl(buttonFullID);
             if (ctl != null)
             {
                 buttonFullID = ctl.ClientID;
@@ -904,7 +916,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
             Page page = context.OwnerPage;
             if (page != null)
             {
-                Control[] dialogs = ControlSearch.FindControlsOfType(page, typeof(AJAXUploaderProgressDialog));
+                System.Web.UI.Control[] dialogs = ControlSearch.FindControlsOfType(page, typeof(AJAXUploaderProgressDialog));
                 foreach (Control dialog in dialogs)
                 {
                     items.Add(dialog.ID);

@@ -100,7 +100,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 		UpdateDesignMode();
 		if(!HasState() && (!Page.IsPostBack || _RefreshCallback.IsCallbackByMe))
 		{
-			App.Internal.DesignerServices.CaptchaImages.GenerateImage(this, out _ImageUrl, out _ImageText);
+			App.Internal.DesignerServices.CaptchaImages.CreateChallenge(this, out _ImageUrl, out _ImageText);
 		}
 	}
 	protected override void LoadViewState( object savedState )
@@ -111,7 +111,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 			_ImageUrl=StoredImageUrl;
 			if(!string.IsNullOrEmpty(_ImageUrl))
 			{
-				if(!App.Internal.DesignerServices.CaptchaImages.ImageExists(_ImageUrl))
+				if(App.Internal.DesignerServices.CaptchaImages.FindChallenge(_ImageUrl)==null)
 				{
 					_ImageUrl=null;
 				}
@@ -127,7 +127,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 			ApplyElementStyle(StyleIndexes[index]);
 		IStyle().Validate();
 		if(_ImageUrl==null)
-			App.Internal.DesignerServices.CaptchaImages.GenerateImage(this, out _ImageUrl, out _ImageText);
+			App.Internal.DesignerServices.CaptchaImages.CreateChallenge(this, out _ImageUrl, out _ImageText);
 		IInlineStyle()[(int)StyleSlot.Text]=_ImageText;
 		IInlineStyle()[(int)StyleSlot.ImageUrl]=_ImageUrl;
 		IInlineStyle()[(int)StyleSlot.AudioUrl]=_ImageUrl+"&a=1";
@@ -140,8 +140,8 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 
 	protected internal override string GetFallbackContent()
 	{
-		App.Internal.DesignerServices.PropertyFilterHost.Prepare(this, (App.Internal.IStyledRenderer)GetState());
-		Captcha cloned=(Captcha)(object)App.Internal.DesignerServices.ControlCloner.Clone(this);
+		App.Internal.DesignerServices.PropertyFilterHost.RegisterRenderer(this, (App.Internal.IStyledRenderer)GetState());
+		Captcha cloned=(Captcha)(object)App.Internal.DesignerServices.inys.yhud(this);
 		CopyStyleAndId(this,cloned);
 		cloned.UpdateDesignMode();
 		string result=cloned.IStyle().GetTagName2();

@@ -18,7 +18,7 @@ namespace VELTELIX.Web
   public class ASPXToPDF:Control,IArchiveWriter
   {
     public ASPXToPDF()
-      : base(typeof(IStyledRenderer))
+      : base(typeof(ASPXToPDFRenderer))
     {
 
     }

@@ -146,7 +146,8 @@ namespace App.Internal {
                 }
                 catch {
                 }
-                if (multipartElementsField == null) {
+                // Mono's HttpRequest has no such field: its form is not read ahead of the handler, nothing to check
+                if (multipartElementsField == null && Type.GetType("Mono.Runtime") == null) {
                     partialTrust = true;
                 }
             }

@@ -8,7 +8,7 @@ namespace VELTELIX.Pdf
 		internal PdfComboBoxField ( global::Pdf.Internal.FormField formField , global::Pdf.Internal.PdfDictionary dictionary ) : base ( formField , global::Pdf.Internal.TokenKind.Whitespace , dictionary )
 		{
 		}
-		internal PdfComboBoxField ( ) : base ( global::Pdf.Internal.TokenKind . Whitespace  )
+		public PdfComboBoxField ( ) : base ( global::Pdf.Internal.TokenKind . Whitespace  )
 		{
 		}
 	}

@@ -11,7 +11,7 @@ namespace VELTELIX.Pdf
 		internal PdfListBoxField ( global::Pdf.Internal.FormField formField , global::Pdf.Internal.PdfDictionary dictionary ) : base ( formField , global::Pdf.Internal.TokenKind.Comment , dictionary )
 		{
 		}
-		internal PdfListBoxField ( ) : base ( global::Pdf.Internal.TokenKind . Comment  )
+		public PdfListBoxField ( ) : base ( global::Pdf.Internal.TokenKind . Comment  )
 		{
 		}
 		internal override PdfFont CreateFont ( )

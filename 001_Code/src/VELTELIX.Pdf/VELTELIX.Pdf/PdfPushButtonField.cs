@@ -10,7 +10,7 @@ namespace VELTELIX.Pdf
 		}
 		
 		
-		internal PdfPushButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Identifier  )
+		public PdfPushButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Identifier  )
 		{
 		}
 	}

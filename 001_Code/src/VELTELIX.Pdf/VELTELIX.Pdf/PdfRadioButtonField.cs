@@ -16,7 +16,7 @@ namespace VELTELIX.Pdf
 			loadedFromDocument = true;
 			appearanceCharacteristics = ngkx ( ) . GetDictionary<global::Pdf.Internal.PdfDictionary> ( "MK" , false ) ;
 		}
-		internal PdfRadioButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Operator  )
+		public PdfRadioButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Operator  )
 		{
 		}
 		/// <summary>

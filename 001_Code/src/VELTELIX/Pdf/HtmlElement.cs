@@ -111,6 +111,15 @@ namespace VELTELIX.Pdf
 
         public HtmlElement[] ChildElements { get { return childElements; } }
 
+        /// <summary>
+        /// A bookmark titled with the element's text that goes to the element (issue 8: AutoBookmark).
+        /// </summary>
+        public PdfBookmark CreateBookmark()
+        {
+            PdfDestination destination = Location == null || Location.Page == null ? null : Location.CreateDestination();
+            return new PdfBookmark((InnerText ?? string.Empty).Trim(), destination);
+        }
+
         public override string InnerText
         {
             get

@@ -6,7 +6,7 @@ namespace VELTELIX.Pdf
     /// A place in a document to go to: a page and a vertical position on it, in points from the bottom of the
     /// page (PDF space; NaN = the top of the page).
     /// </summary>
-    public class PdfDestination
+    public partial class PdfDestination
     {
         public PdfDestination(PdfPage page) : this(page, float.NaN)
         {
@@ -29,7 +29,7 @@ namespace VELTELIX.Pdf
         internal PdfObject2 flcq()
         {
             PdfArray array = new PdfArray();
-            array.Add(Page.ngkx());
+            array.Add(new PdfReference(Page.ngkx()));
             array.Add(new PdfName("XYZ"));
             array.Add(new PdfNumber(0));
             array.Add(new PdfNumber(float.IsNaN(Top) ? Page.MediaBox.Top : Top));

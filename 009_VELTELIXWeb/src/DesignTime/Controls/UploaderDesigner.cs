@@ -26,7 +26,7 @@ namespace App.Internal
 
         public override void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
         {
-            if (DesignerServices.PropertyFilterHost.ShouldIgnoreComponentChange(this, sender, ce))
+            if (DesignerServices.PropertyFilterHost.OnComponentChanged(this, sender, ce))
             {
                 return;
             }

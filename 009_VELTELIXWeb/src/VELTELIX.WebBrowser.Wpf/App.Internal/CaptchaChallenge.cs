@@ -337,13 +337,32 @@ namespace App.Internal
                 };
                 Matrix m1 = new Matrix();
                 m1.Translate(0, 0);
+                PointF[] unwarped = path1.PathPoints;
+                byte[] unwarpedTypes = path1.PathTypes;
                 path1.Warp(pts, rect, m1, WarpMode.Perspective, 0);
+                if (path1.PointCount != unwarped.Length) // Mono's libgdiplus does not implement GdipWarpPath
+                    path1 = WarpPath(unwarped, unwarpedTypes, pts, rect);
             }
             this.FitToImage(path1);
             using (SolidBrush brush = new SolidBrush(textColor))
             {
                 g.FillPath(brush, path1);
             }
+        }
+
+        /// <summary>Maps the path's points from rect onto the quadrilateral pts (top-left, top-right, bottom-left, bottom-right).</summary>
+        private static GraphicsPath WarpPath(PointF[] points, byte[] types, PointF[] pts, Rectangle rect)
+        {
+            PointF[] warped = new PointF[points.Length];
+            for (int i = 0; i < points.Length; i++)
+            {
+                float u = (points[i].X - rect.X) / rect.Width;
+                float v = (points[i].Y - rect.Y) / rect.Height;
+                warped[i] = new PointF(
+                    (1 - u) * (1 - v) * pts[0].X + u * (1 - v) * pts[1].X + (1 - u) * v * pts[2].X + u * v * pts[3].X,
+                    (1 - u) * (1 - v) * pts[0].Y + u * (1 - v) * pts[1].Y + (1 - u) * v * pts[2].Y + u * v * pts[3].Y);
+            }
+            return new GraphicsPath(warped, types);
         }
 
         private void DrawNoise(Graphics g, Rectangle rect)

@@ -407,6 +407,11 @@ namespace VELTELIX.Web
 				GetLifecycle(). WriteContent (Page.Response,info.TaskId.ToString());
 			}
 		}
+		/// <summary>The control's own setting when it has one, else the skin's.</summary>
+		private static string FirstSet(string own, string skin) { return StringHelpers.IsNonEmpty(own) ? own : skin; }
+		private static System.Drawing.Color FirstSet(System.Drawing.Color own, System.Drawing.Color skin) { return own.IsEmpty ? skin : own; }
+		private static int FirstSet(int own, int skin) { return own != int.MinValue ? own : skin; }
+
 		internal IPollingRenderer GetLifecycle()
 		{
 			return (IPollingRenderer) GetState();
@@ -416,8 +421,8 @@ namespace VELTELIX.Web
 
 		protected internal override string GetFallbackContent()
 		{
-			DesignerServices.PropertyFilterHost.Prepare (this,(IStyledRenderer)GetState());
-			ProgressBar newControl = (ProgressBar)DesignerServices.DesignCloner.CreateClone (this);
+			DesignerServices.PropertyFilterHost.RegisterRenderer(this,(IStyledRenderer)GetState());
+			ProgressBar newControl = (ProgressBar)DesignerServices.inys.yhud(this);
 			// Save control specific information to the new object 
 			CopyStyleAndId(this, newControl);
 			newControl.UpdateDesignMode();
@@ -443,7 +448,7 @@ namespace VELTELIX.Web
 			string id = startButton?this.StartTaskButton:this.StopTaskButton;
 			if (StringHelpers.IsNonEmpty(id))
 			{
-				Control objCtrl = this.NamingContainer.FindControl(id);
+				System.Web.UI.Control objCtrl = this.NamingContainer.FindControl(id);
 				if (objCtrl is System.Web.UI.WebControls.WebControl)
 				{
 					System.Web.UI.WebControls.WebControl webCtrl = (System.Web.UI.WebControls.WebControl)objCtrl;
@@ -472,7 +477,7 @@ namespace VELTELIX.Web
 			Minimum = src.Minimum;
 			Value = src.Value;  
 
-			this.BorderImages.Copy(src.BorderImages);
+			this.BorderImages.CopyFrom(src.BorderImages);
 
 			if (this.BorderColor == Color.Empty) this.BorderColor = src.BorderColor;
 			if (this.BorderWidth == System.Web.UI.WebControls.Unit.Empty) this.BorderWidth = src.BorderWidth;
@@ -493,12 +498,12 @@ namespace VELTELIX.Web
 					if (objSkin!=null)
 					{
 						if (Height==Unit.Empty) Height =  objSkin.Height;
-						BackgroundImage = NavigationItem.Insert(BackgroundImage,objSkin.BackgroundImage);
-						BackgroundImageLeft = NavigationItem.Insert(BackgroundImageLeft,objSkin.BackgroundImageLeft);
-						BackgroundImageRight = NavigationItem.Insert(BackgroundImageRight,objSkin.BackgroundImageRight);
-						IndicatorImage = NavigationItem.Insert(IndicatorImage,objSkin.IndicatorImage);
-						IndicatorColor = NavigationItem.Insert(IndicatorColor,objSkin.IndicatorColor);
-						IndicatorIncrement = NavigationItem.Insert(IndicatorIncrement,objSkin.IndicatorIncrement);
+						BackgroundImage = FirstSet(BackgroundImage,objSkin.BackgroundImage);
+						BackgroundImageLeft = FirstSet(BackgroundImageLeft,objSkin.BackgroundImageLeft);
+						BackgroundImageRight = FirstSet(BackgroundImageRight,objSkin.BackgroundImageRight);
+						IndicatorImage = FirstSet(IndicatorImage,objSkin.IndicatorImage);
+						IndicatorColor = FirstSet(IndicatorColor,objSkin.IndicatorColor);
+						IndicatorIncrement = FirstSet(IndicatorIncrement,objSkin.IndicatorIncrement);
 					
 						if (this.RepeatIndicatorImage == NullableBool.Null) this.RepeatIndicatorImage = objSkin.RepeatIndicatorImage;
 					}
@@ -786,7 +791,7 @@ namespace App.Internal {
 		{
 			return stateNode;
 		}
-		public PlaceholderTableControlA() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(ControlBehavior))
+		public PlaceholderTableControlA() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(IStyledRenderer))
 		{
 			stateNode = null;
 		}
@@ -798,7 +803,7 @@ namespace App.Internal {
 		{
 			return stateNode;
 		}
-		public PlaceholderTableControlB() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(ControlBehavior))
+		public PlaceholderTableControlB() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(IStyledRenderer))
 		{
 			stateNode = null;
 		}	
@@ -810,7 +815,7 @@ namespace App.Internal {
 		{
 			return stateNode;
 		}
-		public PlaceholderTableControlC() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(ControlBehavior))
+		public PlaceholderTableControlC() : base(System.Web.UI.HtmlTextWriterTag.Table,typeof(IStyledRenderer))
 		{
 			stateNode = null;
 		}

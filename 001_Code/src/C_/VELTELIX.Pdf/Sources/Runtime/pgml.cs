@@ -237,6 +237,7 @@ namespace Pdf.Internal
 
         public void MarkDirty(PdfObjectKey key)
         {
+            if (key == null) return; // an object not numbered yet (a new document) is written whole anyway
             this.dirty[key.mumg] = true;
         }
 

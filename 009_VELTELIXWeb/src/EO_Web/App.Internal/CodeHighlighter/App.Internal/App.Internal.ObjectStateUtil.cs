@@ -36,7 +36,7 @@ namespace App.Internal
 
 		private static StateEntry GetRootState(string cookieName, string encodedState)
 		{
-			Hashtable cache = DesignerServices.RequestCache.GetItems(false);
+			Hashtable cache = ContextStore.pmuw(false);
 
 			if (encodedState == null)
 			{

@@ -38,7 +38,7 @@ namespace App.Internal {
 
     protected override void ConfigureScripts() {
       base.ConfigureScripts();
-      if(DesignerServices.PropertyFilterHost.IsDesigning(HostControl) && DesignerServices.DesignHost.Current==null)
+      if(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.inys.vcag == null)
         return;
       RenderCssFile(Owner, false);
       AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
@@ -74,7 +74,7 @@ namespace App.Internal {
     /// <param name="htmlW"></param>
     public void Render(HtmlTextWriter htmlW)
     {
-      bool isRegistered=BeginRegOnDemand(htmlW);
+      bool isRegistered=PrepareRender(htmlW);
       string iframeSrc=GetScriptBuffer();
       ClientScripts.RenderControl(this,isRegistered,true,htmlW,null,null,"AJAXUploader",iframeSrc);
 
@@ -114,7 +114,7 @@ namespace App.Internal {
       PlaceHolder ph=(PlaceHolder)FindControlByIDAndType(ajaxUpload, "InputPlaceHolder", typeof(PlaceHolder));
       if(ph!=null) {
         ph.Controls.Clear();
-        if(StringHelpers.IsNonEmpty(Owner.StartToolBarButton)) {
+        if(!StringHelpers.IsNonEmpty(Owner.StartToolBarButton)) { // the file input rows, unless a tool bar button starts the browsing
           HtmlBuffer w=new HtmlBuffer();
           w.HtmlWriter.Write("<table border=\"0\" width=\"100%\" cellspacing=\"0\" cellpadding=\"0\">");
           for(int i=0;i<ajaxUpload.Rows;i++) {
@@ -229,7 +229,7 @@ namespace App.Internal {
       tb.Attributes["id"]=ajaxUpload.ClientID+"_rt";
       tb.CellPadding=2;
       tb.CellSpacing=0;
-      if(StringHelpers.IsNonEmpty(ajaxUpload.StartToolBarButton)) {
+      if(!StringHelpers.IsNonEmpty(ajaxUpload.StartToolBarButton)) { // the file input rows, unless a tool bar button starts the browsing
         for(int i=0;i<ajaxUpload.Rows;i++) {
           TableRow r=MakeInputRow(isNotTrivialMode, i);
           tb.Rows.Add(r);
@@ -327,7 +327,7 @@ namespace App.Internal {
         w.HtmlWriter.Write(String.Format("<a href=\"javascript:void()\" id=\"{0}_{1}\" ",ajaxUpload.ClientID, btnId));
         if(isNotTrivialMode)
           w.HtmlWriter.Write(" disabled=\"disabled\" ");
-        WebControlAdapter.RenderElementStyleAsHtmlAttributes(w.HtmlWriter, style);
+        WebControlAdapter.WriteStyle(w.HtmlWriter, style);
         w.HtmlWriter.Write(">");
         w.HtmlWriter.Write(text);
         w.HtmlWriter.Write("</a>");
@@ -335,7 +335,7 @@ namespace App.Internal {
         w.HtmlWriter.Write(String.Format("<input type=\"button\" id=\"{0}_{1}\" ", ajaxUpload.ClientID, btnId));
         if(isNotTrivialMode)
           w.HtmlWriter.Write(" disabled=\"disabled\" ");
-        WebControlAdapter.RenderElementStyleAsHtmlAttributes(w.HtmlWriter, style);
+        WebControlAdapter.WriteStyle(w.HtmlWriter, style);
         w.HtmlWriter.Write(" value=\"{0}\" />",text);
       }
     }
@@ -353,7 +353,7 @@ namespace App.Internal {
           w.HtmlWriter.Write(String.Format("<table id=\"{0}_t_{1}\" border=\"0\" cellspacing=\"0\" cellpadding=\"0\" style=\"width:100%;height:100%;z-Index:1;display:none;\">",ajaxUpload.ClientID,i));
           w.HtmlWriter.Write("<tr>");
           w.HtmlWriter.Write(String.Format("    <td width=\"99%\" valign=\"middle\"><input type=\"text\" style=\"width:100%\" id=\"{0}_i_{1}\" ", ajaxUpload.ClientID,i));
-          WebControlAdapter.RenderElementStyleAsHtmlAttributes(w.HtmlWriter, ajaxUpload.TextBoxStyle);
+          WebControlAdapter.WriteStyle(w.HtmlWriter, ajaxUpload.TextBoxStyle);
           w.HtmlWriter.Write(" /></td><td style=\"padding-left:2px;\">");
           RenderButton(ajaxUpload, w, "BrowseButton"+i.ToString(), ajaxUpload.BrowseButtonStyle,ajaxUpload.BrowseButtonText,false);
           w.HtmlWriter.Write("</td></tr>");
@@ -366,7 +366,7 @@ namespace App.Internal {
           TableCell cell=new TableCell();
           cell.Width=new Unit("99%");
           w.HtmlWriter.Write("<input type=\"text\" style=\"width:100%\" ");
-          WebControlAdapter.RenderElementStyleAsHtmlAttributes(w.HtmlWriter, ajaxUpload.TextBoxStyle);
+          WebControlAdapter.WriteStyle(w.HtmlWriter, ajaxUpload.TextBoxStyle);
           w.HtmlWriter.Write(" />");
           cell.Text=w.Reset();
           row.Cells.Add(cell);
@@ -416,7 +416,7 @@ namespace App.Internal {
     /// <param name="fileIndex"></param>
     /// <returns></returns>
     public string GetFileName(string uploadId, int fileIndex) {
-      return TextCodec.Encode(uploadId+"|"+fileIndex.ToString(), EncKey);
+      return EncryptTicket(uploadId+"|"+fileIndex.ToString());
     }
 
     private static byte[] EncKey=new byte[]{0x00,0x00,0x00,0x00,0x00};
@@ -428,7 +428,7 @@ namespace App.Internal {
     /// <param name="uploadId"></param>
     /// <param name="fileIndex"></param>
     public static void DecodeFileKey(string fileId, out string uploadId, out int fileIndex) {
-      fileId=TextCodec.Decode(fileId, EncKey);
+      fileId=DecryptTicket(fileId);
 
       string[] z=fileId.Split(new char[]{'|'});
       uploadId=z[0];

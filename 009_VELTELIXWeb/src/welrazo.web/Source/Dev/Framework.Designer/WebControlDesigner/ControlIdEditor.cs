@@ -238,7 +238,6 @@ namespace App.Internal
             }
         }
     }
-#if WEB_MORE // names a control type of a later 009 issue
     class CaptchaDesigner : ControlDesignerBase
     {
         public override string GetDesignTimeHtml()
@@ -250,7 +249,6 @@ namespace App.Internal
             return base.GetDesignTimeHtml();
         }
     }
-#endif
 #if WEB_DATA // names a control type of a later 009 issue
     class ColorPickerDesigner : ControlFrameDesigner
     {

@@ -1,0 +1,31 @@
+using Pdf.Internal;
+
+namespace VELTELIX.Pdf
+{
+    public partial class PdfPage
+    {
+        private AnnotationCollection annotations;
+
+        /// <summary>
+        /// Gets the annotations of the page (links, comments, form field widgets).
+        /// </summary>
+        public AnnotationCollection Annotations
+        {
+            get { return GetAnnotations(); }
+        }
+
+        internal AnnotationCollection GetAnnotations()
+        {
+            if (annotations == null) annotations = new AnnotationCollection(this, ngkx());
+            return annotations;
+        }
+
+        // Writes the page's annotations (Annots) before the document is saved.
+        internal void WriteAnnotations()
+        {
+            if (annotations == null) return;
+            if (annotations.Count == 0) ngkx()["Annots"] = null;
+            else ngkx()["Annots"] = annotations.BuildAnnotsArray();
+        }
+    }
+}
