@@ -1358,7 +1358,7 @@ namespace VELTELIX.Web {
 				if (dw == null) return;
 
 				values.Add(new DropDownListEditor.ListItem("(None)", null));
-				foreach (Control c in dw._cmdButtons) {
+				foreach (System.Web.UI.Control c in dw._cmdButtons) {
 					string id = c.ID;
 					if (StringHelpers.IsNonEmpty(id))
 						values.Add(id);
@@ -1378,7 +1378,7 @@ namespace VELTELIX.Web {
 				l.AddRange(ControlSearch.FindControlsOfType(p, typeof(System.Web.UI.WebControls.LinkButton)));
 				l.AddRange(ControlSearch.FindControlsOfType(p, typeof(ImageButtonInfo)));
 
-				foreach (Control c in l) {					
+				foreach (System.Web.UI.Control c in l) {					
 					if (!dw._cmdButtons.Contains(c)) {						
 						string id = c.ID;
 						if (StringHelpers.IsNonEmpty(id))

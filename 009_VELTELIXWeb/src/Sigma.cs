@@ -632,9 +632,7 @@ namespace App.Internal {
         
         void Subscribe();
         
-#if WEB_MORE // names a control type of a later 009 issue
         string GetCallbackScript(VELTELIX.Web.CallbackEventHandler handler);
-#endif
     }
     
     public interface ISplitRenderer : IStyledRenderer {
@@ -1242,9 +1240,7 @@ namespace VELTELIX.Web {
         EnabledAlways = 2,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void FileExplorerEventHandler(object sender, FileExplorerEventArgs e);
-#endif
     
     public enum FloaterGlideMode {
         
@@ -1468,9 +1464,7 @@ namespace VELTELIX.Web {
         None = 4,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void SlideItemEventHandler(object sender, SlideItemEventArgs e);
-#endif
     
     public enum SlideMenuEffect {
         
@@ -1503,9 +1497,7 @@ namespace VELTELIX.Web {
         Descending = 2,
     }
     
-#if WEB_MORE // names a control type of a later 009 issue
     public delegate void SpellCheckerEventHandler(object sender, SpellCheckerEventArgs e);
-#endif
     
     public enum SplitterButtonAlignment {
         

@@ -24,6 +24,7 @@
     protected void Page_Init(object sender, EventArgs e)
     {
         System.IO.Directory.CreateDirectory(Server.MapPath("~/App_Data/uploads"));
+        System.IO.Directory.CreateDirectory(Server.MapPath("~/App_Data/Files"));
     }
 
     void Uploader1_FileUploaded(object sender, EventArgs e)
@@ -40,6 +41,11 @@
     void btnPdf_Click(object sender, EventArgs e)
     {
         ASPXToPDF1.RenderAsPDF("More.pdf");
+    }
+
+    void btnEditor_Click(object sender, EventArgs e)
+    {
+        lblEditor.Text = "Posted HTML: " + Server.HtmlEncode(Editor1.Html);
     }
 
     void ToolBar1_ItemClick(object sender, VELTELIX.Web.ToolBarEventArgs e)
@@ -97,6 +103,25 @@
         <h3>ASPXToPDF</h3>
         <eo:ASPXToPDF runat="server" ID="ASPXToPDF1" />
         <asp:Button runat="server" ID="btnPdf" Text="Save this page as PDF" OnClick="btnPdf_Click" />
+        <h3>Editor and SpellChecker</h3>
+        <eo:Editor runat="server" ID="Editor1" Width="500px" ToolBarSet="Basic" SpellCheckerID="SpellChecker1" Html="The quick brown fox" />
+        <eo:SpellChecker runat="server" ID="SpellChecker1" ControlToCheck="Editor1" DialogID="SpellCheckerDialog1" Language="en-US" />
+        <eo:SpellCheckerDialog runat="server" ID="SpellCheckerDialog1" />
+        <asp:Button runat="server" ID="btnEditor" Text="Post the editor" OnClick="btnEditor_Click" />
+        <asp:Label runat="server" ID="lblEditor" />
+        <h3>FileExplorer</h3>
+        <eo:FileExplorer runat="server" ID="FileExplorer1" RootFolder="~/App_Data/Files" Width="500px">
+            <LayoutTemplate>
+                <eo:TreeView runat="server" ID="FolderTree" />
+                <eo:Grid runat="server" ID="FileGrid" Width="480px">
+                    <Columns>
+                        <eo:StaticColumn Name="FileName" HeaderText="Name" Width="300" />
+                        <eo:StaticColumn Name="FileSize" HeaderText="Size" Width="80" />
+                    </Columns>
+                </eo:Grid>
+                <eo:AJAXUploader runat="server" ID="FileUploader" TempFileLocation="~/App_Data/uploads" Width="480px" />
+            </LayoutTemplate>
+        </eo:FileExplorer>
         <h3>ToolTip</h3>
         <span id="tipTarget" runat="server" style="border-bottom:1px dotted">Hover me</span>
         <eo:ToolTip runat="server" ID="ToolTip1" TriggerId="tipTarget" HeaderHtml="Tip" BodyHtml="This is the tool tip." />

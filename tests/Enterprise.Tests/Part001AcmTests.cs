@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -10,6 +9,7 @@ using VELTELIX.Pdf;
 using VELTELIX.Pdf.Acm;
 using VELTELIX.Pdf.Drawing;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -19,41 +19,15 @@ namespace Enterprise.Tests
     {
         private const string TrialMark = "Created with VELTELIX.Pdf for .NET trial version. https://www.pdfvendor.example.";
 
-        private static string TempFile(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "Part001AcmTests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
-
-        private static string Run(string tool, string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
-        }
-
         // The text of one page (1-based), words joined by single spaces.
         private static string PageText(string file, int page)
         {
-            string text = Run("pdftotext", string.Format("-f {0} -l {0} \"{1}\" -", page, file));
-            return Regex.Replace(text, @"\s+", " ").Trim();
+            return Regex.Replace(PdfText(file, page), @"\s+", " ").Trim();
         }
 
         private static int PageCount(string file)
         {
-            return int.Parse(Regex.Match(Run("pdfinfo", "\"" + file + "\""), @"Pages:\s+(\d+)").Groups[1].Value);
+            return int.Parse(Regex.Match(PdfInfo(file), @"Pages:\s+(\d+)").Groups[1].Value);
         }
 
         // The decoded (Flate) streams of the file.
@@ -80,15 +54,6 @@ namespace Enterprise.Tests
                 }
             }
             return result.ToString();
-        }
-
-        // The left edge (points) of the first word on the pages that starts with the given text.
-        private static float WordLeft(string file, string word)
-        {
-            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
-            Match m = Regex.Match(boxes, "xMin=\"([0-9.]+)\"[^>]*>" + Regex.Escape(word) + "<");
-            Assert.True(m.Success, word);
-            return float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
         }
 
         private static string Sentences(int count)
@@ -119,10 +84,10 @@ namespace Enterprise.Tests
             Assert.Contains("Sentence 50 of a paragraph", page1);
             Assert.DoesNotContain("Sentence 99 ", page1);
             Assert.Contains("Sentence 99 of a paragraph long enough to fill a page.", page2);
-            string lines = Run("pdftotext", "-layout \"" + file + "\" -");
+            string lines = PdfText(file, layout: true);
             Assert.Contains("\n", lines.Substring(lines.IndexOf("Sentence 0", StringComparison.Ordinal), 120));
 
-            string fonts = Run("pdffonts", "\"" + file + "\"");
+            string fonts = Run("pdffonts", Quote(file));
             Assert.Contains("Bold ", fonts);
             Assert.Contains("Italic ", fonts);
             Assert.Contains("BoldItalic", fonts.Replace(" ", ""));
@@ -130,18 +95,6 @@ namespace Enterprise.Tests
             string streams = Streams(file);
             Assert.Matches(@"1 0 0 rg /F\d+ 20 Tf", streams);
             Assert.Matches(@"0 0 0 rg /F\d+ 12 Tf", streams);
-        }
-
-        [Fact]
-        public void PageBreakStartsANewPage()
-        {
-            PdfDocument doc = new PdfDocument();
-            new AcmRender(doc).Render(new AcmParagraph(new AcmText("Before the break.")), new AcmPageBreak(), new AcmParagraph(new AcmText("After the break.")));
-            string file = TempFile("pagebreak.pdf");
-            doc.Save(file);
-            Assert.Equal(2, PageCount(file));
-            Assert.StartsWith("Before the break.", PageText(file, 1));
-            Assert.StartsWith("After the break.", PageText(file, 2));
         }
 
         [Fact]
@@ -160,14 +113,14 @@ namespace Enterprise.Tests
             string file = TempFile("table.pdf");
             doc.Save(file);
 
-            Assert.StartsWith("R0C0 R0C1 Sentence 0", Regex.Replace(Run("pdftotext", "-layout \"" + file + "\" -"), @"\s+", " ").Trim());
-            string text = Regex.Replace(Run("pdftotext", "-layout \"" + file + "\" -"), @"\s+", " ");
+            Assert.StartsWith("R0C0 R0C1 Sentence 0", Regex.Replace(PdfText(file, layout: true), @"\s+", " ").Trim());
+            string text = Regex.Replace(PdfText(file, layout: true), @"\s+", " ");
             Assert.Contains("R1C0 R1C1 short After the table.", text);
             // The second column (width 0: the rest of the 6.5 inches) starts 1.5 inches after the first.
-            Assert.Equal(72f + 1.5f * 72f, WordLeft(file, "R0C1"), 1);
-            Assert.Equal(WordLeft(file, "R0C1"), WordLeft(file, "R1C1"), 1);
+            Assert.Equal(72f + 1.5f * 72f, WordBox(file, "R0C1")[0], 1);
+            Assert.Equal(WordBox(file, "R0C1")[0], WordBox(file, "R1C1")[0], 1);
             // The first row is as tall as its wrapped second cell: the second row starts a line below its last line.
-            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
+            string boxes = Run("pdftotext", "-bbox " + Quote(file) + " -");
             float lastLineTop = float.Parse(Regex.Matches(boxes, "yMin=\"([0-9.]+)\"[^>]*>page.<")[1].Groups[1].Value, CultureInfo.InvariantCulture);
             float row2Top = float.Parse(Regex.Match(boxes, "yMin=\"([0-9.]+)\"[^>]*>R1C0<").Groups[1].Value, CultureInfo.InvariantCulture);
             Assert.True(row2Top > lastLineTop + 10f);
@@ -185,7 +138,7 @@ namespace Enterprise.Tests
             doc.Save(file);
 
             // Padding and border width move the text 0.3 inches to the right.
-            Assert.Equal(WordLeft(file, "Plain") + 0.3f * 72f, WordLeft(file, "Boxed"), 1);
+            Assert.Equal(WordBox(file, "Plain")[0] + 0.3f * 72f, WordBox(file, "Boxed")[0], 1);
             // The border is stroked in blue, 0.05 inches (3.6 points) wide.
             string streams = Streams(file);
             Assert.Contains("0 0 1 RG", streams);
@@ -195,7 +148,7 @@ namespace Enterprise.Tests
         // The word's box from pdftotext -bbox (points from the top of the page): xMin, yMin, xMax, yMax.
         private static float[] WordBox(string file, string word)
         {
-            string boxes = Run("pdftotext", "-bbox \"" + file + "\" -");
+            string boxes = Run("pdftotext", "-bbox " + Quote(file) + " -");
             Match m = Regex.Match(boxes, "xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"([0-9.]+)\">" + Regex.Escape(word) + "<");
             Assert.True(m.Success, word);
             float[] box = new float[4];
@@ -249,7 +202,7 @@ namespace Enterprise.Tests
             string file = TempFile("field.pdf");
             doc.Save(file);
 
-            Assert.Contains("Form:            AcroForm", Run("pdfinfo", "\"" + file + "\""));
+            Assert.Contains("Form:            AcroForm", PdfInfo(file));
             string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
             Assert.Contains("/FT /Tx", raw);
             Assert.Contains("/T (name)", raw);

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -8,6 +7,7 @@ using VELTELIX.Pdf;
 using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -15,31 +15,6 @@ namespace Enterprise.Tests
     // results are checked with poppler (pdfinfo, pdftotext, pdftohtml) and by loading the saved file back.
     public class Part001FormsTests
     {
-        private static string TempFile(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "Part001FormsTests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
-
-        private static string Run(string tool, string arguments, int exitCode = 0)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                output += process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(exitCode, process.ExitCode);
-                return output;
-            }
-        }
-
         private static PdfDocument CreateDocument(int pages)
         {
             PdfDocument doc = new PdfDocument();
@@ -91,7 +66,7 @@ namespace Enterprise.Tests
 
             string file = TempFile("form.pdf");
             doc.Save(file);
-            Assert.Contains("AcroForm", Run("pdfinfo", "\"" + file + "\""));
+            Assert.Contains("AcroForm", PdfInfo(file));
 
             PdfDocument loaded = new PdfDocument(file);
             Assert.Equal("Alice", loaded.Fields["name"].Value);
@@ -180,7 +155,7 @@ namespace Enterprise.Tests
             string file = TempFile("protected.pdf");
             doc.Save(file);
 
-            Assert.Contains("Incorrect password", Run("pdfinfo", "\"" + file + "\"", 1));
+            Assert.Contains("Incorrect password", Run("pdfinfo", Quote(file), 1, withErrorOutput: true));
             Assert.Contains("Encrypted:       yes", Run("pdfinfo", "-upw user-secret \"" + file + "\""));
             Assert.Contains("Encrypted:       yes", Run("pdfinfo", "-opw owner-secret \"" + file + "\""));
             Assert.Contains("Page 1", Run("pdftotext", "-upw user-secret \"" + file + "\" -"));
@@ -193,26 +168,12 @@ namespace Enterprise.Tests
         // A page with a transparency group and an ExtGState with constant alpha, which PDF/A-1 forbids.
         private static byte[] TransparentPdf()
         {
-            string[] objects =
-            {
+            return HandWrittenPdf(
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Group << /S /Transparency /CS /DeviceRGB >> /Resources << /ExtGState << /GS1 4 0 R >> >> /Contents 5 0 R >>",
                 "<< /Type /ExtGState /CA 0.5 /ca 0.5 >>",
-                "<< /Length 34 >>\nstream\n/GS1 gs 0 0 1 rg 72 72 100 100 re f\nendstream",
-            };
-            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
-            int[] offsets = new int[objects.Length];
-            for (int i = 0; i < objects.Length; i++)
-            {
-                offsets[i] = pdf.Length;
-                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
-            }
-            int xref = pdf.Length;
-            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets) pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-            return Encoding.ASCII.GetBytes(pdf.ToString());
+                "<< /Length 34 >>\nstream\n/GS1 gs 0 0 1 rg 72 72 100 100 re f\nendstream");
         }
 
         [Fact]
@@ -232,7 +193,7 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("/Transparency", cleaned);
             Assert.DoesNotContain("/CA", cleaned);
             Assert.DoesNotContain("/ca", cleaned);
-            Assert.Contains("Pages:           1", Run("pdfinfo", "\"" + file + "\""));
+            Assert.Contains("Pages:           1", PdfInfo(file));
         }
     }
 }

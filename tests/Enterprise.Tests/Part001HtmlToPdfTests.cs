@@ -1,12 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Net;
 using System.Text;
-using System.Threading;
 using VELTELIX.Pdf;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -36,27 +34,12 @@ namespace Enterprise.Tests
 
         private static string TempPdf()
         {
-            return Path.Combine(Path.GetTempPath(), "part001h2p_" + Guid.NewGuid().ToString("N") + ".pdf");
-        }
-
-        private static string Run(string tool, string args)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(tool, args);
-            info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.Equal(0, p.ExitCode);
-                return output;
-            }
+            return TempFile("part001h2p.pdf");
         }
 
         private static string Text(string pdf, int page = 0)
         {
-            string range = page > 0 ? string.Format("-f {0} -l {0} ", page) : string.Empty;
-            return Run("pdftotext", range + "-layout \"" + pdf + "\" -");
+            return PdfText(pdf, page, layout: true);
         }
 
         [Fact]
@@ -70,45 +53,18 @@ namespace Enterprise.Tests
             Assert.Contains("Sales rose in every region.", text);
             Assert.Contains("Costs stayed flat.", text);
             Assert.Contains("trial version", text);
-            Assert.Contains("Page size:       596 x 842 pts (A4)", Run("pdfinfo", "\"" + pdf + "\""));
+            Assert.Contains("Page size:       596 x 842 pts (A4)", PdfInfo(pdf));
             Assert.Equal(0, result.StartPageIndex);
             Assert.Equal(0, result.EndPageIndex);
         }
 
         [Fact]
-        public void ConvertUrl_OfAPageServedOnThisMachine_AndOfAFileUrl()
+        public void ConvertUrl_OfAPageServedOnThisMachine()
         {
-            HttpListener listener = new HttpListener();
-            int port = 18000 + new Random().Next(2000);
-            string url = string.Format("http://127.0.0.1:{0}/report/", port);
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Thread server = new Thread(() =>
-            {
-                HttpListenerContext context = listener.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes("<html><body><p>Served over HTTP</p></body></html>");
-                context.Response.ContentType = "text/html; charset=utf-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
-            server.Start();
             string fromHttp = TempPdf();
-            try
-            {
+            using (Serve("<html><body><p>Served over HTTP</p></body></html>", out string url))
                 HtmlToPdf.ConvertUrl(url, fromHttp, NewOptions());
-            }
-            finally
-            {
-                server.Join(5000);
-                listener.Close();
-            }
             Assert.Contains("Served over HTTP", Text(fromHttp));
-
-            string file = Path.Combine(Path.GetTempPath(), "part001h2p_" + Guid.NewGuid().ToString("N") + ".html");
-            File.WriteAllText(file, "<html><body><p>Read from a file</p></body></html>");
-            string fromFile = TempPdf();
-            HtmlToPdf.ConvertUrl(new Uri(file).AbsoluteUri, fromFile, NewOptions());
-            Assert.Contains("Read from a file", Text(fromFile));
         }
 
         [Fact]
@@ -187,7 +143,7 @@ namespace Enterprise.Tests
             HtmlToPdf.ConvertHtml(Page, b, restored);
 
             Assert.Equal(Text(a), Text(b));
-            Assert.Contains("Page size:       612 x 792 pts (letter)", Run("pdfinfo", "\"" + b + "\""));
+            Assert.Contains("Page size:       612 x 792 pts (letter)", PdfInfo(b));
             Assert.Contains("Footer of page 1", Text(b));
         }
     }

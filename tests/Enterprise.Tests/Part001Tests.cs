@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -7,6 +6,7 @@ using VELTELIX.Pdf;
 using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -14,34 +14,6 @@ namespace Enterprise.Tests
     public class Part001Tests
     {
         private const string TrialMark = "Created with VELTELIX.Pdf for .NET trial version.";
-
-        private static string TempFile(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "Part001Tests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
-
-        private static string Run(string tool, string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
-        }
-
-        private static string PdfInfo(string file) { return Run("pdfinfo", "\"" + file + "\""); }
-        private static string PdfText(string file) { return Run("pdftotext", "-layout \"" + file + "\" -"); }
 
         private static PdfDocument CreateDocument()
         {
@@ -72,8 +44,10 @@ namespace Enterprise.Tests
             string info = PdfInfo(file);
             Assert.Contains("Pages:           2", info);
             Assert.Contains("595.44 x 841.68 pts (A4)", info);
-            string text = PdfText(file);
+            string text = PdfText(file, layout: true);
             Assert.Contains("Hello VELTELIX", text);
+            // The TrueType font is embedded from its font file, as a subset.
+            Assert.Matches(@"[A-Z]{6}\+DejaVu Sans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Run("pdffonts", Quote(file)));
             // Without a licence every page carries the trial mark.
             Assert.Equal(2, text.Split(new[] { TrialMark }, StringSplitOptions.None).Length - 1);
             Assert.Contains("/Subtype /Image", Encoding.ASCII.GetString(File.ReadAllBytes(file)));
@@ -98,26 +72,12 @@ namespace Enterprise.Tests
                 zipped.Write(new byte[4], 0, 4); // Adler-32 left zero: readers need not check it
                 body = Ascii85(zipped.ToArray());
             }
-            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
-            var offsets = new int[6];
-            string[] objects =
-            {
+            return HandWrittenPdf(
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
                 "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-                "<< /Filter [/ASCII85Decode /FlateDecode] /Length " + body.Length + " >>\nstream\n" + body + "\nendstream",
-            };
-            for (int i = 0; i < objects.Length; i++)
-            {
-                offsets[i] = pdf.Length;
-                pdf.AppendFormat("{0} 0 obj\n{1}\nendobj\n", i + 1, objects[i]);
-            }
-            int xref = pdf.Length;
-            pdf.Append("xref\n0 6\n0000000000 65535 f \n");
-            for (int i = 0; i < objects.Length; i++) pdf.AppendFormat("{0:D10} 00000 n \n", offsets[i]);
-            pdf.AppendFormat("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n{0}\n%%EOF\n", xref);
-            return Encoding.ASCII.GetBytes(pdf.ToString());
+                "<< /Filter [/ASCII85Decode /FlateDecode] /Length " + body.Length + " >>\nstream\n" + body + "\nendstream");
         }
 
         private static string Ascii85(byte[] data)
@@ -148,7 +108,7 @@ namespace Enterprise.Tests
             string edited = TempFile("load-edited.pdf");
             loaded.Save(edited);
             Assert.Contains("Pages:           3", PdfInfo(edited));
-            Assert.Contains("Hello VELTELIX", PdfText(edited));
+            Assert.Contains("Hello VELTELIX", PdfText(edited, layout: true));
 
             PdfDocument handMade = new PdfDocument(new MemoryStream(HandMadePdf()));
             Assert.Single(handMade.Pages);
@@ -159,7 +119,7 @@ namespace Enterprise.Tests
             string info = PdfInfo(savedHandMade);
             Assert.Contains("Pages:           2", info);
             Assert.Contains("300 x 200 pts", info);
-            Assert.Contains("Hand made", PdfText(savedHandMade));
+            Assert.Contains("Hand made", PdfText(savedHandMade, layout: true));
         }
 
         [Fact]
@@ -186,26 +146,9 @@ namespace Enterprise.Tests
             string file = TempFile("merged.pdf");
             merged.Save(file);
             Assert.Contains("Pages:           3", PdfInfo(file));
-            string text = PdfText(file);
+            string text = PdfText(file, layout: true);
             Assert.Contains("Hello VELTELIX", text);
             Assert.Contains("Hand made", text);
-        }
-
-        [Fact]
-        public void EmbedTrueTypeFontFromFontFile()
-        {
-            Assert.True(File.Exists("/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf"));
-            PdfDocument doc = new PdfDocument();
-            PdfPage page = doc.Pages.Add();
-            PdfTextLayer text = new PdfTextLayer();
-            text.Font = new PdfFont("DejaVu Serif", 14);
-            text.Contents.Add(new PdfTextContent("Serif text") { Offset = new PdfPoint(72, 600) });
-            page.Contents.Add(text);
-            string file = TempFile("font.pdf");
-            doc.Save(file);
-            string fonts = Run("pdffonts", "\"" + file + "\"");
-            Assert.Matches(@"[A-Z]{6}\+DejaVu Serif\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", fonts);
-            Assert.Contains("Serif text", PdfText(file));
         }
     }
 }

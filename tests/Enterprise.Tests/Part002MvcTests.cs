@@ -1,11 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -15,11 +12,11 @@ namespace Enterprise.Tests
     /// </summary>
     public class Part002MvcTests : IClassFixture<Part002MvcTests.MvcSite>
     {
-        private readonly MvcSite site;
+        private readonly ExampleSite site;
 
-        public Part002MvcTests(MvcSite site)
+        public Part002MvcTests(MvcSite fixture)
         {
-            this.site = site;
+            site = fixture.Site;
         }
 
         [Fact]
@@ -27,9 +24,9 @@ namespace Enterprise.Tests
         {
             foreach (string version in new string[] { "Mvc2", "Mvc3", "Mvc4", "Mvc5" })
             {
-                Response response = site.Get(version);
+                SiteResponse response = site.Request(version);
                 Assert.Equal("application/pdf", response.ContentType);
-                string text = site.PdfText(response.Body);
+                string text = PdfText(response.Body);
                 Assert.Contains("Quarterly report\nSales rose in every region.\nRendered by the " + version + " filter.", text);
                 // No licence: the trial mark of VELTELIX.Pdf.
                 Assert.Contains("trial version", text);
@@ -40,9 +37,9 @@ namespace Enterprise.Tests
         public void ResultAsDownload_NamesTheAttachment()
         {
             // ResultFileName given; else the action's name; inline when ResultAsDownload is false.
-            Assert.Equal("attachment; filename=Quarterly.pdf", site.Get("Named").Disposition);
-            Assert.Equal("attachment; filename=Mvc4.pdf", site.Get("Mvc4").Disposition);
-            Response inline = site.Get("Inline");
+            Assert.Equal("attachment; filename=Quarterly.pdf", site.Request("Named").Disposition);
+            Assert.Equal("attachment; filename=Mvc4.pdf", site.Request("Mvc4").Disposition);
+            SiteResponse inline = site.Request("Inline");
             Assert.Equal("application/pdf", inline.ContentType);
             Assert.Null(inline.Disposition);
         }
@@ -50,19 +47,12 @@ namespace Enterprise.Tests
         [Fact]
         public void AutoConvertOff_SendsTheHtmlUnchanged()
         {
-            Response response = site.Get("Html");
+            SiteResponse response = site.Request("Html");
             Assert.StartsWith("text/html", response.ContentType);
             Assert.Null(response.Disposition);
             string view = File.ReadAllText(Path.Combine(site.Root, "Views", "Home", "Report.aspx"));
             string expected = view.Substring(view.IndexOf("<!DOCTYPE")).Replace("<%: ViewData[\"Version\"] %>", "Mvc5");
             Assert.Equal(expected, Encoding.UTF8.GetString(response.Body));
-        }
-
-        public class Response
-        {
-            public string ContentType;
-            public string Disposition;
-            public byte[] Body;
         }
 
         /// <summary>
@@ -71,111 +61,14 @@ namespace Enterprise.Tests
         /// </summary>
         public sealed class MvcSite : IDisposable
         {
-            public readonly string Root = Path.Combine(Path.GetTempPath(), "veltelix-mvcsite-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
-            private readonly int port;
-
-            public MvcSite()
-            {
-                string repo = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(repo, "Enterprise.slnx")))
-                    repo = Path.GetDirectoryName(repo);
-                string example = Path.Combine(repo, "examples", "MvcSite");
-                foreach (string file in Directory.GetFiles(example, "*", SearchOption.AllDirectories))
-                {
-                    string relative = file.Substring(example.Length + 1);
-                    if (relative.StartsWith("bin" + Path.DirectorySeparatorChar))
-                        continue;
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Root, relative)));
-                    File.Copy(file, Path.Combine(Root, relative));
-                }
-                string bin = Directory.CreateDirectory(Path.Combine(Root, "bin")).FullName;
-                foreach (string name in new string[] { "VELTELIX.Pdf.Mvc2.dll", "VELTELIX.Pdf.Mvc3.dll", "VELTELIX.Pdf.Mvc4.dll",
-                    "VELTELIX.Pdf.Mvc5.dll", "VELTELIX.Pdf.dll", "VELTELIX.Pdf.dll.config", "libgdifontdata.so", "VELTELIX.Base.dll",
-                    "VELTELIX.Base.dll.config", "VELTELIX.WebBrowser.dll", "VELTELIX.WebEngine.dll", "StandInEngine.dll", "HtmlAgilityPack.dll" })
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(bin, name));
-
-                string host = Path.Combine(Root, "XspHost.exe");
-                Run("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"");
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + host + "\" --root \"" + Root + "\" --port " + port + " --address 127.0.0.1")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                };
-                // ASP.NET shadow-copies bin/ away from libgdifontdata.so (VELTELIX.Pdf's font calls): found by name.
-                start.EnvironmentVariables["LD_LIBRARY_PATH"] = bin;
-                process = Process.Start(start);
-                process.OutputDataReceived += delegate { };
-                process.ErrorDataReceived += delegate { };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-            }
-
-            private static string Run(string file, string arguments)
-            {
-                using (Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
-                {
-                    string output = p.StandardOutput.ReadToEnd();
-                    p.WaitForExit();
-                    Assert.Equal(0, p.ExitCode);
-                    return output;
-                }
-            }
-
-            public string PdfText(byte[] pdf)
-            {
-                string file = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".pdf");
-                File.WriteAllBytes(file, pdf);
-                return Run("pdftotext", "\"" + file + "\" -");
-            }
-
-            public Response Get(string path)
-            {
-                DateTime until = DateTime.Now.AddSeconds(90);
-                while (true)
-                {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + path);
-                    request.Timeout = 90000;
-                    HttpWebResponse response;
-                    try
-                    {
-                        response = (HttpWebResponse)request.GetResponse();
-                    }
-                    catch (WebException ex) when (ex.Response != null)
-                    {
-                        using (StreamReader reader = new StreamReader(ex.Response.GetResponseStream()))
-                            throw new Exception(path + ": " + ex.Message + "\n" + reader.ReadToEnd());
-                    }
-                    catch (WebException ex) when (ex.Status == WebExceptionStatus.ConnectFailure && DateTime.Now < until && !process.HasExited)
-                    {
-                        Thread.Sleep(300);
-                        continue;
-                    }
-                    using (response)
-                    using (MemoryStream body = new MemoryStream())
-                    {
-                        response.GetResponseStream().CopyTo(body);
-                        return new Response
-                        {
-                            ContentType = response.ContentType,
-                            Disposition = response.Headers["Content-Disposition"],
-                            Body = body.ToArray(),
-                        };
-                    }
-                }
-            }
+            internal readonly ExampleSite Site = new ExampleSite("MvcSite", "VELTELIX.Pdf.Mvc2.dll", "VELTELIX.Pdf.Mvc3.dll",
+                "VELTELIX.Pdf.Mvc4.dll", "VELTELIX.Pdf.Mvc5.dll", "VELTELIX.Pdf.dll", "VELTELIX.Pdf.dll.config", "libgdifontdata.so",
+                "VELTELIX.Base.dll", "VELTELIX.Base.dll.config", "VELTELIX.WebBrowser.dll", "VELTELIX.WebEngine.dll", "StandInEngine.dll",
+                "HtmlAgilityPack.dll");
 
             public void Dispose()
             {
-                try { process.Kill(); } catch (InvalidOperationException) { }
-                process.WaitForExit(5000);
-                process.Dispose();
-                try { Directory.Delete(Root, true); } catch (IOException) { }
+                Site.Dispose();
             }
         }
     }

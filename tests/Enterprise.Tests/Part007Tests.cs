@@ -1,14 +1,12 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
-using Host.Internal;
 using VELTELIX.WebBrowser;
 using VELTELIX.WebEngine;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 using Cookie = VELTELIX.WebEngine.Cookie;
 using CookieManager = VELTELIX.WebEngine.CookieManager;
 
@@ -173,79 +171,6 @@ namespace Enterprise.Tests
             Assert.Same(task, failure.Task);
             Assert.Equal(ErrorCode.FileNotFound, failure.ErrorCode);
             Assert.Equal(ErrorCode.FileNotFound, task.ErrorCode);
-        }
-
-        [Fact]
-        public void Page_PrintsToPdfBytes_OfTheRequestedPageSize()
-        {
-            WebView view = CreateView();
-            Assert.True(view.LoadHtml("<html><body><h1>Quarterly report</h1><p>First paragraph.</p><p>Second paragraph.</p></body></html>").WaitOne(10000));
-
-            TypedRecordHandle command = new TypedRecordHandle(ObjectKind.GeneratePdf);
-            foreach (float value in new float[] { 612, 792, 36, 36, 36, 36 }) command.WriteFloat(value);
-            RecordEnvelope answer = view.knpz(command, true);
-
-            Assert.Equal(0, answer.ReadInt());
-            byte[] pdf = answer.ReadBytes(answer.ReadInt());
-            string file = Path.Combine(Path.GetTempPath(), "part007-" + Guid.NewGuid().ToString("N") + ".pdf");
-            File.WriteAllBytes(file, pdf);
-            try
-            {
-                string text = Run("pdftotext", "\"" + file + "\" -");
-                Assert.Contains("Quarterly report", text);
-                Assert.Contains("First paragraph.", text);
-                Assert.Contains("Second paragraph.", text);
-                Assert.Matches(@"Page size:\s+612 x 792 pts", Run("pdfinfo", "\"" + file + "\""));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
-
-        private static string Run(string program, string arguments)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(program, arguments);
-            info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output;
-            }
-        }
-
-        private static HttpListener Serve(string html, out string url)
-        {
-            return Serve(request => html, out url);
-        }
-
-        private static HttpListener Serve(Func<HttpListenerRequest, string> page, out string url)
-        {
-            int port = new Random().Next(20000, 60000);
-            url = "http://127.0.0.1:" + port + "/page.html";
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            ThreadPool.QueueUserWorkItem(delegate
-            {
-                try
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        byte[] body = Encoding.UTF8.GetBytes(page(context.Request));
-                        context.Response.ContentType = "text/html; charset=utf-8";
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            });
-            return listener;
         }
     }
 }

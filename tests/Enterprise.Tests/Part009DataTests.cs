@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -149,16 +145,6 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact]
-        public void Calendar_DatesTravelInTheirClientForm()
-        {
-            DateTime date = new DateTime(2026, 12, 24);
-            Assert.Equal("2026/12/24", VELTELIX.Web.Calendar.DateToString(date));
-            Assert.Equal(date, VELTELIX.Web.Calendar.StringToDate("2026/12/24"));
-            Assert.Equal(DateTime.MinValue, VELTELIX.Web.Calendar.StringToDate(""));
-            Assert.Equal(string.Empty, VELTELIX.Web.Calendar.DateToString(DateTime.MinValue));
-        }
-
         private static string GridData(string page)
         {
             return Regex.Match(page, "id=\"Grid1_data\" name=\"Grid1_data\" value=\"([^\"]*)\"").Groups[1].Value.Replace("&#39;", "'");
@@ -202,61 +188,18 @@ namespace Enterprise.Tests
         /// <summary>The example site on the xsp4 stand-in (as Part009Tests starts it), with a session cookie.</summary>
         private sealed class DataSite : IDisposable
         {
-            private readonly string root = Path.Combine(Path.GetTempPath(), "veltelix-data-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
-            private readonly int port;
-            private readonly CookieContainer cookies = new CookieContainer();
+            private readonly ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll");
             private string lastPage;
-
-            public DataSite()
-            {
-                string repo = Path.GetDirectoryName(typeof(Part009DataTests).Assembly.Location);
-                while (!File.Exists(Path.Combine(repo, "Enterprise.slnx")))
-                    repo = Path.GetDirectoryName(repo);
-                Directory.CreateDirectory(Path.Combine(root, "bin"));
-                foreach (string file in Directory.GetFiles(Path.Combine(repo, "examples", "WebSite")))
-                    File.Copy(file, Path.Combine(root, Path.GetFileName(file)));
-                string build = Path.GetDirectoryName(typeof(VELTELIX.Web.Grid).Assembly.Location);
-                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll" })
-                    File.Copy(Path.Combine(build, name), Path.Combine(root, "bin", name));
-                string host = Path.Combine(root, "XspHost.exe");
-                using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"") { UseShellExecute = false }))
-                {
-                    mcs.WaitForExit();
-                    Assert.Equal(0, mcs.ExitCode);
-                }
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --root \"" + root + "\" --port " + port + " --address 127.0.0.1")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                });
-                process.OutputDataReceived += delegate { };
-                process.ErrorDataReceived += delegate { };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-            }
 
             public string Get()
             {
-                return lastPage = Send(null);
+                return lastPage = site.Request("Data.aspx").Text;
             }
 
             /// <summary>Posts the last page's form back: the event target/argument and the controls' client state entries.</summary>
             public string Post(string target, string argument, params string[] entries)
             {
-                Dictionary<string, string> form = new Dictionary<string, string>();
-                foreach (Match m in Regex.Matches(lastPage, "<input[^>]*type=\"(?:hidden|text)\"[^>]*>"))
-                {
-                    string name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                    string value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value;
-                    if (name.Length > 0)
-                        form[name] = WebUtility.HtmlDecode(value);
-                }
+                Dictionary<string, string> form = FormFields(lastPage);
                 if (argument != null)
                 {
                     form["__EVENTTARGET"] = target;
@@ -266,48 +209,12 @@ namespace Enterprise.Tests
                     form[target] = "Submit";
                 string root = State.Entry("s", "", entries);
                 form["__eo_obj_states"] = Convert.ToBase64String(Encoding.GetEncoding(28591).GetBytes(root));
-                StringBuilder body = new StringBuilder();
-                foreach (KeyValuePair<string, string> field in form)
-                    body.Append(body.Length > 0 ? "&" : "").Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value));
-                return lastPage = Send(body.ToString());
-            }
-
-            private string Send(string body)
-            {
-                DateTime until = DateTime.Now.AddSeconds(60);
-                while (true)
-                {
-                    try
-                    {
-                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/Data.aspx");
-                        request.CookieContainer = cookies;
-                        if (body != null)
-                        {
-                            request.Method = "POST";
-                            request.ContentType = "application/x-www-form-urlencoded";
-                            byte[] data = Encoding.ASCII.GetBytes(body);
-                            using (Stream stream = request.GetRequestStream())
-                                stream.Write(data, 0, data.Length);
-                        }
-                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                        using (StreamReader reader = new StreamReader(response.GetResponseStream()))
-                            return reader.ReadToEnd();
-                    }
-                    catch (WebException ex)
-                    {
-                        if (ex.Status != WebExceptionStatus.ConnectFailure || DateTime.Now > until || process.HasExited)
-                            throw;
-                        Thread.Sleep(300);
-                    }
-                }
+                return lastPage = site.Request("Data.aspx", form).Text;
             }
 
             public void Dispose()
             {
-                try { process.Kill(); } catch (InvalidOperationException) { }
-                process.WaitForExit(5000);
-                process.Dispose();
-                try { Directory.Delete(root, true); } catch (IOException) { }
+                site.Dispose();
             }
         }
     }

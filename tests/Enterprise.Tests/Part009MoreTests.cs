@@ -136,17 +136,24 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ASPXToPDF_SendsThePageAsPdf()
+        public void ASPXToPDF_SendsThePageAsPdfForwardingTheSessionCookie()
         {
             using (MoreSite site = new MoreSite())
             {
-                string page = site.GetPage();
+                site.GetPage();
+                string page, cookie;
+                using (WebClient first = new WebClient())
+                {
+                    page = first.DownloadString(site.Url);
+                    cookie = first.ResponseHeaders["Set-Cookie"].Split(';')[0];   // the session cookie ASPXToPDF forwards
+                }
                 NameValueCollection form = new NameValueCollection();
                 foreach (string name in new string[] { "__VIEWSTATE", "__EVENTVALIDATION" })
                     form[name] = WebUtility.HtmlDecode(Regex.Match(page, "name=\"" + name + "\" id=\"" + name + "\" value=\"([^\"]*)\"").Groups[1].Value);
                 form["btnPdf"] = "Save this page as PDF";
                 using (WebClient client = new WebClient())
                 {
+                    client.Headers[HttpRequestHeader.Cookie] = cookie;
                     byte[] pdf = client.UploadValues(site.Url, form);
                     Assert.Contains("attachment; filename=\"More.pdf\"", client.ResponseHeaders["Content-Disposition"]);
                     string text = site.PdfText(pdf);
@@ -154,6 +161,51 @@ namespace Enterprise.Tests
                     Assert.Contains("Initial content", text);
                     Assert.Contains("VELTELIX.Web Controls - Trial Version", text);
                 }
+            }
+        }
+
+        [Fact]
+        public void Editor_SpellChecksAMisspeltWordAndPostsItsHtml()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    if (step == 0) {
+                        var doc = d.getElementById('Editor1_iframe').contentDocument;
+                        doc.body.innerHTML = 'I <b>recieve</b> the text';
+                        w.eo_EditorCommand('Editor1', 'SpellCheck');
+                        var n = 0, t = setInterval(function () {
+                            var marker = d.getElementById('SpellChecker1');
+                            if (marker.getAttribute('data-eo-checked') || ++n > 100) {
+                                clearInterval(t);
+                                var error = doc.querySelector('.eo_spell_error');
+                                result = error ? error.textContent + ' -> ' + error.getAttribute('data-eo-suggestions') : 'no error marked';
+                                doc.body.innerHTML = 'Hello <i>world</i>';
+                                d.getElementById('btnEditor').click();
+                            }
+                        }, 100);
+                    } else done(result + ' | ' + d.getElementById('lblEditor').textContent);");
+                Assert.Equal("recieve -> receive,received | Posted HTML: Hello <i>world</i>", result);
+            }
+        }
+
+        [Fact]
+        public void FileExplorer_ListsItsFolderAndUploadsIntoIt()
+        {
+            using (MoreSite site = new MoreSite())
+            {
+                string result = site.RunInBrowser(@"
+                    var grid = d.getElementById('FileExplorer1_FileGrid');
+                    if (step == 0) {
+                        result = grid.innerText.replace(/\s+/g, ' ').trim();
+                        var input = d.getElementById('FileExplorer1_FileUploader_f_0');
+                        var dt = new w.DataTransfer();
+                        dt.items.add(new w.File(['uploaded into the explorer'], 'new.txt', {type: 'text/plain'}));
+                        input.files = dt.files;
+                        input.dispatchEvent(new w.Event('change'));
+                        d.getElementById('FileExplorer1_FileUploader_UploadButton').click();
+                    } else done(result + ' | ' + grid.innerText.replace(/\s+/g, ' ').trim());");
+                Assert.Equal("Name Size readme.txt 1K | Name Size new.txt 1K readme.txt 1K", result);
             }
         }
 

@@ -1,12 +1,8 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using App.Internal;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -72,12 +68,11 @@ namespace Enterprise.Tests
         [Fact]
         public void Runtime_ServesScriptModuleAndImageByVirtualUrl()
         {
-            using (SiteHost site = new SiteHost())
+            using (ExampleSite site = SiteHost())
             {
-                string contentType;
-                byte[] script = site.Get("eo_web.ashx?id=" + InitScriptId, out contentType);
-                Assert.Equal("application/x-javascript", contentType);
-                string text = Encoding.ASCII.GetString(script);
+                SiteResponse script = site.Request("eo_web.ashx?id=" + InitScriptId);
+                Assert.Equal("application/x-javascript", script.ContentType);
+                string text = Encoding.ASCII.GetString(script.Body);
                 Assert.Contains("VELTELIX.Web Script Library", text);
                 // The module's symbols got their short names and the module reports itself loaded.
                 Assert.DoesNotContain("$$", text);
@@ -85,19 +80,18 @@ namespace Enterprise.Tests
                 Assert.Contains("._fx_Loaded(\"i\");", text);
 
                 // A built-in image ("Blank"): the placeholder GIF.
-                byte[] image = site.Get("eo_web.ashx?id=DEF6B367-A60D-4f60-BE29-99C8A5D3FD0D", out contentType);
-                Assert.Equal("image/gif", contentType);
-                Assert.Equal("GIF89a", Encoding.ASCII.GetString(image, 0, 6));
+                SiteResponse image = site.Request("eo_web.ashx?id=DEF6B367-A60D-4f60-BE29-99C8A5D3FD0D");
+                Assert.Equal("image/gif", image.ContentType);
+                Assert.Equal("GIF89a", Encoding.ASCII.GetString(image.Body, 0, 6));
             }
         }
 
         [Fact]
         public void CustomItem_RendersThroughItsAdapterWithTrialNotice()
         {
-            using (SiteHost site = new SiteHost())
+            using (ExampleSite site = SiteHost())
             {
-                string contentType;
-                string page = Encoding.UTF8.GetString(site.Get("Default.aspx", out contentType));
+                string page = site.Request("Default.aspx").Text;
                 // ScriptManager: the page script header and the script module by its virtual URL.
                 Assert.Contains("<script type=\"text/javascript\" src=\"eo_web.ashx?id=32f403c0-44d7-4d40-ac53-1a5c3b1dcaa6\">", page);
                 Assert.Contains("name=\"eo_version\"", page);
@@ -111,83 +105,9 @@ namespace Enterprise.Tests
         /// The example site (examples/WebSite) served on 127.0.0.1 by the xsp4 stand-in (stubs/XspHost), with
         /// the VELTELIX.Web build of this test run in its bin folder.
         /// </summary>
-        private sealed class SiteHost : IDisposable
+        private static ExampleSite SiteHost()
         {
-            private readonly string root = Path.Combine(Path.GetTempPath(), "veltelix-site-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
-            private readonly int port;
-
-            public SiteHost()
-            {
-                string repo = Path.GetDirectoryName(typeof(Part009Tests).Assembly.Location);
-                while (!File.Exists(Path.Combine(repo, "Enterprise.slnx")))
-                    repo = Path.GetDirectoryName(repo);
-                string bin = Path.Combine(root, "bin");
-                Directory.CreateDirectory(bin);
-                foreach (string file in Directory.GetFiles(Path.Combine(repo, "examples", "WebSite")))
-                    File.Copy(file, Path.Combine(root, Path.GetFileName(file)));
-                string build = Path.GetDirectoryName(typeof(VELTELIX.Web.Runtime).Assembly.Location);
-                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll" })
-                    File.Copy(Path.Combine(build, name), Path.Combine(bin, name));
-
-                string host = Path.Combine(root, "XspHost.exe");
-                Run("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"");
-
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --root \"" + root + "\" --port " + port + " --address 127.0.0.1")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                });
-                process.OutputDataReceived += delegate { };
-                process.ErrorDataReceived += delegate { };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-            }
-
-            private static void Run(string file, string arguments)
-            {
-                using (Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
-                {
-                    p.WaitForExit();
-                    Assert.Equal(0, p.ExitCode);
-                }
-            }
-
-            public byte[] Get(string path, out string contentType)
-            {
-                DateTime until = DateTime.Now.AddSeconds(60);
-                while (true)
-                {
-                    try
-                    {
-                        using (WebClient client = new WebClient())
-                        {
-                            byte[] data = client.DownloadData("http://127.0.0.1:" + port + "/" + path);
-                            contentType = client.ResponseHeaders[HttpResponseHeader.ContentType];
-                            return data;
-                        }
-                    }
-                    catch (WebException ex)
-                    {
-                        if (ex.Status != WebExceptionStatus.ConnectFailure || DateTime.Now > until || process.HasExited)
-                            throw;
-                        Thread.Sleep(300);
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                try { process.Kill(); } catch (InvalidOperationException) { }
-                process.WaitForExit(5000);
-                process.Dispose();
-                try { Directory.Delete(root, true); } catch (IOException) { }
-            }
+            return new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll");
         }
     }
 }

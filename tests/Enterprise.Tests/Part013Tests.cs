@@ -30,7 +30,8 @@ namespace Enterprise.Tests
                 BeldeRia.Utils.OpenVSProject.Main(new[] { "net20", "EOWebDemo.csproj" });
 
                 string log = Path.Combine(dir, "devenv.log");
-                for (int i = 0; i < 200 && !File.Exists(log); i++) Thread.Sleep(100);
+                // The stand-in makes its log before it writes the line: wait for the whole line.
+                for (int i = 0; i < 200 && !(File.Exists(log) && File.ReadAllText(log).EndsWith(Environment.NewLine)); i++) Thread.Sleep(100);
                 Assert.Equal(Path.Combine(dir, "Net20", "Samples", "CS", "EOWebDemo.sln"), File.ReadAllText(log).Trim());
             }
             finally

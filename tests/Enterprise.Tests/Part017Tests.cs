@@ -1,8 +1,7 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using Belsaza.PDF;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -29,18 +28,9 @@ namespace Enterprise.Tests
             IGetPDFResponse response = new BelsazaPDF().GetPDF(StyleSheet, "<berekening><aflossing>125,50</aflossing></berekening>", 2);
 
             Assert.True(response.Success, response.Error);
-            string pdf = Path.Combine(Path.GetTempPath(), "part017_" + Guid.NewGuid().ToString("N") + ".pdf");
-            File.WriteAllBytes(pdf, response.Result);
-            ProcessStartInfo info = new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -");
-            info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
-            using (Process p = Process.Start(info))
-            {
-                string text = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.Contains("Berekening 2", text);
-                Assert.Contains("Aflossing: 125,50", text);
-            }
+            string text = PdfText(response.Result);
+            Assert.Contains("Berekening 2", text);
+            Assert.Contains("Aflossing: 125,50", text);
         }
 
         [Fact]

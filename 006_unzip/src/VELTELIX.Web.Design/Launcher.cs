@@ -180,7 +180,7 @@ namespace Borders.Internal
 
             if (node != null)
             {
-                oBlist.hbtw(node, oBlist.Items.Count == 0);
+                oBlist.CopyFrom(node, oBlist.Items.Count == 0);
             }
         }
 
@@ -190,7 +190,7 @@ namespace Borders.Internal
             VELTELIX.Web.ToolBar item = (VELTELIX.Web.ToolBar)uh;
 
 
-            oBlist.hbtw(item, true);
+            oBlist.CopyFrom(item, true);
         }
     }
 #endif

@@ -322,6 +322,16 @@ namespace App.Internal
         private OutputContext context;
         private object service;
 
+        /// <summary>The design-time host's context belongs to the thread serving the preview request.</summary>
+        [ThreadStatic]
+        private static OutputContext designContext;
+
+        private OutputContext Context
+        {
+            get { return this == Designer ? designContext : context; }
+            set { if (this == Designer) designContext = value; else context = value; }
+        }
+
         public RenderHost(OutputContext context)
         {
             this.context = context;
@@ -335,8 +345,8 @@ namespace App.Internal
         /// <summary>Set while an offline render (or a preview of the designer) runs.</summary>
         public OutputContext vcag
         {
-            get { return context; }
-            set { context = value; }
+            get { return Context; }
+            set { Context = value; }
         }
 
         /// <summary>Registers the designer's preview service with this host.</summary>
@@ -347,12 +357,12 @@ namespace App.Internal
 
         public OutputContext yhuf()
         {
-            return context;
+            return Context;
         }
 
         public OutputContext GetCurrentContext()
         {
-            return context;
+            return Context;
         }
 
         /// <summary>A copy of a control to render for a preview: a new instance with the control's readable and writable properties.</summary>
@@ -372,6 +382,9 @@ namespace App.Internal
                     // properties that cannot be copied as they are keep their defaults on the copy
                 }
             }
+            // the copy renders outside a request: a page of its own gives it the ClientScript/postback references
+            if (copy.Page == null)
+                new System.Web.UI.Page().Controls.Add(copy);
             return copy;
         }
     }

@@ -15,7 +15,9 @@ namespace App.Internal
         SlideMenu,
         TabStrip,
         TreeView,
-        ToolBar
+        ToolBar,
+        ContextMenu,
+        PageContextMenu
     }
 
     /// <summary>Bits of <see cref="NavigationItem"/>'s flag word (item state slot 0).</summary>

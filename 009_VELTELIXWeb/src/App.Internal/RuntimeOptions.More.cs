@@ -20,6 +20,12 @@ namespace App.Internal
             response.AddHeader("Content-Disposition", "attachment; filename=\"" + encoded + "\"; filename*=UTF-8''" + encoded);
         }
 
+        /// <summary>Adds a word to the spell checker's dictionary of a language (global: of every language).</summary>
+        public void lqkv(string lang, string word, bool global)
+        {
+            SpellCheckerRenderer.AddWordsToDictionary(global ? null : lang, word, false);
+        }
+
         /// <summary>The ASPXToPDF control of the page being processed, or null.</summary>
         public VELTELIX.Web.ASPXToPDF ourr()
         {
@@ -36,6 +42,12 @@ namespace App.Internal
 {
     internal static partial class WebControlsModule
     {
+        /// <summary>An appSettings value of web.config, "" when it is not set.</summary>
+        public static string ReadAppSetting(string name)
+        {
+            return System.Configuration.ConfigurationManager.AppSettings[name] ?? string.Empty;
+        }
+
         /// <summary>A new instance of a service the engine was configured with (AJAXPostedFile for the uploads).</summary>
         public static object GetRegisteredService(Type type)
         {

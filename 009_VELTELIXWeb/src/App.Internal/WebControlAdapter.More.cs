@@ -181,5 +181,48 @@ namespace App.Internal
                 }
             }
         }
+
+        /// <summary>Same as IsDesignerMode (the Editor's and FileExplorer's renderers).</summary>
+        protected bool RenderScriptIncludes(HtmlTextWriter writer)
+        {
+            return PrepareRender(writer);
+        }
+
+        /// <summary>The first style that is set, else the last one.</summary>
+        protected static ElementStyle FirstNonEmptyStyle(ElementStyle[] styles)
+        {
+            foreach (ElementStyle style in styles)
+            {
+                if (style != null && !style.IsEmpty)
+                    return style;
+            }
+            return styles[styles.Length - 1];
+        }
+
+        /// <summary>Writes an element style's class and style attributes into an open tag.</summary>
+        internal static void WriteStyle(HtmlTextWriter writer, ElementStyle style, bool designMode)
+        {
+            WriteStyle(writer, style, true, null);
+        }
+
+        /// <summary>
+        /// Writes the hidden field "{id}_hidden" carrying the control's value (IPostedValueSource), named UniqueID + "$value":
+        /// a field named the UniqueID of a control that handles post back events (the Editor) would make the page raise
+        /// that control's event instead of the one the post back is for.
+        /// </summary>
+        protected void RenderValueField(HtmlTextWriter writer)
+        {
+            IPostedValueSource source = HostControl as IPostedValueSource;
+            string value = source == null ? string.Empty : source.GetPostedValue();
+            writer.Write(string.Format("<input type=\"hidden\" id=\"{0}_hidden\" name=\"{1}$value\" value=\"{2}\" />",
+                HostControl.ClientID, HostControl.UniqueID, HttpUtility.HtmlAttributeEncode(value)));
+        }
+
+        /// <summary>The value the control's hidden field (RenderValueField) posted back.</summary>
+        protected string GetHiddenFieldValue()
+        {
+            HttpContext context = HttpContext.Current;
+            return context == null ? null : context.Request.Form[HostControl.UniqueID + "$value"];
+        }
     }
 }

@@ -167,7 +167,7 @@ namespace VELTELIX.Web
                 {
                     ElementStyle style = (ElementStyle)store[index];
                     if(style!=null)
-                        ((WebControlBase)this).GetLifecycle().ApplyElementStyle(style, null);
+                        GetLifecycle().ApplyElementStyle(style, null);
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace VELTELIX.Web
         {
 			if(ContentTemplate==null)
 			{
-                ContentTemplate=new App.Internal.DelegatedTemplate(BuildDialogContent,this);
+                ContentTemplate=new App.Internal.DelegateTemplateBuilder(BuildDialogContent,this);
 			}
 
             base.RegisterClientState();

@@ -15,7 +15,7 @@ $$D{_fx_Callback}(a){this.d=a;};
     var f=form.elements[name];
     if(f&&value!=null)f.value=value;
   }
-  function run(id,parameter){
+  function run(id,parameter,done){
     var form=document.forms[0];
     var data=new FormData(form);
     data.set('eo_cb_id',id);
@@ -43,6 +43,7 @@ $$D{_fx_Callback}(a){this.d=a;};
       field(form,'__VIEWSTATE',text(doc,'ViewState'));
       field(form,'__EVENTVALIDATION',text(doc,'EventValidation'));
       if(panel)panel.setAttribute('data-eo-updated',String(+(panel.getAttribute('data-eo-updated')||0)+1));
+      if(done)done(text(doc,'ExtraData'));
     };
     xhr.send(new URLSearchParams(data).toString());
   }

@@ -18,7 +18,9 @@ $$L{_fx_Items}=$$L{_fx_Items}||function(a){this.d=a;};
           item.addEventListener('mouseout',function(){item.setAttribute('style',normal);});
         }
         if(down)item.addEventListener('mousedown',function(){item.setAttribute('style',down);});
-        if(target)item.addEventListener('click',function(){__doPostBack(target,String(n));});
+        var owner=table.getAttribute('data-eo-owner'),commands=(table.getAttribute('data-eo-commands')||'').split('|');
+        if(owner)item.addEventListener('click',function(){if(window.eo_EditorCommand)eo_EditorCommand(owner,commands[n]);});
+        else if(target)item.addEventListener('click',function(){__doPostBack(target,String(n));});
       })(item,n);
     }
   }

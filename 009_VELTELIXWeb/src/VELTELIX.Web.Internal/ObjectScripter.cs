@@ -90,9 +90,7 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Dialog),"_fx_Dialog"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploader),"_fx_AJAXUploader"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploaderProgressDialog),"_fx_UploaderProgressDialog"),
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellCheckerDialog),"_fx_SpellCheckerDialog"),
-#endif
 
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEdit),"_fx_MaskEditWrapper"),
@@ -100,16 +98,12 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEditSegmentCollection),"_fx_Items"),
 #endif
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Splitter),"_fx_Splitter"),
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellChecker),"_fx_SpellChecker"),
-#endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.EditorStyle),"_fx_EditorStyle"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.EditorTabButtonStyles),"_fx_EditorTabButtonStyles"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.EditorStyleCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Editor),"_fx_Editor"),
-#endif
 
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ColorPicker),"_fx_ColorPicker"),
@@ -119,11 +113,9 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBarItem),"_fx_ToolBarItem"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBarItemCollection),"_fx_Items"),
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.FileExplorer),"_fx_Explorer"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.FileExplorerHolder),"_fx_ExplorerHolder"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Floater),"_fx_Floater"),
-#endif
 
 #if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ImageZoom),"_fx_ImageZoom"),

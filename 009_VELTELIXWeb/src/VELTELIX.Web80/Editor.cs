@@ -26,7 +26,7 @@ namespace VELTELIX.Web
 	[Designer(typeof(EditorDesigner))]
 	[TypeConverter(typeof(BorderImagesConverter))]
 	[ToolboxBitmap(typeof(Editor),"Editor.bmp")]
-	public class Editor : WebControl, INamingContainer, IControlHost, IControlInitializer, IPostBackEventHandler
+	public class Editor : WebControl, INamingContainer, IControlHost, IControlInitializer, IPostBackEventHandler, IPostedValueSource
 	{
 
 		const string DefaultToolBarSkin = "Office2003";
@@ -1220,7 +1220,7 @@ namespace VELTELIX.Web
 		/// <param name="icons">Emoticons to be included in set</param>
 		public static void RegisterEmoticonSet( string name, params Emoticon[] icons )
 		{
-			DesignerServices.Emoticons.Register(name, icons);
+			EmoticonRegistry.RegisterSet(name, icons);
 		}
 
         /// <summary>
@@ -1266,9 +1266,9 @@ namespace VELTELIX.Web
 
 		protected internal override string GetFallbackContent()
         {
-            DesignerServices.PropertyFilterHost.Apply( this, (IStyledRenderer)GetState() );
+            DesignerServices.PropertyFilterHost.RegisterRenderer( this, (IStyledRenderer)GetState() );
 
-            Editor tmp = (Editor)DesignerServices.Host.CreateControl( this );
+            Editor tmp = (Editor)DesignerServices.inys.yhud( this );
             CopyStyleAndId( this, tmp );
 
             tmp.UpdateDesignMode();
@@ -1337,7 +1337,7 @@ namespace VELTELIX.Web
 			GetRenderer().Open();
 
 
-			if ( DesignerServices.Host.Current == null )
+			if ( DesignerServices.inys.vcag == null )
 			{
 				// Build dialog content info
 				ArrayList	infoList = mDialogContentList;
@@ -1369,7 +1369,7 @@ namespace VELTELIX.Web
 					{
 						throw new Exception( "TextAreaCssFile property must be an absolute path (for example, http://yourside/styles/editor.css) or root-relative path starting with '~'(For example, '~/styles/editor.css')." );
 					}
-					textAreaCssFile = PathHelper.ResolveClientUrl( this, textAreaCssFile );
+					textAreaCssFile = PathHelper.ResolveClientUrl( this, null, textAreaCssFile );
 
 					TextAreaCssFile = textAreaCssFile;
 				}
@@ -1449,7 +1449,17 @@ namespace VELTELIX.Web
 			if ( !HasState() || WebControlBase.IsRuntimeActive() )
 			{
 				writer.AddStyleAttribute( "position", "relative" );
+				// client data for Editor.js: the editor element and its SpellChecker's client id
+				writer.AddAttribute( "data-eo-editor", "1" );
+				if ( StringHelpers.IsNonEmpty( SpellCheckerID ) )
+					writer.AddAttribute( "data-eo-spellchecker", SpellCheckerID );
 			}
+		}
+
+		/// <summary>The HTML the editor's hidden field carries ('&lt;' and '&gt;' escaped as EditorAdapter.ApplyPostback reads them).</summary>
+		string IPostedValueSource.GetPostedValue()
+		{
+			return new CharEscaper( new char[]{ '<', '>' } ).Encode( Html ?? string.Empty );
 		}
 
 
@@ -1827,7 +1837,7 @@ namespace VELTELIX.Web
 		}
 
 
-		internal static ToolBarItem CreateCustomToolBarItem( ToolBar parent, string commandName, string toolTip, System.Web.UI.TemplateBuilder builder )
+		internal static ToolBarItem CreateCustomToolBarItem( ToolBar parent, string commandName, string toolTip, System.Web.UI.ITemplate builder )
 		{
 			ToolBarItem	toolBarItem = CreateToolBarItem( parent, commandName, toolTip );
 			toolBarItem.Type = ToolBarItemType.Custom;

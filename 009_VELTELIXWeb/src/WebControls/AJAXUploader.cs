@@ -917,7 +917,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
             if (page != null)
             {
                 System.Web.UI.Control[] dialogs = ControlSearch.FindControlsOfType(page, typeof(AJAXUploaderProgressDialog));
-                foreach (Control dialog in dialogs)
+                foreach (System.Web.UI.Control dialog in dialogs)
                 {
                     items.Add(dialog.ID);
                 }

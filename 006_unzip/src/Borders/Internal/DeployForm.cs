@@ -76,7 +76,17 @@ namespace Borders.Internal
         {
             if (this.EditedControl == null)
                 return string.Empty;
-            return App.Internal.DesignerServices.PropertyFilterHost.ResolveName(this.EditedControl, this.Translate("{0} Definition"));
+            string title = this.Translate("{0} Definition");
+            try
+            {
+                return App.Internal.DesignerServices.PropertyFilterHost.ResolveName(this.EditedControl, title);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono: System.Design's ControlPersister is not implemented; the stand-in writes the markup
+                return "<%@ Register TagPrefix=\"eo\" Namespace=\"VELTELIX.Web\" Assembly=\"VELTELIX.Web\" %>\r\n<!-- " + title + " -->\r\n"
+                    + StandIn.Design.ControlMarkup.Persist(this.EditedControl, "eo", "VELTELIX.Web");
+            }
         }
 
         /// <summary>Writes the markup to the file and marks the builder's work as saved.</summary>

@@ -610,7 +610,7 @@ namespace Borders.Internal
 			VELTELIX.Web.ToolBarItemCollection items = parent == itemsNode ? this.EditedToolBar.Items : this.EditedToolBar.ItemTemplates;
 			int index = node.Index;
 			VELTELIX.Web.ToolBarItem item = (VELTELIX.Web.ToolBarItem)node.Tag;
-			items.Remove(item);
+			((System.Collections.IList)items).Remove(item);
 			node.Remove();
 			System.Windows.Forms.TreeNode next = node;
 			if (e.Button == toolMoveUp)
@@ -634,7 +634,7 @@ namespace Borders.Internal
 			}
 			if (index >= 0)
 			{
-				items.Insert(index, item);
+				((System.Collections.IList)items).Insert(index, item);
 				parent.Nodes.Insert(index, node);
 			}
 			if (next != null)

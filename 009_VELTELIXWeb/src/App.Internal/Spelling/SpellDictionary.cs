@@ -1,4 +1,3 @@
-#if WEB_MORE // with the spell checker files (UserDictionary, ProviderEntry: gayont6.cs) of issue 14
 using System;
 using System.Collections;
 using System.IO;
@@ -84,4 +83,3 @@ namespace App.Internal
         }
     }
 }
-#endif

@@ -1,4 +1,3 @@
-#if WEB_MORE // with the spell checker files (UserDictionary, ProviderEntry: gayont6.cs) of issue 14
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -122,4 +121,3 @@ namespace App.Internal
         }
     }
 }
-#endif

@@ -21,7 +21,7 @@ namespace VELTELIX.Web
     [ParseChildren(true)]
     [PersistChildren(false)]
     [Designer(typeof(GridDesigner))]
-    public class Grid : WebControl, IGridRenderer, IPostBackEventHandler, INamingContainer
+    public partial class Grid : WebControl, IGridRenderer, IPostBackEventHandler, INamingContainer
     {
         private enum GridSlot : int
         {
@@ -1095,7 +1095,9 @@ namespace VELTELIX.Web
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            if (Page != null && Page.IsPostBack && WebControlAdapter.FindPostedState(Page.Request.Form[WebControlAdapter.PostedStatesField], ClientID) != null)
+            // only a posted state with changes (children): an empty one must not take the postback event of another control
+            StateEntry posted = Page != null && Page.IsPostBack ? WebControlAdapter.FindPostedState(Page.Request.Form[WebControlAdapter.PostedStatesField], ClientID) : null;
+            if (posted != null && posted.Children != null && posted.Children.Length > 0)
                 Page.RegisterRequiresRaiseEvent(this);
         }
 

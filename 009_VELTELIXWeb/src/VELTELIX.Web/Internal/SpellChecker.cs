@@ -22,7 +22,7 @@ namespace App.Internal
 		{
 			base.ConfigureScripts();
 
-			if (!DesignerServices.PropertyFilterHost.IsDesignMode(this.HostControl))
+			if (!DesignerServices.PropertyFilterHost.IsAttached(this.HostControl))
 			{
 				AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
 				AddScriptFeature("07112A06-6CEB-4A35-B9DE-2B5621D4AC71");

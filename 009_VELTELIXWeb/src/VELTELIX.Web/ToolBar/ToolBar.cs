@@ -36,6 +36,7 @@ namespace VELTELIX.Web
         private ToolBarItemCollection items;
         private ToolBarItemCollection itemTemplates;
         private bool isSkin;
+        private string ownerClientId;
 
         public ToolBar()
             : base(HtmlTextWriterTag.Table, typeof(ITabRenderer))
@@ -185,6 +186,26 @@ namespace VELTELIX.Web
                 OnItemClick(new ToolBarEventArgs(items[index]));
         }
 
+        /// <summary>The client id of the control that owns this tool bar (the Editor): its client script handles the clicks.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string OwnerClientId
+        {
+            get { return ownerClientId; }
+            set { ownerClientId = value; }
+        }
+
+        /// <summary>The first item with the command name, or null.</summary>
+        public ToolBarItem FindItem(string commandName)
+        {
+            foreach (ToolBarItem item in items)
+            {
+                if (item.CommandName == commandName)
+                    return item;
+            }
+            return null;
+        }
+
         /// <summary>Marks this tool bar as a built-in skin (ToolBarPresets).</summary>
         internal void uyll()
         {
@@ -288,8 +309,16 @@ namespace VELTELIX.Web
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             base.AddAttributesToRender(writer);
-            if (Page != null && AutoPostBack)
+            if (Page != null && AutoPostBack && ownerClientId == null)
                 writer.AddAttribute("data-eo-postback", UniqueID);
+            if (ownerClientId != null)
+            {
+                writer.AddAttribute("data-eo-owner", ownerClientId);
+                string[] commands = new string[items.Count];
+                for (int i = 0; i < commands.Length; i++)
+                    commands[i] = items[i].CommandName;
+                writer.AddAttribute("data-eo-commands", string.Join("|", commands));
+            }
             writer.AddAttribute("data-eo-hover", ItemStyleText(HoverStyle));
             writer.AddAttribute("data-eo-down", ItemStyleText(DownStyle));
         }

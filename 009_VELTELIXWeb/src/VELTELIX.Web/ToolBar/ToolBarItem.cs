@@ -17,6 +17,7 @@ namespace VELTELIX.Web
         private string toolTip;
         private string commandName;
         private bool pushed;
+        private bool disabled;
         private int dropDownButtonWidth = int.MinValue;
         private ElementStyle normalStyle;
         private ElementStyle hoverStyle;
@@ -66,6 +67,14 @@ namespace VELTELIX.Web
         {
             get { return pushed; }
             set { pushed = value; }
+        }
+
+        /// <summary>Whether the item is disabled (a click on it does nothing).</summary>
+        [DefaultValue(false)]
+        public bool Disabled
+        {
+            get { return disabled; }
+            set { disabled = value; }
         }
 
         [DefaultValue(int.MinValue)]

@@ -582,7 +582,7 @@ namespace VELTELIX.Web
 				all.AddRange(ControlSearch. FindControlsOfType (namingctrl,typeof(System.Web.UI.WebControls.LinkButton)));
 				all.AddRange(ControlSearch. FindControlsOfType (namingctrl, typeof (ImageButtonInfo)));
 
-				foreach (Control ctlr in all)
+				foreach (System.Web.UI.Control ctlr in all)
 				{
 					string id =ctlr.ID;
 					if (StringHelpers.IsNonEmpty(id))

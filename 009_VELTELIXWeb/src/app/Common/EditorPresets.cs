@@ -175,7 +175,7 @@ namespace App.Internal
 			container.Controls.Add(tb1);
 			container.Controls.Add(new System.Web.UI.LiteralControl("</div>"));
 			VELTELIX.Web.ToolBar tbs = ToolBarPresets.FindToolBar("Style2");
-			tb1.hbtw(tbs,false);
+			tb1.CopyFrom(tbs,false);
 			tb1.Width = new System.Web.UI.WebControls.Unit("100%");
 			VELTELIX.Web.Editor.CreateCustomToolBarItem(tb1,"Fonts","Fonts",
 				new DelegateTemplateBuilder(new ControlAction(AddFontDropDown),null));
@@ -194,7 +194,7 @@ namespace App.Internal
 			container.Controls.Add(new System.Web.UI.LiteralControl(@"<DIV style=""OVERFLOW-Y: hidden; HEIGHT: 28px"">"));
 			container.Controls.Add(tb1);
 			container.Controls.Add(new System.Web.UI.LiteralControl("</div>"));
-			tb1.hbtw(tbs,false);
+			tb1.CopyFrom(tbs,false);
 			tb1.Width = new System.Web.UI.WebControls.Unit("100%");
 			VELTELIX.Web.Editor.CreateButtonToolBarItem(tb1,"ForeColor","Fore Color","00101029").
 				Type = VELTELIX.Web.ToolBarItemType.DropDownMenu;

@@ -394,7 +394,7 @@ namespace VELTELIX.Web
             }
             else
             {
-                Control list = FindDataSourceControl();
+                System.Web.UI.Control list = FindDataSourceControl();
                 if (list is IListSource)
                 {
                     IListSource lsource = (IListSource)list;
@@ -544,8 +544,8 @@ namespace VELTELIX.Web
             this.dataItem = dataItem;
             this.itemIndex = itemIndex;
 
-            bigItem = new Control();
-            smallItem = new Control();
+            bigItem = new System.Web.UI.Control();
+            smallItem = new System.Web.UI.Control();
 
             Controls.Add(bigItem);
             Controls.Add(smallItem);
@@ -572,19 +572,19 @@ namespace VELTELIX.Web
         /// </summary>
         public object DataItem { get { return dataItem; } }
 
-        private Control bigItem;
-        private Control smallItem;
+        private System.Web.UI.Control bigItem;
+        private System.Web.UI.Control smallItem;
 
         /// <summary>
         /// The <see cref="Control" /> usually used with big item template. 
         /// If big item template is not set, this "control" can still be used with other tempaltes.
         /// </summary>
-        public Control BigItem { get { return bigItem; } }
+        public System.Web.UI.Control BigItem { get { return bigItem; } }
         /// <summary>
         /// The <see cref="Control" /> usually used with small item template. 
         /// If small item template is not set, this "control" can still be used with other tempaltes.
         /// </summary>
-        public Control SmallItem { get { return smallItem; } }
+        public System.Web.UI.Control SmallItem { get { return smallItem; } }
     }
 
     /// <summary>

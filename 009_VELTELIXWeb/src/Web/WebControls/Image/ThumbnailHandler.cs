@@ -61,7 +61,7 @@ namespace App.Internal {
 
                 if (thumb == null) {
                     //Load the default image
-                    thumb = new Bitmap(DesignerServices.Instance.GetResource("00104001"));
+                    thumb = new Bitmap(ResourceRegistry.Instance.OpenStream("00104001"));
                 }
 
                 response.ContentType = "image/Jpeg";

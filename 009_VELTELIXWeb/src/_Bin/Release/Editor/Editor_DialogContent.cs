@@ -144,7 +144,7 @@ namespace VELTELIX.Web {
 
         [EditorBrowsable( EditorBrowsableState.Never )]
         static public string GetDialogHtml( string commandName , Editor ownerEditor ) {
-            Control control = new Control();
+            System.Web.UI.Control control = new System.Web.UI.Control();
             switch( commandName ) {
                 case "Find":
                     AddFindDialog( control );
@@ -167,13 +167,13 @@ namespace VELTELIX.Web {
             }
 
             if( control != null ) {
-                return DesignerServices.PropertyFilterHost.RenderControls( control.Controls , ownerEditor );
+                return DesignerServices.PropertyFilterHost.ResolveName( control.Controls , ownerEditor );
             } else {
                 return string.Empty;
             }
         }
 
-        internal static void AddFindDialog( Control control ) {
+        internal static void AddFindDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <div style=""width:400px"">
 <table cellspacing=""3"" cellpadding=""1"" border=""0"" style=""float:right;"">
@@ -232,7 +232,7 @@ namespace VELTELIX.Web {
             control.Controls.Add( new LiteralControl( fragment ) );
         }
 
-        internal static void AddInsertImageDialog( Control control ) {
+        internal static void AddInsertImageDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <table cellspacing=""3"" cellpadding=""1"" border=""0"">
 	<tr>
@@ -268,7 +268,7 @@ namespace VELTELIX.Web {
             control.Controls.Add( new LiteralControl( fragment ) );
         }
 
-        internal static void AddInsertLinkDialog( Control control ) {
+        internal static void AddInsertLinkDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <table cellspacing=""3"" cellpadding=""1"" border=""0"">
 	<tr>
@@ -298,7 +298,7 @@ namespace VELTELIX.Web {
             control.Controls.Add( new LiteralControl( fragment ) );
         }
 
-        internal static void AddInsertAnchorDialog( Control control ) {
+        internal static void AddInsertAnchorDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <table cellspacing=""3"" cellpadding=""1"" border=""0"">
 	<tr>
@@ -324,7 +324,7 @@ namespace VELTELIX.Web {
             control.Controls.Add( new LiteralControl( fragment ) );
         }
 
-        internal static void AddInsertTableDialog( Control control ) {
+        internal static void AddInsertTableDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <table cellspacing=""3"" cellpadding=""1"" border=""0"">
 	<tr>
@@ -383,7 +383,7 @@ namespace VELTELIX.Web {
             control.Controls.Add( new LiteralControl( fragment ) );
         }
 
-        internal static void AddPasteDialog( Control control ) {
+        internal static void AddPasteDialog( System.Web.UI.Control control ) {
             string fragment = @"
 <p>
 Please press Ctrl+V to paste the text, then click OK.

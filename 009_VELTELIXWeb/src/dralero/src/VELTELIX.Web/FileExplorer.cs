@@ -542,8 +542,8 @@ namespace VELTELIX.Web
 
         protected internal override string GetFallbackContent()
         {
-            DesignerServices.PropertyFilterHost.ApplyState(this, (IStyledRenderer)GetState());
-            FileExplorer node = (FileExplorer)DesignerServices.PeerFactory.CreatePeer(this);
+            DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
+            FileExplorer node = (FileExplorer)DesignerServices.inys.yhud(this);
             CopyStyleAndId(this, node);
 
             node.UpdateDesignMode();
@@ -560,6 +560,17 @@ namespace VELTELIX.Web
             writer.Flush();
             stringWriter.Flush();
             return b.ToString();
+        }
+
+        /// <summary>Client data for FExplorer.js: the selected folder (posted back as the explorer's client state).</summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!HasState() || WebControlBase.IsRuntimeActive())
+            {
+                writer.AddAttribute("data-eo-explorer", "1");
+                writer.AddAttribute("data-eo-folder", _selectedFolder ?? string.Empty);
+            }
         }
 
         protected override void RenderBody(HtmlTextWriter writer)
@@ -588,7 +599,7 @@ namespace VELTELIX.Web
 
             // Pass the IDs of the inner controls to the client
 
-            Control c = FindInnerControl(this, "PathLabel", typeof(Label));
+            System.Web.UI.Control c = FindInnerControl(this, "PathLabel", typeof(Label));
             if (c != null) { WriteBag()[(int)ControlOptionKey.PathLabelIdKey] = c.ClientID; }
 
             c = FindInnerControl(this, "FolderTree", typeof(TreeView));
@@ -605,7 +616,7 @@ namespace VELTELIX.Web
                 {
                     if (string.IsNullOrEmpty(deleteColumn.HeaderText))
                     {
-                        deleteColumn.HeaderText = LL("00101060", string.Format(DesignerServices.ScriptResources.GetString("_fx_eo_FileExplorer_DeleteSelected") + "('{0}');", ClientID));
+                        deleteColumn.HeaderText = LL("00101060", string.Format(ClientScripts.GetFunctionName("_fx_eo_FileExplorer_DeleteSelected") + "('{0}');", ClientID));
                     }
                 }
             }
@@ -624,7 +635,7 @@ namespace VELTELIX.Web
 
             // Hook up the descendant ToolBars
 
-            Control[] toolbars = ControlSearch.FindControlsOfType(this, typeof(ToolBar));
+            System.Web.UI.Control[] toolbars = ControlSearch.FindControlsOfType(this, typeof(ToolBar));
             foreach (ToolBar toolbar in toolbars)
             {
                 foreach (ToolBarItem item in toolbar.Items)
@@ -675,7 +686,7 @@ namespace VELTELIX.Web
 
             // Get preview panel
 
-            Control preview = FindInnerControl(this, "PreviewPanel", typeof(PlaceHolder));
+            System.Web.UI.Control preview = FindInnerControl(this, "PreviewPanel", typeof(PlaceHolder));
             if (preview != null)
             {
                 string s = string.Format("<div id=\"{0}_p\" style=\"overflow:auto;\"><table border=\"0\" cellspacing=\"0\" cellpadding=\"0\" id=\"{0}_t\" width=\"100%\" height=\"100%\"><tr><td align=\"center\" valign=\"middle\"></td></tr></table></div>", ClientID);
@@ -729,9 +740,9 @@ namespace VELTELIX.Web
             }
         }
 
-        private Control FindInnerControl(Control parent, string id, System.Type type)
+        private System.Web.UI.Control FindInnerControl(System.Web.UI.Control parent, string id, System.Type type)
         {
-            foreach (Control c in parent.Controls)
+            foreach (System.Web.UI.Control c in parent.Controls)
             {
                 if (c.ID == id)
                 {
@@ -740,7 +751,7 @@ namespace VELTELIX.Web
                         return c;
                     }
                 }
-                Control c2 = FindInnerControl(c, id, type);
+                System.Web.UI.Control c2 = FindInnerControl(c, id, type);
                 if (c2 != null) { return c2; }
             }
             return null;
@@ -1039,7 +1050,7 @@ namespace VELTELIX.Web
         private void _InitGetFiles(Grid fileGrid, string newDir, string sortBy, bool asc)
         {
             fileGrid.Items.Clear();
-            fileGrid.KeyField = "PathInfo";
+            fileGrid.DataKeyField = "PathInfo";
             ArrayList files = new ArrayList();
 
             try
@@ -1129,6 +1140,8 @@ namespace VELTELIX.Web
                 _demoResult = "upload_failed";
             }
             u.ClearPostedFiles();
+            // the file list shows the upload (the grid's own callback refresh is not here: WEB_MORE lines of GridRenderer)
+            if (_fileGrid != null && StringHelpers.IsNonEmpty(_selectedFolder)) { _InitGetFiles(_fileGrid, _selectedFolder); }
         }
 
         public static void DeleteUploadedFilesForDemoMode(HttpApplication app)
@@ -1205,7 +1218,7 @@ namespace VELTELIX.Web
                     ArrayList controls = new ArrayList();
                     controls.AddRange(ControlSearch.FindControlsOfType(page, typeof(Label)));
                     controls.AddRange(ControlSearch.FindControlsOfType(page, typeof(TextBox)));
-                    foreach (Control c in controls)
+                    foreach (System.Web.UI.Control c in controls)
                     {
                         items.Add(c.ID);
                     }
@@ -1235,7 +1248,7 @@ namespace VELTELIX.Web
                 _sizeText = kb.ToString() + "K";
 
                 string ext = Path.GetExtension(localPath);
-                string iconUrl = DesignerServices.FileIcons.GetIconUrl(owner, ext);
+                string iconUrl = ResourceRegistry.Instance.RenderIcon(owner, ext);
                 _icon = string.Format("<img src=\"{0}\" />", iconUrl);
             }
 

@@ -17,7 +17,7 @@ namespace App.Internal{
         protected override void ConfigureScripts(){
             base.ConfigureScripts();
 
-            if(DesignerServices.PropertyFilterHost.IsFiltered(HostControl) && DesignerServices.AjaxSupport.Current == null)return;
+            if(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.inys.vcag == null)return;
         
             RenderCssFile(EditorControl , false);
             AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
@@ -34,6 +34,7 @@ namespace App.Internal{
             AddScriptFeature("1DA87E1E-F3F2-4AB2-B1DB-25FD3A8B2CA5");
             AddScriptFeature("8D3179D3-ED55-4CC2-A25B-152E0059BE6E");
 
+            ClientScripts.EnsureEmitter(); // a page without a ScriptManager has none yet
             ClientScripts.RegisterScriptKey(EditorControl.EmoticonSet);
         }
 
@@ -105,7 +106,7 @@ namespace App.Internal{
 
                 writer.RenderEndTag();
             }else{
-                RenderHiddenField(writer);
+                RenderValueField(writer);
                 if(this.formatCallback != null){
                     formatCallback.RenderControl(writer);
                 }
@@ -431,6 +432,12 @@ namespace App.Internal{
             {
                 this.BindToolBars(child);
             }
+        }
+
+        /// <summary>The editor's HTML for its client state ('<' '>' escaped when encode is set, as ApplyPostback reads it).</summary>
+        public override string GetDisplayText(bool encode){
+            string html = EditorControl.Html ?? string.Empty;
+            return encode ? new CharEscaper(new char[]{'<', '>'}).Encode(html) : html;
         }
 
         protected override void ApplyPostback(StateEntry entry){

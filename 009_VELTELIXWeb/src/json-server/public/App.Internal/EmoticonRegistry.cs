@@ -131,7 +131,7 @@ namespace App.Internal{
                         idn += ResourceIdBase;
                         id = ResourceRegistry.FormatId(idn);
 
-                        fileStream = DesignerServices.Resources.OpenStream(id);
+                        fileStream = ResourceRegistry.Instance.OpenStream(id);
 
                         ext = ".gif";
                     }

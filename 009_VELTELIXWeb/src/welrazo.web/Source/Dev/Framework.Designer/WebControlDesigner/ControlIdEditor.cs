@@ -440,7 +440,6 @@ namespace App.Internal
             base.OnComponentChanged(sender, ce);
         }
     }
-#if WEB_MORE // names a control type of a later 009 issue
     class EditorDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -504,10 +503,11 @@ namespace App.Internal
 
         private void OnCustomizeDialogs(object sender, EventArgs e)
         {
-            DesignerServices.DialogServices.CustomizeDialogs((Editor)Component);
+#if WEB_MORE // IDesignerEditor.SetEditor (the designer's dialog customizer) comes with WEB_MORE
+            DesignerServices.DesignerEditor.SetEditor((Editor)Component);
+#endif
         }
     }
-#endif
 #if WEB_DATA // names a control type of a later 009 issue
     class ListBoxDesigner : ControlFrameDesigner
     {
@@ -589,7 +589,6 @@ namespace App.Internal
         }
     }
 #endif
-#if WEB_MORE // names a control type of a later 009 issue
     class FileExplorerDesigner : ControlFrameDesigner
     {
         public override string GetDesignTimeHtml()
@@ -601,7 +600,6 @@ namespace App.Internal
             return CreateMessageHtml(message);
         }
     }
-#endif
 #if WEB_DATA // names a control type of a later 009 issue
     class GridDesigner : ControlDesignerBase
     {

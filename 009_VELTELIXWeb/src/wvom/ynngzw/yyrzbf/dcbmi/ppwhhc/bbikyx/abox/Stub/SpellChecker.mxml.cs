@@ -26,7 +26,7 @@ namespace VELTELIX.Web
     public class SpellChecker : WebControl, ISelectable
     {
         private const int DefaultMaxSuggestions = 10;
-        private Control _frame;
+        private System.Web.UI.Control _frame;
         private PairedStateNode _store;
 
         /// <summary>
@@ -470,6 +470,9 @@ namespace VELTELIX.Web
             UpdateDesignMode();
             if (!HasState())
             {
+                // client data for SpellCheck.js: the check callback, the language, the dialog
+                writer.Write("<span id=\"{0}\" style=\"display:none\" data-eo-callback=\"{1}\" data-eo-lang=\"{2}\" data-eo-max=\"{3}\"></span>",
+                    ClientID, _frame.ClientID, System.Web.HttpUtility.HtmlAttributeEncode(Language), MaxSuggestions);
                 this.RenderChildren(writer);
                 GetRenderer().RenderHeader(writer);
                 GetRenderer().Render(writer);
@@ -485,7 +488,7 @@ namespace VELTELIX.Web
 
             if (StringHelpers.IsNonEmpty(StartButton))
             {
-                Control button = this.NamingContainer.FindControl(StartButton);
+                System.Web.UI.Control button = this.NamingContainer.FindControl(StartButton);
                 System.Web.UI.WebControls.WebControl webButton = button as System.Web.UI.WebControls.WebControl;
                 if (webButton != null)
                 {
@@ -503,7 +506,7 @@ namespace VELTELIX.Web
                 {
                     if (i > 0)
                         ids += ",";
-                    Control target = this.NamingContainer.FindControl(parts[i]);
+                    System.Web.UI.Control target = this.NamingContainer.FindControl(parts[i]);
                     if (target != null)
                         ids += target.ClientID;
                     else
@@ -542,7 +545,7 @@ namespace VELTELIX.Web
             }
             else if (StringHelpers.IsNonEmpty(DialogID))
             {
-                Control dialog = this.NamingContainer.FindControl(DialogID);
+                System.Web.UI.Control dialog = this.NamingContainer.FindControl(DialogID);
                 if (dialog != null)
                 {
                     if (dialog is SpellCheckerDialog)
@@ -610,10 +613,10 @@ namespace VELTELIX.Web
                 Page page = context.OwnerPage;
                 if (page != null)
                 {
-                    Control[] controls = ControlSearch.FindControlsOfType(page, typeof(SpellCheckerDialog));
+                    System.Web.UI.Control[] controls = ControlSearch.FindControlsOfType(page, typeof(SpellCheckerDialog));
                     for (int i = 0; i < controls.Length; i++)
                     {
-                        Control control = controls[i];
+                        System.Web.UI.Control control = controls[i];
                         items.Add(control.ID);
                     }
                 }
@@ -628,10 +631,10 @@ namespace VELTELIX.Web
                 Page page = context.OwnerPage;
                 if (page != null)
                 {
-                    Control[] controls = ControlSearch.FindControlsOfType(page, typeof(ContextMenu));
+                    System.Web.UI.Control[] controls = ControlSearch.FindControlsOfType(page, typeof(ContextMenu));
                     for (int i = 0; i < controls.Length; i++)
                     {
-                        Control control = controls[i];
+                        System.Web.UI.Control control = controls[i];
                         items.Add(control.ID);
                     }
                 }

@@ -1,0 +1,116 @@
+// Stands in for System.Design's System.Web.UI.Design.ControlPersister.PersistControl, which Mono 6.8 leaves
+// unimplemented (it throws NotImplementedException): writes a control's ASP.NET markup the way the persister does -
+// a tag with runat="server", simple properties as attributes (sub-properties of attribute-persisted objects as
+// Name-Sub="..."), inner properties and collections as child elements. Compiled into VELTELIX.Web.Design (006),
+// whose Deploy tab falls back on it when VELTELIX.Web's DesignerHost.ResolveName meets Mono's unimplemented persister.
+using System.Collections;
+using System.ComponentModel;
+using System.IO;
+using System.Web;
+using System.Web.UI;
+
+namespace StandIn.Design
+{
+    internal static class ControlMarkup
+    {
+        /// <summary>The markup of the control; types of the given namespace get the given tag prefix.</summary>
+        public static string Persist(Control control, string tagPrefix, string tagNamespace)
+        {
+            StringWriter writer = new StringWriter();
+            WriteObject(writer, control, tagPrefix, tagNamespace, true);
+            return writer.ToString();
+        }
+
+        private static string TagOf(object value, string tagPrefix, string tagNamespace)
+        {
+            string name = value.GetType().Name;
+            return value.GetType().Namespace == tagNamespace ? tagPrefix + ":" + name : name;
+        }
+
+        private static void WriteObject(TextWriter writer, object value, string tagPrefix, string tagNamespace, bool isControl)
+        {
+            ArrayList attributes = new ArrayList();
+            StringWriter inner = new StringWriter();
+            if (isControl)
+                attributes.Add("runat=\"server\"");
+            WriteProperties(value, string.Empty, attributes, inner, tagPrefix, tagNamespace);
+            WriteElement(writer, TagOf(value, tagPrefix, tagNamespace), attributes, inner.ToString());
+        }
+
+        private static void WriteElement(TextWriter writer, string tag, ArrayList attributes, string body)
+        {
+            writer.Write("<" + tag);
+            foreach (string attribute in attributes)
+                writer.Write(" " + attribute);
+            if (body.Length == 0)
+            {
+                writer.WriteLine(" />");
+                return;
+            }
+            writer.WriteLine(">");
+            writer.Write(body);
+            writer.WriteLine("</" + tag + ">");
+        }
+
+        private static void WriteProperties(object owner, string prefix, ArrayList attributes, TextWriter inner, string tagPrefix, string tagNamespace)
+        {
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(owner))
+            {
+                DesignerSerializationVisibility visibility = ((DesignerSerializationVisibilityAttribute)property.Attributes[typeof(DesignerSerializationVisibilityAttribute)]).Visibility;
+                PersistenceMode mode = ((PersistenceModeAttribute)property.Attributes[typeof(PersistenceModeAttribute)]).Mode;
+                if (visibility == DesignerSerializationVisibility.Hidden)
+                    continue;
+                object value;
+                try
+                {
+                    value = property.GetValue(owner);
+                }
+                catch
+                {
+                    continue;
+                }
+                if (value == null)
+                    continue;
+
+                if (visibility == DesignerSerializationVisibility.Content || (mode != PersistenceMode.Attribute && !(value is string)))
+                {
+                    if (mode == PersistenceMode.Attribute && !(value is IEnumerable))
+                    {
+                        WriteProperties(value, prefix + property.Name + "-", attributes, inner, tagPrefix, tagNamespace);
+                        continue;
+                    }
+                    StringWriter body = new StringWriter();
+                    ArrayList own = new ArrayList();
+                    if (value is IEnumerable && !(value is string))
+                    {
+                        foreach (object item in (IEnumerable)value)
+                            WriteObject(body, item, tagPrefix, tagNamespace, item is Control);
+                    }
+                    else
+                    {
+                        WriteProperties(value, string.Empty, own, body, tagPrefix, tagNamespace);
+                    }
+                    if (body.ToString().Length > 0 || own.Count > 0)
+                        WriteElement(inner, property.Name, own, body.ToString());
+                    continue;
+                }
+
+                if (property.IsReadOnly || !property.ShouldSerializeValue(owner))
+                    continue;
+                string text;
+                try
+                {
+                    text = property.Converter.ConvertToInvariantString(value);
+                }
+                catch
+                {
+                    continue;
+                }
+                if (mode == PersistenceMode.Attribute)
+                    attributes.Add(prefix + property.Name + "=\"" + HttpUtility.HtmlAttributeEncode(text) + "\"");
+                else
+                    inner.WriteLine("<" + property.Name + ">" + HttpUtility.HtmlEncode(text) + "</" + property.Name + ">");
+            }
+        }
+    }
+}

@@ -1,0 +1,300 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using System.ComponentModel.Design;
+using Borders.Internal;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    [Collection("WinForms")]
+    public class Part006Tests
+    {
+        // Visual Studio's web project service (System.Design's IWebApplication / IProjectItem) naming the web root.
+        class WebProject : RealProxy
+        {
+            const string Design = ", System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a";
+            readonly string root;
+            WebProject(string type, string root) : base(Type.GetType(type + Design)) { this.root = root; }
+            public static object Application(string root) { return new WebProject("System.Web.UI.Design.IWebApplication", root).GetTransparentProxy(); }
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "get_RootProjectItem" ? new WebProject("System.Web.UI.Design.IProjectItem", root).GetTransparentProxy()
+                              : call.MethodName == "get_PhysicalPath" ? root : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        // The design-time site of a control on a page of that web project.
+        class WebSite : ISite
+        {
+            readonly object application;
+            public WebSite(string root) { application = WebProject.Application(root); }
+            public IComponent Component { get { return null; } }
+            public IContainer Container { get { return null; } }
+            public bool DesignMode { get { return true; } }
+            public string Name { get; set; }
+            public object GetService(Type t) { return t.Name == "IWebApplication" ? application : null; }
+        }
+
+        class Context : ITypeDescriptorContext
+        {
+            public Context(object instance) { Instance = instance; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+            public object GetService(Type t) { return null; }
+        }
+
+        static string NewDirectory(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p006-" + name + "-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        // Rule the designer rests on: attaching a control to a page writes eo_web.ashx into the web project's root,
+        // unless web.config already names the handler's location (eo_HandlerLocation).
+        [Fact]
+        public void AttachComponentWritesHandlerUnlessConfigured()
+        {
+            var editor = new WebControlEditors();
+            string plain = NewDirectory("plain");
+            string configured = NewDirectory("configured");
+            File.WriteAllText(Path.Combine(configured, "web.config"),
+                "<configuration><appSettings><add key='eo_HandlerLocation' value='~/eo.ashx'/></appSettings></configuration>");
+
+            editor.AttachComponent(new Component { Site = new WebSite(plain) });
+            editor.AttachComponent(new Component { Site = new WebSite(configured) });
+
+            Assert.Contains("WebHandler Class=\"EO.Web.Runtime\"", File.ReadAllText(Path.Combine(plain, "eo_web.ashx")));
+            Assert.False(File.Exists(Path.Combine(configured, "eo_web.ashx")));
+        }
+
+        // Join the designer verbs rest on: VELTELIX.Web loads this assembly by name and takes WebControlEditors as its
+        // IDesignerEditor (DesignerServices.DesignerEditor, internal to VELTELIX.Web).
+        [Fact]
+        public void VeltelixWebFindsTheDesignerEditor()
+        {
+            object editor = typeof(VELTELIX.Web.WebControl).Assembly.GetType("App.Internal.DesignerServices")
+                .GetProperty("DesignerEditor").GetValue(null, null);
+            Assert.IsType<WebControlEditors>(editor);
+        }
+
+        // Job: the border image editor, opened through IDesignerEditor.EditStringArray (VELTELIX.Web's BorderImages
+        // editor), takes a built-in border image set and hands back its image names.
+        [Fact]
+        public void BorderImageEditorEditsBorderImages()
+        {
+            App.Internal.IDesignerEditor editor = new WebControlEditors();
+            var context = new App.Internal.TypeEditContext(new Context(new VELTELIX.Web.CustomItem()));
+            string[] names = new string[9];
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                BorderImageEditor form = Application.OpenForms.OfType<BorderImageEditor>().FirstOrDefault();
+                if (form == null) return;
+                timer.Stop();
+                typeof(BorderImageEditor).GetMethod("SetBuiltInImages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(form, new object[] { "WinMCE" });      // the "WinMCE" item of its built-in sets menu
+                form.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+
+            Assert.True(editor.EditStringArray(context, null, null, ref names));
+            Assert.Equal("00020201", names[0]);
+        }
+
+        // The builder the program starts for a Launcher argument (Launcher.StartDemo's mapping).
+        static BaseBuilderForm CreateBuilder(string name)
+        {
+            switch (name)
+            {
+                
+                
+                
+                case "Dialog": { var b = new DialogBuilder(); b.Configure(null, name); return b; }
+                case "Splitter": { var b = new SplitterEditorProvider(); b.Configure(null, name); return b; }
+                case "Editor": { var b = new EditorBuilder(); b.Configure(null, name); return b; }
+                case "ToolBar": { var b = new ToolBarDemo(); b.Configure(null, name); return b; }
+                case "ColorPicker": { var b = new ColorPickerBuilderForm(); b.Configure(null, name); return b; }
+                case "ComboBox": { var b = new ComboBoxBuilderForm(); b.Configure(null, name); return b; }
+                case "List": { var b = new ListBoxBuilder(); b.Configure(null, name); return b; }
+                case "Rating": { var b = new RatingBuilder(); b.Configure(null, name); return b; }
+                case "Slider": { var b = new SliderBuilder(); b.Configure(null, name); return b; }
+                case "Calendar": { var b = new CalendarBuilderForm2(); b.Configure(null, name); return b; }
+                case "Grid": { var b = new CalendarBuilderForm(); b.Configure(null, name); return b; }
+                
+                default:
+                {
+                    var b = new NavigatorBuilderForm();
+                    b.Attach(null, (App.Internal.NavigatorType)Enum.Parse(typeof(App.Internal.NavigatorType), name));
+                    return b;
+                }
+            }
+        }
+
+        static T Find<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).First();
+        }
+
+        // Job: each builder opens, starts a new control (Project tab), applies a skin (Template tab), changes a
+        // property, renders the preview and saves the control's markup (Deploy tab).
+        [Theory]
+        [InlineData("Menu")]
+        [InlineData("TabStrip")]
+        [InlineData("TreeView")]
+        [InlineData("Calendar")]
+        [InlineData("Grid")]
+        [InlineData("Splitter")]
+        [InlineData("ToolBar")]
+        [InlineData("Dialog")]
+        [InlineData("Editor")]
+        [InlineData("ColorPicker")]
+        [InlineData("ComboBox")]
+        [InlineData("List")]
+        [InlineData("Rating")]
+        [InlineData("Slider")]
+        public void BuilderAppliesSkinPreviewsAndSavesMarkup(string name)
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p006-" + name)).FullName;
+            using (BaseBuilderForm builder = CreateBuilder(name))
+            {
+                builder.Show();
+                Find<TextBox>(builder, "txtRootDir").Text = root;
+                Find<Button>(builder, "btnNew").PerformClick();
+                Assert.NotNull(builder.EditedControl);
+
+                ListBox skins = Find<ListBox>(builder, "lbSkins");
+                builder.SelectTab("tabSkin");
+                skins.SelectedIndex = Enumerable.Range(0, skins.Items.Count).First(i => !skins.Items[i].ToString().EndsWith("(Free)"));
+                Find<Button>(builder, "btnApply").PerformClick();
+                Assert.Equal("None", builder.EditedControl.ControlSkinID);
+
+                builder.EditedControl.Width = System.Web.UI.WebControls.Unit.Pixel(321);
+
+                DesignHost.Instance.BeginRequest(PreviewService.PreviewUrl, root);
+                PreviewService.PreviewControl = builder.EditedControl;
+                string html = PreviewService.GetInstance().GetPreviewHtml();
+                DesignHost.Instance.EndRequest();
+                Assert.False(string.IsNullOrWhiteSpace(html));   // the preview page's markup of the control
+                Assert.Contains("<div", html);
+
+                string file = Path.Combine(root, "saved.ascx");
+                builder.SelectTab("tabDeploy");
+                Find<DeployForm>(builder, "DeployForm").SaveTo(file);
+                string markup = File.ReadAllText(file);
+                Assert.Contains("<eo:" + builder.EditedControl.GetType().Name + " runat=\"server\"", markup);
+                Assert.Contains("Width=\"321px\"", markup);
+                Assert.False(builder.IsModified);
+
+            }
+        }
+
+        // Job: the mask picker replaces a MaskedEdit's segments with the chosen mask.
+        [Fact]
+        public void MaskPickerReplacesSegments()
+        {
+            var edit = new VELTELIX.Web.MaskedEdit();
+            edit.Segments.Add(new VELTELIX.Web.MaskedEditSegment());
+            using (var form = new MaskPickerForm(edit))
+            {
+                form.Show();
+                ListView masks = form.Controls.OfType<ListView>().First();
+                masks.Items[0].Selected = true;                 // U.S. Zip Code (5 digits)
+                form.AcceptButton.PerformClick();
+            }
+            Assert.Single(edit.Segments.Cast<VELTELIX.Web.MaskedEditSegment>());
+            Assert.Equal(VELTELIX.Web.MaskedEditSegmentType.Mask, edit.Segments[0].SegmentType);
+            Assert.Equal("00000", edit.Segments[0].Mask);
+        }
+
+        // Plays Visual Studio's editor service: shows the form modeless and lets a callback act as the user.
+        class EditorService : IWindowsFormsEditorService, IServiceProvider, ITypeDescriptorContext
+        {
+            readonly Func<Form, DialogResult> user;
+            public EditorService(object instance, Func<Form, DialogResult> user) { Instance = instance; this.user = user; }
+            public DialogResult ShowDialog(Form dialog) { dialog.Show(); try { return user(dialog); } finally { dialog.Hide(); } }
+            public void DropDownControl(Control control) { }
+            public void CloseDropDown() { }
+            public object GetService(Type t) { return t == typeof(IWindowsFormsEditorService) ? this : null; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+        }
+
+        // Job: 009's TreeViewLineImages editor opens TreeLineImagesForm (through IDesignerEditor) and keeps its edit.
+        [Fact]
+        public void TreeLineImagesEditorEditsLineImages()
+        {
+            var tree = new VELTELIX.Web.TreeView();
+            var service = new EditorService(tree.LineImages, form =>
+            {
+                Find<RadioButton>(form, "cbPlusMinusOnly").Checked = true;
+                return DialogResult.OK;
+            });
+            var editor = (System.Drawing.Design.UITypeEditor)TypeDescriptor.GetProperties(tree)["LineImages"].GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            editor.EditValue(service, service, tree.LineImages.ImageUrls);
+            Assert.True(tree.LineImages.PlusMinusOnly);
+        }
+
+        // Job: a 009 designer verb reaches the builder through IDesignerEditor. This test plays Visual Studio: it makes
+        // the control's designer, gives it the control and invokes the verb; the builder that opens is cancelled.
+        // Mono's System.Design cannot construct or initialize a web ControlDesigner (HtmlControlDesigner's
+        // constructor and ControlDesigner.Initialize throw NotImplementedException), so the designer object is made
+        // without its constructor and gets the control the way ComponentDesigner.Initialize stores it.
+        [Fact]
+        public void DesignerVerbOpensBuilderThroughDesignerEditor()
+        {
+            var control = new VELTELIX.Web.Rating();
+            var attribute = (DesignerAttribute)TypeDescriptor.GetAttributes(control)[typeof(DesignerAttribute)];
+            var designer = (IDesigner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(Type.GetType(attribute.DesignerTypeName));
+            Type componentDesigner = Type.GetType("System.ComponentModel.Design.ComponentDesigner, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+            (componentDesigner.GetField("_component", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                ?? componentDesigner.GetField("component", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(designer, control);
+            Form opened = null;
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) => { opened = Application.OpenForms.OfType<BaseBuilderForm>().FirstOrDefault(); if (opened != null) { timer.Stop(); opened.DialogResult = DialogResult.Cancel; } };
+            timer.Start();
+            designer.Verbs.Cast<DesignerVerb>().First(v => v.Text == "Edit Rating...").Invoke();
+            Assert.IsType<RatingBuilder>(opened);
+        }
+
+        // Rule of the client template editor: the template is shown without its common indent and
+        // without blank lines around it.
+        [Fact]
+        public void ClientTemplateEditorTrimsIndent()
+        {
+            var editor = new WebControlEditors();
+            var template = new VELTELIX.Web.ClientTemplate { Text = "\r\n    <b>\r\n      x\r\n    </b>\r\n\r\n" };
+            string shown = null;
+            var service = new EditorService(null, form => { shown = ((TemplateEditorForm)form).TemplateText; return DialogResult.OK; });
+            var property = TypeDescriptor.GetProperties(typeof(VELTELIX.Web.Calendar)).Cast<PropertyDescriptor>()
+                .First(pd => pd.PropertyType == typeof(VELTELIX.Web.ClientTemplate));
+            bool changed = false;
+            editor.EditClientTemplate(new PropertyContext(property), service, template, ref changed);
+            Assert.Equal("<b>\r\n  x\r\n</b>\r\n", shown);
+        }
+
+        class PropertyContext : ITypeDescriptorContext
+        {
+            public PropertyContext(PropertyDescriptor property) { PropertyDescriptor = property; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get { return null; } }
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+            public object GetService(Type t) { return null; }
+        }
+    }
+}
