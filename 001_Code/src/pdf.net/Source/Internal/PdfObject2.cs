@@ -749,11 +749,12 @@ namespace Pdf.Internal
         #region Protected Methods
         internal override void WriteBody(ContentWriter writer)
         {
-            base.WriteBody(writer);
-            writer.WriteLine("stream");
             byte[] data = this.EncodedData;
             if (TypeName != "XRef")
                 data = writer.Encrypt(data);
+            this["Length"] = new PdfNumber(data.Length); // an AES-encrypted body is longer than the plain one
+            base.WriteBody(writer);
+            writer.WriteLine("stream");
             writer.Write(data);
             writer.WriteLine();
             writer.WriteLine("endstream");
