@@ -1,13 +1,8 @@
-using System;
-using System.Collections.Specialized;
-using System.Diagnostics;
-using System.IO;
+using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -21,9 +16,9 @@ namespace Enterprise.Tests
         [Fact]
         public void CallbackPanel_RefreshesItsContentWithoutPostBack()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var before = d.getElementById('lblPanel').textContent;
                         d.getElementById('btnCallback').click();
@@ -42,9 +37,9 @@ namespace Enterprise.Tests
         [Fact]
         public void DialogAndMsgBox_OpenAndClose()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var dialog = d.getElementById('Dialog1');
                         result = w.getComputedStyle(dialog).display;
@@ -65,9 +60,9 @@ namespace Enterprise.Tests
         [Fact]
         public void Splitter_DragResizesPanesAndPostsTheirSize()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var bar = d.getElementById('Splitter1_b'), left = d.getElementById('LeftPane'), right = d.getElementById('RightPane');
                         result = left.offsetWidth + '+' + right.offsetWidth;
@@ -84,9 +79,9 @@ namespace Enterprise.Tests
         [Fact]
         public void AJAXUploader_UploadReachesServerWhileProgressBarReports()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var input = d.getElementById('Uploader1_f_0');
                         var dt = new w.DataTransfer();
@@ -106,9 +101,9 @@ namespace Enterprise.Tests
         [Fact]
         public void Captcha_ImageServedAndWrongAnswerRejected()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var img = d.getElementById('Captcha1_img');
                         result = img.naturalWidth + 'x' + img.naturalHeight;
@@ -122,9 +117,9 @@ namespace Enterprise.Tests
         [Fact]
         public void Downloader_SendsTheFileAndRefusesAForgedTicket()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     var src = d.getElementById('Downloader1_df').getAttribute('src');
                     var x = new w.XMLHttpRequest();
                     x.open('GET', src, false); x.send();
@@ -138,38 +133,28 @@ namespace Enterprise.Tests
         [Fact]
         public void ASPXToPDF_SendsThePageAsPdfForwardingTheSessionCookie()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                site.GetPage();
-                string page, cookie;
-                using (WebClient first = new WebClient())
-                {
-                    page = first.DownloadString(site.Url);
-                    cookie = first.ResponseHeaders["Set-Cookie"].Split(';')[0];   // the session cookie ASPXToPDF forwards
-                }
-                NameValueCollection form = new NameValueCollection();
+                string page = site.Request("More.aspx").Text;   // sets the session cookie ASPXToPDF forwards
+                Dictionary<string, string> form = new Dictionary<string, string>();
                 foreach (string name in new string[] { "__VIEWSTATE", "__EVENTVALIDATION" })
                     form[name] = WebUtility.HtmlDecode(Regex.Match(page, "name=\"" + name + "\" id=\"" + name + "\" value=\"([^\"]*)\"").Groups[1].Value);
                 form["btnPdf"] = "Save this page as PDF";
-                using (WebClient client = new WebClient())
-                {
-                    client.Headers[HttpRequestHeader.Cookie] = cookie;
-                    byte[] pdf = client.UploadValues(site.Url, form);
-                    Assert.Contains("attachment; filename=\"More.pdf\"", client.ResponseHeaders["Content-Disposition"]);
-                    string text = site.PdfText(pdf);
-                    Assert.Contains("CallbackPanel", text);
-                    Assert.Contains("Initial content", text);
-                    Assert.Contains("VELTELIX.Web Controls - Trial Version", text);
-                }
+                SiteResponse pdf = site.Request("More.aspx", form);
+                Assert.Contains("attachment; filename=\"More.pdf\"", pdf.Disposition);
+                string text = PdfText(pdf.Body);
+                Assert.Contains("CallbackPanel", text);
+                Assert.Contains("Initial content", text);
+                Assert.Contains("VELTELIX.Web Controls - Trial Version", text);
             }
         }
 
         [Fact]
         public void Editor_SpellChecksAMisspeltWordAndPostsItsHtml()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) {
                         var doc = d.getElementById('Editor1_iframe').contentDocument;
                         doc.body.innerHTML = 'I <b>recieve</b> the text';
@@ -192,9 +177,9 @@ namespace Enterprise.Tests
         [Fact]
         public void FileExplorer_ListsItsFolderAndUploadsIntoIt()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     var grid = d.getElementById('FileExplorer1_FileGrid');
                     if (step == 0) {
                         result = grid.innerText.replace(/\s+/g, ' ').trim();
@@ -212,9 +197,9 @@ namespace Enterprise.Tests
         [Fact]
         public void ToolBar_ItemClickPostsBack()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     if (step == 0) d.getElementById('ToolBar1_i2').click();
                     else done(d.getElementById('lblToolBar').textContent);");
                 Assert.Equal("ItemClick: Save", result);
@@ -224,9 +209,9 @@ namespace Enterprise.Tests
         [Fact]
         public void ToolTip_ShowsOverItsTrigger()
         {
-            using (MoreSite site = new MoreSite())
+            using (ExampleSite site = MoreSite())
             {
-                string result = site.RunInBrowser(@"
+                string result = site.RunInBrowser("More.aspx", @"
                     var content = d.getElementById('ToolTip1').firstElementChild;
                     var before = w.getComputedStyle(content).display;
                     d.getElementById('tipTarget').dispatchEvent(new w.MouseEvent('mouseover', {bubbles: true}));
@@ -236,128 +221,10 @@ namespace Enterprise.Tests
         }
 
         /// <summary>The example site on 127.0.0.1 (xsp4 stand-in, stubs/XspHost) with this test run's VELTELIX.Web build.</summary>
-        private sealed class MoreSite : IDisposable
+        private static ExampleSite MoreSite()
         {
-            private readonly string root = Path.Combine(Path.GetTempPath(), "veltelix-more-" + Guid.NewGuid().ToString("N"));
-            private readonly Process process;
-            private readonly int port;
-
-            public MoreSite()
-            {
-                string repo = Path.GetDirectoryName(typeof(Part009MoreTests).Assembly.Location);
-                while (!File.Exists(Path.Combine(repo, "Enterprise.slnx")))
-                    repo = Path.GetDirectoryName(repo);
-                string bin = Path.Combine(root, "bin");
-                Directory.CreateDirectory(bin);
-                string site = Path.Combine(repo, "examples", "WebSite");
-                foreach (string file in Directory.GetFiles(site, "*", SearchOption.AllDirectories))
-                {
-                    string relative = file.Substring(site.Length + 1);
-                    if (relative.StartsWith("bin" + Path.DirectorySeparatorChar))
-                        continue;
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, relative)));
-                    File.Copy(file, Path.Combine(root, relative));
-                }
-                string build = Path.GetDirectoryName(typeof(VELTELIX.Web.Runtime).Assembly.Location);
-                foreach (string name in new string[] { "VELTELIX.Web.dll", "VELTELIX.Base.dll", "NLayer.dll", "VELTELIX.Pdf.dll", "VELTELIX.Pdf.dll.config",
-                    "libgdifontdata.so", "VELTELIX.WebBrowser.dll", "VELTELIX.WebEngine.dll", "StandInEngine.dll", "HtmlAgilityPack.dll" })
-                    File.Copy(Path.Combine(build, name), Path.Combine(bin, name));
-                string host = Path.Combine(root, "XspHost.exe");
-                Run("mcs", "-r:System.Web -out:\"" + host + "\" \"" + Path.Combine(repo, "stubs", "XspHost", "XspHost.cs") + "\"");
-
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                process = Process.Start(new ProcessStartInfo("mono", "\"" + host + "\" --root \"" + root + "\" --port " + port + " --address 127.0.0.1")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                });
-                process.OutputDataReceived += delegate { };
-                process.ErrorDataReceived += delegate { };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-            }
-
-            private static string Run(string file, string arguments)
-            {
-                using (Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-                {
-                    p.ErrorDataReceived += delegate { };
-                    p.BeginErrorReadLine();
-                    string output = p.StandardOutput.ReadToEnd();
-                    p.WaitForExit();
-                    Assert.Equal(0, p.ExitCode);
-                    return output;
-                }
-            }
-
-            /// <summary>Gets More.aspx (once the host answers).</summary>
-            public string GetPage()
-            {
-                DateTime until = DateTime.Now.AddSeconds(60);
-                while (true)
-                {
-                    try
-                    {
-                        using (WebClient client = new WebClient())
-                            return Encoding.UTF8.GetString(client.DownloadData("http://127.0.0.1:" + port + "/More.aspx"));
-                    }
-                    catch (WebException ex)
-                    {
-                        if (ex.Status != WebExceptionStatus.ConnectFailure || DateTime.Now > until || process.HasExited)
-                            throw;
-                        Thread.Sleep(300);
-                    }
-                }
-            }
-
-            /// <summary>The page's URL.</summary>
-            public string Url
-            {
-                get { return "http://127.0.0.1:" + port + "/More.aspx"; }
-            }
-
-            /// <summary>The text of a PDF (poppler's pdftotext).</summary>
-            public string PdfText(byte[] pdf)
-            {
-                string file = Path.Combine(root, "out.pdf");
-                File.WriteAllBytes(file, pdf);
-                return Run("pdftotext", "\"" + file + "\" -");
-            }
-
-            /// <summary>
-            /// Loads More.aspx in an iframe of a harness page in headless chromium and runs the script on each
-            /// load of the frame (variables: d = its document, w = its window, step = 0, 1, ... per load, result = a
-            /// value kept across loads); the script calls done(text), which the harness writes into its DOM.
-            /// </summary>
-            public string RunInBrowser(string script)
-            {
-                GetPage(); // the host is up and the page compiled
-                File.WriteAllText(Path.Combine(root, "harness.html"),
-                    "<html><body><iframe id=\"f\" src=\"More.aspx\" width=\"800\" height=\"900\"></iframe><script>\n" +
-                    "var f = document.getElementById('f'), step = 0, result = null;\n" +
-                    "function done(r) { var p = document.createElement('pre'); p.id = 'result'; p.textContent = r; document.body.appendChild(p); }\n" +
-                    "f.onload = function () { var d = f.contentDocument, w = f.contentWindow; setTimeout(function () { try {\n" +
-                    script + "\n} catch (e) { done('ERROR ' + e); } step++; }, 200); };\n" +
-                    "</script></body></html>");
-                string profile = Path.Combine(root, "chromium-profile");
-                string dom = Run("chromium", "--headless --no-sandbox --disable-gpu --disable-background-networking --no-first-run" +
-                    " --user-data-dir=\"" + profile + "\" --virtual-time-budget=20000 --dump-dom http://127.0.0.1:" + port + "/harness.html");
-                Match match = Regex.Match(dom, "<pre id=\"result\">([^<]*)</pre>");
-                Assert.True(match.Success, "the harness did not finish: " + dom);
-                return WebUtility.HtmlDecode(match.Groups[1].Value).Trim();
-            }
-
-            public void Dispose()
-            {
-                try { process.Kill(); } catch (InvalidOperationException) { }
-                process.WaitForExit(5000);
-                process.Dispose();
-                try { Directory.Delete(root, true); } catch (IOException) { }
-            }
+            return new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll", "NLayer.dll", "VELTELIX.Pdf.dll", "VELTELIX.Pdf.dll.config",
+                "libgdifontdata.so", "VELTELIX.WebBrowser.dll", "VELTELIX.WebEngine.dll", "StandInEngine.dll", "HtmlAgilityPack.dll");
         }
     }
 }
