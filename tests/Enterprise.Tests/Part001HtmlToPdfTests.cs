@@ -59,12 +59,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ConvertUrl_OfAPageServedOnThisMachine()
+        public void ConvertUrl_OfAPageServedOnThisMachine_AndOfAFileUrl()
         {
             string fromHttp = TempPdf();
             using (Serve("<html><body><p>Served over HTTP</p></body></html>", out string url))
                 HtmlToPdf.ConvertUrl(url, fromHttp, NewOptions());
             Assert.Contains("Served over HTTP", Text(fromHttp));
+
+            string file = Path.Combine(Path.GetTempPath(), "part001h2p_" + Guid.NewGuid().ToString("N") + ".html");
+            File.WriteAllText(file, "<html><body><p>Read from a file</p></body></html>");
+            string fromFile = TempPdf();
+            HtmlToPdf.ConvertUrl(new Uri(file).AbsoluteUri, fromFile, NewOptions());
+            Assert.Contains("Read from a file", Text(fromFile));
         }
 
         [Fact]

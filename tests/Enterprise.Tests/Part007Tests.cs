@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using Host.Internal;
 using VELTELIX.WebBrowser;
 using VELTELIX.WebEngine;
 using Xunit;
@@ -154,6 +155,27 @@ namespace Enterprise.Tests
             found = cookies.GetCookies("http://localhost/app/page", true);
             Assert.Single(found);
             Assert.Equal("theme", found[0].Name);
+        }
+
+        [Fact]
+        public void Page_PrintsToPdfBytes_OfTheRequestedPageSize()
+        {
+            WebView view = CreateView();
+            Assert.True(view.LoadHtml("<html><body><h1>Quarterly report</h1><p>First paragraph.</p><p>Second paragraph.</p></body></html>").WaitOne(10000));
+
+            TypedRecordHandle command = new TypedRecordHandle(ObjectKind.GeneratePdf);
+            foreach (float value in new float[] { 612, 792, 36, 36, 36, 36 }) command.WriteFloat(value);
+            RecordEnvelope answer = view.knpz(command, true);
+
+            Assert.Equal(0, answer.ReadInt());
+            byte[] pdf = answer.ReadBytes(answer.ReadInt());
+            string text = PdfText(pdf);
+            Assert.Contains("Quarterly report", text);
+            Assert.Contains("First paragraph.", text);
+            Assert.Contains("Second paragraph.", text);
+            string file = TempFile("part007.pdf");
+            File.WriteAllBytes(file, pdf);
+            Assert.Matches(@"Page size:\s+612 x 792 pts", PdfInfo(file));
         }
 
         [Fact]

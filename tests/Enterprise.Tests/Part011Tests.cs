@@ -65,6 +65,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void WeakCache_LooksUpLiveValuesAndForgetsRemovedOnes()
+        {
+            WeakCache<int, object> cache = new WeakCache<int, object>();
+            object value = new object();
+            cache[1] = value;
+            Assert.Same(value, cache[1]);
+            Assert.Null(cache[2]);
+            cache[1] = null;
+            Assert.Null(cache[1]);
+            GC.KeepAlive(value);
+        }
+
+        [Fact]
         public void FileCache_DeletesFilesOlderThanMaxAge()
         {
             string dir = Path.Combine(Path.GetTempPath(), "Part011FileCache-" + Guid.NewGuid().ToString("N"));
