@@ -632,6 +632,7 @@ namespace LorlaNor{
                 Tag = item
             };
             menuITem.Click += OnMenuItemClick;            
+            BindingHelper.BindTwoWay(item, HeaderedContentControl.HeaderProperty, menuITem, HeaderedContentControl.HeaderProperty);
             m_itemsContainer.Items.Add(menuITem);
             item.HeaderContentControl = menuITem;
 
