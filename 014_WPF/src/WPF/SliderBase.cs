@@ -1188,7 +1188,7 @@ namespace LorlaNor
             if (TickFrequency > 0.0)
             {
                 DoubleCollection doubleCollection = new DoubleCollection();
-                for (double num2 = TickFrequency; num2 < num; num2 += TickFrequency)
+                for (double num2 = Minimum + TickFrequency; num2 < Minimum + num; num2 += TickFrequency)
                 {
                     doubleCollection.Add(num2);
                 }
