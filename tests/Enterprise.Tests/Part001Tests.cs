@@ -59,6 +59,26 @@ namespace Enterprise.Tests
             }
         }
 
+        [Fact]
+        public void FontWithCffOutlinesIsEmbeddedAndShowsItsText()
+        {
+            // Where fonts-urw-base35 is installed, fontconfig serves Helvetica from NimbusSans-Regular.otf (CFF outlines,
+            // a version 0.5 maxp table): it is embedded as a CIDFontType0 with its CFF program (FontFile3).
+            bool cff = Run("fc-match", "-f %{file} Helvetica").EndsWith(".otf", StringComparison.OrdinalIgnoreCase);
+            PdfDocument doc = new PdfDocument();
+            PdfTextLayer text = new PdfTextLayer();
+            text.Font = new PdfFont("Helvetica", 24);
+            text.Contents.Add(new PdfTextContent("Quick brown fox 0123") { Offset = new PdfPoint(72, 720) });
+            doc.Pages.Add().Contents.Add(text);
+            string file = TempFile("cff.pdf");
+            doc.Save(file);
+
+            Assert.Matches(@"[A-Z]{6}\+Helvetica\s+" + (cff ? "CID Type 0C" : "CID TrueType") + @"\s+Identity-H\s+yes\s+yes\s+yes", Run("pdffonts", Quote(file)));
+            Assert.Contains("Quick brown fox 0123", PdfText(file));
+            // poppler renders the glyphs from the embedded program without a complaint.
+            Assert.Equal("", Run("pdftoppm", "-r 36 -f 1 -l 1 -png " + Quote(file) + " " + Quote(TempFile("cff")), withErrorOutput: true));
+        }
+
         // A hand-made PDF: the content stream is ASCII85 + Flate encoded, the page size is inherited from the page tree.
         private static byte[] HandMadePdf()
         {

@@ -203,15 +203,23 @@ namespace Pdf.Internal
 				num = this.ToGlyph(1, c, '\0');
 			}
 			GlyfTable glyfTable = this.openTypeFont.Glyf;
-			if (glyfTable == null)
-			{
-				return null;
-			}
 			short num2;
 			short num3;
 			short num4;
 			short num5;
-			glyfTable.GetGlyphHeader(num, out num2, out num3, out num4, out num5);
+			if (glyfTable != null)
+			{
+				glyfTable.GetGlyphHeader(num, out num2, out num3, out num4, out num5);
+			}
+			else
+			{
+				// CFF outlines: the font's bounding box stands for the glyph's
+				HeadTable head = this.openTypeFont.Head;
+				num2 = head.XMin;
+				num3 = head.YMin;
+				num4 = head.XMax;
+				num5 = head.YMax;
+			}
 			float num6 = this.ToPdfUnits((float)num5);
 			float num7 = this.ToPdfUnits((float)(-(float)num3));
 			float num8 = this.ToPdfUnits((float)num2);

@@ -26,6 +26,11 @@ namespace Pdf.Internal
 		{
 			this.Version = reader.ReadInt32();
 			this.NumGlyphs = reader.ReadUInt16();
+			// Version 0.5 (fonts with CFF outlines) holds only the glyph count.
+			if (this.Version < 0x00010000)
+			{
+				return;
+			}
 			this.MaxPoints = reader.ReadUInt16();
 			this.MaxContours = reader.ReadUInt16();
 			this.MaxCompositePoints = reader.ReadUInt16();

@@ -183,9 +183,12 @@ namespace Pdf.Internal
                     this.fontDict["Encoding"] = new PdfName("Identity-H");
                     this.fontDict["ToUnicode"] = new PdfReference(this.toUnicodeStream);
 
+                    // CFF outlines: a CIDFontType0 whose CIDs are the glyph ids (FontFile3, CIDFontType0C)
+                    bool cff = font.FontProgram.Cff != null;
                     this.descendantFont["Type"] = new PdfName("Font");
-                    this.descendantFont["Subtype"] = new PdfName("CIDFontType2");
-                    this.descendantFont["CIDToGIDMap"] = new PdfName("Identity");
+                    this.descendantFont["Subtype"] = new PdfName(cff ? "CIDFontType0" : "CIDFontType2");
+                    if (!cff)
+                        this.descendantFont["CIDToGIDMap"] = new PdfName("Identity");
                     PdfDictionary cidSystemInfo = new PdfDictionary();
                     cidSystemInfo["Ordering"] = new PdfString("Identity");
                     cidSystemInfo["Registry"] = new PdfString("Adobe");
@@ -221,7 +224,9 @@ namespace Pdf.Internal
 
                     if (this.embedFont)
                     {
-                        this.fontDescriptor["FontFile2"] = new PdfReference(this.fontFileStream);
+                        if (cff)
+                            this.fontFileStream["Subtype"] = new PdfName("CIDFontType0C");
+                        this.fontDescriptor[cff ? "FontFile3" : "FontFile2"] = new PdfReference(this.fontFileStream);
                     }
                 }
                 else
