@@ -145,6 +145,34 @@ namespace Enterprise.Tests
             Assert.Contains("3.6 w", streams);
         }
 
+        [Fact]
+        public void PageBreakAfterAParagraphThatFillsThePageAddsNoEmptyPage()
+        {
+            // The fewest sentences that flow onto page 2 before a page break (3 pages): one less ends on page 1's last line.
+            Func<int, PdfDocument> render = count =>
+            {
+                PdfDocument doc = new PdfDocument();
+                new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(
+                    new AcmParagraph(new AcmText(Sentences(count))), new AcmPageBreak(), new AcmParagraph(new AcmText("After the break.")));
+                return doc;
+            };
+            int low = 1, high = 200;
+            while (low < high)
+            {
+                int middle = (low + high) / 2;
+                if (render(middle).Pages.Count >= 3) high = middle; else low = middle + 1;
+            }
+            string flowing = TempFile("break-flowing.pdf");
+            render(low).Save(flowing);
+            Assert.EndsWith("fill a page.", PageText(flowing, 2).Replace(TrialMark, "").Trim());
+            string full = TempFile("break-full.pdf");
+            PdfDocument fullDoc = render(low - 1);
+            fullDoc.Save(full);
+            Assert.Equal(2, fullDoc.Pages.Count);
+            Assert.EndsWith("Sentence " + (low - 2) + " of a paragraph long enough to fill a page.", PageText(full, 1).Replace(TrialMark, "").Trim());
+            Assert.StartsWith("After the break.", PageText(full, 2));
+        }
+
         // The word's box from pdftotext -bbox (points from the top of the page): xMin, yMin, xMax, yMax.
         private static float[] WordBox(string file, string word)
         {

@@ -997,6 +997,10 @@ lineBox.LeftInset, lineBox.RightInset, lineBox.RootBox.ytdd, Magnification.Sized
             }
             public void AddSpacer(float height, Magnification kind, ContentFlow nested)
             {
+                // A block's bottom spacing ends with the page it ends on: carried over, it would start the
+                // next page (and a page break after the block would leave that page empty)
+                if (kind == Magnification.EndMark && owner.currentOffset > 0 && owner.currentOffset + height > owner.CurrentLine.Height + Tolerance)
+                    height = Math.Max(0f, owner.CurrentLine.Height - owner.currentOffset);
                 while ((owner.currentOffset > 0 || owner.CurrentLine.HasContinuation) && owner.currentOffset + height > owner.CurrentLine.Height + Tolerance)
                 {
                     owner.FillLines();
