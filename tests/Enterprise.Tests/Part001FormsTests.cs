@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Pdf.Internal;
 using VELTELIX.Pdf;
@@ -67,6 +68,11 @@ namespace Enterprise.Tests
             string file = TempFile("form.pdf");
             doc.Save(file);
             Assert.Contains("AcroForm", PdfInfo(file));
+            // The checked box shows ZapfDingbats' check mark: dark pixels in its 12 point square.
+            string box = TempFile("box");
+            Run("pdftoppm", "-r 72 -gray -x 72 -y 160 -W 12 -H 12 -singlefile " + Quote(file) + " " + Quote(box));
+            byte[] pixels = File.ReadAllBytes(box + ".pgm");
+            Assert.Contains(pixels.Skip(pixels.Length - 144), b => b < 128);
 
             PdfDocument loaded = new PdfDocument(file);
             Assert.Equal("Alice", loaded.Fields["name"].Value);
@@ -86,6 +92,44 @@ namespace Enterprise.Tests
             Assert.Equal("Bob", again.Fields["name"].Value);
             Assert.False(((PdfCheckBoxField)again.Fields["agree"]).Checked);
             Assert.Equal("Blue", again.Fields["color"].Value);
+        }
+
+        [Fact]
+        public void FormFontToUnicodeMapsGlyphsToCharacters()
+        {
+            // The field's font goes whole into the AcroForm's /DR; its ToUnicode CMap maps glyph ids to characters.
+            PdfDocument doc = CreateDocument(1);
+            PdfTextField name = new PdfTextField { Name = "name", Value = "Zoë Ångström", Font = new PdfFont("DejaVu Sans", 12) };
+            doc.Fields.Add(name);
+            Place(doc.Pages[0], name, new RectangleF(72, 650, 200, 20));
+            string file = TempFile("form-font.pdf");
+            doc.Save(file);
+
+            string text = Run("pdftotext", "-enc UTF-8 " + Quote(file) + " -", withErrorOutput: true);
+            Assert.Contains("Zoë Ångström", text);
+            Assert.DoesNotContain("Invalid entry", text);
+        }
+
+        [Fact]
+        public void ListItemsWithValuesLoadBack()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfComboBoxField country = new PdfComboBoxField { Name = "country" };
+            country.Items.Add(new PdfListItem("Germany", "DE"));
+            country.Items.Add(new PdfListItem("France", "FR"));
+            country.SelectedIndex = 1;
+            doc.Fields.Add(country);
+            Place(doc.Pages[0], country, new RectangleF(72, 490, 120, 20));
+            string file = TempFile("form-list.pdf");
+            doc.Save(file);
+
+            // Saved as /Opt [[(DE) (Germany)] [(FR) (France)]]: each pair loads back as an item with its value.
+            PdfComboBoxField loaded = (PdfComboBoxField)new PdfDocument(file).Fields["country"];
+            Assert.Equal(2, loaded.Items.Count);
+            Assert.Equal("Germany", loaded.Items[0].Text);
+            Assert.Equal("FR", loaded.Items[1].Value);
+            Assert.Equal(1, loaded.SelectedIndex);
+            Assert.Equal("FR", loaded.Value);
         }
 
         [Fact]

@@ -96,7 +96,8 @@ namespace Pdf.Internal
 				for (uint i = group.StartCharCode; i <= group.EndCharCode; i++)
 				{
 					uint zero = group.StartGlyphId + i - group.StartCharCode;
-					map[(int)i] = (int)zero;
+					if (zero != 0)
+						map[(int)zero] = (int)i;
 				}
 			}
 		}

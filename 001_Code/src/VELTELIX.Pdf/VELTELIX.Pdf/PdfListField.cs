@@ -46,6 +46,15 @@ namespace VELTELIX.Pdf
 							if ( text == fieldValue )
 								selectedIndexValue = Items . Count - 1;
 						}
+						else if ( option is global::Pdf . Internal . PdfArray && ( ( global::Pdf . Internal . PdfArray ) option ) . Count == 2 )
+						{
+							// [ (value) (text) ], as PrepareForSerialization writes an item with a value
+							global::Pdf . Internal . PdfArray pair = ( global::Pdf . Internal . PdfArray ) option ;
+							PdfListItem item = new PdfListItem ( pair [ 1 ] . ToString ( ) , pair [ 0 ] . ToString ( ) );
+							Items . Add ( item );
+							if ( item . GetDisplayText ( ) == fieldValue )
+								selectedIndexValue = Items . Count - 1;
+						}
 					}
 				}
 				Items . ReadOnlyLocked = true;
