@@ -1754,9 +1754,7 @@ namespace VELTELIX.Web {
 				path = PathHelper.StripQueryString(path);
 			else
 			{
-#if WEB_MORE // ObjectStateUtil comes with the 009 issue 14 files
 				path = ObjectStateUtil.StripState(path);
-#endif
 			}
 
 			string sNav = item.NavigateUrl;

@@ -522,7 +522,6 @@ namespace App.Internal {
             }
         }
 
-#if WEB_NAV // names a control type of a later 009 issue
         /// <summary>Built-in TreeView line images (see TreeViewLineImages).</summary>
         public static TreeImageDefaults LineImages {
             get { return TreeImageDefaults.Instance; }
@@ -532,7 +531,6 @@ namespace App.Internal {
         public static TreeImageDefaults inyo {
             get { return TreeImageDefaults.Instance; }
         }
-#endif
 
         public static IPropertyResolver PropertyFilterHost {
             get{

@@ -78,11 +78,9 @@
  		
  		private bool IsInsideCallbackPanel(){
  			for(System.Web.UI.Control control=this;control!=null;control=control.Parent){
-#if WEB_MORE // ICallbackControl: Callback/CallbackPanel (009 issue 14)
 				if(control is ICallbackControl){
 					return true;
 				}
-#endif
 				if(control!=null){
 				    for(Type type=control.GetType();type!=null;type=type.BaseType){
 						if(type.FullName=="System.Web.UI.UpdatePanel"){

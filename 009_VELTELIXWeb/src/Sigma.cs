@@ -34,25 +34,17 @@ namespace App.Internal {
         
         bool EditExpandDirection(IWindowsFormsEditorService editorService, ref VELTELIX.Web.ExpandDirection direction, VELTELIX.Web.ExpandDirection defaultDirection, Type ownerType);
         
-#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue
         VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed);
-#endif
         
-#if WEB_NAV // names a control type of a later 009 issue
         bool EditTreeViewLines(TypeEditContext context, IStyledRenderer renderer, IWindowsFormsEditorService editorService, VELTELIX.Web.TreeViewLineImages lineImages);
-#endif
         
-#if WEB_DATA // names a control type of a later 009 issue
         bool EditGridColumns(TypeEditContext context, IWindowsFormsEditorService editorService, VELTELIX.Web.GridColumnCollection columns);
-#endif
         
         bool EditStringArray(TypeEditContext context, IStyledRenderer renderer, IWindowsFormsEditorService editorService, ref string[] values);
         
         void AttachComponent(IComponent component);
         
-#if WEB_MORE // names a control type of a later 009 issue
         void SetEditor(VELTELIX.Web.Editor editor);
-#endif
     }
     
     public interface IWebPageHost {
@@ -87,9 +79,7 @@ namespace App.Internal {
         
         string GetScriptPath();
         
-#if WEB_DATA // names a control type of a later 009 issue
         string FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value);
-#endif
         
         void RegisterControl(Control control);
         
@@ -97,21 +87,15 @@ namespace App.Internal {
         
         void Stop();
         
-#if WEB_MORE // names a control type of a later 009 issue
         void SetEmoticons(string path, VELTELIX.Web.Emoticon[] emoticons);
-#endif
         
         object InvokeMethod(string methodName, object[] args);
         
-#if WEB_MORE // names a control type of a later 009 issue
         ICallbackControl CreateState();
-#endif
         
         string GetHtmlOf(Control control, string html);
         
-#if WEB_MORE // names a control type of a later 009 issue
         string ResolveDownload(VELTELIX.Web.Downloader downloader, string path);
-#endif
         
         void RegisterCallback(Guid id, Type type, string name, NameValueCollection parameters);
         
@@ -145,17 +129,13 @@ namespace App.Internal {
         
         void Log(string message);
         
-#if WEB_MORE // names a control type of a later 009 issue
         void GenerateCaptcha(VELTELIX.Web.Captcha captcha, out string code, out string imageUrl);
-#endif
         
         bool IsValid(string value);
         
         void SetCookie(string name, string value, bool persistent);
         
-#if WEB_MORE // names a control type of a later 009 issue
         VELTELIX.Web.ASPXToPDF CreateConverter();
-#endif
     }
     
     public interface IControlInitializer {
@@ -366,9 +346,7 @@ namespace App.Internal {
         
         string BuildDownloadScript(VELTELIX.Web.Downloader downloader, Guid id, Type type, string name, NameValueCollection parameters);
         
-#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue
         string BuildTemplateScript(VELTELIX.Web.ClientTemplate template, string name);
-#endif
         
         string GetDisplayText(bool encode);
         
@@ -418,15 +396,11 @@ namespace App.Internal {
     
     public interface INavigatorRenderer : IStyledRenderer {
         
-#if WEB_NAV // names a control type of a later 009 issue
         void AddGroup(VELTELIX.Web.NavigationItemGroup group);
-#endif
         
         object GetItemValue(object item, string name);
         
-#if WEB_NAV // names a control type of a later 009 issue
         void AttachNavigator(VELTELIX.Web.BaseNavigator navigator, bool attach);
-#endif
         
         void ClearItems();
         
@@ -482,9 +456,7 @@ namespace App.Internal {
         
         void SetPageIndex(int pageIndex);
         
-#if WEB_DATA // names a control type of a later 009 issue
         void RenderCell(HtmlTextWriter writer, VELTELIX.Web.GridColumn column, VELTELIX.Web.GridItem item);
-#endif
         
         Control GetHeaderControl();
         
@@ -492,17 +464,11 @@ namespace App.Internal {
         
         void SetHeaders(string[] headers);
         
-#if WEB_DATA // names a control type of a later 009 issue
         void GetItemValues(VELTELIX.Web.GridItem item, out object[] values, out string[] texts);
-#endif
         
-#if WEB_DATA // names a control type of a later 009 issue
         void SetColumns(VELTELIX.Web.GridColumn[] columns);
-#endif
         
-#if WEB_DATA // names a control type of a later 009 issue
         void SetItemValues(VELTELIX.Web.GridItem item, object[] values, string[] texts, bool[] changed);
-#endif
         
         int PageIndex {
             get;
@@ -802,9 +768,7 @@ namespace App.Internal {
         
         object GetValue(string key);
         
-#if WEB_MORE // names a control type of a later 009 issue
         ProviderEntry[] GetItems(string key);
-#endif
         
         string[] GetKeys(string prefix, int count);
     }
@@ -1018,9 +982,7 @@ namespace VELTELIX.Web {
         TextBoxClick = 2,
     }
     
-#if WEB_DATA // names a control type of a later 009 issue
     public delegate void DayRenderEventHandler(object sender, DayRenderEventArgs e);
-#endif
     
     public enum DialogState {
         
@@ -1275,17 +1237,11 @@ namespace VELTELIX.Web {
         DateTime = 5,
     }
     
-#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridColumnEventHandler(object sender, GridColumnEventArgs e);
-#endif
     
-#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridCommandEventHandler(object sender, GridCommandEventArgs e);
-#endif
     
-#if WEB_DATA // names a control type of a later 009 issue
     public delegate void GridItemEventHandler(object sender, GridItemEventArgs e);
-#endif
     
     public enum ImageZoomEffectType {
         
@@ -1312,9 +1268,7 @@ namespace VELTELIX.Web {
         Div = 2,
     }
     
-#if WEB_DATA // names a control type of a later 009 issue
     public delegate void ListItemEventHandler(object sender, ListItemEventArgs e);
-#endif
     
     public enum MaskedEditSegmentType {
         
@@ -1349,13 +1303,9 @@ namespace VELTELIX.Web {
         Custom = 3,
     }
     
-#if WEB_NAV // names a control type of a later 009 issue
     public delegate void MultiPageEventHandler(object sender, MultiPageEventArgs args);
-#endif
     
-#if WEB_NAV // names a control type of a later 009 issue
     public delegate void NavigationItemEventHandler(object sender, NavigationItemEventArgs e);
-#endif
     
     [System.FlagsAttribute()]
     public enum NavigationItemSearchOptions {
@@ -1589,17 +1539,11 @@ namespace VELTELIX.Web {
         Right = 2,
     }
     
-#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeCheckStateChangedEventHandler(object sender, TreeNodeCheckStateChangedEventArgs e);
-#endif
     
-#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeMovedEventHandler(object sender, TreeNodeMovedEventArgs e);
-#endif
     
-#if WEB_NAV // names a control type of a later 009 issue
     public delegate void TreeNodeRenamedEventHandler(object sender, TreeNodeRenameEventArgs e);
-#endif
     
     public enum TreeViewSingleExpandMode {
         

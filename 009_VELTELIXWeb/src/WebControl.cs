@@ -31,7 +31,6 @@ public abstract class WebControl : global::VELTELIX.Web.WebControlBase,IDesignOp
 		{
 			state[0]=(string[])cssClasses.ToArray(typeof(string));
 		}
-#if WEB_MORE // names a control type of a later 009 issue
 		for(System.Web.UI.Control parent=this.Parent;parent!=null;parent=parent.Parent)
 		{
 			if(parent is Callback)
@@ -53,7 +52,6 @@ public abstract class WebControl : global::VELTELIX.Web.WebControlBase,IDesignOp
 				}
 			}
 		}
-#endif
 	}
 	[Category("Appearance")]
 	[Description("Gets or sets the folder that contains images for the control, must start with \"~\\\" or \"~/\".")]

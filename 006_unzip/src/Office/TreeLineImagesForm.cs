@@ -354,7 +354,6 @@ namespace Borders.Internal
 		}
 		#endregion
 
-#if WEB_NAV // names a control type of a later 009 issue
 		public static bool ShowEditor(DesignContext context, EditorServices services, IWindowsFormsEditorService editorService, TreeViewLineImages lineImages) 
 		{
 			using (TreeLineImagesForm form = new TreeLineImagesForm())
@@ -414,7 +413,6 @@ namespace Borders.Internal
 			}
 			return false;
 		}
-#endif
 
 
 		private String GetImageUrl(ImageKind kind)
@@ -425,9 +423,7 @@ namespace Borders.Internal
 				if (defaultUrls == null)	// Haven't fetched the default image paths?
 				{
 					// Remember these and fetch the default image paths
-#if WEB_NAV // names a member of a later 009 issue
 					defaultUrls = App.Internal.DesignerServices.LineImages.ProperUrlForType(cbPlusMinusOnly.Checked);
-#endif
 				}
 				url = defaultUrls[(int)kind];
 			}

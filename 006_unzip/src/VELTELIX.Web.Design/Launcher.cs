@@ -30,7 +30,6 @@ namespace Borders.Internal
             App.Internal.DesignerServices.inys.yhue(taxonomyCache);
                    
             BaseBuilderForm dialog = null;
-#if WEB_MORE // names a control type of a later 009 issue
             if (controlType == "Dialog")
             {
                 dialog = new DialogBuilder();
@@ -41,10 +40,6 @@ namespace Borders.Internal
                 dialog = new ProgressBarBuilder();
                 dialog.Configure(null, "ProgressBar");
             }
-#else
-            if (false) { }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
             else if (controlType == "Calendar")
             {
                 dialog = new CalendarBuilderForm2();
@@ -55,8 +50,6 @@ namespace Borders.Internal
                 dialog = new CalendarBuilderForm();
                 dialog.Configure(null, "Grid");
             }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
             else if (controlType == "Splitter")
             {
                 dialog = new SplitterEditorProvider();
@@ -72,8 +65,6 @@ namespace Borders.Internal
                 dialog = new EditorBuilder();
                 dialog.Configure(null, "Editor");
             }            
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
             else if (controlType == "ColorPicker")
             {
                 dialog = new ColorPickerBuilderForm();
@@ -94,10 +85,8 @@ namespace Borders.Internal
                 dialog = new RatingBuilder();
                 dialog.Configure(null, "Rating");
             }
-#endif
             else
             {
-#if WEB_NAV // names a control type of a later 009 issue
                 TemplateKind uiType = 0;
 
                 try
@@ -117,10 +106,6 @@ namespace Borders.Internal
                 ide3.Attach(null, uiType);
 
                 dialog = ide3;
-#else
-                MessageBoxes.ErrorBox.Show("Unsupported parameter: " + controlType);
-                return;
-#endif
             }
 
             //show form
@@ -139,7 +124,6 @@ namespace Borders.Internal
         }
     }
 
-#if WEB_MORE // names a control type of a later 009 issue
     class ToolBarDemo : BaseBuilderForm
     {
         public ToolBarDemo()
@@ -193,5 +177,4 @@ namespace Borders.Internal
             oBlist.CopyFrom(item, true);
         }
     }
-#endif
 }

@@ -192,13 +192,11 @@ namespace App.Internal
     {
         internal const string DefaultHandlerPath = "~/eo_web.ashx";
 
-#if WEB_DATA // names a control type of a later 009 issue
         /// <summary>The text of a masked edit segment as its mask takes it; marks the segment valid or not.</summary>
         public string ouqn(VELTELIX.Web.MaskedEditSegment segment, string text)
         {
             return MaskSegmentProcessor.GetSegmentText(segment, text);
         }
-#endif
 
         /// <summary>Starts the runtime on first use (every control's constructor calls it).</summary>
         public void ouqd(bool designMode, object context)

@@ -21,6 +21,26 @@ namespace App.Internal
             }
         }
 
+        private static readonly SpellingCache spellingCache = new SpellingCache();
+
+        /// <summary>The client script emitter of the current page (function names of the client modules).</summary>
+        public static ClientScripts.ScriptEmitter Scripts
+        {
+            get { return ClientScripts.Emitter; }
+        }
+
+        /// <summary>Serializes values as client script (callback data of ListBox and the other controls).</summary>
+        public static ClientScripts.ScriptEmitter JavaScriptSerializer
+        {
+            get { return ClientScripts.Emitter; }
+        }
+
+        /// <summary>The spelling engine behind CacheLookup (gayont6.cs).</summary>
+        public static SpellingCache inyu
+        {
+            get { return spellingCache; }
+        }
+
         /// <summary>Where captcha images are served from.</summary>
         public static CaptchaUrls UrlProvider
         {
@@ -43,6 +63,48 @@ namespace App.Internal
         public void RegisterUrl(string imageUrl)
         {
             object handler = DesignerServices.CaptchaImages;
+        }
+    }
+
+    /// <summary>
+    /// The spelling engine of CacheLookup: a language's word list opened by its key (loaded before by the
+    /// SpellChecker, or through ivbf), the misspelt words of a text and the suggestions for a word.
+    /// </summary>
+    internal class SpellingCache
+    {
+        private SpellDictionary current;
+
+        /// <summary>Opens the word list of a language loaded before; it serves the lookups that follow.</summary>
+        public object wuhn(string key)
+        {
+            current = SpellDictionary.Find(key);
+            return current;
+        }
+
+        /// <summary>Loads the word files of a directory as the word list of a language and opens it.</summary>
+        public void ivbf(string key, string path)
+        {
+            current = SpellDictionary.Load(key, path);
+        }
+
+        /// <summary>The misspelt words of a text (character index, word number, word, suggestions).</summary>
+        public ProviderEntry[] vktk(string input)
+        {
+            if (current == null)
+                return new ProviderEntry[0];
+            return new SuggestionSearch(current, input, null, false, false, false, false).GetResults();
+        }
+
+        /// <summary>At most <paramref name="count"/> suggestions for a word (none when the word is known).</summary>
+        public string[] veek(string word, int count)
+        {
+            ProviderEntry[] found = vktk(word);
+            if (found.Length == 0)
+                return new string[0];
+            string[] tags = found[0].Tags;
+            if (tags.Length > count)
+                Array.Resize(ref tags, count);
+            return tags;
         }
     }
 }

@@ -70,6 +70,12 @@ namespace App.Internal
             return sb.ToString();
         }
 
+        /// <summary>Escapes text for a JavaScript string literal, quoted or not (callback scripts).</summary>
+        public static string EscapeString(string text, bool addQuotes)
+        {
+            return addQuotes ? xmiz(text) : Escape(text);
+        }
+
         /// <summary>A quoted JavaScript string literal, or null when the text is null.</summary>
         public static string xmiz(string text)
         {

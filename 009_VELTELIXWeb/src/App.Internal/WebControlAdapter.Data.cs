@@ -245,7 +245,6 @@ namespace App.Internal
                 host.ClientID, host.UniqueID, HttpUtility.HtmlAttributeEncode(value)));
         }
 
-#if WEB_DATA // ClientTemplate (src/misc/ClientTemplate.cs) comes in with the data controls
         /// <summary>The text of a client template, or the default text when the template is empty.</summary>
         internal static string GetTemplateText(ClientTemplate template, string defaultText)
         {
@@ -264,7 +263,6 @@ namespace App.Internal
             return true;
         }
 
-#endif
         internal static System.Web.UI.Control CreateLiteral(string text)
         {
             return new LiteralControl(text);
@@ -277,13 +275,11 @@ namespace App.Internal
             return placeHolder;
         }
 
-#if WEB_DATA
         internal static System.Web.UI.Control CreateClientTemplate(ClientTemplate template)
         {
             return new LiteralControl(GetTemplateText(template, string.Empty));
         }
 
-#endif
 
         internal static bool ScrollsVertically(VELTELIX.Web.ScrollBars scrollBars)
         {

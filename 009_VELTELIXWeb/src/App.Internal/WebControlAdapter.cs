@@ -400,13 +400,11 @@ namespace App.Internal
         }
 
 
-#if WEB_MORE || WEB_DATA // ClientTemplate comes in with the data controls (issue 13)
         /// <summary>The text of a client template for the control's client script (the default text when the template is empty).</summary>
         public virtual string BuildTemplateScript(ClientTemplate template, string name)
         {
             return GetTemplateText(template, name);
         }
-#endif
 
         /// <summary>A callback control the control adds to itself (e.g. the Captcha's image refresh).</summary>
         public virtual Callback CreateCallback()

@@ -176,16 +176,12 @@ namespace App.Internal
         void IWebPageHost.Log(string message) { Logger.Write(message); }
         bool IWebPageHost.IsValid(string value) { throw Later(); }
         void IWebPageHost.SetCookie(string name, string value, bool persistent) { throw Later(); }
-#if WEB_DATA // names a control type of a later 009 issue
         string IWebPageHost.FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value) { throw Later(); }
-#endif
-#if WEB_MORE // nothing calls these (issue 14 controls reach their work directly)
         void IWebPageHost.SetEmoticons(string path, VELTELIX.Web.Emoticon[] emoticons) { throw Later(); }
         ICallbackControl IWebPageHost.CreateState() { throw Later(); }
         string IWebPageHost.ResolveDownload(VELTELIX.Web.Downloader downloader, string path) { throw Later(); }
         void IWebPageHost.GenerateCaptcha(VELTELIX.Web.Captcha captcha, out string code, out string imageUrl) { throw Later(); }
         VELTELIX.Web.ASPXToPDF IWebPageHost.CreateConverter() { throw Later(); }
-#endif
 
         private static Exception Later()
         {

@@ -101,7 +101,6 @@ namespace App.Internal {
         public System.Web.UI.Page OwnerPage {
             get { return Component is System.Web.UI.Control ? ((System.Web.UI.Control)Component).Page : null; }
         }
-#if WEB_NAV // names a control type of a later 009 issue
         /// <summary>
         /// Gets the navigation item of the underlying object
         /// </summary>
@@ -127,7 +126,6 @@ namespace App.Internal {
                 return null;
             }
         }
-#endif
     }
 
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -392,10 +390,8 @@ namespace App.Internal {
             string url = null;
             if (e.Value is string)
                 url = (string)e.Value;
-#if WEB_NAV // names a control type of a later 009 issue
             else if (e.Value is VELTELIX.Web.NavigationItemImages)
                 url = ((VELTELIX.Web.NavigationItemImages)e.Value).Url;
-#endif
             if (!StringHelpers.IsNonEmpty(url)) return;
             System.IO.Stream stream = null;
             try {
@@ -539,7 +535,6 @@ namespace App.Internal {
         }
     }
 
-#if WEB_NAV // names a control type of a later 009 issue
     /// <summary>
     /// Defines an editor to select the ID of an item in the specified navigator.
     /// </summary>
@@ -588,7 +583,6 @@ namespace App.Internal {
         }
     }
 
-#endif
     /// <summary>
     /// Defines an editor for the direction in which a menu or popup opens.
     /// </summary>
@@ -600,7 +594,6 @@ namespace App.Internal {
         protected override object EditValueCore(TypeEditContext context, object value) {
             editorService = (System.Windows.Forms.Design.IWindowsFormsEditorService)context.ServiceProvider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
             if (editorService == null) return value;
-#if WEB_NAV // names a control type of a later 009 issue
             if (context.Navigator != null && context.CurrentNavigationItem != null
                 && context.CurrentNavigationItem is VELTELIX.Web.MenuItem) {
                 var item = (VELTELIX.Web.MenuItem)context.CurrentNavigationItem;
@@ -613,8 +606,6 @@ namespace App.Internal {
                     return value;
                 return temp;
             }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.DatePicker)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
                 if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Bottom,
@@ -629,15 +620,12 @@ namespace App.Internal {
                     return temp;
                 return value;
             }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
             if ((context.Component is VELTELIX.Web.TemplatedPopup)) {
                 var temp = (VELTELIX.Web.ExpandDirection)value;
                 if (DesignerServices.DesignerEditor.EditExpandDirection(editorService, ref temp, VELTELIX.Web.ExpandDirection.Auto,
                 typeof(VELTELIX.Web.TemplatedPopup))) return temp;
                 return value;
             }
-#endif
             return value;
         }
     }

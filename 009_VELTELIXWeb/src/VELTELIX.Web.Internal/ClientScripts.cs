@@ -81,13 +81,11 @@ namespace App.Internal
 
 					ScriptFileBase cultureScript = CultureScripts.WriteCultureScript(page,writer,forceRender);
 
-#if WEB_MORE // names a control type of a later 009 issue
 					if (scriptKeys!=null)
 					{
 						foreach (string key in scriptKeys.Keys)
-							EmoticonRegistry.eusg(writer,key,false);
+							EmoticonRegistry.RenderEmoticons(writer,key,false);
 					}
-#endif
 
 					writer.Write(ClientScripts.ScriptBlockEnd);
 
@@ -122,6 +120,12 @@ namespace App.Internal
 			public string SerializeObject(object value)
 			{
 				return library.SerializeValue(value);
+			}
+
+			/// <summary>As SerializeObject: its strings escape '&lt;', '&gt;' and '&amp;', so the script may travel inside HTML.</summary>
+			public string SerializeForInnerHTML(object value)
+			{
+				return SerializeObject(value);
 			}
 
 			public string SerializeInstance(object value)

@@ -25,64 +25,48 @@ namespace App.Internal
 		private CallbackTypeInfo typeInfo;
 		private static CallbackTypeInfo[] typeInfos = new CallbackTypeInfo[]{
 			new CallbackTypeInfo(typeof(mdmg),"_fx_Rect_InitFromArray"),
-#if WEB_NAV // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemText),"_fx_MenuItemText"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemImages),"_fx_NavigationItemImagesWrapper"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemStyles),"_fx_MenuItemStyles"),
-#endif
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Effect),"_fx_EffectData"),
 
-#if WEB_NAV // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Menu),"_fx_Menu"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ContextMenu),"_fx_Menu"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.PageContextMenu),"_fx_Menu"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SlideMenu),"_fx_SlideMenu"),
-#endif
 
-#if WEB_NAV // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MenuItem),"_fx_MenuItem"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MenuLookItemCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MenuItemCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MenuGroup),"_fx_MenuGroup"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MenuItemImages),"_fx_MenuItemImages"),
-#endif
 
-#if WEB_NAV // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TabStrip),"_fx_TabStrip"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TabItem),"_fx_MenuItem"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TabLookItemCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TabItemCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TabItemGroup),"_fx_TabItemGroup"),
-#endif
 
-#if WEB_NAV // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeView),"_fx_TreeView"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeNode),"_fx_TreeNode"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeLookNodeCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeNodeCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.TreeNodeGroup),"_fx_TreeNodeGroup"),
-#endif
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Callback),"_fx_Callback"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.CallbackPanel),"_fx_Callback"),
 			new CallbackTypeInfo(typeof(ActionCallback),"_fx_Callback"),
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Calendar),"_fx_Calendar"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.PopupCalendar),"_fx_PopupCalendar"),
-#endif
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.DatePicker),"_fx_DatePicker"),
-#endif
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Grid),"_fx_Grid"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.GridColumn),"_fx_GridColumn"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.GridColumnCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.GridItemStyleSetCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.GridItemStyleSet),"_fx_GridStyleSet"),
-#endif
 
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ProgressBar),"_fx_ProgressBar"),
@@ -92,11 +76,9 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.AJAXUploaderProgressDialog),"_fx_UploaderProgressDialog"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellCheckerDialog),"_fx_SpellCheckerDialog"),
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEdit),"_fx_MaskEditWrapper"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEditSegment),"_fx_MaskEditSegmentWrapper"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.MaskedEditSegmentCollection),"_fx_Items"),
-#endif
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Splitter),"_fx_Splitter"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.SpellChecker),"_fx_SpellChecker"),
 
@@ -105,9 +87,7 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.EditorStyleCollection),"_fx_Items"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Editor),"_fx_Editor"),
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ColorPicker),"_fx_ColorPicker"),
-#endif
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBar),"_fx_ToolBar"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolBarItem),"_fx_ToolBarItem"),
@@ -117,49 +97,29 @@ namespace App.Internal
 			new CallbackTypeInfo(typeof(VELTELIX.Web.FileExplorerHolder),"_fx_ExplorerHolder"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Floater),"_fx_Floater"),
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ImageZoom),"_fx_ImageZoom"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ComboBox),"_fx_ComboBox"),
-#endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ControlFrame),"_fx_WebControl"),
-#endif
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ToolTip),"_fx_ToolTip"),
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Rating),"_fx_Rating"),
-#endif
 
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Slider),"_fx_Slider"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.RangeSlider),"_fx_RangeSlider"),
-#endif
 
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ImageInfo),"_fx_ImageButton"),
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Slide),"_fx_Slide"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Flyout),"_fx_Flyout"),
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.EditableLabel),"_fx_EditableLabelWrapper"),
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Downloader),"_fx_Downloader"),
-#endif
 
-#if WEB_MORE // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ScriptEvent),"_fx_ScriptEvent"),
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(VELTELIX.Web.ListBox),"_fx_ListBox"),
-#endif
 			new CallbackTypeInfo(typeof(VELTELIX.Web.Captcha),"_fx_Captcha"),
-#if WEB_DATA // names a control type of a later 009 issue
 			new CallbackTypeInfo(typeof(FeatureControl),"_fx_Void"),
-#endif
 		};
 
 		protected static Hashtable cache = new Hashtable();

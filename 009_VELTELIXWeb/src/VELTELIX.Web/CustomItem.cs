@@ -30,9 +30,7 @@ namespace VELTELIX.Web {
 	public class CustomItem : WebControlBase, INamingContainer {
 		#region Constructors
 
-#if WEB_NAV // names a control type of a later 009 issue
 		internal NavigationItem ownerItem;
-#endif
 		/// <summary>Initializes a new instance of the <see cref="CustomItem"/> class.</summary>
 		public CustomItem() : base(HtmlTextWriterTag.Div, typeof(IControlPainter)) {
 			CancelBubble = true;
@@ -51,11 +49,7 @@ namespace VELTELIX.Web {
 			RenderBody(output);
 		}
 		protected override void Render(System.Web.UI.HtmlTextWriter writer) {
-#if WEB_NAV
 			if(!DesignMode && ownerItem == null) {
-#else
-			if(!DesignMode) {
-#endif
 				System.Web.UI.Control parent = this.Parent;
 				while(parent != this.Page && parent != null) {
 					// Make sure the parent Control is not CustomItem.
@@ -90,11 +84,9 @@ namespace VELTELIX.Web {
 		[Browsable(false)]
 		public object DataItem {
 			get {
-#if WEB_NAV // names a control type of a later 009 issue
 				if(ownerItem != null && ownerItem.navigator != null) {
 					return ownerItem.navigator.DataItem;
 				}
-#endif
 				return null;
 			}
 		}
@@ -107,15 +99,11 @@ namespace VELTELIX.Web {
 		/// </value>
 		public override string ID {
 			get {
-#if WEB_NAV // names a control type of a later 009 issue
 				if(ownerItem == null || ownerItem.navigator == null) {
 					return base.ID;
 				}
 				System.Web.UI.Control region = ownerItem.navigator.GetHostControl();
 				return "_ci" + (region.Controls.IndexOf(this)).ToString();
-#else
-				return base.ID;
-#endif
 			}
 			set {
 				base.ID = value;
@@ -144,13 +132,9 @@ namespace VELTELIX.Web {
 			System.Collections.ArrayList arr = new System.Collections.ArrayList();
 			System.Web.UI.Control[] myTopLevelItems = ControlSearch.FindControlsOfType(ob, typeof(CustomItem));
 			foreach(CustomItem i in myTopLevelItems) {
-#if WEB_NAV // names a control type of a later 009 issue
 				if(i.ownerItem == null) {
-#endif
 					arr.Add(i);
-#if WEB_NAV // names a control type of a later 009 issue
 				}
-#endif
 			}
 			return (CustomItem[])arr.ToArray(typeof(CustomItem));
 		}

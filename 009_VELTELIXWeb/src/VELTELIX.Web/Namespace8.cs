@@ -244,7 +244,6 @@ namespace App.Internal
 
         public VELTELIX.Web.NavigatorAutoSelectSource ConvertAutoSelect(System.ComponentModel.ITypeDescriptorContext context,IServiceProvider provider, VELTELIX.Web.NavigatorAutoSelectSource value)
         {
-#if WEB_NAV // names a control type of a later 009 issue
             if (provider != null)
             {
                 System.Windows.Forms.Design.IWindowsFormsEditorService frmSvc =  (System.Windows.Forms.Design.IWindowsFormsEditorService)provider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
@@ -260,7 +259,6 @@ namespace App.Internal
                     }
                 }
             }
-#endif
             return value;
         }
 

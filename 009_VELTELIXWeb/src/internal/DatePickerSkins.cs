@@ -416,9 +416,7 @@ style=""background-color:#f3f3f3;font-size: 11px; font-family: verdana; "">
 			{
 				DatePicker[] a = new DatePicker[skins.Count];
 				skins.Values.CopyTo(a, 0);
-#if WEB_NAV // SkinNavigatorCollection: navigation (009 issue 12)
 				Array.Sort(a, new SkinComparer());
-#endif
 				return a;
 			}
 		}
@@ -433,7 +431,6 @@ style=""background-color:#f3f3f3;font-size: 11px; font-family: verdana; "">
 			}
 		}
 
-#if WEB_NAV // SkinNavigatorCollection: navigation (009 issue 12)
 		internal class SkinComparer : SkinNavigatorCollection.SkinNameComparer
 		{
 			protected override string[] GetSkinIds()
@@ -441,6 +438,5 @@ style=""background-color:#f3f3f3;font-size: 11px; font-family: verdana; "">
 				return App.Internal.DatePickerSkins.GetDefaultSkinIds();
 			}
 		}
-#endif
 	}
 }

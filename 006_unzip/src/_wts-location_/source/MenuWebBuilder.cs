@@ -271,7 +271,6 @@ namespace Borders.Internal
             else
             {
                 VELTELIX.Web.WebControl control = null;
-#if WEB_NAV // names a control type of a later 009 issue
                 if (this.Host is NavigatorBuilderForm)
                 {
                     BaseNavigator navigator = null;
@@ -288,16 +287,10 @@ namespace Borders.Internal
                     navigator.Width = System.Web.UI.WebControls.Unit.Parse("200px");
                     control = navigator;
                 }
-#else
-                if (false) { }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is CalendarBuilderForm2)
                 {
                     control = (VELTELIX.Web.Calendar) this.Host.CreateControl(this.GetMenuType());
                 }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
                 else if (this.Host is ProgressBarBuilder)
                 {
                     control = (VELTELIX.Web.ProgressBar) this.Host.CreateControl(null);
@@ -306,14 +299,10 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Dialog) this.Host.CreateControl(null);
                 }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is CalendarBuilderForm)
                 {
                     control = (VELTELIX.Web.Grid) this.Host.CreateControl(null);
                 }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
                 else if (this.Host is SplitterEditorProvider)
                 {
                     control = (VELTELIX.Web.Splitter) this.Host.CreateControl(null);
@@ -326,13 +315,10 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Editor) this.Host.CreateControl(null);
                 }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (this.Host is ColorPickerBuilderForm)
                 {
                     control = (VELTELIX.Web.ColorPicker) this.Host.CreateControl(null);
                 }
-#endif
                 else
                 {
                     control = (VELTELIX.Web.WebControl) this.Host.CreateControl(this.GetMenuType());
@@ -351,7 +337,6 @@ namespace Borders.Internal
 
         private void OnLoadCommand(object sender, EventArgs e)
         {
-#if WEB_NAV // names a control type of a later 009 issue
             NavigatorBuilderForm service = (NavigatorBuilderForm) this.Host;
             try
             {
@@ -381,7 +366,6 @@ namespace Borders.Internal
             {
                 MessageBoxes.ErrorBox.Show(this, exception.Message);
             }
-#endif
         }
 
         private void OnBrowseRootCommand(object sender, EventArgs e)

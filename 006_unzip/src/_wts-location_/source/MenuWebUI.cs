@@ -115,7 +115,6 @@ namespace Borders.Internal
 
         private string GetTypeName()
         {
-#if WEB_DATA // names a control type of a later 009 issue
             if (this.titleType == typeof(ColorPicker))
             {
                 return "Picker Button";
@@ -124,13 +123,10 @@ namespace Borders.Internal
             {
                 return "Date Picker";
             }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
             if (this.titleType == typeof(TemplatedPopup))
             {
                 return "Trigger Ctrl.";
             }
-#endif
             return "Menu Item";
         }
 

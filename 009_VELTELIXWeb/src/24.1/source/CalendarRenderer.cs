@@ -25,9 +25,7 @@ namespace App.Internal
                 return (ICallbackHandler)this.HostControl;
             }
         }
-#if WEB_MORE // Callback: 009 issue 14
         private ActionCallback scrollCallback;
-#endif
         private System.Web.UI.HtmlTextWriter callbackWriter = null;
         public void Render(System.Web.UI.HtmlTextWriter writer)
         {
@@ -661,16 +659,13 @@ namespace App.Internal
                 || StringHelpers.IsNonEmpty(calendar.TitleRightArrowDownImageUrl) || StringHelpers.IsNonEmpty(calendar.TitleRightArrowHoverImageUrl)
                 || StringHelpers.IsNonEmpty(WebControlAdapter.GetTemplateText(calendar.TitleTemplate, null)) || StringHelpers.IsNonEmpty(WebControlAdapter.GetTemplateText(calendar.FooterTemplate, null))
                 || this.HasWeekNumbers() || this.CalendarControl.MultiSelectModifier != VELTELIX.Web.ModifierKeys.Shift
-#if WEB_MORE // Callback: 009 issue 14
                 || this.scrollCallback != null
-#endif
                 )
             {
                 return true;
             }
             return false;
         }
-#if WEB_MORE // Callback: 009 issue 14
         public string GetCssClass()
         {
             if (this.scrollCallback == null)
@@ -692,7 +687,6 @@ namespace App.Internal
             postBackHandler.RaisePostBackEvent("scroll");
             e.Data = string.Format("{0}|{1}|{2}|{3}", this.CalendarControl.DisabledDates.ToString(), this.CalendarControl.DisableWeekendDays ? "1" : "0", VELTELIX.Web.Calendar.DateToString(this.CalendarControl.MinValidDate), VELTELIX.Web.Calendar.DateToString(this.CalendarControl.MaxValidDate));
         }
-#endif
         private class MonthBuilder
         {
             private System.DateTime monthStart;

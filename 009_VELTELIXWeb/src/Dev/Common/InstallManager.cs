@@ -162,7 +162,6 @@ namespace App.Internal
             if (control != null)
             {
                 System.Type type = control.GetType();
-#if WEB_MORE // names a control type of a later 009 issue
                 if (type == typeof(VELTELIX.Web.ProgressBar))
                 {
                     return false;
@@ -171,12 +170,10 @@ namespace App.Internal
                 {
                     return false;
                 }
-#endif
                 if (type == typeof(VELTELIX.Web.ScriptManager))
                 {
                     return false;
                 }
-#if WEB_MORE // names a control type of a later 009 issue
                 if (type == typeof(VELTELIX.Web.ControlFrame))
                 {
                     return false;
@@ -193,7 +190,6 @@ namespace App.Internal
                 {
                     return false;
                 }
-#endif
             }
             
             return true;
@@ -277,17 +273,13 @@ namespace App.Internal
                             case 'M':
                                 if (name == "Menu")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Menu);                                    
-#endif
                                 }
                                 break;
                             case 'G':
                                 if (name == "Grid")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Grid);                                    
-#endif
                                 }
                                 break;
                         }
@@ -298,25 +290,19 @@ namespace App.Internal
                             case 'S':
                                 if (name == "SlideMenu")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SlideMenu);                                    
-#endif
                                 }
                                 break;
                             case 'M':
                                 if (name == "MultiPage")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.MultiPage);                                    
-#endif
                                 }
                                 break;
                             case 'I':
                                 if (name == "ImageZoom")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ImageZoom);                                    
-#endif
                                 }
                                 break;
                         }
@@ -327,25 +313,19 @@ namespace App.Internal
                             case 'S':
                                 if (name == "Slide Menu")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SlideMenu);                                    
-#endif
                                 }
                                 break;
                             case 'M':
                                 if (name == "MaskedEdit")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.MaskedEdit);                                    
-#endif
                                 }
                                 break;
                             case 'D':
                                 if (name == "Downloader")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Downloader);                                    
-#endif
                                 }
                                 break;
                         }
@@ -356,49 +336,37 @@ namespace App.Internal
                             case 'r':
                                 if (name == "TabStrip")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.TabStrip);                                    
-#endif
                                 }
                                 break;
                             case 'i':
                                 if (name == "TreeView")
                                 {
-#if WEB_NAV // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.TreeView);                                    
-#endif
                                 }
                                 break;
                             case 'd':
                                 if (name == "Calendar")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Calendar);                                    
-#endif
                                 }
                                 break;
                             case 'a':
                                 if (name == "Callback")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Callback);                                    
-#endif
                                 }
                                 break;
                             case 't':
                                 if (name == "Splitter")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Splitter);                                    
-#endif
                                 }
                                 break;
                             case 'B':
                                 if (name == "ComboBox")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ComboBox);                                    
-#endif
                                 }
                                 break;
                         }
@@ -409,17 +377,13 @@ namespace App.Internal
                             case 'P':
                                 if (name == "ProgressBar")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ProgressBar);                                    
-#endif
                                 }
                                 break;
                             case 'C':
                                 if (name == "ColorPicker")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ColorPicker);                                    
-#endif
                                 }
                                 break;
                         }
@@ -430,33 +394,25 @@ namespace App.Internal
                             case 'A':
                                 if (name == "AJAXUploader")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.AJAXUploader);                                    
-#endif
                                 }
                                 break;
                             case 'S':
                                 if (name == "SpellChecker")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SpellChecker);                                   
-#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "FileExplorer")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.FileExplorer);                                    
-#endif
                                 }
                                 break;
                             case 'C':
                                 if (name == "ControlFrame")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ControlFrame);                                    
-#endif
                                 }
                                 break;
                         }
@@ -467,41 +423,31 @@ namespace App.Internal
                             case 'D':
                                 if (name == "Dialog")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Dialog);                                    
-#endif
                                 }
                                 break;
                             case 'E':
                                 if (name == "Editor")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Editor);                                   
-#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "Flyout")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Flyout);                                    
-#endif
                                 }
                                 break;
                             case 'R':
                                 if (name == "Rating")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Rating);                                    
-#endif
                                 }
                                 break;
                             case 'S':
                                 if (name == "Slider")
                                 {
-#if WEB_DATA // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.SliderBase);                                    
-#endif
                                 }
                                 break;
                         }
@@ -512,25 +458,19 @@ namespace App.Internal
                             case 'C':
                                 if (name == "Captcha")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Captcha);                                    
-#endif
                                 }
                                 break;
                             case 'F':
                                 if (name == "Floater")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.Floater);                                   
-#endif
                                 }
                                 break;
                             case 'T':
                                 if (name == "ToolTip")
                                 {
-#if WEB_MORE // names a control type of a later 009 issue
                                     return typeof(VELTELIX.Web.ToolTip);                                    
-#endif
                                 }
                                 break;
                         }
@@ -538,25 +478,19 @@ namespace App.Internal
                     case 18:
                         if (name == "FileExplorerHolder")
                         {
-#if WEB_MORE // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.FileExplorerHolder);                            
-#endif
                         }
                         break;
                     case 5:
                         if (name == "Slide")
                         {
-#if WEB_MORE // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.Slide);                            
-#endif
                         }
                         break;
                     case 13:
                         if (name == "EditableLabel")
                         {
-#if WEB_DATA // names a control type of a later 009 issue
                             return typeof(VELTELIX.Web.EditableLabel);                            
-#endif
                         }
                         break;
                 }

@@ -29,9 +29,7 @@ namespace VELTELIX.Web {
         private PairedStateNode _stateNode;
         private List<ListBoxItem> _items = new List<ListBoxItem>();
         private ListBoxItemCollection _itemCollection;
-#if WEB_MORE // Callback: 009 issue 14
         private Callback _callback;
-#endif
         private ListBoxItem _header;
         private ItemsContainer _itemListOuter;
         private ItemsPanel _itemList;
@@ -792,11 +790,9 @@ namespace VELTELIX.Web {
 
             //create callback
             if (!HasState() && !WebControlBase.IsRuntimeActive()) {
-#if WEB_MORE // Callback: 009 issue 14
                 _callback = GetRenderer().CreateCallback();
                 Controls.Add(_callback);
                 _callback.Execute += new CallbackEventHandler(OnCreateCallbackData);
-#endif
             }
 
             //header control
@@ -959,7 +955,6 @@ namespace VELTELIX.Web {
             _lastItemID = newID;     
         }
 
-#if WEB_MORE // Callback: 009 issue 14
         private void OnCreateCallbackData(object sender, CallbackEventArgs e) {
             SetNewItemClientIDs();
 
@@ -985,7 +980,6 @@ namespace VELTELIX.Web {
             callbackContentText = "eo_ListBox_UpdateData=" + callbackContentText;
             e.Data = callbackContentText;
         }
-#endif
 
         private void CreateItems(IEnumerable items, bool appendItems) {
             if (!appendItems) {
@@ -1077,9 +1071,7 @@ namespace VELTELIX.Web {
                 }
             }
 
-#if WEB_MORE // Callback: 009 issue 14
             if (_callback == null || !_callback.IsCallbackByMe)
-#endif
             {
                 SetNewItemClientIDs();
             }
@@ -1149,11 +1141,9 @@ namespace VELTELIX.Web {
                 if (_footer != null) {
                     EnsureStateBag()[17] = _footer.Container.ClientID;
                 }
-#if WEB_MORE // Callback: 009 issue 14
                 if (_callback != null) {
                     EnsureStateBag()[18] = _callback.ClientID;
                 }
-#endif
                 EnsureStateBag()[19] = clientItems;
             }
 
@@ -1181,7 +1171,6 @@ namespace VELTELIX.Web {
             EnsureChildControls();
             ((WebControlAdapter)GetState()).ApplyPostedState();
 
-#if WEB_MORE // Callback: 009 issue 14
             if (_callback.IsCallbackByMe) {
                 CallbackTrigger trigger = _callback.LastTrigger;
                 _callbackCommand = trigger.Parameter;
@@ -1190,7 +1179,6 @@ namespace VELTELIX.Web {
                     loadedItemCount = Items.Count;
                 }
             } else
-#endif
             {
                 //callback is not set, we check if there is any selection happened
                 if (_selectedItems != null) {

@@ -18,6 +18,11 @@ namespace App.Internal
         public VELTELIX.Base.Action RenderAction;
 
         /// <summary>
+        /// Called when this callback's work is done (after the page's asynchronous tasks), before its output is written.
+        /// </summary>
+        public VELTELIX.Base.Action Completed;
+
+        /// <summary>
         /// Constructor.
         /// </summary>
         public ActionCallback()
@@ -35,6 +40,10 @@ namespace App.Internal
             if (RenderAction != null)
             {
                 RenderAction();
+            }
+            if (Completed != null && IsCallbackByMe)
+            {
+                Completed();
             }
             base.Render(writer);
         }

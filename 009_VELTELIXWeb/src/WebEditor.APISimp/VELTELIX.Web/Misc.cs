@@ -12,7 +12,6 @@ using App.Internal;
 
 namespace VELTELIX.Web
 {
-#if WEB_NAV // names a control type of a later 009 issue
     /// <summary>
     /// Provide data for the &lt;see cref="Navigation.ItemLoading(Object, NavigationItemEventArgs)"/&gt;
     /// event.
@@ -102,7 +101,6 @@ namespace VELTELIX.Web
         }
     }
 
-#endif
 
     /// <summary>
     /// Represents the border images used by a control.

@@ -271,9 +271,7 @@ namespace App.Internal
 				Hashtable h=range? _rangeSliders:_sliders;
 				VELTELIX.Web.SliderBase[] ss = new VELTELIX.Web.SliderBase[h.Count];
 				h.Values.CopyTo(ss, 0);
-#if WEB_NAV // SkinNavigatorCollection: navigation (009 issue 12)
 				Array.Sort(ss, new SkinNavigatorCollection.SkinNameComparer());
-#endif
 				return ss;
 			}
 		}

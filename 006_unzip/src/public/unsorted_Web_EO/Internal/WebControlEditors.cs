@@ -23,7 +23,6 @@ namespace Borders.Internal
                     return false;
                 }
                 bool changed = false;
-#if WEB_NAV // names a control type of a later 009 issue
                 if (control is BaseNavigator)
                 {
                     BaseNavigator navigator = (BaseNavigator) control;
@@ -32,10 +31,6 @@ namespace Borders.Internal
                     navigatorForm.Attach(navigator, NavigatorFactory.GetKind(navigator));
                     changed = navigatorForm.ShowDialog() == DialogResult.OK;
                 }
-#else
-                if (false) { }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (control is VELTELIX.Web.Calendar)
                 {
                     VELTELIX.Web.Calendar calendar = (VELTELIX.Web.Calendar) control;
@@ -44,8 +39,6 @@ namespace Borders.Internal
                     calendarForm.Configure(calendar, "Calendar");
                     changed = calendarForm.ShowDialog() == DialogResult.OK;
                 }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
                 else if (control is VELTELIX.Web.ProgressBar)
                 {
                     VELTELIX.Web.ProgressBar progressBar = (VELTELIX.Web.ProgressBar) control;
@@ -62,8 +55,6 @@ namespace Borders.Internal
                     dialogForm.Configure(dialog, "Dialog");
                     changed = dialogForm.ShowDialog() == DialogResult.OK;
                 }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (control is VELTELIX.Web.Grid)
                 {
                     VELTELIX.Web.Grid grid = (VELTELIX.Web.Grid) control;
@@ -100,8 +91,6 @@ namespace Borders.Internal
                         changed = maskForm.ShowDialog() == DialogResult.OK;
                     }
                 }
-#endif
-#if WEB_MORE // names a control type of a later 009 issue
                 else if (control is VELTELIX.Web.Splitter)
                 {
                     SplitterEditorProvider splitterForm = new SplitterEditorProvider();
@@ -125,8 +114,6 @@ namespace Borders.Internal
                     editorForm.Configure(editor, "Editor");
                     changed = editorForm.ShowDialog() == DialogResult.OK;
                 }
-#endif
-#if WEB_DATA // names a control type of a later 009 issue
                 else if (control is VELTELIX.Web.ColorPicker)
                 {
                     VELTELIX.Web.ColorPicker colorPicker = (VELTELIX.Web.ColorPicker) control;
@@ -167,7 +154,6 @@ namespace Borders.Internal
                     sliderForm.Configure(slider, slider.GetType().Name);
                     changed = sliderForm.ShowDialog() == DialogResult.OK;
                 }
-#endif
                 if (changed)
                 {
                     session.Close();
@@ -211,7 +197,6 @@ namespace Borders.Internal
             App.Internal.DesignerServices.inys.yhue(previewService);
         }
 
-#if WEB_MORE || WEB_DATA // names a control type of a later 009 issue (as IDesignerEditor)
         public VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed)
         {
             changed = false;
@@ -292,17 +277,13 @@ namespace Borders.Internal
             return template;
         }
 
-#endif
 
-#if WEB_NAV // names a control type of a later 009 issue
         public bool EditTreeViewLines(DesignContext context, EditorServices services, IWindowsFormsEditorService service, TreeViewLineImages images)
         {
             return TreeLineImagesForm.ShowEditor(context, services, service, images);
         }
 
-#endif
 
-#if WEB_DATA // names a control type of a later 009 issue
         public bool EditGridColumns(DesignContext context, IWindowsFormsEditorService service, GridColumnCollection columns)
         {
             using (GridColumnsForm form = new GridColumnsForm(((ComponentHolder) context).Component.Site, -1))
@@ -312,7 +293,6 @@ namespace Borders.Internal
             }
         }
 
-#endif
 
         public bool EditStringArray(DesignContext context, EditorServices services, IWindowsFormsEditorService service, ref string[] names)
         {
@@ -363,7 +343,6 @@ namespace Borders.Internal
             }
         }
 
-#if WEB_MORE // names a control type of a later 009 issue
         public void SetEditor(VELTELIX.Web.Editor editor)
         {
             using (CustomDialogForm form = new CustomDialogForm(editor))
@@ -372,7 +351,6 @@ namespace Borders.Internal
             }
         }
 
-#endif
 
         private class IndentedLine
         {

@@ -84,9 +84,7 @@ namespace App.Internal{
 			lock(s_Skins){
 				Rating[] skins = new Rating[s_Skins.Count];
 				s_Skins.Values.CopyTo(skins,0);
-#if WEB_NAV // SkinNavigatorCollection: navigation (009 issue 12)
 				System.Array.Sort(skins, (System.Collections.IComparer)new SkinNavigatorCollection.SkinNameComparer());
-#endif
 				return skins;
 			}
 		}

@@ -44,7 +44,6 @@ namespace App.Internal
 				AddScriptFeature("46E80DAE-E41E-4ABE-B4C8-10D3936A5D97");
 				AddScriptFeature("BE4FC493-3396-4151-BB41-B6BB20E37BCF");
 				AddScriptFeature("EEDAF886-DA85-4135-9A5F-A76A3C02E6EA") ;
-#if WEB_MORE // names a control type of a later 009 issue
 				if (DialogControl is AJAXUploaderProgressDialog )
 				{
 					AddScriptFeature("FF7E7371-EA62-4D1E-B326-4030B887EE4D");
@@ -54,7 +53,6 @@ namespace App.Internal
 					AddScriptFeature("2F3A4F4D-8C6F-4FB3-8162-48CF202E59D1");
 					AddScriptFeature("04B6D6AB-4703-4C64-A762-1A9D09B7077E");
 				}
-#endif
 			}
 			#endregion Include Scripts & Style Sheets
 		}

@@ -175,6 +175,10 @@ namespace App.Internal{
 
         internal static String [] DefaultToolTips = { "Smile", "Open mouthed", "Wink", "Surprised", "Tongue out", "Hot", "Angry", "Confused", "Embarrassed", "Sad", "Crying", "Disappointed", "Angel", "Baring teeth", "Nerd", "Sick", "Party", "Sleepy", "Thinking", "Don't tell anyone", "Secret telling", "Sarcastic", "Eye rolling", "Red heart", "Broken heart", "Devil", "Cat face", "Dog face", "Snail", "Black sheep", "Sleeping half moon", "Star", "Sun", "Rainbow", "Left hug", "Right hug", "Red lips", "Red rose", "Wilted rose", "Clock", "Gift with a bow", "Birthday cake", "Camera", "Light bulb", "Coffee cup", "Telephone receiver", "Mobile phone", "Auto", "Airplane", "Computer", "Money", "Filmstrip", "Note", "Pizza", "Soccer ball", "E-mail", "Boy", "Girl", "Island with a palm tree", "Umbrella"};
 
+        /// <summary>The image names of the default emoticon set (resource "VELTELIX.Web.Images.Editor.Emoticons.{name}.gif",
+        /// id ResourceIdBase + index), in the order of <see cref="DefaultToolTips"/>.</summary>
+        internal static String [] Names = { "Smile", "OpenMouthed", "Wink", "Surprised", "TongueOut", "Hot", "Angry", "Confused", "Embarrassed", "Sad", "Crying", "Disappointed", "Angel", "BaringTeeth", "Nerd", "Sick", "Party", "Sleepy", "Thinking", "DontTellAnyone", "SecretTelling", "Sarcastic", "EyeRolling", "RedHeart", "BrokenHeart", "Devil", "CatFace", "DogFace", "Snail", "BlackSheep", "SleepingHalfMoon", "Star", "Sun", "Rainbow", "LeftHug", "RightHug", "RedLips", "RedRose", "WiltedRose", "Clock", "GiftWithABow", "BirthdayCake", "Camera", "LightBulb", "CoffeeCup", "TelephoneReceiver", "MobilePhone", "Auto", "Airplane", "Computer", "Money", "Filmstrip", "Note", "Pizza", "SoccerBall", "Email", "Boy", "Girl", "IslandWithAPalmTree", "Umbrella" };
+
         private static Hashtable Sets = new Hashtable();
         private static Hashtable ImageCache = new Hashtable();
         private class  EmoticonSetData{

@@ -862,9 +862,7 @@ namespace App.Internal
             BaseNavigator navigator = (BaseNavigator)HostControl;
             Page page = HostControl.Page;
             CustomItemRenderer.PaintControl(HostControl, writer);
-#if WEB_MORE // CallbackRenderer comes with the 009 issue 14 files
             if (!CallbackRenderer.IsRequestCallback)
-#endif
             {
                 if (pendingStyles != null)
                     WriteStyleBlock(pendingStyles, page, writer, navigator);
@@ -1173,7 +1171,6 @@ namespace App.Internal
 
         public string GetTemplateText()
         {
-#if WEB_MORE // TreeView populate-on-demand runs through ActionCallback (009 issue 14)
             if (callbackClientId == null)
             {
                 ActionCallback callbackControl = new ActionCallback();
@@ -1186,7 +1183,6 @@ namespace App.Internal
                 }
                 callbackClientId = callbackControl.ClientID;
             }
-#endif
             return callbackClientId;
         }
 
@@ -1206,7 +1202,6 @@ namespace App.Internal
             return line;
         }
 
-#if WEB_MORE
         private void OnNodeExecute(object sender, CallbackEventArgs e)
         {
             string parameter = e.Parameter;
@@ -1239,7 +1234,6 @@ namespace App.Internal
                 this.FlushNodeScript();
             }
         }
-#endif
 
         private void FlushNodeScript()
         {

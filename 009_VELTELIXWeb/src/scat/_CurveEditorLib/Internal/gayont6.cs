@@ -2,7 +2,6 @@ namespace App.Internal
 {
 	using System;
 	
-#if WEB_MORE // CacheLookup: nothing calls it; its engine DesignerServices.inyu is not written (issue 14)
 	public class CacheLookup
 	{
 		private object handle;
@@ -27,7 +26,6 @@ namespace App.Internal
 			return DesignerServices.inyu.veek(input, group);
 		}
 	}
-#endif
 
 	public class ProviderEntry
 	{

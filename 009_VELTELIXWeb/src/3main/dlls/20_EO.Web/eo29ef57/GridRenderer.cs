@@ -17,9 +17,7 @@ namespace App.Internal
 		private int estimatedRowCount = 0;
 		private string cellBorderStyle = null;
 		private string rowBorderStyle = null;
-#if WEB_MORE // Callback: 009 issue 14
 		private Web.Callback callbackControl = null;
-#endif
 		private const int NoIndex = -1;
 		private object[][] modelValues = null;
 		private string[][] modelStyles = null;
@@ -100,18 +98,14 @@ namespace App.Internal
 			// Initialize the scroll-client first, because the scroll client information
 			// will be needed by the child instances (they will be rendered after the grid)
 			//
-#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null || !callbackControl.IsCallbackByMe)
-#endif
 				RenderContent(writer, interactive);
 
 			//
 			// Render all the child instances
 			//
-#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl != null && interactive)
 				callbackControl.RenderControl(writer);
-#endif
 		}
 
 		private void RenderContent(System.Web.UI.HtmlTextWriter writer, bool interactive)
@@ -1949,7 +1943,6 @@ namespace App.Internal
 
 		public System.Web.UI.Control GetTemplateControl()
 		{
-#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null)
 			{
 				Web.Callback callback = new ActionCallback();
@@ -1961,23 +1954,17 @@ namespace App.Internal
 			}
 
 			return callbackControl;
-#else
-			throw new NotSupportedException("The grid's callback mode needs Callback (009 issue 14).");
-#endif
 		}
 
 		public void ExpandAll()
 		{
-#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl != null)
 			{
 				Owner.Controls.Remove(callbackControl);
 				callbackControl = null;
 			}
-#endif
 		}
 
-#if WEB_MORE // Callback: 009 issue 14
 		private void OnCallbackExecute(object sender, Web.CallbackEventArgs e)
 		{
 			string genDef, genVal, genType, genStyle;
@@ -2001,18 +1988,13 @@ namespace App.Internal
 
 			e.Writer.Write(s);					
 		}
-#endif
 
 		bool INavigationRenderer.IsExpanded()
 		{
-#if WEB_MORE // Callback: 009 issue 14
 			if (callbackControl == null)
 				return false;
 
 			return callbackControl.IsCallbackByMe;
-#else
-			return false;
-#endif
 		}
 
 		void INavigationRenderer.SplitNodes(out System.Collections.ArrayList changed,

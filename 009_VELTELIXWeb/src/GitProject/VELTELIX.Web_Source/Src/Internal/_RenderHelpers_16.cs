@@ -13,7 +13,6 @@ namespace App.Internal
         //--------------------------------------------------------------------
         public static void PaintControl(System.Web.UI.Control control, System.Web.UI.HtmlTextWriter writer)
         {
-#if WEB_MORE // names a control type of a later 009 issue
             if (CallbackRenderer.IsRequestCallback)
             {
                 bool handled = false;
@@ -45,7 +44,6 @@ namespace App.Internal
                 }
             }
             else
-#endif
             {
                 RenderCreatedCustomItemsWithContainer(control.Page, writer);
             }
@@ -91,7 +89,6 @@ namespace App.Internal
             for (int i = 0; i < wrappers.Length; i++)
                 wrappers[i] = new CustomItemBinding(customItems[i]);
 
-#if WEB_NAV // names a control type of a later 009 issue
             // Looking for the associated NavigationItems referencing these CustomItems.
             //
             System.Web.UI.Control[] baseNavigators = ControlSearch.FindControlsOfType(control, typeof(VELTELIX.Web.BaseNavigator));
@@ -119,14 +116,11 @@ namespace App.Internal
             {
                 w.ResolveCustomItem(ownerAndNav);
             }
-#endif
 
             // Start rendering the CustomItems
             //
             Stack s = new Stack();
-#if WEB_NAV // names a control type of a later 009 issue
             BuildRenderStack(null, wrappers, s);
-#endif
 
             ClientScripts.RenderScripts(control.Page, writer, false);
 
@@ -139,7 +133,6 @@ namespace App.Internal
             writer.Write("</div>");
         }
 
-#if WEB_NAV // names a control type of a later 009 issue
         //--------------------------------------------------------------------
         // Helper
         // LinkNavItemToCusItem (static)
@@ -179,7 +172,6 @@ namespace App.Internal
                 }
             }
         }
-#endif
 
         //--------------------------------------------------------------------
         // Helper
@@ -195,7 +187,6 @@ namespace App.Internal
                 this._CusItem = c;
             }
 
-#if WEB_NAV // names a control type of a later 009 issue
             //--------------------------------------------------------------------
             // BindNavigationItem
             //--------------------------------------------------------------------
@@ -238,7 +229,6 @@ namespace App.Internal
                 }
                 return false;
             }
-#endif
 
             //--------------------------------------------------------------------
             // Properties
@@ -252,9 +242,7 @@ namespace App.Internal
             // Fields
             //--------------------------------------------------------------------
             VELTELIX.Web.CustomItem _CusItem;
-#if WEB_NAV // names a control type of a later 009 issue
             VELTELIX.Web.NavigationItem _ConnectedNavItem;
-#endif
             VELTELIX.Web.CustomItem _NavOwnerCItem;
             bool _Blocking;
         }

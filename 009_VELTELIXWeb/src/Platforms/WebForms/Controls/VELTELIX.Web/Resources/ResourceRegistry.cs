@@ -610,12 +610,10 @@ namespace App.Internal
 			this.Register(102009,"VELTELIX.Web.Images.Editor.Office_XPStyle.previewtab_selected.gif","AC0206EB-C3E4-4322-8962-D8E03A647525");
 
 			// Editor.Emoticons
-#if WEB_MORE // names a control type of a later 009 issue
 			for(int i=0;i<EmoticonRegistry.Names.Length;i++)
 			{
 				this.Register(103000+i,"VELTELIX.Web.Images.Editor.Emoticons." + EmoticonRegistry.Names[i] + ".gif",Guid.NewGuid().ToString());
 			}
-#endif
 
 
 			// FileIcons
@@ -1326,14 +1324,12 @@ namespace App.Internal
 															  }));
 
 			//Editor.Emoticons
-#if WEB_MORE // names a control type of a later 009 issue
 			NameValuePair[] emoticonItems = new NameValuePair[EmoticonRegistry.Names.Length];
 			for(int i=0;i<EmoticonRegistry.Names.Length;i++)
 			{
 				emoticonItems[i] = new NameValuePair(103000+i,EmoticonRegistry.Names[i]);
 			}
 			this.categories.Add(new NameValueGroup("Editor/Emoticons",emoticonItems));
-#endif
 
 			//Borders
 			this.categories.Add(new NameValueGroup("Borders/Windows XP Style",new NameValuePair[]{

@@ -31,10 +31,8 @@ namespace App.Internal
                 return false;
             if (!StringHelpers.IsNonEmpty(control.ID))
                 return false;
-#if WEB_MORE // names a control type of a later 009 issue
             if (control is Callback || control is CallbackPanel)
                 return false;
-#endif
             if (types != null && Array.Find(types, t => t.IsInstanceOfType(control)) == null)
                 return false;
             if (control is System.Web.UI.WebControls.Content ||
@@ -249,7 +247,6 @@ namespace App.Internal
             return base.GetDesignTimeHtml();
         }
     }
-#if WEB_DATA // names a control type of a later 009 issue
     class ColorPickerDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -342,7 +339,6 @@ namespace App.Internal
             base.OnComponentChanged(sender, ce);
         }
     }
-#endif
     class CustomItemDesigner : System.Web.UI.Design.ContainerControlDesigner
     {
         public override string GetDesignTimeHtml(System.Web.UI.Design.DesignerRegionCollection regions)
@@ -503,12 +499,9 @@ namespace App.Internal
 
         private void OnCustomizeDialogs(object sender, EventArgs e)
         {
-#if WEB_MORE // IDesignerEditor.SetEditor (the designer's dialog customizer) comes with WEB_MORE
             DesignerServices.DesignerEditor.SetEditor((Editor)Component);
-#endif
         }
     }
-#if WEB_DATA // names a control type of a later 009 issue
     class ListBoxDesigner : ControlFrameDesigner
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -588,7 +581,6 @@ namespace App.Internal
             return base.GetDesignTimeHtml();
         }
     }
-#endif
     class FileExplorerDesigner : ControlFrameDesigner
     {
         public override string GetDesignTimeHtml()
@@ -600,7 +592,6 @@ namespace App.Internal
             return CreateMessageHtml(message);
         }
     }
-#if WEB_DATA // names a control type of a later 009 issue
     class GridDesigner : ControlDesignerBase
     {
         public override System.ComponentModel.Design.DesignerVerbCollection Verbs
@@ -668,5 +659,4 @@ namespace App.Internal
             return columns;
         }
     }
-#endif
 }
