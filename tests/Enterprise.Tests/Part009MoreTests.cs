@@ -34,6 +34,64 @@ namespace Enterprise.Tests
             }
         }
 
+        // waits until the callback panel has been updated n times, then runs then(); "page loads" counts the harness steps
+        private const string WhenPanelUpdated = @"
+            function when(n, then) {
+                var k = 0, t = setInterval(function () {
+                    if (+(d.getElementById('CallbackPanel1').getAttribute('data-eo-updated') || 0) >= n || ++k > 100) {
+                        clearInterval(t);
+                        then();
+                    }
+                }, 100);
+            }";
+
+        [Fact]
+        public void CallbackPanel_TriggersRunTheCallbackWithTheirParameter()
+        {
+            // Callback.aspx: a submit button named in the panel's Triggers attribute, a link button added in code
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                string result = site.RunInBrowser("Callback.aspx", WhenPanelUpdated + @"
+                    if (step == 0) {
+                        d.getElementById('lnkReset').click();
+                        when(1, function () {
+                            result = d.getElementById('lblPanel').textContent;
+                            d.getElementById('PhoneEdit').value = '555-1234';
+                            d.getElementById('btnCheck').click();
+                            when(2, function () {
+                                done(result + ' / ' + d.getElementById('lblPanel').textContent + ' / ' +
+                                    d.getElementById('lblLoaded').textContent + ' (page loads: ' + step + ')');
+                            });
+                        });
+                    }");
+                Assert.Equal("Execute: reset / Execute: check, accepted 555-1234 / Page loaded first (page loads: 1)", result);
+            }
+        }
+
+        [Fact]
+        public void CallbackPanel_ValidatesTheMaskedEditItRendersAgain()
+        {
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                string result = site.RunInBrowser("Callback.aspx", WhenPanelUpdated + @"
+                    function state() {
+                        return d.getElementById('lblPanel').textContent + ' (message ' +
+                            w.getComputedStyle(d.getElementById('PhoneValidator')).visibility + ')';
+                    }
+                    if (step == 0) {
+                        d.getElementById('PhoneEdit').value = '12';
+                        d.getElementById('btnCheck').click();
+                        when(1, function () {
+                            result = state();
+                            d.getElementById('PhoneEdit').value = '555-1234';
+                            d.getElementById('btnCheck').click();
+                            when(2, function () { done(result + ' / ' + state() + ' (page loads: ' + step + ')'); });
+                        });
+                    }");
+                Assert.Equal("Execute: check, rejected (message visible) / Execute: check, accepted 555-1234 (message hidden) (page loads: 1)", result);
+            }
+        }
+
         [Fact]
         public void DialogAndMsgBox_OpenAndClose()
         {

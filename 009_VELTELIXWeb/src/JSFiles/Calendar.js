@@ -88,5 +88,5 @@ $$D{_fx_DatePicker}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-firstday]');
     for(var i=0;i<list.length;i++)if(!list[i].eoCalendar)list[i].eoCalendar=new Calendar(list[i]);
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

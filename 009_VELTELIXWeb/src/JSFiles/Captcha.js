@@ -22,5 +22,5 @@ $$D{_fx_Captcha}(a){this.d=a;};
       (function(id,input){states.register(id,function(){return states.entry(id,'1'+input.value);});})(id,input);
     }
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

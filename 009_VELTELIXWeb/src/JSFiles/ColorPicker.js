@@ -27,5 +27,5 @@ $$D{_fx_ColorPicker}(a){this.d=a;};
       if(button&&popup&&!popup.eoColorPicker)popup.eoColorPicker=new ColorPicker(button,popup);
     }
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -33,5 +33,5 @@ $$D{_fx_ComboBox}(a){this.d=a;};
       if(document.getElementById(id+'_ta')&&document.getElementById(id+'_d')&&!list[i].eoComboBox)list[i].eoComboBox=new ComboBox(id);
     }
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

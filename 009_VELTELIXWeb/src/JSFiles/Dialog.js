@@ -37,5 +37,5 @@ $$D{_fx_Dialog}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-dialog]');
     for(var i=0;i<list.length;i++)if(!list[i].eoDialog){list[i].eoDialog=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -25,5 +25,5 @@ $$D{_fx_EditableLabelWrapper}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-value]');
     for(var i=0;i<list.length;i++)if(!list[i].eoLabel)list[i].eoLabel=new EditableLabel(list[i]);
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -38,5 +38,5 @@ $$L{_fx_Items}=$$L{_fx_Items}||function(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-editor]');
     for(var i=0;i<list.length;i++)if(!list[i].eoEditor){list[i].eoEditor=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

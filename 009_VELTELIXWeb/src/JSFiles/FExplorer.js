@@ -14,5 +14,5 @@ $$D{_fx_ExplorerHolder}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-explorer]');
     for(var i=0;i<list.length;i++)if(!list[i].eoExplorer){list[i].eoExplorer=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -114,5 +114,5 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
       if(document.getElementById(id+'_table')&&!$$G{g_Grids}[id])$$G{g_Grids}[id]=new Grid(id);
     }
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -24,5 +24,5 @@ $$D{_fx_ImageZoom}(a){this.d=a;};
     var list=document.querySelectorAll('img[data-eo-big]');
     for(var i=0;i<list.length;i++)if(!list[i].eoZoom){list[i].eoZoom=new ImageZoom(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -25,7 +25,19 @@ $$D{_fx_InitObject}(obj,postBack,initArgs,inUpdatePanel){
   obj.licensed=$$G{g_LicData}[obj.id]==1;
   obj.element=obj.id&&typeof(document)!='undefined'?document.getElementById(obj.id):null;
   obj.initialized=true;
+  if(obj.type&&obj.type.init)obj.type.init(obj);
   return obj;
+};
+// Page scans: a module looks for its controls in the page once the page has loaded (add); after a callback has put
+// new content into the page, the scans run again (run) so that the controls rendered by the callback come alive.
+// A scan skips the elements it has seen before.
+$$V{g_Scans}={
+  list:[],
+  add:function(fn){
+    this.list.push(fn);
+    if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',fn);else fn();
+  },
+  run:function(){for(var i=0;i<this.list.length;i++)this.list[i]();}
 };
 // Client states posted back: a control registers a function returning its state entry (see
 // App.Internal.StateEntry: [length]"name:value" or [length]"name!value"[count][children]); on submit
@@ -51,16 +63,18 @@ $$V{g_States}={
     var self=this;
     var form=document.forms[0];
     if(!form)return;
-    var write=function(){
-      var field=form.elements['__eo_obj_states'];
-      if(!field){field=document.createElement('input');field.type='hidden';field.name='__eo_obj_states';form.appendChild(field);}
-      var children=[];
-      for(var k in self.list){var e=self.list[k]();if(e!=null)children.push(e);}
-      var root=self.entry('s','',children);
-      field.value=btoa(root);
-    };
-    form.addEventListener('submit',write);
+    form.addEventListener('submit',function(){self.save();});
     var submit=form.submit;
-    form.submit=function(){write();submit.call(form);};
+    form.submit=function(){self.save();submit.call(form);};
+  },
+  // writes the registered states into the form (before a postback, and before a callback posts the form)
+  save:function(){
+    var form=document.forms[0];
+    if(!form)return;
+    var field=form.elements['__eo_obj_states'];
+    if(!field){field=document.createElement('input');field.type='hidden';field.name='__eo_obj_states';form.appendChild(field);}
+    var children=[];
+    for(var k in this.list){var e=this.list[k]();if(e!=null)children.push(e);}
+    field.value=btoa(this.entry('s','',children));
   }
 };

@@ -28,5 +28,5 @@ $$D{_fx_ListBox}(a){this.d=a;};
     var list=document.querySelectorAll('div[id$="_bsOuter"]');
     for(var i=0;i<list.length;i++){var id=list[i].id.substring(0,list[i].id.length-8);if(!list[i].eoListBox){list[i].eoListBox=new ListBox(id);}}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

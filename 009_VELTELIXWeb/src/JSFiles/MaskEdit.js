@@ -14,5 +14,5 @@ $$D{_fx_MaskEditSegmentWrapper}(a){this.d=a;};
       $$G{g_States}.register(id,function(){return $$G{g_States}.entry(id,box.value);});
     })(list[i]);
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

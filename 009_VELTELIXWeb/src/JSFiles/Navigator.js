@@ -8,7 +8,6 @@ $$D{_fx_TabStrip}(a){this.d=a;};
 $$D{_fx_TreeView}(a){this.d=a;};
 $$D{_fx_MenuItem}(a){this.d=a;};
 $$D{_fx_TreeNode}(a){this.d=a;};
-$$D{_fx_Items}(a){this.d=a;};
 $$D{_fx_MenuGroup}(a){this.d=a;};
 $$D{_fx_TabItemGroup}(a){this.d=a;};
 $$D{_fx_TreeNodeGroup}(a){this.d=a;};

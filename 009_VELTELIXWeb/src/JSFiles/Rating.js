@@ -31,5 +31,5 @@ $$D{_fx_Rating}(a){this.d=a;};
       if(element&&!element.eoRating){element.eoRating=new Rating(element);element.eoRating.show(0);}
     }
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

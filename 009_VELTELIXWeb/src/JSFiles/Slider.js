@@ -37,5 +37,5 @@ $$D{_fx_RangeSlider}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-slider]');
     for(var i=0;i<list.length;i++)if(!list[i].eoSlider)list[i].eoSlider=new Slider(list[i]);
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -43,5 +43,5 @@ $$D{_fx_Splitter}(a){this.d=a;};
     var list=document.querySelectorAll('td[id$="_b"]');
     for(var i=0;i<list.length;i++)if(!list[i].eoSplitter){list[i].eoSplitter=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

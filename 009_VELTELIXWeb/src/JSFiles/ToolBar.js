@@ -28,5 +28,5 @@ $$L{_fx_Items}=$$L{_fx_Items}||function(a){this.d=a;};
     var list=document.querySelectorAll('table[data-eo-hover]');
     for(var i=0;i<list.length;i++)if(!list[i].eoToolBar){list[i].eoToolBar=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

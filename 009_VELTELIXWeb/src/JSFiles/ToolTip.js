@@ -26,5 +26,5 @@ $$D{_fx_ToolTip}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-tooltip]');
     for(var i=0;i<list.length;i++)if(!list[i].eoToolTip){list[i].eoToolTip=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -75,5 +75,5 @@ $$D{_fx_UploaderProgressDialog}(a){this.d=a;};
     var list=document.querySelectorAll('[data-eo-uploader]');
     for(var i=0;i<list.length;i++)if(!list[i].eoUploader){list[i].eoUploader=1;init(list[i]);}
   }
-  if(document.readyState=='loading')document.addEventListener('DOMContentLoaded',start);else start();
+  $$G{g_Scans}.add(start);
 })();

@@ -559,9 +559,8 @@ namespace App.Internal{
                   validatorScript=block.Substring(validatorIndex,end+2-validatorIndex);
                 }
                }else
-               if(validatorScript!=null){
-                if(expandoScript!=null)
-                 break;
+               if(expandoScript==null){
+                // MS.NET writes the validators' expando block right after Page_Validators, Mono before it
                 if(Environment.Version.Major<2)
                  return;
                 expandoScript=ConvertExpandoScript(match.Value);
@@ -591,6 +590,8 @@ namespace App.Internal{
              return null;
     }
             private static bool ConvertExpandoBlock(TextReader reader,ref string line,StringBuilder builder){
+             // Mono writes "document.all [..." and "getElementById (..."
+             line=line.Replace("document.all [","document.all[").Replace("getElementById (","getElementById(");
              string prefix="document.all ? document.all[\"";
              int start=line.IndexOf(prefix);
              int end=line.IndexOf("\"]");

@@ -528,6 +528,8 @@ namespace VELTELIX.Web
         }
     }
 
+    // Mono's page compiler converts an attribute value with the converter of the property's type (MS.NET: of the property)
+    [TypeConverter(typeof(CallbackTriggerCollection.TriggerCollectionConverter))]
     public class CallbackTriggerCollection : ICollection, IList
     {
         internal ICallbackControl host;
