@@ -32,6 +32,10 @@ namespace StandIn
         public readonly string Title;
         public readonly string Html;
         public readonly int HttpStatusCode;
+        /// <summary>
+        /// The top margin of the first printed page (points) that an @page :first rule of an added style sheet sets.
+        /// </summary>
+        public float FirstPageMarginTop;
         public readonly List<Block> Blocks = new List<Block>();
         private readonly HtmlDocument document;
 
@@ -101,8 +105,11 @@ namespace StandIn
                 Flush(text, tag, owner);
                 string inner = child.Name;
                 HtmlNode innerOwner = child;
+                int first = Blocks.Count;
                 Collect(child, text, ref inner, ref innerOwner);
                 Flush(text, inner, innerOwner);
+                // A block's page break comes after its last line, whichever element inside it holds that line.
+                if (Blocks.Count > first && BreaksAfter(child)) Blocks[Blocks.Count - 1].PageBreakAfter = true;
                 tag = node.Name;
                 owner = null;
             }
@@ -114,18 +121,19 @@ namespace StandIn
             return style.Contains("display:none") || element.Attributes.Contains("hidden");
         }
 
+        private static bool BreaksAfter(HtmlNode element)
+        {
+            string style = element.GetAttributeValue("style", string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
+            return style.Contains("page-break-after:always") || style.Contains("break-after:page");
+        }
+
         private void Flush(StringBuilder text, string tag, HtmlNode owner)
         {
             string s = Collapse(text.ToString()).Trim();
             text.Length = 0;
             if (s.Length == 0) return;
             Block block = new Block();
-            if (owner != null)
-            {
-                block.Id = string.IsNullOrEmpty(owner.Id) ? null : owner.Id;
-                string style = owner.GetAttributeValue("style", string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
-                block.PageBreakAfter = style.Contains("page-break-after:always") || style.Contains("break-after:page");
-            }
+            if (owner != null) block.Id = string.IsNullOrEmpty(owner.Id) ? null : owner.Id;
             block.Tag = tag.ToLowerInvariant();
             block.Text = s;
             block.FontSize = FontSizeOf(block.Tag);
@@ -225,6 +233,28 @@ namespace StandIn
             return y;
         }
 
+        private static readonly Regex AddedStyleSheet = new Regex(@"createElement\('style'\)[\s\S]*window\.atob\('([A-Za-z0-9+/=]*)'\)");
+        private static readonly Regex FirstPageMargin = new Regex(@"@page\s*:first\s*\{[^}]*margin-top\s*:\s*([\d.]+)\s*(in|cm|mm|pt|px)", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// A style sheet the page is given (VELTELIX.Pdf's PdfRenderer adds the user's style sheet and the start
+        /// position of a continued conversion this way): only its @page :first top margin counts here.
+        /// </summary>
+        private void AddStyleSheet(string css)
+        {
+            Match m = FirstPageMargin.Match(css);
+            if (!m.Success) return;
+            float value = float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            switch (m.Groups[2].Value.ToLowerInvariant())
+            {
+                case "in": FirstPageMarginTop = value * 72; break;
+                case "cm": FirstPageMarginTop = value * 72 / 2.54f; break;
+                case "mm": FirstPageMarginTop = value * 72 / 25.4f; break;
+                case "px": FirstPageMarginTop = value * 0.75f; break;
+                default: FirstPageMarginTop = value; break;
+            }
+        }
+
         private static readonly Regex CallArguments = new Regex(@"null|""(?:[^""\\]|\\.)*""|'(?:[^'\\]|\\.)*'|-?\d+");
 
         /// <summary>
@@ -312,6 +342,12 @@ namespace StandIn
                 case "window.innerHeight": return (double)viewport.Height;
             }
             if (s.Contains("var collectFormData = function(doc)")) return CollectFormData(s);
+            Match style = AddedStyleSheet.Match(s);
+            if (style.Success)
+            {
+                AddStyleSheet(Encoding.UTF8.GetString(Convert.FromBase64String(style.Groups[1].Value)));
+                return null;
+            }
             Match m = ElementById.Match(s);
             if (m.Success)
             {

@@ -47,7 +47,7 @@ namespace StandIn
         /// <summary>
         /// Prints the page cut into spans (top and height in CSS pixels): a PDF page per span, of the given size
         /// (points); a line whose top is in the span goes at ((left + x) * ptPerPx, (top + y - spanTop) * ptPerPx)
-        /// from the page's top left corner.
+        /// from the page's top left corner, on the first page lower by its top margin (@page :first).
         /// </summary>
         public static byte[] PrintSpans(Page page, float pageWidth, float pageHeight, float ptPerPx, float left, float top, List<float[]> spans)
         {
@@ -63,7 +63,7 @@ namespace StandIn
                         float y = block.LineTops[i];
                         if (y < span[0] || y >= span[0] + span[1]) continue;
                         float x = (left + block.Box.X) * ptPerPx;
-                        float baseline = pageHeight - (top + y - span[0]) * ptPerPx - size;
+                        float baseline = pageHeight - (top + y - span[0]) * ptPerPx - size - (contents.Count == 0 ? page.FirstPageMarginTop : 0);
                         content.AppendFormat(CultureInfo.InvariantCulture, "BT /{0} {1:0.##} Tf {2:0.##} {3:0.##} Td ({4}) Tj ET\n",
                             block.Bold ? "F2" : "F1", size, x, baseline, Escape(block.Lines[i]));
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using VELTELIX.Pdf;
 using Xunit;
@@ -97,7 +98,8 @@ namespace Enterprise.Tests
             for (int i = 0; i < 80; i++) html.AppendFormat("<p>Line {0} of a long page</p>", i);
             html.Append("</body></html>");
             HtmlToPdfOptions options = NewOptions();
-            options.HeaderHtmlFormat = "Report header page {page_number}";
+            // A header of block HTML (its own element inside the converter's page-break block) and a plain-text footer.
+            options.HeaderHtmlFormat = "<div>Report header page {page_number} of {total_pages}</div>";
             options.FooterHtmlFormat = "Confidential footer";
 
             string pdf = TempPdf();
@@ -108,9 +110,28 @@ namespace Enterprise.Tests
             for (int page = 1; page <= pages; page++)
             {
                 string text = Text(pdf, page);
-                Assert.Contains("Report header page " + page, text);
-                Assert.Contains("Confidential footer", text);
+                Assert.Contains("Report header page " + page + " of " + pages, text);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "Report header page"));
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "Confidential footer"));
             }
+        }
+
+        [Fact]
+        public void Follow_ContinuesTheNextConversionBelowTheLastOne()
+        {
+            PdfDocument doc = new PdfDocument();
+            HtmlToPdfOptions options = NewOptions();
+            HtmlToPdfResult first = HtmlToPdf.ConvertHtml("<p>First part</p><p>More of the first part</p>", doc, options);
+            options.Follow(first);
+            HtmlToPdfResult second = HtmlToPdf.ConvertHtml("<p id='second'>Second part</p>", doc, options);
+
+            Assert.Equal(first.EndPageIndex, second.StartPageIndex);
+            HtmlElement element = second.HtmlDocument.GetElementById("second");
+            Assert.True(element.Location.Y > options.OutputArea.Top + first.EndPosition - 0.01f);
+            string pdf = TempPdf();
+            doc.Save(pdf);
+            string[] lines = Text(pdf, 1).Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+            Assert.Equal(new[] { "First part", "More of the first part", "Second part" }, lines.Take(3));
         }
 
         [Fact]

@@ -339,7 +339,8 @@ namespace Pdf.Internal
                 this.BrowserView.EvalScript(str, false);
             }
             string text4 = this.loadOptions.UserStyleSheet;
-            if (this.IsIntegratedMode())
+            // The first page of a continued conversion starts lower in either mode (Classic's paginator shortens it).
+            if (this.IsIntegratedMode() || this.loadOptions.StartPosition != 0f)
             {
                 if (this.loadOptions.StartPosition != 0f)
                 {
