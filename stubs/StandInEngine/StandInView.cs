@@ -223,7 +223,11 @@ namespace StandIn
                         string contentType = reply.ReadString();
                         string encoding = reply.ReadString();
                         reply.ReadString();
-                        while (reply.ReadBool()) { reply.ReadString(); reply.ReadString(); }
+                        while (reply.ReadBool())
+                        {
+                            string name = reply.ReadString(), value = reply.ReadString();
+                            if (string.Equals(name, "Set-Cookie", StringComparison.OrdinalIgnoreCase)) StoreCookie(request.Url, value);
+                        }
                         byte[] body = reply.ReadBytes(reply.ReadInt());
                         Show(taskId, MakePage(request.Url, contentType, encoding, body, status));
                         return;
@@ -313,16 +317,18 @@ namespace StandIn
                 string[] setCookies = response.Headers.GetValues("Set-Cookie");
                 if (setCookies != null)
                 {
-                    foreach (string header in setCookies)
-                    {
-                        VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(header);
-                        if (cookie != null) engine.Cookies.Set(response.ResponseUri.AbsoluteUri, cookie);
-                    }
+                    foreach (string header in setCookies) StoreCookie(response.ResponseUri.AbsoluteUri, header);
                 }
                 MemoryStream body = new MemoryStream();
                 using (Stream s = response.GetResponseStream()) s.CopyTo(body);
                 return MakePage(response.ResponseUri.AbsoluteUri, response.ContentType, response.CharacterSet, body.ToArray(), (int)response.StatusCode);
             }
+        }
+
+        private void StoreCookie(string url, string setCookie)
+        {
+            VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(setCookie);
+            if (cookie != null) engine.Cookies.Set(url, cookie);
         }
 
         private static int CodeOf(WebException ex)

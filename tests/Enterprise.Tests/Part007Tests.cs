@@ -98,7 +98,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ResourceHandler_ServesACustomSchemeRequest()
+        public void ResourceHandler_ServesACustomSchemeRequest_AndItsCookiesAreStored()
         {
             WebView view = CreateView();
             view.RegisterResourceHandler(new PreviewHandler());
@@ -112,6 +112,9 @@ namespace Enterprise.Tests
             Assert.Equal("Preview of /main.html", view.Title);
             Assert.Equal(ResourceType.MainFrame, seen.ResourceType);
             Assert.Equal("eoprv://localhost/main.html", seen.Url);
+            Cookie[] cookies = engine.CookieManager.GetCookies("eoprv://localhost/main.html", true);
+            Assert.Equal("on", Array.Find(cookies, c => c.Name == "preview").Value);
+            Assert.Equal("1", Array.Find(cookies, c => c.Name == "seen").Value);
         }
 
         private class PreviewHandler : ResourceHandler
@@ -127,6 +130,8 @@ namespace Enterprise.Tests
             {
                 byte[] html = Encoding.UTF8.GetBytes("<html><head><title>Preview of " + new Uri(request.Url).AbsolutePath + "</title></head><body>x</body></html>");
                 response.ContentType = "text/html";
+                response.Cookies.Add(new Cookie("preview", "on"));
+                response.Headers.Add("Set-Cookie", "seen=1; path=/");
                 response.ContentLength = html.Length;
                 response.Write(html);
             }
