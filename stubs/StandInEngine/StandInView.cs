@@ -8,6 +8,7 @@ namespace StandIn
     using System.IO;
     using System.Net;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using Host.Internal;
     using VELTELIX.WebEngine;
@@ -20,7 +21,7 @@ namespace StandIn
     {
         // Net error numbers reported with LoadFailed (the values of VELTELIX.WebBrowser.ErrorCode).
         private const int Canceled = -3, FileNotFound = -6, TimedOut = -7, AccessDenied = -10, ConnectionRefused = -102,
-            ConnectionFailed = -104, NameNotResolved = -105, InvalidUrl = -300, UnknownUrlScheme = -302, InvalidResponse = -320;
+            ConnectionFailed = -104, NameNotResolved = -105, ProxyConnectionFailed = -130, InvalidUrl = -300, UnknownUrlScheme = -302, InvalidResponse = -320;
 
         private readonly StandInEngine engine;
         private readonly int id;
@@ -281,6 +282,9 @@ namespace StandIn
             web.Timeout = 60000;
             web.AllowAutoRedirect = true;
             web.CookieContainer = null;
+            EngineOptions options = engine.Options;
+            if (options.CustomUserAgent != null) web.UserAgent = options.CustomUserAgent;
+            if (options.Proxy != null) web.Proxy = ProxyOf(options.Proxy);
             foreach (string name in request.Headers.AllKeys)
             {
                 string value = request.Headers[name];
@@ -310,6 +314,8 @@ namespace StandIn
             catch (WebException ex)
             {
                 response = ex.Response as HttpWebResponse;
+                if (response == null && web.Proxy != null && options.Proxy != null && (ex.Status == WebExceptionStatus.ConnectFailure || ex.Status == WebExceptionStatus.ProxyNameResolutionFailure))
+                    throw new LoadException(ProxyConnectionFailed, ex.Message);
                 if (response == null) throw new LoadException(CodeOf(ex), ex.Message);
             }
             using (response)
@@ -323,6 +329,21 @@ namespace StandIn
                 using (Stream s = response.GetResponseStream()) s.CopyTo(body);
                 return MakePage(response.ResponseUri.AbsoluteUri, response.ContentType, response.CharacterSet, body.ToArray(), (int)response.StatusCode);
             }
+        }
+
+        /// <summary>
+        /// The proxy of the engine's options (EngineOptions.Proxy): none for a direct connection, else the HTTP proxy
+        /// server, bypassed for the hosts its Bypass list names (* as a wildcard).
+        /// </summary>
+        private static IWebProxy ProxyOf(VELTELIX.Base.ProxyInfo proxy)
+        {
+            if (proxy.UseDirect) return null;
+            if (proxy.Type != VELTELIX.Base.ProxyType.HTTP)
+                throw new LoadException(ProxyConnectionFailed, "The stand-in engine connects through HTTP proxy servers only, not " + proxy.Type + ".");
+            List<string> bypass = new List<string>();
+            foreach (string host in (proxy.Bypass ?? string.Empty).Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+                bypass.Add(Regex.Escape(host).Replace(@"\*", ".*"));
+            return new WebProxy(new Uri("http://" + proxy.HostName + ":" + proxy.Port + "/"), false, bypass.ToArray());
         }
 
         private void StoreCookie(string url, string setCookie)

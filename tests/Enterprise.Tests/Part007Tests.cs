@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Host.Internal;
+using VELTELIX.Base;
 using VELTELIX.WebBrowser;
 using VELTELIX.WebEngine;
 using Xunit;
@@ -134,6 +137,45 @@ namespace Enterprise.Tests
                 response.Headers.Add("Set-Cookie", "seen=1; path=/");
                 response.ContentLength = html.Length;
                 response.Write(html);
+            }
+        }
+
+        [Fact]
+        public void EngineOptions_UserAgentAndProxy_AreUsedToLoad()
+        {
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            ThreadPool.QueueUserWorkItem(delegate { AnswerAsProxy(proxy); });
+            engine.Options.CustomUserAgent = "ReportBot/1.0";
+            engine.Options.Proxy = new ProxyInfo(ProxyType.HTTP, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
+            WebView view = CreateView();
+
+            // The host name resolves nowhere: only the proxy can answer.
+            NavigationTask viaProxy = view.LoadUrl("http://proxied.test/page.html");
+            Assert.True(viaProxy.WaitOne(10000));
+            Assert.Equal(ErrorCode.OK, viaProxy.ErrorCode);
+            Assert.Equal("GET http://proxied.test/page.html HTTP/1.1 ReportBot/1.0", view.Title);
+
+            proxy.Stop();
+            NavigationTask deadProxy = view.LoadUrl("http://proxied.test/page.html");
+            Assert.True(deadProxy.WaitOne(10000));
+            Assert.Equal(ErrorCode.ProxyConnectionFailed, deadProxy.ErrorCode);
+        }
+
+        // An HTTP proxy's answer to one request: a page titled with the request line and the User-Agent header.
+        private static void AnswerAsProxy(TcpListener proxy)
+        {
+            using (TcpClient client = proxy.AcceptTcpClient())
+            {
+                NetworkStream stream = client.GetStream();
+                StreamReader reader = new StreamReader(stream);
+                string requestLine = reader.ReadLine(), userAgent = null;
+                for (string header = reader.ReadLine(); !string.IsNullOrEmpty(header); header = reader.ReadLine())
+                    if (header.StartsWith("User-Agent:")) userAgent = header.Substring(11).Trim();
+                byte[] body = Encoding.UTF8.GetBytes("<title>" + requestLine + " " + userAgent + "</title>");
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                stream.Write(head, 0, head.Length);
+                stream.Write(body, 0, body.Length);
             }
         }
 
