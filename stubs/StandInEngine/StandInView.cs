@@ -318,6 +318,17 @@ namespace StandIn
                     throw new LoadException(ProxyConnectionFailed, ex.Message);
                 if (response == null) throw new LoadException(CodeOf(ex), ex.Message);
             }
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                // A Basic challenge: the view asks its NeedCredentials handler; given a user name, ask again with it.
+                string[] credentials = AskCredentials(response.ResponseUri.AbsoluteUri, response.Headers["WWW-Authenticate"]);
+                if (credentials != null)
+                {
+                    response.Close();
+                    request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials[0] + ":" + credentials[1]));
+                    return FetchHttp(response.ResponseUri, request);
+                }
+            }
             using (response)
             {
                 string[] setCookies = response.Headers.GetValues("Set-Cookie");
@@ -329,6 +340,26 @@ namespace StandIn
                 using (Stream s = response.GetResponseStream()) s.CopyTo(body);
                 return MakePage(response.ResponseUri.AbsoluteUri, response.ContentType, response.CharacterSet, body.ToArray(), (int)response.StatusCode);
             }
+        }
+
+        /// <summary>
+        /// Sends the view a Basic challenge's URL and realm (NeedCredentials: view ID, request ID, URL, realm); the
+        /// view answers with a ResourceReply: whether it has credentials, then user name and password. Null when the
+        /// challenge is not Basic or the view has none.
+        /// </summary>
+        private string[] AskCredentials(string url, string challenge)
+        {
+            Match basic = Regex.Match(challenge ?? string.Empty, @"^\s*Basic\s+realm=""?([^"",]*)", RegexOptions.IgnoreCase);
+            if (!basic.Success) return null;
+            long requestId = engine.NewRequestId();
+            TypedRecordHandle m = new TypedRecordHandle(ObjectKind.NeedCredentials);
+            m.WriteInt(id);
+            m.WriteLong(requestId);
+            m.WriteString(url, false);
+            m.WriteString(basic.Groups[1].Value, false);
+            RecordEnvelope reply = engine.Ask(m, requestId);
+            if (reply == null || !reply.ReadBool()) return null;
+            return new string[] { reply.ReadString(), reply.ReadString() };
         }
 
         /// <summary>

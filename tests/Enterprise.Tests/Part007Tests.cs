@@ -180,6 +180,36 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void NeedCredentials_OnABasicChallenge_RepeatsTheRequestWithThemOrKeepsThe401()
+        {
+            WebView view = CreateView();
+            bool answer = false;
+            NeedCredentialsEventArgs asked = null;
+            view.NeedCredentials += (s, e) =>
+            {
+                asked = e;
+                if (answer) e.Continue("ann", "secret");
+            };
+            using (HttpListener server = Serve(request => "<title>Welcome " + Encoding.UTF8.GetString(Convert.FromBase64String(request.Headers["Authorization"].Substring(6))) + "</title>", out string url))
+            {
+                server.AuthenticationSchemes = AuthenticationSchemes.Basic;
+                server.Realm = "Reports";
+
+                NavigationTask cancelled = view.LoadUrl(url);
+                Assert.True(cancelled.WaitOne(10000));
+                Assert.Equal("Reports", asked.Realm);
+                Assert.Equal(url, asked.Url);
+                Assert.Equal(401, cancelled.HttpStatusCode);
+
+                answer = true;
+                NavigationTask answered = view.LoadUrl(url);
+                Assert.True(answered.WaitOne(10000));
+                Assert.Equal(200, answered.HttpStatusCode);
+                Assert.Equal("Welcome ann:secret", view.Title);
+            }
+        }
+
+        [Fact]
         public void CookieManager_SetsGetsAndDeletesCookies()
         {
             engine.Start();

@@ -415,6 +415,9 @@ namespace VELTELIX.WebBrowser
                 case ObjectKind.LoadFailed:
                     view.OnLoadFailed(message);
                     break;
+                case ObjectKind.NeedCredentials:
+                    view.OnNeedCredentials(message);
+                    break;
             }
         }
 
@@ -464,6 +467,29 @@ namespace VELTELIX.WebBrowser
                 failed.StatusCode = 500;
                 failed.StatusText = "Internal Server Error";
                 WriteResponse(reply, failed);
+            }
+            SendMessage(reply, false);
+        }
+
+        /// <summary>
+        /// The server asks for a user name and password (a Basic challenge): raise NeedCredentials and answer the
+        /// engine with what the handler gave (the request is then repeated with them), or with nothing (the
+        /// server's answer stays).
+        /// </summary>
+        private void OnNeedCredentials(RecordEnvelope message)
+        {
+            long requestId = message.ReadLong();
+            string requestUrl = message.ReadString();
+            NeedCredentialsEventArgs e = new NeedCredentialsEventArgs(requestUrl, message.ReadString());
+            TypedRecordHandle reply = NewMessage(ObjectKind.ResourceReply);
+            reply.WriteLong(requestId);
+            NeedCredentialsHandler handler = NeedCredentials;
+            if (handler != null) handler(this, e);
+            reply.WriteBool(e.UserName != null);
+            if (e.UserName != null)
+            {
+                reply.WriteString(e.UserName, false);
+                reply.WriteString(e.Password, false);
             }
             SendMessage(reply, false);
         }

@@ -181,7 +181,8 @@ namespace Host.Internal
         GeneratePdf = 3013,
         Request_Navigate = 3101,
         LoadCompleted = 3102,
-        LoadFailed = 3103
+        LoadFailed = 3103,
+        NeedCredentials = 3104
     }
 
     [Flags]
