@@ -101,6 +101,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadRequest_PostsItsDataToTheServer()
+        {
+            WebView view = CreateView();
+            using (HttpListener server = Serve(request => "<title>" + request.HttpMethod + " " + new StreamReader(request.InputStream).ReadToEnd() + "</title>", out string url))
+            {
+                Request request = new Request(url);
+                request.Method = "POST";
+                request.PostData.Add(new PostDataItem(Encoding.UTF8.GetBytes("report=q3&year=2024")));
+
+                Assert.True(view.LoadRequest(request).WaitOne(10000));
+                Assert.Equal("POST report=q3&year=2024", view.Title);
+            }
+        }
+
+        [Fact]
         public void ResourceHandler_ServesACustomSchemeRequest_AndItsCookiesAreStored()
         {
             WebView view = CreateView();

@@ -180,6 +180,14 @@ namespace VELTELIX.WebBrowser
         }
 
         /// <summary>
+        /// Loads the request: its URL with its method, headers, cookies and post data.
+        /// </summary>
+        public NavigationTask LoadRequest(Request request)
+        {
+            return knoe(request, false);
+        }
+
+        /// <summary>
         /// Loads a request (method, headers, cookies and post data as given); noCache bypasses the cache.
         /// </summary>
         internal NavigationTask knoe(Request request, bool noCache)
