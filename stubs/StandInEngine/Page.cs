@@ -233,6 +233,29 @@ namespace StandIn
             return y;
         }
 
+        /// <summary>
+        /// Draws the text as Layout lays it out in a view of the given width (CSS pixels = device pixels): black,
+        /// a sans-serif font of about each block's size, bold for headings.
+        /// </summary>
+        public void Draw(Graphics g, int viewportWidth)
+        {
+            float y = BodyMargin;
+            float width = Math.Max(viewportWidth - 2 * BodyMargin, 1);
+            foreach (Block b in Blocks)
+            {
+                // Sans-serif glyphs run a little wider than the layout's half-size character: a tenth smaller fits.
+                using (Font font = new Font(FontFamily.GenericSansSerif, b.FontSize * 0.9f, b.Bold ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel))
+                {
+                    foreach (string line in Wrap(b.Text, (int)(width / (b.FontSize / 2))))
+                    {
+                        g.DrawString(line, font, Brushes.Black, BodyMargin, y);
+                        y += b.FontSize * 1.25f;
+                    }
+                }
+                y += b.FontSize / 2;
+            }
+        }
+
         private static readonly Regex AddedStyleSheet = new Regex(@"createElement\('style'\)[\s\S]*window\.atob\('([A-Za-z0-9+/=]*)'\)");
         private static readonly Regex FirstPageMargin = new Regex(@"@page\s*:first\s*\{[^}]*margin-top\s*:\s*([\d.]+)\s*(in|cm|mm|pt|px)", RegexOptions.IgnoreCase);
 

@@ -147,7 +147,7 @@ namespace StandIn
             {
                 if (message.Kind == ObjectKind.CreateView)
                 {
-                    view = new StandInView(this, viewId, message.ReadInt(), message.ReadInt(), message.ReadBool());
+                    view = new StandInView(this, viewId, message.ReadInt(), message.ReadInt(), message.ReadBool(), new IntPtr(message.ReadLong()));
                     views[viewId] = view;
                     return Protocol.Answer(message.Kind, true);
                 }

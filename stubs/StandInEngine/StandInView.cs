@@ -28,6 +28,7 @@ namespace StandIn
         private readonly bool allowJavaScript;
         private Size viewport;
         private Page page;
+        private readonly ViewWindow window;
         private readonly Queue<ThreadStart> loads = new Queue<ThreadStart>();
         private readonly Thread thread;
         private bool closed;
@@ -37,13 +38,14 @@ namespace StandIn
         // eat memory (a test hook of the native renderer; nothing to do here).
         private const int ConvertCommand = 4001, ConvertIntegratedCommand = 4002, EatMemoryCommand = 4003;
 
-        public StandInView(StandInEngine engine, int id, int width, int height, bool allowJavaScript)
+        public StandInView(StandInEngine engine, int id, int width, int height, bool allowJavaScript, IntPtr parentHandle)
         {
             this.engine = engine;
             this.id = id;
             this.allowJavaScript = allowJavaScript;
             viewport = new Size(width, height);
             page = new Page("about:blank", string.Empty, 200);
+            window = ViewWindow.Attach(parentHandle, delegate { return page; });
             thread = new Thread(Run);
             thread.IsBackground = true;
             thread.Name = "Stand-in renderer " + id;
@@ -57,6 +59,7 @@ namespace StandIn
                 closed = true;
                 Monitor.PulseAll(loads);
             }
+            if (window != null) window.Detach();
         }
 
         private void Run()
@@ -421,6 +424,7 @@ namespace StandIn
         private void Show(int taskId, Page loaded)
         {
             page = loaded;
+            if (window != null) window.Redraw();
             Interlocked.Decrement(ref loading);
             TypedRecordHandle m = new TypedRecordHandle(ObjectKind.LoadCompleted);
             m.WriteInt(id);

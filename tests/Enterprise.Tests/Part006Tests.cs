@@ -296,5 +296,32 @@ namespace Enterprise.Tests
             public bool OnComponentChanging() { return true; }
             public object GetService(Type t) { return null; }
         }
+
+        // Job: a builder's preview shows the control's text. The preview's WebView is created on the preview panel
+        // (here the Template tab's); the engine draws the page it loads there (the List template's item texts).
+        [Fact]
+        public void TemplatePreviewDrawsTheControlsTextInItsPanel()
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            using (BaseBuilderForm builder = CreateBuilder("List"))
+            {
+                builder.Show();
+                Find<TextBox>(builder, "txtRootDir").Text = NewDirectory("preview");
+                Find<Button>(builder, "btnNew").PerformClick();
+                builder.SelectTab("tabSkin");
+                Panel preview = builder.Controls.Find("panPreview", true).OfType<Panel>().First(p => p.Parent.Parent is SkinForm);
+
+                ListBox skins = Find<ListBox>(builder, "lbSkins");
+                skins.SelectedIndex = Enumerable.Range(0, skins.Items.Count).First(i => !skins.Items[i].ToString().EndsWith("(Free)"));
+
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (TestSupport.DarkPixels(preview) < 500 && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+                Assert.True(TestSupport.DarkPixels(preview) >= 500, "the template's item texts should be drawn in the preview panel");
+            }
+        }
     }
 }

@@ -271,6 +271,23 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void WebView_CreatedOnAWindow_ShowsItsPageThere()
+        {
+            using (System.Windows.Forms.Panel window = new System.Windows.Forms.Panel { Width = 400, Height = 200 })
+            {
+                WebView view = new WebView(WebViewMode.Normal, false) { Engine = engine };
+                view.Create(window.Handle);
+                Assert.Equal(0, DarkPixels(window));
+
+                Assert.True(view.LoadHtml("<h1>Quarterly report</h1><p>Sales rose.</p>").WaitOne(10000));
+                Assert.True(DarkPixels(window) > 100, "the page's text should be drawn in the window");
+
+                view.Destroy();
+                Assert.Equal(0, DarkPixels(window));
+            }
+        }
+
+        [Fact]
         public void LoadFailed_FiresForAUrlThatCanNotLoad()
         {
             WebView view = CreateView();

@@ -106,6 +106,20 @@ namespace Enterprise.Tests
             return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
+        /// <summary>How many pixels of what a WinForms control paints (DrawToBitmap) are dark, such as drawn text.</summary>
+        internal static int DarkPixels(System.Windows.Forms.Control control)
+        {
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(control.Width, control.Height))
+            {
+                control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
+                int dark = 0;
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        if (bitmap.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
+                return dark;
+            }
+        }
+
         /// <summary>A TCP port on 127.0.0.1 that nothing listens on now.</summary>
         internal static int FreePort()
         {

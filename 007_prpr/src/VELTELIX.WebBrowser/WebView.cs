@@ -122,7 +122,8 @@ namespace VELTELIX.WebBrowser
         }
 
         /// <summary>
-        /// Creates the view in the engine (starting the engine if needed).
+        /// Creates the view in the engine (starting the engine if needed); the engine shows the page in the window of
+        /// parentHandle (none for IntPtr.Zero).
         /// </summary>
         public void Create(IntPtr parentHandle)
         {
@@ -136,6 +137,7 @@ namespace VELTELIX.WebBrowser
             m.WriteInt(size.Width);
             m.WriteInt(size.Height);
             m.WriteBool(options == null || options.AllowJavaScript != false);
+            m.WriteLong(parentHandle.ToInt64());
             RecordEnvelope answer = SendMessage(m, true);
             if (answer == null || !answer.ReadBool())
             {
