@@ -8,6 +8,7 @@ namespace StandIn
     using System.IO;
     using System.Net;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using Host.Internal;
     using VELTELIX.WebEngine;
@@ -20,13 +21,14 @@ namespace StandIn
     {
         // Net error numbers reported with LoadFailed (the values of VELTELIX.WebBrowser.ErrorCode).
         private const int Canceled = -3, FileNotFound = -6, TimedOut = -7, AccessDenied = -10, ConnectionRefused = -102,
-            ConnectionFailed = -104, NameNotResolved = -105, InvalidUrl = -300, UnknownUrlScheme = -302, InvalidResponse = -320;
+            ConnectionFailed = -104, NameNotResolved = -105, ProxyConnectionFailed = -130, InvalidUrl = -300, UnknownUrlScheme = -302, InvalidResponse = -320;
 
         private readonly StandInEngine engine;
         private readonly int id;
         private readonly bool allowJavaScript;
         private Size viewport;
         private Page page;
+        private readonly ViewWindow window;
         private readonly Queue<ThreadStart> loads = new Queue<ThreadStart>();
         private readonly Thread thread;
         private bool closed;
@@ -36,13 +38,14 @@ namespace StandIn
         // eat memory (a test hook of the native renderer; nothing to do here).
         private const int ConvertCommand = 4001, ConvertIntegratedCommand = 4002, EatMemoryCommand = 4003;
 
-        public StandInView(StandInEngine engine, int id, int width, int height, bool allowJavaScript)
+        public StandInView(StandInEngine engine, int id, int width, int height, bool allowJavaScript, IntPtr parentHandle)
         {
             this.engine = engine;
             this.id = id;
             this.allowJavaScript = allowJavaScript;
             viewport = new Size(width, height);
             page = new Page("about:blank", string.Empty, 200);
+            window = ViewWindow.Attach(parentHandle, delegate { return page; });
             thread = new Thread(Run);
             thread.IsBackground = true;
             thread.Name = "Stand-in renderer " + id;
@@ -56,6 +59,7 @@ namespace StandIn
                 closed = true;
                 Monitor.PulseAll(loads);
             }
+            if (window != null) window.Detach();
         }
 
         private void Run()
@@ -223,7 +227,11 @@ namespace StandIn
                         string contentType = reply.ReadString();
                         string encoding = reply.ReadString();
                         reply.ReadString();
-                        while (reply.ReadBool()) { reply.ReadString(); reply.ReadString(); }
+                        while (reply.ReadBool())
+                        {
+                            string name = reply.ReadString(), value = reply.ReadString();
+                            if (string.Equals(name, "Set-Cookie", StringComparison.OrdinalIgnoreCase)) StoreCookie(request.Url, value);
+                        }
                         byte[] body = reply.ReadBytes(reply.ReadInt());
                         Show(taskId, MakePage(request.Url, contentType, encoding, body, status));
                         return;
@@ -277,6 +285,9 @@ namespace StandIn
             web.Timeout = 60000;
             web.AllowAutoRedirect = true;
             web.CookieContainer = null;
+            EngineOptions options = engine.Options;
+            if (options.CustomUserAgent != null) web.UserAgent = options.CustomUserAgent;
+            if (options.Proxy != null) web.Proxy = ProxyOf(options.Proxy);
             foreach (string name in request.Headers.AllKeys)
             {
                 string value = request.Headers[name];
@@ -306,23 +317,73 @@ namespace StandIn
             catch (WebException ex)
             {
                 response = ex.Response as HttpWebResponse;
+                if (response == null && web.Proxy != null && options.Proxy != null && (ex.Status == WebExceptionStatus.ConnectFailure || ex.Status == WebExceptionStatus.ProxyNameResolutionFailure))
+                    throw new LoadException(ProxyConnectionFailed, ex.Message);
                 if (response == null) throw new LoadException(CodeOf(ex), ex.Message);
+            }
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                // A Basic challenge: the view asks its NeedCredentials handler; given a user name, ask again with it.
+                string[] credentials = AskCredentials(response.ResponseUri.AbsoluteUri, response.Headers["WWW-Authenticate"]);
+                if (credentials != null)
+                {
+                    response.Close();
+                    request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials[0] + ":" + credentials[1]));
+                    return FetchHttp(response.ResponseUri, request);
+                }
             }
             using (response)
             {
                 string[] setCookies = response.Headers.GetValues("Set-Cookie");
                 if (setCookies != null)
                 {
-                    foreach (string header in setCookies)
-                    {
-                        VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(header);
-                        if (cookie != null) engine.Cookies.Set(response.ResponseUri.AbsoluteUri, cookie);
-                    }
+                    foreach (string header in setCookies) StoreCookie(response.ResponseUri.AbsoluteUri, header);
                 }
                 MemoryStream body = new MemoryStream();
                 using (Stream s = response.GetResponseStream()) s.CopyTo(body);
                 return MakePage(response.ResponseUri.AbsoluteUri, response.ContentType, response.CharacterSet, body.ToArray(), (int)response.StatusCode);
             }
+        }
+
+        /// <summary>
+        /// Sends the view a Basic challenge's URL and realm (NeedCredentials: view ID, request ID, URL, realm); the
+        /// view answers with a ResourceReply: whether it has credentials, then user name and password. Null when the
+        /// challenge is not Basic or the view has none.
+        /// </summary>
+        private string[] AskCredentials(string url, string challenge)
+        {
+            Match basic = Regex.Match(challenge ?? string.Empty, @"^\s*Basic\s+realm=""?([^"",]*)", RegexOptions.IgnoreCase);
+            if (!basic.Success) return null;
+            long requestId = engine.NewRequestId();
+            TypedRecordHandle m = new TypedRecordHandle(ObjectKind.NeedCredentials);
+            m.WriteInt(id);
+            m.WriteLong(requestId);
+            m.WriteString(url, false);
+            m.WriteString(basic.Groups[1].Value, false);
+            RecordEnvelope reply = engine.Ask(m, requestId);
+            if (reply == null || !reply.ReadBool()) return null;
+            return new string[] { reply.ReadString(), reply.ReadString() };
+        }
+
+        /// <summary>
+        /// The proxy of the engine's options (EngineOptions.Proxy): none for a direct connection, else the HTTP proxy
+        /// server, bypassed for the hosts its Bypass list names (* as a wildcard).
+        /// </summary>
+        private static IWebProxy ProxyOf(VELTELIX.Base.ProxyInfo proxy)
+        {
+            if (proxy.UseDirect) return null;
+            if (proxy.Type != VELTELIX.Base.ProxyType.HTTP)
+                throw new LoadException(ProxyConnectionFailed, "The stand-in engine connects through HTTP proxy servers only, not " + proxy.Type + ".");
+            List<string> bypass = new List<string>();
+            foreach (string host in (proxy.Bypass ?? string.Empty).Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+                bypass.Add(Regex.Escape(host).Replace(@"\*", ".*"));
+            return new WebProxy(new Uri("http://" + proxy.HostName + ":" + proxy.Port + "/"), false, bypass.ToArray());
+        }
+
+        private void StoreCookie(string url, string setCookie)
+        {
+            VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(setCookie);
+            if (cookie != null) engine.Cookies.Set(url, cookie);
         }
 
         private static int CodeOf(WebException ex)
@@ -363,6 +424,7 @@ namespace StandIn
         private void Show(int taskId, Page loaded)
         {
             page = loaded;
+            if (window != null) window.Redraw();
             Interlocked.Decrement(ref loading);
             TypedRecordHandle m = new TypedRecordHandle(ObjectKind.LoadCompleted);
             m.WriteInt(id);

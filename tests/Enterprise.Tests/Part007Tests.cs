@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Host.Internal;
+using VELTELIX.Base;
 using VELTELIX.WebBrowser;
 using VELTELIX.WebEngine;
 using Xunit;
@@ -98,7 +101,22 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ResourceHandler_ServesACustomSchemeRequest()
+        public void LoadRequest_PostsItsDataToTheServer()
+        {
+            WebView view = CreateView();
+            using (HttpListener server = Serve(request => "<title>" + request.HttpMethod + " " + new StreamReader(request.InputStream).ReadToEnd() + "</title>", out string url))
+            {
+                Request request = new Request(url);
+                request.Method = "POST";
+                request.PostData.Add(new PostDataItem(Encoding.UTF8.GetBytes("report=q3&year=2024")));
+
+                Assert.True(view.LoadRequest(request).WaitOne(10000));
+                Assert.Equal("POST report=q3&year=2024", view.Title);
+            }
+        }
+
+        [Fact]
+        public void ResourceHandler_ServesACustomSchemeRequest_AndItsCookiesAreStored()
         {
             WebView view = CreateView();
             view.RegisterResourceHandler(new PreviewHandler());
@@ -112,6 +130,9 @@ namespace Enterprise.Tests
             Assert.Equal("Preview of /main.html", view.Title);
             Assert.Equal(ResourceType.MainFrame, seen.ResourceType);
             Assert.Equal("eoprv://localhost/main.html", seen.Url);
+            Cookie[] cookies = engine.CookieManager.GetCookies("eoprv://localhost/main.html", true);
+            Assert.Equal("on", Array.Find(cookies, c => c.Name == "preview").Value);
+            Assert.Equal("1", Array.Find(cookies, c => c.Name == "seen").Value);
         }
 
         private class PreviewHandler : ResourceHandler
@@ -127,8 +148,79 @@ namespace Enterprise.Tests
             {
                 byte[] html = Encoding.UTF8.GetBytes("<html><head><title>Preview of " + new Uri(request.Url).AbsolutePath + "</title></head><body>x</body></html>");
                 response.ContentType = "text/html";
+                response.Cookies.Add(new Cookie("preview", "on"));
+                response.Headers.Add("Set-Cookie", "seen=1; path=/");
                 response.ContentLength = html.Length;
                 response.Write(html);
+            }
+        }
+
+        [Fact]
+        public void EngineOptions_UserAgentAndProxy_AreUsedToLoad()
+        {
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            ThreadPool.QueueUserWorkItem(delegate { AnswerAsProxy(proxy); });
+            engine.Options.CustomUserAgent = "ReportBot/1.0";
+            engine.Options.Proxy = new ProxyInfo(ProxyType.HTTP, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
+            WebView view = CreateView();
+
+            // The host name resolves nowhere: only the proxy can answer.
+            NavigationTask viaProxy = view.LoadUrl("http://proxied.test/page.html");
+            Assert.True(viaProxy.WaitOne(10000));
+            Assert.Equal(ErrorCode.OK, viaProxy.ErrorCode);
+            Assert.Equal("GET http://proxied.test/page.html HTTP/1.1 ReportBot/1.0", view.Title);
+
+            proxy.Stop();
+            NavigationTask deadProxy = view.LoadUrl("http://proxied.test/page.html");
+            Assert.True(deadProxy.WaitOne(10000));
+            Assert.Equal(ErrorCode.ProxyConnectionFailed, deadProxy.ErrorCode);
+        }
+
+        // An HTTP proxy's answer to one request: a page titled with the request line and the User-Agent header.
+        private static void AnswerAsProxy(TcpListener proxy)
+        {
+            using (TcpClient client = proxy.AcceptTcpClient())
+            {
+                NetworkStream stream = client.GetStream();
+                StreamReader reader = new StreamReader(stream);
+                string requestLine = reader.ReadLine(), userAgent = null;
+                for (string header = reader.ReadLine(); !string.IsNullOrEmpty(header); header = reader.ReadLine())
+                    if (header.StartsWith("User-Agent:")) userAgent = header.Substring(11).Trim();
+                byte[] body = Encoding.UTF8.GetBytes("<title>" + requestLine + " " + userAgent + "</title>");
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                stream.Write(head, 0, head.Length);
+                stream.Write(body, 0, body.Length);
+            }
+        }
+
+        [Fact]
+        public void NeedCredentials_OnABasicChallenge_RepeatsTheRequestWithThemOrKeepsThe401()
+        {
+            WebView view = CreateView();
+            bool answer = false;
+            NeedCredentialsEventArgs asked = null;
+            view.NeedCredentials += (s, e) =>
+            {
+                asked = e;
+                if (answer) e.Continue("ann", "secret");
+            };
+            using (HttpListener server = Serve(request => "<title>Welcome " + Encoding.UTF8.GetString(Convert.FromBase64String(request.Headers["Authorization"].Substring(6))) + "</title>", out string url))
+            {
+                server.AuthenticationSchemes = AuthenticationSchemes.Basic;
+                server.Realm = "Reports";
+
+                NavigationTask cancelled = view.LoadUrl(url);
+                Assert.True(cancelled.WaitOne(10000));
+                Assert.Equal("Reports", asked.Realm);
+                Assert.Equal(url, asked.Url);
+                Assert.Equal(401, cancelled.HttpStatusCode);
+
+                answer = true;
+                NavigationTask answered = view.LoadUrl(url);
+                Assert.True(answered.WaitOne(10000));
+                Assert.Equal(200, answered.HttpStatusCode);
+                Assert.Equal("Welcome ann:secret", view.Title);
             }
         }
 
@@ -176,6 +268,23 @@ namespace Enterprise.Tests
             string file = TempFile("part007.pdf");
             File.WriteAllBytes(file, pdf);
             Assert.Matches(@"Page size:\s+612 x 792 pts", PdfInfo(file));
+        }
+
+        [Fact]
+        public void WebView_CreatedOnAWindow_ShowsItsPageThere()
+        {
+            using (System.Windows.Forms.Panel window = new System.Windows.Forms.Panel { Width = 400, Height = 200 })
+            {
+                WebView view = new WebView(WebViewMode.Normal, false) { Engine = engine };
+                view.Create(window.Handle);
+                Assert.Equal(0, DarkPixels(window));
+
+                Assert.True(view.LoadHtml("<h1>Quarterly report</h1><p>Sales rose.</p>").WaitOne(10000));
+                Assert.True(DarkPixels(window) > 100, "the page's text should be drawn in the window");
+
+                view.Destroy();
+                Assert.Equal(0, DarkPixels(window));
+            }
         }
 
         [Fact]

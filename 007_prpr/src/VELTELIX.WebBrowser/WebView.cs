@@ -122,7 +122,8 @@ namespace VELTELIX.WebBrowser
         }
 
         /// <summary>
-        /// Creates the view in the engine (starting the engine if needed).
+        /// Creates the view in the engine (starting the engine if needed); the engine shows the page in the window of
+        /// parentHandle (none for IntPtr.Zero).
         /// </summary>
         public void Create(IntPtr parentHandle)
         {
@@ -136,6 +137,7 @@ namespace VELTELIX.WebBrowser
             m.WriteInt(size.Width);
             m.WriteInt(size.Height);
             m.WriteBool(options == null || options.AllowJavaScript != false);
+            m.WriteLong(parentHandle.ToInt64());
             RecordEnvelope answer = SendMessage(m, true);
             if (answer == null || !answer.ReadBool())
             {
@@ -177,6 +179,14 @@ namespace VELTELIX.WebBrowser
             m.WriteString(baseUrl, false);
             Post(m, task);
             return task;
+        }
+
+        /// <summary>
+        /// Loads the request: its URL with its method, headers, cookies and post data.
+        /// </summary>
+        public NavigationTask LoadRequest(Request request)
+        {
+            return knoe(request, false);
         }
 
         /// <summary>
@@ -415,6 +425,9 @@ namespace VELTELIX.WebBrowser
                 case ObjectKind.LoadFailed:
                     view.OnLoadFailed(message);
                     break;
+                case ObjectKind.NeedCredentials:
+                    view.OnNeedCredentials(message);
+                    break;
             }
         }
 
@@ -464,6 +477,29 @@ namespace VELTELIX.WebBrowser
                 failed.StatusCode = 500;
                 failed.StatusText = "Internal Server Error";
                 WriteResponse(reply, failed);
+            }
+            SendMessage(reply, false);
+        }
+
+        /// <summary>
+        /// The server asks for a user name and password (a Basic challenge): raise NeedCredentials and answer the
+        /// engine with what the handler gave (the request is then repeated with them), or with nothing (the
+        /// server's answer stays).
+        /// </summary>
+        private void OnNeedCredentials(RecordEnvelope message)
+        {
+            long requestId = message.ReadLong();
+            string requestUrl = message.ReadString();
+            NeedCredentialsEventArgs e = new NeedCredentialsEventArgs(requestUrl, message.ReadString());
+            TypedRecordHandle reply = NewMessage(ObjectKind.ResourceReply);
+            reply.WriteLong(requestId);
+            NeedCredentialsHandler handler = NeedCredentials;
+            if (handler != null) handler(this, e);
+            reply.WriteBool(e.UserName != null);
+            if (e.UserName != null)
+            {
+                reply.WriteString(e.UserName, false);
+                reply.WriteString(e.Password, false);
             }
             SendMessage(reply, false);
         }
