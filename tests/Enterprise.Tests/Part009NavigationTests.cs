@@ -6,7 +6,7 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Tests of 009, VELTELIX.Web: the navigation controls (issue 12) on the example site's page Navigation.aspx,
+    /// Tests of 009, VELTELIX.Web: the navigation controls (issues 12 and 23) on the example site's page Navigation.aspx,
     /// served by the xsp4 stand-in; the client-side jobs run in headless chromium (the page in an iframe of a
     /// small harness page that drives it and writes what it saw into the DOM chromium dumps).
     /// </summary>
@@ -24,7 +24,7 @@ namespace Enterprise.Tests
                     var before = w.getComputedStyle(sub).display;
                     file.dispatchEvent(new w.MouseEvent('mouseover', {bubbles: true}));
                     done(menu.querySelector('.eo_grp').children.length + ' ' + before + ' ' + w.getComputedStyle(sub).display + ' ' + sub.innerText.replace(/\s+/g, ','));");
-                Assert.Equal("2 none block Open,Save", result);
+                Assert.Equal("3 none block Open,Save,Print", result);
             }
         }
 
@@ -111,6 +111,147 @@ namespace Enterprise.Tests
                 Assert.True(item.Success, menu);
                 Assert.Contains("." + item.Groups[2].Value + " {background-color:#cccccc;", page);
                 Assert.Contains("." + item.Groups[1].Value + " {background-color:transparent;", page);
+            }
+        }
+
+        [Fact]
+        public void SlideMenu_PanesSlideOpenInPlaceOneAtATime()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                // SlideMenu1: skin Phthalo_Green (pane height 120px, width 120px), SingleExpand, the glide effect (300 ms)
+                string result = site.RunInBrowser(Page, @"
+                    function header(id) { return d.querySelector(""#SlideMenu1 [data-eo-path='"" + id + ""']""); }
+                    function panes() {
+                        var list = d.querySelectorAll('#SlideMenu1 [data-eo-pane]'), r = [];
+                        for (var i = 0; i < list.length; i++) r.push(w.getComputedStyle(list[i]).display);
+                        return r.join(',');
+                    }
+                    if (step == 0) {
+                        header('home').querySelector('.eo_text').click();
+                        setTimeout(function () {
+                            var pane = header('home').querySelector('.eo_grp');
+                            // in place: the next header moves down below the open pane
+                            result = panes() + ' ' + pane.style.height + ' ' + (header('furniture').offsetTop >= pane.offsetTop + pane.offsetHeight) +
+                                ' ' + (header('home').className == 'eo_item ' + header('home').getAttribute('data-eo-selected'));
+                            header('furniture').querySelector('.eo_text').click();
+                            setTimeout(function () {
+                                result += ' / ' + panes();
+                                header('furniture').querySelector(""[data-eo-path='furniture/livingroom']"").click();
+                            }, 500);
+                        }, 500);
+                    } else done(result + ' / ' + d.getElementById('lblClicked').textContent + ', ' + panes() + ' ' + d.getElementById('SlideMenu1').style.width);");
+                Assert.Equal("block,none,none 120px true true / none,block,none / ItemClick: Living Room, none,block,none 120px", result);
+            }
+        }
+
+        [Fact]
+        public void Menu_ItemShowsItsCustomItem()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                // Menu1's third item has CustomItemID="SearchItem": the CustomItem (a text box) shows inside the item
+                string result = site.RunInBrowser(Page, @"
+                    if (step == 0) {
+                        var item = d.querySelector(""#Menu1 [data-eo-path='search']""), box = d.getElementById('searchText');
+                        result = item.contains(box) + ' ' + (box.offsetHeight > 0) + ' ' + item.textContent.trim();
+                        w.kept = 'same page';
+                        box.click();
+                        setTimeout(function () { done(result + ' ' + w.kept); }, 500); // no postback
+                    } else done('posted back');");
+                Assert.Equal("true true Search: same page", result);
+            }
+        }
+
+        [Fact]
+        public void Menu_DisabledItemRendersDisabledAndDoesNothing()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                string result = site.RunInBrowser(Page, @"
+                    if (step == 0) {
+                        var print = d.querySelector(""#Menu1 [data-eo-path='_i0/print']"");
+                        result = print.getAttribute('data-eo-postback') + ' ' + w.getComputedStyle(print).color + ' ' + w.getComputedStyle(print).cursor;
+                        print.click();
+                        setTimeout(function () {
+                            d.querySelector(""#Menu1 [data-eo-path='_i0/save']"").click(); // an enabled one posts back
+                        }, 500);
+                    } else done(result + ' / loads ' + step + ': ' + d.getElementById('lblClicked').textContent);");
+                Assert.Equal("null rgb(160, 160, 160) default / loads 1: ItemClick: Save", result);
+            }
+        }
+
+        [Fact]
+        public void Menu_ItemToolTipShows()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                Assert.Contains("<span class=\"eo_text\" title=\"Go to the start page\">Home</span>", Element(site.Request(Page).Text, "Menu1"));
+            }
+        }
+
+        [Fact]
+        public void Navigators_RunTheirClientSideHandlers()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                // the page's handlers write "event item; " into navLog; onCheckChanging keeps Pear's check box unchecked
+                string result = site.RunInBrowser(Page, @"
+                    function fire(el, type, related) { el.dispatchEvent(new w.MouseEvent(type, {bubbles: true, cancelable: true, relatedTarget: related || null})); }
+                    var file = d.querySelector(""#Menu1 [data-eo-path='_i0'] > .eo_text"");
+                    fire(file, 'mouseover', d.body);
+                    fire(file, 'mousedown');
+                    fire(file, 'mouseout', d.body);
+                    d.querySelector(""#TabStrip1 [data-eo-path='tab2']"").click();
+                    d.querySelector(""#SlideMenu1 [data-eo-path='home'] > .eo_text"").click();
+                    d.querySelector(""#SlideMenu1 [data-eo-path='furniture'] > .eo_text"").click();
+                    var pear = d.querySelector(""#TreeView1 [data-eo-path='fruits/pear'] > .eo_check"");
+                    pear.click();
+                    fire(d.querySelector(""#TreeView1 [data-eo-path='vegetables'] > .eo_text""), 'contextmenu');
+                    done(d.getElementById('navLog').textContent + pear.checked);");
+                Assert.Equal("over File; down File; out File; menu out; click Second tab; expand Home; collapsed Home; expand Furniture; " +
+                    "checking Pear; context Vegetables; false", result);
+            }
+        }
+
+        [Fact]
+        public void TreeView_PopulatesNodesOnDemandByCallback()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                // TreeView2: ItemPopulate adds three children to a node (those of a top node populate on demand too)
+                string result = site.RunInBrowser(Page, @"
+                    function node(path) { return d.querySelector(""#TreeView2 [data-eo-path='"" + path + ""']""); }
+                    function populated(path, then) {
+                        var k = 0, t = setInterval(function () {
+                            if (node(path).querySelector('.eo_grp') || ++k > 100) { clearInterval(t); then(); }
+                        }, 100);
+                    }
+                    if (step == 0) {
+                        result = node('numbers').querySelector('.eo_toggle').textContent;
+                        w.kept = 'same page';
+                        node('numbers').querySelector('.eo_toggle').click();
+                        populated('numbers', function () {
+                            node('numbers/n2').querySelector('.eo_toggle').click();
+                            populated('numbers/n2', function () {
+                                result += ' ' + d.getElementById('TreeView2').innerText.replace(/\s+/g, ',') + ' (' + w.kept + ') ' + d.getElementById('navLog').textContent;
+                                node('numbers/n2/n3').querySelector('.eo_text').click(); // posts back: the server populates both nodes again
+                            });
+                        });
+                    } else done(result + '/ ' + d.getElementById('lblClicked').textContent);");
+                Assert.Equal("+ VELTELIX.Web,Controls,-,Trial,Version,-Numbers,+Numbers.1,-Numbers.2,Numbers.2.1,Numbers.2.2,Numbers.2.3,+Numbers.3,+Letters " +
+                    "(same page) populated Numbers; populated Numbers.2; / ItemClick: Numbers.2.3", result);
+            }
+        }
+
+        [Fact]
+        public void MultiPage_IdIsOnItsOwnElement()
+        {
+            using (ExampleSite site = NavigationSite())
+            {
+                string page = site.Request(Page).Text;
+                Assert.Contains("<table id=\"MultiPage1\"", page);
+                Assert.DoesNotContain("id=\"MultiPage1\" class=\"eo_trial_notice\"", page);
             }
         }
 

@@ -1,23 +1,31 @@
 //alias=m
 // Menu, ContextMenu (and SlideMenu): a submenu opens while the pointer is on its item; clicking an item goes to
-// its URL or posts back. A ContextMenu opens at the pointer on a right click on its target element.
+// its URL or posts back. A ContextMenu opens at the pointer on a right click on its target element. A SlideMenu's
+// panes (groups marked data-eo-pane) open in place: SlideMenu.js handles them and their headers.
 (function(){
   var nav=window.eo_nav;
+  function flyout(item){
+    var group=nav.groupOf(item);
+    return group&&!group.getAttribute('data-eo-pane')?group:null;
+  }
   function hookItems(control){
     control.addEventListener('mouseover',function(e){
-      var item=nav.itemOf(control,e.target);if(!item)return;
+      var item=nav.itemOf(control,e.target);if(!item||nav.disabled(item))return;
       nav.setLook(item,'hover');
-      var group=nav.groupOf(item);if(group)group.style.display='block';
+      var group=flyout(item);if(group)nav.showGroup(control,item,group,true,e);
     });
     control.addEventListener('mouseout',function(e){
-      var item=nav.itemOf(control,e.target);if(!item)return;
+      var item=nav.itemOf(control,e.target);if(!item||nav.disabled(item))return;
       if(e.relatedTarget&&item.contains(e.relatedTarget))return;
       nav.setLook(item,item.getAttribute('data-eo-sel')=='1'?'selected':'normal');
-      var group=nav.groupOf(item);if(group)group.style.display='none';
+      var group=flyout(item);if(group)nav.showGroup(control,item,group,false,e);
     });
     control.addEventListener('click',function(e){
       var item=nav.itemOf(control,e.target);if(!item)return;
       e.stopPropagation();
+      var group=nav.groupOf(item);
+      if(group&&group.getAttribute('data-eo-pane'))return;
+      if(!nav.click(control,item,e))return;
       if(nav.activate(control,item)&&control.getAttribute('data-eo-target'))control.style.display='none';
     });
   }

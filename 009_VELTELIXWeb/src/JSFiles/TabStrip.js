@@ -14,6 +14,7 @@
     };
     control.addEventListener('click',function(e){
       var item=nav.itemOf(control,e.target);if(!item)return;
+      if(!nav.click(control,item,e))return;
       select(item);
       nav.activate(control,item);
     });

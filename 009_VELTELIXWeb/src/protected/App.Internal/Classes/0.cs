@@ -22,6 +22,7 @@ namespace App.Internal
         private CssBlock2 pendingSkinStyles;
         private TreeNodeScript pendingNodeScript;
         private ArrayList pendingResources;
+        private int slidePaneHeight;
 
         public void AddGroup(NavigationItemGroup group)
         {
@@ -676,7 +677,50 @@ namespace App.Internal
                 if (multiPage != null)
                     writer.AddAttribute("data-eo-multipage", multiPage.ClientID);
             }
+            if (navigator.PathSeparator != '/')
+                writer.AddAttribute("data-eo-separator", navigator.PathSeparator.ToString());
+            // the client side handlers (Navigator.js eo_nav.fire calls them by name)
+            AddHandler(writer, "itemclick", navigator.ClientSideOnItemClick);
+            AddHandler(writer, "itemmousedown", navigator.ClientSideOnItemMouseDown);
+            AddHandler(writer, "itemmouseover", navigator.ClientSideOnItemMouseOver);
+            AddHandler(writer, "itemmouseout", navigator.ClientSideOnItemMouseOut);
+            AddHandler(writer, "mouseout", navigator.ClientSideOnMouseOut);
+            AddHandler(writer, "groupexpand", navigator.ClientSideOnGroupExpand);
+            AddHandler(writer, "groupcollapsed", navigator.ClientSideOnGroupCollapsed);
+            TreeView tree = navigator as TreeView;
+            if (tree != null)
+            {
+                AddHandler(writer, "contextmenu", tree.ClientSideOnContextMenu);
+                AddHandler(writer, "checkstatechanging", tree.ClientSideOnCheckStateChanging);
+                AddHandler(writer, "afterpopulate", tree.ClientSideAfterPopulate);
+                if (callbackClientId != null) // the ActionCallback of populate on demand (GetTemplateText)
+                    writer.AddAttribute("data-eo-callback", callbackClientId);
+            }
+            SlideMenu slideMenu = navigator as SlideMenu;
+            if (slideMenu != null)
+            {
+                // the slide settings, the skin's where the control leaves a setting at its default
+                SlideMenu skin = StringHelpers.IsNonEmpty(navigator.ControlSkinID) ? SkinCatalog.GetSkins(navigator)[navigator.ControlSkinID] as SlideMenu : null;
+                bool single = slideMenu.SingleExpand && (skin == null || skin.SingleExpand);
+                writer.AddAttribute("data-eo-single", single ? "1" : "0");
+                writer.AddAttribute("data-eo-effect", ((int)slideMenu.SlideEffectType).ToString(CultureInfo.InvariantCulture));
+                writer.AddAttribute("data-eo-duration", slideMenu.SlideEffectDuration.ToString(CultureInfo.InvariantCulture));
+                writer.AddAttribute("data-eo-expandonclick", slideMenu.ExpandOnClick == ExpandOnClickState.Disabled ? "0" : "1");
+                if (slideMenu.ExpandEmptyPane)
+                    writer.AddAttribute("data-eo-expandempty", "1");
+                if (single)
+                    slidePaneHeight = slideMenu.SlidePaneHeight != 200 || skin == null ? slideMenu.SlidePaneHeight : skin.SlidePaneHeight;
+                System.Web.UI.WebControls.Unit width = slideMenu.Width.IsEmpty && skin != null ? skin.Width : slideMenu.Width;
+                if (!width.IsEmpty)
+                    writer.AddStyleAttribute("width", width.ToString(CultureInfo.InvariantCulture));
+            }
             writer.RenderBeginTag(HtmlTextWriterTag.Div);
+        }
+
+        private static void AddHandler(HtmlTextWriter writer, string name, string function)
+        {
+            if (StringHelpers.IsNonEmpty(function))
+                writer.AddAttribute("data-eo-on" + name, function);
         }
 
         /// <summary>Writes the items (every level; the client script shows the submenus) and closes the control's element.</summary>
@@ -691,10 +735,12 @@ namespace App.Internal
         private void RenderGroup(HtmlTextWriter writer, BaseNavigator navigator, NavigationItemGroup group, int level, bool horizontal)
         {
             bool tree = navigator is TreeView;
+            // a SlideMenu's panes (the groups of its top items) open in place, below their headers
+            bool pane = level == 1 && navigator is SlideMenu;
             string groupClass = StyleClass(group.Style);
-            if (!StringHelpers.IsNonEmpty(groupClass) && level > 0)
+            if (!StringHelpers.IsNonEmpty(groupClass))
             {
-                NavigationItem look = ResolveLook(navigator, group.Owner, level - 1);
+                NavigationItem look = level > 0 ? ResolveLook(navigator, group.Owner, level - 1) : FindLook(navigator, "_TopGroup");
                 if (look != null && look.HasSubItems())
                     groupClass = StyleClass(look.Group2.Style);
             }
@@ -706,6 +752,13 @@ namespace App.Internal
                     writer.AddStyleAttribute("display", "none");
                 if (tree)
                     writer.AddStyleAttribute("padding-left", "16px");
+                else if (pane)
+                {
+                    writer.AddAttribute("data-eo-pane", "1");
+                    writer.AddStyleAttribute("overflow", "auto");
+                    if (slidePaneHeight > 0)
+                        writer.AddStyleAttribute("height", slidePaneHeight.ToString(CultureInfo.InvariantCulture) + "px");
+                }
                 else
                 {
                     writer.AddStyleAttribute("position", "absolute");
@@ -731,35 +784,55 @@ namespace App.Internal
             NavigationItem look = ResolveLook(navigator, item, level);
             ElementStyle normal = Effective(item.NormalStyle, look == null ? null : look.NormalStyle);
             ElementStyle selected = Effective(item.SelectedStyle, look == null ? null : look.SelectedStyle);
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_item", StyleClass(item.Selected ? selected : normal)));
+            ElementStyle disabled = Effective(item.DisabledStyle, look == null ? null : look.DisabledStyle);
+            bool hasItems = item.HasSubItems() && item.SubItems2.Count > 0;
+            TreeNode node = item as TreeNode;
+            // a node the tree populates on demand: the request its ActionCallback runs (OnNodeExecute reads it back)
+            bool populate = node != null && !hasItems && node.PopulateOnDemand && !node.Expanded && callbackClientId != null;
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_item", StyleClass(item.Disabled ? disabled : item.Selected ? selected : normal)));
             writer.AddAttribute("data-eo-path", item.Path);
             writer.AddAttribute("data-eo-index", item.Index.ToString(CultureInfo.InvariantCulture));
-            AddStyleAttribute(writer, "data-eo-normal", normal);
-            AddStyleAttribute(writer, "data-eo-hover", Effective(item.HoverStyle, look == null ? null : look.HoverStyle));
-            AddStyleAttribute(writer, "data-eo-selected", selected);
-            if (StringHelpers.IsNonEmpty(item.NavigateUrl))
-                writer.AddAttribute("data-eo-url", navigator.ResolveUrl(item.NavigateUrl));
-            else if (RaisesServerEvent(navigator, item))
-                writer.AddAttribute("data-eo-postback", "1");
+            if (item.Disabled)
+            {
+                // shown with its disabled look; it neither posts back nor goes to its URL
+                writer.AddAttribute("data-eo-disabled", "1");
+                if (!HasStyle(disabled))
+                    writer.AddStyleAttribute("color", "#a0a0a0");
+            }
+            else
+            {
+                AddStyleAttribute(writer, "data-eo-normal", normal);
+                AddStyleAttribute(writer, "data-eo-hover", Effective(item.HoverStyle, look == null ? null : look.HoverStyle));
+                AddStyleAttribute(writer, "data-eo-selected", selected);
+                if (StringHelpers.IsNonEmpty(item.NavigateUrl))
+                    writer.AddAttribute("data-eo-url", navigator.ResolveUrl(item.NavigateUrl));
+                else if (RaisesServerEvent(navigator, item))
+                    writer.AddAttribute("data-eo-postback", "1");
+            }
             if (StringHelpers.IsNonEmpty(item.PageViewID))
                 writer.AddAttribute("data-eo-pageview", item.PageViewID);
+            if (StringHelpers.IsNonEmpty(item.CustomItemID))
+                writer.AddAttribute("data-eo-customitem", item.CustomItemID);
+            if (populate)
+                writer.AddAttribute("data-eo-populate", PopulateParameter(node));
+            else if (node != null && hasItems && node.PopulateOnDemand)
+                writer.AddAttribute("data-eo-populated", "1"); // populated again from the posted state: posts it again
             if (item.Selected)
                 writer.AddAttribute("data-eo-sel", "1");
             writer.AddStyleAttribute("position", "relative");
-            writer.AddStyleAttribute("cursor", "pointer");
+            writer.AddStyleAttribute("cursor", item.Disabled ? "default" : "pointer");
             writer.AddStyleAttribute("display", inline ? "inline-block" : "block");
             if (!(navigator is TreeView) && !HasStyle(normal))
                 writer.AddStyleAttribute("padding", "2px 8px");
             writer.RenderBeginTag(HtmlTextWriterTag.Div);
-            if (navigator is TreeView)
+            if (node != null)
             {
-                TreeNode node = (TreeNode)item;
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_toggle");
                 writer.AddStyleAttribute("display", "inline-block");
                 writer.AddStyleAttribute("width", "14px");
                 writer.RenderBeginTag(HtmlTextWriterTag.Span);
-                if (item.HasSubItems() && item.SubItems2.Count > 0)
-                    writer.Write(item.Expanded ? "-" : "+");
+                if (hasItems || populate)
+                    writer.Write(item.Expanded && hasItems ? "-" : "+");
                 writer.RenderEndTag();
                 if (node.ShowCheckBox == NullableBool.True || (node.ShowCheckBox == NullableBool.Null && ((TreeView)navigator).ShowCheckBoxes))
                 {
@@ -767,18 +840,50 @@ namespace App.Internal
                     writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_check");
                     if (node.CheckState != CheckState.Unchecked)
                         writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                    if (item.Disabled)
+                        writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
                     writer.AddAttribute("data-eo-checkstate", ((int)node.CheckState).ToString(CultureInfo.InvariantCulture));
                     writer.RenderBeginTag(HtmlTextWriterTag.Input);
                     writer.RenderEndTag();
                 }
             }
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "eo_text");
+            if (StringHelpers.IsNonEmpty(item.ToolTip))
+                writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
             writer.RenderBeginTag(HtmlTextWriterTag.Span);
-            writer.Write(((IEditableNavigation)item).Text3);
+            // an item showing a CustomItem: the client moves the custom item's element in here (Navigator.js)
+            if (!StringHelpers.IsNonEmpty(item.CustomItemID))
+                writer.Write(((IEditableNavigation)item).Text3);
             writer.RenderEndTag();
-            if (item.HasSubItems() && item.SubItems2.Count > 0)
+            if (hasItems)
                 RenderGroup(writer, navigator, item.Group2, level + 1, inline);
             writer.RenderEndTag();
+        }
+
+        /// <summary>
+        /// The parameter of the populate-on-demand callback of a node, one line a value as OnNodeExecute reads them:
+        /// path, text, item id, value, index, target window, URL, check state, command text.
+        /// </summary>
+        private static string PopulateParameter(TreeNode node)
+        {
+            CharEscaper escaper = new CharEscaper(new char[] { '\r', '\n' });
+            string[] lines = new string[]
+            {
+                node.Path, ((IEditableNavigation)node).Text3, node.ItemID, node.Value,
+                node.Index.ToString(CultureInfo.InvariantCulture), node.TargetWindow, node.NavigateUrl,
+                ((int)node.CheckState).ToString(CultureInfo.InvariantCulture), string.Empty
+            };
+            for (int i = 0; i < lines.Length; i++)
+                lines[i] = escaper.Encode(lines[i] ?? string.Empty);
+            return string.Join("\r\n", lines);
+        }
+
+        /// <summary>The child nodes the tree's ItemPopulate handler gave a node populated on demand, written into the
+        /// callback's output before the script that reports it (TreeView.js puts them into the page).</summary>
+        private void RenderPopulated(HtmlTextWriter writer, TreeNode node)
+        {
+            if (node.HasSubItems() && node.SubItems2.Count > 0)
+                RenderGroup(writer, (BaseNavigator)HostControl, node.Group2, node.Level + 1, false);
         }
 
         /// <summary>An item posts back when it, a group above it or the control says RaisesServerEvent.</summary>
@@ -824,6 +929,19 @@ namespace App.Internal
                     return look;
             }
             return null;
+        }
+
+        /// <summary>The look item of the given id: the control's own, else its built-in skin's.</summary>
+        private static NavigationItem FindLook(BaseNavigator navigator, string id)
+        {
+            NavigationItem look = ((INavigationBuilder)navigator).Looks.GetItemByID(id);
+            if (look == null && StringHelpers.IsNonEmpty(navigator.ControlSkinID))
+            {
+                BaseNavigator skin = SkinCatalog.GetSkins(navigator)[navigator.ControlSkinID];
+                if (skin != null)
+                    look = ((INavigationBuilder)skin).Looks.GetItemByID(id);
+            }
+            return look;
         }
 
         private static ElementStyle Effective(ElementStyle own, ElementStyle look)
@@ -1229,6 +1347,7 @@ namespace App.Internal
                 relatedNodeClientID, relatedChildIndex,
                 parentNodeClientID, displayPathHolder, stateString, bindingPathIndex);
             this.pendingNodeScript = new TreeNodeScript(treeNode, e.Writer);
+            this.pendingNodeScript.Renderer = this;
             if (!HostControl.Page.IsAsync)
             {
                 this.FlushNodeScript();
@@ -1259,6 +1378,7 @@ namespace App.Internal
         {
             private TreeNode node;
             private HtmlTextWriter writer;
+            internal NavigationRenderer Renderer;
             public TreeNodeScript(TreeNode node, HtmlTextWriter writer)
             {
                 this.node = node;
@@ -1266,6 +1386,8 @@ namespace App.Internal
             }
             public void WriteScript()
             {
+                if (this.Renderer != null)
+                    this.Renderer.RenderPopulated(this.writer, this.node);
                 this.writer.Write(string.Format("{0}/*__EOEVAL*/{1}({2});{3}", new object[]
                 {
                     "\r\n<script type=\"text/javascript\">\r\n//<![CDATA[\r\n",

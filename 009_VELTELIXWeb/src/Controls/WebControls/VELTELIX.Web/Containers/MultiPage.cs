@@ -20,6 +20,14 @@ namespace App.Internal {
             _mpg.SelectedIndex = _selIdx;
         }
 
+        /// <summary>Writes the trial notice apart from the output's pending attributes: MultiPage.Render has added the
+        /// control's own (its id), which belong to its table.</summary>
+        protected override void RenderTrialNotice(HtmlTextWriter writer) {
+            System.IO.StringWriter notice = new System.IO.StringWriter(CultureInfo.InvariantCulture);
+            base.RenderTrialNotice(new HtmlTextWriter(notice));
+            writer.Write(notice.ToString());
+        }
+
         public void Render(HtmlTextWriter output) {
             MultiPage _mpg = (MultiPage)HostControl;
 

@@ -878,6 +878,10 @@ namespace VELTELIX.Web
 					if(result!=string.Empty){
 						result=separator+result;
 					}
+					if(curItem.path!=null){
+						// a node made from its path (a tree node populated on demand): its items' paths go on from it
+						return curItem.path+result;
+					}
 					result=curItem.ResolvedItemID+result;
 				}
 				return result;
