@@ -1,8 +1,10 @@
 // Stands in for System.Design's System.Web.UI.Design.ControlPersister.PersistControl, which Mono 6.8 leaves
 // unimplemented (it throws NotImplementedException): writes a control's ASP.NET markup the way the persister does -
 // a tag with runat="server", simple properties as attributes (sub-properties of attribute-persisted objects as
-// Name-Sub="..."), inner properties and collections as child elements. Compiled into VELTELIX.Web.Design (006),
-// whose Deploy tab falls back on it when VELTELIX.Web's DesignerHost.ResolveName meets Mono's unimplemented persister.
+// Name-Sub="..."), inner properties, collections and templates as child elements; values that markup can't give
+// back (no conversion from text) are left out. ControlMarkupParser (stubs/ControlParser) reads it back. Compiled into
+// VELTELIX.Web.Design (006), whose Deploy tab falls back on it when VELTELIX.Web's DesignerHost.ResolveName meets
+// Mono's unimplemented persister.
 using System.Collections;
 using System.ComponentModel;
 using System.IO;
@@ -24,7 +26,9 @@ namespace StandIn.Design
         private static string TagOf(object value, string tagPrefix, string tagNamespace)
         {
             string name = value.GetType().Name;
-            return value.GetType().Namespace == tagNamespace ? tagPrefix + ":" + name : name;
+            if (value.GetType().Namespace == tagNamespace)
+                return tagPrefix + ":" + name;
+            return value is Control && value.GetType().Namespace == "System.Web.UI.WebControls" ? "asp:" + name : name;
         }
 
         private static void WriteObject(TextWriter writer, object value, string tagPrefix, string tagNamespace, bool isControl)
@@ -72,6 +76,27 @@ namespace StandIn.Design
                 if (value == null)
                     continue;
 
+                if (value is ITemplate)
+                {
+                    // a template: the controls it builds, their literal text as it stands
+                    Control container = new Control();
+                    ((ITemplate)value).InstantiateIn(container);
+                    StringWriter content = new StringWriter();
+                    foreach (Control child in container.Controls)
+                    {
+                        if (child is LiteralControl)
+                            content.Write(((LiteralControl)child).Text);
+                        else
+                        {
+                            StringWriter element = new StringWriter();
+                            WriteObject(element, child, tagPrefix, tagNamespace, true);
+                            content.Write(element.ToString().TrimEnd());    // the literal text that follows keeps its own line breaks
+                        }
+                    }
+                    inner.WriteLine("<" + property.Name + ">" + content + "</" + property.Name + ">");
+                    continue;
+                }
+
                 if (visibility == DesignerSerializationVisibility.Content || (mode != PersistenceMode.Attribute && !(value is string)))
                 {
                     if (mode == PersistenceMode.Attribute && !(value is IEnumerable))
@@ -95,7 +120,7 @@ namespace StandIn.Design
                     continue;
                 }
 
-                if (property.IsReadOnly || !property.ShouldSerializeValue(owner))
+                if (property.IsReadOnly || !property.ShouldSerializeValue(owner) || !property.Converter.CanConvertFrom(typeof(string)))
                     continue;
                 string text;
                 try

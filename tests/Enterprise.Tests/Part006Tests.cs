@@ -199,6 +199,100 @@ namespace Enterprise.Tests
             }
         }
 
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control root)
+        {
+            return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        // The texts of the item tree on a builder's main tab (navigators), in order.
+        static string[] ItemTree(Control builder)
+        {
+            var texts = new System.Collections.Generic.List<string>();
+            Action<TreeNodeCollection> add = null;
+            add = nodes => { foreach (TreeNode node in nodes) { texts.Add(node.Text); add(node.Nodes); } };
+            foreach (var tree in Descendants(builder).OfType<System.Windows.Forms.TreeView>())
+                add(tree.Nodes);
+            return texts.ToArray();
+        }
+
+        // As a user: starts a control, applies a template (the first not free one unless named), sets Width and saves
+        // the control on the Deploy tab.
+        static string SaveNewControl(BaseBuilderForm builder, string skin, string file)
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            builder.Show();
+            Find<TextBox>(builder, "txtRootDir").Text = Path.GetDirectoryName(file);
+            Find<Button>(builder, "btnNew").PerformClick();
+            ListBox skins = Find<ListBox>(builder, "lbSkins");
+            builder.SelectTab("tabSkin");
+            skins.SelectedIndex = skin != null ? skins.Items.IndexOf(skin)
+                : Enumerable.Range(0, skins.Items.Count).First(i => !skins.Items[i].ToString().EndsWith("(Free)"));
+            Find<Button>(builder, "btnApply").PerformClick();
+            builder.EditedControl.Width = System.Web.UI.WebControls.Unit.Pixel(321);
+            builder.SelectTab("tabDeploy");
+            Find<DeployForm>(builder, "DeployForm").SaveTo(file);
+            return File.ReadAllText(file);
+        }
+
+        // As a user: Project tab -> "Load an existing ..." -> the file -> Load.
+        static void LoadSavedControl(BaseBuilderForm builder, string file)
+        {
+            builder.Show();
+            Find<RadioButton>(builder, "rbLoad").Checked = true;
+            Find<TextBox>(builder, "txtPath").Text = file;
+            Find<Button>(builder, "btnLoad").PerformClick();
+        }
+
+        // Job: a control saved on the Deploy tab loads back through the Project tab's "Load an existing ..." (on Mono
+        // through the stand-in of System.Design's ControlParser): the builder edits it on its main tab, its item tree
+        // and property grid show it, and it saves the same markup again (calendar dates are kept by the day).
+        [Theory]
+        [InlineData("Menu", null)]
+        [InlineData("TreeView", null)]
+        [InlineData("Grid", null)]
+        [InlineData("Editor", "Style2")]     // a header template: tool bars with drop-down lists in custom items
+        public void BuilderLoadsSavedControl(string name, string skin)
+        {
+            string file = Path.Combine(NewDirectory("load-" + name), "saved.ascx");
+            string saved;
+            string[] items;
+            using (BaseBuilderForm builder = CreateBuilder(name))
+            {
+                saved = SaveNewControl(builder, skin, file);
+                items = ItemTree(builder);
+            }
+            using (BaseBuilderForm builder = CreateBuilder(name))
+            {
+                LoadSavedControl(builder, file);
+                Assert.NotNull(builder.EditedControl);
+                Assert.Equal("tabMain", builder.CurrentTabName);
+                Assert.False(builder.IsModified);
+                Assert.Equal(items, ItemTree(builder));
+                Assert.Contains(builder.EditedControl, Descendants(builder).OfType<PropertyGrid>().Select(grid => grid.SelectedObject));
+                builder.SelectTab("tabDeploy");
+                Func<string, string> byDay = markup => System.Text.RegularExpressions.Regex.Replace(markup, "MaxValidDate=\"[^\"]*\"", "");
+                Assert.Equal(byDay(saved), byDay(Find<DeployForm>(builder, "DeployForm").GetMarkup()));
+            }
+        }
+
+        // Rule of "Load an existing ...": a builder loads only its own kind of control (navigator builders compare
+        // their navigator kind, the others the type of control they create); another kind is refused.
+        [Fact]
+        public void BuilderRefusesAnotherKindOfControl()
+        {
+            string file = Path.Combine(NewDirectory("load-other"), "tree.ascx");
+            using (BaseBuilderForm builder = CreateBuilder("TreeView"))
+                SaveNewControl(builder, null, file);
+            foreach (string name in new[] { "Menu", "Grid" })
+            {
+                using (BaseBuilderForm builder = CreateBuilder(name))
+                {
+                    LoadSavedControl(builder, file);
+                    Assert.Null(builder.EditedControl);
+                }
+            }
+        }
+
         // Job: the mask picker replaces a MaskedEdit's segments with the chosen mask.
         [Fact]
         public void MaskPickerReplacesSegments()

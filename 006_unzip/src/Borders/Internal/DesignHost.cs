@@ -56,6 +56,20 @@ namespace Borders.Internal
             this.Service.ApplyScope(selection, control, null, rootPath);
         }
 
+        /// <summary>The control that markup saved by the Deploy tab declares.</summary>
+        public System.Web.UI.Control FromText(string markup)
+        {
+            try
+            {
+                return DesignerServices.PropertyFilterHost.FindControl(markup);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono: System.Design's ControlParser is not implemented; the stand-in reads the markup
+                return StandIn.Design.ControlMarkupParser.Parse(markup);
+            }
+        }
+
         /// <summary>Starts serving one preview request: VELTELIX.Web renders into a fresh context.</summary>
         public void BeginRequest(string url, string hostDirectory)
         {

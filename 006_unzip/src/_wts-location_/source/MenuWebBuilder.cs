@@ -352,28 +352,29 @@ namespace Borders.Internal
         private void OnLoadCommand(object sender, EventArgs e)
         {
 #if WEB_NAV // names a control type of a later 009 issue
-            NavigatorBuilderForm service = (NavigatorBuilderForm) this.Host;
+            NavigatorBuilderForm service = this.Host as NavigatorBuilderForm;
             try
             {
                 using (StreamReader reader = new StreamReader(this.txtPath.Text))
                 {
                     string xmlText = reader.ReadToEnd();
-                    System.Web.UI.Control c = App.Internal.DesignerServices.PropertyFilterHost.FindControl(xmlText);
+                    System.Web.UI.Control c = DesignHost.Instance.FromText(xmlText);
                     TemplateKind menuType = NavigatorFactory.GetKind(c);
                     if ((menuType == TemplateKind.PageContextMenu) || (menuType == TemplateKind.ContextMenu))
                     {
                         menuType = TemplateKind.Unknown;
                     }
-                    TemplateKind uIType = service.Kind;
-                    if (menuType != uIType)
+                    TemplateKind uIType = service == null ? TemplateKind.Unknown : service.Kind;
+                    // other builders: the control must be of the kind the builder creates
+                    if (menuType != uIType || (service == null && !this.Host.CreateControl(this.GetMenuType()).GetType().IsInstanceOfType(c)))
                     {
-                        MessageBoxes.ErrorBox.Show(this, string.Format("Can not load {0} with {1} Builder.", menuType, uIType));
+                        MessageBoxes.ErrorBox.Show(this, string.Format("Can not load {0} with {1} Builder.", c.GetType().Name, this.Host.FormattedControlName));
                     }
                     else
                     {
-                        service.EditedControl = (BaseNavigator) c;
-                        service.SelectTab("tabMenu");
-                        service.IsModified = false;
+                        this.Host.EditedControl = (VELTELIX.Web.WebControl) c;
+                        this.Host.SelectTab("tabMain");
+                        this.Host.IsModified = false;
                     }
                 }
             }
