@@ -63,9 +63,14 @@ public class ControlFrame : global::VELTELIX.Web.WebControl ,INamingContainer
 	}
 	protected override void RenderBody(HtmlTextWriter output)
 	{
+		// the frame element: the control's own table (its id and style) around the image frame and the content
+		RenderBeginTag(output);
+		output.Write("<tr><td>");
 		output.Write(GetLifecycle().GetId());
 		this.RenderChildren(output);
 		output.Write(GetLifecycle().GetCssText());
+		output.Write("</td></tr>");
+		RenderEndTag(output);
 	}
 }
 }

@@ -29,7 +29,7 @@
 
     void Uploader1_FileUploaded(object sender, EventArgs e)
     {
-        foreach (VELTELIX.Web.AJAXPostedFile file in Uploader1.PostedFiles)
+        foreach (VELTELIX.Web.AJAXPostedFile file in ((VELTELIX.Web.AJAXUploader)sender).PostedFiles)
             lblUploaded.Text += "Uploaded: " + file.ClientFileName + " (" + file.Length + " bytes) ";
     }
 
@@ -58,6 +58,9 @@
 <head runat="server">
     <meta charset="utf-8">
     <title>VELTELIX.Web - containers, AJAX, uploads, editor</title>
+    <script type="text/javascript">
+        function onUploadFailed(uploader, message) { document.getElementById('uploadFailed').innerHTML = 'The page was told: ' + message; }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -94,6 +97,9 @@
         <h3>AJAXUploader and ProgressBar</h3>
         <eo:AJAXUploader runat="server" ID="Uploader1" TempFileLocation="~/App_Data/uploads" Width="400px" OnFileUploaded="Uploader1_FileUploaded" />
         <asp:Label runat="server" ID="lblUploaded" />
+        <p>An uploader that takes files of 1 KB at most:</p>
+        <eo:AJAXUploader runat="server" ID="SmallUploader" TempFileLocation="~/App_Data/uploads" Width="400px" MaxDataSize="1" ClientSideOnCancel="onUploadFailed" OnFileUploaded="Uploader1_FileUploaded" />
+        <div id="uploadFailed"></div>
         <h3>Captcha</h3>
         <eo:Captcha runat="server" ID="Captcha1" ErrorMessage="The text does not match the image." />
         <asp:Button runat="server" ID="btnCaptcha" Text="Check" OnClick="btnCaptcha_Click" />
@@ -104,9 +110,10 @@
         <eo:ASPXToPDF runat="server" ID="ASPXToPDF1" />
         <asp:Button runat="server" ID="btnPdf" Text="Save this page as PDF" OnClick="btnPdf_Click" />
         <h3>Editor and SpellChecker</h3>
-        <eo:Editor runat="server" ID="Editor1" Width="500px" ToolBarSet="Basic" SpellCheckerID="SpellChecker1" Html="The quick brown fox" />
+        <eo:Editor runat="server" ID="Editor1" Width="500px" ToolBarSet="Custom" SpellCheckerID="SpellChecker1" Html="The quick brown fox"
+            ToolBarItems="Bold,Italic,Underline,,InsertOrEditLink,InsertOrEditImage,InsertOrEditTable,,Find,InsertEmoticon,,SpellCheck" />
         <eo:SpellChecker runat="server" ID="SpellChecker1" ControlToCheck="Editor1" DialogID="SpellCheckerDialog1" Language="en-US" />
-        <eo:SpellCheckerDialog runat="server" ID="SpellCheckerDialog1" />
+        <eo:SpellCheckerDialog runat="server" ID="SpellCheckerDialog1" HeaderHtml="Spelling" BackColor="White" BorderStyle="Solid" BorderWidth="1px" />
         <asp:Button runat="server" ID="btnEditor" Text="Post the editor" OnClick="btnEditor_Click" />
         <asp:Label runat="server" ID="lblEditor" />
         <h3>FileExplorer</h3>

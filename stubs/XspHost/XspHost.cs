@@ -88,8 +88,9 @@ class ListenerWorkerRequest : SimpleWorkerRequest
     }
 
     public override string GetHttpVerbName() { return context.Request.HttpMethod; }
-    // HTTP/1.0 to System.Web: the response is buffered and sent whole with its length (FlushResponse), so a handler's
-    // intermediate Flush must not make System.Web chunk-encode the body itself.
+    // HTTP/1.0 to System.Web: the host itself sends the response (FlushResponse), whole with its length, or - after a
+    // handler's intermediate Flush (e.g. a ProgressBar task streaming its progress) - chunked by HttpListener, so
+    // System.Web must not chunk-encode the body itself.
     public override string GetHttpVersion() { return "HTTP/1.0"; }
     public override string GetRawUrl() { return context.Request.RawUrl; }
     public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
@@ -171,12 +172,13 @@ class ListenerWorkerRequest : SimpleWorkerRequest
 
     public override void FlushResponse(bool finalFlush)
     {
-        if (!finalFlush)
+        if (!finalFlush && output.Length == 0)
             return;
         HttpListenerResponse response = context.Response;
         if (!headersSent)
         {
             headersSent = true;
+            response.SendChunked = !finalFlush;
             response.StatusCode = status;
             response.StatusDescription = statusText;
             foreach (KeyValuePair<string, string> header in headers)
@@ -189,8 +191,12 @@ class ListenerWorkerRequest : SimpleWorkerRequest
                     response.AddHeader(header.Key, header.Value);
             }
         }
-        response.ContentLength64 = output.Length;
+        if (!response.SendChunked)
+            response.ContentLength64 = output.Length;
         output.WriteTo(response.OutputStream);
+        output.SetLength(0);
+        if (!finalFlush)
+            response.OutputStream.Flush();
     }
 
     public override void EndOfRequest()

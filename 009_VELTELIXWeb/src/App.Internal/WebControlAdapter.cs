@@ -363,16 +363,29 @@ namespace App.Internal
             throw new NotSupportedException("GetTagName belongs to a control of a later 009 issue.");
         }
 
-        /// <summary>What a control's markup starts with ahead of its own tag: nothing beyond the header (PrepareRender).</summary>
+        /// <summary>
+        /// What a control's markup starts with ahead of its own content: the start of its image frame (the table
+        /// BorderImagesTable builds from the control's BorderImages) when it has border images, else nothing.
+        /// </summary>
         public virtual string GetId()
         {
-            return string.Empty;
+            BorderImagesTable frame = GetFrame();
+            return frame == null ? string.Empty : frame.Before;
         }
 
-        /// <summary>What a control's markup ends with: no generated style sheet (element styles are inline).</summary>
+        /// <summary>What a control's markup ends with: the end of the image frame <see cref="GetId"/> started.</summary>
         public virtual string GetCssText()
         {
-            return string.Empty;
+            BorderImagesTable frame = GetFrame();
+            return frame == null ? string.Empty : frame.After;
+        }
+
+        private BorderImagesTable GetFrame()
+        {
+            VELTELIX.Web.WebControl control = host as VELTELIX.Web.WebControl;
+            if (control == null || control.BorderImages.IsEmpty)
+                return null;
+            return new BorderImagesTable(this, control.BorderImages, false, false);
         }
 
         /// <summary>The client script that posts the control back with the given argument.</summary>

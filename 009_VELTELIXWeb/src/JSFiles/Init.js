@@ -78,3 +78,18 @@ $$V{g_States}={
     field.value=btoa(this.entry('s','',children));
   }
 };
+// ScriptEvent: eo_TriggerServerEvent(id, name, data) posts the ScriptEvent back (its element names its UniqueID), which
+// raises its server-side Command (CommandName = name, CommandArgument = data). The argument is the name and the data
+// serialized as ScriptEvent.ParseData reads them ('-' null, 'N' integer, 'F' other number, 'S' text, 'A' array: count
+// and elements), each 's'-escaped (CharEscaper: '!' -> "!0", 's' -> "!1") and joined by 's'.
+window.eo_TriggerServerEvent=function(id,name,data){
+  function esc(s){return String(s).replace(/!/g,'!0').replace(/s/g,'!1');}
+  function ser(v){
+    if(v==null)return '-';
+    if(typeof(v)=='number')return (v%1==0?'N':'F')+v;
+    if(v instanceof Array){var a=[v.length];for(var i=0;i<v.length;i++)a.push(esc(ser(v[i])));return 'A'+a.join('s');}
+    return 'S'+v;
+  }
+  var e=document.getElementById(id);
+  __doPostBack(e&&e.getAttribute('data-eo-target')||id,esc(name)+'s'+esc(ser(data)));
+};

@@ -6,10 +6,15 @@
 // children key, session, total, file index, progress offset, chunk 0, name, length) while "get_progress" is polled
 // and shown on the ProgressBar; at the end the session id ("N" + id: uploaded) is posted back as the uploader's entry
 // of the client states (AjaxUploaderRenderer.ApplyPostback -> FileUploaded).
+// A failed upload: the server refuses a file over MaxDataSize (define call data [23], in KB) and marks the session
+// (get_progress answers Received -2; -3 cancelled, other negative values: the transfer broke off). The uploader then
+// shows the error in its progress text, resets its bar, posts nothing back and calls ClientSideOnCancel (data [5]:
+// "called when the upload is canceled or failed") with the uploader's client object and the message.
 $$D{_fx_AJAXUploader}(a){this.d=a;};
 $$D{_fx_UploaderProgressDialog}(a){this.d=a;};
 (function(){
-  var states=$$G{g_States};
+  var states=$$G{g_States},objects={};
+  $$L{_fx_AJAXUploader}.prototype.init=function(obj){objects[obj.id]={d:this.d||[],obj:obj};};
   function request(handler,command,children,body,done){
     var root=states.entry('u',command,children);
     var xhr=new XMLHttpRequest();
@@ -54,6 +59,17 @@ $$D{_fx_UploaderProgressDialog}(a){this.d=a;};
             var r=+value(p,'Received');if(r>0)progress(r,total);
           });
         },200);
+        function fail(received,file){
+          clearInterval(poll);
+          var info=objects[id]||{d:[]},max=info.d[23]||0;
+          var message=received==-2?'Upload failed: '+file.name+' ('+file.size+' bytes) is larger than the maximum upload size of '+max+' KB.':
+            received==-3?'Upload cancelled.':'Upload failed: the transfer of '+file.name+' broke off.';
+          if(text)text.textContent=message;
+          if(barId)eo_SetProgress(barId,0);
+          button.disabled=false;
+          var handler=info.d[5]&&window[info.d[5]];
+          if(typeof(handler)=='function')handler(info.obj||el,message);
+        }
         function next(){
           if(index>=files.length){
             clearInterval(poll);progress(total,total);
@@ -65,7 +81,13 @@ $$D{_fx_UploaderProgressDialog}(a){this.d=a;};
           var f=files[index];
           request(handler,'upload',[states.entry(id,key),states.entry('s',session),states.entry('t',String(total)),
             states.entry('i',String(index)),states.entry('o',String(offset)),states.entry('c','0'),states.entry('n',f.name),
-            states.entry('l',String(f.size))],f,function(){offset+=f.size;index++;progress(offset,total);next();});
+            states.entry('l',String(f.size))],f,function(){
+            request(handler,'get_progress',[states.entry(id,key),states.entry('s',session)],null,function(p){
+              var r=+value(p,'Received');
+              if(r<0){fail(r,f);return;}
+              offset+=f.size;index++;progress(offset,total);next();
+            });
+          });
         }
         next();
       });

@@ -38,7 +38,7 @@ namespace VELTELIX.Web
 			UpdateDesignModeFlag();
 			
 			if(!HasState()) {
-				writer.Write("<div id=\"{0}\"></div>", ClientID);
+				writer.Write("<div id=\"{0}\" data-eo-target=\"{1}\"></div>", ClientID, UniqueID);
 		
 				GetImplementationState().RenderHeader(writer);
 				GetImplementationState().RenderScripts(writer);

@@ -36,7 +36,13 @@ namespace App.Internal{
 
             ClientScripts.EnsureEmitter(); // a page without a ScriptManager has none yet
             ClientScripts.RegisterScriptKey(EditorControl.EmoticonSet);
+            lock(typeof(EmoticonRegistry)){
+                if(emoticonImages == null)
+                    emoticonImages = new EmoticonRegistry(); // the "emoticon" image handler the emoticon drop-down shows
+            }
         }
+
+        private static EmoticonRegistry emoticonImages;
 
         public string GetTagName6(){
             StringBuilder b  = new StringBuilder();

@@ -58,6 +58,15 @@ namespace App.Internal {
     /// </summary>
     internal class ProgressBarAdapter : WebControlAdapter, IPollingRenderer, IStyledRenderer {
         private static TimerCallback s_callback;
+        private static ProgressTaskHandler s_taskHandler;
+
+        /// <summary>Registers the "pbtask" handler (the task frame's URL) on first use.</summary>
+        private static void EnsureTaskHandler() {
+            lock (typeof(ProgressTaskHandler)) {
+                if (s_taskHandler == null)
+                    s_taskHandler = new ProgressTaskHandler();
+            }
+        }
 
         private VELTELIX.Web.ProgressBar BarControl {
             get { return (VELTELIX.Web.ProgressBar)HostControl; }
@@ -110,6 +119,8 @@ namespace App.Internal {
             output.Write(GetId());
 
             RenderOptional(output, true);
+            // the bar's own element is a table: its content goes into a cell (a browser moves what stands straight in a table out of it)
+            output.Write("<tr><td>");
             string _clientId = HostControl.ClientID;
 
             string _bgImage = BarControl.BackgroundImage;
@@ -157,12 +168,14 @@ namespace App.Internal {
                 _AddInMain(output, _indImage, isClientMode);
                 output.Write("</div>");
             }
+            output.Write("</td></tr>");
             RenderAttributes(output);
             output.Write(GetCssText());
 
             //
             // render the iframe object for cross-domain callback
             if (((IAvailable)HostControl).IsAvailable()) {
+                EnsureTaskHandler();
                 string _srcAttr = string.Format(
                     " src=\"{0}\"",
                     VirtualUrlRegistry.GetUrl("pbtask", "519FD9F3-C6D7-48e3-BA83-F53A15A3CD20")
@@ -304,7 +317,7 @@ namespace App.Internal {
             string _script = string.Format(
                 "<script type=\"text/javascript\">parent." +
                 "{0}(the_form, \"{1}\", \"{2}\", {3}, {4});</script>\r\n", ScriptLibrary.GetFunctionSymbol("_fx_eo_ProgressBar_Update"), HostControl.ClientID, status, value,
-                ScriptEscaper.Escape(data));
+                ScriptEscaper.EscapeString(data, true));
             response.Write(_script);
             response.Flush();
         }

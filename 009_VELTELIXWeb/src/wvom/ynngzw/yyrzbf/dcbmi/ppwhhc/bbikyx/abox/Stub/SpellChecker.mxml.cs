@@ -471,8 +471,8 @@ namespace VELTELIX.Web
             if (!HasState())
             {
                 // client data for SpellCheck.js: the check callback, the language, the dialog
-                writer.Write("<span id=\"{0}\" style=\"display:none\" data-eo-callback=\"{1}\" data-eo-lang=\"{2}\" data-eo-max=\"{3}\"></span>",
-                    ClientID, _frame.ClientID, System.Web.HttpUtility.HtmlAttributeEncode(Language), MaxSuggestions);
+                writer.Write("<span id=\"{0}\" style=\"display:none\" data-eo-callback=\"{1}\" data-eo-lang=\"{2}\" data-eo-max=\"{3}\" data-eo-dialog=\"{4}\"></span>",
+                    ClientID, _frame.ClientID, System.Web.HttpUtility.HtmlAttributeEncode(Language), MaxSuggestions, DialogID);
                 this.RenderChildren(writer);
                 GetRenderer().RenderHeader(writer);
                 GetRenderer().Render(writer);
