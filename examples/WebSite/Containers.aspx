@@ -53,7 +53,7 @@
             <SmallItemTemplate><div style="font-size:18px"><%# Container.DataItem %></div></SmallItemTemplate>
         </eo:Slide>
         <h3>ScriptEvent</h3>
-        <input type="button" id="btnScriptEvent" value="Raise the server event" onclick="eo_TriggerServerEvent('ScriptEvent1', 'Save', ['draft', 3])" />
+        <input type="button" id="btnScriptEvent" value="Raise the server event" onclick="eo_TriggerServerEvent('ScriptEvent1', 'Save', ['last draft', 3])" />
         <eo:ScriptEvent runat="server" ID="ScriptEvent1" OnCommand="ScriptEvent1_Command" />
         <asp:Label runat="server" ID="lblScriptEvent" />
         <h3>ControlFrame</h3>

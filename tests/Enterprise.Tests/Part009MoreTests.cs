@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -276,6 +277,255 @@ namespace Enterprise.Tests
                     done(before + ' ' + w.getComputedStyle(content).display + ' ' + content.innerText.replace(/\s+/g, ','));");
                 Assert.Equal("none block Tip,This,is,the,tool,tip.", result);
             }
+        }
+
+        [Fact]
+        public void Flyout_OpensOverItsTriggerAndClosesWhenThePointerLeaves()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // Containers.aspx: ExpandDirection BottomRight, OffsetX 5, OffsetY 3
+                string result = site.RunInBrowser("Containers.aspx", @"
+                    var trigger = d.getElementById('flyTrigger'), content = d.getElementById('Flyout1').firstElementChild;
+                    result = w.getComputedStyle(content).display;
+                    trigger.dispatchEvent(new w.MouseEvent('mouseover', {bubbles: true}));
+                    var t = trigger.getBoundingClientRect(), c = content.getBoundingClientRect();
+                    result += ' ' + w.getComputedStyle(content).display + ' at ' + Math.round(c.left - t.left) + ',' + Math.round(c.top - t.bottom) + ' ' + content.innerText;
+                    trigger.dispatchEvent(new w.MouseEvent('mouseout', {bubbles: true, relatedTarget: d.body}));
+                    setTimeout(function () { done(result + ' / ' + w.getComputedStyle(content).display); }, 600);");
+                Assert.Equal("none block at 5,3 The flyout's content. / none", result);
+            }
+        }
+
+        [Fact]
+        public void Floater_StandsAgainstItsAnchorAndFollowsTheScrolling()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // LeftAnchorOffset 320 and TopAnchorOffset 10 from the anchor box; ScrollMode Y (glides there, GlideMode Auto)
+                string result = site.RunInBrowser("Containers.aspx", @"
+                    var f = d.getElementById('Floater1'), a = d.getElementById('floatAnchor');
+                    function at() { var r = f.getBoundingClientRect(), s = a.getBoundingClientRect(); return Math.round(r.left - s.left) + ',' + Math.round(r.top - s.top); }
+                    var top = Math.round(f.getBoundingClientRect().top);
+                    result = w.getComputedStyle(f).display + ' ' + at();
+                    w.scrollTo(0, 300);
+                    w.dispatchEvent(new w.Event('scroll'));   // headless chromium's virtual time runs no frame that would send it
+                    setTimeout(function () {
+                        done(result + ' / scrolled: ' + at() + ', same place in the window: ' + (Math.round(f.getBoundingClientRect().top) == top));
+                    }, 1000);");
+                Assert.Equal("block 320,10 / scrolled: 320,310, same place in the window: true", result);
+            }
+        }
+
+        [Fact]
+        public void Slide_ShowsItsThumbnailsAutoplaysAndPostsBackScroll()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // Slide1: 5 items, 3 thumbnails visible, AutoPostBack; Slide2: AutoStart, AutoLoop, Interval 1000
+                string result = site.RunInBrowser("Containers.aspx", @"
+                    if (step == 0) {
+                        result = d.getElementById('Slide1_text').textContent + ', thumbnails ' + d.getElementById('Slide1_si1').innerText.trim() +
+                            ' ' + d.getElementById('Slide1_divS').offsetWidth + 'px';
+                        var first = d.getElementById('Slide2_text').textContent;
+                        setTimeout(function () {
+                            result += ' | autoplay: ' + first + ' -> ' + d.getElementById('Slide2_text').textContent;
+                            d.getElementById('Slide1_right').click();
+                        }, 2500);
+                    } else done(result + ' | ' + d.getElementById('Slide1_text').textContent + ' at ' + d.getElementById('Slide1_itemTableB').style.left +
+                        ' ' + d.getElementById('lblSlide').textContent);");
+                Assert.Equal("1 - 3 of 5, thumbnails Green 240px | autoplay: 1 of 5 -> 3 of 5 | 2 - 4 of 5 at -240px Scroll: first item 1", result);
+            }
+        }
+
+        [Fact]
+        public void ScriptEvent_RaisesTheServerCommandWithItsArgument()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // the button calls eo_TriggerServerEvent('ScriptEvent1', 'Save', ['last draft', 3])
+                string result = site.RunInBrowser("Containers.aspx", @"
+                    if (step == 0) d.getElementById('btnScriptEvent').click();
+                    else done(d.getElementById('lblScriptEvent').textContent);");
+                Assert.Equal("Command: Save last draft,3", result);
+            }
+        }
+
+        [Fact]
+        public void ControlFrame_RendersItsFrameElementAroundTheContent()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                string page = site.Request("Containers.aspx").Text;
+                Match frame = Regex.Match(page, "<table id=\"MyFrame\" style=\"width:300px;\">\\s*<tr><td><table id=\"MyFrame_bdt\"(.*?)</table></td></tr>\\s*</table>", RegexOptions.Singleline);
+                Assert.True(frame.Success, page);
+                Assert.Contains("Content inside the frame.", frame.Value);
+                Assert.Equal(4, Regex.Matches(frame.Groups[1].Value, "<img src=\"eo_web.ashx\\?id=").Count);   // the corners
+                Assert.Equal(4, Regex.Matches(frame.Groups[1].Value, "background-image:url\\('eo_web.ashx").Count);   // the borders
+            }
+        }
+
+        [Fact]
+        public void ProgressBar_StartButtonRunsTheTaskWhoseProgressReachesTheBarAndStopEndsIt()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // Progress.aspx: RunTask reports ten steps 300 ms apart; the page's ClientSideOnValueChanged / OnTaskDone handlers
+                string result = site.RunInBrowser("Progress.aspx", @"
+                    var field = d.getElementById('txtBelow'), r = field.getBoundingClientRect(), values = [], run = 0;
+                    result = 'field below reachable: ' + (d.elementFromPoint(r.left + 5, r.top + 5) == field);
+                    w.onProgress = function (bar, text) {
+                        values.push(d.getElementById('ProgressBar1_ind').getAttribute('data-eo-value'));
+                        if (run == 1 && values.length == 1) d.getElementById('btnStop').click();
+                    };
+                    w.onTaskDone = function (bar, text) {
+                        if (run++ == 0) {
+                            result += ' | ' + values.join(',') + ' (' + text + ', ' + d.getElementById('ProgressBar1_pertl').textContent + ')';
+                            values = [];
+                            d.getElementById('btnStart').click();
+                        } else done(result + ' | stopped after ' + values.join(','));
+                    };
+                    d.getElementById('btnStart').click();");
+                Assert.Equal("field below reachable: true | 10,20,30,40,50,60,70,80,90,100 (Step 10 of 10, 100%) | stopped after 10,20", result);
+            }
+        }
+
+        [Fact]
+        public void AJAXUploader_OverMaxDataSizeShowsItsErrorTellsThePageAndStoresNothing()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                // SmallUploader: MaxDataSize 1 (KB), ClientSideOnCancel = the page's onUploadFailed
+                string result = site.RunInBrowser("More.aspx", @"
+                    var input = d.getElementById('SmallUploader_f_0'), dt = new w.DataTransfer();
+                    dt.items.add(new w.File([new Array(3001).join('x')], 'big.txt', {type: 'text/plain'}));
+                    input.files = dt.files;
+                    input.dispatchEvent(new w.Event('change'));
+                    d.getElementById('SmallUploader_UploadButton').click();
+                    var n = 0, t = setInterval(function () {
+                        var told = d.getElementById('uploadFailed').textContent;
+                        if (told || ++n > 100) {
+                            clearInterval(t);
+                            done(d.getElementById('SmallUploader_pt').textContent + ' | ' + told + ' | uploaded: [' + d.getElementById('lblUploaded').textContent + ']');
+                        }
+                    }, 100);");
+                string message = "Upload failed: big.txt (3000 bytes) is larger than the maximum upload size of 1 KB.";
+                Assert.Equal(message + " | The page was told: " + message + " | uploaded: []", result);
+                Assert.All(Directory.GetFiles(Path.Combine(site.Root, "App_Data", "uploads")), file => Assert.EndsWith(".status", file));
+            }
+        }
+
+        // places the caret at the end of the editor's text and runs a tool bar item of Editor1 (More.aspx: Bold, Italic,
+        // Underline, -, InsertOrEditLink 4, InsertOrEditImage 5, InsertOrEditTable 6, -, Find 8, InsertEmoticon 9, -, SpellCheck 11)
+        private const string EditorHelpers = @"
+            var doc = d.getElementById('Editor1_iframe').contentDocument;
+            function command(item) {
+                doc.getSelection().collapse(doc.body, doc.body.childNodes.length);
+                d.getElementById('Editor1_hc_ctl00_i' + item).click();
+            }
+            function fill(dialog, values) {
+                for (var name in values) d.querySelector('#' + dialog + ' [name=' + name + ']').value = values[name];
+            }
+            function press(dialog, value) { d.querySelector('#' + dialog + ' input[value=""' + value + '""]').click(); }";
+
+        [Fact]
+        public void Editor_LinkImageAndTableDialogsPutTheirResultIntoTheHtml()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                // the dialogs of Editor1: link Editor1_dc_ctl00_Template, image ..ctl01.., table ..ctl02..
+                string result = site.RunInBrowser("More.aspx", EditorHelpers + @"
+                    if (step == 0) {
+                        var link = 'Editor1_dc_ctl00_Template', image = 'Editor1_dc_ctl01_Template', table = 'Editor1_dc_ctl02_Template';
+                        command(4);
+                        result = d.getElementById(link + '_headerHtml').textContent + ' ' + w.getComputedStyle(d.getElementById(link)).display;
+                        fill(link, {eo_editor_insertlink_url: 'http://example.com/', eo_editor_insertlink_text: 'Example'});
+                        press(link, 'OK');
+                        result += ' ' + w.getComputedStyle(d.getElementById(link)).display;
+                        doc.getSelection().collapse(doc.querySelector('a').firstChild, 2);
+                        d.getElementById('Editor1_hc_ctl00_i4').click();
+                        result += ', then ' + d.getElementById(link + '_headerHtml').textContent + ' ' + d.querySelector('#' + link + ' [name=eo_editor_insertlink_url]').value;
+                        fill(link, {eo_editor_insertlink_url: 'http://example.org/', eo_editor_insertlink_target: '_blank'});
+                        press(link, 'OK');
+                        command(5);
+                        fill(image, {eo_editor_insertimage_url: 'ZoomSmall.svg', eo_editor_insertimage_desc: 'zoom', eo_editor_insertimage_width: '20'});
+                        press(image, 'OK');
+                        command(6);
+                        fill(table, {eo_editor_table_cols: '2', eo_editor_table_rows: '1', eo_editor_table_bordersize: '1'});
+                        press(table, 'Insert');
+                        d.getElementById('btnEditor').click();
+                    } else done(result + ' | ' + d.getElementById('lblEditor').textContent);");
+                Assert.Equal("Insert Link table none, then Edit Link http://example.com/ | Posted HTML: The quick brown fox" +
+                    "<a href=\"http://example.org/\" target=\"_blank\">Example</a><img src=\"ZoomSmall.svg\" alt=\"zoom\" width=\"20\">" +
+                    "<table border=\"1\"><tbody><tr><td>&nbsp;</td><td>&nbsp;</td></tr></tbody></table>", result);
+            }
+        }
+
+        [Fact]
+        public void Editor_FindReplacesTextAndTheEmoticonListInsertsAnEmoticon()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string result = site.RunInBrowser("More.aspx", EditorHelpers + @"
+                    var find = 'Editor1_dc_ctl03_Template';
+                    doc.body.innerHTML = 'one two One two one';
+                    command(8);
+                    fill(find, {eo_editor_find_text: 'one', eo_editor_replace_with: 'three'});
+                    d.querySelector('#' + find + ' [name=eo_editor_find_match_case]').checked = true;
+                    doc.getSelection().collapse(doc.body, 0);
+                    press(find, 'Find Next');
+                    result = 'found ' + doc.getSelection().toString();
+                    press(find, 'Replace');
+                    result += ', replaced: ' + doc.body.innerHTML + ', next: ' + doc.getSelection().toString();
+                    d.querySelector('#' + find + ' [name=eo_editor_find_match_case]').checked = false;
+                    press(find, 'Replace All');
+                    press(find, 'Close');
+                    result += ', all: ' + doc.body.innerHTML + ' ' + w.getComputedStyle(d.getElementById(find)).display;
+                    command(9);
+                    var list = d.getElementById('Editor1_emoticons');
+                    result += ' | ' + list.children.length + ' emoticons ' + w.getComputedStyle(list).display;
+                    list.children[2].click();
+                    var x = new w.XMLHttpRequest();
+                    x.open('GET', doc.querySelector('img').getAttribute('src'), false); x.send();
+                    done(result + ' ' + w.getComputedStyle(list).display + ': ' + doc.body.innerHTML + ' (' + x.status + ' ' + x.getResponseHeader('Content-Type') + ')');");
+                Assert.Equal("found one, replaced: three two One two one, next: one, all: three two three two three none" +
+                    " | 60 emoticons block none: three two three two three<img src=\"eo_web.ashx?id=emoticon&amp;i=2\" alt=\"Wink\" title=\"Wink\"> (200 image/gif)", result);
+            }
+        }
+
+        [Fact]
+        public void SpellCheckerDialog_WalksThroughTheMisspeltWordsAndChangesThem()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string result = site.RunInBrowser("More.aspx", EditorHelpers + @"
+                    var dialog = d.getElementById('SpellCheckerDialog1');
+                    function part(name) { return dialog.querySelector('[id$=_' + name + ']'); }
+                    function shown() {
+                        return w.getComputedStyle(dialog).display + ' ' + part('TextPanel').innerText + ' [' + part('SuggestionPanel').innerText.replace(/\n/g, ',') + '] ' + part('ChangeToText').value;
+                    }
+                    doc.body.innerHTML = 'I <b>recieve</b> the txt';
+                    command(11);
+                    var n = 0, t = setInterval(function () {
+                        if (d.getElementById('SpellChecker1').getAttribute('data-eo-checked') || ++n > 100) {
+                            clearInterval(t);
+                            result = shown();
+                            part('ChangeButton').click();
+                            result += ' | ' + shown();
+                            part('SuggestionPanel').children[0].click();
+                            part('ChangeButton').click();
+                            done(result + ' | ' + w.getComputedStyle(dialog).display + ': ' + doc.body.innerHTML);
+                        }
+                    }, 100);");
+                Assert.Equal("table I recieve the txt [receive,received] receive | table I receive the txt [text,at,but,cut,eat,get,got,it,let,next] text" +
+                    " | none: I <b>receive</b> the text", result);
+            }
+        }
+
+        /// <summary>The example site with this test run's VELTELIX.Web build, for its pages of VELTELIX.Web controls alone (Containers.aspx, Progress.aspx).</summary>
+        private static ExampleSite ContainersSite()
+        {
+            return new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll");
         }
 
         /// <summary>The example site on 127.0.0.1 (xsp4 stand-in, stubs/XspHost) with this test run's VELTELIX.Web build.</summary>
