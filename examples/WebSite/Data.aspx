@@ -26,12 +26,18 @@
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        Grid1.DataSource = Products;
-        Grid1.DataBind();
+        foreach (VELTELIX.Web.Grid grid in new VELTELIX.Web.Grid[] { Grid1, Grid2, Grid3 })
+        {
+            grid.DataSource = Products;
+            grid.DataBind();
+        }
+        Calendar1.DisabledDates.Clear();
+        Calendar1.DisabledDates.Add(new DateTime(2026, 12, 24));
         if (!IsPostBack)
         {
             Calendar1.VisibleDate = new DateTime(2026, 12, 1);
             DatePicker1.VisibleDate = new DateTime(2026, 12, 1);
+            ListBox2_MoreItemsNeeded(ListBox2, EventArgs.Empty);
         }
     }
 
@@ -49,9 +55,42 @@
         lblGrid.Text += "ItemDeleted: " + e.Item.Key + "; ";
     }
 
+    void Grid1_ItemAdded(object sender, VELTELIX.Web.GridItemEventArgs e)
+    {
+        int id = (int)Products.Compute("MAX(ID)", "") + 1;
+        Products.Rows.Add(id, e.Item.Cells[1].Value, 0m);
+        lblGrid.Text += "ItemAdded: " + id + "=" + e.Item.Cells[1].Value + "; ";
+    }
+
+    void Grid1_ItemCommand(object sender, VELTELIX.Web.GridCommandEventArgs e)
+    {
+        lblGrid.Text += "ItemCommand: " + e.CommandName + " " + e.Item.Key + "; ";
+    }
+
+    void Rating1_Changed(object sender, EventArgs e)
+    {
+        lblRating.Text = "Rating changed: " + Rating1.Value;
+    }
+
+    // ListBox2 loads its items on demand, four at a time (the first four with the page)
+    void ListBox2_MoreItemsNeeded(object sender, EventArgs e)
+    {
+        int count = ListBox2.Items.Count;
+        for (int i = count; i < count + 4 && i < ListBox2.TotalItemCount; i++)
+            ListBox2.Items.Add(new VELTELIX.Web.ListBoxItem("Item " + (i + 1)));
+    }
+
     void Calendar1_SelectionChanged(object sender, EventArgs e)
     {
-        lblCalendar.Text = "Calendar selected: " + Calendar1.SelectedDate.ToString("yyyy-MM-dd");
+        lblCalendar.Text = "Calendar selected:";
+        foreach (DateTime date in Calendar1.SelectedDates)
+            lblCalendar.Text += " " + date.ToString("yyyy-MM-dd");
+    }
+
+    // the first day of every month shows in bold
+    void Calendar1_DayRender(object sender, VELTELIX.Web.DayRenderEventArgs e)
+    {
+        e.Writer.Write(e.Day.Date.Day == 1 ? "<b class=\"first\">1</b>" : e.Day.DayNumberText);
     }
 
     protected override void OnPreRender(EventArgs e)
@@ -61,7 +100,10 @@
         {
             Validate();
             lblMaskedEdit.Text = "MaskedEdit: " + MaskedEdit1.Text + (MaskedEditValidator1.IsValid ? " (valid)" : " (invalid)");
-            lblInputs.Text = "ListBox: " + (ListBox1.SelectedItem == null ? "" : ListBox1.SelectedItem.Value)
+            string selected = "";
+            foreach (VELTELIX.Web.ListBoxItem item in ListBox1.SelectedItems)
+                selected += (selected.Length > 0 ? "," : "") + item.Value;
+            lblInputs.Text = "ListBox: " + selected + " (ListBox2: " + ListBox2.Items.Count + " items)"
                 + "; Rating: " + Rating1.Value
                 + "; ColorPicker: " + System.Drawing.ColorTranslator.ToHtml(ColorPicker1.Value)
                 + "; EditableLabel: " + EditableLabel1.Value
@@ -87,19 +129,43 @@
         <eo:ScriptManager ID="ScriptManager1" runat="server" />
         <h2>Grid</h2>
         <eo:Grid ID="Grid1" runat="server" Width="460px" Height="210px" AllowPaging="true" PageSize="5" ItemHeight="22"
-            DataKeyField="ID" GridLines="Both" GridLineColor="#C0C0C0" OnItemChanged="Grid1_ItemChanged" OnItemDeleted="Grid1_ItemDeleted">
+            DataKeyField="ID" GridLines="Both" GridLineColor="#C0C0C0" AllowNewItem="true" GoToBoxVisible="true"
+            OnItemChanged="Grid1_ItemChanged" OnItemDeleted="Grid1_ItemDeleted" OnItemAdded="Grid1_ItemAdded" OnItemCommand="Grid1_ItemCommand">
             <Columns>
                 <eo:StaticColumn HeaderText="ID" DataField="ID" Width="40" AllowSort="true" />
                 <eo:TextBoxColumn HeaderText="Name" DataField="Name" Width="160" AllowSort="true" />
                 <eo:StaticColumn HeaderText="Price" DataField="Price" Width="70" AllowSort="true" />
                 <eo:EditCommandColumn Width="60" />
                 <eo:DeleteCommandColumn Width="60" />
+                <eo:ButtonColumn ButtonText="Details" CommandName="Details" Width="60" />
             </Columns>
         </eo:Grid>
         <div id="gridEvents"><asp:Label ID="lblGrid" runat="server" EnableViewState="false" /></div>
 
+        <h2>Grid (RunningMode Callback: pages, sorts and edits through its callback)</h2>
+        <eo:Grid ID="Grid2" runat="server" Width="460px" Height="160px" AllowPaging="true" PageSize="3" ItemHeight="22" RunningMode="Callback"
+            DataKeyField="ID" GridLines="Both" GridLineColor="#C0C0C0" OnItemChanged="Grid1_ItemChanged">
+            <Columns>
+                <eo:StaticColumn HeaderText="ID" DataField="ID" Width="40" AllowSort="true" />
+                <eo:TextBoxColumn HeaderText="Name" DataField="Name" Width="160" AllowSort="true" />
+                <eo:StaticColumn HeaderText="Price" DataField="Price" Width="70" AllowSort="true" />
+                <eo:EditCommandColumn Width="60" />
+            </Columns>
+        </eo:Grid>
+
+        <h2>Grid (RunningMode Client: pages and sorts in the browser)</h2>
+        <eo:Grid ID="Grid3" runat="server" Width="460px" Height="160px" AllowPaging="true" PageSize="3" ItemHeight="22" RunningMode="Client"
+            DataKeyField="ID" GridLines="Both" GridLineColor="#C0C0C0">
+            <Columns>
+                <eo:StaticColumn HeaderText="ID" DataField="ID" Width="40" AllowSort="true" />
+                <eo:TextBoxColumn HeaderText="Name" DataField="Name" Width="160" AllowSort="true" />
+                <eo:StaticColumn HeaderText="Price" DataField="Price" Width="70" AllowSort="true" />
+            </Columns>
+        </eo:Grid>
+
         <h2>Calendar</h2>
-        <eo:Calendar ID="Calendar1" runat="server" ControlSkinID="Windows" OnSelectionChanged="Calendar1_SelectionChanged" />
+        <eo:Calendar ID="Calendar1" runat="server" ControlSkinID="Windows" FirstDayOfWeek="Monday" MultiSelectModifier="Control"
+            OnSelectionChanged="Calendar1_SelectionChanged" OnDayRender="Calendar1_DayRender" />
         <div id="calendarEvents"><asp:Label ID="lblCalendar" runat="server" EnableViewState="false" /></div>
 
         <h2>DatePicker</h2>
@@ -118,13 +184,14 @@
         <div id="maskedEditEvents"><asp:Label ID="lblMaskedEdit" runat="server" EnableViewState="false" /></div>
 
         <h2>ListBox</h2>
-        <eo:ListBox ID="ListBox1" runat="server" Width="150px" Height="80px">
+        <eo:ListBox ID="ListBox1" runat="server" Width="150px" Height="120px" AllowMultiSelect="true">
             <Items>
                 <eo:ListBoxItem Text="Red" Value="r" />
                 <eo:ListBoxItem Text="Green" Value="g" />
                 <eo:ListBoxItem Text="Blue" Value="b" />
             </Items>
         </eo:ListBox>
+        <eo:ListBox ID="ListBox2" runat="server" Width="150px" Height="120px" TotalItemCount="12" OnMoreItemsNeeded="ListBox2_MoreItemsNeeded" />
 
         <h2>ComboBox</h2>
         <eo:ComboBox ID="ComboBox1" runat="server" Width="150px">
@@ -136,11 +203,19 @@
         </eo:ComboBox>
 
         <h2>Slider and RangeSlider</h2>
-        <eo:Slider ID="Slider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" />
-        <eo:RangeSlider ID="RangeSlider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" />
+        <eo:Slider ID="Slider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" ClientSideOnValueChange="onValueChange" />
+        <eo:RangeSlider ID="RangeSlider1" runat="server" Width="220px" MinimumValue="0" MaximumValue="100" SmallChange="5" ClientSideOnValueChange="onValueChange" />
 
         <h2>Rating</h2>
-        <eo:Rating ID="Rating1" runat="server" />
+        <eo:Rating ID="Rating1" runat="server" AutoPostBack="true" ClientSideOnValueChange="onValueChange" ClientSideOnHoverValueChange="onHoverValueChange"
+            OnChanged="Rating1_Changed" />
+        <div id="ratingEvents"><asp:Label ID="lblRating" runat="server" EnableViewState="false" /></div>
+        <script type="text/javascript">
+            // the client value-change handlers of the Slider, RangeSlider and Rating: what they were told shows under the controls
+            function onValueChange(control, value) { document.getElementById("clientEvents").textContent += control.id + "=" + value + "; "; }
+            function onHoverValueChange(rating, value) { document.getElementById("ratingHover").textContent = "hover " + value; }
+        </script>
+        <div id="clientEvents"></div><div id="ratingHover"></div>
 
         <h2>ColorPicker</h2>
         <eo:ColorPicker ID="ColorPicker1" runat="server" Width="30px" Height="20px" />

@@ -8,9 +8,11 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 009 data and input controls (issue 13) on the example site's data page (examples/WebSite/Data.aspx), served by
-    /// the xsp4 stand-in. A postback is sent as the page's client scripts send it: the form's fields plus the
-    /// controls' client states in the hidden field __eo_obj_states (see Init.js g_States, Grid.js, Calendar.js).
+    /// 009 data and input controls (issues 13 and 24) on the example site's data page (examples/WebSite/Data.aspx),
+    /// served by the xsp4 stand-in. A postback is sent as the page's client scripts send it: the form's fields plus the
+    /// controls' client states in the hidden field __eo_obj_states (see Init.js g_States, Grid.js, Calendar.js). The
+    /// client-side jobs run in headless chromium (TestSupport.ExampleSite.RunInBrowser: "page loads" counts the page's
+    /// loads, so a callback shows as none).
     /// </summary>
     public class Part009DataTests
     {
@@ -113,7 +115,7 @@ namespace Enterprise.Tests
                     State.Entry("ComboBox1", "|Medium"),
                     State.Entry("Slider1", "60"),
                     State.Entry("RangeSlider1", "20|80"));
-                Assert.Contains("ListBox: g; Rating: 4; ColorPicker: #FF8800;", page);
+                Assert.Contains("ListBox: g (ListBox2: 4 items); Rating: 4; ColorPicker: #FF8800;", page);
                 Assert.Contains("ComboBox: Medium; Slider: 60; RangeSlider: 20-80", page);
             }
         }
@@ -142,6 +144,253 @@ namespace Enterprise.Tests
                 Assert.Contains("data-eo-big=\"/ZoomBig.svg\"", image);
                 // the zoom panel (hidden until the image is clicked) from the default template
                 Assert.Matches("<table id=\"ImageZoom1_zp\" style=\"display:none;\"[^>]*><tr><td><div>\\{var:big_image\\}</div>", page);
+            }
+        }
+
+        // when(test, then): runs then() once test() holds (10 s at most)
+        private const string When = @"
+            function when(test, then) {
+                var k = 0, t = setInterval(function () { if (test() || ++k > 100) { clearInterval(t); then(); } }, 100);
+            }
+            function text(id) { return d.getElementById(id).textContent; }
+            function submit() { d.getElementById('submitButton').click(); }
+            function click(element, keys) { element.dispatchEvent(new w.MouseEvent('click', keys || { bubbles: true })); }
+            function names(grid, rows) {
+                var list = [];
+                for (var i = 0; i < rows; i++) list.push(text(grid + '_i' + i + '_c1'));
+                return list.join(',');
+            }";
+
+        [Fact]
+        public void ListBox_ItemsSelectAfterAPostBack_AndTheModifierKeySelectsSeveral()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function item(n) { return d.getElementById('ListBox1_bs_i' + n); }
+                    if (step == 0) {
+                        item(1).click();
+                        click(item(2), { bubbles: true, shiftKey: true });
+                        submit();
+                    } else if (step == 1) {
+                        result = text('inputValues').split(';')[0];
+                        item(0).click();
+                        submit();
+                    } else done(result + ' / ' + text('inputValues').split(';')[0]);");
+                Assert.Equal("ListBox: g,b (ListBox2: 4 items) / ListBox: r (ListBox2: 4 items)", result);
+            }
+        }
+
+        [Fact]
+        public void ListBox_LoadsMoreItemsOnDemandThroughItsCallback()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function count() { return d.getElementById('ListBox2_bs').children.length; }
+                    if (step == 0) {
+                        result = text('ListBox2_mi');
+                        d.getElementById('ListBox2_mi').click();
+                        when(function () { return count() == 8; }, function () {
+                            result += ' / ' + text('ListBox2_mi');
+                            d.getElementById('ListBox2_mi').click();
+                            when(function () { return count() == 12; }, function () {
+                                result += ' / ' + text('ListBox2_mi') + ' (page loads: ' + step + ')';
+                                submit();
+                            });
+                        });
+                    } else done(result + ' / ' + text('inputValues').split(';')[0]);");
+                Assert.Equal("8 more item(s) available. / 4 more item(s) available. / No more items. (page loads: 1) / " +
+                    "ListBox:  (ListBox2: 12 items)", result);
+            }
+        }
+
+        [Fact]
+        public void MaskedEditAndComboBox_KeepTheirValuesAcrossPostBacks()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    if (step == 0) {
+                        d.getElementById('MaskedEdit1').value = '555-1234';
+                        d.getElementById('ComboBox1_text').value = 'Large';
+                        submit();
+                    } else if (step == 1) {
+                        result = d.getElementById('MaskedEdit1').value + ',' + d.getElementById('ComboBox1_text').value;
+                        submit();
+                    } else done(result + ' / ' + text('maskedEditEvents') + ' / ' + text('inputValues').split('; ')[4]);");
+                Assert.Equal("555-1234,Large / MaskedEdit: 555-1234 (valid) / ComboBox: Large", result);
+            }
+        }
+
+        [Fact]
+        public void Calendar_SkinKeepsTheSettingsThePageMade()
+        {
+            using (DataSite site = new DataSite())
+            {
+                // ControlSkinID="Windows" FirstDayOfWeek="Monday": the week starts on Monday (after the week selector's
+                // cell), the skin's day header style and cell height stay
+                string page = site.Get();
+                Assert.Contains("data-eo-firstday=\"1\"", Regex.Match(page, "<table [^>]*id=\"Calendar1\"[^>]*>").Value);
+                string month = Regex.Match(page, "id=\"_eo_Calendar1_month_0\".*?</table>", RegexOptions.Singleline).Value;
+                Assert.Matches("^[^>]*><tr><td align=\"center\"></td><td align=\"center\" style=\"[^\"]*COLOR: #0054e3[^\"]*\">Mon</td>", month);
+                Assert.Contains("style=\"height:16px\"><div >30</div>", month);
+            }
+        }
+
+        [Fact]
+        public void Grid_CallbackModePagesEditsAndSortsThroughItsCallback()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function rows() { return names('Grid2', 3); }
+                    function next(then) { var before = rows(); when(function () { return rows() != before; }, then); }
+                    if (step == 0) {
+                        result = rows();
+                        d.querySelector('#Grid2_pb a').click();
+                        next(function () {
+                            result += ' / ' + rows() + ' ' + text('Grid2_pb');
+                            d.querySelector('#Grid2_i0_c3 a').click();
+                            d.getElementById('Grid2_edit_1').value = 'Apricot';
+                            d.querySelector('#Grid2_i0_c3 a').click();
+                            next(function () {
+                                result += ' / ' + rows();
+                                d.getElementById('Grid2_c1').click();
+                                next(function () { done(result + ' / ' + rows() + ' (page loads: ' + step + ')'); });
+                            });
+                        });
+                    }");
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig 1[2]3>>| / Apricot,Elderberry,Fig / Cherry,Elderberry,Fig (page loads: 1)", result);
+            }
+        }
+
+        [Fact]
+        public void Grid_ClientModePagesAndSortsInTheBrowser()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function rows() { return names('Grid3', 3); }
+                    if (step == 0) {
+                        result = rows();
+                        d.querySelector('#Grid3_pb a').click();
+                        result += ' / ' + rows();
+                        d.getElementById('Grid3_c1').click();
+                        d.getElementById('Grid3_c1').click();
+                        result += ' / ' + rows() + ' ' + text('Grid3_pb');
+                        submit();
+                    } else done(result + ' / after the postback: ' + rows());");
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig / Elderberry,Date,Cherry 1[2]3>>| / after the postback: Elderberry,Date,Cherry", result);
+            }
+        }
+
+        [Fact]
+        public void Grid_ButtonColumnNewItemAndGoToBoxPostBack()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    if (step == 0) d.querySelector('#Grid1_i2_c5 a').click();
+                    else if (step == 1) {
+                        result = text('gridEvents');
+                        d.querySelector('#Grid1_i5_c3 a').click();
+                        d.getElementById('Grid1_edit_1').value = 'Kiwi';
+                        d.querySelector('#Grid1_i5_c3 a').click();
+                    } else if (step == 2) {
+                        result += ' / ' + text('gridEvents');
+                        d.getElementById('Grid1_gototb').value = '2';
+                        d.getElementById('Grid1_pager_GoToButton').click();
+                    } else done(result + ' / ' + names('Grid1', 4));");
+                Assert.Equal("ItemCommand: Details 3;  / ItemAdded: 9=Kiwi;  / Fig,Grape,Honeydew,Kiwi", result);
+            }
+        }
+
+        [Fact]
+        public void Calendar_ScrollsByItsCallback_AndShowsWhatDayRenderWrote()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function state() {
+                        var body = d.getElementById('_eo_Calendar1_bodyDiv');
+                        return text('_eo_Calendar1_title_text') + ' from ' + body.querySelector('td > div').textContent +
+                            ', bold: ' + body.querySelectorAll('b.first').length;
+                    }
+                    if (step == 0) {
+                        result = state();
+                        d.getElementById('_eo_Calendar1_right_arrow').click();
+                        when(function () { return text('_eo_Calendar1_title_text') != 'December 2026'; }, function () {
+                            done(result + ' / ' + state() + ' (page loads: ' + step + ')');
+                        });
+                    }");
+                Assert.Equal("December 2026 from 30, bold: 2 / January 2027 from 28, bold: 2 (page loads: 1)", result);
+            }
+        }
+
+        [Fact]
+        public void Calendar_SelectsSeveralDatesWithTheModifierKey_ButNoDisabledOne()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function day(n) {
+                        var list = d.querySelectorAll('#_eo_Calendar1_month_0 td > div');
+                        for (var i = 0; i < list.length; i++) if (list[i].textContent == n) return list[i];
+                    }
+                    if (step == 0) {
+                        click(day('17'));
+                        click(day('18'), { bubbles: true, ctrlKey: true });
+                        click(day('24'), { bubbles: true, ctrlKey: true });
+                        submit();
+                    } else done(text('calendarEvents'));");
+                Assert.Equal("Calendar selected: 2026-12-17 2026-12-18", result);
+            }
+        }
+
+        [Fact]
+        public void DatePicker_ArrowsShowTheNextMonth_AndAPickedDayPostsBack()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    if (step == 0) {
+                        d.getElementById('_eo_DatePicker1_popupimg').click();
+                        d.getElementById('_eo_DatePicker1_right_arrow').click();
+                        when(function () { return text('_eo_DatePicker1_title_text') == 'January 2027'; }, function () {
+                            var list = d.querySelectorAll('#_eo_DatePicker1_bodyDiv td > div');
+                            for (var i = 0; i < list.length; i++) if (list[i].textContent == '15') { list[i].click(); break; }
+                            result = text('_eo_DatePicker1_title_text') + ' ' + d.getElementById('_eo_DatePicker1_picker').value;
+                            submit();
+                        });
+                    } else done(result + ' / ' + text('datePickerEvents'));");
+                Assert.Equal("January 2027 2027-01-15 / DatePicker: 2027-01-15", result);
+            }
+        }
+
+        [Fact]
+        public void SliderRangeSliderAndRating_CallTheirClientHandlers_AndRatingPostsBack()
+        {
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    function middle(id) {
+                        var track = d.getElementById(id + '_track'), r = track.getBoundingClientRect();
+                        click(track, { bubbles: true, clientX: r.left + r.width / 2, clientY: r.top + 2 });
+                    }
+                    function stars() {
+                        var n = 0;
+                        for (var i = 0; i < 5; i++) if (d.getElementById('Rating1_s' + i + '_0').style.backgroundColor) n++;
+                        return n;
+                    }
+                    if (step == 0) {
+                        middle('Slider1');
+                        middle('RangeSlider1');
+                        d.getElementById('Rating1_s2_0').dispatchEvent(new w.MouseEvent('mouseover', { bubbles: true }));
+                        d.getElementById('Rating1_s3_0').click();
+                        result = text('clientEvents') + text('ratingHover');
+                    } else done(result + ' / ' + text('ratingEvents') + ', ' + stars() + ' stars');");
+                Assert.Equal("Slider1=50; RangeSlider1=50|100; Rating1=4; hover 3 / Rating changed: 4, 4 stars", result);
             }
         }
 
@@ -190,6 +439,11 @@ namespace Enterprise.Tests
         {
             private readonly ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll");
             private string lastPage;
+
+            public string RunInBrowser(string script)
+            {
+                return site.RunInBrowser("Data.aspx", script);
+            }
 
             public string Get()
             {

@@ -66,6 +66,8 @@ namespace App.Internal
     {
         void Render(HtmlTextWriter writer);
         string GetClientId();
+        /// <summary>The client id of the calendar's scroll callback (created on the first call).</summary>
+        string GetCssClass();
     }
 
     /// <summary>Client-side type of a grid column (the number the grid script switches on).</summary>

@@ -236,13 +236,17 @@ namespace App.Internal
             writer.Write(" alt=\"\" style=\"border:0px\" />");
         }
 
-        /// <summary>The hidden field the control's value posts back in (named by the control's UniqueID).</summary>
+        /// <summary>
+        /// The hidden field the control's value posts back in: named by the UniqueID of a control that takes post data
+        /// (MaskedEdit), else by UniqueID + "$value" - a field named by the UniqueID of a control that only handles
+        /// postback events (Calendar, DatePicker) makes the page raise that control's event instead of the posted one.
+        /// </summary>
         protected void RenderHiddenField(HtmlTextWriter writer)
         {
             IPostedValueSource source = host as IPostedValueSource;
             string value = source == null ? string.Empty : source.GetPostedValue();
             writer.Write(string.Format("<input type=\"hidden\" id=\"{0}_hidden\" name=\"{1}\" value=\"{2}\" />",
-                host.ClientID, host.UniqueID, HttpUtility.HtmlAttributeEncode(value)));
+                host.ClientID, host is IPostBackDataHandler ? host.UniqueID : host.UniqueID + "$value", HttpUtility.HtmlAttributeEncode(value)));
         }
 
         /// <summary>The text of a client template, or the default text when the template is empty.</summary>

@@ -2,9 +2,13 @@
 // ComboBox, plainest form. The server (App.Internal.ComboBoxRenderer) writes the text box (in "{id}_ta"), the drop
 // down button "{id}_img" and the drop down "{id}_d" holding the DropDownTemplate. A click on the button opens the
 // drop down; a click on an entry there takes its text. The text goes back as the control's entry of the posted
-// client states: "icon|text" (ComboBox.WritePair).
+// client states: "icon|text" (ComboBox.WritePair). The box shows the text the define call sends ([1]: Text).
 $$D{_fx_ComboBox}(a){this.d=a;};
 (function(){
+  $$L{_fx_ComboBox}.prototype.init=function(obj){
+    var holder=document.getElementById(obj.id+'_ta'),box=holder&&holder.getElementsByTagName('input')[0];
+    if(box&&this.d[1]!=null)box.value=this.d[1];
+  };
   function ComboBox(id){
     var box=document.getElementById(id+'_ta').getElementsByTagName('input')[0];
     var button=document.getElementById(id+'_img'),drop=document.getElementById(id+'_d');

@@ -933,7 +933,8 @@ namespace VELTELIX.Web {
         private void SetNewItemClientIDs() {
             object lastID = _lastItemID;
             int newID = 0;
-            if (lastID != null) {
+            // ids go on from the last one only for items added to those already loaded on the client (a callback)
+            if (lastID != null && loadedItemCount > 0) {
                 newID = (int)lastID;
             }            
 

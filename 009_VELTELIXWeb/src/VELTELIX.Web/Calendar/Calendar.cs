@@ -881,7 +881,10 @@ namespace VELTELIX.Web
             throw new ArgumentException("The file does not hold a Calendar: " + fileName);
         }
 
-        /// <summary>Copies the settings of another calendar (a skin); copyAll also takes its dates.</summary>
+        /// <summary>
+        /// Copies the settings of another calendar (a skin); copyAll also takes its dates and overrides what this
+        /// calendar has set, else a setting or style this calendar has of its own stays.
+        /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual void CopyFrom(Calendar source, bool copyAll)
         {
@@ -890,11 +893,14 @@ namespace VELTELIX.Web
             if (sourceState != null)
             {
                 for (int i = 0; i < (int)CalendarSlot.SlotCount; i++)
-                    WriteState()[i] = sourceState[i];
+                {
+                    if (copyAll || WriteState()[i] == null)
+                        WriteState()[i] = sourceState[i];
+                }
             }
             for (int i = 0; i < styles.Length; i++)
             {
-                if (source.styles[i] != null)
+                if (source.styles[i] != null && (copyAll || styles[i] == null || styles[i].IsEmpty))
                     GetStyle(i).Assign(source.styles[i]);
             }
             if (source.titleTemplate != null)
@@ -940,7 +946,10 @@ namespace VELTELIX.Web
 
         /// <summary>
         /// The calendar's element carries what its client script needs to tell the date of a day cell: the first
-        /// visible month, the first day of the week, the selected dates and (DatePicker) the picker's format.
+        /// visible month, the first day of the week, the selected dates and (DatePicker) the picker's format; the days
+        /// that cannot be selected ("disabledDates|disableWeekendDays|min|max", as the scroll callback's data), the
+        /// multi-select modifier key, the title's format ("format|rangeSeparator|12 month names|12 abbreviated ones")
+        /// and the client id of the scroll callback the arrows run (unless AutoPostbackOnScroll).
         /// </summary>
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
@@ -952,6 +961,13 @@ namespace VELTELIX.Web
             writer.AddAttribute("data-eo-firstday", ((int)firstDay).ToString(CultureInfo.InvariantCulture));
             writer.AddAttribute("data-eo-selected", selectedDates.ToString());
             writer.AddAttribute("data-eo-uid", UniqueID);
+            writer.AddAttribute("data-eo-disabled", string.Format("{0}|{1}|{2}|{3}", DisabledDates.ToString(), DisableWeekendDays ? "1" : "0",
+                DateToString(MinValidDate), DateToString(MaxValidDate)));
+            writer.AddAttribute("data-eo-multi", ((int)MultiSelectModifier).ToString(CultureInfo.InvariantCulture));
+            writer.AddAttribute("data-eo-title", string.Join("|", new string[] { TitleFormat, TitleRangeSeparator }) + "|" +
+                string.Join("|", MonthNames, 0, 12) + "|" + string.Join("|", AbbreviatedMonthNames, 0, 12));
+            if (!AutoPostbackOnScroll)
+                writer.AddAttribute("data-eo-callback", GetRenderer().GetCssClass());
             if (this is DatePicker)
                 writer.AddAttribute("data-eo-format", ((DatePicker)this).PickerFormat);
         }
@@ -966,6 +982,8 @@ namespace VELTELIX.Web
             GetLifecycle().RenderHeader(writer);
             RenderStyleSheet(writer);
             GetRenderer().Render(writer);
+            // the scroll callback: after the months it takes as its output on a scroll callback
+            RenderChildren(writer);
             FireUnload(writer);
         }
 
@@ -977,6 +995,9 @@ namespace VELTELIX.Web
         /// <summary>The renderer applies the posted client state at load (SetMessage): a changed selection raises SelectionChanged then.</summary>
         protected override void OnLoad(EventArgs e)
         {
+            // the arrows scroll through the renderer's callback
+            if (!AutoPostbackOnScroll)
+                GetRenderer().GetCssClass();
             base.OnLoad(e);
             RaiseSelectionChanged();
         }

@@ -780,14 +780,17 @@ namespace VELTELIX.Web
             return data;
         }
 
-        /// <summary>Creates the items of the current page (all items without paging) from the bound data.</summary>
+        /// <summary>
+        /// Creates the items of the current page (all items without paging, or when the grid pages in the browser:
+        /// RunningMode Client) from the bound data.
+        /// </summary>
         private void CreateItems()
         {
             SortBoundData();
             if (SerializableStateBag.GetInt(ReadState(), (int)GridSlot.RecordCountValue, -1) < 0 || boundData.Count > 0)
                 RecordCount = boundData.Count;
             int start = 0, count = boundData.Count;
-            if (AllowPaging && PageSize > 0)
+            if (AllowPaging && PageSize > 0 && RunningMode != RunningMode.Client)
             {
                 if (CurrentPage >= TotalPages)
                     WriteState().SetInt((int)GridSlot.CurrentPageIndex, TotalPages - 1, 0);
@@ -810,9 +813,22 @@ namespace VELTELIX.Web
             }
         }
 
-        /// <summary>Sorts the bound data by the column the client sorted (its SortOrder), before the page is cut.</summary>
+        /// <summary>
+        /// Sorts the bound data by the column the client sorted (its SortOrder), before the page is cut; a column
+        /// sorted now takes the sort over from the one sorted before.
+        /// </summary>
         private void SortBoundData()
         {
+            foreach (GridColumn sorted in columns)
+            {
+                if (!sorted.DataSorted)
+                    continue;
+                foreach (GridColumn column in columns)
+                {
+                    if (column != sorted)
+                        column.SortOrder = SortOrder.None;
+                }
+            }
             foreach (GridColumn column in columns)
             {
                 if (column.SortOrder != SortOrder.None && StringHelpers.IsNonEmpty(column.DataField))
@@ -1036,6 +1052,9 @@ namespace VELTELIX.Web
 
         protected override void OnPreRender(EventArgs e)
         {
+            // RunningMode Callback: the grid pages, sorts and edits through its callback (its renderer's ActionCallback)
+            if (RunningMode == RunningMode.Callback)
+                ((INavigationRenderer)GetState()).GetTemplateControl();
             if (boundData != null)
             {
                 boundData = ReadDataSource();
@@ -1049,7 +1068,9 @@ namespace VELTELIX.Web
         /// <summary>
         /// The grid's element carries what its client script needs of the columns: per column its kind (t: text box,
         /// e: edit command, d: delete command, b: button, s: static), sort order and button texts, as
-        /// "kind|sortOrder|text1|text2" joined by newlines.
+        /// "kind|sortOrder|text1|text2" joined by newlines; the running mode, the page, the page size and the pager's
+        /// settings (the client pages in Client and Callback mode), whether a new item can be added and the client id
+        /// of the grid's callback.
         /// </summary>
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
@@ -1069,6 +1090,18 @@ namespace VELTELIX.Web
             writer.AddAttribute("data-eo-columns", description.ToString());
             writer.AddAttribute("data-eo-pages", TotalPages.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.AddAttribute("data-eo-uid", UniqueID);
+            writer.AddAttribute("data-eo-mode", ((int)RunningMode).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.AddAttribute("data-eo-page", CurrentPage.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            if (AllowPaging)
+            {
+                writer.AddAttribute("data-eo-pagesize", PageSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                writer.AddAttribute("data-eo-pager", string.Join("\n", new string[] { PagerSize.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    PageButtonFormat, CurrentPageButtonFormat, FirstPageButtonHtml, PrevPageButtonHtml, NextPageButtonHtml, LastPageButtonHtml }));
+            }
+            if (AllowNewItem)
+                writer.AddAttribute("data-eo-newitem", "1");
+            if (RunningMode == RunningMode.Callback)
+                writer.AddAttribute("data-eo-callback", ((INavigationRenderer)GetState()).GetTemplateControl().ClientID);
         }
 
         protected override void RaiseServerEvent(string eventName, EventArgs eventArguments)
@@ -1094,6 +1127,8 @@ namespace VELTELIX.Web
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            if (RunningMode == RunningMode.Callback)
+                ((INavigationRenderer)GetState()).GetTemplateControl();
             base.OnLoad(e);
             // only a posted state with changes (children): an empty one must not take the postback event of another control
             StateEntry posted = Page != null && Page.IsPostBack ? WebControlAdapter.FindPostedState(Page.Request.Form[WebControlAdapter.PostedStatesField], ClientID) : null;
