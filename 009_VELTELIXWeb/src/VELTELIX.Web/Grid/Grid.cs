@@ -1052,9 +1052,6 @@ namespace VELTELIX.Web
 
         protected override void OnPreRender(EventArgs e)
         {
-            // RunningMode Callback: the grid pages, sorts and edits through its callback (its renderer's ActionCallback)
-            if (RunningMode == RunningMode.Callback)
-                ((INavigationRenderer)GetState()).GetTemplateControl();
             if (boundData != null)
             {
                 boundData = ReadDataSource();
@@ -1127,6 +1124,7 @@ namespace VELTELIX.Web
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            // RunningMode Callback: the grid pages, sorts and edits through its callback (its renderer's ActionCallback)
             if (RunningMode == RunningMode.Callback)
                 ((INavigationRenderer)GetState()).GetTemplateControl();
             base.OnLoad(e);
