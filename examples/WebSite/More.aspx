@@ -17,6 +17,10 @@
 
     protected void Page_PreRender(object sender, EventArgs e)
     {
+        if (Session["explorer"] != null)
+            lblExplorer.Text = "Explorer events: " + Session["explorer"];
+        if (IsPostBack)
+            lblExplorerSelection.Text = "SelectedFolder: " + FileExplorer1.SelectedFolder + ", SelectedFile: " + FileExplorer1.SelectedFile;
         if (IsPostBack)
             lblSplitter.Text = "Left pane: " + Splitter1.LeftPane.InitialSize + "px";
     }
@@ -25,6 +29,13 @@
     {
         System.IO.Directory.CreateDirectory(Server.MapPath("~/App_Data/uploads"));
         System.IO.Directory.CreateDirectory(Server.MapPath("~/App_Data/Files"));
+    }
+
+    // the FileExplorer's events (folders created, renamed or deleted by callbacks): shown on the next page load
+    void FileExplorer1_Changed(object sender, VELTELIX.Web.FileExplorerEventArgs e)
+    {
+        string root = Server.MapPath("~");
+        Session["explorer"] += e.FileName.Substring(root.Length) + (e.NewFileName == null ? "" : " -> " + e.NewFileName.Substring(root.Length)) + "; ";
     }
 
     void Uploader1_FileUploaded(object sender, EventArgs e)
@@ -59,6 +70,7 @@
     <meta charset="utf-8">
     <title>VELTELIX.Web - containers, AJAX, uploads, editor</title>
     <script type="text/javascript">
+        function onFileSelected(explorer, path, url) { document.getElementById('fileSelected').innerHTML = 'ClientSideOnFileSelected: ' + path; }
         function onUploadFailed(uploader, message) { document.getElementById('uploadFailed').innerHTML = 'The page was told: ' + message; }
     </script>
 </head>
@@ -117,18 +129,40 @@
         <asp:Button runat="server" ID="btnEditor" Text="Post the editor" OnClick="btnEditor_Click" />
         <asp:Label runat="server" ID="lblEditor" />
         <h3>FileExplorer</h3>
-        <eo:FileExplorer runat="server" ID="FileExplorer1" RootFolder="~/App_Data/Files" Width="500px">
+        <eo:FileExplorer runat="server" ID="FileExplorer1" RootFolder="~/App_Data/Files" BrowseOnlyRootFolders="~/App_Data/Shared" Width="640px"
+            AllowUpload="true" AllowCreateFolder="true" AllowRenameFolder="true" AllowDeleteFolder="true" AllowRenameFile="true" AllowDeleteFile="true"
+            TargetControl="txtExplorerFile" ClientSideOnFileSelected="onFileSelected" NoPreviewHtml="<i>No preview</i>"
+            OnFolderCreated="FileExplorer1_Changed" OnFolderRenamed="FileExplorer1_Changed" OnFolderDeleted="FileExplorer1_Changed"
+            OnFileRenamed="FileExplorer1_Changed" OnFileDeleted="FileExplorer1_Changed" OnFileUploaded="FileExplorer1_Changed">
             <LayoutTemplate>
-                <eo:TreeView runat="server" ID="FolderTree" />
-                <eo:Grid runat="server" ID="FileGrid" Width="480px">
-                    <Columns>
-                        <eo:StaticColumn Name="FileName" HeaderText="Name" Width="300" />
-                        <eo:StaticColumn Name="FileSize" HeaderText="Size" Width="80" />
-                    </Columns>
-                </eo:Grid>
+                <eo:ToolBar runat="server" ID="ExplorerToolBar">
+                    <Items>
+                        <eo:ToolBarItem CommandName="NewFolder" Text="New folder" ImageUrl="00101055" />
+                        <eo:ToolBarItem CommandName="RenameFolder" Text="Rename folder" ImageUrl="00101054" />
+                        <eo:ToolBarItem CommandName="DeleteFolder" Text="Delete folder" ImageUrl="00101061" />
+                        <eo:ToolBarItem CommandName="Refresh" Text="Refresh" ImageUrl="00101069" />
+                    </Items>
+                </eo:ToolBar>
+                <asp:Label runat="server" ID="PathLabel" />
+                <table><tr>
+                    <td valign="top" style="width:150px"><eo:TreeView runat="server" ID="FolderTree" /></td>
+                    <td valign="top">
+                        <eo:Grid runat="server" ID="FileGrid" Width="480px">
+                            <Columns>
+                                <eo:TextBoxColumn Name="FileName" HeaderText="Name" Width="300" />
+                                <eo:StaticColumn Name="FileSize" HeaderText="Size" Width="80" />
+                                <eo:EditCommandColumn Name="Rename" Width="50" />
+                                <eo:CheckBoxColumn Name="Delete" Width="30" />
+                            </Columns>
+                        </eo:Grid>
+                        <div style="width:200px;height:100px;border:1px solid #ccc"><asp:PlaceHolder runat="server" ID="PreviewPanel" /></div>
+                    </td>
+                </tr></table>
                 <eo:AJAXUploader runat="server" ID="FileUploader" TempFileLocation="~/App_Data/uploads" Width="480px" />
             </LayoutTemplate>
         </eo:FileExplorer>
+        Selected file: <asp:TextBox runat="server" ID="txtExplorerFile" Width="300px" /> <span id="fileSelected"></span>
+        <asp:Label runat="server" ID="lblExplorerSelection" /> <asp:Label runat="server" ID="lblExplorer" />
         <h3>ToolTip</h3>
         <span id="tipTarget" runat="server" style="border-bottom:1px dotted">Hover me</span>
         <eo:ToolTip runat="server" ID="ToolTip1" TriggerId="tipTarget" HeaderHtml="Tip" BodyHtml="This is the tool tip." />

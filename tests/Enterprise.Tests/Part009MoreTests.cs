@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -250,6 +251,152 @@ namespace Enterprise.Tests
                         d.getElementById('FileExplorer1_FileUploader_UploadButton').click();
                     } else done(result + ' | ' + grid.innerText.replace(/\s+/g, ' ').trim());");
                 Assert.Equal("Name Size readme.txt 1K | Name Size new.txt 1K readme.txt 1K", result);
+            }
+        }
+
+        // FileExplorer1 of More.aspx: when(cond, then) polls; text(id) is an element's text; folders() lists the tree's folders;
+        // folder(name) clicks one; command(n) clicks item n of its tool bar (New folder, Rename folder, Delete folder, Refresh);
+        // commands() shows which of them are enabled and whether the uploader is;
+        // name(value) types a folder name into the tree's text box and presses Enter
+        private const string ExplorerHelpers = @"
+            var tree = d.getElementById('FileExplorer1_FolderTree'), grid = d.getElementById('FileExplorer1_FileGrid');
+            function when(cond, then) {
+                var k = 0, t = setInterval(function () { if (cond() || ++k > 100) { clearInterval(t); then(); } }, 100);
+            }
+            function text(id) { return d.getElementById(id).innerText.replace(/\s+/g, ' ').trim(); }
+            function folders() { return [].map.call(tree.querySelectorAll('.eo_text'), function (e) { return e.textContent; }).join(', '); }
+            function folder(name) {
+                [].filter.call(tree.querySelectorAll('.eo_text'), function (e) { return e.textContent == name; })[0].click();
+            }
+            function command(n) { d.getElementById('FileExplorer1_ExplorerToolBar_i' + n).click(); }
+            function commands() {
+                return [0, 1, 2, 3].map(function (n) { return d.getElementById('FileExplorer1_ExplorerToolBar_i' + n).getAttribute('data-eo-disabled') ? '-' : '+'; }).join('') +
+                    (d.getElementById('FileExplorer1_FileUploader_f_0').disabled ? ' no upload' : ' upload');
+            }
+            function name(value) {
+                var box = tree.querySelector('.eo_text input');
+                box.value = value;
+                box.dispatchEvent(new w.KeyboardEvent('keydown', {key: 'Enter'}));
+            }";
+
+        [Fact]
+        public void FileExplorer_ShowsItsFilesAndSubFoldersAndListsTheFolderClicked()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string files = Path.Combine(site.Root, "App_Data", "Files");
+                Directory.CreateDirectory(Path.Combine(files, "Images"));
+                Directory.CreateDirectory(Path.Combine(files, "Docs", "Old"));
+                File.WriteAllText(Path.Combine(files, "Docs", "a.txt"), "a");
+                // the file row is on the page where it shows; the root folder's sub folders; a sub folder (all commands), a
+                // browse-only root folder (no commands but Refresh, no upload)
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    var cell = d.getElementById('FileExplorer1_FileGrid_i0_c0');
+                    cell.scrollIntoView();
+                    var r = cell.getBoundingClientRect();
+                    result = cell.contains(d.elementFromPoint(r.left + 5, r.top + 5)) + ' ' + cell.textContent + ', ' + commands();
+                    tree.querySelector('.eo_toggle').click();
+                    when(function () { return folders().indexOf('Docs') > 0; }, function () {
+                        result += ' | ' + folders();
+                        folder('Docs');
+                        when(function () { return text('FileExplorer1_FileGrid').indexOf('a.txt') > 0; }, function () {
+                            result += ' | ' + text('FileExplorer1_PathLabel') + ': ' + text('FileExplorer1_FileGrid') + ', ' + commands();
+                            folder('/App_Data/Shared');
+                            when(function () { return text('FileExplorer1_FileGrid').indexOf('notice.txt') > 0; }, function () {
+                                done(result + ' | ' + text('FileExplorer1_PathLabel') + ': ' + text('FileExplorer1_FileGrid') + ', ' + commands());
+                            });
+                        });
+                    });");
+                Assert.Equal("true readme.txt, +--+ upload | /App_Data/Files, Docs, Images, /App_Data/Shared" +
+                    " | /App_Data/Files/Docs: Name Size a.txt 1K, ++++ upload | /App_Data/Shared: Name Size notice.txt 1K, ---+ no upload", result);
+            }
+        }
+
+        [Fact]
+        public void FileExplorer_CreatesRenamesAndDeletesAFolder()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    if (step == 0) {
+                        w.confirm = function (message) { result += ' | ' + message; return true; };
+                        command(0);
+                        name('Reports');
+                        when(function () { return folders().indexOf('Reports') > 0; }, function () {
+                            result = folders() + ' (' + text('FileExplorer1_PathLabel') + ')' + (result || '');
+                            command(1);
+                            name('Reports 2024');
+                            when(function () { return folders().indexOf('Reports 2024') > 0; }, function () {
+                                result += ' | ' + folders() + ' (' + text('FileExplorer1_PathLabel') + ')';
+                                command(2);
+                                when(function () { return folders().indexOf('Reports') < 0; }, function () {
+                                    result += ' | ' + folders() + ' (' + text('FileExplorer1_PathLabel') + ')';
+                                    w.location.reload();
+                                });
+                            });
+                        });
+                    } else done(result + ' | ' + text('lblExplorer'));");
+                Assert.Equal("/App_Data/Files, Reports, /App_Data/Shared (/App_Data/Files/Reports)" +
+                    " | /App_Data/Files, Reports 2024, /App_Data/Shared (/App_Data/Files/Reports 2024)" +
+                    " | Delete the folder \"Reports 2024\" and all it holds? | /App_Data/Files, /App_Data/Shared (/App_Data/Files)" +
+                    " | Explorer events: App_Data/Files/Reports; App_Data/Files/Reports -> App_Data/Files/Reports 2024; App_Data/Files/Reports 2024;", result);
+                Assert.Empty(Directory.GetDirectories(Path.Combine(site.Root, "App_Data", "Files")));
+            }
+        }
+
+        [Fact]
+        public void FileExplorer_SelectsAFileForItsTargetControlPreviewHandlerAndServer()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                File.WriteAllText(Path.Combine(site.Root, "App_Data", "Files", "logo.svg"), "<svg xmlns=\"http://www.w3.org/2000/svg\"/>");
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    function selected() {
+                        return d.getElementById('txtExplorerFile').value + ', ' + text('fileSelected') + ', preview ' +
+                            d.getElementById('FileExplorer1_t').querySelector('td').innerHTML;
+                    }
+                    if (step == 0) {
+                        d.getElementById('FileExplorer1_FileGrid_i0_c1').click();
+                        result = selected();
+                        d.getElementById('FileExplorer1_FileGrid_i1_c1').click();
+                        result += ' | ' + selected() + ', row ' + w.getComputedStyle(d.getElementById('FileExplorer1_FileGrid_i1')).backgroundColor;
+                        d.getElementById('btnEditor').click();
+                    } else done(result + ' | ' + text('lblExplorerSelection'));");
+                Assert.Equal("/App_Data/Files/logo.svg, ClientSideOnFileSelected: ~/App_Data/Files/logo.svg, preview <img style=\"max-width:100%\" src=\"/App_Data/Files/logo.svg\">" +
+                    " | /App_Data/Files/readme.txt, ClientSideOnFileSelected: ~/App_Data/Files/readme.txt, preview <i>No preview</i>, row rgb(49, 106, 197)" +
+                    " | SelectedFolder: ~/App_Data/Files, SelectedFile: ~/App_Data/Files/readme.txt", result);
+            }
+        }
+
+        [Fact]
+        public void FileExplorer_RenamesAndDeletesFilesThroughItsGridColumns()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string files = Path.Combine(site.Root, "App_Data", "Files");
+                File.WriteAllText(Path.Combine(files, "b.txt"), "b");
+                File.WriteAllText(Path.Combine(files, "c.txt"), "c");
+                // rows: b.txt, c.txt, readme.txt; columns: Name, Size, Rename (edit / update image), Delete (check box, its
+                // header image deletes the checked files)
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    if (step == 0) {
+                        w.confirm = function (message) { result += ' | ' + message; return true; };
+                        d.querySelector('#FileExplorer1_FileGrid_i0_c2 a').click();
+                        d.getElementById('FileExplorer1_FileGrid_edit_0').value = 'b2.txt';
+                        d.querySelector('#FileExplorer1_FileGrid_i0_c2 a').click();
+                        when(function () { return text('FileExplorer1_FileGrid').indexOf('b2.txt') > 0; }, function () {
+                            result = text('FileExplorer1_FileGrid') + (result || '');
+                            d.querySelector('#FileExplorer1_FileGrid_i1_c3 input').click();
+                            d.querySelector('#FileExplorer1_FileGrid_c3 img').click();
+                            when(function () { return text('FileExplorer1_FileGrid').indexOf('c.txt') < 0; }, function () {
+                                result += ' | ' + text('FileExplorer1_FileGrid');
+                                w.location.reload();
+                            });
+                        });
+                    } else done(result + ' | ' + text('lblExplorer'));");
+                Assert.Equal("Name Size b2.txt 1K c.txt 1K readme.txt 1K | Delete the 1 checked file(s)? | Name Size b2.txt 1K readme.txt 1K" +
+                    " | Explorer events: App_Data/Files/b.txt -> App_Data/Files/b2.txt; App_Data/Files/c.txt;", result);
+                Assert.Equal(new[] { "b2.txt", "readme.txt" }, Directory.GetFiles(files).Select(Path.GetFileName).OrderBy(n => n));
             }
         }
 

@@ -11,7 +11,11 @@
 //     _fx_eo_Grid_DoneCallback (GridRenderer.OnCallbackExecute): the new items, record count and page.
 //   RunningMode Client (2): the grid has every item; it pages and sorts in the browser and keeps its edits for the next
 //     postback.
-// A ButtonColumn's button posts back "c:{item}:{command}" (ItemCommand) in every mode.
+// A ButtonColumn's button posts back "c:{item}:{command}" (ItemCommand) in every mode. A CheckBoxColumn's check box
+// changes its cell (posted with the next change). FullRowMode (data-eo-fullrow: the selected item's style): a click on
+// a row selects its item. A grid without a height takes the height of its items.
+// A control that owns the grid (the FileExplorer) may set g.onselect(item, values) and g.oncommand(row, command, item)
+// (false: the grid does nothing more); its commands run through the grid's callback as "name|argument" (InternalCommand).
 $$D{_fx_Grid}(a){this.d=a;};
 $$D{_fx_GridColumn}(a){this.d=a;};
 $$D{_fx_GridStyleSet}(a){this.d=a;};
@@ -48,18 +52,22 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
     this.pageSize=parseInt(element.getAttribute('data-eo-pagesize')||'0',10);
     this.pager=(element.getAttribute('data-eo-pager')||'').split('\n');
     this.newItem=element.getAttribute('data-eo-newitem')=='1';
+    this.fullRow=element.getAttribute('data-eo-fullrow');this.selected=-1;
     this.columns=[];
     var list=(element.getAttribute('data-eo-columns')||'').split('\n');
-    for(var i=0;i<list.length;i++){var p=list[i].split('|');this.columns.push({kind:p[0],sort:parseInt(p[1],10),text1:p[2],text2:p[3]});}
-    for(this.rowCount=0;document.getElementById(id+'_i'+this.rowCount);this.rowCount++);
+    for(var i=0;i<list.length;i++){var p=list[i].split('|');this.columns.push({kind:p[0],sort:parseInt(p[1],10),text1:p[2],text2:p[3],allowSort:p[4]=='1'});}
+    for(this.rowCount=0;document.getElementById(id+'_i'+this.rowCount);this.rowCount++)(function(r){
+      if(self.fullRow!=null)document.getElementById(id+'_i'+r).addEventListener('click',function(){self.select(r);});
+    })(this.rowCount);
+    this.autoHeight=!element.style.height;
     // the scrolling client area takes the grid's content area
     var client=document.getElementById(id+'_scrollClient');
     if(client){client.style.width='100%';client.style.height='100%';}
-    // a click on a column header sorts the grid by that column
+    // a click on the header of a column that allows sorting sorts the grid by that column
     for(var c=0;c<this.columns.length;c++)(function(c){
       var header=document.getElementById(id+'_c'+c);
       var kind=self.columns[c].kind;
-      if(!header||kind=='e'||kind=='d'||kind=='b')return;
+      if(!header||!self.columns[c].allowSort)return;
       header.style.cursor='pointer';
       header.addEventListener('click',function(){self.sort(c);});
     })(c);
@@ -74,7 +82,7 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
   // (re)reads the items from the data field: the page's, or the callback's
   Grid.prototype.load=function(){
     this.rows=eval('('+decode(this.field('_data'))+')');
-    this.changes=[];this.added=0;this.editRow=-1;
+    this.changes=[];this.added=0;this.editRow=-1;this.selected=-1;
     this.show();
   };
   // the items shown: in Client mode those of the current page (without the deleted ones), else all
@@ -89,6 +97,26 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
     this.shown=list;
     for(var r=0;r<this.rowCount;r++)for(var c=0;c<this.columns.length;c++)this.fill(r,c);
     if(this.mode)this.showPager();
+    this.paint();
+    if(this.autoHeight){
+      var header=document.getElementById(this.id+'_headerRow'),row=document.getElementById(this.id+'_i0');
+      var rows=Math.min(this.rowCount,list.length+(this.newItem?1:0));
+      document.getElementById(this.id+'_contentInner').style.height=((header?header.offsetHeight:0)+rows*(row?row.offsetHeight:0))+'px';
+    }
+  };
+  // FullRowMode: the selected item's row shows the selected style
+  Grid.prototype.paint=function(){
+    if(this.fullRow==null)return;
+    for(var r=0;r<this.rowCount;r++){
+      var row=document.getElementById(this.id+'_i'+r);
+      if(row.eoStyle==null)row.eoStyle=row.style.cssText;
+      row.style.cssText=row.eoStyle+(this.shown[r]!=null&&this.shown[r]==this.selected?';cursor:default;'+(this.fullRow||'background-color:#316ac5;color:white;'):'');
+    }
+  };
+  Grid.prototype.select=function(r){
+    var m=this.shown[r];if(m==null||m==this.selected)return;
+    this.selected=m;this.paint();
+    if(this.onselect)this.onselect(m,this.rows[m]);
   };
   Grid.prototype.cell=function(r,c){
     var div=document.getElementById(this.id+'_i'+r+'_c'+c);
@@ -101,7 +129,7 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
   };
   Grid.prototype.link=function(cell,r,text,cmd){
     var self=this,a=document.createElement('a');
-    a.href='javascript:void(0)';a.textContent=text;
+    a.href='javascript:void(0)';a.innerHTML=text;
     a.addEventListener('click',function(e){e.preventDefault();self.command(r,cmd);});
     cell.innerHTML='';cell.appendChild(a);
   };
@@ -118,6 +146,11 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
       cell.firstChild.value=this.text(v);
     }
     else if(m==null)return;
+    else if(col.kind=='c'){
+      var self=this,box=document.createElement('input');box.type='checkbox';box.checked=v==1;
+      box.addEventListener('change',function(){self.rows[m][c+3]=box.checked?1:0;self.changes.push('0|'+c+'|'+m+'|'+(box.checked?1:0));});
+      cell.appendChild(box);
+    }
     else if(col.kind=='d')this.link(cell,r,col.text1,'Delete');
     else if(col.kind=='b')this.link(cell,r,col.text1,col.text2);
     else cell.textContent=this.text(v);
@@ -126,6 +159,7 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
   // item); Delete deletes the item; a ButtonColumn's command posts back.
   Grid.prototype.command=function(r,cmd){
     var c,m=this.shown[r];
+    if(this.oncommand&&this.oncommand(r,cmd,m)===false)return;
     if(cmd=='Edit'){
       var old=this.editRow;this.editRow=r;
       for(c=0;c<this.columns.length;c++){if(old>=0)this.fill(old,c);this.fill(r,c);}

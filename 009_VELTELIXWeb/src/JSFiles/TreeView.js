@@ -25,22 +25,30 @@ $$D{_fx_TreeView_NodePopulated}(node){window.eo_nav.populated=node;};
     }
     return $$G{g_States}.entry(name,parts.join(','),children.length?children:null);
   }
-  function populate(control,item,toggle,e){
-    var parameter=item.getAttribute('data-eo-populate');
-    if(nav.fire(control,'groupexpand',e,item)===false)return;
+  // runs the tree's callback with the node's parameter (what OnNodeExecute reads) and puts the new child nodes under
+  // the node, in place of those it had; then done(group) (the FileExplorer lists a folder's sub folders again this way)
+  nav.populate=function(control,item,parameter,done){
+    var toggle=item.querySelector(':scope > .eo_toggle');
     item.removeAttribute('data-eo-populate');
-    toggle.innerHTML='&hellip;';
+    if(toggle)toggle.innerHTML='&hellip;';
     nav.populated=null;
     window.eo_Callback(control.getAttribute('data-eo-callback'),parameter,function(extra,output){
       if(!nav.populated)return;
-      control.eo_populated.push(item.getAttribute('data-eo-path'));
+      var path=item.getAttribute('data-eo-path'),old=nav.groupOf(item);
+      if(control.eo_populated.indexOf(path)<0)control.eo_populated.push(path);
       var holder=document.createElement('div');
       holder.innerHTML=output||'';
       var group=holder.querySelector('.eo_grp');
+      if(old)item.removeChild(old);
       if(group){item.appendChild(group);group.style.display='block';}
-      toggle.innerHTML=group?'-':'';
+      if(toggle)toggle.innerHTML=group?'-':'';
       nav.fire(control,'afterpopulate',null,item);
+      if(done)done(group);
     });
+  };
+  function populate(control,item,toggle,e){
+    if(nav.fire(control,'groupexpand',e,item)===false)return;
+    nav.populate(control,item,item.getAttribute('data-eo-populate'));
   }
   nav.each('TreeView',function(control){
     control.eo_populated=[];

@@ -1064,10 +1064,10 @@ namespace VELTELIX.Web
 
         /// <summary>
         /// The grid's element carries what its client script needs of the columns: per column its kind (t: text box,
-        /// e: edit command, d: delete command, b: button, s: static), sort order and button texts, as
-        /// "kind|sortOrder|text1|text2" joined by newlines; the running mode, the page, the page size and the pager's
-        /// settings (the client pages in Client and Callback mode), whether a new item can be added and the client id
-        /// of the grid's callback.
+        /// e: edit command, d: delete command, b: button, c: check box, s: static), sort order, button texts and whether it sorts, as
+        /// "kind|sortOrder|text1|text2|allowSort" joined by newlines; the running mode, the page, the page size and the pager's
+        /// settings (the client pages in Client and Callback mode), whether a new item can be added, the client id
+        /// of the grid's callback and, in FullRowMode, the selected item's style.
         /// </summary>
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
@@ -1079,10 +1079,11 @@ namespace VELTELIX.Web
                 if (column is TextBoxColumn) kind = "t";
                 else if (column is EditCommandColumn) { kind = "e"; text1 = ((EditCommandColumn)column).EditText; text2 = ((EditCommandColumn)column).UpdateText; }
                 else if (column is DeleteCommandColumn) { kind = "d"; text1 = ((DeleteCommandColumn)column).DeleteText; }
+                else if (column is CheckBoxColumn) kind = "c";
                 else if (column is ButtonColumn) { kind = "b"; text1 = ((ButtonColumn)column).ButtonText; text2 = ((ButtonColumn)column).CommandName; }
                 if (description.Length > 0)
                     description.Append('\n');
-                description.Append(kind + "|" + (int)column.SortOrder + "|" + text1 + "|" + text2);
+                description.Append(kind + "|" + (int)column.SortOrder + "|" + text1 + "|" + text2 + "|" + (column.AllowSort ? "1" : ""));
             }
             writer.AddAttribute("data-eo-columns", description.ToString());
             writer.AddAttribute("data-eo-pages", TotalPages.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -1097,6 +1098,8 @@ namespace VELTELIX.Web
             }
             if (AllowNewItem)
                 writer.AddAttribute("data-eo-newitem", "1");
+            if (FullRowMode)
+                writer.AddAttribute("data-eo-fullrow", ItemStyles.Default.SelectedStyle.IsEmpty ? string.Empty : ItemStyles.Default.SelectedStyle.CssText);
             if (RunningMode == RunningMode.Callback)
                 writer.AddAttribute("data-eo-callback", ((INavigationRenderer)GetState()).GetTemplateControl().ClientID);
         }

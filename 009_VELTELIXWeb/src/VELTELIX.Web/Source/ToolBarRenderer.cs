@@ -167,6 +167,8 @@ namespace App.Internal
 
                 if(StringHelpers.IsNonEmpty(item.ToolTip))
                     tw.Write(string.Format(" title=\"{0}\"",HttpUtility.HtmlEncode(item.ToolTip)));
+                if(item.Disabled)
+                    tw.Write(" data-eo-disabled=\"1\"");
             }
 			tw.Write('>');
 

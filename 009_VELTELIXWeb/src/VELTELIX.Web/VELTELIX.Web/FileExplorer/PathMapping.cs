@@ -114,7 +114,7 @@ namespace VELTELIX.Web
 				end--;
 			}
 			builder.Append(first.Substring(0, end + 1));
-			builder.Append('\\');
+			builder.Append(System.IO.Path.DirectorySeparatorChar);
 			int start = 0;
 			while (start < second.Length)
 			{
@@ -125,7 +125,7 @@ namespace VELTELIX.Web
 				}
 				start++;
 			}
-			builder.Append(second.Substring(start));
+			builder.Append(second.Substring(start).Replace('\\', System.IO.Path.DirectorySeparatorChar));
 			return builder.ToString();
 		}
 	}

@@ -130,6 +130,8 @@ namespace VELTELIX.Web
 					}
 					return combined;
 				}
+				// the folder tree's paths use '\\' (its PathSeparator), which is no separator of a virtual path under Mono
+				path = path.Replace('\\', '/');
 				if (useUrl)
 				{
 					return this.explorer.ResolveUrl(path);

@@ -623,6 +623,7 @@ namespace VELTELIX.Web
 
             WriteBag()[(int)ControlOptionKey.SlotFour] = _callbackEventReference;
             WriteBag()[(int)ControlOptionKey.SelectedFolderKey] = _selectedFolder;
+            WriteBag()[(int)ControlOptionKey.NoPreviewHtmlKey] = NoPreviewHtml; // the client shows it (also the default)
 
             AJAXUploader uploader = FindInnerControl(this, "FileUploader", typeof(AJAXUploader)) as AJAXUploader;
             if (uploader != null)
@@ -772,6 +773,7 @@ namespace VELTELIX.Web
                 if (Directory.Exists(folderPath))
                 {
                     string[] fpList = Directory.GetDirectories(folderPath);
+                    Array.Sort(fpList, StringComparer.OrdinalIgnoreCase); // by name, as Windows lists them (Mono: as the file system does)
                     for (int i = 0; i < fpList.Length; i++)
                     {
                         string fp = fpList[i];

@@ -1967,6 +1967,16 @@ namespace App.Internal
 
 		private void OnCallbackExecute(object sender, Web.CallbackEventArgs e)
 		{
+			//
+			// A command of the control that owns the grid (the FileExplorer's "update", "delete_gridview"): "name|argument"
+			//
+			if (StringHelpers.IsNonEmpty(e.Parameter))
+			{
+				int bar = e.Parameter.IndexOf('|');
+				Owner.OnInternalCommand(new System.Web.UI.WebControls.CommandEventArgs(bar < 0 ? e.Parameter : e.Parameter.Substring(0, bar),
+					bar < 0 ? string.Empty : e.Parameter.Substring(bar + 1)));
+			}
+
 			string genDef, genVal, genType, genStyle;
 			BuildClientData(out genDef, out genVal, out genStyle, out genType);
 
