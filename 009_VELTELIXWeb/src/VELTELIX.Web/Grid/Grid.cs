@@ -1064,10 +1064,10 @@ namespace VELTELIX.Web
 
         /// <summary>
         /// The grid's element carries what its client script needs of the columns: per column its kind (t: text box,
-        /// e: edit command, d: delete command, b: button, c: check box, s: static), sort order, button texts and whether it sorts, as
-        /// "kind|sortOrder|text1|text2|allowSort" joined by newlines; the running mode, the page, the page size and the pager's
-        /// settings (the client pages in Client and Callback mode), whether a new item can be added, the client id
-        /// of the grid's callback and, in FullRowMode, the selected item's style.
+        /// e: edit command, d: delete command, b: button, c: check box, s: static), sort order, button texts and
+        /// whether it sorts, as "kind|sortOrder|text1|text2|allowSort" joined by newlines; the running mode, the page,
+        /// the page size and the pager's settings (the client pages in Client and Callback mode), whether a new item
+        /// can be added, the client id of the grid's callback and, in FullRowMode, the selected item's style.
         /// </summary>
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
