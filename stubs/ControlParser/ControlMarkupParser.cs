@@ -3,8 +3,9 @@
 // (stubs/ControlPersister) writes, the way the page parser builds a control from it - the tag prefixes of the
 // Register directives (and asp:) name the types, runat="server" tags are controls, attributes set properties
 // (Name-Sub="..." the sub-properties), child elements are inner properties, collections (their items added) and
-// templates (kept as markup and built into controls when instantiated). Compiled into VELTELIX.Web.Design (006),
-// whose Project tab falls back on it when VELTELIX.Web's DesignerHost.FindControl meets Mono's unimplemented parser.
+// templates (kept as markup and built into controls when instantiated). Compiled into VELTELIX.Web (009): its
+// design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Project tab fall back on it when VELTELIX.Web's
+// DesignerHost.FindParent / FindControl meet Mono's unimplemented persister and parser.
 using System;
 using System.Collections;
 using System.Collections.Specialized;

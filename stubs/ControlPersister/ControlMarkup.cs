@@ -3,8 +3,8 @@
 // a tag with runat="server", simple properties as attributes (sub-properties of attribute-persisted objects as
 // Name-Sub="..."), inner properties, collections and templates as child elements; values that markup can't give
 // back (no conversion from text) are left out. ControlMarkupParser (stubs/ControlParser) reads it back. Compiled into
-// VELTELIX.Web.Design (006), whose Deploy tab falls back on it when VELTELIX.Web's DesignerHost.ResolveName meets
-// Mono's unimplemented persister.
+// VELTELIX.Web (009): its design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Deploy tab fall back on
+// it when VELTELIX.Web's DesignerHost.FindParent / ResolveName meet Mono's unimplemented persister.
 using System.Collections;
 using System.ComponentModel;
 using System.IO;

@@ -408,13 +408,34 @@ namespace Enterprise.Tests
                 ListBox skins = Find<ListBox>(builder, "lbSkins");
                 skins.SelectedIndex = Enumerable.Range(0, skins.Items.Count).First(i => !skins.Items[i].ToString().EndsWith("(Free)"));
 
-                DateTime end = DateTime.Now.AddSeconds(20);
-                while (TestSupport.DarkPixels(preview) < 500 && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(100);
-                }
-                Assert.True(TestSupport.DarkPixels(preview) >= 500, "the template's item texts should be drawn in the preview panel");
+                Assert.True(WaitForDarkPixels(preview, 500), "the template's item texts should be drawn in the preview panel");
+            }
+        }
+
+        // Whether the engine has drawn at least that many dark pixels into the panel within 20 seconds.
+        static bool WaitForDarkPixels(Control panel, int count)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (TestSupport.DarkPixels(panel) < count && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            return TestSupport.DarkPixels(panel) >= count;
+        }
+
+        // Job: a navigator builder's preview shows the control's items (here the menu's, in the main tab's pane): the
+        // preview copy carries what the control persists, read-only item groups included (on Mono through the persister
+        // and parser stand-ins); a menu without its items draws nothing there.
+        [Fact]
+        public void MenuPreviewDrawsTheMenusItems()
+        {
+            using (BaseBuilderForm builder = CreateBuilder("Menu"))
+            {
+                SaveNewControl(builder, "Style3", Path.Combine(NewDirectory("menu-preview"), "menu.ascx"));
+                builder.SelectTab("tabMain");
+                Panel preview = Descendants(builder).OfType<Panel>().First(p => p.Parent is MenuBuilderForm);
+                Assert.True(WaitForDarkPixels(preview, 500), "the menu's item texts should be drawn in the main tab's preview");
             }
         }
     }

@@ -363,26 +363,25 @@ namespace App.Internal
             return Context;
         }
 
-        /// <summary>A copy of a control to render for a preview: a new instance with the control's readable and writable properties.</summary>
+        /// <summary>A copy of a control to render for a preview: the control's markup read back (DesignerHost.FindParent),
+        /// so that it carries all the control persists - items, templates, styles - on a page of its own.</summary>
         public System.Web.UI.Control yhud(System.Web.UI.Control control)
         {
-            System.Web.UI.Control copy = (System.Web.UI.Control)Activator.CreateInstance(control.GetType());
-            foreach (System.ComponentModel.PropertyDescriptor property in System.ComponentModel.TypeDescriptor.GetProperties(control))
+            System.Web.UI.Control copy;
+            try
             {
-                if (property.IsReadOnly || !property.IsBrowsable)
-                    continue;
-                try
-                {
-                    property.SetValue(copy, property.GetValue(control));
-                }
-                catch (Exception)
-                {
-                    // properties that cannot be copied as they are keep their defaults on the copy
-                }
+                copy = DesignerServices.PropertyFilterHost.FindParent(control);
             }
-            // the copy renders outside a request: a page of its own gives it the ClientScript/postback references
+            catch (NotImplementedException)
+            {
+                // Mono: System.Design's ControlPersister and ControlParser are not implemented; their stand-ins make the round trip
+                copy = StandIn.Design.ControlMarkupParser.Parse("<%@ Register TagPrefix=\"eo\" Namespace=\"VELTELIX.Web\" Assembly=\"VELTELIX.Web\" %>"
+                    + StandIn.Design.ControlMarkup.Persist(control, "eo", "VELTELIX.Web"));
+            }
+            // the copy renders outside a request: a page of its own gives it the ClientScript/postback references (the
+            // postback references it renders are not validated: that page's Render method does not run)
             if (copy.Page == null)
-                new System.Web.UI.Page().Controls.Add(copy);
+                new System.Web.UI.Page { EnableEventValidation = false }.Controls.Add(copy);
             return copy;
         }
     }
