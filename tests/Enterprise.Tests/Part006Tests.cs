@@ -275,6 +275,37 @@ namespace Enterprise.Tests
             }
         }
 
+        // Job: the Grid builder's "Edit Columns..." opens the grid column editor (GridColumnsForm, its resources in
+        // ColumnsForm.resx); a column added from its Add menu and edited in its property grid reaches the grid.
+        [Fact]
+        public void GridColumnEditorAddsColumnToGrid()
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            using (BaseBuilderForm builder = CreateBuilder("Grid"))
+            {
+                builder.Show();
+                Find<TextBox>(builder, "txtRootDir").Text = NewDirectory("columns");
+                Find<Button>(builder, "btnNew").PerformClick();
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (sender, e) =>
+                {
+                    GridColumnsForm form = Application.OpenForms.OfType<GridColumnsForm>().FirstOrDefault();
+                    if (form == null) return;
+                    timer.Stop();
+                    Find<ToolBar>(form, "toolbar").Buttons[0].DropDownMenu.MenuItems.Cast<MenuItem>().First(item => item.Text == "StaticColumn").PerformClick();
+                    object column = Find<PropertyGrid>(form, "grid").SelectedObject;
+                    TypeDescriptor.GetProperties(column)["HeaderText"].SetValue(column, "Product Name");
+                    Find<Button>(form, "btnOK").PerformClick();
+                };
+                timer.Start();
+                Descendants(builder).OfType<Button>().First(button => button.Text == "Edit &Columns...").PerformClick();
+
+                var added = Assert.IsType<VELTELIX.Web.StaticColumn>(Assert.Single(((VELTELIX.Web.Grid)builder.EditedControl).Columns.Cast<object>()));
+                Assert.Equal("Product Name", added.HeaderText);
+                Assert.True(builder.IsModified);
+            }
+        }
+
         // Rule of "Load an existing ...": a builder loads only its own kind of control (navigator builders compare
         // their navigator kind, the others the type of control they create); another kind is refused.
         [Fact]

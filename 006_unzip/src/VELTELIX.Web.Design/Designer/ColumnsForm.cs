@@ -556,7 +556,7 @@ namespace Borders.Internal
 		private void menuItem_Click(object sender, System.EventArgs e)
 		{
 			System.Windows.Forms.MenuItem item = (System.Windows.Forms.MenuItem)sender;
-			string className = "EO.Web."+item.Text;
+			string className = "VELTELIX.Web."+item.Text;
 
 			// Create column.
 			VELTELIX.Web.GridColumn column = (VELTELIX.Web.GridColumn)Activator.CreateInstance(typeof(VELTELIX.Web.Grid).Assembly.GetType(className));
