@@ -3,7 +3,8 @@
 // (stubs/ControlPersister) writes, the way the page parser builds a control from it - the tag prefixes of the
 // Register directives (and asp:) name the types, runat="server" tags are controls, attributes set properties
 // (Name-Sub="..." the sub-properties), child elements are inner properties, collections (their items added) and
-// templates (kept as markup and built into controls when instantiated). Compiled into VELTELIX.Web (009): its
+// templates (kept as markup and built into controls when instantiated), or the items or text of a default inner
+// property. Compiled into VELTELIX.Web (009): its
 // design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Project tab fall back on it when VELTELIX.Web's
 // DesignerHost.FindParent / FindControl meet Mono's unimplemented persister and parser.
 using System;
@@ -134,8 +135,31 @@ namespace StandIn.Design
             }
             if (IsEmpty(tag))
                 return;
+            // the default inner property (ParseChildren(true, name)): the element's text, or its child tags as items
+            PropertyDescriptor content = DefaultInnerProperty(target);
+            if (content != null && content.PropertyType == typeof(string))
+            {
+                string text = this.ReadInner(tag);
+                content.SetValue(target, content.Attributes.Contains(PersistenceModeAttribute.EncodedInnerDefaultProperty) ? HttpUtility.HtmlDecode(text) : text);
+                return;
+            }
             while (this.NextChild())
-                this.ReadProperty(target, this.ReadTag());
+            {
+                if (content != null)
+                    this.ReadItem(content.GetValue(target), this.ReadTag());
+                else
+                    this.ReadProperty(target, this.ReadTag());
+            }
+        }
+
+        private static PropertyDescriptor DefaultInnerProperty(object owner)
+        {
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(owner))
+            {
+                if (property.Attributes.Contains(PersistenceModeAttribute.InnerDefaultProperty) || property.Attributes.Contains(PersistenceModeAttribute.EncodedInnerDefaultProperty))
+                    return property;
+            }
+            return null;
         }
 
         private void ReadProperty(object target, Match tag)
@@ -165,12 +189,15 @@ namespace StandIn.Design
             if (IsEmpty(tag))
                 return;
             while (this.NextChild())
-            {
-                Match itemTag = this.ReadTag();
-                object item = Activator.CreateInstance(this.ResolveType(itemTag.Groups[1].Value, value));
-                this.ReadObject(item, itemTag);
-                value.GetType().InvokeMember("Add", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, value, new object[] { item });
-            }
+                this.ReadItem(value, this.ReadTag());
+        }
+
+        /// <summary>Adds the item the tag declares to the collection (through its Add).</summary>
+        private void ReadItem(object collection, Match itemTag)
+        {
+            object item = Activator.CreateInstance(this.ResolveType(itemTag.Groups[1].Value, collection));
+            this.ReadObject(item, itemTag);
+            collection.GetType().InvokeMember("Add", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, collection, new object[] { item });
         }
 
         /// <summary>The element's content as written (up to its own closing tag).</summary>

@@ -1,7 +1,8 @@
 // Stands in for System.Design's System.Web.UI.Design.ControlPersister.PersistControl, which Mono 6.8 leaves
 // unimplemented (it throws NotImplementedException): writes a control's ASP.NET markup the way the persister does -
 // a tag with runat="server", simple properties as attributes (sub-properties of attribute-persisted objects as
-// Name-Sub="..."), inner properties, collections and templates as child elements; values that markup can't give
+// Name-Sub="..."), inner properties, collections and templates as child elements, the items or text of a default
+// inner property straight inside the tag; values that markup can't give
 // back (no conversion from text) are left out. ControlMarkupParser (stubs/ControlParser) reads it back. Compiled into
 // VELTELIX.Web (009): its design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Deploy tab fall back on
 // it when VELTELIX.Web's DesignerHost.FindParent / ResolveName meet Mono's unimplemented persister.
@@ -28,7 +29,7 @@ namespace StandIn.Design
             string name = value.GetType().Name;
             if (value.GetType().Namespace == tagNamespace)
                 return tagPrefix + ":" + name;
-            return value is Control && value.GetType().Namespace == "System.Web.UI.WebControls" ? "asp:" + name : name;
+            return value.GetType().Namespace == "System.Web.UI.WebControls" ? "asp:" + name : name;
         }
 
         private static void WriteObject(TextWriter writer, object value, string tagPrefix, string tagNamespace, bool isControl)
@@ -37,11 +38,12 @@ namespace StandIn.Design
             StringWriter inner = new StringWriter();
             if (isControl)
                 attributes.Add("runat=\"server\"");
-            WriteProperties(value, string.Empty, attributes, inner, tagPrefix, tagNamespace);
-            WriteElement(writer, TagOf(value, tagPrefix, tagNamespace), attributes, inner.ToString());
+            bool text = WriteProperties(value, string.Empty, attributes, inner, tagPrefix, tagNamespace);
+            WriteElement(writer, TagOf(value, tagPrefix, tagNamespace), attributes, inner.ToString(), text);
         }
 
-        private static void WriteElement(TextWriter writer, string tag, ArrayList attributes, string body)
+        /// <summary>Writes the element; a text body (a default text property) stands as it is between the tags.</summary>
+        private static void WriteElement(TextWriter writer, string tag, ArrayList attributes, string body, bool text)
         {
             writer.Write("<" + tag);
             foreach (string attribute in attributes)
@@ -51,13 +53,21 @@ namespace StandIn.Design
                 writer.WriteLine(" />");
                 return;
             }
-            writer.WriteLine(">");
+            writer.Write(">");
+            if (text)
+            {
+                writer.WriteLine(body + "</" + tag + ">");
+                return;
+            }
+            writer.WriteLine();
             writer.Write(body);
             writer.WriteLine("</" + tag + ">");
         }
 
-        private static void WriteProperties(object owner, string prefix, ArrayList attributes, TextWriter inner, string tagPrefix, string tagNamespace)
+        /// <summary>Writes the owner's properties; true when its body is the text of its default inner property.</summary>
+        private static bool WriteProperties(object owner, string prefix, ArrayList attributes, TextWriter inner, string tagPrefix, string tagNamespace)
         {
+            bool textBody = false;
             foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(owner))
             {
                 DesignerSerializationVisibility visibility = ((DesignerSerializationVisibilityAttribute)property.Attributes[typeof(DesignerSerializationVisibilityAttribute)]).Visibility;
@@ -97,6 +107,19 @@ namespace StandIn.Design
                     continue;
                 }
 
+                if (mode == PersistenceMode.InnerDefaultProperty || mode == PersistenceMode.EncodedInnerDefaultProperty)
+                {
+                    // the default inner property (ParseChildren(true, name)): its items, or its text, stand straight
+                    // inside the owner's tag
+                    textBody = value is string;
+                    if (textBody)
+                        inner.Write(mode == PersistenceMode.EncodedInnerDefaultProperty ? HttpUtility.HtmlEncode((string)value) : (string)value);
+                    else
+                        foreach (object item in (IEnumerable)value)
+                            WriteObject(inner, item, tagPrefix, tagNamespace, item is Control);
+                    continue;
+                }
+
                 if (visibility == DesignerSerializationVisibility.Content || (mode != PersistenceMode.Attribute && !(value is string)))
                 {
                     if (mode == PersistenceMode.Attribute && !(value is IEnumerable))
@@ -106,6 +129,7 @@ namespace StandIn.Design
                     }
                     StringWriter body = new StringWriter();
                     ArrayList own = new ArrayList();
+                    bool ownText = false;
                     if (value is IEnumerable && !(value is string))
                     {
                         foreach (object item in (IEnumerable)value)
@@ -113,10 +137,10 @@ namespace StandIn.Design
                     }
                     else
                     {
-                        WriteProperties(value, string.Empty, own, body, tagPrefix, tagNamespace);
+                        ownText = WriteProperties(value, string.Empty, own, body, tagPrefix, tagNamespace);
                     }
                     if (body.ToString().Length > 0 || own.Count > 0)
-                        WriteElement(inner, property.Name, own, body.ToString());
+                        WriteElement(inner, property.Name, own, body.ToString(), ownText);
                     continue;
                 }
 
@@ -136,6 +160,7 @@ namespace StandIn.Design
                 else
                     inner.WriteLine("<" + property.Name + ">" + HttpUtility.HtmlEncode(text) + "</" + property.Name + ">");
             }
+            return textBody;
         }
     }
 }
