@@ -275,6 +275,37 @@ namespace Enterprise.Tests
             }
         }
 
+        // Job: the Grid builder's "Edit Columns..." opens the grid column editor (GridColumnsForm, its resources in
+        // ColumnsForm.resx); a column added from its Add menu and edited in its property grid reaches the grid.
+        [Fact]
+        public void GridColumnEditorAddsColumnToGrid()
+        {
+            Environment.SetEnvironmentVariable("VELTELIX_WEBENGINE_ENGINE", "StandIn.StandInEngine, StandInEngine");
+            using (BaseBuilderForm builder = CreateBuilder("Grid"))
+            {
+                builder.Show();
+                Find<TextBox>(builder, "txtRootDir").Text = NewDirectory("columns");
+                Find<Button>(builder, "btnNew").PerformClick();
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (sender, e) =>
+                {
+                    GridColumnsForm form = Application.OpenForms.OfType<GridColumnsForm>().FirstOrDefault();
+                    if (form == null) return;
+                    timer.Stop();
+                    Find<ToolBar>(form, "toolbar").Buttons[0].DropDownMenu.MenuItems.Cast<MenuItem>().First(item => item.Text == "StaticColumn").PerformClick();
+                    object column = Find<PropertyGrid>(form, "grid").SelectedObject;
+                    TypeDescriptor.GetProperties(column)["HeaderText"].SetValue(column, "Product Name");
+                    Find<Button>(form, "btnOK").PerformClick();
+                };
+                timer.Start();
+                Descendants(builder).OfType<Button>().First(button => button.Text == "Edit &Columns...").PerformClick();
+
+                var added = Assert.IsType<VELTELIX.Web.StaticColumn>(Assert.Single(((VELTELIX.Web.Grid)builder.EditedControl).Columns.Cast<object>()));
+                Assert.Equal("Product Name", added.HeaderText);
+                Assert.True(builder.IsModified);
+            }
+        }
+
         // Rule of "Load an existing ...": a builder loads only its own kind of control (navigator builders compare
         // their navigator kind, the others the type of control they create); another kind is refused.
         [Fact]
@@ -408,13 +439,34 @@ namespace Enterprise.Tests
                 ListBox skins = Find<ListBox>(builder, "lbSkins");
                 skins.SelectedIndex = Enumerable.Range(0, skins.Items.Count).First(i => !skins.Items[i].ToString().EndsWith("(Free)"));
 
-                DateTime end = DateTime.Now.AddSeconds(20);
-                while (TestSupport.DarkPixels(preview) < 500 && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(100);
-                }
-                Assert.True(TestSupport.DarkPixels(preview) >= 500, "the template's item texts should be drawn in the preview panel");
+                Assert.True(WaitForDarkPixels(preview, 500), "the template's item texts should be drawn in the preview panel");
+            }
+        }
+
+        // Whether the engine has drawn at least that many dark pixels into the panel within 20 seconds.
+        static bool WaitForDarkPixels(Control panel, int count)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (TestSupport.DarkPixels(panel) < count && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            return TestSupport.DarkPixels(panel) >= count;
+        }
+
+        // Job: a navigator builder's preview shows the control's items (here the menu's, in the main tab's pane): the
+        // preview copy carries what the control persists, read-only item groups included (on Mono through the persister
+        // and parser stand-ins); a menu without its items draws nothing there.
+        [Fact]
+        public void MenuPreviewDrawsTheMenusItems()
+        {
+            using (BaseBuilderForm builder = CreateBuilder("Menu"))
+            {
+                SaveNewControl(builder, "Style3", Path.Combine(NewDirectory("menu-preview"), "menu.ascx"));
+                builder.SelectTab("tabMain");
+                Panel preview = Descendants(builder).OfType<Panel>().First(p => p.Parent is MenuBuilderForm);
+                Assert.True(WaitForDarkPixels(preview, 500), "the menu's item texts should be drawn in the main tab's preview");
             }
         }
     }
