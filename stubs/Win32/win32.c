@@ -6,6 +6,8 @@
  *                       default button (MB_DEFBUTTON1..3 of the MB_OK.. button set), as pressing Enter would.
  *   GetActiveWindow   - no native window is active: NULL.
  *   SendMessage       - Mono's controls have no native window procedure to receive a message: 0 (not handled).
+ *   TrackPopupMenu    - Mono's menus have no native menu behind them (Menu.Handle is 0), so there is none to show:
+ *                       FALSE, nothing chosen (the grid column editor's Templates button then leaves the column as is).
  *   SetROP2, CreatePen, GetStockObject, SelectObject, DeleteObject, MoveToEx, LineTo
  *                     - line drawing on the "HDC" Mono's Graphics.GetHdc() hands out, which is libgdiplus'
  *                       GpGraphics, held busy until ReleaseHdc: LineTo releases it for the one GdipDrawLineI of
@@ -45,6 +47,11 @@ void *GetActiveWindow(void)
 }
 
 long SendMessage(void *window, int message, long wParam, void *lParam)
+{
+    return 0;
+}
+
+int TrackPopupMenu(void *menu, unsigned int flags, int x, int y, int reserved, void *window, void *rect)
 {
     return 0;
 }
