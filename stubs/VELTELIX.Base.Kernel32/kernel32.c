@@ -1,12 +1,47 @@
-/* Stand-in for the two kernel32.dll exports VELTELIX.Base (011) calls on its jobs' paths under Mono on Linux,
+/* Stand-in for the kernel32.dll exports VELTELIX.Base (011) calls on its jobs' paths under Mono on Linux,
  * where there is no kernel32. Built by 011's build with gcc as libveltelixbase-kernel32.so and mapped from
- * "kernel32.dll" by VELTELIX.Base.dll.config's dllmap; other kernel32 exports stay missing (the named-pipe,
- * shared-memory and child-process classes need Windows).
+ * "kernel32.dll" by VELTELIX.Base.dll.config's dllmap; other kernel32 exports stay missing (shared memory and
+ * child processes need Windows). Errors are left in errno, which Mono reads as the last Win32 error.
  *   GetCurrentProcessId()                 - the process id (getpid).
  *   ProcessIdToSessionId(pid, *session)   - the session of a process: here its Unix session id (getsid);
- *                                           returns 0 (FALSE) when the process does not exist. */
-#include <unistd.h>
+ *                                           returns 0 (FALSE) when the process does not exist.
+ * Events, named pipes and I/O completion ports of this process (the IPC channels' path, PipeChannel/PipeClient):
+ *   CreateEventW, SetEvent, WaitForMultipleObjects, CloseHandle - events in this process (names are not shared
+ *     with other processes).
+ *   CreateNamedPipe, ConnectNamedPipe, CreateFileW, WaitNamedPipeW, ReadFile, WriteFile - a pipe \\.\pipe\NAME is
+ *     the Unix socket /tmp/.veltelix-pipes-UID/NAME (one listening socket for all instances of a name in the process
+ *     that creates it), so that other processes reach it. Overlapped calls run on a thread of their own and post
+ *     their completion to the port the pipe is associated with.
+ *   CreateIoCompletionPort, PostQueuedCompletionStatus, GetQueuedCompletionStatus - a completion queue. */
+#define _GNU_SOURCE
+#include <errno.h>
+#include <poll.h>
+#include <pthread.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/socket.h>
+#include <sys/stat.h>
 #include <sys/types.h>
+#include <sys/un.h>
+#include <time.h>
+#include <unistd.h>
+
+#define INVALID_HANDLE ((void *)(intptr_t)-1)
+#define HANDLE_BASE 0x10000
+#define ERROR_FILE_NOT_FOUND 2
+#define ERROR_INVALID_HANDLE 6
+#define ERROR_NOT_SUPPORTED 50
+#define ERROR_INVALID_PARAMETER 87
+#define ERROR_BROKEN_PIPE 109
+#define ERROR_FILENAME_EXCED_RANGE 206
+#define ERROR_PIPE_BUSY 231
+#define WAIT_TIMEOUT 258
+#define ERROR_PIPE_CONNECTED 535
+#define ERROR_OPERATION_ABORTED 995
+#define ERROR_IO_PENDING 997
+#define FILE_FLAG_OVERLAPPED 0x40000000u
 
 int GetCurrentProcessId(void)
 {
@@ -19,5 +54,410 @@ int ProcessIdToSessionId(int processId, int *sessionId)
     if (sid < 0 || sessionId == 0)
         return 0;
     *sessionId = (int)sid;
+    return 1;
+}
+
+enum kind { EVENT = 1, PORT, PIPE };
+
+struct packet { struct packet *next; int ok, error, bytes; void *key, *overlapped; };
+
+struct listener { struct listener *next; char path[108]; int fd, instances; };
+
+struct object {
+    int kind, closed, refs;          /* refs: the handle itself and each pending overlapped call */
+    int manual, signaled;            /* EVENT */
+    struct packet *first, *last;     /* PORT */
+    int fd, overlapped, wake[2];     /* PIPE: connected socket (-1 before), wake pipe of pending calls */
+    struct listener *listener;       /* PIPE, server end */
+    struct object *port; void *key;  /* PIPE, associated completion port */
+};
+
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t changed = PTHREAD_COND_INITIALIZER;
+static struct object **objects;
+static int count, capacity;
+static struct listener *listeners;
+
+static void *fail(int error, void *result) { errno = error; return result; }
+static int failed(int error) { errno = error; return 0; }
+
+static void *add_object(struct object *o)   /* with the lock held */
+{
+    if (count == capacity) {
+        capacity = capacity ? capacity * 2 : 64;
+        objects = realloc(objects, capacity * sizeof *objects);
+    }
+    o->refs = 1;
+    objects[count] = o;
+    return (void *)(intptr_t)(HANDLE_BASE + count++);
+}
+
+static struct object *find(void *handle, int kind)   /* with the lock held */
+{
+    intptr_t i = (intptr_t)handle - HANDLE_BASE;
+    if (i < 0 || i >= count || objects[i] == 0 || objects[i]->closed || (kind && objects[i]->kind != kind))
+        return 0;
+    return objects[i];
+}
+
+static void release(struct object *o)   /* with the lock held */
+{
+    struct packet *p;
+    if (--o->refs > 0)
+        return;
+    while ((p = o->first) != 0) { o->first = p->next; free(p); }
+    if (o->kind == PIPE) {
+        if (o->port) release(o->port);
+        if (o->fd >= 0) close(o->fd);
+        close(o->wake[0]);
+        close(o->wake[1]);
+    }
+    free(o);
+}
+
+static void post(struct object *port, int ok, int error, int bytes, void *key, void *overlapped)   /* lock held */
+{
+    struct packet *p = calloc(1, sizeof *p);
+    p->ok = ok; p->error = error; p->bytes = bytes; p->key = key; p->overlapped = overlapped;
+    if (port->last) port->last->next = p; else port->first = p;
+    port->last = p;
+    pthread_cond_broadcast(&changed);
+}
+
+static void deadline_after(struct timespec *t, int milliseconds)
+{
+    clock_gettime(CLOCK_REALTIME, t);
+    t->tv_sec += milliseconds / 1000;
+    t->tv_nsec += (long)(milliseconds % 1000) * 1000000;
+    if (t->tv_nsec >= 1000000000) { t->tv_sec++; t->tv_nsec -= 1000000000; }
+}
+
+/* ---- events ---- */
+
+void *CreateEventW(void *attributes, int manualReset, int initialState, const uint16_t *name)
+{
+    struct object *o = calloc(1, sizeof *o);
+    void *handle;
+    o->kind = EVENT; o->manual = manualReset; o->signaled = initialState;
+    pthread_mutex_lock(&lock);
+    handle = add_object(o);
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+int SetEvent(void *handle)
+{
+    struct object *o;
+    pthread_mutex_lock(&lock);
+    o = find(handle, EVENT);
+    if (o) { o->signaled = 1; pthread_cond_broadcast(&changed); }
+    pthread_mutex_unlock(&lock);
+    return o ? 1 : failed(ERROR_INVALID_HANDLE);
+}
+
+int WaitForMultipleObjects(int n, void **handles, int waitAll, int milliseconds)
+{
+    struct timespec deadline;
+    int i, ready, result = -1;
+    if (milliseconds >= 0) deadline_after(&deadline, milliseconds);
+    pthread_mutex_lock(&lock);
+    while (result == -1) {
+        for (i = 0, ready = 0; i < n && find(handles[i], EVENT); i++)
+            if (find(handles[i], EVENT)->signaled && ready++ == 0 && !waitAll)
+                result = i;
+        if (i < n) {
+            pthread_mutex_unlock(&lock);
+            errno = ERROR_INVALID_HANDLE;
+            return -1;   /* WAIT_FAILED */
+        }
+        if (waitAll && ready == n)
+            result = 0;
+        if (result >= 0) {   /* an auto-reset event is reset by the wait it ends */
+            for (i = waitAll ? 0 : result; i < (waitAll ? n : result + 1); i++)
+                if (!find(handles[i], EVENT)->manual) find(handles[i], EVENT)->signaled = 0;
+        } else if (milliseconds < 0) {
+            pthread_cond_wait(&changed, &lock);
+        } else if (pthread_cond_timedwait(&changed, &lock, &deadline) == ETIMEDOUT) {
+            result = WAIT_TIMEOUT;
+        }
+    }
+    pthread_mutex_unlock(&lock);
+    return result;
+}
+
+/* ---- completion ports ---- */
+
+void *CreateIoCompletionPort(void *file, void *existingPort, void *key, unsigned threads)
+{
+    struct object *o, *port;
+    void *handle = existingPort;
+    pthread_mutex_lock(&lock);
+    port = existingPort ? find(existingPort, PORT) : 0;
+    if (existingPort && !port) { pthread_mutex_unlock(&lock); return fail(ERROR_INVALID_HANDLE, 0); }
+    if (!port) {
+        port = calloc(1, sizeof *port);
+        port->kind = PORT;
+        handle = add_object(port);
+    }
+    if (file != INVALID_HANDLE) {
+        o = find(file, PIPE);
+        if (!o) { pthread_mutex_unlock(&lock); return fail(ERROR_INVALID_HANDLE, 0); }
+        o->port = port; o->key = key;
+        port->refs++;
+    }
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+int PostQueuedCompletionStatus(void *handle, int bytes, void *key, void *overlapped)
+{
+    struct object *port;
+    pthread_mutex_lock(&lock);
+    port = find(handle, PORT);
+    if (port) post(port, 1, 0, bytes, key, overlapped);
+    pthread_mutex_unlock(&lock);
+    return port ? 1 : failed(ERROR_INVALID_HANDLE);
+}
+
+int GetQueuedCompletionStatus(void *handle, int *bytes, void **key, void **overlapped, int milliseconds)
+{
+    struct timespec deadline;
+    struct object *port;
+    struct packet *p = 0;
+    int error = 0, ok = 0;
+    if (milliseconds >= 0) deadline_after(&deadline, milliseconds);
+    *bytes = 0; *key = 0; *overlapped = 0;
+    pthread_mutex_lock(&lock);
+    while (!p && !error) {
+        port = find(handle, PORT);
+        if (!port) error = ERROR_INVALID_HANDLE;
+        else if ((p = port->first) != 0) { port->first = p->next; if (!p->next) port->last = 0; }
+        else if (milliseconds < 0) pthread_cond_wait(&changed, &lock);
+        else if (pthread_cond_timedwait(&changed, &lock, &deadline) == ETIMEDOUT) error = WAIT_TIMEOUT;
+    }
+    pthread_mutex_unlock(&lock);
+    if (p) {
+        *bytes = p->bytes; *key = p->key; *overlapped = p->overlapped;
+        ok = p->ok; error = p->error;
+        free(p);
+    }
+    errno = error;
+    return ok;
+}
+
+/* ---- named pipes ---- */
+
+static int socket_path(const char *name, struct sockaddr_un *address)
+{
+    char directory[64];
+    if (strncmp(name, "\\\\.\\pipe\\", 9) != 0)
+        return ERROR_NOT_SUPPORTED;
+    snprintf(directory, sizeof directory, "/tmp/.veltelix-pipes-%d", (int)getuid());
+    mkdir(directory, 0700);
+    memset(address, 0, sizeof *address);
+    address->sun_family = AF_UNIX;
+    if (snprintf(address->sun_path, sizeof address->sun_path, "%s/%s", directory, name + 9) >= (int)sizeof address->sun_path)
+        return ERROR_FILENAME_EXCED_RANGE;
+    return 0;
+}
+
+static char *utf8(const uint16_t *text)   /* UTF-16 (BMP) to UTF-8 */
+{
+    size_t n = 0, i;
+    char *result, *p;
+    while (text[n]) n++;
+    result = p = malloc(n * 3 + 1);
+    for (i = 0; i < n; i++) {
+        unsigned c = text[i];
+        if (c < 0x80) *p++ = (char)c;
+        else if (c < 0x800) { *p++ = (char)(0xC0 | c >> 6); *p++ = (char)(0x80 | (c & 0x3F)); }
+        else { *p++ = (char)(0xE0 | c >> 12); *p++ = (char)(0x80 | (c >> 6 & 0x3F)); *p++ = (char)(0x80 | (c & 0x3F)); }
+    }
+    *p = 0;
+    return result;
+}
+
+static void *new_pipe(int fd, int overlapped, struct listener *listener)
+{
+    struct object *o = calloc(1, sizeof *o);
+    void *handle;
+    o->kind = PIPE; o->fd = fd; o->overlapped = overlapped; o->listener = listener;
+    if (pipe(o->wake) != 0) { free(o); return fail(ERROR_INVALID_PARAMETER, INVALID_HANDLE); }
+    pthread_mutex_lock(&lock);
+    handle = add_object(o);
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+/* Server end of a pipe (ANSI name, as NativeMethods2 declares it). */
+void *CreateNamedPipe(const char *name, int openMode, int pipeMode, int maxInstances, unsigned outSize, unsigned inSize, unsigned timeout, void *attributes)
+{
+    struct sockaddr_un address;
+    struct listener *l;
+    int error = socket_path(name, &address);
+    if (error)
+        return fail(error, INVALID_HANDLE);
+    pthread_mutex_lock(&lock);
+    for (l = listeners; l && strcmp(l->path, address.sun_path) != 0; l = l->next) ;
+    if (!l) {
+        int fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC | SOCK_NONBLOCK, 0), probe = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
+        if (connect(probe, (struct sockaddr *)&address, sizeof address) == 0)
+            error = ERROR_PIPE_BUSY;   /* another process serves this name */
+        close(probe);
+        if (!error) {
+            unlink(address.sun_path);  /* left by a process that ended */
+            if (bind(fd, (struct sockaddr *)&address, sizeof address) != 0 || listen(fd, 64) != 0)
+                error = ERROR_INVALID_PARAMETER;
+        }
+        if (error) { close(fd); pthread_mutex_unlock(&lock); return fail(error, INVALID_HANDLE); }
+        l = calloc(1, sizeof *l);
+        strcpy(l->path, address.sun_path);
+        l->fd = fd; l->next = listeners; listeners = l;
+    }
+    l->instances++;
+    pthread_mutex_unlock(&lock);
+    return new_pipe(-1, (openMode & FILE_FLAG_OVERLAPPED) != 0, l);
+}
+
+/* Client end of a pipe; other file names are not supported. */
+void *CreateFileW(const uint16_t *fileName, unsigned access, unsigned share, void *attributes, unsigned disposition, unsigned flags, void *templateFile)
+{
+    struct sockaddr_un address;
+    char *name = utf8(fileName);
+    int error = socket_path(name, &address), fd;
+    free(name);
+    if (error)
+        return fail(error, INVALID_HANDLE);
+    fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
+    if (connect(fd, (struct sockaddr *)&address, sizeof address) != 0) {
+        close(fd);
+        return fail(ERROR_FILE_NOT_FOUND, INVALID_HANDLE);
+    }
+    return new_pipe(fd, (flags & FILE_FLAG_OVERLAPPED) != 0, 0);
+}
+
+/* A pipe of that name exists: its instances take any number of clients (the socket's backlog). */
+int WaitNamedPipeW(const uint16_t *pipeName, int timeout)
+{
+    struct sockaddr_un address;
+    struct stat info;
+    char *name = utf8(pipeName);
+    int error = socket_path(name, &address);
+    free(name);
+    if (!error && stat(address.sun_path, &info) != 0)
+        error = ERROR_FILE_NOT_FOUND;
+    return error ? failed(error) : 1;
+}
+
+enum operation { ACCEPT, READ, WRITE };
+
+struct call { enum operation operation; struct object *pipe; char *buffer; int size; void *overlapped; };
+
+/* Runs one call on the pipe, waiting for it (or for the pipe to be closed); returns bytes or -error. */
+static int perform(struct call *c)
+{
+    struct object *o = c->pipe;
+    int done = 0;
+    for (;;) {
+        struct pollfd wait[2] = { { c->operation == ACCEPT ? o->listener->fd : o->fd, c->operation == WRITE ? POLLOUT : POLLIN, 0 }, { o->wake[0], POLLIN, 0 } };
+        int n;
+        if (o->closed) return -ERROR_OPERATION_ABORTED;
+        if (poll(wait, 2, -1) < 0) { if (errno == EINTR) continue; return -ERROR_BROKEN_PIPE; }
+        if (o->closed) return -ERROR_OPERATION_ABORTED;
+        if (c->operation == ACCEPT) {
+            int fd = accept4(o->listener->fd, 0, 0, SOCK_CLOEXEC);
+            if (fd < 0) continue;   /* taken by another instance */
+            o->fd = fd;
+            return 0;
+        }
+        n = c->operation == READ ? (int)recv(o->fd, c->buffer, c->size, MSG_DONTWAIT) : (int)send(o->fd, c->buffer + done, c->size - done, MSG_DONTWAIT | MSG_NOSIGNAL);
+        if (n < 0 && (errno == EAGAIN || errno == EINTR)) continue;
+        if (n <= 0) return -ERROR_BROKEN_PIPE;
+        if (c->operation == READ) return n;
+        done += n;
+        if (done == c->size) return done;
+    }
+}
+
+static void *run_overlapped(void *state)
+{
+    struct call *c = state;
+    int result = perform(c);
+    pthread_mutex_lock(&lock);
+    if (c->pipe->port)
+        post(c->pipe->port, result >= 0, result < 0 ? -result : 0, result > 0 ? result : 0, c->pipe->key, c->overlapped);
+    release(c->pipe);
+    pthread_mutex_unlock(&lock);
+    free(c);
+    return 0;
+}
+
+/* An overlapped call on a pipe associated with a port completes there; other calls wait here. */
+static int start(void *handle, enum operation operation, void *buffer, int size, int *transferred, void *overlapped)
+{
+    struct call *c;
+    struct object *o;
+    pthread_t thread;
+    int result;
+    pthread_mutex_lock(&lock);
+    o = find(handle, PIPE);
+    if (!o || (operation == ACCEPT ? !o->listener : o->fd < 0)) { pthread_mutex_unlock(&lock); return failed(ERROR_INVALID_HANDLE); }
+    if (operation == ACCEPT && o->fd >= 0) { pthread_mutex_unlock(&lock); return failed(ERROR_PIPE_CONNECTED); }
+    o->refs++;
+    pthread_mutex_unlock(&lock);
+    c = calloc(1, sizeof *c);
+    c->operation = operation; c->pipe = o; c->buffer = buffer; c->size = size; c->overlapped = overlapped;
+    if (o->overlapped && overlapped && o->port) {
+        pthread_create(&thread, 0, run_overlapped, c);
+        pthread_detach(thread);
+        return failed(ERROR_IO_PENDING);
+    }
+    result = perform(c);
+    free(c);
+    pthread_mutex_lock(&lock);
+    release(o);
+    pthread_mutex_unlock(&lock);
+    if (transferred) *transferred = result > 0 ? result : 0;
+    return result < 0 ? failed(-result) : 1;
+}
+
+int ConnectNamedPipe(void *handle, void *overlapped)
+{
+    return start(handle, ACCEPT, 0, 0, 0, overlapped);
+}
+
+int ReadFile(void *handle, void *buffer, int size, int *read, void *overlapped)
+{
+    return start(handle, READ, buffer, size, read, overlapped);
+}
+
+int WriteFile(void *handle, void *buffer, int size, int *written, void *overlapped)
+{
+    return start(handle, WRITE, buffer, size, written, overlapped);
+}
+
+int CloseHandle(void *handle)
+{
+    struct object *o;
+    pthread_mutex_lock(&lock);
+    o = find(handle, 0);
+    if (!o) { pthread_mutex_unlock(&lock); return failed(ERROR_INVALID_HANDLE); }
+    o->closed = 1;
+    objects[(intptr_t)handle - HANDLE_BASE] = 0;
+    if (o->kind == PIPE) {
+        if (o->fd >= 0) shutdown(o->fd, SHUT_RDWR);
+        if (write(o->wake[1], "", 1) < 0) { }
+        if (o->listener && --o->listener->instances == 0) {
+            struct listener **p = &listeners;   /* the last instance: the name is gone */
+            while (*p != o->listener) p = &(*p)->next;
+            *p = o->listener->next;
+            unlink(o->listener->path);
+            close(o->listener->fd);   /* kept in memory: a woken call may still read it */
+            o->listener->fd = -1;
+        }
+    }
+    pthread_cond_broadcast(&changed);
+    release(o);
+    pthread_mutex_unlock(&lock);
     return 1;
 }

@@ -401,7 +401,8 @@ namespace Enterprise.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "Part011Log-" + Guid.NewGuid().ToString("N"));
             string logFile = Path.Combine(dir, "base.log");
-            // The log file is read from the settings when logging starts: do that in a fresh application domain.
+            // The log file is read from the settings when logging starts: do that in a fresh application domain. It is
+            // not unloaded: Mono 6.8 crashes later in the process once a domain that ran the log pipe's channel is unloaded.
             Environment.SetEnvironmentVariable("VELTELIX_BASE_LOGFILEPATH", logFile);
             AppDomain domain = AppDomain.CreateDomain("Part011Log", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -410,7 +411,6 @@ namespace Enterprise.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
                 Environment.SetEnvironmentVariable("VELTELIX_BASE_LOGFILEPATH", null);
             }
             try
@@ -432,6 +432,42 @@ namespace Enterprise.Tests
             DiagnosticHelper.Log("first line {0}", 1);
             DiagnosticHelper.ReportWarning("second line");
             DiagnosticHelper.FlushNativeLog();
+        }
+
+        [Fact]
+        public void DiagnosticLog_IsAnsweredOnTheProcessLogPipe()
+        {
+            // The log writer serves the process's log on its pipe (DumpRequestHandler, through the kernel32 stand-in).
+            DiagnosticHelper.Log("line for the pipe");
+            LogRequestChannel channel = new LogRequestChannel(IpcNaming.GetLogName());
+            channel.StartIoThread();
+            channel.Send(new ConvertibleBase<LogRequestKind>.ConvertibleInstance(LogRequestKind.Text));
+            Assert.True(channel.Answered.WaitOne(10000));
+            channel.CloseChannel();
+            Assert.Contains("line for the pipe", Encoding.UTF8.GetString(channel.Answer));
+            Assert.DoesNotContain("EntryPointNotFoundException", DiagnosticHelper.GetLogText());
+        }
+
+        private enum LogRequestKind
+        {
+            Text
+        }
+
+        /// <summary>A client of a process's log pipe: DumpRequestHandler answers a Text request with the log.</summary>
+        private class LogRequestChannel : ConvertibleBase<LogRequestKind>
+        {
+            public readonly ManualResetEvent Answered = new ManualResetEvent(false);
+            public byte[] Answer;
+
+            public LogRequestChannel(string name) : base(false, name, ValueRange.Default)
+            {
+            }
+
+            protected override void OnUnhandledMessage(object message)
+            {
+                Answer = ((ConvertibleDefault)message).ReadRemainingBytes();
+                Answered.Set();
+            }
         }
     }
 }

@@ -22,6 +22,7 @@ namespace Host.Internal
 
         static IpcNaming()
         {
+            instanceId = Guid.NewGuid().ToString("N");   // first: the trace below starts the log writer, whose pipe is named with it
             int session = 0;
             int processId = NativeMethods.GetCurrentProcessId();
             if (NativeMethods.ProcessIdToSessionId(processId, out session) == true)
@@ -33,7 +34,6 @@ namespace Host.Internal
             {
                 DiagnosticHelper.Trace("ProcessIdToSessionId failed, pid = {0}, error = {1}", processId, Marshal.GetLastWin32Error());
             }
-            instanceId = Guid.NewGuid().ToString("N");
         }
 
         public static string InstanceId
