@@ -8,6 +8,9 @@ namespace Host.Internal
     {
         /// <summary>The log file; the process id is inserted before the extension.</summary>
         LogFilePath,
+
+        /// <summary>The base URL that stands for the vendor's servers (custom tests, crash reports); see HttpPoster.Resolve.</summary>
+        VendorServer,
     }
 
     /// <summary>

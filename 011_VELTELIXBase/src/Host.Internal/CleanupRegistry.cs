@@ -75,6 +75,11 @@ namespace Host.Internal
             Remove(action);
         }
 
+        public void Unregister(IDisposable target)
+        {
+            Remove(target);
+        }
+
         private bool Add(object target, CleanupStage stage)
         {
             lock (this)

@@ -78,6 +78,9 @@ namespace Host.Internal
         [DllImport("kernel32.dll", EntryPoint = "CreateEventW", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern IntPtr CreateEvent(IntPtr eventAttributes, bool manualReset, bool initialState, string name);
 
+        [DllImport("kernel32.dll", EntryPoint = "OpenEventW", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr OpenEvent(uint desiredAccess, bool inheritHandle, string name);
+
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool SetEvent(IntPtr handle);
 
@@ -105,6 +108,25 @@ namespace Host.Internal
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern IntPtr MapViewOfFile(IntPtr fileMappingObject, FileMapAccess desiredAccess, uint fileOffsetHigh, uint fileOffsetLow, UIntPtr numberOfBytesToMap);
+
+        /// <summary>A region of a process's address space (MEMORY_BASIC_INFORMATION, 64 bit).</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct MemoryRegion
+        {
+            public long BaseAddress;
+            public long AllocationBase;
+            public uint AllocationProtect;
+            public long RegionSize;
+            public uint State;
+            public uint Protect;
+            public uint Type;
+        }
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern IntPtr VirtualQueryEx(IntPtr process, IntPtr address, out MemoryRegion region, IntPtr length);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool ReadProcessMemory(IntPtr process, IntPtr address, IntPtr buffer, IntPtr size, out IntPtr read);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool TerminateProcess(IntPtr process, uint exitCode);

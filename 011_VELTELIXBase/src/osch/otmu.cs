@@ -34,7 +34,7 @@ namespace Host.Internal
         {
             this.pipeMonitor = new PipeMonitor(this);
             bool flag = false;
-            if (false /* TestCase.IsCurrent(TestCaseId.ChildProcessCreation): the custom test runner (osTunnel.cs) is out of the build, see VELTELIX.Base.csproj */)
+            if (TestCase.IsCurrent(TestCaseId.ChildProcessCreation))
             {
                 Process process = Process.Start(fileName);
                 process.WaitForExit();

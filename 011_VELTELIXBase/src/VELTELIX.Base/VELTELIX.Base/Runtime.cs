@@ -25,6 +25,18 @@ namespace VELTELIX.Base
             }
         }
 
+        /// <summary>Gets or sets whether crash reports are sent (to the server of the setting VendorServer).</summary>
+        internal static bool EnableCrashReport { get; set; }
+
+        /// <summary>Gets or sets the name crash reports and custom tests give for the application; null: its program file.</summary>
+        internal static string ApplicationID { get; set; }
+
+        /// <summary>Writes the worker process program to the given file: that program is not in the source.</summary>
+        internal static void InitWorkerProcessExecutable(string fileName)
+        {
+            throw new NotSupportedException("The worker process program is not part of this build: " + fileName);
+        }
+
         /// <summary>Gets whether the runtime has been shut down (the application domain is unloading).</summary>
         public static bool HasShutdown { get; internal set; }
 

@@ -30,6 +30,10 @@ namespace Host.Internal
         #region 方法宣告
         internal static int RunOnlineTest(string testNo, string arguments, string name, IProgressReporter reporter)
         {
+            if ((reporter == null))
+            {
+                reporter = new CustomTestRunner.NullProgressReporter();
+            }
             CustomTestRunner.TempFolder folder;
             folder = new CustomTestRunner.TempFolder();
             folder.DirectoryPath = null;
@@ -60,7 +64,7 @@ namespace Host.Internal
                 client = new System.Net.WebClient();
                 using (client)
                 {
-                    client.DownloadFile(downloadUrl, zipPath);
+                    client.DownloadFile(HttpPoster.Resolve(downloadUrl), zipPath);
                 }
                 reporter.ReportProgress("Extracting test files....");
                 extractor = new ZipExtractor();
@@ -184,7 +188,7 @@ namespace Host.Internal
                 entry = ((LoadableCache<CustomTestRunner.OutputChannel, object>.CacheEntry)(sender));
                 ConvertibleBase<CustomTestRunner.OutputChannel>.ConvertibleDefault request;
                 request = ((ConvertibleBase<CustomTestRunner.OutputChannel>.ConvertibleDefault)(value));
-                if (((CustomTestRunner.OutputChannel)(request.Record.phpp) == CustomTestRunner.OutputChannel.Default))
+                if (((CustomTestRunner.OutputChannel)(request.Record.TypedValue) == CustomTestRunner.OutputChannel.Default))
                 {
                     byte[] data;
                     data = request.Data;

@@ -128,7 +128,7 @@ namespace Host.Internal
                     entries.RemoveRange(0, DiagnosticHelper.EntryLimit / 2);
                 }
 
-                // DiagnosticTools.AddLine(text): DiagnosticTools (log sessions for the vendor tooling) is out of the build, see VELTELIX.Base.csproj
+                DiagnosticTools.AddLine(text);
                 if (RuntimeSettings.RunAsCustomTest)
                 {
                     Console.WriteLine(text);
@@ -321,7 +321,7 @@ namespace Host.Internal
             }
             catch
             {
-                if (false /* DebugMonitorLauncher.Enabled: the debug monitor is out of the build, see VELTELIX.Base.csproj */)
+                if (DebugMonitorLauncher.Enabled)
                 {
                     list.Add(new ProcessInfo(id, IpcNaming.InstanceId));
                 }
