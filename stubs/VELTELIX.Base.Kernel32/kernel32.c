@@ -12,9 +12,19 @@
  *     the Unix socket /tmp/.veltelix-pipes-UID/NAME (one listening socket for all instances of a name in the process
  *     that creates it), so that other processes reach it. Overlapped calls run on a thread of their own and post
  *     their completion to the port the pipe is associated with.
- *   CreateIoCompletionPort, PostQueuedCompletionStatus, GetQueuedCompletionStatus - a completion queue. */
+ *   CreateIoCompletionPort, PostQueuedCompletionStatus, GetQueuedCompletionStatus - a completion queue.
+ * The memory and modules of this process (DumpFile, DiagnosticTools.CaptureDump):
+ *   GetCurrentProcess - the pseudo handle -1, the only process handle these calls take.
+ *   VirtualQueryEx - the regions of /proc/<pid>/maps (gaps as free regions): committed unless "---", protection
+ *     from rwx, file mappings as image memory whose allocation base is the first mapping of the file.
+ *   ReadProcessMemory - process_vm_readv.
+ *   LoadLibraryW, GetProcAddress - "kernel32.dll" is this library; other names go to dlopen/dlsym.
+ *   EnumProcessModulesEx, GetModuleFileNameExW - the mapped files of the process: base (first mapping), path. */
 #define _GNU_SOURCE
+#include <dlfcn.h>
 #include <errno.h>
+#include <strings.h>
+#include <sys/uio.h>
 #include <poll.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -39,6 +49,9 @@
 #define ERROR_PIPE_BUSY 231
 #define WAIT_TIMEOUT 258
 #define ERROR_PIPE_CONNECTED 535
+#define ERROR_PARTIAL_COPY 299
+#define ERROR_MOD_NOT_FOUND 126
+#define ERROR_PROC_NOT_FOUND 127
 #define ERROR_OPERATION_ABORTED 995
 #define ERROR_IO_PENDING 997
 #define FILE_FLAG_OVERLAPPED 0x40000000u
@@ -460,4 +473,160 @@ int CloseHandle(void *handle)
     release(o);
     pthread_mutex_unlock(&lock);
     return 1;
+}
+
+/* ---- the memory and modules of this process ---- */
+
+#define CURRENT_PROCESS ((void *)(intptr_t)-1)
+
+typedef struct {
+    uint64_t BaseAddress, AllocationBase;
+    uint32_t AllocationProtect, Reserved1;
+    uint64_t RegionSize;
+    uint32_t State, Protect, Type, Reserved2;
+} MEMORY_BASIC_INFORMATION;
+
+void *GetCurrentProcess(void)
+{
+    return CURRENT_PROCESS;
+}
+
+/* Calls back for each mapping of /proc/self/maps with its allocation base; stops when the callback says so. */
+static int each_mapping(int (*visit)(void *state, uint64_t start, uint64_t end, const char *permissions, uint64_t allocationBase, const char *path), void *state)
+{
+    char line[4096 + 128], path[4096], last[4096] = "", permissions[8];
+    uint64_t start, end, lastEnd = 0, allocationBase = 0;
+    int stop = 0;
+    FILE *maps = fopen("/proc/self/maps", "r");
+    if (!maps)
+        return 0;
+    while (!stop && fgets(line, sizeof line, maps)) {
+        path[0] = 0;
+        if (sscanf(line, "%lx-%lx %7s %*s %*s %*s %4095[^\n]", &start, &end, permissions, path) < 3)
+            continue;
+        if (path[0] != '/' || strcmp(path, last) != 0 || start != lastEnd)
+            allocationBase = start;
+        stop = visit(state, start, end, permissions, allocationBase, path);
+        strcpy(last, path);
+        lastEnd = end;
+    }
+    fclose(maps);
+    return stop;
+}
+
+struct query { uint64_t address, previousEnd; MEMORY_BASIC_INFORMATION *info; };
+
+static int find_region(void *state, uint64_t start, uint64_t end, const char *permissions, uint64_t allocationBase, const char *path)
+{
+    struct query *q = state;
+    static const uint32_t protections[8] = { 0x01, 0x10, 0x04, 0x40, 0x02, 0x20, 0x04, 0x40 };   /* by x, w, r bits */
+    MEMORY_BASIC_INFORMATION *info = q->info;
+    int bits = (permissions[0] == 'r') * 4 + (permissions[1] == 'w') * 2 + (permissions[2] == 'x');
+    if (end <= q->address) { q->previousEnd = end; return 0; }
+    memset(info, 0, sizeof *info);
+    if (start > q->address) {   /* a free gap before this mapping */
+        info->BaseAddress = q->address & ~(uint64_t)0xFFF;
+        if (info->BaseAddress < q->previousEnd) info->BaseAddress = q->previousEnd;
+        info->RegionSize = start - info->BaseAddress;
+        info->State = 0x10000;
+        info->Protect = 0x01;
+        return 1;
+    }
+    info->BaseAddress = start;
+    info->AllocationBase = allocationBase;
+    info->RegionSize = end - start;
+    info->State = bits ? 0x1000 : 0x2000;   /* MEM_COMMIT, or MEM_RESERVE for "---" */
+    info->Protect = bits ? protections[bits] : 0;
+    info->AllocationProtect = info->Protect;
+    info->Type = path[0] == '/' ? 0x1000000 : 0x20000;   /* MEM_IMAGE, MEM_PRIVATE */
+    return 1;
+}
+
+size_t VirtualQueryEx(void *process, void *address, MEMORY_BASIC_INFORMATION *info, size_t length)
+{
+    struct query q = { (uint64_t)(uintptr_t)address, 0, info };
+    if (process != CURRENT_PROCESS)
+        return (size_t)(uintptr_t)fail(ERROR_INVALID_HANDLE, 0);
+    if (length < sizeof *info || !each_mapping(find_region, &q))
+        return (size_t)(uintptr_t)fail(ERROR_INVALID_PARAMETER, 0);
+    return sizeof *info;
+}
+
+int ReadProcessMemory(void *process, void *address, void *buffer, size_t size, size_t *read)
+{
+    struct iovec local = { buffer, size }, remote = { address, size };
+    ssize_t done;
+    if (process != CURRENT_PROCESS)
+        return failed(ERROR_INVALID_HANDLE);
+    done = process_vm_readv(getpid(), &local, 1, &remote, 1, 0);
+    if (read) *read = done > 0 ? (size_t)done : 0;
+    return done == (ssize_t)size ? 1 : failed(ERROR_PARTIAL_COPY);
+}
+
+void *LoadLibraryW(const uint16_t *fileName)
+{
+    char *name = utf8(fileName);
+    void *module;
+    Dl_info self;
+    if (strcasecmp(name, "kernel32.dll") == 0 && dladdr((void *)LoadLibraryW, &self))
+        module = dlopen(self.dli_fname, RTLD_NOW | RTLD_NOLOAD);
+    else
+        module = dlopen(name, RTLD_NOW);
+    free(name);
+    return module ? module : fail(ERROR_MOD_NOT_FOUND, 0);
+}
+
+void *GetProcAddress(void *module, const char *name)
+{
+    void *function = module ? dlsym(module, name) : 0;
+    return function ? function : fail(module ? ERROR_PROC_NOT_FOUND : ERROR_INVALID_HANDLE, 0);
+}
+
+struct modules { uint64_t *bases; unsigned capacity, count; uint64_t base; char *path; };
+
+static int add_module(void *state, uint64_t start, uint64_t end, const char *permissions, uint64_t allocationBase, const char *path)
+{
+    struct modules *m = state;
+    if (path[0] == '/' && allocationBase == start) {
+        if (m->count < m->capacity) m->bases[m->count] = start;
+        m->count++;
+    }
+    return 0;
+}
+
+int EnumProcessModulesEx(void *process, uint64_t *modules, unsigned size, unsigned *needed, int filter)
+{
+    struct modules m = { modules, size / sizeof *modules, 0, 0, 0 };
+    if (process != CURRENT_PROCESS)
+        return failed(ERROR_INVALID_HANDLE);
+    each_mapping(add_module, &m);
+    *needed = m.count * sizeof *modules;
+    return 1;
+}
+
+static int find_module(void *state, uint64_t start, uint64_t end, const char *permissions, uint64_t allocationBase, const char *path)
+{
+    struct modules *m = state;
+    if (path[0] != '/' || start != m->base)
+        return 0;
+    m->path = strdup(path);
+    return 1;
+}
+
+int GetModuleFileNameExW(void *process, void *module, uint16_t *name, int size)
+{
+    struct modules m = { 0, 0, 0, (uint64_t)(uintptr_t)module, 0 };
+    int n = 0;
+    const unsigned char *p;
+    if (process != CURRENT_PROCESS || !each_mapping(find_module, &m))
+        return failed(ERROR_INVALID_HANDLE);
+    for (p = (const unsigned char *)m.path; *p && n < size - 1; n++) {   /* UTF-8 (BMP) to UTF-16 */
+        unsigned c = *p++;
+        if (c >= 0xE0) { c = (c & 0x0F) << 12 | (p[0] & 0x3F) << 6 | (p[1] & 0x3F); p += 2; }
+        else if (c >= 0xC0) { c = (c & 0x1F) << 6 | (p[0] & 0x3F); p++; }
+        name[n] = (uint16_t)c;
+    }
+    name[n] = 0;
+    free(m.path);
+    return n;
 }

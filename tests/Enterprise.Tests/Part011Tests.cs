@@ -12,6 +12,7 @@ using Host.Internal;
 using Microsoft.Win32;
 using Xunit;
 using LicenseManager = Host.Internal.LicenseManager;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -467,6 +468,107 @@ namespace Enterprise.Tests
             {
                 Answer = ((ConvertibleDefault)message).ReadRemainingBytes();
                 Answered.Set();
+            }
+        }
+
+        /// <summary>
+        /// The vendor's servers' stand-in (stubs/VendorServer) on a free port with the custom test OpenChrome-0005
+        /// (stubs/VendorServer/CustomTest.cs); VELTELIX.Base is pointed at it, and its session cipher gets a key pair
+        /// of the test's own, so that what it encodes for the vendor can be read back.
+        /// </summary>
+        private sealed class VendorServer : IDisposable
+        {
+            public readonly string Data = Directory.CreateDirectory(TempFile("vendor")).FullName;
+            private readonly Process process;
+            private readonly RsaHybridCipher vendorKeys = RsaHybridCipher.DefaultKeys;
+            private readonly RsaHybridCipher testKeys;
+
+            public VendorServer()
+            {
+                string stubs = Path.Combine(Repository, "stubs", "VendorServer");
+                string server = Path.Combine(Data, "VendorServer.exe");
+                Run("mcs", "-r:System.IO.Compression -r:System.IO.Compression.FileSystem -out:" + Quote(server) + " " + Quote(Path.Combine(stubs, "VendorServer.cs")));
+                string test = Directory.CreateDirectory(Path.Combine(Data, "Test", "OpenChrome-0005")).FullName;
+                Run("mcs", "-out:" + Quote(Path.Combine(test, "CustomTest.exe")) + " " + Quote(Path.Combine(stubs, "CustomTest.cs")));
+                File.Copy(Path.Combine(Build, "VELTELIX.Base.dll.config"), Path.Combine(test, "CustomTest.exe.config"));
+                int port = FreePort();
+                process = Process.Start(new ProcessStartInfo("mono", Quote(server) + " " + port + " " + Quote(Data)) { UseShellExecute = false, RedirectStandardOutput = true });
+                process.StandardOutput.ReadLine();   // listening
+                Environment.SetEnvironmentVariable("VELTELIX_BASE_VENDORSERVER", "http://127.0.0.1:" + port + "/");
+                using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+                {
+                    testKeys = new RsaHybridCipher(rsa.ToXmlString(false), rsa.ToXmlString(true));
+                }
+                RsaHybridCipher.DefaultKeys = testKeys;
+            }
+
+            /// <summary>The result posted to the server under the id.</summary>
+            public string Result(int id)
+            {
+                return File.ReadAllText(Path.Combine(Data, "Results", id + ".txt"));
+            }
+
+            /// <summary>The text that CrashReport.Encode encoded (a JSON string of the encrypted bytes in base 64).</summary>
+            public string Decode(string encoded)
+            {
+                return Encoding.UTF8.GetString(testKeys.Decrypt(Convert.FromBase64String(encoded.Trim().Trim('"'))));
+            }
+
+            public void Dispose()
+            {
+                RsaHybridCipher.DefaultKeys = vendorKeys;
+                Environment.SetEnvironmentVariable("VELTELIX_BASE_VENDORSERVER", null);
+                process.Kill();
+                process.WaitForExit();
+                Directory.Delete(Data, true);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticTools_DiagnosticLogIsSavedEncodedOrSubmitted()
+        {
+            using (VendorServer server = new VendorServer())
+            {
+                VELTELIX.Base.DiagnosticTools.StartDiagnosticLog("Part011 session");
+                DiagnosticHelper.Log("saved line {0}", 1);
+                string file = TempFile("diagnostic.log");
+                Assert.Equal(0, VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog(file));
+                Assert.Matches(@"PID\(\d+\), saved line 1", server.Decode(File.ReadAllText(file)));
+
+                VELTELIX.Base.DiagnosticTools.StartDiagnosticLog("Part011 session");
+                DiagnosticHelper.Log("submitted line");
+                int id = VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog();
+                string posted = server.Result(id);
+                Assert.Contains("TestNo:\"VELTELIX.DiagnosticTools\"", posted);
+                Assert.Contains("Name:\"Part011 session\"", posted);
+                string log = server.Decode(System.Text.RegularExpressions.Regex.Match(posted, "Result:(\"[^\"]*\")").Groups[1].Value);
+                Assert.Contains("submitted line", log);
+                Assert.DoesNotContain("saved line", log);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticTools_StopWithoutStartThrows()
+        {
+            Exception error = Assert.Throws<Exception>(() => VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog(TempFile("none.log")));
+            Assert.Equal("StartDiagnosticLog must be called first.", error.Message);
+        }
+
+        [Fact]
+        public void DiagnosticTools_RunCustomTestRunsTheServersTestAndSubmitsItsOutput()
+        {
+            using (VendorServer server = new VendorServer())
+            {
+                int id = VELTELIX.Base.DiagnosticTools.RunCustomTest("OpenChrome-0005", "--quick", "Part011");
+                string posted = server.Result(id);
+                Assert.Contains("TestNo:\"OpenChrome-0005\"", posted);
+                string output = server.Decode(System.Text.RegularExpressions.Regex.Match(posted, "Result:(\"[^\"]*\")").Groups[1].Value);
+                Assert.Contains("Version = " + IpcNaming.GetVersionTag(false), output);
+                Assert.Contains("Argument: --quick", output);
+                Assert.Contains("Custom test passed.", output);
+
+                Exception error = Assert.Throws<Exception>(() => VELTELIX.Base.DiagnosticTools.RunCustomTest("OpenChrome-9999"));
+                Assert.StartsWith("Invalid test number.", error.Message);
             }
         }
     }
