@@ -571,5 +571,91 @@ namespace Enterprise.Tests
                 Assert.StartsWith("Invalid test number.", error.Message);
             }
         }
+
+        [Fact]
+        public void DiagnosticTools_StartDebugMonitorSavesTheLogAsItGrows()
+        {
+            // The monitor needs DebugMonitorHelper.exe beside the program: the stand-in, its thread reader bundled in.
+            string source = Path.Combine(Repository, "stubs", "DebugMonitorHelper", "DebugMonitorHelper.cs");
+            string api = TempFile("DebugMonitorHelper.Api.dll");
+            string bundle = TempFile("Loading.gif");
+            Run("mcs", "-t:library -out:" + Quote(api) + " " + Quote(source));
+            using (BinaryWriter writer = new BinaryWriter(File.Create(bundle)))
+            {
+                writer.Write(new byte[20]);   // the key: zeros leave the bytes as they are
+                writer.Write(1);
+                writer.Write(Path.GetFileName(api).Length);
+                writer.Write(Encoding.UTF8.GetBytes(Path.GetFileName(api)));
+                writer.Write((int)new FileInfo(api).Length);
+                writer.Write(File.ReadAllBytes(api));
+                writer.Write(0);              // where the key is
+            }
+            Run("mcs", "-resource:" + Quote(bundle) + ",DebugMonitorHelper.Loading.gif -out:" + Quote(Path.Combine(Build, "DebugMonitorHelper.exe")) + " " + Quote(source));
+            File.WriteAllText(Path.Combine(Build, "DebugMonitorHelper.exe.config"), "<configuration />");
+
+            // The session file goes to AppData (here $XDG_CONFIG_HOME)/(version)/Diagnostics/(date).
+            string appData = Directory.CreateDirectory(TempFile("appdata")).FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+            try
+            {
+                VELTELIX.Base.DiagnosticTools.StartDebugMonitor("session.log");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            }
+            DiagnosticHelper.Log("monitored line");
+            string file = Path.Combine(appData, IpcNaming.GetVersionString(), "Diagnostics", DateTime.Today.ToString("yyyy-MM-dd"), "session.log");
+            for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("monitored line")); i++)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.Contains("monitored line", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void DiagnosticTools_CaptureDumpWritesADumpOfThisProcess()
+        {
+            byte[] marker = Guid.NewGuid().ToByteArray();
+            IntPtr native = System.Runtime.InteropServices.Marshal.AllocHGlobal(marker.Length);
+            string file = TempFile("process.dmp");
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(marker, 0, native, marker.Length);
+                VELTELIX.Base.DiagnosticTools.CaptureDump(file);
+                byte[] dump = File.ReadAllBytes(file);
+                Assert.Equal("MDMP", Encoding.ASCII.GetString(dump, 0, 4));
+                // The memory list (stream 9: count, base RVA, then start and size of each range) holds the marker.
+                int directory = BitConverter.ToInt32(dump, 12);
+                int stream = 0;
+                for (int i = 0; i < BitConverter.ToInt32(dump, 8); i++)
+                {
+                    if (BitConverter.ToInt32(dump, directory + i * 12) == 9)
+                        stream = BitConverter.ToInt32(dump, directory + i * 12 + 8);
+                }
+                long offset = BitConverter.ToInt64(dump, stream + 8);
+                long address = native.ToInt64();
+                byte[] found = null;
+                for (long i = 0, count = BitConverter.ToInt64(dump, stream); i < count && found == null; i++)
+                {
+                    long start = BitConverter.ToInt64(dump, (int)(stream + 16 + i * 16));
+                    long size = BitConverter.ToInt64(dump, (int)(stream + 24 + i * 16));
+                    if (address >= start && address < start + size)
+                    {
+                        found = new byte[marker.Length];
+                        Array.Copy(dump, offset + address - start, found, 0, marker.Length);
+                    }
+                    offset += size;
+                }
+                Assert.Equal(marker, found);
+                // The module list names the loaded files (UTF-16).
+                Assert.Contains("libveltelixbase-kernel32.so", Encoding.Unicode.GetString(dump, 0, (int)BitConverter.ToInt64(dump, stream + 8)));
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(native);
+                File.Delete(file);
+            }
+        }
     }
 }
