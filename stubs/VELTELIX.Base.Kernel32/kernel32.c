@@ -9,8 +9,8 @@
  *   CreateEventW, SetEvent, WaitForMultipleObjects, CloseHandle - events in this process (names are not shared
  *     with other processes).
  *   CreateNamedPipe, ConnectNamedPipe, CreateFileW, WaitNamedPipeW, ReadFile, WriteFile - a pipe \\.\pipe\NAME is
- *     the Unix socket /tmp/.veltelix-pipes-UID/NAME (one listening socket for all instances of a name in the process
- *     that creates it), so that other processes reach it. Overlapped calls run on a thread of their own and post
+ *     the abstract Unix socket "veltelix-pipe-UID/NAME" (one listening socket for all instances of a name in the
+ *     process that creates it), so that other processes reach it. Overlapped calls run on a thread of their own and post
  *     their completion to the port the pipe is associated with.
  *   CreateIoCompletionPort, PostQueuedCompletionStatus, GetQueuedCompletionStatus - a completion queue.
  * The memory and modules of this process (DumpFile, DiagnosticTools.CaptureDump):
@@ -32,7 +32,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/socket.h>
-#include <sys/stat.h>
+#include <stddef.h>
 #include <sys/types.h>
 #include <sys/un.h>
 #include <time.h>
@@ -260,18 +260,33 @@ int GetQueuedCompletionStatus(void *handle, int *bytes, void **key, void **overl
 
 /* ---- named pipes ---- */
 
-static int socket_path(const char *name, struct sockaddr_un *address)
+/* \\.\pipe\NAME is the abstract Unix socket "veltelix-pipe-UID/NAME": no file, it goes with its process. */
+static int socket_address(const char *name, struct sockaddr_un *address, socklen_t *length)
 {
-    char directory[64];
+    int n;
     if (strncmp(name, "\\\\.\\pipe\\", 9) != 0)
         return ERROR_NOT_SUPPORTED;
-    snprintf(directory, sizeof directory, "/tmp/.veltelix-pipes-%d", (int)getuid());
-    mkdir(directory, 0700);
     memset(address, 0, sizeof *address);
     address->sun_family = AF_UNIX;
-    if (snprintf(address->sun_path, sizeof address->sun_path, "%s/%s", directory, name + 9) >= (int)sizeof address->sun_path)
+    n = snprintf(address->sun_path + 1, sizeof address->sun_path - 1, "veltelix-pipe-%d/%s", (int)getuid(), name + 9);
+    if (n >= (int)sizeof address->sun_path - 1)
         return ERROR_FILENAME_EXCED_RANGE;
+    *length = offsetof(struct sockaddr_un, sun_path) + 1 + n;
     return 0;
+}
+
+/* Whether a socket listens on the abstract name: /proc/net/unix lists it as "@name" with the flag 00010000. */
+static int listening(const char *path)
+{
+    char line[512], name[300];
+    unsigned flags;
+    int found = 0;
+    FILE *sockets = fopen("/proc/net/unix", "r");
+    while (!found && sockets && fgets(line, sizeof line, sockets))
+        found = sscanf(line, "%*s %*s %*s %x %*s %*s %*s %299s", &flags, name) == 2 && (flags & 0x10000) && name[0] == '@' && strcmp(name + 1, path) == 0;
+    if (sockets)
+        fclose(sockets);
+    return found;
 }
 
 static char *utf8(const uint16_t *text)   /* UTF-16 (BMP) to UTF-8 */
@@ -306,25 +321,23 @@ static void *new_pipe(int fd, int overlapped, struct listener *listener)
 void *CreateNamedPipe(const char *name, int openMode, int pipeMode, int maxInstances, unsigned outSize, unsigned inSize, unsigned timeout, void *attributes)
 {
     struct sockaddr_un address;
+    socklen_t length;
     struct listener *l;
-    int error = socket_path(name, &address);
+    int error = socket_address(name, &address, &length);
     if (error)
         return fail(error, INVALID_HANDLE);
     pthread_mutex_lock(&lock);
-    for (l = listeners; l && strcmp(l->path, address.sun_path) != 0; l = l->next) ;
+    for (l = listeners; l && strcmp(l->path, address.sun_path + 1) != 0; l = l->next) ;
     if (!l) {
-        int fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC | SOCK_NONBLOCK, 0), probe = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
-        if (connect(probe, (struct sockaddr *)&address, sizeof address) == 0)
-            error = ERROR_PIPE_BUSY;   /* another process serves this name */
-        close(probe);
-        if (!error) {
-            unlink(address.sun_path);  /* left by a process that ended */
-            if (bind(fd, (struct sockaddr *)&address, sizeof address) != 0 || listen(fd, 64) != 0)
-                error = ERROR_INVALID_PARAMETER;
+        int fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC | SOCK_NONBLOCK, 0);
+        if (bind(fd, (struct sockaddr *)&address, length) != 0 || listen(fd, 64) != 0) {
+            error = errno == EADDRINUSE ? ERROR_PIPE_BUSY : ERROR_INVALID_PARAMETER;   /* another process serves it */
+            close(fd);
+            pthread_mutex_unlock(&lock);
+            return fail(error, INVALID_HANDLE);
         }
-        if (error) { close(fd); pthread_mutex_unlock(&lock); return fail(error, INVALID_HANDLE); }
         l = calloc(1, sizeof *l);
-        strcpy(l->path, address.sun_path);
+        strcpy(l->path, address.sun_path + 1);
         l->fd = fd; l->next = listeners; listeners = l;
     }
     l->instances++;
@@ -336,13 +349,14 @@ void *CreateNamedPipe(const char *name, int openMode, int pipeMode, int maxInsta
 void *CreateFileW(const uint16_t *fileName, unsigned access, unsigned share, void *attributes, unsigned disposition, unsigned flags, void *templateFile)
 {
     struct sockaddr_un address;
+    socklen_t length;
     char *name = utf8(fileName);
-    int error = socket_path(name, &address), fd;
+    int error = socket_address(name, &address, &length), fd;
     free(name);
     if (error)
         return fail(error, INVALID_HANDLE);
     fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
-    if (connect(fd, (struct sockaddr *)&address, sizeof address) != 0) {
+    if (connect(fd, (struct sockaddr *)&address, length) != 0) {
         close(fd);
         return fail(ERROR_FILE_NOT_FOUND, INVALID_HANDLE);
     }
@@ -353,11 +367,11 @@ void *CreateFileW(const uint16_t *fileName, unsigned access, unsigned share, voi
 int WaitNamedPipeW(const uint16_t *pipeName, int timeout)
 {
     struct sockaddr_un address;
-    struct stat info;
+    socklen_t length;
     char *name = utf8(pipeName);
-    int error = socket_path(name, &address);
+    int error = socket_address(name, &address, &length);
     free(name);
-    if (!error && stat(address.sun_path, &info) != 0)
+    if (!error && !listening(address.sun_path + 1))
         error = ERROR_FILE_NOT_FOUND;
     return error ? failed(error) : 1;
 }
@@ -464,7 +478,6 @@ int CloseHandle(void *handle)
             struct listener **p = &listeners;   /* the last instance: the name is gone */
             while (*p != o->listener) p = &(*p)->next;
             *p = o->listener->next;
-            unlink(o->listener->path);
             close(o->listener->fd);   /* kept in memory: a woken call may still read it */
             o->listener->fd = -1;
         }
