@@ -15,7 +15,7 @@
  *   CreateIoCompletionPort, PostQueuedCompletionStatus, GetQueuedCompletionStatus - a completion queue.
  * The memory and modules of this process (DumpFile, DiagnosticTools.CaptureDump):
  *   GetCurrentProcess - the pseudo handle -1, the only process handle these calls take.
- *   VirtualQueryEx - the regions of /proc/<pid>/maps (gaps as free regions): committed unless "---", protection
+ *   VirtualQueryEx - the regions of /proc/self/maps (gaps as free regions): committed unless "---", protection
  *     from rwx, file mappings as image memory whose allocation base is the first mapping of the file.
  *   ReadProcessMemory - process_vm_readv.
  *   LoadLibraryW, GetProcAddress - "kernel32.dll" is this library; other names go to dlopen/dlsym.
