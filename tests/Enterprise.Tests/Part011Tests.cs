@@ -12,6 +12,7 @@ using Host.Internal;
 using Microsoft.Win32;
 using Xunit;
 using LicenseManager = Host.Internal.LicenseManager;
+using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
@@ -401,7 +402,8 @@ namespace Enterprise.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "Part011Log-" + Guid.NewGuid().ToString("N"));
             string logFile = Path.Combine(dir, "base.log");
-            // The log file is read from the settings when logging starts: do that in a fresh application domain.
+            // The log file is read from the settings when logging starts: do that in a fresh application domain. It is
+            // not unloaded: Mono 6.8 crashes later in the process once a domain that ran the log pipe's channel is unloaded.
             Environment.SetEnvironmentVariable("VELTELIX_BASE_LOGFILEPATH", logFile);
             AppDomain domain = AppDomain.CreateDomain("Part011Log", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -410,7 +412,6 @@ namespace Enterprise.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
                 Environment.SetEnvironmentVariable("VELTELIX_BASE_LOGFILEPATH", null);
             }
             try
@@ -432,6 +433,229 @@ namespace Enterprise.Tests
             DiagnosticHelper.Log("first line {0}", 1);
             DiagnosticHelper.ReportWarning("second line");
             DiagnosticHelper.FlushNativeLog();
+        }
+
+        [Fact]
+        public void DiagnosticLog_IsAnsweredOnTheProcessLogPipe()
+        {
+            // The log writer serves the process's log on its pipe (DumpRequestHandler, through the kernel32 stand-in).
+            DiagnosticHelper.Log("line for the pipe");
+            LogRequestChannel channel = new LogRequestChannel(IpcNaming.GetLogName());
+            channel.StartIoThread();
+            channel.Send(new ConvertibleBase<LogRequestKind>.ConvertibleInstance(LogRequestKind.Text));
+            Assert.True(channel.Answered.WaitOne(10000));
+            channel.CloseChannel();
+            Assert.Contains("line for the pipe", Encoding.UTF8.GetString(channel.Answer));
+            Assert.DoesNotContain("EntryPointNotFoundException", DiagnosticHelper.GetLogText());
+        }
+
+        private enum LogRequestKind
+        {
+            Text
+        }
+
+        /// <summary>A client of a process's log pipe: DumpRequestHandler answers a Text request with the log.</summary>
+        private class LogRequestChannel : ConvertibleBase<LogRequestKind>
+        {
+            public readonly ManualResetEvent Answered = new ManualResetEvent(false);
+            public byte[] Answer;
+
+            public LogRequestChannel(string name) : base(false, name, ValueRange.Default)
+            {
+            }
+
+            protected override void OnUnhandledMessage(object message)
+            {
+                Answer = ((ConvertibleDefault)message).ReadRemainingBytes();
+                Answered.Set();
+            }
+        }
+
+        /// <summary>
+        /// The vendor's servers' stand-in (stubs/VendorServer) on a free port with the custom test OpenChrome-0005
+        /// (stubs/VendorServer/CustomTest.cs); VELTELIX.Base is pointed at it, and its session cipher gets a key pair
+        /// of the test's own, so that what it encodes for the vendor can be read back.
+        /// </summary>
+        private sealed class VendorServer : IDisposable
+        {
+            public readonly string Data = Directory.CreateDirectory(TempFile("vendor")).FullName;
+            private readonly Process process;
+            private readonly RsaHybridCipher vendorKeys = RsaHybridCipher.DefaultKeys;
+            private readonly RsaHybridCipher testKeys;
+
+            public VendorServer()
+            {
+                string stubs = Path.Combine(Repository, "stubs", "VendorServer");
+                string server = Path.Combine(Data, "VendorServer.exe");
+                Run("mcs", "-r:System.IO.Compression -r:System.IO.Compression.FileSystem -out:" + Quote(server) + " " + Quote(Path.Combine(stubs, "VendorServer.cs")));
+                string test = Directory.CreateDirectory(Path.Combine(Data, "Test", "OpenChrome-0005")).FullName;
+                Run("mcs", "-out:" + Quote(Path.Combine(test, "CustomTest.exe")) + " " + Quote(Path.Combine(stubs, "CustomTest.cs")));
+                File.Copy(Path.Combine(Build, "VELTELIX.Base.dll.config"), Path.Combine(test, "CustomTest.exe.config"));
+                int port = FreePort();
+                process = Process.Start(new ProcessStartInfo("mono", Quote(server) + " " + port + " " + Quote(Data)) { UseShellExecute = false, RedirectStandardOutput = true });
+                process.StandardOutput.ReadLine();   // listening
+                Environment.SetEnvironmentVariable("VELTELIX_BASE_VENDORSERVER", "http://127.0.0.1:" + port + "/");
+                using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+                {
+                    testKeys = new RsaHybridCipher(rsa.ToXmlString(false), rsa.ToXmlString(true));
+                }
+                RsaHybridCipher.DefaultKeys = testKeys;
+            }
+
+            /// <summary>The result posted to the server under the id.</summary>
+            public string Result(int id)
+            {
+                return File.ReadAllText(Path.Combine(Data, "Results", id + ".txt"));
+            }
+
+            /// <summary>The text that CrashReport.Encode encoded (a JSON string of the encrypted bytes in base 64).</summary>
+            public string Decode(string encoded)
+            {
+                return Encoding.UTF8.GetString(testKeys.Decrypt(Convert.FromBase64String(encoded.Trim().Trim('"'))));
+            }
+
+            public void Dispose()
+            {
+                RsaHybridCipher.DefaultKeys = vendorKeys;
+                Environment.SetEnvironmentVariable("VELTELIX_BASE_VENDORSERVER", null);
+                process.Kill();
+                process.WaitForExit();
+                Directory.Delete(Data, true);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticTools_DiagnosticLogIsSavedEncodedOrSubmitted()
+        {
+            using (VendorServer server = new VendorServer())
+            {
+                VELTELIX.Base.DiagnosticTools.StartDiagnosticLog("Part011 session");
+                DiagnosticHelper.Log("saved line {0}", 1);
+                string file = TempFile("diagnostic.log");
+                Assert.Equal(0, VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog(file));
+                Assert.Matches(@"PID\(\d+\), saved line 1", server.Decode(File.ReadAllText(file)));
+
+                VELTELIX.Base.DiagnosticTools.StartDiagnosticLog("Part011 session");
+                DiagnosticHelper.Log("submitted line");
+                int id = VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog();
+                string posted = server.Result(id);
+                Assert.Contains("TestNo:\"VELTELIX.DiagnosticTools\"", posted);
+                Assert.Contains("Name:\"Part011 session\"", posted);
+                string log = server.Decode(System.Text.RegularExpressions.Regex.Match(posted, "Result:(\"[^\"]*\")").Groups[1].Value);
+                Assert.Contains("submitted line", log);
+                Assert.DoesNotContain("saved line", log);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticTools_StopWithoutStartThrows()
+        {
+            Exception error = Assert.Throws<Exception>(() => VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog(TempFile("none.log")));
+            Assert.Equal("StartDiagnosticLog must be called first.", error.Message);
+        }
+
+        [Fact]
+        public void DiagnosticTools_RunCustomTestRunsTheServersTestAndSubmitsItsOutput()
+        {
+            using (VendorServer server = new VendorServer())
+            {
+                int id = VELTELIX.Base.DiagnosticTools.RunCustomTest("OpenChrome-0005", "--quick", "Part011");
+                string posted = server.Result(id);
+                Assert.Contains("TestNo:\"OpenChrome-0005\"", posted);
+                string output = server.Decode(System.Text.RegularExpressions.Regex.Match(posted, "Result:(\"[^\"]*\")").Groups[1].Value);
+                Assert.Contains("Version = " + IpcNaming.GetVersionTag(false), output);
+                Assert.Contains("Argument: --quick", output);
+                Assert.Contains("Custom test passed.", output);
+
+                Exception error = Assert.Throws<Exception>(() => VELTELIX.Base.DiagnosticTools.RunCustomTest("OpenChrome-9999"));
+                Assert.StartsWith("Invalid test number.", error.Message);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticTools_StartDebugMonitorSavesTheLogAsItGrows()
+        {
+            // The monitor needs DebugMonitorHelper.exe beside the program: the stand-in, its thread reader bundled in.
+            string source = Path.Combine(Repository, "stubs", "DebugMonitorHelper", "DebugMonitorHelper.cs");
+            string api = TempFile("DebugMonitorHelper.Api.dll");
+            string bundle = TempFile("Loading.gif");
+            Run("mcs", "-t:library -out:" + Quote(api) + " " + Quote(source));
+            using (BinaryWriter writer = new BinaryWriter(File.Create(bundle)))
+            {
+                writer.Write(new byte[20]);   // the key: zeros leave the bytes as they are
+                writer.Write(1);
+                writer.Write(Path.GetFileName(api).Length);
+                writer.Write(Encoding.UTF8.GetBytes(Path.GetFileName(api)));
+                writer.Write((int)new FileInfo(api).Length);
+                writer.Write(File.ReadAllBytes(api));
+                writer.Write(0);              // where the key is
+            }
+            Run("mcs", "-resource:" + Quote(bundle) + ",DebugMonitorHelper.Loading.gif -out:" + Quote(Path.Combine(Build, "DebugMonitorHelper.exe")) + " " + Quote(source));
+            File.WriteAllText(Path.Combine(Build, "DebugMonitorHelper.exe.config"), "<configuration />");
+
+            // The session file goes to AppData (here $XDG_CONFIG_HOME)/(version)/Diagnostics/(date).
+            string appData = Directory.CreateDirectory(TempFile("appdata")).FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+            try
+            {
+                VELTELIX.Base.DiagnosticTools.StartDebugMonitor("session.log");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            }
+            DiagnosticHelper.Log("monitored line");
+            string file = Path.Combine(appData, IpcNaming.GetVersionString(), "Diagnostics", DateTime.Today.ToString("yyyy-MM-dd"), "session.log");
+            for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("monitored line")); i++)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.Contains("monitored line", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void DiagnosticTools_CaptureDumpWritesADumpOfThisProcess()
+        {
+            byte[] marker = Guid.NewGuid().ToByteArray();
+            IntPtr native = System.Runtime.InteropServices.Marshal.AllocHGlobal(marker.Length);
+            string file = TempFile("process.dmp");
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(marker, 0, native, marker.Length);
+                VELTELIX.Base.DiagnosticTools.CaptureDump(file);
+                byte[] dump = File.ReadAllBytes(file);
+                Assert.Equal("MDMP", Encoding.ASCII.GetString(dump, 0, 4));
+                // The memory list (stream 9: count, base RVA, then start and size of each range) holds the marker.
+                int directory = BitConverter.ToInt32(dump, 12);
+                int stream = 0;
+                for (int i = 0; i < BitConverter.ToInt32(dump, 8); i++)
+                {
+                    if (BitConverter.ToInt32(dump, directory + i * 12) == 9)
+                        stream = BitConverter.ToInt32(dump, directory + i * 12 + 8);
+                }
+                long offset = BitConverter.ToInt64(dump, stream + 8);
+                long address = native.ToInt64();
+                byte[] found = null;
+                for (long i = 0, count = BitConverter.ToInt64(dump, stream); i < count && found == null; i++)
+                {
+                    long start = BitConverter.ToInt64(dump, (int)(stream + 16 + i * 16));
+                    long size = BitConverter.ToInt64(dump, (int)(stream + 24 + i * 16));
+                    if (address >= start && address < start + size)
+                    {
+                        found = new byte[marker.Length];
+                        Array.Copy(dump, offset + address - start, found, 0, marker.Length);
+                    }
+                    offset += size;
+                }
+                Assert.Equal(marker, found);
+                // The module list names the loaded files (UTF-16).
+                Assert.Contains("libveltelixbase-kernel32.so", Encoding.Unicode.GetString(dump, 0, (int)BitConverter.ToInt64(dump, stream + 8)));
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(native);
+                File.Delete(file);
+            }
         }
     }
 }
