@@ -155,8 +155,9 @@ namespace App.Internal
         }
     }
 
-    /// <summary>A rectangle value sent to the client script as an array (_fx_Rect_InitFromArray).</summary>
-    internal class mdmg
+    /// <summary>A rectangle value - four sides (left, top, right, bottom) in an <see cref="IndexedState"/> - sent to the
+    /// client script as an array (_fx_Rect_InitFromArray).</summary>
+    internal class mdmg : IndexedState
     {
     }
 }

@@ -253,26 +253,10 @@ namespace App.Internal
         End
     }
 
-    /// <summary>The four paddings (left, top, right, bottom) of an item's text part, kept in the item state.</summary>
-    [Serializable]
-    internal class PaddingStateBag : IIndexedStore
+    /// <summary>The four paddings (left, top, right, bottom) of an item's text part or images, kept in the item state:
+    /// a rectangle (<see cref="mdmg"/>), so the define call sends it as one.</summary>
+    internal class PaddingStateBag : mdmg
     {
-        private int[] sides = new int[] { int.MinValue, int.MinValue, int.MinValue, int.MinValue };
-
-        public int FindIndex(ResultKind kind)
-        {
-            return sides[(int)kind];
-        }
-
-        public void SetIndex(ResultKind kind, int index)
-        {
-            sides[(int)kind] = index;
-        }
-
-        StateNode IPartProvider.GetPart()
-        {
-            return null;
-        }
     }
 }
 

@@ -150,7 +150,10 @@ namespace App.Internal
                 cssClass = StringHelpers.IsNonEmpty(cssClass) ? cssClass + " " + extraClass : extraClass;
             if (StringHelpers.IsNonEmpty(cssClass))
                 writer.Write(" class=\"" + HttpUtility.HtmlAttributeEncode(cssClass) + "\"");
+            // the style's CSS with the values set for this rendering (ApplyBackgroundImage's image URL), if any
             string cssText = style == null ? null : style.CssText;
+            if (StringHelpers.IsNonEmpty(cssText) && style.InlineStyle.HasImportant())
+                cssText = style.InlineStyle.GetCssText();
             if (inline && StringHelpers.IsNonEmpty(cssText))
                 writer.Write(" style=\"" + HttpUtility.HtmlAttributeEncode(cssText) + "\"");
         }

@@ -252,6 +252,9 @@ namespace App.Internal
         {
             if (!StringHelpers.IsNonEmpty(name))
                 return name;
+            // a pair of built-in images ("png,gif" names, Windows Vista borders): the PNG one (not a URL with a scheme)
+            if (name.IndexOf(':') < 0)
+                name = DesignerServices.StringResolver.GetLocalizedText(name, true);
             string resource = DesignerServices.StringResolver.ResolveText(host, name, true);
             if (resource != null)
                 return resource;

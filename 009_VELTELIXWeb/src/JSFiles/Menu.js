@@ -1,24 +1,36 @@
 //alias=m
-// Menu, ContextMenu (and SlideMenu): a submenu opens while the pointer is on its item; clicking an item goes to
-// its URL or posts back. A ContextMenu opens at the pointer on a right click on its target element. A SlideMenu's
-// panes (groups marked data-eo-pane) open in place: SlideMenu.js handles them and their headers.
+// Menu, ContextMenu (and SlideMenu): a submenu opens while the pointer is on its item, with its effects; clicking an
+// item goes to its URL or posts back. A ContextMenu opens at the pointer on a right click on its target element. A
+// SlideMenu's panes (groups marked data-eo-pane) open in place: SlideMenu.js handles them and their headers.
 (function(){
   var nav=window.eo_nav;
   function flyout(item){
     var group=nav.groupOf(item);
     return group&&!group.getAttribute('data-eo-pane')?group:null;
   }
+  // opens or closes a submenu with its effect (data-eo-expand / data-eo-collapse: "type,duration", EffectsIntf.js);
+  // a submenu opened again while it closes stops closing
+  function toggle(control,item,group,open,e){
+    if(open&&group.eoClosing){group.eoClosing=false;group.style.display='none';}
+    if(!nav.showGroup(control,item,group,open,e))return;
+    var data=group.getAttribute(open?'data-eo-expand':'data-eo-collapse');
+    if(!data)return;
+    var effect=new $$L{_fx_EffectData}([null].concat(data.split(',').map(Number)));
+    if(open){effect.play(group,true);return;}
+    group.style.display='block';group.eoClosing=true;
+    effect.play(group,false,function(){group.eoClosing=false;group.style.display='none';});
+  }
   function hookItems(control){
     control.addEventListener('mouseover',function(e){
       var item=nav.itemOf(control,e.target);if(!item||nav.disabled(item))return;
       nav.setLook(item,'hover');
-      var group=flyout(item);if(group)nav.showGroup(control,item,group,true,e);
+      var group=flyout(item);if(group)toggle(control,item,group,true,e);
     });
     control.addEventListener('mouseout',function(e){
       var item=nav.itemOf(control,e.target);if(!item||nav.disabled(item))return;
       if(e.relatedTarget&&item.contains(e.relatedTarget))return;
       nav.setLook(item,item.getAttribute('data-eo-sel')=='1'?'selected':'normal');
-      var group=flyout(item);if(group)nav.showGroup(control,item,group,false,e);
+      var group=flyout(item);if(group)toggle(control,item,group,false,e);
     });
     control.addEventListener('click',function(e){
       var item=nav.itemOf(control,e.target);if(!item)return;

@@ -94,12 +94,10 @@ namespace App.Internal
             string backgroundImage=this.ToolBar.BackgroundImage;
             string backgroundImageLeft=this.ToolBar.BackgroundImageLeft;
             string backgroundImageRight=this.ToolBar.BackgroundImageRight;
-            if (!includeScript)
-            {
-                backgroundImage = GetClientScript(backgroundImage);
-                backgroundImageLeft = GetClientScript(backgroundImageLeft);
-                backgroundImageRight = GetClientScript(backgroundImageRight);
-            }
+            // built-in image names become their URLs (the client script does not resolve them)
+            backgroundImage = GetClientScript(backgroundImage);
+            backgroundImageLeft = GetClientScript(backgroundImageLeft);
+            backgroundImageRight = GetClientScript(backgroundImageRight);
             if (StringHelpers.IsNonEmpty(backgroundImage))
             {
                 backgroundImage = string.Format("background-image:url('{0}');background-repeat:repeat-x;", HttpUtility.HtmlEncode(backgroundImage));
@@ -242,10 +240,7 @@ namespace App.Internal
         }
         private void RenderImg(HtmlTextWriter tw,int index,string url,bool includeScript)
         {
-            if(!includeScript)
-            {
-                url=GetClientScript(url);
-            }
+            url=GetClientScript(url);
             string s=includeScript ? "style=\"display:block\"":string.Empty;
             tw.Write(
                 string.Format("<img id=\"{0}_img{1}\" src=\"{2}\" {3}/>",

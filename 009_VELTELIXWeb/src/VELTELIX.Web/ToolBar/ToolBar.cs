@@ -301,6 +301,13 @@ namespace VELTELIX.Web
         {
             EnsureChildControls();
             ((IFinishable)this).Finish();
+            // the styles' built-in background images (a preset's items) render as their URLs
+            foreach (ElementStyle style in styles)
+                if (style != null)
+                    style.ApplyBackgroundImage(this, false);
+            foreach (ToolBarItem item in items)
+                foreach (ElementStyle style in new ElementStyle[] { item.NormalStyle, item.HoverStyle, item.DownStyle })
+                    style.ApplyBackgroundImage(this, false);
             if (Page != null)
                 Page.ClientScript.GetPostBackEventReference(this, string.Empty);
             base.OnPreRender(e);
@@ -325,7 +332,7 @@ namespace VELTELIX.Web
 
         private static string ItemStyleText(ElementStyle style)
         {
-            return style.IsEmpty ? string.Empty : style.CssText;
+            return style.IsEmpty ? string.Empty : style.InlineStyle.HasImportant() ? style.InlineStyle.GetCssText() : style.CssText;
         }
 
         protected internal override string GetFallbackContent()

@@ -738,13 +738,19 @@ namespace App.Internal
             // a SlideMenu's panes (the groups of its top items) open in place, below their headers
             bool pane = level == 1 && navigator is SlideMenu;
             string groupClass = StyleClass(group.Style);
-            if (!StringHelpers.IsNonEmpty(groupClass))
-            {
-                NavigationItem look = level > 0 ? ResolveLook(navigator, group.Owner, level - 1) : FindLook(navigator, "_TopGroup");
-                if (look != null && look.HasSubItems())
-                    groupClass = StyleClass(look.Group2.Style);
-            }
+            NavigationItem look = level > 0 ? ResolveLook(navigator, group.Owner, level - 1) : FindLook(navigator, "_TopGroup");
+            NavigationItemGroup lookGroup = look != null && look.HasSubItems() ? look.Group2 : null;
+            if (!StringHelpers.IsNonEmpty(groupClass) && lookGroup != null)
+                groupClass = StyleClass(lookGroup.Style);
             writer.AddAttribute(HtmlTextWriterAttribute.Class, StringHelpers.JoinWords("eo_grp", groupClass));
+            MenuGroup menuGroup = group as MenuGroup;
+            if (menuGroup != null && level > 0 && !pane)
+            {
+                // the effects a submenu plays as it opens and closes (Menu.js): its own, else its look's
+                MenuGroup lookMenuGroup = lookGroup as MenuGroup;
+                AddEffect(writer, "data-eo-expand", menuGroup.ExpandEffect, lookMenuGroup == null ? null : lookMenuGroup.ExpandEffect);
+                AddEffect(writer, "data-eo-collapse", menuGroup.CollapseEffect, lookMenuGroup == null ? null : lookMenuGroup.CollapseEffect);
+            }
             if (level > 0)
             {
                 NavigationItem owner = group.Owner;
@@ -777,6 +783,18 @@ namespace App.Internal
                     RenderItem(writer, navigator, item, level, horizontal && level == 0 && !tree);
             }
             writer.RenderEndTag();
+        }
+
+        /// <summary>Writes an effect as "type[,duration]" (EffectsIntf.js _fx_EffectData plays it); nothing for no effect.</summary>
+        private static void AddEffect(HtmlTextWriter writer, string name, Effect own, Effect look)
+        {
+            Effect effect = own.Type != EffectType.NotSet || look == null ? own : look;
+            if (effect.Type == EffectType.NotSet || effect.Type == EffectType.None)
+                return;
+            string value = ((int)effect.Type).ToString(CultureInfo.InvariantCulture);
+            if (effect.Duration > 0)
+                value += "," + effect.Duration.ToString(CultureInfo.InvariantCulture);
+            writer.AddAttribute(name, value);
         }
 
         private void RenderItem(HtmlTextWriter writer, BaseNavigator navigator, NavigationItem item, int level, bool inline)

@@ -521,26 +521,18 @@ namespace App.Internal
 
 			int columnViewPos = 0;
 
+			// built-in image names become their URLs (the client script does not resolve them)
 			string colSplitterImgUrl = grid.ColumnHeaderDividerImage;
-			if (!interactive)
-			{
-				if (!string.IsNullOrEmpty(colSplitterImgUrl))
-					colSplitterImgUrl = this.GetClientScript(colSplitterImgUrl);
-			}
+			if (!string.IsNullOrEmpty(colSplitterImgUrl))
+				colSplitterImgUrl = this.GetClientScript(colSplitterImgUrl);
 
 			string ascImgUrl = grid.ColumnHeaderAscImage;
-			if (!interactive)
-			{
-				if (!string.IsNullOrEmpty(ascImgUrl))
-					ascImgUrl = this.GetClientScript(ascImgUrl);
-			}
+			if (!string.IsNullOrEmpty(ascImgUrl))
+				ascImgUrl = this.GetClientScript(ascImgUrl);
 
 			string descImgUrl = grid.ColumnHeaderDescImage;
-			if (!interactive)
-			{
-				if (!string.IsNullOrEmpty(descImgUrl))
-					descImgUrl = this.GetClientScript(descImgUrl);
-			}
+			if (!string.IsNullOrEmpty(descImgUrl))
+				descImgUrl = this.GetClientScript(descImgUrl);
 
 			int colSplitterOffset = grid.ColumnHeaderDividerOffset;
 			int colDescOrderOffset = grid.ColumnHeaderSortImageOffset;
