@@ -435,6 +435,44 @@ namespace Enterprise.Tests
         }
 
         /// <summary>The example site on the xsp4 stand-in (as Part009Tests starts it), with a session cookie.</summary>
+        [Fact]
+        public void SkinnedSlider_ShowsItsImagesOnTrackThumbAndButtons_AndTheButtonsStepTheValue()
+        {
+            // Skins.aspx: a Slider with a skin's images (ImageButtonInfo: _fx_ImageButton in its define call)
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                string result = site.RunInBrowser("Skins.aspx", @"
+                    var track = d.getElementById('SkinSlider_track'), thumb = d.getElementById('SkinSlider_thumb0');
+                    var buttons = [].slice.call(track.children, 2);
+                    var look = [track, thumb].concat(buttons).map(function (e) {
+                        return /eo_web\.ashx\?id=/.test(e.style.backgroundImage) ? e.offsetWidth + 'x' + e.offsetHeight : '-';
+                    });
+                    var normal = thumb.style.backgroundImage;
+                    thumb.dispatchEvent(new w.MouseEvent('mouseover', {bubbles: true}));
+                    var hover = /eo_web/.test(thumb.style.backgroundImage) && thumb.style.backgroundImage != normal;
+                    buttons[1].click(); buttons[1].click(); buttons[1].click(); buttons[0].click();
+                    done('[' + w.eo_errors.join(';') + '] ' + look.slice(1).join(' ') + ' ' + track.offsetHeight + ' | ' + hover + ' | ' +
+                        d.getElementById('SkinSlider_value').textContent);");
+                Assert.Equal("[] 9x13 20x20 20x20 5 | true | 4", result);
+            }
+        }
+
+        [Fact]
+        public void ColorPicker_TakesTheColorTypedInItsHsbModelBoxes()
+        {
+            // Skins.aspx: ColorModel="HSB" - the popup has hue, saturation and brightness boxes (no R/G/B ones)
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                string result = site.RunInBrowser("Skins.aspx", @"
+                    function box(name) { return d.getElementById('HsbPicker_' + name); }
+                    d.getElementById('HsbPicker_b').click();
+                    box('HueTextBox').value = '120'; box('SatTextBox').value = '100'; box('BrtTextBox').value = '50';
+                    box('BrtTextBox').dispatchEvent(new w.Event('input'));
+                    done('[' + w.eo_errors.join(';') + '] ' + box('WebColorTextBox').value + ' ' + d.getElementById('HsbPicker_b').style.backgroundColor);");
+                Assert.Equal("[] 008000 rgb(0, 128, 0)", result);
+            }
+        }
+
         private sealed class DataSite : IDisposable
         {
             private readonly ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll");

@@ -413,6 +413,22 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ToolBar_BuiltInImagesItsItemsNameAreServedByTheRuntime()
+        {
+            // ToolBar1 (preset Style3) and the explorer's tool bar name their items' images by built-in names ("00101001")
+            using (ExampleSite site = MoreSite())
+            {
+                string result = site.RunInBrowser("More.aspx", @"
+                    var images = [].slice.call(d.querySelectorAll('#ToolBar1 img, #FileExplorer1_ExplorerToolBar img'));
+                    var served = images.filter(function (img) {
+                        return img.getAttribute('src').indexOf('eo_web.ashx?id=') == 0 && img.complete && img.naturalWidth > 0;
+                    });
+                    done(served.length + '/' + images.length);");
+                Assert.Equal("6/6", result);
+            }
+        }
+
+        [Fact]
         public void ToolTip_ShowsOverItsTrigger()
         {
             using (ExampleSite site = MoreSite())

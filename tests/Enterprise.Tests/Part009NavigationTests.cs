@@ -255,6 +255,30 @@ namespace Enterprise.Tests
             }
         }
 
+        [Fact]
+        public void SkinnedMenuAndTabStrip_LoadWithoutScriptErrors_AndTheSubmenuPlaysItsEffects()
+        {
+            // Skins.aspx: a Menu whose look items carry a skin's submenu effects (glide open in 400 ms, fade closed in
+            // 200 ms) and text paddings, a TabStrip with text paddings; the page records its script errors
+            using (ExampleSite site = NavigationSite())
+            {
+                string result = site.RunInBrowser("Skins.aspx", @"
+                    var format = d.querySelector(""#EffectMenu [data-eo-path='_i0']""), sub = format.querySelector('.eo_grp');
+                    format.dispatchEvent(new w.MouseEvent('mouseover', {bubbles: true}));
+                    var opening = sub.style.display + ' ' + sub.style.transition + ' ' + sub.style.transform;
+                    setTimeout(function () {
+                        var opened = sub.style.display + ' ' + (sub.style.transition || 'none');
+                        format.dispatchEvent(new w.MouseEvent('mouseout', {bubbles: true}));
+                        var closing = sub.style.display + ' ' + sub.style.transition + ' ' + sub.style.opacity;
+                        setTimeout(function () {
+                            done('[' + w.eo_errors.join(';') + '] ' + opening + ' | ' + opened + ' | ' + closing + ' | ' + sub.style.display);
+                        }, 500);
+                    }, 700);");
+                Assert.Equal("[] block clip-path 400ms, transform 400ms, opacity 400ms translate(0px, 0px) | block none" +
+                    " | block clip-path 200ms, transform 200ms, opacity 200ms 0 | none", result);
+            }
+        }
+
         private const string Page = "Navigation.aspx";
 
         /// <summary>The example site on 127.0.0.1 (xsp4 stand-in, stubs/XspHost) with this test run's VELTELIX.Web build.</summary>
