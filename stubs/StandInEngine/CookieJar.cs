@@ -4,6 +4,7 @@ namespace StandIn
     using System;
     using System.Collections.Generic;
     using System.Text;
+    using System.Text.RegularExpressions;
     using VELTELIX.WebEngine;
 
     /// <summary>
@@ -52,16 +53,19 @@ namespace StandIn
         }
 
         /// <summary>
-        /// The Cookie header for a request to the URL (null if no cookie matches).
+        /// The Cookie header for a request to the URL (null if it has none): the cookies that match, then the
+        /// request's own Cookie header (may be null), whose cookies stand in place of those of the same names.
         /// </summary>
-        public string GetHeader(Uri uri)
+        public string GetHeader(Uri uri, string own)
         {
             StringBuilder sb = new StringBuilder();
             foreach (Cookie c in Get(uri.AbsoluteUri, true))
             {
+                if (own != null && Regex.IsMatch(own, @"(^|;)\s*" + Regex.Escape(c.Name) + @"\s*=")) continue;
                 if (sb.Length > 0) sb.Append("; ");
                 sb.Append(c.Name).Append('=').Append(c.Value);
             }
+            if (!string.IsNullOrEmpty(own)) sb.Append(sb.Length > 0 ? "; " : string.Empty).Append(own);
             return sb.Length == 0 ? null : sb.ToString();
         }
 

@@ -107,9 +107,7 @@ namespace StandIn
                         int taskId = message.ReadInt();
                         bool noCache = message.ReadBool();
                         PageRequest request = new PageRequest();
-                        request.Read(message, engine);
-                        if (noCache) request.Headers["Cache-Control"] = "no-cache";
-                        Queue(delegate { Load(taskId, request); });
+                        Queue(delegate { Load(taskId, request, message, noCache); });
                         return Protocol.Answer(message.Kind, true);
                     }
                 case ObjectKind.Stop:
@@ -209,13 +207,15 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Loads a URL: the view first sees the request (BeforeRequestLoad, ResourceHandlers); if no handler
-        /// served it, the stand-in fetches it itself (about:, file:, http:, https:).
+        /// Loads a URL: reads the request (its post data files too), then the view sees it (BeforeRequestLoad,
+        /// ResourceHandlers); if no handler served it, the stand-in fetches it itself (about:, file:, http:, https:).
         /// </summary>
-        private void Load(int taskId, PageRequest request)
+        private void Load(int taskId, PageRequest request, RecordEnvelope message, bool noCache)
         {
             try
             {
+                request.Read(message, engine);
+                if (noCache) request.Headers["Cache-Control"] = "no-cache";
                 long requestId = engine.NewRequestId();
                 RecordEnvelope reply = engine.Ask(request.ToMessage(engine, id, requestId), requestId);
                 if (reply != null)
@@ -243,6 +243,10 @@ namespace StandIn
             catch (LoadException ex)
             {
                 Fail(taskId, request.Url, ex.Code, ex.Message);
+            }
+            catch (IOException ex) when (ex is FileNotFoundException || ex is DirectoryNotFoundException)
+            {
+                Fail(taskId, request.Url, FileNotFound, ex.Message);
             }
             catch (Exception ex)
             {
@@ -301,17 +305,16 @@ namespace StandIn
                     default: web.Headers[name] = value; break;
                 }
             }
-            string cookieHeader = engine.Cookies.GetHeader(uri);
-            if (!string.IsNullOrEmpty(request.CookieHeader)) cookieHeader = cookieHeader == null ? request.CookieHeader : cookieHeader + "; " + request.CookieHeader;
+            string cookieHeader = engine.Cookies.GetHeader(uri, request.CookieHeader);
             if (cookieHeader != null) web.Headers[HttpRequestHeader.Cookie] = cookieHeader;
-            if (request.Body != null && request.Body.Length > 0)
-            {
-                if (web.ContentType == null) web.ContentType = "application/x-www-form-urlencoded";
-                using (Stream s = web.GetRequestStream()) s.Write(request.Body, 0, request.Body.Length);
-            }
             HttpWebResponse response;
             try
             {
+                if (request.Body != null && request.Body.Length > 0)
+                {
+                    if (web.ContentType == null) web.ContentType = "application/x-www-form-urlencoded";
+                    using (Stream s = web.GetRequestStream()) s.Write(request.Body, 0, request.Body.Length);
+                }
                 response = (HttpWebResponse)web.GetResponse();
             }
             catch (WebException ex)
@@ -552,11 +555,14 @@ namespace StandIn
                 m.WriteString(name, false);
                 m.WriteString(Headers[name], false);
             }
-            if (CookieHeader != null)
+            // The Cookie header the request goes with: the engine's cookies for the URL and the request's own.
+            Uri uri;
+            string cookies = Uri.TryCreate(Url, UriKind.Absolute, out uri) ? engine.Cookies.GetHeader(uri, CookieHeader) : CookieHeader;
+            if (cookies != null)
             {
                 m.WriteBool(true);
                 m.WriteString("Cookie", false);
-                m.WriteString(CookieHeader, false);
+                m.WriteString(cookies, false);
             }
             m.WriteBool(false);
             if (Body == null)

@@ -156,6 +156,37 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ResourceHandler_GetsTheCookiesStoredForItsUrl()
+        {
+            WebView view = CreateView();
+            view.RegisterResourceHandler(new CookieReportHandler());
+            string handled = "http://127.0.0.1:" + FreePort() + "/handled";
+
+            Assert.True(view.LoadUrl(handled).WaitOne(10000));
+            Assert.Equal("0 cookies", view.Title);
+            Assert.True(view.LoadUrl(handled).WaitOne(10000));
+            Assert.Equal("1 cookies: visit=1", view.Title);
+        }
+
+        // Titles the page with the cookies of the request (their count and the Cookie header), and sets one.
+        private class CookieReportHandler : ResourceHandler
+        {
+            public override bool Match(Request request)
+            {
+                return request.Url.EndsWith("/handled");
+            }
+
+            public override void ProcessRequest(Request request, Response response)
+            {
+                string header = request.Headers["Cookie"];
+                byte[] html = Encoding.UTF8.GetBytes("<title>" + request.Cookies.Count + " cookies" + (header == null ? "" : ": " + header) + "</title>");
+                response.ContentType = "text/html";
+                response.Cookies.Add(new Cookie("visit", "1"));
+                response.Write(html);
+            }
+        }
+
+        [Fact]
         public void EngineOptions_UserAgentAndProxy_AreUsedToLoad()
         {
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
@@ -191,6 +222,37 @@ namespace Enterprise.Tests
                 byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 stream.Write(body, 0, body.Length);
+            }
+        }
+
+        [Fact]
+        public void LoadRequest_ThatCanNotBeSent_FailsTheLoad()
+        {
+            WebView view = CreateView();
+            LoadFailedEventArgs failure = null;
+            view.LoadFailed += (s, e) => failure = e;
+
+            // A POST to a port where nothing listens fails as a GET there does.
+            Request post = new Request("http://127.0.0.1:" + FreePort() + "/form");
+            post.Method = "POST";
+            post.PostData.Add(new PostDataItem(Encoding.UTF8.GetBytes("report=q3")));
+            NavigationTask refused = view.LoadRequest(post);
+            Assert.True(refused.WaitOne(10000));
+            Assert.Equal(ErrorCode.ConnectionRefused, refused.ErrorCode);
+
+            using (HttpListener server = Serve("<title>Served page</title>", out string url))
+            {
+                // Post data naming a file that does not exist: a failed load, and the view goes on loading.
+                Request upload = new Request(url);
+                upload.Method = "POST";
+                upload.PostData.Add(new PostDataItem(TempFile("missing.txt")));
+                NavigationTask missing = view.LoadRequest(upload);
+                Assert.True(missing.WaitOne(10000));
+                Assert.Same(missing, failure.Task);
+                Assert.Equal(ErrorCode.FileNotFound, missing.ErrorCode);
+
+                Assert.True(view.LoadUrl(url).WaitOne(10000));
+                Assert.Equal("Served page", view.Title);
             }
         }
 

@@ -32,6 +32,13 @@ namespace App.Internal {
       if (HandleSpecialHeader(HeaderOperation.Remove2, name, null)) return;
       EnsureModifiable(); base.Remove(name);
     }
+    // A request's Cookie header reads its Cookies, as setting or removing it changes them (HandleSpecialHeader).
+    public override string Get(string name) {
+      if (request == null || name == null || name.ToLower() != "cookie") return base.Get(name);
+      var sb = new System.Text.StringBuilder();
+      for (int i = 0; i < request.Cookies.Count; i++) sb.Append(i > 0 ? "; " : "").Append(request.Cookies[i].ToString());
+      return sb.Length > 0 ? sb.ToString() : null;
+    }
     enum HeaderOperation {
       Add2, Set2,
       Remove2,
