@@ -111,6 +111,35 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadedFieldsInTheDefaultFontShowTheirNewValues()
+        {
+            // Helvetica, the fields' default font (NimbusSans-Regular.otf's CFF outlines with fonts-urw-base35, else
+            // Liberation Sans), loads back as "ABCDEF+Helvetica": the new appearances are laid out in Helvetica itself,
+            // whose glyph codes their font resource has.
+            PdfDocument doc = CreateDocument(1);
+            PdfTextField name = new PdfTextField { Name = "name", Value = "Alice" };
+            PdfComboBoxField country = new PdfComboBoxField { Name = "country" };
+            country.Items.Add(new PdfListItem("Germany"));
+            country.Items.Add(new PdfListItem("Österreich"));
+            country.SelectedIndex = 0;
+            doc.Fields.Add(name);
+            doc.Fields.Add(country);
+            Place(doc.Pages[0], name, new RectangleF(72, 650, 200, 20));
+            Place(doc.Pages[0], country, new RectangleF(72, 600, 200, 20));
+            string file = TempFile("form-helvetica.pdf");
+            doc.Save(file);
+
+            PdfDocument loaded = new PdfDocument(file);
+            loaded.Fields["name"].Value = "Changed value xyz";
+            loaded.Fields["country"].Value = "Österreich";
+            string changed = TempFile("form-helvetica-changed.pdf");
+            loaded.Save(changed);
+            string text = Run("pdftotext", "-enc UTF-8 " + Quote(changed) + " -");
+            Assert.Contains("Changed value xyz", text);
+            Assert.Contains("Österreich", text);
+        }
+
+        [Fact]
         public void ListItemsWithValuesLoadBack()
         {
             PdfDocument doc = CreateDocument(1);

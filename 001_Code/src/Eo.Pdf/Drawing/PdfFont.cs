@@ -101,7 +101,7 @@ namespace VELTELIX.Pdf.Drawing
         PdfFont( PdfFont source, FontMetrics metrics )
         {
             fontInfo = metrics;
-            fontSpec = source.fontSpec;
+            fontSpec = source.subsetFontSpec ?? source.fontSpec; // a subset's name without its tag, as the system font is loaded
             size = source.size;
         }
 
