@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
@@ -77,6 +78,18 @@ namespace Enterprise.Tests
             Assert.Contains("Quick brown fox 0123", PdfText(file));
             // poppler renders the glyphs from the embedded program without a complaint.
             Assert.Equal("", Run("pdftoppm", "-r 36 -f 1 -l 1 -png " + Quote(file) + " " + Quote(TempFile("cff")), withErrorOutput: true));
+        }
+
+        [Fact]
+        public void SavingAgainWritesEachFontOnce()
+        {
+            PdfDocument doc = CreateDocument();
+            doc.Save(TempFile("saved-once.pdf"));
+            string again = TempFile("saved-again.pdf");
+            doc.Save(again);
+            // DejaVu Sans for the text and Arial for the trial line, not another copy of each per save.
+            Assert.Equal(2, Regex.Matches(Run("pdffonts", Quote(again)), "Identity-H").Count);
+            Assert.Equal(2, PdfText(again).Split(new[] { TrialMark }, StringSplitOptions.None).Length - 1);
         }
 
         // A hand-made PDF: the content stream is ASCII85 + Flate encoded, the page size is inherited from the page tree.

@@ -37,6 +37,7 @@ namespace Pdf.Internal
 		private PdfDictionary resources;
 		private WidgetFlags procSetFlags;
 		private PdfArray procSets;
+		private PdfDictionary initialResources;	// the resources before the first build added to them
 
 		public ResourceManager(ResourceManager parent, PdfDictionary owner, string key)
 		{
@@ -82,6 +83,9 @@ namespace Pdf.Internal
 				this.owner["Resources"] = this.resources;
 			}
 			if(entries!=null) this.resources.CopyEntriesFrom(entries);
+			// each build (each save) starts from those resources again, so what an earlier save added is not kept
+			if(this.initialResources==null) this.initialResources=(PdfDictionary)this.resources.DeepCopy();
+			else this.resources.CopyEntriesFrom((PdfDictionary)this.initialResources.DeepCopy());
 			this.LoadNames();
 			this.parent=null;
 			this.procSets=new PdfArray();
