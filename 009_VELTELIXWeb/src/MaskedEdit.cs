@@ -122,6 +122,7 @@ namespace VELTELIX.Web{
 				{
 					foreach(MaskedEditSegment segment in Segments)
 					{
+						if(segment.SegmentType==MaskedEditSegmentType.Literal)continue;	//a literal's text is its part of the mask
 						segment.Text=null;
 					}
 				}

@@ -100,6 +100,7 @@
         {
             Validate();
             lblMaskedEdit.Text = "MaskedEdit: " + MaskedEdit1.Text + (MaskedEditValidator1.IsValid ? " (valid)" : " (invalid)");
+            lblPhone.Text = "PhoneEdit: " + PhoneEdit.Text + (PhoneValidator.IsValid ? " (valid)" : " (invalid)");
             string selected = "";
             foreach (VELTELIX.Web.ListBoxItem item in ListBox1.SelectedItems)
                 selected += (selected.Length > 0 ? "," : "") + item.Value;
@@ -182,6 +183,14 @@
         </eo:MaskedEdit>
         <eo:MaskedEditValidator ID="MaskedEditValidator1" runat="server" ControlToValidate="MaskedEdit1" ErrorMessage="Invalid phone number" />
         <div id="maskedEditEvents"><asp:Label ID="lblMaskedEdit" runat="server" EnableViewState="false" /></div>
+        <eo:MaskedEdit ID="PhoneEdit" runat="server">
+            <eo:MaskedEditSegment SegmentType="Literal" Text="(" />
+            <eo:MaskedEditSegment SegmentType="Mask" Mask="000" IsRequired="true" />
+            <eo:MaskedEditSegment SegmentType="Literal" Text=") " />
+            <eo:MaskedEditSegment SegmentType="Mask" Mask="000-0000" IsRequired="true" />
+        </eo:MaskedEdit>
+        <eo:MaskedEditValidator ID="PhoneValidator" runat="server" ControlToValidate="PhoneEdit" ErrorMessage="Enter the area code and number" />
+        <div id="phoneEvents"><asp:Label ID="lblPhone" runat="server" EnableViewState="false" /></div>
 
         <h2>ListBox</h2>
         <eo:ListBox ID="ListBox1" runat="server" Width="150px" Height="120px" AllowMultiSelect="true">

@@ -224,6 +224,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MaskedEditWithLiterals_LeftEmpty_IsRejectedByItsValidatorAndRendersAgain()
+        {
+            // PhoneEdit: Literal "(", Mask "000", Literal ") ", Mask "000-0000" (both masks required); the untouched box
+            // posts "": the segments' texts are emptied but for the literals, the validator rejects it
+            using (DataSite site = new DataSite())
+            {
+                string result = site.RunInBrowser(When + @"
+                    if (step == 0) submit();
+                    else done(text('phoneEvents') + ' / box \'' + d.getElementById('PhoneEdit').value + '\'');");
+                Assert.Equal("PhoneEdit: (   )    -     (invalid) / box ''", result);
+            }
+        }
+
+        [Fact]
         public void Calendar_SkinKeepsTheSettingsThePageMade()
         {
             using (DataSite site = new DataSite())
