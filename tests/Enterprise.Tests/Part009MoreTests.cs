@@ -345,6 +345,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void FileExplorer_CreatesAFolderAfterTheTreeWasExpanded()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string files = Path.Combine(site.Root, "App_Data", "Files");
+                Directory.CreateDirectory(Path.Combine(files, "Docs"));
+                // the root's + lists its sub folders through the tree's callback (the tree posts the root as populated from
+                // then on); the node New folder adds for the name goes into that group
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    tree.querySelector('.eo_toggle').click();
+                    when(function () { return folders().indexOf('Docs') > 0; }, function () {
+                        command(0);
+                        name('Reports');
+                        when(function () { return folders().indexOf('Reports') > 0; }, function () {
+                            done(folders() + ' (' + text('FileExplorer1_PathLabel') + ')');
+                        });
+                    });");
+                Assert.Equal("/App_Data/Files, Docs, Reports, /App_Data/Shared (/App_Data/Files/Reports)", result);
+                Assert.True(Directory.Exists(Path.Combine(files, "Reports")));
+            }
+        }
+
+        [Fact]
         public void FileExplorer_SelectsAFileForItsTargetControlPreviewHandlerAndServer()
         {
             using (ExampleSite site = MoreSite())

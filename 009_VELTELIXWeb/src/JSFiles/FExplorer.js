@@ -148,7 +148,7 @@ $$D{_fx_eo_FileExplorer_DeleteSelected}(id){var x=window.eo_explorers[id];if(x)x
     var self=this,parent=this.item,group=nav.groupOf(parent),item=document.createElement('div');
     if(!group){group=document.createElement('div');group.className='eo_grp';group.style.paddingLeft='16px';parent.appendChild(group);}
     group.style.display='block';
-    item.className='eo_item';item.eoNew=true;item.innerHTML='<span class="eo_toggle" style="display:inline-block;width:14px;"></span><span class="eo_text">New Folder</span>';
+    item.className='eo_item';item.eoNew=true;item.setAttribute('data-eo-index',group.children.length);item.innerHTML='<span class="eo_toggle" style="display:inline-block;width:14px;"></span><span class="eo_text">New Folder</span>';
     group.appendChild(item);
     this.edit(item,'New Folder',function(name){
       self.call('new_folder',[self.folder,name],function(created){group.removeChild(item);if(created)self.refresh(parent,created);});
