@@ -52,6 +52,9 @@ namespace StandIn
         public static byte[] PrintSpans(Page page, float pageWidth, float pageHeight, float ptPerPx, float left, float top, List<float[]> spans)
         {
             List<string> contents = new List<string>();
+            // Chromium drops page margins that leave no content area: a first-page top margin that pushes the first
+            // span off the page (a start past the output area, which the converter moved to the next page) is not used.
+            float firstMargin = spans.Count > 0 && (top + spans[0][1]) * ptPerPx + page.FirstPageMarginTop > pageHeight ? 0 : page.FirstPageMarginTop;
             foreach (float[] span in spans)
             {
                 StringBuilder content = new StringBuilder();
@@ -63,7 +66,7 @@ namespace StandIn
                         float y = block.LineTops[i];
                         if (y < span[0] || y >= span[0] + span[1]) continue;
                         float x = (left + block.Box.X) * ptPerPx;
-                        float baseline = pageHeight - (top + y - span[0]) * ptPerPx - size - (contents.Count == 0 ? page.FirstPageMarginTop : 0);
+                        float baseline = pageHeight - (top + y - span[0]) * ptPerPx - size - (contents.Count == 0 ? firstMargin : 0);
                         content.AppendFormat(CultureInfo.InvariantCulture, "BT /{0} {1:0.##} Tf {2:0.##} {3:0.##} Td ({4}) Tj ET\n",
                             block.Bold ? "F2" : "F1", size, x, baseline, Escape(block.Lines[i]));
                     }

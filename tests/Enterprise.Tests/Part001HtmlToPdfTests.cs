@@ -135,6 +135,37 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Follow_OfPartsOverSeveralPages_StartsEachWhereTheLastEnded_WithNoEmptyPage()
+        {
+            PdfDocument doc = new PdfDocument();
+            HtmlToPdfOptions options = NewOptions();
+            options.PageSize = PdfPageSizes.Letter;
+            options.OutputArea = new RectangleF(1f, 1f, 6.5f, 9f);
+            HtmlToPdfResult result = HtmlToPdf.ConvertHtml("<h1>Alpha</h1><p>alpha</p>", doc, options);
+            string[] paragraphs = Enumerable.Range(1, 34).Select(i => "bravo " + i).ToArray();
+            for (int part = 1; part <= 4; part++)
+            {
+                options.Follow(result);
+                result = HtmlToPdf.ConvertHtml("<h1>Bravo" + part + "</h1><p>" + string.Join("</p><p>", paragraphs)
+                    + "</p><p id='end'>end " + part + "</p>", doc, options);
+                Assert.Equal(result.HtmlDocument.GetElementById("end").Location.PageIndex, result.EndPageIndex);
+            }
+            options.Follow(result);
+            result = HtmlToPdf.ConvertHtml("<h1>Charlie</h1><p>charlie</p>", doc, options);
+
+            Assert.Equal(result.EndPageIndex + 1, doc.Pages.Count);
+            string pdf = TempPdf();
+            doc.Save(pdf);
+            string[] expected = new[] { "Alpha", "alpha" }.Concat(Enumerable.Range(1, 4).SelectMany(
+                part => new[] { "Bravo" + part }.Concat(paragraphs).Concat(new[] { "end " + part }))).Concat(new[] { "Charlie", "charlie" }).ToArray();
+            Assert.Equal(expected, PdfText(pdf).Split('\n', '\f').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.Contains("trial")));
+            for (int page = 1; page <= doc.Pages.Count; page++)
+                Assert.Contains(Text(pdf, page).Split('\n'), l => l.Trim().Length > 0 && !l.Contains("trial"));
+            // Bravo4 ends in its last margin past the output area: Charlie starts at the top of the next page.
+            Assert.Contains("Charlie", Run("pdftotext", string.Format("-f {0} -l {0} -x 0 -y 0 -W 612 -H 144 {1} -", doc.Pages.Count, Quote(pdf))));
+        }
+
+        [Fact]
         public void Result_HtmlDocument_FindsAnElementById()
         {
             HtmlToPdfResult result = HtmlToPdf.ConvertHtml(Page, new PdfDocument(), NewOptions());

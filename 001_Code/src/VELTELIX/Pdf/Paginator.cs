@@ -26,7 +26,9 @@ namespace VELTELIX.Pdf
 
             SpanList list = new SpanList(0);
             List<int> breaks = new List<int>();
-            Collect(list, root, breaks);
+            // Spacing below the last content (margins) gets no page of its own: it ends the last page.
+            int contentEnd = Collect(list, root, breaks);
+            if (contentEnd <= 0 || contentEnd > contentHeight) contentEnd = contentHeight;
             breaks.Sort();
 
             if (outputHeight < 5) outputHeight = 5;
@@ -49,7 +51,7 @@ namespace VELTELIX.Pdf
                             break;
                         }
                     }
-                    if (view.Start + height >= contentHeight) break;
+                    if (view.Start + height >= contentEnd) break;
                     list.ResizeSpan(index, height, false, cursor);
                     if (index + 1 >= list.Count) break;
                 }
@@ -80,14 +82,22 @@ namespace VELTELIX.Pdf
             return rows;
         }
 
-        private static void Collect(SpanList list, HtmlBox box, List<int> breaks)
+        // Returns the bottom of the content of box: of its boxes that hold no element boxes.
+        private static int Collect(SpanList list, HtmlBox box, List<int> breaks)
         {
-            if (!box.HasTagName) return;
+            if (!box.HasTagName) return 0;
             Rectangle b = box.Bounds;
             if (b.Height > 0) list.Apply(box, b.Top, b.Bottom);
             if (box.PageBreak == PageBreakMode.After && b.Bottom > 0) breaks.Add(b.Bottom);
             if (box.PageBreak == PageBreakMode.Before && b.Top > 0) breaks.Add(b.Top);
-            foreach (HtmlBox kid in box.Children) Collect(list, kid, breaks);
+            int bottom = 0;
+            bool leaf = true;
+            foreach (HtmlBox kid in box.Children)
+            {
+                if (kid.HasTagName) leaf = false;
+                bottom = Math.Max(bottom, Collect(list, kid, breaks));
+            }
+            return leaf && b.Height > 0 ? b.Bottom : bottom;
         }
 
         private static void CollectTables(HtmlBox box, List<LayoutSpan> tables)

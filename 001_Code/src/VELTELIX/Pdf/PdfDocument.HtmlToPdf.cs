@@ -120,9 +120,12 @@ namespace VELTELIX.Pdf
                     if (!target.Pages[i].mquv) target.Pages.RemoveAt(i);
                 }
                 int rest = count - drawn;
-                for (int i = 0; i < drawn; i++) source.Pages.RemoveAt(0);
+                // The drawn pages are left out of the copy, then given back: the caller counts the source's pages.
+                PdfPage[] drawnPages = new PdfPage[drawn];
+                for (int i = 0; i < drawn; i++) { drawnPages[i] = source.Pages[0]; source.Pages.RemoveAt(0); }
                 int before = target.Pages.Count;
                 target.GetDocumentImpl().AppendDocument(source.GetDocumentImpl());
+                for (int i = drawn - 1; i >= 0; i--) source.Pages.Insert(0, drawnPages[i]);
                 // Appended pages go where the blank pages were.
                 for (int i = 0; i < rest && first + i < before; i++)
                 {
