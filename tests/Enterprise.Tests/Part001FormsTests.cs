@@ -169,6 +169,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void BookmarkAddedToALoadedDocumentIsSavedWithItsOutline()
+        {
+            foreach (bool withOutline in new[] { false, true })
+            {
+                PdfDocument doc = CreateDocument(2);
+                PdfBookmark chapter = new PdfBookmark("Chapter One", new PdfDestination(doc.Pages[0]));
+                chapter.ChildNodes.Add(new PdfBookmark("Section Two", new PdfDestination(doc.Pages[1])));
+                if (withOutline) doc.Bookmarks.Add(chapter);
+                string file = TempFile("outline.pdf");
+                doc.Save(file);
+
+                PdfDocument loaded = new PdfDocument(file);
+                loaded.Bookmarks.Add(new PdfBookmark("Added", new PdfDestination(loaded.Pages[1])));
+                string saved = TempFile("outline-added.pdf");
+                loaded.Save(saved);
+
+                string xml = Run("pdftohtml", "-xml -stdout -i -q " + Quote(saved));
+                Assert.Contains("<item page=\"2\">Added</item>", xml);
+                Assert.Equal(withOutline, xml.Contains("<item page=\"1\">Chapter One</item>") && xml.Contains("<item page=\"2\">Section Two</item>"));
+            }
+        }
+
+        [Fact]
         public void ViewerPreferencesAndPageModeAreSaved()
         {
             PdfDocument doc = CreateDocument(2);

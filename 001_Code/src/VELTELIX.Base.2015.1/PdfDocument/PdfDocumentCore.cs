@@ -261,6 +261,10 @@ namespace Pdf.Internal
                     infoDictionary = new PdfDictionary();
                     AddObject(infoDictionary);
                 }
+                // Loaded whole, the document keeps its outline too: SetOutlines adds the new bookmarks to it.
+                PdfDictionary outlines = catalog == null ? null : GetResolvedEntry(parser, catalog, "Outlines") as PdfDictionary;
+                if (outlines != null) outlineRoot = new PdfDocumentCore.PdfOutlineNode(this, parser, outlines);
+                if (outlineRoot != null && (!outlineRoot.IsIndirect || outlineRoot.Children.Length == 0)) outlineRoot = null;
             }
 
             InitializeStructureTree();

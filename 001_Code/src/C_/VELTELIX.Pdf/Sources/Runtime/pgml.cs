@@ -237,7 +237,9 @@ namespace Pdf.Internal
 
         public void MarkDirty(PdfObjectKey key)
         {
-            if (key == null) return; // an object not numbered yet (a new document) is written whole anyway
+            // An object not numbered yet (a new document) or not by this table (a document loaded whole, which is
+            // renumbered on saving) is written whole anyway.
+            if (key == null || key.mumg >= this.dirty.Count) return;
             this.dirty[key.mumg] = true;
         }
 
