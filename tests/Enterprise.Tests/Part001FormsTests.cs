@@ -133,6 +133,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadedRadioButtonGroupListsItsButtonsAndTheSavedIndex()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfRadioButtonGroup size = new PdfRadioButtonGroup { Name = "size" };
+            foreach (string value in new[] { "S", "M", "L" }) size.Children.Add(new PdfRadioButtonField { Value = value });
+            size.Value = "M";
+            doc.Fields.Add(size);
+            for (int i = 0; i < 3; i++) Place(doc.Pages[0], size.Children[i], new RectangleF(72 + 30 * i, 600, 12, 12));
+            string file = TempFile("form-radio.pdf");
+            doc.Save(file);
+
+            PdfRadioButtonGroup loaded = (PdfRadioButtonGroup)new PdfDocument(file).Fields["size"];
+            Assert.Equal(new[] { "S", "M", "L" }, loaded.Items.Select(item => item.Value));
+            Assert.Equal(1, loaded.SelectedIndex);
+            loaded.SelectedIndex = 2;
+            Assert.Equal("L", loaded.Value);
+        }
+
+        [Fact]
         public void LinkWithUriActionAndTextAnnotation()
         {
             PdfDocument doc = CreateDocument(1);

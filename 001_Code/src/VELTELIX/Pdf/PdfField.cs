@@ -103,6 +103,7 @@ namespace VELTELIX.Pdf
                     field.Children.Add(CreateField(form, field, kid));
                 }
                 if (field is PdfRadioButtonGroup) field.Children.dldv(true);
+                if (field is PdfRadioButtonGroup) ((PdfRadioButtonGroup)field).LoadItems();
             }
             PdfListField list = field as PdfListField;
             if (list != null) list.sewx = false;

@@ -18,6 +18,14 @@ namespace VELTELIX.Pdf
         {
         }
 
+        // Loaded, the group lists its buttons' "on" state names as its items, as saving does (the file has no Opt).
+        internal void LoadItems()
+        {
+            foreach (PdfField child in Children)
+                if (!(child is PdfRadioButtonField) || string.IsNullOrEmpty(child.Value)) return;
+            SyncItemsWithChildren();
+        }
+
         protected override int ComputeSelectedIndex()
         {
             for (int i = 0; i < Children.Count; i++)
