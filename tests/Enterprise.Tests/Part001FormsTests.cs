@@ -162,6 +162,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadedRadioButtonGroupListsItsButtonsAndTheSavedIndex()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfRadioButtonGroup size = new PdfRadioButtonGroup { Name = "size" };
+            foreach (string value in new[] { "S", "M", "L" }) size.Children.Add(new PdfRadioButtonField { Value = value });
+            size.Value = "M";
+            doc.Fields.Add(size);
+            for (int i = 0; i < 3; i++) Place(doc.Pages[0], size.Children[i], new RectangleF(72 + 30 * i, 600, 12, 12));
+            string file = TempFile("form-radio.pdf");
+            doc.Save(file);
+
+            PdfRadioButtonGroup loaded = (PdfRadioButtonGroup)new PdfDocument(file).Fields["size"];
+            Assert.Equal(new[] { "S", "M", "L" }, loaded.Items.Select(item => item.Value));
+            Assert.Equal(1, loaded.SelectedIndex);
+            loaded.SelectedIndex = 2;
+            Assert.Equal("L", loaded.Value);
+        }
+
+        [Fact]
         public void LinkWithUriActionAndTextAnnotation()
         {
             PdfDocument doc = CreateDocument(1);
@@ -195,6 +214,29 @@ namespace Enterprise.Tests
             Assert.Contains("<item page=\"1\">Chapter One</item>", xml);
             Assert.Contains("<item page=\"2\">Section Two</item>", xml);
             Assert.Contains("<item page=\"3\">Chapter Three</item>", xml);
+        }
+
+        [Fact]
+        public void BookmarkAddedToALoadedDocumentIsSavedWithItsOutline()
+        {
+            foreach (bool withOutline in new[] { false, true })
+            {
+                PdfDocument doc = CreateDocument(2);
+                PdfBookmark chapter = new PdfBookmark("Chapter One", new PdfDestination(doc.Pages[0]));
+                chapter.ChildNodes.Add(new PdfBookmark("Section Two", new PdfDestination(doc.Pages[1])));
+                if (withOutline) doc.Bookmarks.Add(chapter);
+                string file = TempFile("outline.pdf");
+                doc.Save(file);
+
+                PdfDocument loaded = new PdfDocument(file);
+                loaded.Bookmarks.Add(new PdfBookmark("Added", new PdfDestination(loaded.Pages[1])));
+                string saved = TempFile("outline-added.pdf");
+                loaded.Save(saved);
+
+                string xml = Run("pdftohtml", "-xml -stdout -i -q " + Quote(saved));
+                Assert.Contains("<item page=\"2\">Added</item>", xml);
+                Assert.Equal(withOutline, xml.Contains("<item page=\"1\">Chapter One</item>") && xml.Contains("<item page=\"2\">Section Two</item>"));
+            }
         }
 
         [Fact]
