@@ -469,5 +469,42 @@ namespace Enterprise.Tests
                 Assert.True(WaitForDarkPixels(preview, 500), "the menu's item texts should be drawn in the main tab's preview");
             }
         }
+
+        // Job: the ToolBar builder edits the tool bar it starts or loads after Start Over: its item tree shows that tool
+        // bar's items (not the last one's), its property grid the tool bar, and an item deleted there leaves that tool bar.
+        [Fact]
+        public void ToolBarBuilderEditsTheToolBarItLoads()
+        {
+            string first = Path.Combine(NewDirectory("toolbar-load"), "first.ascx");
+            using (BaseBuilderForm builder = CreateBuilder("ToolBar"))
+            {
+                SaveNewControl(builder, "Style1", first);
+                var tree = Find<System.Windows.Forms.TreeView>(builder, "theTree");
+                ToolBar tools = Find<ToolBar>(builder, "toolBarTree");
+                tree.SelectedNode = tree.Nodes[0].Nodes[1].Nodes[0];           // an item: a new item joins the items
+                tools.Buttons[0].DropDownMenu.MenuItems.Cast<MenuItem>().First(item => item.Text.StartsWith("Button")).PerformClick();
+                Find<DeployForm>(builder, "DeployForm").SaveTo(first);
+                string[] items = ItemTree(builder);
+
+                Find<Button>(builder, "btnOK").PerformClick();                  // Start Over: a new, empty tool bar
+                Find<TextBox>(builder, "txtRootDir").Text = Path.GetDirectoryName(first);
+                Find<Button>(builder, "btnNew").PerformClick();
+                Assert.Equal(new[] { "ToolBar", "Item Templates", "Items" }, ItemTree(builder));
+                Find<DeployForm>(builder, "DeployForm").SaveTo(Path.Combine(Path.GetDirectoryName(first), "second.ascx"));
+
+                Find<Button>(builder, "btnOK").PerformClick();
+                LoadSavedControl(builder, first);
+                Assert.Equal(items, ItemTree(builder));
+                Assert.Contains(builder.EditedControl, Descendants(builder).OfType<PropertyGrid>().Select(grid => grid.SelectedObject));
+                var loaded = ((VELTELIX.Web.ToolBar)builder.EditedControl).Items;
+                int count = loaded.Count;
+                tree.SelectedNode = tree.Nodes[0].Nodes[1].Nodes[0];
+                object deleted = tree.SelectedNode.Tag;
+                typeof(ToolBar).GetMethod("OnButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(tools, new object[] { new ToolBarButtonClickEventArgs(tools.Buttons.Cast<ToolBarButton>().First(button => button.ToolTipText == "Delete")) });
+                Assert.Equal(count - 1, loaded.Count);
+                Assert.DoesNotContain(deleted, loaded.Cast<object>());
+            }
+        }
     }
 }

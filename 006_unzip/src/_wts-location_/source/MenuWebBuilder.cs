@@ -330,7 +330,7 @@ namespace Borders.Internal
                     control.CssFile = cssFile;
                 }
                 this.Host.EditedControl = control;
-                this.Host.SelectTab("tabMain");
+                this.Host.SelectTab("tabMain", true);
                 this.Host.IsModified = true;
             }
         }
@@ -358,7 +358,7 @@ namespace Borders.Internal
                     else
                     {
                         this.Host.EditedControl = (VELTELIX.Web.WebControl) c;
-                        this.Host.SelectTab("tabMain");
+                        this.Host.SelectTab("tabMain", true);
                         this.Host.IsModified = false;
                     }
                 }
