@@ -118,7 +118,8 @@ namespace StandIn
         private static bool IsHidden(HtmlNode element)
         {
             string style = element.GetAttributeValue("style", string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
-            return style.Contains("display:none") || element.Attributes.Contains("hidden");
+            // a VELTELIX.Web dialog written hidden with its initial state Visible: its client script (Dialog.js) shows it at load
+            return (style.Contains("display:none") && element.GetAttributeValue("data-eo-dialog", null) != "1") || element.Attributes.Contains("hidden");
         }
 
         private static bool BreaksAfter(HtmlNode element)

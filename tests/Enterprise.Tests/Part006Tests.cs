@@ -506,5 +506,28 @@ namespace Enterprise.Tests
                 Assert.DoesNotContain(deleted, loaded.Cast<object>());
             }
         }
+
+        // Job: the Dialog builder's previews show a dialog that is visible at start (InitialState Visible: its client script
+        // shows it at load, and so does the stand-in engine): the template's in the Template tab's pane, the edited
+        // dialog's header and content in the main tab's pane.
+        [Fact]
+        public void DialogPreviewDrawsTheDialogsTexts()
+        {
+            using (BaseBuilderForm builder = CreateBuilder("Dialog"))
+            {
+                SaveNewControl(builder, null, Path.Combine(NewDirectory("dialog-preview"), "dialog.ascx"));
+                builder.SelectTab("tabSkin");
+                Panel template = Descendants(builder).OfType<Panel>().First(p => p.Name == "panPreview" && p.Parent.Parent is SkinForm);
+                Assert.True(WaitForDarkPixels(template, 200), "the template's title should be drawn in the Template tab's preview");
+
+                var dialog = (VELTELIX.Web.Dialog)builder.EditedControl;
+                dialog.HeaderHtml = "Narwhal Notice";
+                dialog.ContentHtml = "Three tusks sighted off the northern shore";
+                dialog.InitialState = VELTELIX.Web.DialogState.Visible;
+                builder.SelectTab("tabMain");
+                Panel preview = Descendants(builder).OfType<Panel>().First(p => p.Name == "panPreview" && p.Parent.Parent is SkinEditorForm);
+                Assert.True(WaitForDarkPixels(preview, 1000), "the dialog's header and content should be drawn in the main tab's preview");
+            }
+        }
     }
 }
