@@ -37,7 +37,7 @@ namespace StandIn
             Cookie stored = Copy(cookie);
             if (string.IsNullOrEmpty(stored.Domain)) stored.Domain = uri.Host;
             else if (!DomainMatches(stored.Domain, uri.Host)) return false;
-            if (string.IsNullOrEmpty(stored.Path)) stored.Path = "/";
+            if (string.IsNullOrEmpty(stored.Path)) stored.Path = DefaultPath(uri.AbsolutePath);
             lock (cookies)
             {
                 cookies.RemoveAll(c => c.Name == stored.Name && SameDomain(c.Domain, stored.Domain) && c.Path == stored.Path);
@@ -84,8 +84,17 @@ namespace StandIn
         {
             if (c.Secure && uri.Scheme != Uri.UriSchemeHttps) return false;
             if (!DomainMatches(c.Domain, uri.Host)) return false;
-            string path = string.IsNullOrEmpty(c.Path) ? "/" : c.Path;
-            return uri.AbsolutePath.StartsWith(path, StringComparison.Ordinal);
+            string path = string.IsNullOrEmpty(c.Path) ? "/" : c.Path, requested = uri.AbsolutePath;
+            // RFC 6265 5.1.4: the same path, or a prefix of it that ends at a '/'.
+            return requested.StartsWith(path, StringComparison.Ordinal)
+                && (requested.Length == path.Length || path.EndsWith("/") || requested[path.Length] == '/');
+        }
+
+        /// <summary>The path a cookie set without one gets (RFC 6265 5.1.4): the URL's path up to its last '/'.</summary>
+        private static string DefaultPath(string path)
+        {
+            int last = path.LastIndexOf('/');
+            return last <= 0 ? "/" : path.Substring(0, last);
         }
 
         private static bool DomainMatches(string domain, string host)

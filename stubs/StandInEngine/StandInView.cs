@@ -386,6 +386,8 @@ namespace StandIn
         private void StoreCookie(string url, string setCookie)
         {
             VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(setCookie);
+            // Without a Path attribute the cookie gets its URL's default path (CookieJar.Set), not Cookie's "/".
+            if (cookie != null && !Regex.IsMatch(setCookie, @";\s*path\s*=", RegexOptions.IgnoreCase)) cookie.Path = null;
             if (cookie != null) engine.Cookies.Set(url, cookie);
         }
 
