@@ -84,11 +84,17 @@ namespace Enterprise.Tests
         public void SavingAgainWritesEachFontOnce()
         {
             PdfDocument doc = CreateDocument();
+            // a form field in the page text's font too: its appearance and the form's /DR name that font
+            PdfTextField field = new PdfTextField { Name = "name", Value = "Alice", Font = new PdfFont("DejaVu Sans", 12) };
+            doc.Fields.Add(field);
+            doc.Pages[0].Annotations.Add(new Pdf.Internal.PdfWidgetAnnotation(field) { Bounds = new RectangleF(72, 650, 200, 20) });
             doc.Save(TempFile("saved-once.pdf"));
             string again = TempFile("saved-again.pdf");
             doc.Save(again);
             // DejaVu Sans for the text and Arial for the trial line, not another copy of each per save.
             Assert.Equal(2, Regex.Matches(Run("pdffonts", Quote(again)), "Identity-H").Count);
+            Assert.Equal(2, Regex.Matches(Encoding.ASCII.GetString(File.ReadAllBytes(again)), "/FontFile").Count);
+            Assert.Contains("Alice", PdfText(again));
             Assert.Equal(2, PdfText(again).Split(new[] { TrialMark }, StringSplitOptions.None).Length - 1);
         }
 

@@ -38,6 +38,8 @@ namespace VELTELIX.Pdf
         internal bool sewx;
         // Upper limit of the font size when the text is sized to fit (0: none).
         internal float sewy;
+        // Set once the appearance was built here: it names that save's fonts, so each later save builds it again.
+        private bool appearanceBuilt;
 
         internal PdfField(FormField formField, TokenKind kind, PdfDictionary dictionary)
             : base(dictionary, null)
@@ -369,13 +371,14 @@ namespace VELTELIX.Pdf
                 foreach (PdfField child in children) child.UpdateTree();
                 if (!(this is PdfRadioButtonGroup)) return;
             }
-            if (!sewx || this is PdfRadioButtonGroup || this is FormFieldStub) return;
+            if (!(sewx || appearanceBuilt) || this is PdfRadioButtonGroup || this is FormFieldStub) return;
             if (annotation == null && !ngkx().HasKey("Rect")) return;
             FormField appearance = GetFormField();
             if (font != null) appearance.SetFont(font);
             if (color != null) appearance.SetColor(color);
             appearance.RebuildAppearance();
             sewx = false;
+            appearanceBuilt = true;
         }
     }
 }
