@@ -386,9 +386,10 @@ namespace StandIn
         private void StoreCookie(string url, string setCookie)
         {
             VELTELIX.WebEngine.Cookie cookie = VELTELIX.WebEngine.Cookie.Parse(setCookie);
+            if (cookie == null) return;
             // Without a Path attribute the cookie gets its URL's default path (CookieJar.Set), not Cookie's "/".
-            if (cookie != null && !Regex.IsMatch(setCookie, @";\s*path\s*=", RegexOptions.IgnoreCase)) cookie.Path = null;
-            if (cookie != null) engine.Cookies.Set(url, cookie);
+            if (!Regex.IsMatch(setCookie, @";\s*path\s*=", RegexOptions.IgnoreCase)) cookie.Path = null;
+            engine.Cookies.Set(url, cookie);
         }
 
         private static int CodeOf(WebException ex)
