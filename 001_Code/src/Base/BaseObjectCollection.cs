@@ -38,6 +38,7 @@ namespace VELTELIX.Base
 
 		protected override void ClearItems()
 		{
+			this.CheckWritable();
 			foreach (T t in this)
 			{
 				this.OnItemRemoving(t);
