@@ -81,7 +81,7 @@ namespace Pdf.Internal
                             List<SectionDistance> candidates = new List<SectionDistance>();
                             foreach (XrefSection info2 in this.sections)
                             {
-                                if (info2.Trailer.TypeName == "XRefStm")
+                                if (info2.Trailer.TypeName == "XRef")
                                     candidates.Add(new SectionDistance(info2, xrefStmOffset));
                             }
                             if (candidates.Count > 0)
@@ -224,6 +224,7 @@ namespace Pdf.Internal
                 XrefEntry i = this.entries[num];
                 this.entries[num] = XrefEntry.CreateUsed(-1, i.Generation);
                 this.entries[0] = XrefEntry.CreateFree(i.NextFree, 65535);
+                if (num == this.lastFree) this.lastFree = 0;
                 this.dirty[num] = true;
                 this.dirty[0] = true;
                 return new PdfObjectKey(num, i.Generation);
