@@ -10,7 +10,7 @@ namespace Pdf.Internal
 		Default = 0,
 		Bold = 1,
 		Italic = 2,
-		BoldItalic = 6,
+		BoldItalic = 3,
 		Underline = 8,
 		Strikeout = 24,
 		Shadow = 256
