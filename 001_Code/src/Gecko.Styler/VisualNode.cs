@@ -215,9 +215,9 @@ namespace Pdf.Internal
 			if (saveNext != null)
 			{
 				saveNext.next = currInsert;
-				for (; currInsert != null; currInsert = currInsert.next)
+				for (LayoutBlock node = currInsert; node != null; node = node.next)
 				{
-					currInsert.fragmentIndex += this.contentRects.Count - 1;
+					node.fragmentIndex += this.contentRects.Count - 1;
 				}
 			}
 
