@@ -95,7 +95,7 @@ namespace Pdf.Internal
 			//
 			// XFA
 			//
-			if (pdfObject.GetDictionary<PdfObject2>("XFA", false) != null)
+			if (GetRawDictionary().GetDictionary<PdfObject2>("XFA", false) != null)
 			{
 				throw new NotSupportedException("XFA form is not supported.");
 			}
