@@ -98,16 +98,16 @@ namespace Pdf.Internal
 				{
 					CellBorderBuilder builder = new CellBorderBuilder(this.block, this.content);
 					builder.pageHeight = this.pageHeight;
-					builder.splitMode = BreakKind.Whole;
 					for (int j = 0; j <= i; j++)
 					{
 						builder.rectangles.Add(this.rectangles[j]);
 					}
+					builder.SetSplitMode(BreakKind.Whole);
 					this.rectangles.RemoveRange(0, i + 1);
+					this.CreateGeometries();
 					builder.canSplit = false;
 					builder.CollectFragments(fragments);
-					this.CollectFragments(fragments);
-					return;
+					i = -1;
 				}
 			}
 		}
