@@ -140,7 +140,7 @@ namespace VELTELIX.Pdf.Acm
             if (x == null)
                 x= new AcmPadding();
             if (y == null)
-                return new AcmPadding();
+                y = new AcmPadding();
             return new AcmPadding(x._m_fLeft - y._m_fLeft, x._m_fTop - y._m_fTop, x._m_fRight - y._m_fRight, x._m_fBottom - y._m_fBottom);
         }
 
