@@ -185,10 +185,17 @@ namespace Pdf.Internal
                 foreach (string path in paths)
                 {
                     string fontName = Path.GetFileNameWithoutExtension(path);
-                    foreach (string line in File.ReadLines(path))
+                    try
                     {
-                        if (line.StartsWith("FontName ")) { fontName = line.Substring(9).Trim(); break; }
-                        if (line.StartsWith("StartCharMetrics")) break;
+                        foreach (string line in File.ReadLines(path))
+                        {
+                            if (line.StartsWith("FontName ")) { fontName = line.Substring(9).Trim(); break; }
+                            if (line.StartsWith("StartCharMetrics")) break;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        continue;
                     }
                     if (!files.ContainsKey(fontName)) files[fontName] = path;
                 }
