@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Host.Internal;
@@ -244,7 +245,7 @@ namespace Pdf.Internal
                 KeyValuePair<System.Action, pfwb>[] list;
                 lock (callbacks)
                 {
-                    list = callbacks.ToArray();
+                    list = callbacks.OrderBy(c => c.Value).ToArray();
                     callbacks.Clear();
                 }
                 foreach (KeyValuePair<System.Action, pfwb> c in list)
