@@ -34,7 +34,7 @@ namespace Pdf.Internal
             if (box.AnchorBox != null)
             {
                 HtmlElement anchor = element.Document.FindElement(box.AnchorBox);
-                if (anchor != null) target = anchor.Location;
+                if (anchor != null && anchor.Location != null && anchor.Location.Page != null) target = anchor.Location;
             }
             string uri = target == null ? box.ResolvedLink : null;
             if (target == null && string.IsNullOrEmpty(uri)) return;
