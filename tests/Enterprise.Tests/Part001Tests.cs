@@ -162,6 +162,34 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadUndoesTheTiffPredictorOfAFlateStream()
+        {
+            // The content stream is Flate with the TIFF predictor (2): each byte is stored as its difference to the one before.
+            byte[] content = Encoding.ASCII.GetBytes("BT /F1 24 Tf 72 100 Td (Predicted) Tj ET");
+            byte[] differences = (byte[])content.Clone();
+            for (int i = content.Length - 1; i > 0; i--) differences[i] = (byte)(content[i] - content[i - 1]);
+            string encoded;
+            using (MemoryStream zipped = new MemoryStream())
+            {
+                zipped.WriteByte(0x78); zipped.WriteByte(0x9C);
+                using (var deflate = new System.IO.Compression.DeflateStream(zipped, System.IO.Compression.CompressionMode.Compress, true))
+                    deflate.Write(differences, 0, differences.Length);
+                zipped.Write(new byte[4], 0, 4);
+                encoded = Encoding.GetEncoding(28591).GetString(zipped.ToArray());
+            }
+            string pdf = Encoding.ASCII.GetString(HandWrittenPdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Filter /FlateDecode /DecodeParms << /Predictor 2 /Columns " + content.Length + " >> /Length " + encoded.Length + " >>\nstream\nDATA\nendstream"));
+            PdfDocument loaded = new PdfDocument(new MemoryStream(Encoding.GetEncoding(28591).GetBytes(pdf.Replace("DATA", encoded))));
+            string saved = TempFile("predicted.pdf");
+            loaded.Save(saved);
+            Assert.Contains("Predicted", PdfText(saved, layout: true));
+        }
+
+        [Fact]
         public void LoadingSomethingElseThanPdfFails()
         {
             Assert.ThrowsAny<Exception>(() => new PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes("not a pdf file"))));

@@ -38,10 +38,11 @@ namespace Pdf.Internal
         {
             if (parameters == null) return data;
             int predictor = parameters.GetInt("Predictor", 1);
-            if (predictor < 10) return data;
+            if (predictor < 10 && predictor != 2) return data;
             int colors = parameters.GetInt("Colors", 1);
             int bits = parameters.GetInt("BitsPerComponent", 8);
             int columns = parameters.GetInt("Columns", 1);
+            if (predictor == 2) return UndoTiffPredictor(data, colors, bits, columns);
             int bytesPerPixel = Math.Max(1, (colors * bits + 7) / 8);
             int rowLength = (colors * bits * columns + 7) / 8;
             MemoryStream output = new MemoryStream();
@@ -74,6 +75,46 @@ namespace Pdf.Internal
                 byte[] swap = previous; previous = row; row = swap;
             }
             return output.ToArray();
+        }
+
+        // TIFF predictor 2: each sample is stored as the difference to the same component of the pixel before it.
+        private static byte[] UndoTiffPredictor(byte[] data, int colors, int bits, int columns)
+        {
+            byte[] result = (byte[])data.Clone();
+            int rowLength = (colors * bits * columns + 7) / 8;
+            if (rowLength <= 0) return result;
+            int mask = (int)((1L << bits) - 1);
+            for (int rowStart = 0; rowStart + rowLength <= result.Length; rowStart += rowLength)
+            {
+                for (int s = colors; s < colors * columns; s++)
+                {
+                    int value = (GetSample(result, rowStart, s, bits) + GetSample(result, rowStart, s - colors, bits)) & mask;
+                    SetSample(result, rowStart, s, bits, value);
+                }
+            }
+            return result;
+        }
+
+        private static int GetSample(byte[] data, int rowStart, int index, int bits)
+        {
+            int value = 0;
+            for (int b = 0; b < bits; b++)
+            {
+                int pos = rowStart * 8 + index * bits + b;
+                value = (value << 1) | ((data[pos >> 3] >> (7 - (pos & 7))) & 1);
+            }
+            return value;
+        }
+
+        private static void SetSample(byte[] data, int rowStart, int index, int bits, int value)
+        {
+            for (int b = 0; b < bits; b++)
+            {
+                int pos = rowStart * 8 + index * bits + b;
+                int bit = 1 << (7 - (pos & 7));
+                if (((value >> (bits - 1 - b)) & 1) != 0) data[pos >> 3] = (byte)(data[pos >> 3] | bit);
+                else data[pos >> 3] = (byte)(data[pos >> 3] & ~bit);
+            }
         }
     }
 

@@ -119,6 +119,7 @@ namespace Pdf.Internal
 
         public void Encrypt(byte[] data, Stream output, PdfDictionary parameters, int objectNumber)
         {
+            MemoryStream decoded = new MemoryStream();
             BitReader reader = null;
             reader = new BitReader(new MemoryStream(data));
             reader.SetBitWidth(9);
@@ -168,8 +169,10 @@ namespace Pdf.Internal
                     }
                 }
                 previous = entry[0];
-                output.Write(entry, 0, entry.Length);
+                decoded.Write(entry, 0, entry.Length);
             }
+            byte[] result = PdfFilterFactory.RemovePredictor(decoded.ToArray(), parameters);
+            output.Write(result, 0, result.Length);
             output.Flush();
         }
     }
