@@ -15,6 +15,8 @@ namespace Pdf.Internal
         private PdfObject2 recoveredObject;
         private PdfDictionary encryptDictionary;
         private PdfArray documentId;
+        // The object streams and every object read after the first one, in file order.
+        private readonly List<PdfObject2> objectStreams = new List<PdfObject2>();
 
         public StreamHelper(PdfDocumentCore document, RewindableStream reader)
             : base(document, reader)
@@ -148,6 +150,13 @@ namespace Pdf.Internal
                     Decrypt(obj, security, obj.IndirectObject.mumg, obj.IndirectObject.lixe);
                 }
             }
+            // Object streams are read once decrypted; an object read after one of them is put back where its
+            // older version in that stream replaced it.
+            foreach (PdfObject2 obj in this.objectStreams)
+            {
+                if (obj is PdfStream && ((PdfStream)obj).TypeName == "ObjStm") dnjo(this.Document, (PdfStream)obj);
+                else if (obj.ListLink == null) this.Document.AddObject(obj);
+            }
         }
 
         private static void Decrypt(PdfObject2 value, PdfDocumentSecurity security, int number, int generation)
@@ -162,9 +171,9 @@ namespace Pdf.Internal
         private void OnObjectRead(PdfObject2 obj)
         {
             PdfStream stream = obj as PdfStream;
+            if (this.objectStreams.Count > 0 || (stream != null && stream.TypeName == "ObjStm")) this.objectStreams.Add(obj);
             if (stream == null) return;
             if (stream.TypeName == "XRef") this.RegisterTrailer(stream);
-            else if (stream.TypeName == "ObjStm") dnjo(this.Document, stream);
         }
 
         private void RegisterTrailer(PdfDictionary trailer)
