@@ -162,7 +162,7 @@ namespace Pdf.Internal {
 			byte[] v = BitConverter.GetBytes(f);
 			int i = 0;
 			for (int k = 0; k < v.Length; k++)
-				i = (i << 8) + v[k];
+				i = (i << 8) + v[BitConverter.IsLittleEndian ? v.Length - 1 - k : k];
 			return i;
 		}
 
