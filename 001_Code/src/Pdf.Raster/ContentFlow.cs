@@ -496,7 +496,7 @@ null;
         public virtual bool ArrangeContent(AcmContent target)
         {
             if ((object)target == (object)content)
-                verticalShift = ComputeVerticalShift();
+                verticalShift = Math.Max(0, ComputeVerticalShift());
             AcmHorizontalAlign align = content.iqjs();
             if (align != AcmHorizontalAlign.Left)
             {
@@ -786,8 +786,8 @@ new RectangleF(0, y, line.Width, endOffset - y), 0, 0, 0, null, Magnification.Zo
                 {
                     if (line.NextBlock == null)
                         RequestNextLine();
-                    line = line.NextBlock;
                     total += line.Height;
+                    line = line.NextBlock;
                     y = 0f;
                 }
                 endMark =
