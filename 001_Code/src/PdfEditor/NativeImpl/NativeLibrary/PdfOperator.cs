@@ -1098,6 +1098,12 @@ internal abstract class PdfOperator {
     }
     public float WordSpacing { get { return wordSpacing; } }
     public float CharSpacing { get { return charSpacing; } }
+    protected override void WriteOperands(List<PdfObject2> output)
+    {
+      output.Add(new PdfNumber(wordSpacing));
+      output.Add(new PdfNumber(charSpacing));
+      base.WriteOperands(output);
+    }
   }
   public class StrokeColorSpaceOperator : PdfOperator , IOperator {
     private  VELTELIX.Pdf.Drawing.PdfColorSpace colorSpace;
