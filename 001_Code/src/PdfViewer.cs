@@ -123,7 +123,10 @@ namespace Pdf.Internal
         void OnFileDialog(object sender, FileDialogEventArgs e)
         {
             if (!string.IsNullOrEmpty(_savePath))
+            {
                 e.Continue(new string[] { _savePath });
+                _savePath = null;
+            }
         }
         void OnLaunchUrl(object sender, LaunchUrlEventArgs e)
         {
