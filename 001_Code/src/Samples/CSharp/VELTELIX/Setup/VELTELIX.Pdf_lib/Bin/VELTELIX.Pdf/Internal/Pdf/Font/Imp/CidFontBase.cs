@@ -22,7 +22,8 @@ namespace Pdf.Internal
             }
             else
             {
-                this.descendantFont = null;
+                this.registry = null;
+                this.ordering = null;
             }
             this.defaultWidth = this.descendantFont.GetFloat("DW", 1000);
         }
