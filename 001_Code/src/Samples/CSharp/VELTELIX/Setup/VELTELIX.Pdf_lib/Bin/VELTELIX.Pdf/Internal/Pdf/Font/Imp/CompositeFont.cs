@@ -85,9 +85,11 @@ namespace Pdf.Internal
             int code = data[offset] & 0xff;
             if (length == 2)
             {
-                code = (code * 256 + data[offset + 1]) & 0xff;
+                code = code * 256 + (data[offset + 1] & 0xff);
             }
-            return this.glyphNamesByCode[code];
+            string name;
+            this.glyphNamesByCode.TryGetValue(code, out name);
+            return name;
         }
         /// <summary>
         /// 计算一组字符的宽度。
@@ -109,7 +111,9 @@ namespace Pdf.Internal
         }
         private int GetCodeForText(string text)
         {
-            return this.codesByText[text];
+            int code;
+            this.codesByText.TryGetValue(text, out code);
+            return code;
         }
         /// <summary>
         /// 创建字体描述信息。
