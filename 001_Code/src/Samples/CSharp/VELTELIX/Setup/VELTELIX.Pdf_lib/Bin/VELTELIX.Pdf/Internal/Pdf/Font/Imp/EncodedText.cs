@@ -98,7 +98,7 @@ namespace Pdf.Internal
                         block.CharLength = (byte)code_length;
                         int code = decoder.MapCode(code_length, c1, c2);
                         block.CharCode = code;
-                        if (code >= 0x7fff)
+                        if (code > 0xffff)
                         {
                             stream.WriteByte((byte)((code >> 24) & 0xff));
                             stream.WriteByte((byte)((code >> 16) & 0xff));
