@@ -248,7 +248,7 @@ namespace Pdf.Internal
             }
             else
             {
-                text.Append(glyphName[0]);
+                text.Append(glyphName);
             }
             return code;
         }
