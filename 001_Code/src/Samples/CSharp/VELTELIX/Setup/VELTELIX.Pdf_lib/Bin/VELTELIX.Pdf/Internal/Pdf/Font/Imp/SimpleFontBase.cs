@@ -117,7 +117,7 @@ namespace Pdf.Internal
                     if (font != null)
                     {
                         GlyphEncoding encoding = (GlyphEncoding)this.ToUnicodeMap;
-                        for (int c = first_char; c <= last_char; c++)
+                        for (int c = 0; c <= 255; c++)
                         {
                             string glyph_name = encoding.GetGlyphName(c);
                             this.widths[c] = font.GetGlyphWidth(glyph_name);
