@@ -33,7 +33,8 @@ namespace Pdf.Internal
             {
                 glyph_name = encoding.GetGlyphNameForChar((char)code);
             }
-            GlyphInfo glyph = this.Program.GetGlyph(glyph_name, code);
+            FontProgram program = this.Program;
+            GlyphInfo glyph = program != null ? program.GetGlyph(glyph_name, code) : null;
             if (glyph != null)
             {
                 RectangleF r = glyph.BoundingBox;
