@@ -183,7 +183,7 @@ namespace Pdf.Internal
 
 			// Combine groups in oder into a minimal set of CMAP.
 			List<CmapTable.CodeRangeMapping> reorder = new List<CmapTable.CodeRangeMapping>();
-			for (int i = 0; i < groups.Count - 1; i++)
+			for (int i = 0; i < groups.Count; i++)
 			{
 				CmapTable.CodeRangeMapping curr = groups[i];
 
@@ -260,6 +260,7 @@ namespace Pdf.Internal
 			}
 
 			CmapTable merged = new CmapTable();
+			merged.HasDefaultEncoding = msUnicodeCount > 0;
 			if (needFormat12)
 			{
 				merged.groupTable = new Format12Subtable(reorder.ToArray());
