@@ -217,5 +217,33 @@ namespace Enterprise.Tests
             Assert.Contains("Hello VELTELIX", text);
             Assert.Contains("Hand made", text);
         }
+
+        [Fact]
+        public void MergedDocumentsShareOneFontProgramWhoseCharacterMapReads()
+        {
+            string first = TempFile("merge-font-first.pdf"), second = TempFile("merge-font-second.pdf");
+            CreateDocument().Save(first);
+            PdfDocument other = new PdfDocument();
+            PdfTextLayer layer = new PdfTextLayer { Font = new PdfFont("DejaVu Sans", 18) };
+            layer.Contents.Add(new PdfTextContent("Zebra crossing") { Offset = new PdfPoint(72, 720) });
+            other.Pages.Add().Contents.Add(layer);
+            other.Save(second);
+            string file = TempFile("merge-font.pdf");
+            PdfDocument.Merge(new PdfDocument(first), new PdfDocument(second)).Save(file);
+
+            // Both DejaVu Sans subsets now use one merged program (its character map in format 12).
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            MatchCollection programs = Regex.Matches(raw, @"/FontFile2 (\d+) 0 R\s*/FontName /[A-Z]{6}\+DejaVu#20Sans");
+            Assert.Equal(2, programs.Count);
+            Assert.Equal(programs[0].Groups[1].Value, programs[1].Groups[1].Value);
+            Match stream = new Regex(@"\n" + programs[0].Groups[1].Value + @" 0 obj\s*<<[^>]*/Length (\d+)[^>]*>>\s*stream\r?\n").Match(raw);
+            string font = TempFile("merged.ttf");
+            using (var input = new MemoryStream(File.ReadAllBytes(file), stream.Index + stream.Length + 2, int.Parse(stream.Groups[1].Value) - 2))
+            using (var inflate = new System.IO.Compression.DeflateStream(input, System.IO.Compression.CompressionMode.Decompress))
+            using (FileStream output = File.Create(font))
+                inflate.CopyTo(output);
+            // fontconfig reads the merged program's character map: the text's characters are mapped.
+            Assert.StartsWith("20-7e ", Run("fc-query", "--format %{charset} " + Quote(font)));
+        }
     }
 }

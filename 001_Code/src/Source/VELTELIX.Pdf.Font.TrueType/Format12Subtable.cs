@@ -74,7 +74,7 @@ namespace Pdf.Internal
 
 		public void Write(BigEndianWriter writer)
 		{
-			writer.csjf(10); // Format
+			writer.csjf(12); // Format
 			writer.csjf(0); // Reserved
 			// Length in bytes of the subtable.
 			uint length = (uint)(16 + this.GroupCount * 12);
