@@ -142,7 +142,7 @@ namespace Pdf.Internal
 						CmapTable.CodeRangeMapping g = new CmapTable.CodeRangeMapping();
 						g.StartCode = (uint)(end.StartCode + j);
 						g.EndCode = g.StartCode;
-						g.GlyphId = k;
+						g.GlyphId = (ushort)(k == 0 ? 0 : (k + end.IdDelta) & 0xffff);
 						OnMappingFound(g);
 						group.Add(g);
 					}
@@ -247,7 +247,7 @@ namespace Pdf.Internal
 				this.SegCountX2 = (ushort)(segCount * 2);
 				this.EntrySelector = 0;
 				int i = 2;
-				while (i < segCount)
+				while (i <= segCount)
 				{
 					this.EntrySelector++;
 					i *= 2;
