@@ -89,7 +89,7 @@ namespace Pdf.Internal
 				}
 
                 if (firstCol == 0) py += headerOffset;
-				if (cp < 0) AddSpanOffset(ref py, slices, pageNum, spans, scale);
+				if (cp < 0) AddSpanOffset(ref py, slices, firstCol, spans, scale);
 			}
 
             // Location refers to the top left corner.
