@@ -131,21 +131,21 @@ namespace Pdf.Internal
 
 						if (pr.Content != last)
 						{
-							last = pr.Content;
-							var style = last.iwgj();
+							var style = pr.Content.iwgj();
 							var fontName = style.FontName;
 							var fontSize = style.FontSize;
 							var fontStyle = style.FontStyle;
 							var foreColor = style.ForegroundColor;
 							if ((fontName != name) || (fontSize != this.fontSize) || (fontStyle != this.fontStyle) || (foreColor != this.color))
 							{
+								Break(x - xpos);
 								this.name = fontName;
 								this.fontSize = fontSize;
 								this.fontStyle = fontStyle;
 								this.color = foreColor;
 								Reset();
-								Break(x - xpos);
 							}
+							last = pr.Content;
 						}
 
 						foreach (var pset in pr.Tokens)
