@@ -27,6 +27,7 @@ namespace VELTELIX.Pdf.Contents
 		public PdfTextContent(string text)
 		{
 			this.Text=text;
+			this.InitFields();
 		}
 
 		internal PdfTextContent(PdfOperator.TextRun op)
@@ -297,7 +298,7 @@ namespace VELTELIX.Pdf.Contents
 						advance/=1000;
 						
 						matrix = new PdfMatrix(1, 0, 0, 1, advance, 0);
-						context.CurrentMatrix.Multiply(position);
+						context.CurrentMatrix.Multiply(matrix);
 						context.GraphicsTarget.MultiplyTransform((System.Drawing.Drawing2D.Matrix)matrix);
                     }
                 }
