@@ -43,13 +43,14 @@ namespace Pdf.Internal
 			}
 			set
 			{
-				if(xObject!=value)
+				if(xObject!=value || key!=null)
 				{
 					if(value!=null)
 					{
                         PdfDocument document = value.Document;
                         if (document == null) throw new Exception("The XObject must be added into the document first.");
 					}
+					key = null;
 					xObject = value;
 				}
 			}
