@@ -230,7 +230,7 @@ namespace Pdf.Internal
             objectTable.Rebuild(this);
             if (incrementalUpdate)
             {
-                infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.mumg));
+                if (infoKey != null) infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.mumg));
                 LoadObject(parser, rootKey.mumg);
                 SetCatalog(null);
                 PdfDictionary pages;
@@ -530,7 +530,10 @@ namespace Pdf.Internal
                         PdfObject2 obj;
                         obj = FindObject(key);
                         obj.ListIndex = offset;
-                        writer = new ContentWriter();
+                        if (obj != encryptDictionary && obj != unencryptedDictionary)
+                            writer = new ContentWriter(obj.IndirectObject, documentSecurity);
+                        else
+                            writer = new ContentWriter();
                         obj.pbbe(writer);
                         offset += writer.WriteTo(output);
                         obj.mumi = offset;
@@ -558,7 +561,7 @@ namespace Pdf.Internal
             PdfDictionary trailer;
             trailer = new PdfDictionary();
             trailer["Root"] = new PdfReference(catalog);
-            trailer["Info"] = new PdfReference(infoDictionary);
+            if (infoDictionary != null) trailer["Info"] = new PdfReference(infoDictionary);
             trailer["ID"] = id;
             if (encryptDictionary != null)
                 trailer["Encrypt"] = new PdfReference(encryptDictionary);
