@@ -204,6 +204,9 @@ namespace Pdf.Internal {
             if (!hasTable) {
                 return true;
             }
+            if (fonts[0].Hmtx == null) {
+                return false;
+            }
             int glyphCount = fonts[0].Maxp.NumGlyphs;
             int metricCount = fonts[0].Hhea.NumberOfHMetrics;
             if (metricCount > glyphCount) {
@@ -215,6 +218,9 @@ namespace Pdf.Internal {
                 HorizontalMetric merged = null;
                 for (int j = 0; j < fonts.Length; j++) {
                     HmtxTable table = fonts[j].Hmtx;
+                    if (table == null) {
+                        continue;
+                    }
                     HorizontalMetric metric = null;
                     int index = i;
                     if (table.Metrics != null) {
