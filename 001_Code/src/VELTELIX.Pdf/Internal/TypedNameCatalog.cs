@@ -67,6 +67,12 @@ namespace Pdf.Internal
                     if(CompareKeys(key,max)>0)return null;
                 }
                 PdfObject2 value=null;
+                if(_PairList!=null)
+                {
+                    for(int i=0;i+1<_PairList.Count;i+=2)
+                        if(CompareKeys(key,ReadKey(_PairList[i]))==0)return _PairList[i+1];
+                    return null;
+                }
                 if(_Map!=null&&_Map.TryGetValue(key,out value))
                     return value;
                 //只有当第一次的Dictionary中没找到时，才到子目标中
@@ -93,6 +99,7 @@ namespace Pdf.Internal
             if(_Limits!=null)_Limits.Clear();
             catalog["Limits"]=null;
             SetInChildCatalogs(this);
+            catalog["Kids"]=null;
         }
         //获取最扁平化的List
         public KeyValuePair<A,PdfObject2>[] GetEntries()
@@ -219,7 +226,7 @@ namespace Pdf.Internal
         {
             string a=(string)a0;
             string b=(string)b0;
-            return string.Compare(a,b);
+            return string.CompareOrdinal(a,b);
         }
     }
     internal class NumberTree:NameTreeNode<int>
