@@ -19,7 +19,7 @@ namespace Pdf.Internal
                 PdfDictionary dictionary = obj as PdfDictionary;
                 if (dictionary == null) continue;
                 if (dictionary.TypeName != "XObject") continue;
-                if (dictionary.SubtypeName != "FormXObject") continue;
+                if (dictionary.SubtypeName != "Form") continue;
                 PdfFormXObject form = new PdfFormXObject((PdfStream)dictionary);
                 this.Add(form);
             }
