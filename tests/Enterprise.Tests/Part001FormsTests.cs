@@ -162,6 +162,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ComboBoxWithoutItemsIsSaved()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfComboBoxField city = new PdfComboBoxField { Name = "city" };
+            doc.Fields.Add(city);
+            Place(doc.Pages[0], city, new RectangleF(72, 490, 120, 20));
+            string file = TempFile("form-combo-empty.pdf");
+            doc.Save(file);
+            Assert.IsType<PdfComboBoxField>(new PdfDocument(file).Fields["city"]);
+        }
+
+        [Fact]
         public void LoadedRadioButtonGroupListsItsButtonsAndTheSavedIndex()
         {
             PdfDocument doc = CreateDocument(1);

@@ -173,9 +173,9 @@ namespace VELTELIX.Pdf
 			if ( this is PdfListBoxField )
 				singleLine = false;
 			int index = selectedIndexValue;
-			if ( index < 0 || index >= itemCollection . Count )
+			if ( index < 0 || index >= Items . Count )
 				index = 0;
-			if ( itemCollection . Count > 0 )
+			if ( Items . Count > 0 )
 			{
 				PdfListItem item = itemCollection [ index ] ;
 				if ( string . IsNullOrEmpty ( item . Text ) == false )
