@@ -95,7 +95,7 @@ namespace Pdf.Internal
                 {
                     try
                     {
-                        int seconds = int.Parse(fields[4], System.Globalization.CultureInfo.InvariantCulture);
+                        long seconds = long.Parse(fields[4], System.Globalization.CultureInfo.InvariantCulture);
                         cookie.Expires = UnixEpoch.AddSeconds(seconds);
                     }
                     catch
@@ -103,7 +103,7 @@ namespace Pdf.Internal
                     }
                 }
                 cookie.Name = fields[5];
-                cookie.Value = Uri.UnescapeDataString(fields[6]);
+                cookie.Value = fields[6];
                 return cookie;
             }
             return null;
@@ -120,7 +120,7 @@ namespace Pdf.Internal
             string expires = "0";
             if (cookie.Expires != DateTime.MinValue)
             {
-                int seconds = (int)(cookie.Expires - UnixEpoch).TotalSeconds;
+                long seconds = (long)(cookie.Expires - UnixEpoch).TotalSeconds;
                 if (seconds > 0)
                     expires = seconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
