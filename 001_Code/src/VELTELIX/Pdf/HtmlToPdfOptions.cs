@@ -108,7 +108,7 @@ namespace VELTELIX.Pdf
             ColumnCount = -1;
             AutoFitX = HtmlToPdfAutoFitMode.ShrinkToFit;
             AutoFitY = HtmlToPdfAutoFitMode.None;
-            SSLVerificationMode = SSLVerificationMode.None;
+            SSLVerificationMode = SSLVerificationMode.VerifyHost;
         }
 
         /// <summary>Page size; empty = the page's own @page size, else Letter.</summary>
