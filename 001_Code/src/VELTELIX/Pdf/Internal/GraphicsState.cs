@@ -524,6 +524,8 @@ namespace Pdf.Internal
 				{
 					PdfOperator.SetGraphicsStateOperator op = (PdfOperator.SetGraphicsStateOperator)operand;
 					PdfDictionary dict = resources[ProcessStatus.Idle, op.StateName] as PdfDictionary;
+					if (dict == null)
+						return;
 
 					PdfOperator.StrokeAdjustOperator strokeOverprint = null;
 					PdfOperator.FillAdjustOperator fillOverprint = null;
@@ -677,7 +679,7 @@ namespace Pdf.Internal
 				protected override void Process(GraphicsState state, object operand, ResourceManager resources)
 				{
 					PdfOperator.WordSpacingOperator op = (PdfOperator.WordSpacingOperator)operand;
-					state.textState.Rise = op.WordSpacing;
+					state.textState.WordSpacing = op.WordSpacing;
 				}
 			}
 
@@ -695,7 +697,7 @@ namespace Pdf.Internal
 				protected override void Process(GraphicsState state, object operand, ResourceManager resources)
 				{
 					PdfOperator.LeadingOperator op = (PdfOperator.LeadingOperator)operand;
-					state.textState.WordSpacing = op.Leading;
+					state.textState.Leading = op.Leading;
 				}
 			}
 
@@ -732,7 +734,7 @@ namespace Pdf.Internal
 				protected override void Process(GraphicsState state, object operand, ResourceManager resources)
 				{
 					PdfOperator.RiseOperator op = (PdfOperator.RiseOperator)operand;
-					state.textState.Leading = op.Rise;
+					state.textState.Rise = op.Rise;
 				}
 			}
 
@@ -847,7 +849,9 @@ namespace Pdf.Internal
 
             public static GraphicsState Pop()
             {
-                return Current.states.Pop();
+                if (Current.states.Count > 1)
+                    return Current.states.Pop();
+                return Current.states.Peek();
             }
 		}
 
