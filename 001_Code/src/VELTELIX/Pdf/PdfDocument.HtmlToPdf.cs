@@ -115,9 +115,10 @@ namespace VELTELIX.Pdf
                 if (drawn == count) return;
                 // Blank pages from there on make room for the rest.
                 int first = start + drawn;
+                List<int> blank = new List<int>();
                 for (int i = target.Pages.Count - 1; i >= first; i--)
                 {
-                    if (!target.Pages[i].mquv) target.Pages.RemoveAt(i);
+                    if (!target.Pages[i].mquv) { target.Pages.RemoveAt(i); blank.Insert(0, i); }
                 }
                 int rest = count - drawn;
                 // The drawn pages are left out of the copy, then given back: the caller counts the source's pages.
@@ -127,11 +128,11 @@ namespace VELTELIX.Pdf
                 target.GetDocumentImpl().AppendDocument(source.GetDocumentImpl());
                 for (int i = drawn - 1; i >= 0; i--) source.Pages.Insert(0, drawnPages[i]);
                 // Appended pages go where the blank pages were.
-                for (int i = 0; i < rest && first + i < before; i++)
+                for (int i = 0; i < rest && i < blank.Count; i++)
                 {
                     PdfPage page = target.Pages[before + i];
                     target.Pages.RemoveAt(before + i);
-                    target.Pages.Insert(first + i, page);
+                    target.Pages.Insert(blank[i], page);
                 }
                 if (cache != null)
                 {
