@@ -193,6 +193,27 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ReadOnlyOnALoadedRadioButtonKeepsItARadioButton()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfRadioButtonGroup size = new PdfRadioButtonGroup { Name = "size" };
+            foreach (string value in new[] { "S", "M" }) size.Children.Add(new PdfRadioButtonField { Value = value });
+            doc.Fields.Add(size);
+            for (int i = 0; i < 2; i++) Place(doc.Pages[0], size.Children[i], new RectangleF(72 + 30 * i, 600, 12, 12));
+            string file = TempFile("form-radio-readonly.pdf");
+            doc.Save(file);
+
+            // The buttons inherit the radio flag from the group: setting ReadOnly adds to it.
+            PdfDocument loaded = new PdfDocument(file);
+            loaded.Fields["size"].Children[0].ReadOnly = true;
+            string changed = TempFile("form-radio-readonly-changed.pdf");
+            loaded.Save(changed);
+            PdfField button = new PdfDocument(changed).Fields["size"].Children[0];
+            Assert.IsType<PdfRadioButtonField>(button);
+            Assert.True(button.ReadOnly);
+        }
+
+        [Fact]
         public void LinkWithUriActionAndTextAnnotation()
         {
             PdfDocument doc = CreateDocument(1);

@@ -286,7 +286,8 @@ namespace VELTELIX.Pdf
 
         internal void SetFlag(FlagBit bit, bool on)
         {
-            int flags = ngkx().GetInt("Ff", 0);
+            PdfNumber inherited = InheritedEntry(ngkx(), "Ff") as PdfNumber;
+            int flags = inherited == null ? 0 : inherited.IntValue;
             flags = on ? flags | (int)bit : flags & ~(int)bit;
             ngkx()["Ff"] = new PdfNumber(flags);
             sewx = true;
