@@ -125,7 +125,7 @@ namespace VELTELIX.Pdf
         }
         internal AccessMode GetDirection()
         {
-            return (AccessMode)this.GetDictionary().GetInt("Direction", 0);
+            return this.GetDictionary().GetEnum<AccessMode>("Direction");
         }
         internal void SetDirection(AccessMode direction)
         {
