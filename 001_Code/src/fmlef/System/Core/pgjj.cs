@@ -117,13 +117,13 @@ namespace Pdf.Internal
           AcmColumn col = pd.Columns[i];
           if (i > 0) pos = 0;
 
-          rect = new RectangleF(
+          RectangleF colRect = new RectangleF(
             col.Position,
             rect.Top + pos,
             col.Width,
             rect.Height - pos
           );
-          this.AppendLine(page, null, rect, pos > 0);
+          this.AppendLine(page, null, colRect, pos > 0);
         }
       }
     }
