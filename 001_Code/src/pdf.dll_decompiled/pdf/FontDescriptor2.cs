@@ -38,11 +38,11 @@ namespace Pdf.Internal
 			this.boundingBox = new PdfRectangle(num, num2, num3, num4);
 			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.CapHeight != 0)
 			{
-				this.stemV = this.ToPdfUnits((float)fontProgram.Os2.CapHeight);
+				this.capHeight = this.ToPdfUnits((float)fontProgram.Os2.CapHeight);
 			}
 			else
 			{
-				this.stemV = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
+				this.capHeight = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
 			}
 			this.wordSpacing = this.ToPdfUnits((float)fontProgram.Hhea.AdvanceWidthMax);
 			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.XHeight != 0)
