@@ -148,7 +148,8 @@ namespace Pdf.Internal
 				horizontalScale = this.horizontalScale,
 				wordSpacing = this.wordSpacing,
 				renderingMode = this.renderingMode,
-				leading = this.leading
+				leading = this.leading,
+				font = this.font
 			};
 		}
 
@@ -202,7 +203,7 @@ namespace Pdf.Internal
 			}
 			if (this.rise != null)
 			{
-				writer.Write(new PdfOperator.WordSpacingOperator(this.rise.Value));
+				writer.Write(new PdfOperator.RiseOperator(this.rise.Value));
 			}
 			if (this.characterSpacing != null)
 			{
@@ -210,7 +211,7 @@ namespace Pdf.Internal
 			}
 			if (this.wordSpacing != null)
 			{
-				writer.Write(new PdfOperator.LeadingOperator(this.wordSpacing.Value));
+				writer.Write(new PdfOperator.WordSpacingOperator(this.wordSpacing.Value));
 			}
 		}
 
