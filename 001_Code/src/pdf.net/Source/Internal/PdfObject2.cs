@@ -711,7 +711,11 @@ namespace Pdf.Internal
         {
             PdfStream result;
             if (encodedData == null)
-                result = new PdfStream(this, decodedData, -1, SortOrder.None);
+            {
+                result = new PdfStream(this, null, -1, SortOrder.None);
+                result.encodedData = null;
+                result.SetDecoded(decodedData);
+            }
             else
                 result = new PdfStream(this, encodedData, -1, SortOrder.None);
             return CopyOwnerTo(result);
