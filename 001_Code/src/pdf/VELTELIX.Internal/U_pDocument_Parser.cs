@@ -63,7 +63,8 @@ namespace Pdf.Internal
 
 		protected void PopReader()
 		{
-			this.currentReader = this.readerStack.Pop();
+			this.readerStack.Pop();
+			this.currentReader = this.readerStack.Count > 0 ? this.readerStack.Peek() : null;
 		}
 
 		protected void ThrowParseError(object message)
