@@ -46,7 +46,7 @@ namespace Pdf.Internal
         {
             get
             {
-                if (page == null) return sourceStart < 0 && sourceEnd < 0;
+                if (page == null) return sourceStart >= 0 || sourceEnd >= 0;
                 return page.mquv;
             }
         }

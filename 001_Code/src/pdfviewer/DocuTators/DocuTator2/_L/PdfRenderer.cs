@@ -622,7 +622,7 @@ namespace Pdf.Internal
 
 		private static bool _ws(PageSlice run)
 		{
-			return run.HasContent && run.Length < 10;
+			return !run.HasContent && run.Length < 10;
 		}
 
 		private PageSlice _ToDrawDocOnly(string html, string baseUrl)
