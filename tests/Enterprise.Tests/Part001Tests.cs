@@ -190,6 +190,23 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadLzwEncodedContentAndSaveAgain()
+        {
+            // "BT /F1 24 Tf 72 100 Td (LZW LZW LZW made) Tj ET", LZW encoded (early change), in hex
+            string body = "80108A820179186220190D04054330806E32100C4603085990402826168AE208CC6E3A2036984C86514C2CD42022952020>";
+            byte[] pdf = HandWrittenPdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Filter [/ASCIIHexDecode /LZWDecode] /Length " + body.Length + " >>\nstream\n" + body + "\nendstream");
+            Assert.Contains("LZW LZW LZW made", PdfText(pdf));
+            string saved = TempFile("lzw-saved.pdf");
+            new PdfDocument(new MemoryStream(pdf)).Save(saved);
+            Assert.Contains("LZW LZW LZW made", PdfText(saved, layout: true));
+        }
+
+        [Fact]
         public void LoadingSomethingElseThanPdfFails()
         {
             Assert.ThrowsAny<Exception>(() => new PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes("not a pdf file"))));

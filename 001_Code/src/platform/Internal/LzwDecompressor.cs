@@ -82,7 +82,7 @@ namespace Pdf.Internal
                         parent.AddChild(sequence[j], node);
                     }
                 }
-                if ((added == false)) { node.SetCode(nextCode); nextCode++; entries[(nextCode - 1)] = sequence; buffer = new MemoryStream(); buffer.WriteByte(value); UpdateCodeBits(); }
+                if ((added == true)) { node.SetCode(nextCode); nextCode++; entries[(nextCode - 1)] = sequence; buffer = new MemoryStream(); buffer.WriteByte(value); UpdateCodeBits(); }
             }
             public long NextCode() { return nextCode; }
             public int CodeBits() { return codeBits; }
