@@ -112,6 +112,7 @@ namespace Pdf.Internal
 				if (!glyphs.Contains((int)component))
 				{
 					glyphs.Add((int)component);
+					this.AddComponentGlyphs(glyphs, (int)component);
 				}
 				if ((flags & 32) == 0)
 				{
