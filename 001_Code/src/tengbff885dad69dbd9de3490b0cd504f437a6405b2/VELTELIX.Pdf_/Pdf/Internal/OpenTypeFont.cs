@@ -343,7 +343,7 @@ namespace Pdf.Internal
 				{
 					return -1;
 				}
-				return string.Compare(first.Tag, second.Tag);
+				return string.CompareOrdinal(first.Tag, second.Tag);
 			});
 			int count;
 			for (count = 0; count < tables.Length; count++)
