@@ -248,9 +248,14 @@ namespace Pdf.Internal
         {
             if (position < sayv || position >= sayw) return null;
             SpanNode node = this;
+            int offset = 0;
             for (int i = 0; i < children.Count; i++)
             {
-                if (children[i].HasFlag) node = Flatten(node, i);
+                if (children[i].HasFlag)
+                {
+                    node = Flatten(node, i + offset);
+                    offset += children[i].children.Count - 1;
+                }
             }
             return node.SplitCore(position, hitTest);
         }
