@@ -51,7 +51,7 @@ namespace VELTELIX.Pdf.Tools
                     int grayScale = (int)((originalColor.R * .2989) + (originalColor.G * .587) + (originalColor.B * .114));
 
                     // new colors
-                    Color grayColor = Color.FromArgb(grayScale, grayScale, grayScale);
+                    Color grayColor = Color.FromArgb(originalColor.A, grayScale, grayScale, grayScale);
 
                     retGrayImage.SetPixel(x, y, grayColor);
                 }
