@@ -50,7 +50,8 @@ namespace Borders.Internal
             {
                 if (stream == null)
                     throw new ArgumentException("Missing image resource " + resourceName);
-                return new Bitmap(stream);
+                using (Bitmap source = new Bitmap(stream))
+                    return new Bitmap(source);
             }
         }
 
