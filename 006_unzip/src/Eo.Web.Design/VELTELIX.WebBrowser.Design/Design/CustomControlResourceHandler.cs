@@ -156,9 +156,9 @@ namespace Borders.Internal
             if (aPath != null && aPath.Length > 0)
             {
                 aPath = aPath.Replace(LOCALHOST_BASE_STRING, string.Empty);
-                if (aPath.Length > 0 && aPath[0] == '\\')
+                if (aPath.Length > 0 && (aPath[0] == '\\' || aPath[0] == '/'))
                 {
-                    aPath = aPath.Substring(1);
+                    aPath = aPath.TrimStart('\\', '/');
                 }
             }
 
