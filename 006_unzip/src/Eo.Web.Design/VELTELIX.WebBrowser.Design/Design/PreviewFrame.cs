@@ -22,7 +22,7 @@ namespace Borders.Internal
 
         ~PreviewHost()
         {
-            Dispose();
+            Dispose(false);
         }
 
         public void Attach(WebControl anOwner, object content, string aHostDirectory)
@@ -50,8 +50,16 @@ namespace Borders.Internal
 
         public void Dispose()
         {
-            _browser.Destroy();
+            Dispose(true);
             GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _browser.Destroy();
+            }
         }
 
     }
