@@ -228,12 +228,13 @@ namespace Borders.Internal
 			// 
 			// btnHelp
 			// 
-			this.btnHelp.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.btnHelp.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.btnHelp.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnHelp.Location = new System.Drawing.Point(360, 460);
 			this.btnHelp.Name = "btnHelp";
 			this.btnHelp.TabIndex = 11;
 			this.btnHelp.Text = "&Help";
+			this.btnHelp.Click += new System.EventHandler(this.btnHelp_Click);
 			// 
 			// mnuImages
 			// 
@@ -450,7 +451,8 @@ namespace Borders.Internal
 					path = services.GetStyleName(path, context);
 					stream = (new WebClient ()).OpenRead(path);
 				}
-				return System.Drawing.Image.FromStream(stream);
+				using (System.Drawing.Image streamImage = System.Drawing.Image.FromStream(stream))
+					return new System.Drawing.Bitmap(streamImage);
 			}
 			catch
 			{
@@ -525,7 +527,7 @@ namespace Borders.Internal
 							try
 							{
 								image = LoadImage(slot.Kind);
-								int left = GetDisplayColumn(col) * cellWidth;
+								int left = col * cellWidth;
 								int top = row * cellHeight;
 								int width = image.Width;
 								if (imageWidth > 0) width = imageWidth;
@@ -536,7 +538,7 @@ namespace Borders.Internal
 							}
 							catch
 							{
-								DrawErrorImage(e.Graphics, GetDisplayColumn(col) * cellWidth, row * cellHeight, cellWidth, cellHeight);
+								DrawErrorImage(e.Graphics, col * cellWidth, row * cellHeight, cellWidth, cellHeight);
 							}
 							finally
 							{
@@ -566,20 +568,20 @@ namespace Borders.Internal
 								}
 
 								e.Graphics.DrawString(slot.Description, Font, Brushes.Black, 
-									new RectangleF(GetDisplayColumn(col) * cellWidth + cellWidth, row * cellHeight, 200, cellHeight), format);
+									new RectangleF(col * cellWidth + cellWidth, row * cellHeight, 200, cellHeight), format);
 							}
 						}
 					}
 					if (hoverSlot != null && GetDisplayColumn(hoverSlot.Column) == col && hoverSlot.Row == row)
 					{
 						Pen hoverPen = new Pen(SystemColors.Highlight, 1);
-						e.Graphics.DrawRectangle(hoverPen, GetDisplayColumn(col) * cellWidth, row * cellHeight, cellWidth, cellHeight);												 
+						e.Graphics.DrawRectangle(hoverPen, col * cellWidth, row * cellHeight, cellWidth, cellHeight);												 
 					}
 
 					if (selectedSlot != null && GetDisplayColumn(selectedSlot.Column) == col && selectedSlot.Row == row)
 					{
 						Pen selectPen = new Pen(Brushes.Black, 1);
-						e.Graphics.DrawRectangle(selectPen, GetDisplayColumn(col) * cellWidth, row * cellHeight, cellWidth, cellHeight);												 
+						e.Graphics.DrawRectangle(selectPen, col * cellWidth, row * cellHeight, cellWidth, cellHeight);												 
 					}
 
 				
@@ -818,6 +820,11 @@ namespace Borders.Internal
 			// Clear customized image URLs
 			selectedSlot = null;
 			pbImages.Invalidate();
+		}
+
+		private void btnHelp_Click(object sender, System.EventArgs e)
+		{
+			HelpLauncher.ShowHelpTopic(this, "VELTELIX.Web.TreeView.LineImages.html", Text);
 		}
 
 		private void btnFolder_Click(object sender, System.EventArgs e)
