@@ -411,6 +411,18 @@ namespace Enterprise.Tests
             Assert.Equal("<b>\r\n  x\r\n</b>\r\n", shown);
         }
 
+        // Job: a calendar's title template, not set yet and with no default, opens empty in the editor and gets its text.
+        [Fact]
+        public void ClientTemplateEditorEditsAnUnsetTemplate()
+        {
+            var service = new EditorService(null, form => { ((TemplateEditorForm)form).TemplateText = "<b>Title</b>"; return DialogResult.OK; });
+            bool changed = false;
+            var property = TypeDescriptor.GetProperties(typeof(VELTELIX.Web.Calendar))["TitleTemplate"];
+            VELTELIX.Web.ClientTemplate template = new WebControlEditors().EditClientTemplate(new PropertyContext(property), service, null, ref changed);
+            Assert.True(changed);
+            Assert.Equal("<b>Title</b>", template.Text);
+        }
+
         class PropertyContext : ITypeDescriptorContext
         {
             public PropertyContext(PropertyDescriptor property) { PropertyDescriptor = property; }

@@ -219,7 +219,7 @@ namespace Borders.Internal
                 }
                 ArrayList lines = new ArrayList();
                 int minIndent = 0x7fffffff;
-                using (StringReader reader = new StringReader(text))
+                using (StringReader reader = new StringReader(text ?? string.Empty))
                 {
                     string rawLine;
                     while ((rawLine = reader.ReadLine()) != null)
