@@ -16,6 +16,8 @@ namespace App.Internal
 
         private RequestKey key;
 
+        private WeakReference selfReference;
+
         public static BrowserObjectProxy GetOrCreate<T>(WebView host, RequestKey key, object context) where T:VELTELIX.WebBrowser.BrowserObject, new()
         {
             long id = key.ToLong();
@@ -37,8 +39,15 @@ namespace App.Internal
 
             lock (typeof(BrowserObjectProxy))
             {
+                WeakReference reference;
+                if (instances.TryGetValue(id, out reference) && reference.IsAlive) proxy = (BrowserObjectProxy)reference.Target;
+                if (proxy != null)
+                {
+                    if (proxy.BrowserObject != null) proxy.BrowserObject.mkex(context);
+                    return proxy;
+                }
                 proxy = new BrowserObjectProxy(host, key);
-                instances[id] = new WeakReference(proxy);
+                proxy.selfReference = instances[id] = new WeakReference(proxy);
             }
             if(typeof(T)!=typeof(DefaultBrowserObject))
             {
@@ -70,13 +79,16 @@ namespace App.Internal
         private void Release(bool disposing)
         {
             var releasedKey = default(RequestKey);
+            var superseded = false;
             lock (typeof(BrowserObjectProxy))
             {
                 releasedKey = key;
                 if (releasedKey == null) return;
                 key = null;
                 var id = releasedKey.ToLong();
-                instances.Remove(id);
+                WeakReference current;
+                superseded = instances.TryGetValue(id, out current) && current != selfReference;
+                if (!superseded) instances.Remove(id);
             }
 
             if (BrowserObject != null)
@@ -84,7 +96,7 @@ namespace App.Internal
                 BrowserObject.brbn();
             }
             var owner = host;
-            if (owner != null)
+            if (owner != null && !superseded)
             {
                 if (!owner.lqfq)
                 {
