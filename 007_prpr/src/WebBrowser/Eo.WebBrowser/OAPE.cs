@@ -33,7 +33,7 @@ namespace App.Internal {
         public VELTELIX.WebBrowser.NavigationTask[] Reset() {
             // Return pending tasks together.
             VELTELIX.WebBrowser.NavigationTask[] pendingTasks = null;
-            if (this.state == NavigationState.Idle && this.queuedTasks != null) {
+            if (this.queuedTasks != null) {
                 pendingTasks = this.queuedTasks.ToArray();
             }
             // Cancel the navigation if it's started.
