@@ -45,7 +45,7 @@ namespace VELTELIX.WebBrowser {
           else { writer.WriteInt(data.Length); writer.WriteBytes(data); }
         }
       } else {
-        proxy.Key.WriteTo(writer);
+        if (proxy != null) proxy.Key.WriteTo(writer);
       }
     }
     public PostDataItemType Type {
@@ -110,8 +110,8 @@ namespace VELTELIX.WebBrowser {
       string[] parts = text.Split(new char[] { '&' });
       foreach (var part in parts) {
         int pos = part.IndexOf('=');
-        string key = part.Substring(0, pos);
-        string value = part.Substring(pos + 1);
+        string key = System.Net.WebUtility.UrlDecode(part.Substring(0, pos));
+        string value = System.Net.WebUtility.UrlDecode(part.Substring(pos + 1));
         fields.Add(key, value);
       }
       return true;
@@ -120,11 +120,12 @@ namespace VELTELIX.WebBrowser {
       System.Text.StringBuilder sb = new System.Text.StringBuilder();
       for (int i = 0; i < fields.Count; i++) {
         string k = fields.Keys[i];
-        string v = fields[k];
-        if (sb.Length > 0) sb.Append("&");
-        sb.Append(System.Net.WebUtility.UrlEncode(k));
-        sb.Append("=");
-        sb.Append(System.Net.WebUtility.UrlEncode(v));
+        foreach (string v in fields.GetValues(i) ?? new string[] { null }) {
+          if (sb.Length > 0) sb.Append("&");
+          sb.Append(System.Net.WebUtility.UrlEncode(k));
+          sb.Append("=");
+          sb.Append(System.Net.WebUtility.UrlEncode(v));
+        }
       }
       return System.Text.Encoding.UTF8.GetBytes(sb.ToString());
     }
