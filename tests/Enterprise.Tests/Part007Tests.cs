@@ -155,6 +155,33 @@ namespace Enterprise.Tests
             }
         }
 
+        // A secure cookie a handler sets is stored as secure: kept for https, not given to http.
+        [Fact]
+        public void ResourceHandler_SecureCookie_IsStoredAsSecure()
+        {
+            WebView view = CreateView();
+            view.RegisterResourceHandler(new SecureCookieHandler());
+            string host = "127.0.0.1:" + FreePort();
+            Assert.True(view.LoadUrl("https://" + host + "/login").WaitOne(10000));
+            Assert.True(Array.Find(engine.CookieManager.GetCookies("https://" + host + "/", true), c => c.Name == "token").Secure);
+            Assert.DoesNotContain(engine.CookieManager.GetCookies("http://" + host + "/", true), c => c.Name == "token");
+        }
+
+        private class SecureCookieHandler : ResourceHandler
+        {
+            public override bool Match(Request request)
+            {
+                return request.Url.EndsWith("/login");
+            }
+
+            public override void ProcessRequest(Request request, Response response)
+            {
+                response.ContentType = "text/html";
+                response.Cookies.Add(new Cookie("token", "abc") { Secure = true });
+                response.Write(Encoding.UTF8.GetBytes("<title>Signed in</title>"));
+            }
+        }
+
         [Fact]
         public void ResourceHandler_GetsTheCookiesStoredForItsUrl()
         {

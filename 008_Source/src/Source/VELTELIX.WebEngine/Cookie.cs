@@ -55,6 +55,11 @@ namespace VELTELIX.WebEngine
                         cookie.httpOnly = true;
                         continue;
                     }
+                    if ( string.Equals( text, "secure", StringComparison.OrdinalIgnoreCase ) )
+                    {
+                        cookie.secure = true;
+                        continue;
+                    }
                     if ( TrySplit( text, out key, out value ) )
                     {
                         if ( key != null ) key = key.ToLower();
