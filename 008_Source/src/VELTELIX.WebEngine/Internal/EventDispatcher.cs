@@ -18,9 +18,12 @@ namespace Host.Internal
         {
             ThreadState c = null;
             int threadid = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            if (_ThreadID2Controller.TryGetValue(threadid, out c)) return c;
-            c = new ThreadState();
-            _ThreadID2Controller[threadid] = c;
+            lock (_ThreadID2Controller)
+            {
+                if (_ThreadID2Controller.TryGetValue(threadid, out c)) return c;
+                c = new ThreadState();
+                _ThreadID2Controller[threadid] = c;
+            }
             return c;
         }
         bool IClearNotifier.IsAllClear
