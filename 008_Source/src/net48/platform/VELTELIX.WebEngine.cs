@@ -767,7 +767,7 @@ namespace Host.Internal {
 
                 Version lastVer = ReadVersion(cacheFolder);
                 if (lastVer != null) {
-                    if (lastVer.Equals(thisVer)) {
+                    if (!lastVer.Equals(thisVer)) {
                         DirectoryInfo cacheDirectory = new DirectoryInfo(cacheFolder);
 
                         FileInfo[] files = cacheDirectory.GetFiles();
