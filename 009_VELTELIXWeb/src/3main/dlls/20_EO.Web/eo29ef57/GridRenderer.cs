@@ -285,7 +285,10 @@ namespace App.Internal
 					exactBlankRowCount = 0;
 
 				if (exactBlankRowCount > 0)
+				{
 					gridCtx.SetPageSize(exactBlankRowCount);
+					estimatedRowCount = grid.Items.Count + exactBlankRowCount;
+				}
 			}
 
 			if (exactBlankRowCount == 0)
@@ -1824,7 +1827,8 @@ namespace App.Internal
 								if (changedCells[rowVal] == null)
 									changedCells[rowVal] = new bool[gridColumns.Count];
 
-								changedCells[rowVal][colVal] = true;
+								if (colVal >= 0)
+									changedCells[rowVal][colVal] = true;
 								rowStates[rowVal] = RowState.Modified;
 								break;
 						}
