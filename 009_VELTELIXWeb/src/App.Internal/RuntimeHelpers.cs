@@ -85,7 +85,7 @@ namespace App.Internal
         /// <summary>As <see cref="xmiz(string)"/>; the escaping keeps it safe inside an HTML attribute too.</summary>
         public static string xmiz(string text, bool forAttribute)
         {
-            return xmiz(text);
+            return forAttribute ? xmix(xmiz(text)) : xmiz(text);
         }
 
         /// <summary>Encodes a script for an HTML attribute value.</summary>
