@@ -141,7 +141,7 @@ namespace App.Internal {
             if (backImage == string.Empty)
                 return null;
 
-            if (string.Compare(backImage.Substring(0, 4), "url(", true) == 0) {
+            if (backImage.Length > 4 && string.Compare(backImage.Substring(0, 4), "url(", true) == 0) {
                 int start = -1, end = -1;
                 char c = backImage[4];
                 if (c == '"' || c == '\'') {
