@@ -309,8 +309,10 @@ namespace App.Internal
                 System.Web.UI.Control part = pager.Controls[i];
                 if (part is LiteralControl)
                     writer.Write(((LiteralControl)part).Text);
-                else
+                else if (part is PlaceHolder)
                     writer.Write(part.ID);
+                else
+                    part.RenderControl(writer);
                 writer.Flush();
                 parts[i] = text.ToString();
             }
