@@ -42,7 +42,8 @@ namespace App.Internal
             if (container != null)
                 container.RenderContent(writer);
             else
-                control.RenderControl(writer);
+                foreach (System.Web.UI.Control child in control.Controls)
+                    child.RenderControl(writer);
             control.RenderEndTag(writer);
         }
 
@@ -133,11 +134,11 @@ namespace App.Internal
             byte[] mac;
             using (System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(ticketKey))
                 mac = hmac.ComputeHash(data);
+            int diff = 0;
             for (int i = 0; i < 32; i++)
-            {
-                if (mac[i] != all[i])
-                    throw new HttpException(403, "Invalid download ticket.");
-            }
+                diff |= mac[i] ^ all[i];
+            if (diff != 0)
+                throw new HttpException(403, "Invalid download ticket.");
             return System.Text.Encoding.UTF8.GetString(data);
         }
 
