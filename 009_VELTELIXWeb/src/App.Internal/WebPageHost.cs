@@ -16,7 +16,7 @@ namespace App.Internal
     /// </summary>
     internal class WebPageHost : IWebPageHost
     {
-        private bool started;
+        private volatile bool started;
         private IServiceProvider serviceProvider;
 
         /// <summary>Registers the resource handlers (script modules, images, licence) once.</summary>
@@ -28,13 +28,13 @@ namespace App.Internal
             {
                 if (started)
                     return;
-                started = true;
                 DesignerServices.GetService(typeof(ITextFormatter));   // script modules
                 DesignerServices.GetService(typeof(IStringResolver));  // embedded images
                 ResourceRegistry.ReleaseAll();                          // their virtual URLs
                 object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
                 object downloads = WebControlAdapter.DownloadHandler;  // Downloader's "dl" handler (issue 14)
                 object uploads = WebControlAdapter.UploadHandler;      // AJAXUploader's "upload" handler (issue 14)
+                started = true;
             }
         }
 
