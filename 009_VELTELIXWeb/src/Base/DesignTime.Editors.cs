@@ -637,6 +637,7 @@ namespace App.Internal {
         protected override void PopulateItems(TypeEditContext context, System.Collections.ArrayList entries) {
             entries.Add("None");
             VELTELIX.Web.WebControl control = context.Instance as VELTELIX.Web.WebControl;
+            if (control == null) return;
             string[] names = control.GetStyleClasses();
             if (names != null)
                 entries.AddRange(names);
