@@ -753,8 +753,7 @@ namespace App.Internal
 						m_usingString += "|";
 					m_usingString = m_usingString + module.Version + ":" + entry.ModuleUrl;
 					moduleList += string.Format("{0}|{1}", entry.ModuleUrl, module.Version);
-					moduleList = HttpUtility.HtmlEncode(moduleList);
-					m_eoJSResourceScript = string.Format("<div style=\"position:absolute; top:-1000px;\"><input type=\"hidden\" name=\"_eo_js_modules\" value=\"{0}\" /></div>", moduleList);
+					m_eoJSResourceScript = string.Format("<div style=\"position:absolute; top:-1000px;\"><input type=\"hidden\" name=\"_eo_js_modules\" value=\"{0}\" /></div>", HttpUtility.HtmlEncode(moduleList));
 				}
 			}
 
@@ -797,7 +796,7 @@ namespace App.Internal
 					fileName += "_";
 				fileName += library.Version;
 			}
-			fileName = "eo_" + fileName + ".js";
+			fileName = "eo_" + fileName + "_" + typeof(VELTELIX.Web.Control).Assembly.GetName().Version.ToString() + ".js";
 			fileName = Path.Combine(HttpContext.Current.Server.MapPath(m_scriptDir), fileName);
 			while (!File.Exists(fileName))
 			{
