@@ -8,7 +8,7 @@ public abstract class DataBoundControl : global::VELTELIX.Web.WebControl
 	Object dataSource;
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public virtual Object DataSource { get{return dataSource;} set{dataSource=value;} }
+	public virtual Object DataSource { get{return dataSource;} set{dataSource=value;if(value!=null)this.dataSourceCleared=false;} }
 	[Description("Gets or sets the ID of this navigation control's data source object.")]
 	[Category("Data")]
 	[DefaultValue("")]

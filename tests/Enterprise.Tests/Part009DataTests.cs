@@ -206,6 +206,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListBox_BindsADataSourceSetAfterItsDataSourceIDWasCleared()
+        {
+            VELTELIX.Web.ListBox box = new VELTELIX.Web.ListBox();
+            box.DataSourceID = "Source1";
+            box.DataSourceID = "";
+            box.DataSource = new[] { "a", "b" };
+            box.DataBind();
+            Assert.Equal(2, box.Items.Count);
+        }
+
+        [Fact]
         public void MaskedEditAndComboBox_KeepTheirValuesAcrossPostBacks()
         {
             using (DataSite site = new DataSite())
