@@ -1027,7 +1027,16 @@ namespace VELTELIX.Web {
 			if (s != "None") {
 				Dialog skin = DialogPresets.GetPreset(s);
 				if (skin != null) {
-					if (controlSkinChanged) CopyFrom(skin, false);
+					if (controlSkinChanged) {
+						// the skin fills only what the page has not set: its own slots and control style stay
+						object[] own = WriteState().GetValues();
+						System.Web.UI.WebControls.Style ownStyle = new System.Web.UI.WebControls.Style();
+						ownStyle.CopyFrom(ControlStyle);
+						CopyFrom(skin, false);
+						for (int i = 0; i < own.Length; i++)
+							if (own[i] != null) WriteState()[i + WriteState().Offset] = own[i];
+						ControlStyle.CopyFrom(ownStyle);
+					}
 					else ApplySkinProperties(this, skin, false);
 				}
 			}

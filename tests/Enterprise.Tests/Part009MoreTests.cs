@@ -118,6 +118,22 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Dialog_SkinGivesItsLookButKeepsWhatThePageSet()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                File.WriteAllText(Path.Combine(site.Root, "DialogSkin.aspx"), @"<%@ Page Language=""C#"" %>
+<html><body><form runat=""server""><eo:ScriptManager ID=""ScriptManager1"" runat=""server"" />
+<eo:Dialog runat=""server"" ID=""Dialog1"" ControlSkinID=""Style1"" HeaderHtml=""Mine"" Width=""300px""><ContentTemplate>Hello</ContentTemplate></eo:Dialog>
+</form></body></html>");
+                string page = site.Request("DialogSkin.aspx").Text;
+                Assert.Contains("style=\"background-color:White;width:300px;", page);   // Style1's colour, the page's width
+                Assert.Contains("<div id=\"Dialog1_headerHtml\">Mine</div>", page);
+                Assert.Matches("<img id=\"Dialog1_close\" alt=\"\" src=\"eo_web.ashx", page);   // Style1's close button
+            }
+        }
+
+        [Fact]
         public void Splitter_DragResizesPanesAndPostsTheirSize()
         {
             using (ExampleSite site = MoreSite())
