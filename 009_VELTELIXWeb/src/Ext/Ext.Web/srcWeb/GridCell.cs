@@ -394,7 +394,7 @@ namespace VELTELIX.Web
 			for(int i = 0; i < this.list.Count2; i++)
 			{
 				GridItemStyleSet set1 = (GridItemStyleSet)this.list[i];
-				if(!set1.IsTransient)
+				if(set1.IsTransient)
 					return false;
 			}
 			return true;
@@ -504,6 +504,8 @@ namespace VELTELIX.Web
 		{
 			this.EnsureDefault(id);
 			int i = this.IndexOfId(id);
+			if(i < 0)
+				return this.Add(id);
 			return (GridItemStyleSet)this.list[i];
 		}
 
