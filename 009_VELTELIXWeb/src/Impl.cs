@@ -259,6 +259,9 @@ namespace App.Internal {
                 url=context.Url;
             }
             byte[] data=GenerateImage(httpRequest, url);
+            if(data==null){
+                return;
+            }
             ImageResponseWriter.WriteImage(response, data, ".gif");
         }
 
@@ -303,7 +306,14 @@ namespace App.Internal {
                 WebRequest webRequest= WebRequest.Create(url);
                 using(WebResponse webResponse=webRequest.GetResponse()){
                      Stream stream=webResponse.GetResponseStream();
-                    return new Bitmap(stream);
+                    MemoryStream memory=new MemoryStream();
+                    byte[] buffer=new byte[4096];
+                    int count;
+                    while((count=stream.Read(buffer, 0, buffer.Length)) > 0){
+                        memory.Write(buffer, 0, count);
+                    }
+                    memory.Position=0;
+                    return new Bitmap(memory);
                 }
             }else{
                 if ((!PathHelper.IsRooted(url))) {
@@ -406,7 +416,7 @@ namespace App.Internal {
                         break;
                     }
                 case ReadPhase.Bottom: {
-                        IndexedBitmap.Copy(overlayBitmap, new Rectangle(0, 0, overlayImage.Width, depth), result, new Point(0, 0), overlayOffset);
+                        IndexedBitmap.Copy(overlayBitmap, new Rectangle(0, 0, overlayImage.Width, depth), result, new Point(0, baseImage.Height - depth), overlayOffset);
                         break;
                     }
             }
@@ -474,8 +484,8 @@ namespace App.Internal {
             if((initialized==false)){
                 lock(typeof(DesignerServices)) {
                     if(initialized==false){
-                        initialized=true;
                         Initialize();
+                        initialized=true;
                     }
                 }
             }
@@ -486,13 +496,13 @@ namespace App.Internal {
             try {
                 resources=new ResourceLoader(typeof(DesignerServices), "VELTELIX.Web.Loading.gif");
                 services=new ServiceRegistry();
-                webPageHost=(IWebPageHost)GetService(typeof(IWebPageHost));
-                stringResolver=(IStringResolver)GetService(typeof(IStringResolver));
-                textFormatter=(ITextFormatter)GetService(typeof(ITextFormatter));
-                propertyResolver=(IPropertyResolver)GetService(typeof(IPropertyResolver));
-				stateSerializer = (IStateSerializer) GetService(typeof(IStateSerializer));
-                remoteStore=(IRemoteStore)GetService(typeof(IRemoteStore));
-                dataBindingHost=(IDataBindingHost)GetService(typeof(IDataBindingHost));
+                webPageHost=(IWebPageHost)services.GetService(typeof(IWebPageHost));
+                stringResolver=(IStringResolver)services.GetService(typeof(IStringResolver));
+                textFormatter=(ITextFormatter)services.GetService(typeof(ITextFormatter));
+                propertyResolver=(IPropertyResolver)services.GetService(typeof(IPropertyResolver));
+				stateSerializer = (IStateSerializer) services.GetService(typeof(IStateSerializer));
+                remoteStore=(IRemoteStore)services.GetService(typeof(IRemoteStore));
+                dataBindingHost=(IDataBindingHost)services.GetService(typeof(IDataBindingHost));
                 webPageHost.Configure(new PostedFileServiceProvider());
                 webPageHost.Stop();
             }catch(System.Exception ex) {
