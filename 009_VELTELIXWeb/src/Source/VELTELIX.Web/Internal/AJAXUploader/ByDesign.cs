@@ -386,7 +386,7 @@ namespace App.Internal {
         for(int i=0;i<pfiles.Length;i++) {
           string subfix=format;
           subfix=subfix.Replace("{posted_file_name}", HttpUtility.HtmlEncode(Path.GetFileName(pfiles[i].ClientFileName)));
-          subfix=subfix.Replace("{posted_file_type}", pfiles[i].ContentType);
+          subfix=subfix.Replace("{posted_file_type}", HttpUtility.HtmlEncode(pfiles[i].ContentType));
           subfix=subfix.Replace("{posted_file_size}", pfiles[i].Length.ToString());
           float f=pfiles[i].Length/1024F/1024;
           if(f<=0.01f)
