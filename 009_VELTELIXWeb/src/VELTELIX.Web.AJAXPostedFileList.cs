@@ -83,6 +83,14 @@ namespace VELTELIX.Web {
             this.fileNames.Remove(postedFile.FinalFileName.ToLower());
             this.files.RemoveAt(index);
             File.Delete(postedFile.FinalFileName);
+            string sessionVarName = this.SessionVarName;
+            if (StringHelpers.IsNonEmpty(sessionVarName)) {
+                if (this.Page != null) {
+                    if (this.Page.Session != null) {
+                        this.Page.Session[sessionVarName] = this.SaveToString();
+                    }
+                }
+            }
         }
 
         protected override void OnLoad(System.EventArgs e) {
