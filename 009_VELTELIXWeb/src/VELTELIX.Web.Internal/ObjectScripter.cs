@@ -236,11 +236,11 @@ namespace App.Internal
 				case TypeCode.UInt16:
 				case TypeCode.UInt32:
 				case TypeCode.UInt64:
-					return ((ulong) value).ToString();
+					return Convert.ToUInt64(value).ToString();
 				case TypeCode.SByte:
 				case TypeCode.Int16:
 				case TypeCode.Int64:
-					return ((int) value).ToString();
+					return Convert.ToInt64(value).ToString();
 				case TypeCode.Int32:
 					bool isNull = (int.MinValue==(int) value);
 					if (isNull)
