@@ -48,6 +48,33 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Grid_ExactFillPolicyAddsBlankRows_AndARemovedColumnTakesItsValuesAlong()
+        {
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                // two items in a 200px grid of 20px rows: ItemCountPolicy Option2 fills it up with blank rows (10 rows)
+                System.IO.File.WriteAllText(System.IO.Path.Combine(site.Root, "GridFill.aspx"), @"<%@ Page Language=""C#"" %>
+<script runat=""server"">
+    protected void Page_Load(object sender, EventArgs e) { Grid1.DataSource = new[] { ""Apple"", ""Banana"" }; Grid1.DataBind(); }
+</script>
+<html><body><form runat=""server""><eo:ScriptManager ID=""ScriptManager1"" runat=""server"" />
+<eo:Grid ID=""Grid1"" runat=""server"" Width=""300px"" Height=""200px"" ItemHeight=""20"" ScrollBars=""Vertical"" ItemCountPolicy=""Option2"">
+<Columns><eo:StaticColumn DataField=""Length"" /></Columns></eo:Grid></form></body></html>");
+                string page = site.Request("GridFill.aspx").Text;
+                Assert.Equal(10, Regex.Matches(page, "<div id=\"Grid1_i\\d+\"").Count);
+            }
+
+            // a column removed from a bound grid takes its values along: the columns after it keep theirs
+            VELTELIX.Web.Grid grid = new VELTELIX.Web.Grid();
+            foreach (string field in new[] { "A", "B", "C" })
+                grid.Columns.Add(new VELTELIX.Web.StaticColumn { DataField = field });
+            grid.DataSource = new[] { new { A = "a", B = "b", C = "c" } };
+            grid.DataBind();
+            grid.Columns.RemoveAt(1);
+            Assert.Equal("a,c", grid.Items[0].Cells[0].Value + "," + grid.Items[0].Cells[1].Value);
+        }
+
+        [Fact]
         public void Calendar_PostedSelection_RaisesSelectionChanged()
         {
             using (DataSite site = new DataSite())

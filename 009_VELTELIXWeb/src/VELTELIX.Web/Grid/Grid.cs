@@ -882,14 +882,16 @@ namespace VELTELIX.Web
             }
         }
 
-        internal void OnColumnRemoved(GridColumn column)
+        internal void OnColumnRemoved(int index)
         {
             foreach (GridItem item in items)
             {
                 if (item.values != null && item.values.Length > columns.Count + 3)
                 {
                     object[] values = new object[columns.Count + 3];
-                    Array.Copy(item.values, values, values.Length);
+                    int at = index >= 0 && index <= columns.Count ? index + 3 : values.Length;
+                    Array.Copy(item.values, values, at);
+                    Array.Copy(item.values, at + 1, values, at, values.Length - at);
                     item.values = values;
                 }
             }

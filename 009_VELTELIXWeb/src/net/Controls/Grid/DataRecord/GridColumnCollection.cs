@@ -36,7 +36,7 @@ namespace VELTELIX.Web
             protected override void OnItemReplacing(int index,App.Internal.IPartProvider item)
             {
                 GridColumn column=(GridColumn)item;
-                if(!suppressGridUpdate){if(owner.grid!=null){owner.grid.ResetColumnData(index);owner.grid.OnColumnRemoved(column);}}
+                if(!suppressGridUpdate){if(owner.grid!=null){owner.grid.ResetColumnData(index);}}
                 column.Owner=null;
                 column.ordinal=-1;
                 base.OnItemReplacing(index,item);
@@ -50,6 +50,7 @@ namespace VELTELIX.Web
 
             protected override void OnItemRemoving(int index)
             {
+                if(!suppressGridUpdate){if(owner.grid!=null){owner.grid.OnColumnRemoved(index);}}
                 owner.UpdateOrdinals();
                 base.OnItemRemoving(index);
             }
