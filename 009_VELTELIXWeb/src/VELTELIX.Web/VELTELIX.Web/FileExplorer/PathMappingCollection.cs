@@ -30,7 +30,7 @@ namespace VELTELIX.Web
 			while (index < this.Count)
 			{
 				string mappingPath = this[index].Path;
-				int length = PathMapping.MatchLength(path, mappingPath);
+				int length = PathMapping.MatchLength(mappingPath, path);
 				if (length > bestLength)
 				{
 					bestLength = length;
