@@ -148,7 +148,8 @@ namespace App.Internal
 
 		public void EndProcessRequest(IAsyncResult ar)
 		{
-			DynamicDownloadHandler.ServeDelegate serve = (DynamicDownloadHandler.ServeDelegate)ar.AsyncState;
+			System.Runtime.Remoting.Messaging.AsyncResult result = ar as System.Runtime.Remoting.Messaging.AsyncResult;
+			DynamicDownloadHandler.ServeDelegate serve = result != null ? result.AsyncDelegate as DynamicDownloadHandler.ServeDelegate : null;
 			if (serve != null)
 				serve.EndInvoke(ar);
 		}
