@@ -151,6 +151,8 @@ namespace VELTELIX.Web
         {
             if (_Triggers.Count > 0)
                 _EnsuredState[(int)CallbackStateSlot.TriggersSlot] = _Triggers.ToString();
+            else if (SerializableStateBag.GetString(_State, (int)CallbackStateSlot.TriggersSlot) != null)
+                _EnsuredState[(int)CallbackStateSlot.TriggersSlot] = null;
 
             return base.SaveViewState();
         }
