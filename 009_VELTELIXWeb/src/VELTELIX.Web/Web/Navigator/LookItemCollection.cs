@@ -198,7 +198,8 @@ namespace VELTELIX.Web
         public NavigationItem GetOrCreateItem(string itemId)
         {
             this.EnsureItem(itemId);
-            return (NavigationItem) this.itemList[this.IndexOfItem(itemId)];
+            int index = this.IndexOfItem(itemId);
+            return (index >= 0) ? ((NavigationItem) this.itemList[index]) : this.Add(itemId);
         }
 
         public IEnumerator GetEnumerator()
