@@ -268,7 +268,8 @@ namespace App.Internal
         /// <returns>The captcha image.</returns>
         public byte[] RenderImage()
         {
-            Bitmap memoryImage = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            using (Bitmap memoryImage = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            {
             using (Graphics g = Graphics.FromImage(memoryImage))
             {
                 g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -288,6 +289,7 @@ namespace App.Internal
             var ms = new MemoryStream();
             memoryImage.Save(ms, ImageFormat.Gif);
             return ms.ToArray();
+            }
         }
 
         private void FitToImage(GraphicsPath path1)
