@@ -88,11 +88,11 @@ namespace VELTELIX.Web
 					break;
 				case System.Web.UI.WebControls.ListItemType.Item:
 					style = listBox.ItemStyle;
-					if((_item._itemIndex % 2) == 1 && !listBox.AlternateItemStyle.IsEmpty) {
-						style = listBox.AlternateItemStyle;
-					}else if(_item.Selected) {
-						if(!listBox.SelectedItemStyle.IsEmpty) {
-							style = listBox.SelectedItemStyle;
+					if(_item.Selected && !listBox.SelectedItemStyle.IsEmpty) {
+						style = listBox.SelectedItemStyle;
+					}else if((_item._itemIndex % 2) == 1) {
+						if(!listBox.AlternateItemStyle.IsEmpty) {
+							style = listBox.AlternateItemStyle;
 						}
 					}
 					if(!_item.Enabled) {
