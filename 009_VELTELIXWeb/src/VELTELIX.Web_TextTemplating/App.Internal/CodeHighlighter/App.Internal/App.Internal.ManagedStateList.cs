@@ -71,13 +71,13 @@ namespace App.Internal
 					ChangeRecord record = (ChangeRecord)changes[i];
 					if (record.IsCommitted)
 					{
+						if (written > 0)
+							sb.Append(",");
 						sb.Append((int)record.Kind);
 						sb.Append(":");
 						sb.Append(record.Index);
 						if (record.Value != null)
 							sb.Append(":" + record.Value);
-						if (i < changes.Count - 1)
-							sb.Append(",");
 						written++;
 					}
 				}
