@@ -275,9 +275,9 @@ namespace VELTELIX.Web
 			{
 				this.RightIcon.MergeFrom(baseMenuItem.RightIcon, false);
 			}
-			if (this._translateOutlineValue == SubMenuIconSource.NotSet)
+			if (this.IconSource == SubMenuIconSource.Auto)
 			{
-				this._translateOutlineValue = baseMenuItem.IconSource;
+				this.IconSource = baseMenuItem.IconSource;
 			}
 		}
 
