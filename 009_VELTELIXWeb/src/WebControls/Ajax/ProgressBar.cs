@@ -366,7 +366,7 @@ namespace VELTELIX.Web
 		{
 			Guid taskID = new Guid((string)state);
 			TaskState info = TaskState.FindTask(taskID);
-			if (info.State != 2)
+			if (info != null && info.State != 2)
 			{
 				info.State = 2;
 				ProgressTaskEventArgs args = new ProgressTaskEventArgs(taskID,info.Progress, info.Data);
