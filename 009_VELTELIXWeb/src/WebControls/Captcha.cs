@@ -114,6 +114,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 				if(App.Internal.DesignerServices.CaptchaImages.FindChallenge(_ImageUrl)==null)
 				{
 					_ImageUrl=null;
+					IInlineStyle()[(int)StyleSlot.Text]=null;
 				}
 			}
 		}
@@ -490,7 +491,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 	/// </summary>
 	public void Validate()
 	{
-		_IsValid=(string.Compare(_TryInvalidTestText, Text,true)==0);
+		_IsValid=(Text!=null && string.Compare(_TryInvalidTestText, Text,true)==0);
 	}
 	#endregion
 
