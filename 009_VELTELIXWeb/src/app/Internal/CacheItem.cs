@@ -256,7 +256,7 @@ namespace App.Internal
         {
             lock (this)
             {
-                if (total >= 0 && state < 0)
+                if (state < 0)
                 {
                     return;
                 }
