@@ -103,13 +103,13 @@ namespace App.Internal
                 string oldRole = CurrentRole;
                 if (value != oldRole)
                 {
-                    HttpContext.Current.Cache["eo_config.r"] = value;
+                    HttpContext.Current.Items["eo_config.r"] = value;
                     value = CurrentRole;
                 }
                 ArrayList infos = AllSettings[value];
                 if (infos == null)
                     throw new Exception(String.Format("There are no configuration settings for role '{0}'.",value));
-                HttpContext.Current.Cache["eo_config"] = infos;
+                HttpContext.Current.Items["eo_config"] = infos;
                 if (value != oldRole)
                 {
                     foreach (IInitializable eachConfig in GetSettingItems)
@@ -121,7 +121,7 @@ namespace App.Internal
             {
                 if (HttpContext.Current == null)
                     return "?";
-                string role = (string)HttpContext.Current.Cache["eo_config.r"];
+                string role = (string)HttpContext.Current.Items["eo_config.r"];
                 if (role != null)
                     return role;
 
@@ -167,7 +167,7 @@ namespace App.Internal
             if(HttpContext.Current!=null)
             { 
                 CurrentRole = CurrentRole;
-                 configs = (ArrayList)HttpContext.Current.Cache[ConfigCacheKey];
+                 configs = (ArrayList)HttpContext.Current.Items[ConfigCacheKey];
             }
             else
                 configs = AllSettings["?"];
