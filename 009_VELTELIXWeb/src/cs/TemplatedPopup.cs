@@ -160,7 +160,10 @@ namespace VELTELIX.Web {
     }
     protected virtual void InstantiateContent(System.Web.UI.Control container)
     {
-      contentTemplate.InstantiateIn(container);
+      if(contentTemplate!=null)
+      {
+        contentTemplate.InstantiateIn(container);
+      }
     }
     protected override void OnInit(EventArgs e)
     {
