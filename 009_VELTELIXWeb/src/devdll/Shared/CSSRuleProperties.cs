@@ -178,7 +178,7 @@ namespace App.Internal
 			protected override void ApplyCore(Hashtable outdict, string name)
 			{
                 string token;
-				bool first = false;
+				bool first = true;
                 var tokenizer = new S.CssTokenizer(name);
 				while ((token = tokenizer.NextToken()) != null)
 				{
@@ -196,7 +196,7 @@ namespace App.Internal
 					}
 					else if (PositionValues.IndexOf(token) >= 0 || char.IsDigit(token[0]))
 					{
-						(((S.BackgroundPositionProperty)subProperties[4])).Apply(outdict, name, first);
+						(((S.BackgroundPositionProperty)subProperties[4])).Apply(outdict, token, first);
 						first = false;
 					}
 					else
@@ -325,14 +325,14 @@ namespace App.Internal
 				string family = string.Empty;
 				while ((token = tokenizer.NextToken()) != null)
 				{
-					if (SystemFontValues.IndexOf(token) >= 0)
+					if (("|" + SystemFontValues + "|").IndexOf("|" + token + "|") >= 0)
 					{
 					}
 					else if (StyleValues.IndexOf(token) >= 0)
 					{
 						subProperties[2].Apply(outdict, token);
 					}
-					else if (VariantValues.IndexOf(token) >= 0)
+					else if (("|" + VariantValues + "|").IndexOf("|" + token + "|") >= 0)
 					{
 						subProperties[3].Apply(outdict, token);
 					}
@@ -428,7 +428,7 @@ namespace App.Internal
 				int count = 0;
 				while ((token = tokenizer.NextToken()) != null)
 				{
-					values[count++] = token;
+					if (count < 4) { values[count++] = token; }
 				}
 				if (count == 1)
 				{
@@ -499,6 +499,13 @@ namespace App.Internal
 					subProperties[1].Apply(outdict, horizontal);
 					subProperties[2].Apply(outdict, vertical);
 					subProperties[3].Apply(outdict, horizontal);
+				}
+				else if (values.Count == 3)
+				{
+					subProperties[0].Apply(outdict, (string)values[0]);
+					subProperties[1].Apply(outdict, (string)values[1]);
+					subProperties[2].Apply(outdict, (string)values[2]);
+					subProperties[3].Apply(outdict, (string)values[1]);
 				}
 				else if (values.Count == 4)
 				{
@@ -737,7 +744,7 @@ namespace App.Internal
 							{
 								return;
 							}
-							while (char.IsWhiteSpace(ch))
+							while (char.IsWhiteSpace(ch) && i < length - 1)
 							{
 								ch = chars[++i];
 							}
