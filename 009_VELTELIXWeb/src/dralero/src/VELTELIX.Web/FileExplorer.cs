@@ -741,6 +741,20 @@ namespace VELTELIX.Web
             }
         }
 
+        private bool _IsAllowed(ControlOptionKey par, FolderPermissions flag, string propName)
+        {
+            FolderPermissions f = FolderPermissions.None;
+            _SetActionFlag(ref f, par, flag, propName);
+            return f != FolderPermissions.None;
+        }
+
+        private bool _IsUnderRoot(string path)
+        {
+            string root = RootFolder;
+            if (!StringHelpers.IsNonEmpty(root)) { root = ConfigReader.GetSetting(applicationPath, "controls/FileExplorer", "rootFolder", true, null); }
+            return PathMapping.MatchLength(Path.GetFullPath(PathMappings.ResolvePath(_EnsurePath(root))), Path.GetFullPath(PathMappings.ResolvePath(path))) >= 0;
+        }
+
         private System.Web.UI.Control FindInnerControl(System.Web.UI.Control parent, string id, System.Type type)
         {
             foreach (System.Web.UI.Control c in parent.Controls)
@@ -818,19 +832,20 @@ namespace VELTELIX.Web
             // Process the client request and return result 
 
             string action = p.Value;
+            if (p.Children.Length > 0 && !_IsUnderRoot(p.Children[0].Value)) { return; }
             switch (action)
             {
                 case ("new_folder"):
-                    e.Data = _DoCreateFolder(p.Children[0].Value, p.Children[1].Value, true);
+                    if (_IsAllowed(ControlOptionKey.AllowCreateFolderKey, FolderPermissions.AllowCreateFolder2, "allowCreateFolder")) { e.Data = _DoCreateFolder(p.Children[0].Value, p.Children[1].Value, true); }
                     break;
                 case ("rename_folder"):
-                    e.Data = _DoCreateFolder(p.Children[0].Value, p.Children[1].Value, false);
+                    if (_IsAllowed(ControlOptionKey.AllowRenameFolderKey, FolderPermissions.AllowRenameFolder2, "allowRenameFolder")) { e.Data = _DoCreateFolder(p.Children[0].Value, p.Children[1].Value, false); }
                     break;
                 case ("delete_folder"):
-                    e.Data = _DoDeleteFolder(PathMappings.ResolvePath(p.Children[0].Value));
+                    if (_IsAllowed(ControlOptionKey.AllowDeleteFolderKey, FolderPermissions.AllowDeleteFolder2, "allowDeleteFolder")) { e.Data = _DoDeleteFolder(PathMappings.ResolvePath(p.Children[0].Value)); }
                     break;
                 case ("rename_file"):
-                    e.Data = _DoRenameFile(p.Children[0].Value, p.Children[1].Value);
+                    if (_IsAllowed(ControlOptionKey.AllowRenameFileKey, FolderPermissions.AllowRename, "allowRename")) { e.Data = _DoRenameFile(p.Children[0].Value, p.Children[1].Value); }
                     break;
             }
         }
@@ -838,6 +853,7 @@ namespace VELTELIX.Web
         private static string _EnsureUnique(string localDir, string folderName, bool isFolder)
         {
             string p = null;
+            folderName = Path.GetFileName(folderName);
             string namePart = Path.GetFileNameWithoutExtension(folderName);
             string extPart = Path.GetExtension(folderName);
             int id = 1;
@@ -1001,7 +1017,7 @@ namespace VELTELIX.Web
                     _InitGetFiles(g, vDir);
                     return;
                 case ("delete_gridview"):
-                    if (chCol != null)
+                    if (chCol != null && _IsAllowed(ControlOptionKey.AllowDeleteFileKey, FolderPermissions.AllowDelete, "allowDelete"))
                     {
                         GridItem[] checkedItems = g.GetCheckedItems(chCol);
                         foreach (GridItem checkedItem in checkedItems)
@@ -1012,7 +1028,7 @@ namespace VELTELIX.Web
                     _InitGetFiles(g, vDir);
                     return;
                 case ("delete_tnview"):
-                    if (g.SelectedItemIndex >= 0)
+                    if (g.SelectedItemIndex >= 0 && _IsAllowed(ControlOptionKey.AllowDeleteFileKey, FolderPermissions.AllowDelete, "allowDelete"))
                     {
                         _DeleteSingleFile(g.Items[g.SelectedItemIndex]);
                     }
@@ -1106,13 +1122,15 @@ namespace VELTELIX.Web
             try
             {
                 string op = _selectedFolder;
-                if (StringHelpers.IsNonEmpty(op))
+                if (StringHelpers.IsNonEmpty(op) && _IsAllowed(ControlOptionKey.AllowUploadKey, FolderPermissions.AllowUpload2, "allowUpload"))
                 {
                     op = PathMappings.ResolvePath(op);
                     AJAXPostedFile[] list = u.PostedFiles;
                     for (int i = 0; i < list.Length; i++)
                     {
                         AJAXPostedFile pf = list[i];
+                        string fileTypes = AllowedExtension;
+                        if (StringHelpers.IsNonEmpty(fileTypes) && (fileTypes.ToUpper() + "|").IndexOf(Path.GetExtension(pf.ClientFileName).ToUpper() + "|") < 0) { continue; }
                         string tempFilePath = pf.FinalFileName;
                         if (!StringHelpers.IsNonEmpty(tempFilePath)) { tempFilePath = pf.TempFileName; }
                         string localFilePath = _EnsureUnique(op, pf.ClientFileName, false);
@@ -1200,7 +1218,7 @@ namespace VELTELIX.Web
                     closestPath = i;
                 }
             }
-            if (closestPath > 0)
+            if (closestPath >= 0 && maxLen > 0)
             {
                 string rootPath = PathMappings[closestPath].Path;
                 url = url.Substring(maxLen);
