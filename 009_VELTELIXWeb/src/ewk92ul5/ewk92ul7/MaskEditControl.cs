@@ -55,6 +55,7 @@ namespace App.Internal
 					number.Append('.');
 				}
 			}
+			if(number.ToString().Replace(".","").Length==0)return 0.0;
 			return double.Parse(number.ToString(),CultureInfo.InvariantCulture);
 		}
 		
