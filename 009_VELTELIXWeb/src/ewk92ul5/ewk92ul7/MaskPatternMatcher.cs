@@ -29,9 +29,11 @@ namespace App.Internal
 			for(int i=0;i<pattern.OutputLength;i++)
 			{
 				char ch=i<length?input[i]:' ';
-				if(pattern.MatchChar(i,ref ch,out complete))
+				bool charComplete;
+				if(pattern.MatchChar(i,ref ch,out charComplete))
 				{
 					buffer.Append(ch);
+					if(!charComplete)complete=false;
 				}
 				else
 				{
