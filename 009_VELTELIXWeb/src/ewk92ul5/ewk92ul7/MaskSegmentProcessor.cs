@@ -45,7 +45,7 @@ namespace App.Internal
 							success=MatchNumber(segment,ref text,testOnly);
 							break;
 						case VELTELIX.Web.MaskedEditSegmentType.Choice:
-							success=MatchChoice(segments,segment,ref text,startIndex,testOnly);
+							success=MatchChoice(segments,segment,ref text,i+1,testOnly);
 							break;
 						case VELTELIX.Web.MaskedEditSegmentType.Mask :
 							success=MatchMask(segment,ref text,testOnly);
@@ -109,7 +109,7 @@ namespace App.Internal
 				}
 				else
 				{
-					text=text.Substring(digits)+separator.ToString()+(new string('0',decimals));
+					text=text.Substring(digits);
 				}
 			}
 			if(!testOnly)
@@ -179,7 +179,7 @@ namespace App.Internal
 			try
 			{
 				string trimmed=text.Trim();
-				double number=trimmed==string.Empty?0:double.Parse(trimmed,System.Globalization.CultureInfo.InvariantCulture);
+				double number=trimmed==string.Empty?0:double.Parse(trimmed.Replace(separator,'.'),System.Globalization.CultureInfo.InvariantCulture);
 				if(valid)
 				{
 					if(number==0)
