@@ -75,6 +75,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Grid_ServerPagerShowsNextAndLastOnlyForPagesBeyondItsButtons()
+        {
+            using (DataSite site = new DataSite())
+            {
+                // Grid1: 8 rows, 5 a page; its pager's 10 buttons hold both pages, so no Next (&gt;) or Last (&gt;|) link
+                string pager = Regex.Match(site.Get(), "id=\"Grid1_pb\".*?</table>", RegexOptions.Singleline).Value;
+                Assert.Contains("'_Go', 1)", pager);
+                Assert.DoesNotContain("&gt;", pager);
+            }
+        }
+
+        [Fact]
         public void Calendar_PostedSelection_RaisesSelectionChanged()
         {
             using (DataSite site = new DataSite())
@@ -313,7 +325,7 @@ namespace Enterprise.Tests
                             });
                         });
                     }");
-                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig 1[2]3>>| / Apricot,Elderberry,Fig / Cherry,Elderberry,Fig (page loads: 1)", result);
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig 1[2]3 / Apricot,Elderberry,Fig / Cherry,Elderberry,Fig (page loads: 1)", result);
             }
         }
 
@@ -333,7 +345,7 @@ namespace Enterprise.Tests
                         result += ' / ' + rows() + ' ' + text('Grid3_pb');
                         submit();
                     } else done(result + ' / after the postback: ' + rows());");
-                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig / Elderberry,Date,Cherry 1[2]3>>| / after the postback: Elderberry,Date,Cherry", result);
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig / Elderberry,Date,Cherry 1[2]3 / after the postback: Elderberry,Date,Cherry", result);
             }
         }
 

@@ -234,7 +234,7 @@ VELTELIX.Web.linkClicked=function(){VELTELIX.Web.lastLinkClick=new Date();};
     }
     if(first>0){button(p[3],0);button(p[4],current-1);}
     for(var i=0;i<count;i++){var page=first+i;button((page==current?p[2]:p[1]).replace('{0}',page+1),page==current?null:page);}
-    if(!more){button(p[5],current+1);button(p[6],total-1);}
+    if(more){button(p[5],current+1);button(p[6],total-1);}
     var table=document.createElement('table');table.id=this.id+'_pbt';table.appendChild(row);
     holder.innerHTML='';holder.appendChild(table);
   };

@@ -134,7 +134,7 @@ namespace App.Internal
 			}
 			
 			
-			if(!hasMore)
+			if(hasMore)
 			{
 				AppendPageButton(html,clientId,grid.NextPageButtonHtml,currentPage+1);
 				AppendPageButton(html,clientId,grid.LastPageButtonHtml,totalPages-1);
