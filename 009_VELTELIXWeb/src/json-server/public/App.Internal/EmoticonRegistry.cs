@@ -80,6 +80,7 @@ namespace App.Internal{
             int pos = request.HandlerPath.IndexOf("&i=");
             string id = request.HandlerPath.Substring(pos + 3);
             id = HttpUtility.UrlDecode(id);
+            string cacheKey = id;
 
             string ext = null;
             byte[] data = null;
@@ -146,7 +147,7 @@ namespace App.Internal{
             }
             lock (ImageCache)
             {
-                ImageCache[id] = data;
+                ImageCache[cacheKey] = data;
             }
             ImageResponseWriter.WriteImage(response, data, ext);
         }
