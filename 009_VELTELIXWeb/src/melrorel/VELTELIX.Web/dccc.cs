@@ -575,6 +575,11 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
             throw new Exception("DropDownTemplate must be set.");
         }
 
+        if (WebControlBase.IsRuntimeActive() && this.DropDownTemplate == null)
+        {
+            ComboBoxPresets.SetDefaultDropDownTemplate(this);
+        }
+
         System.Web.UI.Control dropDownContainer = new NamingContainerControl2();
         this.Controls.Add(dropDownContainer);
         this.dropDownContainer = dropDownContainer;
