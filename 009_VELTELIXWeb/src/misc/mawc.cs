@@ -7,7 +7,7 @@ namespace App.Internal {
     internal class QueryStringParser {
         public QueryStringParser(string _cmd) {
             int _pos = _cmd.IndexOf('?');
-            if (_pos > 0) {
+            if (_pos >= 0) {
                 _cmd = _cmd.Substring(_pos + 1);
             }
             string[] _arPairs = _cmd.Split('&');
