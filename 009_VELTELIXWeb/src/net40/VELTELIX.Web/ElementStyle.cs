@@ -51,6 +51,7 @@ namespace VELTELIX.Web {
 		}
 		protected void CopyTo (ElementStyle target) {
 			target.CssClass=CssClass;
+			target.CssText=CssText;
 			if (inlineStyle != null) {
 				target.inlineStyle=inlineStyle.Clone();
 			}
