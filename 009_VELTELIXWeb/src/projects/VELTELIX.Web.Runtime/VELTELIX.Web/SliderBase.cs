@@ -76,7 +76,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_increaseButton.CopyFrom(value);
+                IncreaseButton.CopyFrom(value);
             }
         }
 
@@ -101,7 +101,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_decreaseButton.CopyFrom(value);
+                DecreaseButton.CopyFrom(value);
             }
         }
 
@@ -127,7 +127,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_track.CopyFrom(value);
+                Track.CopyFrom(value);
             }
         }
 
@@ -153,7 +153,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_selectedTrack.CopyFrom(value);
+                SelectedTrack.CopyFrom(value);
             }
         }
 
@@ -179,7 +179,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_thumb.CopyFrom(value);
+                Thumb.CopyFrom(value);
             }
         }
         /// <summary>
@@ -203,7 +203,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_smallTickImage.CopyFrom(value);
+                SmallTickImage.CopyFrom(value);
             }
         }
         /// <summary>
@@ -227,7 +227,7 @@ namespace VELTELIX.Web
             }
             set
             {
-                m_largeTickImage.CopyFrom(value);
+                LargeTickImage.CopyFrom(value);
             }
         }
 
@@ -716,6 +716,7 @@ namespace VELTELIX.Web
             this.LargeTickImage.CopyFrom(beforeSet.LargeTickImage);
             this.MinimumValue = beforeSet.MinimumValue;
             this.MaximumValue =  beforeSet.MaximumValue;
+            this.MinimumValue = beforeSet.MinimumValue;
             this.SmallChange = beforeSet.SmallChange;
             this.LargeChange = beforeSet.LargeChange;
             this.Orientation = beforeSet.Orientation;
