@@ -61,7 +61,7 @@ namespace App.Internal
                         throw new Exception(string.Format("DataTable '{0}' does not exist.", tableName));
                     if (StringHelpers.IsNonEmpty(fieldNames))
                     {
-                        BindList(group, dataSource);
+                        BindList(group, table);
                     }
                     else
                     {
@@ -1002,7 +1002,7 @@ namespace App.Internal
             {
                 if (pendingStyles != null)
                     WriteStyleBlock(pendingStyles, page, writer, navigator);
-                if (!HasContent())
+                if (HasContent())
                 {
                     if (pendingSkinStyles != null)
                     {
