@@ -132,7 +132,7 @@ namespace App.Internal
 					for(int j=0; j<item.MaskLength; j++)
 					{
 						int c = content[content.Length - (item.MaskLength-j)];
-						if((item.CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
+						if(c < item.CharMasks.Length && (item.CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
 						else break;
 					}
 					if(match_count == item.MaskLength)
@@ -159,7 +159,7 @@ namespace App.Internal
 					for(int j=0; j<item.MaskLength; j++)
 					{
 						int c = content[j];
-						if((item.CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
+						if(c < item.CharMasks.Length && (item.CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
 						else break;
 					}
 					if(match_count == item.MaskLength)
@@ -337,7 +337,7 @@ namespace App.Internal
 					for(int j=0; j<MaskLength; j++)
 					{
 						int c = result[j];
-						if((CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
+						if(c >= 0 && c < CharMasks.Length && (CharMasks[c] & (1<<j)) == (1<<j)) match_count++;
 					}
 					if(match_count == MaskLength) return result;
 				}
