@@ -262,7 +262,7 @@ namespace VELTELIX.Web
 			{
 				this.template = value;
 				this.WriteState()[-2] = value;
-				if (this.template != null && !this.stateNode.IsTrackingEnabled)
+				if (this.template != null && this.stateNode.IsTrackingEnabled)
 				{
 					StateNode node = ((IPartProvider)this.template).GetPart();
 					node.SetTracking(true);
@@ -538,7 +538,7 @@ namespace VELTELIX.Web
 			{
 				return true;
 			}
-			foreach (MenuItem menuItem in this.childItems)
+			foreach (NavigationItem menuItem in this.childItems)
 			{
 				if (menuItem.HasCustomContent())
 				{
