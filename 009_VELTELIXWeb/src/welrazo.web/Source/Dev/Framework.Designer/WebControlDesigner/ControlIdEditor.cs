@@ -156,9 +156,10 @@ namespace App.Internal
                     if (!handle.IsOpen())
                         return;
                     CallbackTriggerCollection.TriggerCollectionEditor collectionEditor = new CallbackTriggerCollection.TriggerCollectionEditor();
-                    if (triggers != collectionEditor.EditValue(this, this, callbackControl.Triggers2))
+                    var edited = collectionEditor.EditValue(this, this, callbackControl.Triggers2);
+                    if (triggers != edited)
                     {
-                        callbackControl.Triggers2 = triggers;
+                        callbackControl.Triggers2 = (CallbackTriggerCollection)edited;
                         handle.Close();
                     }
                 }
