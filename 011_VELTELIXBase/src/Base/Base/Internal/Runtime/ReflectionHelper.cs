@@ -40,7 +40,7 @@ namespace Host.Internal {
             if (method == null) {
                 method = typeof(ReflectionHelper).GetMethod("GenericCast", BindingFlags.NonPublic | BindingFlags.Static);
                 method = method.MakeGenericMethod(targetType);
-                castMethodCache[targetType] = method;
+                lock (typeof(ReflectionHelper)) castMethodCache[targetType] = method;
             }
 
             return method.Invoke(null, new object[] { value });
