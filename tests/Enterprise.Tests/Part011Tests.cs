@@ -66,6 +66,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ExpiringCache_SetRefreshesAnEntryPastItsTime()
+        {
+            ExpiringCache<string, string> cache = new ExpiringCache<string, string>(1);
+            cache.Set("key", null, "first", 1);
+            Thread.Sleep(1200);
+            // This Set runs a clean-up; the value it has just stored is not judged expired.
+            cache.Set("key", null, "second", 1);
+            Assert.Equal("second", cache.Get<string>("key"));
+        }
+
+        [Fact]
         public void WeakCache_LooksUpLiveValuesAndForgetsRemovedOnes()
         {
             WeakCache<int, object> cache = new WeakCache<int, object>();

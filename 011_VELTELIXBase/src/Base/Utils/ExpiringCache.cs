@@ -59,6 +59,7 @@ namespace Host.Internal
                     value.valueset = new Dictionary<TSubKey, object>();
                     entries[key] = value;
                 }
+                value.lastAccess = DateTime.Now;
                 if (System.Collections.Generic.EqualityComparer<TSubKey>.Default.Equals(key2, default(TSubKey)))
                 {
                     value.value = val;
