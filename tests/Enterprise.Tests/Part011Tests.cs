@@ -147,6 +147,14 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void JsonString_UnescapesWhatQuoteWrites()
+        {
+            string text = "tab \t slash / end </script> done";
+            Assert.Equal(text, JsonString.Unescape(JsonString.Quote(text, false)));
+            Assert.Equal("a/b\tc", JsonString.Unescape("a\\/b\\tc"));
+        }
+
+        [Fact]
         public void TextCodec_EncodeDecodeRoundTrip()
         {
             string encoded = TextCodec.Encode("licence|2026-12-10");

@@ -209,6 +209,18 @@ namespace Host.Internal
 
                         i += 4;
                     }
+                    else if (c == 't')
+                        builder.Append('\t');
+                    else if (c == 'x')
+                    {
+                        byte h1 = JsonString.FromHexDigit((byte)chars[i + 1]);
+                        byte h2 = JsonString.FromHexDigit((byte)chars[i + 2]);
+                        builder.Append((char)((h1 << 4) + h2));
+
+                        i += 2;
+                    }
+                    else
+                        builder.Append(c);
                 }
             }
             return builder.ToString();
