@@ -424,7 +424,20 @@ namespace Host.Internal
                         if (this.headerBuffer.Fill(this.readBuffer, ref offset, num))
                         {
                             int length = BitConverter.ToInt32(this.headerBuffer.Payload, 0);
-                            this.bodyBuffer = new StreamConnection.FrameBuffer(length - 4);
+                            if (length <= 4)
+                            {
+                                this.Shutdown();
+                                return;
+                            }
+                            try
+                            {
+                                this.bodyBuffer = new StreamConnection.FrameBuffer(length - 4);
+                            }
+                            catch (OutOfMemoryException)
+                            {
+                                this.Shutdown();
+                                return;
+                            }
                         }
                     }
                     else
