@@ -163,6 +163,9 @@ namespace Host.Internal
                 ConnectionServer<ReportKey, ClientSession>.OutboundMessage threadsMessage = builder.BuildThreadsMessage((int)ExceptionThreadId, ExceptionStack);
                 if (threadsMessage == null)
                 {
+                    NativeMethods.SetEvent(EventHandle);
+                    NativeMethods.CloseHandle(EventHandle);
+                    ReleaseSlot();
                     return false;
                 }
 
