@@ -19,9 +19,10 @@ namespace Host.Internal
                 IntPtr p = IntPtr.Zero;
                 try
                 {
-                    p = Marshal.AllocHGlobal((int)i);
-                    EnumModules(hProcess, f64, p, i, out i);
-                    int l = (int)i / IntPtr.Size;
+                    uint cb = i;
+                    p = Marshal.AllocHGlobal((int)cb);
+                    EnumModules(hProcess, f64, p, cb, out i);
+                    int l = (int)Math.Min(i, cb) / IntPtr.Size;
                     _modules = new Int64[l];
                     if (IntPtr.Size == 8)
                     {
