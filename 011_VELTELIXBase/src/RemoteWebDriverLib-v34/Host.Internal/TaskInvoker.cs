@@ -150,13 +150,23 @@ namespace Host.Internal
                     array = this.pending.ToArray();
                     this.pending.Clear();
                 }
-                if (array != null)
+                try
                 {
-                    Host.Internal.TaskInvoker.PendingInvoke[] array2 = array;
-                    for (int i = 0; i < array2.Length; i++)
+                    if (array != null)
                     {
-                        Host.Internal.TaskInvoker.PendingInvoke item = array2[i];
-                        this.RunPending(item);
+                        Host.Internal.TaskInvoker.PendingInvoke[] array2 = array;
+                        for (int i = 0; i < array2.Length; i++)
+                        {
+                            Host.Internal.TaskInvoker.PendingInvoke item = array2[i];
+                            this.RunPending(item);
+                        }
+                    }
+                }
+                finally
+                {
+                    lock (this)
+                    {
+                        this.draining = false;
                     }
                 }
                 lock (this)
