@@ -23,7 +23,7 @@ namespace Host.Internal
 
         public int GetItemCount()
         {
-            return NativeWindow.SendMessageW(Handle, 392, 0, 0);
+            return NativeWindow.SendMessageW(Handle, 395, 0, 0);
         }
 
         public void ResetDropDown()
