@@ -114,7 +114,7 @@ namespace Host.Internal
 
         public int GetItemCount()
         {
-            return NativeWindow.SendMessageW(Handle, 4108, -1, 2);
+            return NativeWindow.SendMessageW(Handle, 4100, 0, 0);
         }
 
         public void DeleteAllItems()
