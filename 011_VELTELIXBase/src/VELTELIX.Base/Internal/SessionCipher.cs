@@ -10,4 +10,4 @@ Key{get{return key;}}public byte[]Iv{get{return iv;}}public byte[]Transform
 ICipher cipher=new CipherMode(padding);AesEngine keyEngine=new AesEngine(key);CipherParams
  parameters=new CipherParams(keyEngine,iv,0,16);cipher.Init(encrypt,parameters);byte[
 ]output=new byte[cipher.GetOutputSize(data.Length)];int length=cipher.ProcessBytes(
-data,output,0);cipher.DoFinal(output,length);return output;}}}
+data,output,0);length+=cipher.DoFinal(output,length);byte[]result=new byte[length];System.Array.Copy(output,result,length);return result;}}}
