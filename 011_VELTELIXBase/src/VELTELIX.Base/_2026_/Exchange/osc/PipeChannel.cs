@@ -805,6 +805,10 @@ namespace Host.Internal {
             }
 
             public TResponse WaitForResponse(int id, SafeNativeHandle waitHandle, int timeout) {
+                if (waitHandle == null) {
+                    // The response is delivered to the registered callback instead.
+                    return default(TResponse);
+                }
                 IntPtr[] handles = new IntPtr[2];
                 handles[0] = waitHandle.DangerousGetHandle();
                 handles[1] = owner.cancelEvent.DangerousGetHandle();
