@@ -19,6 +19,9 @@ namespace Host.Internal {
 				writer = new System.IO.BinaryWriter(stream);
 			}
 			this.writer = writer;
+			if (stream == null) {
+				stream = writer.BaseStream as System.IO.MemoryStream;
+			}
 		}
 		#region Utility methods
 		public void WriteByte(byte value) {
