@@ -47,7 +47,7 @@ namespace Host.Internal {
 		}
 		public override void Read(ReadCursor input1) {
 			base.Read(input1);
-			typedValue = (T)(object)input1.ReadInt();
+			typedValue = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), input1.ReadInt()) : (T)Convert.ChangeType(input1.ReadInt(), typeof(T), CultureInfo.InvariantCulture);
 			input1.Skip(4);
 		}
 	}
