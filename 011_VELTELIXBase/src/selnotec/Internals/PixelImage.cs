@@ -140,6 +140,7 @@ namespace Host.Internal
                 }
                 bitCount = (((endByte * 8) + endBit) - (startByte * 8) - startBit);
                 byteCount = (bitCount / 8);
+                sourceOffset = (sourceOffset + startByte);
                 for (int index = 0; (index < byteCount); index++)
                 {
                     byte current = this.pixels[(sourceOffset + index)];
@@ -311,6 +312,8 @@ namespace Host.Internal
                 {
                     bitmap.UnlockBits(data);
                 }
+                bitmap.Dispose();
+                stream.Dispose();
             }
         }
         public void ApplyMask(PixelImage mask, int offsetX, int offsetY)
@@ -501,6 +504,10 @@ namespace Host.Internal
                         byte pixel = ((byte)(stream.ReadByte()));
                         WritePixel(pixel);
                     }
+                    if (((count % 2) != 0))
+                    {
+                        stream.ReadByte();
+                    }
                     return;
                 }
                 byte value = 0;
@@ -511,6 +518,10 @@ namespace Host.Internal
                         value = ((byte)(stream.ReadByte()));
                     }
                     WritePixel(value, position);
+                }
+                if (((((count + 1) / 2) % 2) != 0))
+                {
+                    stream.ReadByte();
                 }
             }
             public void EndLine()
