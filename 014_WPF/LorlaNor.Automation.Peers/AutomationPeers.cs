@@ -60,11 +60,13 @@ namespace LorlaNor.Automation.Peers
 
         sealed class ItemPeer : SelectorItemAutomationPeer
         {
-            internal ItemPeer(object item, SelectorAutomationPeer owner) : base(item, owner) { }
+            readonly bool isTab;
 
-            protected override AutomationControlType GetAutomationControlTypeCore() { return AutomationControlType.ListItem; }
+            internal ItemPeer(object item, SelectorAutomationPeer owner) : base(item, owner) { isTab = owner.Owner is TabControl; }
 
-            protected override string GetClassNameCore() { return "ListBoxItem"; }
+            protected override AutomationControlType GetAutomationControlTypeCore() { return isTab ? AutomationControlType.TabItem : AutomationControlType.ListItem; }
+
+            protected override string GetClassNameCore() { return isTab ? "TabItem" : "ListBoxItem"; }
         }
     }
 
