@@ -248,6 +248,8 @@ namespace LorlaNor
             if (closing.Cancel)
                 return;
             DockView home = item.DockView ?? this;
+            if (autoHideTray != null)
+                RemoveTrayItem(item);
             SelectedItem = null;
             home.RemoveItem(item);
             items.Remove(item);
