@@ -90,7 +90,8 @@ namespace LorlaNor
                 return;
             string text = editText.Length >= MaxDigits ? string.Empty : editText.Substring(0, Math.Min(caretIndex, editText.Length));
             text += ch;
-            if (TextToValue(text) == null && int.Parse(text, CultureInfo.InvariantCulture) > Maximum)
+            int parsed;
+            if (TextToValue(text) == null && (!int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) || parsed > Maximum))
                 text = ch.ToString();
             editText = text;
             IsEmpty = editText.Length == 0;
