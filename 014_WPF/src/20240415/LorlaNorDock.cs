@@ -290,6 +290,7 @@ namespace LorlaNor {
                 view.Container=null;
             }
             m_InnerList.Clear();
+            if (m_ParentView!=null) m_ParentView.HasChildViews=false;
             RemoveSplitView(m_TopSplitView,true);
 												m_AllSplitViews.Clear();
             }
