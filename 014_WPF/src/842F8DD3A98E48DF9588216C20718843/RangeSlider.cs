@@ -58,6 +58,7 @@ namespace LorlaNor
                 RangeSlider rs = (RangeSlider)d;
                 double oldValue = (double)e.OldValue;
                 double rangeStart = rs.RangeStart;
+                rs.CoerceValue(RangeSlider.RangeEndProperty);
                 rs.OnRangeStartChanged(oldValue, rangeStart);
             }, delegate (DependencyObject d, object value)
             {
@@ -195,6 +196,10 @@ namespace LorlaNor
             }
             if (DoubleComparer.IsFinite(num) && num2 >= Minimum && num3 <= Maximum)
             {
+                if (num > 0.0)
+                {
+                    UpdateRangeEnd(num3);
+                }
                 UpdateRangeStart(num2);
                 UpdateRangeEnd(num3);
             }
@@ -263,8 +268,8 @@ namespace LorlaNor
             {
                 num = RangeStart - Minimum;
             }
-            MoveRangeEnd(0.0 - num);
             MoveRangeStart(0.0 - num);
+            MoveRangeEnd(0.0 - num);
         }
 
         protected override void OnIncreaseLarge()
