@@ -939,7 +939,7 @@ namespace LorlaNor {
                         Selection.SelectDate(replaced);
                         break;
                     case NotifyCollectionChangedAction.Reset:
-                        foreach (DateTime dt in selectedDates) {
+                        foreach (DateTime dt in selectedDateList.ToList()) {
                             Selection.DeselectDate(dt);
                         }
                         foreach (DateTime dt in (SelectedDateCollection)sender) {
@@ -1270,7 +1270,7 @@ namespace LorlaNor {
         }
 
         private void UpdateMonths(bool first, bool resetMonths) {
-            if (Template == null || isUpdatingMonths) {
+            if (!IsTemplateApplied || isUpdatingMonths) {
                 return;
             }
 
@@ -1431,8 +1431,8 @@ namespace LorlaNor {
 
             Selection.BeginUpdate();
             try {
-                foreach (DateTime date in SelectedDates) {
-                    if (!IsSelectableDate(date)) {
+                foreach (DateTime date in SelectedDates.ToList()) {
+                    if (IsSelectableDate(date)) {
                         continue;
                     }
 
