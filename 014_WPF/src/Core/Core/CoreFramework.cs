@@ -47,7 +47,7 @@ namespace Controls.Internal
 				if( uiParent != null )
 					break;
 
-				depObj = VisualTreeHelper.GetParent( depObj );
+				depObj = ( depObj is Visual || depObj is System.Windows.Media.Media3D.Visual3D ) ? VisualTreeHelper.GetParent( depObj ) : LogicalTreeHelper.GetParent( depObj );
 			}
 			return uiParent;
 		}

@@ -102,7 +102,7 @@ namespace LorlaNor
 
             DependencyObject tvi = (DependencyObject)e.OriginalSource;
             IItemDragDropHandler treeViewItem = null;
-            for (; tvi != null; tvi = VisualTreeHelper.GetParent(tvi))
+            for (; tvi != null; tvi = tvi is Visual ? VisualTreeHelper.GetParent(tvi) : LogicalTreeHelper.GetParent(tvi))
             {
                 treeViewItem = (tvi as IItemDragDropHandler);
                 if (treeViewItem != null)
