@@ -41,8 +41,8 @@ namespace LorlaNor
                                                                ( d, e ) =>
                                                                {
                                                                    ChoiceMaskedEditSegment segment = (ChoiceMaskedEditSegment)d;
-                                                                   segment.CoerceValue( MaskedEditSegment.ValueProperty );
                                                                    segment.OnChoicesChanged( (string)e.NewValue );
+                                                                   segment.CoerceValue( MaskedEditSegment.ValueProperty );
                                                                } ) );
 
             MaskedEditSegment.ValueProperty.OverrideMetadata( typeof( ChoiceMaskedEditSegment ),
@@ -441,7 +441,7 @@ namespace LorlaNor
         protected override void OnSetValue( object value )
         {
             string szText = value as string;
-            m_szText = TryMatchText( ref szText );
+            m_szText = TryMatchText( ref szText ) ?? string.Empty;
         }
 
         /// <summary>
@@ -618,7 +618,10 @@ namespace LorlaNor
 
                     char ch = oldChar;
                     
-                    if ( m_pattern.TryFormatChar( i, ref ch, out bIsValid ) )
+                    bool bCharValid;
+                    bool bAccepted = m_pattern.TryFormatChar( i, ref ch, out bCharValid );
+                    bIsValid = bIsValid && bCharValid;
+                    if ( bAccepted )
                     {
                         if ( i >= nLastValidTextIndex )
                             nLastValidTextIndex = i;
@@ -912,7 +915,7 @@ namespace LorlaNor
         /// <param name="caretIndex">Index of the caret.</param>
         protected override bool OnBack( int caretIndex )
         {
-            if ( !string.IsNullOrEmpty( m_szText ) )
+            if ( !string.IsNullOrEmpty( m_szText ) && caretIndex > 0 )
             {
                 string szText = m_szText;
                 if ( caretIndex >= szText.Length )
@@ -922,7 +925,7 @@ namespace LorlaNor
                 }
                 else
                 {
-                    szText = szText.Remove( caretIndex, 1 );
+                    szText = szText.Remove( caretIndex - 1, 1 );
                     caretIndex--;
                 }
 
@@ -1183,13 +1186,13 @@ namespace LorlaNor
         protected override bool OnBack( int caretIndex )
         {
             string szText = m_szText;
-            if ( !string.IsNullOrEmpty( szText ) )
+            if ( !string.IsNullOrEmpty( szText ) && caretIndex > 0 )
             {
 
                 if ( caretIndex >= szText.Length )
                     szText = szText.Substring( 0, szText.Length - 1 );
                 else
-                    szText = szText.Remove( caretIndex, 1 );
+                    szText = szText.Remove( --caretIndex, 1 );
 
 
                 UpdateText( szText, caretIndex );
@@ -1219,6 +1222,9 @@ namespace LorlaNor
 
         private bool IsValidInput( string szText )
         {
+            if ( m_regex == null )
+                return true;
+
             Match m = m_regex.Match( szText );
             if ( m.Success && m.Index == 0 )
                 return m.Length == szText.Length;
@@ -1258,6 +1264,9 @@ namespace LorlaNor
         /// <returns>The matched text, or null value if matched nothing.</returns>
         protected override string TryMatchText( ref string text)
         {            
+            if ( string.IsNullOrEmpty( text ) )
+                return null;
+
             for( int i = 0; i < text.Length; i++ )
             {
                 string s = text.Substring( 0, i+1 );
