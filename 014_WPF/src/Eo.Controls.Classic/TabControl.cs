@@ -585,6 +585,15 @@ namespace LorlaNor{
                     for (int removeRunningCount = e.OldItems.Count; removeIndex < removeRunningCount; removeIndex++) {    
                     UpdateItemsContainer(e.OldItems[removeIndex] as TabItem);
                     }
+                    if (this.ItemsSource != null) {
+                        for (int k = m_itemsContainer.Items.Count - 1; k >= 0; k--) {
+                            MenuItem staleItem = m_itemsContainer.Items[k] as MenuItem;
+                            TabItem staleTab = (staleItem == null) ? null : staleItem.Tag as TabItem;
+                            if (staleTab != null && this.ItemContainerGenerator.IndexFromContainer(staleTab) < 0) {
+                                UpdateItemsContainer(staleTab);
+                            }
+                        }
+                    }
                     break;
                 case NotifyCollectionChangedAction.Replace:
                 int j = 0;
