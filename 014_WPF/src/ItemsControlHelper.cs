@@ -119,7 +119,7 @@ namespace LorlaNor
                     if (itemsSource != null)
                     {
                         ItemSourceAdapter itemsList = new ItemSourceAdapter(itemsSource);
-                        if (!itemsList.TryRemoveAt(index))
+                        if (!itemsList.TryRemoveAt(IndexInSource(itemsSource, itemToRemove)))
                         {
                             index = -1;
                         }
@@ -178,7 +178,7 @@ namespace LorlaNor
             else
             {
                 ItemSourceAdapter itemsList = new ItemSourceAdapter(itemsSource);
-                if (!itemsList.TryInsert(index, itemToInsert))
+                if (!itemsList.TryInsert(index < itemsControl.Items.Count ? IndexInSource(itemsSource, itemsControl.Items[index]) : index, itemToInsert))
                 {
                     return null;
                 }
@@ -256,6 +256,17 @@ namespace LorlaNor
             throw new Exception("targetContainer1 and targetContainer2 are not adjacent items.");
         }
 
+        private static int IndexInSource(IEnumerable source, object item)
+        {
+            int i = 0;
+            foreach (object o in source)
+            {
+                if (object.Equals(o, item)) return i;
+                i++;
+            }
+            return -1;
+        }
+
         private static bool IsChildContainer(IItemsHost cic, DependencyObject ctr)
         {
             for (; cic != null; cic = cic.GetParentItemsControl() as IItemsHost)
@@ -319,7 +330,11 @@ namespace LorlaNor
                 }
                 else if (genType != null)
                 {
-                    fixedSize = (bool)(genType.GetProperty("IsFixedSize").GetValue(list, null));
+                    fixedSize = (bool)(list.GetType().GetInterface("ICollection`1").GetProperty("IsReadOnly").GetValue(list, null));
+                }
+                else
+                {
+                    fixedSize = true;
                 }
                 return fixedSize;
             }
@@ -334,7 +349,7 @@ namespace LorlaNor
                 }
                 else if (genType != null)
                 {
-                    genType.GetMethod("Add").Invoke(list, new object[] { item });
+                    list.GetType().GetInterface("ICollection`1").GetMethod("Add").Invoke(list, new object[] { item });
                 }
                 return true;
             }
