@@ -184,9 +184,9 @@ namespace LorlaNor.Gauge
         {
             var pathGeometry = new PathGeometry();
             var startY = unitLength * (range.StartValue - Minimum);
-            var startX = double.IsInfinity(slope) ? size.Width : (startY - offset) / slope;
+            var startX = double.IsInfinity(slope) ? System.Math.Abs(StartSize) * size.Width : (startY - offset) / slope;
             var endY = unitLength * (range.EndValue - Minimum);
-            var endX = double.IsInfinity(slope) ? size.Width : (endY - offset) / slope;
+            var endX = double.IsInfinity(slope) ? System.Math.Abs(StartSize) * size.Width : (endY - offset) / slope;
             if (!IsDirectionReversed)
             {
                 startY = size.Height - startY;
