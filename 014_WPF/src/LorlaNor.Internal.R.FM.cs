@@ -349,7 +349,6 @@ namespace LorlaNor.Internal.R {
             /// </summary>
             public bool IsDarkMode {
                 get {
-                    FM.JB.darkMode = FM.Jm.T();
                     return FM.JB.darkMode;
                 }
                 private set {
