@@ -162,6 +162,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ComboBoxWithoutItemsIsSaved()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfComboBoxField city = new PdfComboBoxField { Name = "city" };
+            doc.Fields.Add(city);
+            Place(doc.Pages[0], city, new RectangleF(72, 490, 120, 20));
+            string file = TempFile("form-combo-empty.pdf");
+            doc.Save(file);
+            Assert.IsType<PdfComboBoxField>(new PdfDocument(file).Fields["city"]);
+        }
+
+        [Fact]
         public void LoadedRadioButtonGroupListsItsButtonsAndTheSavedIndex()
         {
             PdfDocument doc = CreateDocument(1);
@@ -178,6 +190,27 @@ namespace Enterprise.Tests
             Assert.Equal(1, loaded.SelectedIndex);
             loaded.SelectedIndex = 2;
             Assert.Equal("L", loaded.Value);
+        }
+
+        [Fact]
+        public void ReadOnlyOnALoadedRadioButtonKeepsItARadioButton()
+        {
+            PdfDocument doc = CreateDocument(1);
+            PdfRadioButtonGroup size = new PdfRadioButtonGroup { Name = "size" };
+            foreach (string value in new[] { "S", "M" }) size.Children.Add(new PdfRadioButtonField { Value = value });
+            doc.Fields.Add(size);
+            for (int i = 0; i < 2; i++) Place(doc.Pages[0], size.Children[i], new RectangleF(72 + 30 * i, 600, 12, 12));
+            string file = TempFile("form-radio-readonly.pdf");
+            doc.Save(file);
+
+            // The buttons inherit the radio flag from the group: setting ReadOnly adds to it.
+            PdfDocument loaded = new PdfDocument(file);
+            loaded.Fields["size"].Children[0].ReadOnly = true;
+            string changed = TempFile("form-radio-readonly-changed.pdf");
+            loaded.Save(changed);
+            PdfField button = new PdfDocument(changed).Fields["size"].Children[0];
+            Assert.IsType<PdfRadioButtonField>(button);
+            Assert.True(button.ReadOnly);
         }
 
         [Fact]

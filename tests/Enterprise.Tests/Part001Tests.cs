@@ -162,6 +162,51 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LoadUndoesTheTiffPredictorOfAFlateStream()
+        {
+            // The content stream is Flate with the TIFF predictor (2): each byte is stored as its difference to the one before.
+            byte[] content = Encoding.ASCII.GetBytes("BT /F1 24 Tf 72 100 Td (Predicted) Tj ET");
+            byte[] differences = (byte[])content.Clone();
+            for (int i = content.Length - 1; i > 0; i--) differences[i] = (byte)(content[i] - content[i - 1]);
+            string encoded;
+            using (MemoryStream zipped = new MemoryStream())
+            {
+                zipped.WriteByte(0x78); zipped.WriteByte(0x9C);
+                using (var deflate = new System.IO.Compression.DeflateStream(zipped, System.IO.Compression.CompressionMode.Compress, true))
+                    deflate.Write(differences, 0, differences.Length);
+                zipped.Write(new byte[4], 0, 4);
+                encoded = Encoding.GetEncoding(28591).GetString(zipped.ToArray());
+            }
+            string pdf = Encoding.ASCII.GetString(HandWrittenPdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Filter /FlateDecode /DecodeParms << /Predictor 2 /Columns " + content.Length + " >> /Length " + encoded.Length + " >>\nstream\nDATA\nendstream"));
+            PdfDocument loaded = new PdfDocument(new MemoryStream(Encoding.GetEncoding(28591).GetBytes(pdf.Replace("DATA", encoded))));
+            string saved = TempFile("predicted.pdf");
+            loaded.Save(saved);
+            Assert.Contains("Predicted", PdfText(saved, layout: true));
+        }
+
+        [Fact]
+        public void LoadLzwEncodedContentAndSaveAgain()
+        {
+            // "BT /F1 24 Tf 72 100 Td (LZW LZW LZW made) Tj ET", LZW encoded (early change), in hex
+            string body = "80108A820179186220190D04054330806E32100C4603085990402826168AE208CC6E3A2036984C86514C2CD42022952020>";
+            byte[] pdf = HandWrittenPdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 300 200] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Filter [/ASCIIHexDecode /LZWDecode] /Length " + body.Length + " >>\nstream\n" + body + "\nendstream");
+            Assert.Contains("LZW LZW LZW made", PdfText(pdf));
+            string saved = TempFile("lzw-saved.pdf");
+            new PdfDocument(new MemoryStream(pdf)).Save(saved);
+            Assert.Contains("LZW LZW LZW made", PdfText(saved, layout: true));
+        }
+
+        [Fact]
         public void LoadingSomethingElseThanPdfFails()
         {
             Assert.ThrowsAny<Exception>(() => new PdfDocument(new MemoryStream(Encoding.ASCII.GetBytes("not a pdf file"))));
@@ -188,6 +233,34 @@ namespace Enterprise.Tests
             string text = PdfText(file, layout: true);
             Assert.Contains("Hello VELTELIX", text);
             Assert.Contains("Hand made", text);
+        }
+
+        [Fact]
+        public void MergedDocumentsShareOneFontProgramWhoseCharacterMapReads()
+        {
+            string first = TempFile("merge-font-first.pdf"), second = TempFile("merge-font-second.pdf");
+            CreateDocument().Save(first);
+            PdfDocument other = new PdfDocument();
+            PdfTextLayer layer = new PdfTextLayer { Font = new PdfFont("DejaVu Sans", 18) };
+            layer.Contents.Add(new PdfTextContent("Zebra crossing") { Offset = new PdfPoint(72, 720) });
+            other.Pages.Add().Contents.Add(layer);
+            other.Save(second);
+            string file = TempFile("merge-font.pdf");
+            PdfDocument.Merge(new PdfDocument(first), new PdfDocument(second)).Save(file);
+
+            // Both DejaVu Sans subsets now use one merged program (its character map in format 12).
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            MatchCollection programs = Regex.Matches(raw, @"/FontFile2 (\d+) 0 R\s*/FontName /[A-Z]{6}\+DejaVu#20Sans");
+            Assert.Equal(2, programs.Count);
+            Assert.Equal(programs[0].Groups[1].Value, programs[1].Groups[1].Value);
+            Match stream = new Regex(@"\n" + programs[0].Groups[1].Value + @" 0 obj\s*<<[^>]*/Length (\d+)[^>]*>>\s*stream\r?\n").Match(raw);
+            string font = TempFile("merged.ttf");
+            using (var input = new MemoryStream(File.ReadAllBytes(file), stream.Index + stream.Length + 2, int.Parse(stream.Groups[1].Value) - 2))
+            using (var inflate = new System.IO.Compression.DeflateStream(input, System.IO.Compression.CompressionMode.Decompress))
+            using (FileStream output = File.Create(font))
+                inflate.CopyTo(output);
+            // fontconfig reads the merged program's character map: the text's characters are mapped.
+            Assert.StartsWith("20-7e ", Run("fc-query", "--format %{charset} " + Quote(font)));
         }
     }
 }

@@ -48,6 +48,45 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Grid_ExactFillPolicyAddsBlankRows_AndARemovedColumnTakesItsValuesAlong()
+        {
+            using (ExampleSite site = new ExampleSite("WebSite", "VELTELIX.Web.dll", "VELTELIX.Base.dll"))
+            {
+                // two items in a 200px grid of 20px rows: ItemCountPolicy Option2 fills it up with blank rows (10 rows)
+                System.IO.File.WriteAllText(System.IO.Path.Combine(site.Root, "GridFill.aspx"), @"<%@ Page Language=""C#"" %>
+<script runat=""server"">
+    protected void Page_Load(object sender, EventArgs e) { Grid1.DataSource = new[] { ""Apple"", ""Banana"" }; Grid1.DataBind(); }
+</script>
+<html><body><form runat=""server""><eo:ScriptManager ID=""ScriptManager1"" runat=""server"" />
+<eo:Grid ID=""Grid1"" runat=""server"" Width=""300px"" Height=""200px"" ItemHeight=""20"" ScrollBars=""Vertical"" ItemCountPolicy=""Option2"">
+<Columns><eo:StaticColumn DataField=""Length"" /></Columns></eo:Grid></form></body></html>");
+                string page = site.Request("GridFill.aspx").Text;
+                Assert.Equal(10, Regex.Matches(page, "<div id=\"Grid1_i\\d+\"").Count);
+            }
+
+            // a column removed from a bound grid takes its values along: the columns after it keep theirs
+            VELTELIX.Web.Grid grid = new VELTELIX.Web.Grid();
+            foreach (string field in new[] { "A", "B", "C" })
+                grid.Columns.Add(new VELTELIX.Web.StaticColumn { DataField = field });
+            grid.DataSource = new[] { new { A = "a", B = "b", C = "c" } };
+            grid.DataBind();
+            grid.Columns.RemoveAt(1);
+            Assert.Equal("a,c", grid.Items[0].Cells[0].Value + "," + grid.Items[0].Cells[1].Value);
+        }
+
+        [Fact]
+        public void Grid_ServerPagerShowsNextAndLastOnlyForPagesBeyondItsButtons()
+        {
+            using (DataSite site = new DataSite())
+            {
+                // Grid1: 8 rows, 5 a page; its pager's 10 buttons hold both pages, so no Next (&gt;) or Last (&gt;|) link
+                string pager = Regex.Match(site.Get(), "id=\"Grid1_pb\".*?</table>", RegexOptions.Singleline).Value;
+                Assert.Contains("'_Go', 1)", pager);
+                Assert.DoesNotContain("&gt;", pager);
+            }
+        }
+
+        [Fact]
         public void Calendar_PostedSelection_RaisesSelectionChanged()
         {
             using (DataSite site = new DataSite())
@@ -206,6 +245,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListBox_BindsADataSourceSetAfterItsDataSourceIDWasCleared()
+        {
+            VELTELIX.Web.ListBox box = new VELTELIX.Web.ListBox();
+            box.DataSourceID = "Source1";
+            box.DataSourceID = "";
+            box.DataSource = new[] { "a", "b" };
+            box.DataBind();
+            Assert.Equal(2, box.Items.Count);
+        }
+
+        [Fact]
         public void MaskedEditAndComboBox_KeepTheirValuesAcrossPostBacks()
         {
             using (DataSite site = new DataSite())
@@ -275,7 +325,7 @@ namespace Enterprise.Tests
                             });
                         });
                     }");
-                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig 1[2]3>>| / Apricot,Elderberry,Fig / Cherry,Elderberry,Fig (page loads: 1)", result);
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig 1[2]3 / Apricot,Elderberry,Fig / Cherry,Elderberry,Fig (page loads: 1)", result);
             }
         }
 
@@ -295,7 +345,7 @@ namespace Enterprise.Tests
                         result += ' / ' + rows() + ' ' + text('Grid3_pb');
                         submit();
                     } else done(result + ' / after the postback: ' + rows());");
-                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig / Elderberry,Date,Cherry 1[2]3>>| / after the postback: Elderberry,Date,Cherry", result);
+                Assert.Equal("Apple,Banana,Cherry / Date,Elderberry,Fig / Elderberry,Date,Cherry 1[2]3 / after the postback: Elderberry,Date,Cherry", result);
             }
         }
 

@@ -66,6 +66,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ExpiringCache_SetRefreshesAnEntryPastItsTime()
+        {
+            ExpiringCache<string, string> cache = new ExpiringCache<string, string>(1);
+            cache.Set("key", null, "first", 1);
+            Thread.Sleep(1200);
+            // This Set runs a clean-up; the value it has just stored is not judged expired.
+            cache.Set("key", null, "second", 1);
+            Assert.Equal("second", cache.Get<string>("key"));
+        }
+
+        [Fact]
         public void WeakCache_LooksUpLiveValuesAndForgetsRemovedOnes()
         {
             WeakCache<int, object> cache = new WeakCache<int, object>();
@@ -133,6 +144,14 @@ namespace Enterprise.Tests
             Assert.Equal("quote \\\" apostrophe \\' back \\\\ cr \\r lf \\n unicode \\u4E2D", escaped);
             Assert.Equal(text, JsonString.Unescape(escaped));
             Assert.Equal("null", JsonString.Quote(null));
+        }
+
+        [Fact]
+        public void JsonString_UnescapesWhatQuoteWrites()
+        {
+            string text = "tab \t slash / end </script> done";
+            Assert.Equal(text, JsonString.Unescape(JsonString.Quote(text, false)));
+            Assert.Equal("a/b\tc", JsonString.Unescape("a\\/b\\tc"));
         }
 
         [Fact]
