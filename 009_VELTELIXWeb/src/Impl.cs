@@ -307,11 +307,7 @@ namespace App.Internal {
                 using(WebResponse webResponse=webRequest.GetResponse()){
                      Stream stream=webResponse.GetResponseStream();
                     MemoryStream memory=new MemoryStream();
-                    byte[] buffer=new byte[4096];
-                    int count;
-                    while((count=stream.Read(buffer, 0, buffer.Length)) > 0){
-                        memory.Write(buffer, 0, count);
-                    }
+                    stream.CopyTo(memory);
                     memory.Position=0;
                     return new Bitmap(memory);
                 }
