@@ -17,6 +17,8 @@ namespace LorlaNor.Gauge
 
         private CircularScale _parentScale;
 
+        private readonly System.EventHandler _ringChangedHandler;
+
         /// <summary>
         /// Gets or sets the EndAngle property.
         /// End angle.
@@ -87,13 +89,21 @@ namespace LorlaNor.Gauge
         public CircularRangeBar()
         {
             // Redraw whenever the Ring property changes.
+            _ringChangedHandler = (sender, args) => this.InvalidateVisual();
             System.ComponentModel.DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(CircularRangeBar))
-                .AddValueChanged(this, (sender, args) => this.InvalidateVisual());
+                .AddValueChanged(this, _ringChangedHandler);
         }
 
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
             base.OnVisualParentChanged(oldParent);
+
+            var ringDescriptor = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(CircularRangeBar));
+            ringDescriptor.RemoveValueChanged(this, _ringChangedHandler);
+            if (VisualParent != null)
+            {
+                ringDescriptor.AddValueChanged(this, _ringChangedHandler);
+            }
 
             if (oldParent != null)
             {
