@@ -137,8 +137,8 @@ namespace LorlaNor.Internal.Support
                 window.Dispatcher.ShutdownStarted += OnShutdownStarted;
                 using (var registryKey = Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Control\\ComputerName\\ComputerName"))
                 {
-                    string str = (string)registryKey.GetValue("ComputerName");
-                    isPreinstallEnvironment = str.StartsWith("MININT-");
+                    string str = registryKey != null ? (string)registryKey.GetValue("ComputerName") : null;
+                    isPreinstallEnvironment = str != null && str.StartsWith("MININT-");
                 }
 
                 UpdateIsActive();

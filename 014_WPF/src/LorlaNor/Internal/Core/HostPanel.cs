@@ -199,8 +199,8 @@ namespace LorlaNor.Internal.Core
                 using (RegistryKey n = Registry.LocalMachine.OpenSubKey(WeekDaysCollection.T(4, null, null, 11975669)))
                 {
                     {
-                        string aa = (string)n.GetValue(TW.R(1784085668, 3, (string)null));
-                        this.q = aa.StartsWith(WeekDaysCollection.T(7, null, null, 11975621));
+                        string aa = n != null ? (string)n.GetValue(TW.R(1784085668, 3, (string)null)) : null;
+                        this.q = aa != null && aa.StartsWith(WeekDaysCollection.T(7, null, null, 11975621));
                     }
                 }
                 this.UpdateIsActive();
