@@ -148,8 +148,8 @@ namespace LorlaNor
         /// </summary>
         private void ResetIsChecked()
         {
-            // Try to reset the value to the default - this will reset the dependency source to Default
-            ClearValue(IsCheckedProperty);
+            // Set the current value to false - this keeps any binding and updates its source
+            SetCurrentValue(IsCheckedProperty, false);
 
             // If it is still true and its value source allows it, set it explicitly to false
             if (IsChecked == true)
