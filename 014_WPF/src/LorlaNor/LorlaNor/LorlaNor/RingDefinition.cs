@@ -16,10 +16,20 @@ namespace LorlaNor
     {
         public RingDefinition()
         {
-            // Register value change notifications.
-            
-            DependencyPropertyDescriptor.FromProperty(RadialPanel.RingAlignmentProperty, typeof(RingDefinition)).AddValueChanged(this, new EventHandler(OnRingAlignmentChanged));
-            DependencyPropertyDescriptor.FromProperty(RadialPanel.RotationModeProperty, typeof(RadialPanel)).AddValueChanged(this, new EventHandler(OnRotationModeChanged));
+            // Value change notifications are handled in OnPropertyChanged.
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == RadialPanel.RingAlignmentProperty)
+            {
+                OnRingAlignmentChanged(this, EventArgs.Empty);
+            }
+            else if (e.Property == RadialPanel.RotationModeProperty)
+            {
+                OnRotationModeChanged(this, EventArgs.Empty);
+            }
         }
 
         #region Dependency Properties
