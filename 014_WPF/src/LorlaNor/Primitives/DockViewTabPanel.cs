@@ -177,11 +177,13 @@ namespace LorlaNor.Primitives {
 
             protected override Size MeasureOverride(Size availableSize) {
                 double availableHeight = 0;
+                double totalWidth = 0;
                 double infiniteWidth = double.PositiveInfinity;
 
                 for (int i = 0; i < _Host.Children.Count; i++) {
                     UIElement child = _Host.Children[i];
                     child.Measure(new Size(infiniteWidth, availableSize.Height));
+                    totalWidth += child.DesiredSize.Width;
                     if (child.DesiredSize.Height > availableHeight) {
                         availableHeight = child.DesiredSize.Height;
                     }
@@ -191,23 +193,24 @@ namespace LorlaNor.Primitives {
                     for (int i = 0; i < _Host._Dividers.Count; i++) {
                         UIElement div = _Host._Dividers[i];
                         div.Measure(new Size(double.PositiveInfinity, availableHeight));
+                        totalWidth += div.DesiredSize.Width;
                     }
                 }
 
-                return new Size(availableSize.Width, availableHeight);
+                return new Size(double.IsPositiveInfinity(availableSize.Width) ? totalWidth : availableSize.Width, availableHeight);
             }
 
             protected override Size ArrangeOverride(Size finalSize) {
                 double x = 0;
                 double overlapDepth = _Host.OverlapDepth;
-                int visibleCount = this.Children.Count;
+                int visibleCount = _Host.Children.Count;
 
-                for (int i = 0; i < this.Children.Count; i++) {
+                for (int i = 0; i < _Host.Children.Count; i++) {
                     if (i > 0) {
                         x -= overlapDepth;
                     }
-                    x += this.Children[i].DesiredSize.Width;
-                    if ((_Host._Dividers != null) && (_Host._Dividers.Count > i) && i<this.Children.Count-1) {
+                    x += _Host.Children[i].DesiredSize.Width;
+                    if ((_Host._Dividers != null) && (_Host._Dividers.Count > i) && i<_Host.Children.Count-1) {
                         x += _Host._Dividers[i].DesiredSize.Width;
                     }
 
@@ -222,15 +225,15 @@ namespace LorlaNor.Primitives {
                     double dy = 0;
                     double dh = finalSize.Height;
                     for (int i = 0; i < visibleCount; i++) {
-                        UIElement child = this.Children[i];
+                        UIElement child = _Host.Children[i];
                         child.Visibility = Visibility.Visible;
                         child.Arrange(new Rect(dx, dy, child.DesiredSize.Width, dh));
                         dx += child.DesiredSize.Width;
 
                         dx -= overlapDepth;
                     }
-                    for (int i = visibleCount; i < this.Children.Count; i++) {
-                        this.Children[i].Visibility = Visibility.Hidden;
+                    for (int i = visibleCount; i < _Host.Children.Count; i++) {
+                        _Host.Children[i].Visibility = Visibility.Hidden;
                     }
                 }
                 else {
@@ -238,7 +241,7 @@ namespace LorlaNor.Primitives {
                     double dy = 0;
                     double dh = finalSize.Height;
                     double width = double.PositiveInfinity;
-                    if (visibleCount < this.Children.Count) {
+                    if (visibleCount < _Host.Children.Count) {
                         width = finalSize.Width;
                         if ((_Host._Dividers != null) && (_Host._Dividers.Count > 0)) {
                             width -= _Host._Dividers[0].DesiredSize.Width * visibleCount;
@@ -246,10 +249,10 @@ namespace LorlaNor.Primitives {
                         if (width < 1) {
                             width = 1;
                         }
-                        width /= this.Children.Count; ;
+                        width /= _Host.Children.Count; ;
                     }
                     for (int i = 0; i < _Host.Children.Count; i++) {
-                        UIElement child = this.Children[i];
+                        UIElement child = _Host.Children[i];
                         if (double.IsPositiveInfinity(width)) {
                             child.Arrange(new Rect(dx, dy, child.DesiredSize.Width, dh));
                             dx += child.DesiredSize.Width;
@@ -259,7 +262,7 @@ namespace LorlaNor.Primitives {
                             dx += width;
                         }
 
-                        if ((_Host._Dividers != null) && (_Host._Dividers.Count > i) && i<this.Children.Count-1) {
+                        if ((_Host._Dividers != null) && (_Host._Dividers.Count > i) && i<_Host.Children.Count-1) {
                             UIElement div = _Host._Dividers[i];
                             div.Arrange(new Rect(dx, dy, div.DesiredSize.Width, dh));
                             dx += div.DesiredSize.Width;
@@ -295,6 +298,13 @@ namespace LorlaNor.Primitives {
         }
         
         private void HandleCollectionChanged(object sender, NotifyCollectionChangedEventArgs e){
+            if(e.Action==NotifyCollectionChangedAction.Reset){
+                _VisualHost.Children.Clear();
+                _Dividers = null;
+                foreach(UIElement element in _Children){
+                    _VisualHost.Children.Add(element);
+                }
+            }
             if(e.OldItems!=null){
                 foreach(UIElement element in e.OldItems){
                     _VisualHost.Children.Remove(element);
@@ -305,6 +315,7 @@ namespace LorlaNor.Primitives {
                     _VisualHost.Children.Add(element);
                 }
             }
+            CoerceValue(SelectedIndexProperty);
             UpdateDividers(false);
         }
     }
