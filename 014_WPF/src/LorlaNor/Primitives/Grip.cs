@@ -128,6 +128,12 @@ namespace LorlaNor.Primitives{
                     }
                     break;
             }
+            if (double.IsInfinity(size.Width)) {
+                size.Width = 0;
+            }
+            if (double.IsInfinity(size.Height)) {
+                size.Height = 0;
+            }
             return size;
         }
 
