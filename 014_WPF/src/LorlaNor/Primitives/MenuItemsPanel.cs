@@ -254,8 +254,6 @@ namespace LorlaNor.Primitives
             {
                 // Measure the child
                 double measureHeight = constraint.Height;
-                if (!double.IsPositiveInfinity(measureHeight))
-                    measureHeight -= section.Width;
                 elem.Measure(new Size(double.PositiveInfinity, measureHeight));
 
                 if (section.Width + elem.DesiredSize.Width > constraint.Width && section.ItemCount > 0)
