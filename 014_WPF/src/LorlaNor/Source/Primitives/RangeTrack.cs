@@ -541,7 +541,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                if (value == this._rightThumb || value == this._middleThumb)
+                if (value != null && (value == this._rightThumb || value == this._middleThumb))
                 {
                     throw new NotSupportedException(ThumbsMustDifferMessage);
                 }
@@ -559,7 +559,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                if (value == this._leftThumb || value == this._middleThumb)
+                if (value != null && (value == this._leftThumb || value == this._middleThumb))
                 {
                     throw new NotSupportedException(ThumbsMustDifferMessage);
                 }
@@ -577,7 +577,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                if (value == this._lowerRepeatButton)
+                if (value != null && value == this._lowerRepeatButton)
                 {
                     throw new NotSupportedException(RepeatButtonsMustDifferMessage);
                 }
@@ -599,7 +599,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                if (value == this._upperRepeatButton)
+                if (value != null && value == this._upperRepeatButton)
                 {
                     throw new NotSupportedException(RepeatButtonsMustDifferMessage);
                 }
@@ -621,7 +621,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                if (value == this._leftThumb || value == this._rightThumb)
+                if (value != null && (value == this._leftThumb || value == this._rightThumb))
                 {
                     throw new NotSupportedException(ThumbsMustDifferMessage);
                 }
