@@ -80,7 +80,10 @@ namespace LorlaNor.Gauge {
             if (markerInfos.Count == 0) {
                 return;
             }
-            MarkerInfo markerInfo = markerInfos[marker];
+            MarkerInfo markerInfo;
+            if (!markerInfos.TryGetValue(marker, out markerInfo)) {
+                return;
+            }
             // Convert the value to angle.
             double startAngle, endAngle;
             LorlaNor.Internal.R.Wa.A(circularScale, out startAngle, out endAngle);

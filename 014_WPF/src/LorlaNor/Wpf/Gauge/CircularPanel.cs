@@ -172,7 +172,9 @@ namespace Controls.Internal{
 			if (scale == null || this.markers.Count == 0)
 				return;
 
-			MarkerLayout markerInfo = this.markers[marker];
+			MarkerLayout markerInfo;
+			if (!this.markers.TryGetValue(marker, out markerInfo))
+				return;
 
 			Double startAngle, endAngle;
 			ArcGeometry.NormalizeAngles((IAngleRange)scale, out startAngle, out endAngle);
