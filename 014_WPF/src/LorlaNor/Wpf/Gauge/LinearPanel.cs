@@ -99,7 +99,7 @@ namespace Controls.Internal{
 			translate.BeginAnimation(
 				scale.Orientation == Orientation.Horizontal ? TranslateTransform.XProperty : TranslateTransform.YProperty,
 				animation,
-				HandoffBehavior.Compose);
+				HandoffBehavior.SnapshotAndReplace);
 		}
 	}
 }

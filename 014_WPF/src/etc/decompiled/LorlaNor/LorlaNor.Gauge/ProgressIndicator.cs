@@ -155,7 +155,7 @@ namespace LorlaNor.Gauge
                     To = new double?(num3),
                     Duration = this.Duration
                 };
-                this.indicatorElement.BeginAnimation((linearScale.Orientation == Orientation.Horizontal) ? FrameworkElement.WidthProperty : FrameworkElement.HeightProperty, da, HandoffBehavior.Compose);
+                this.indicatorElement.BeginAnimation((linearScale.Orientation == Orientation.Horizontal) ? FrameworkElement.WidthProperty : FrameworkElement.HeightProperty, da, HandoffBehavior.SnapshotAndReplace);
                 return;
             }
         }

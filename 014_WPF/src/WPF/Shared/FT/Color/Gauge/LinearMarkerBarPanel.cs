@@ -122,7 +122,7 @@ namespace LorlaNor.Gauge
          if (marker.EnableAnimation)
             {
                 DoubleAnimation animation = new DoubleAnimation() { Duration=marker.Duration, To=new double?(linearScaleBase.Orientation == System.Windows.Controls.Orientation.Horizontal ? (linearScaleBase.IsDirectionReversed ? -toValue : toValue) : (linearScaleBase.IsDirectionReversed ? toValue : -toValue))};
-                transform.BeginAnimation(linearScaleBase.Orientation == System.Windows.Controls.Orientation.Horizontal ? TranslateTransform.XProperty : TranslateTransform.YProperty, animation, HandoffBehavior.Compose);
+                transform.BeginAnimation(linearScaleBase.Orientation == System.Windows.Controls.Orientation.Horizontal ? TranslateTransform.XProperty : TranslateTransform.YProperty, animation, HandoffBehavior.SnapshotAndReplace);
             }
             else
             {
