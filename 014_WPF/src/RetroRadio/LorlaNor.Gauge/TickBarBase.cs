@@ -335,6 +335,11 @@ namespace LorlaNor.Gauge
 		internal void RebuildTicks()
 		{
 			List<double> nums = new List<double>();
+			if (DoubleComparer.IsZero(this.MajorInterval))
+			{
+				this.Ticks = new ObservableCollection<double>();
+				return;
+			}
 			double minimum = (this.ShowFirst ? this.Minimum : this.Minimum + this.MajorInterval);
 			while (minimum < this.Maximum)
 			{

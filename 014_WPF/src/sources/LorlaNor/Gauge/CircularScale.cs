@@ -665,7 +665,7 @@ namespace LorlaNor.Gauge
             double min = Minimum + MajorInterval;
 
             result.Add( new ScaleTick { Value = Minimum, IsFirst = true, IsMajor = true } );
-            for( double n = min; n < Maximum; n += MajorInterval )
+            for( double n = min; n < Maximum && !DoubleComparer.IsZero( MajorInterval ); n += MajorInterval )
             {
                 var labelItem = new ScaleTick { Value = n, IsMajor = true };
                 result.Add( labelItem );
