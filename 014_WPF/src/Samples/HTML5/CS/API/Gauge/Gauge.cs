@@ -421,7 +421,7 @@ namespace LorlaNor.Gauge {
         protected override Size MeasureOverride(Size availableSize) {
             Size arrangeSize = new Size(0.0, 0.0);
 
-            if (tickBar.Orientation == Orientation.Horizontal) {
+            if ((tickBar != null ? tickBar.Orientation : Orientation) == Orientation.Horizontal) {
                 foreach (UIElement item in this.InternalChildren) {
                     item.Measure(availableSize);
 
