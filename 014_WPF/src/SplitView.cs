@@ -1649,6 +1649,11 @@ public class SplitView : FrameworkElement, IThemedControl
         dragPopup.IsOpen = false;
         dragPopup = null;
         dragIndicator = null;
+        if (dragTracker.IsCancelled)
+        {
+            return;
+        }
+
         double position = GetDragPosition();
 
         if (this.SplitterMode == SplitterMode.Advanced)
