@@ -130,7 +130,7 @@ namespace LorlaNor.Primitives
 				return base.MeasureOverride(constraint);
 			
 			System.Windows.Size size = base.AdornedElement.RenderSize;
-			constraint = new System.Windows.Size(size.Width, size.Height - this.VerticalOffset);
+			constraint = new System.Windows.Size(size.Width, System.Math.Max(0.0, size.Height - this.VerticalOffset));
 			this.Content.Measure(constraint);
 			return constraint;
 		}
