@@ -213,10 +213,16 @@ namespace Controls.Internal
             {
                 if (this.root != null)
                 {
+                    bool ownsHooks = PopupDismissTracker.GetTrackers(this.root).IndexOf(this) == 0;
                     PopupDismissTracker.RemoveTracker(this.root, this);
-                    if (PopupDismissTracker.GetTrackerArray(this.root).Length == 0 && this.root is System.Windows.Window)
+                    PopupDismissTracker[] remaining = PopupDismissTracker.GetTrackerArray(this.root);
+                    if (ownsHooks && this.root is System.Windows.Window)
                     {
                         this.SetHooks(this.root, false);
+                        if (remaining.Length > 0)
+                        {
+                            remaining[0].SetHooks(this.root, true);
+                        }
                     }
                     
                     this.root = null;
