@@ -20,22 +20,36 @@ namespace LorlaNor.Gauge
             RadialPanel.SetRing( this, 1 );
             RadialPanel.SetRingAlignment( this, RingAlignment.Center );
 
-            DependencyPropertyDescriptor.FromProperty( RadialPanel.RingProperty, typeof( Marker ) ).AddValueChanged( this, ( o, e ) =>
+            var ringDescriptor = DependencyPropertyDescriptor.FromProperty( RadialPanel.RingProperty, typeof( Marker ) );
+            EventHandler ringChanged = ( o, e ) =>
             {
                 var panel = VisualTreeFinder.FindAncestor<CircularScalePanel>( this );
                 if ( panel != null )
                 {
                     panel.InvalidateArrange();
                 }
-            } );
-            DependencyPropertyDescriptor.FromProperty( RadialPanel.RingAlignmentProperty, typeof( Marker ) ).AddValueChanged( this, ( o, e ) =>
+            };
+            var alignmentDescriptor = DependencyPropertyDescriptor.FromProperty( RadialPanel.RingAlignmentProperty, typeof( Marker ) );
+            EventHandler alignmentChanged = ( o, e ) =>
             {
                 var panel = VisualTreeFinder.FindAncestor<CircularScalePanel>( this );
                 if ( panel != null )
                 {
                     panel.InvalidateArrange();
                 }
-            } );
+            };
+            Loaded += ( s, e ) =>
+            {
+                ringDescriptor.RemoveValueChanged( this, ringChanged );
+                ringDescriptor.AddValueChanged( this, ringChanged );
+                alignmentDescriptor.RemoveValueChanged( this, alignmentChanged );
+                alignmentDescriptor.AddValueChanged( this, alignmentChanged );
+            };
+            Unloaded += ( s, e ) =>
+            {
+                ringDescriptor.RemoveValueChanged( this, ringChanged );
+                alignmentDescriptor.RemoveValueChanged( this, alignmentChanged );
+            };
         }
 
         static Marker()
