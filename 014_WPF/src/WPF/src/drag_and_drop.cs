@@ -204,9 +204,9 @@ namespace Controls.Internal
 
         private void StartDrag()
         {
-            this.State = DragState.Dragging;
             if ((this.CanStartDrag != null) && this.CanStartDrag())
             {
+                this.State = DragState.Dragging;
                 this.UpdateDrag();
             }
         }
