@@ -97,7 +97,12 @@ namespace LorlaNor
 				typeof (DatePicker),
 				new FrameworkPropertyMetadata(
 					DateTime.MaxValue,
-					(o, e) => ((DatePicker) o).OnMaxDateChanged((DateTime) e.OldValue, (DateTime) e.NewValue),
+					(o, e) =>
+					{
+						var picker = (DatePicker) o;
+						picker.CoerceValue(SelectedDateProperty);
+						picker.OnMaxDateChanged((DateTime) e.OldValue, (DateTime) e.NewValue);
+					},
 					(o, v) =>
 						((DateTime) v < ((DatePicker) o).MinDate) ? ((DatePicker) o).MinDate : v)
 				);
@@ -710,6 +715,9 @@ namespace LorlaNor
 						break;
 					case "Year":
 						int newYear = int.Parse(maskEditSegment.Value.ToString());
+						var yearSegment = maskEditSegment as NumericMaskedEditSegment;
+						if (yearSegment != null && yearSegment.Digits == 2)
+							newYear = Language.GetEquivalentCulture().Calendar.ToFourDigitYear(newYear);
 						DateTime newYearDate = dateTime.AddYears(newYear - dateTime.Year);
 						SelectedDate = newYearDate;
 						break;
