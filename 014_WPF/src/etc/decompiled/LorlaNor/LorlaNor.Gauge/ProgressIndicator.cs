@@ -75,6 +75,7 @@ namespace LorlaNor.Gauge
         {
             Loaded += new RoutedEventHandler(OnLoaded);
             SizeChanged += new SizeChangedEventHandler(OnSizeChanged);
+            Unloaded += new RoutedEventHandler(OnUnloaded);
             DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(ProgressIndicator)).AddValueChanged(this, new EventHandler(OnRingChanged));
         }
 
@@ -271,7 +272,15 @@ namespace LorlaNor.Gauge
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(ProgressIndicator));
+            descriptor.RemoveValueChanged(this, new EventHandler(OnRingChanged));
+            descriptor.AddValueChanged(this, new EventHandler(OnRingChanged));
             this.UpdateIndicator();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(ProgressIndicator)).RemoveValueChanged(this, new EventHandler(OnRingChanged));
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
