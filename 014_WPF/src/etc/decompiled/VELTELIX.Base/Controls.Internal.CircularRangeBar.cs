@@ -91,6 +91,12 @@ namespace Controls.Internal
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
             base.OnVisualParentChanged(oldParent);
+            DependencyPropertyDescriptor ringDescriptor = DependencyPropertyDescriptor.FromProperty(RadialPanel.RingProperty, typeof(CircularRangeBar));
+            ringDescriptor.RemoveValueChanged(this, new EventHandler(OnRingChanged));
+            if (VisualTreeHelper.GetParent(this) != null)
+            {
+                ringDescriptor.AddValueChanged(this, new EventHandler(OnRingChanged));
+            }
             if (oldParent != null)
             {
                 this.ClearBindings();
