@@ -138,6 +138,10 @@ namespace Controls.Internal
             private void OnSourceCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
             {
                 IIndexedCollection<T> target = this.owner.Sink;
+                if (target != null)
+                {
+                    this.offset = this.ComputeOffset();
+                }
                 switch (e.Action)
                 {
                     case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
@@ -219,6 +223,19 @@ namespace Controls.Internal
                 {
                     return this.count;
                 }
+            }
+            private int ComputeOffset()
+            {
+                int num = 0;
+                foreach (CompositeCollection<T>.SourceEntry current in this.owner.entries)
+                {
+                    if (current == this)
+                    {
+                        break;
+                    }
+                    num += current.count;
+                }
+                return num;
             }
             public void Attach()
             {
