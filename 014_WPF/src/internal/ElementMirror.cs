@@ -91,7 +91,11 @@ namespace Controls.Internal
         public void Clear()
         {
             items.Clear();
-            ClearTargets();
+            for (int i = 0; i < targets.Count; i++)
+            {
+                ReleaseTargetElements(targetIds[i], targets[i]);
+                OnTargetChanged(targetIds[i], targets[i]);
+            }
         }
         protected virtual UIElement CreateMirrorElement(int id, object item)
         {
