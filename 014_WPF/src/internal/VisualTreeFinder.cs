@@ -116,6 +116,11 @@ namespace Controls.Internal
                         System.Windows.FrameworkElement frameworkElement = child as System.Windows.FrameworkElement;
                         if (frameworkElement == null || !(frameworkElement.Name == name))
                         {
+                            match = VisualTreeFinder.FindNamedDescendant<T>(child, name);
+                            if (match != null)
+                            {
+                                break;
+                            }
                             continue;
                         }
                         match = (T)((object)child);
