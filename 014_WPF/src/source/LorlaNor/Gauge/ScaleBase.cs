@@ -294,7 +294,29 @@ namespace LorlaNor.Gauge {
         }
 
         private void OnValueIndicatorsChanged(Object sender, NotifyCollectionChangedEventArgs e) {
-            if (e.Action == NotifyCollectionChangedAction.Add) {
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                for (Int32 i = ItemHost.Items.Count - 1; i >= 0; i--) {
+                    ValueIndicator old = ItemHost.Items[i] as ValueIndicator;
+                    if (old != null && !ValueIndicators.Contains(old)) {
+                        ItemHost.Items.RemoveAt(i);
+                    }
+                }
+                foreach (ValueIndicator item in ValueIndicators) {
+                    String errorMsg;
+                    if (!ValidateValueIndicator(item, out errorMsg)) {
+                        throw new InvalidOperationException(errorMsg);
+                    }
+                    if (!ItemHost.Items.Contains(item)) {
+                        ItemHost.Items.Add(item);
+                    }
+                }
+            }
+            if (e.Action == NotifyCollectionChangedAction.Replace) {
+                foreach (ValueIndicator item in e.OldItems) {
+                    ItemHost.Items.Remove(item);
+                }
+            }
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace) {
                 foreach (ValueIndicator item in e.NewItems) {
                     String errorMsg;
                     if (!ValidateValueIndicator(item, out errorMsg)) {
