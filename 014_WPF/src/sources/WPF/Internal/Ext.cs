@@ -159,7 +159,7 @@ namespace Controls.Internal
                 else
                 {
                     FrameworkElement elementParent = vParent as FrameworkElement;
-                    if (elementParent != null) vParent = elementParent.Parent;
+                    vParent = elementParent != null ? elementParent.Parent : null;
                 }
                 T vMatchItem = vParent as T;
                 if (vMatchItem != null) return vMatchItem;
