@@ -56,7 +56,7 @@ namespace Controls.Internal
             }
             if (_selectJustThisItem_1 != null)
             {
-                object info = Activator.CreateInstance(_itemInfo, new object[] { item, null, -1 });
+                object info = Activator.CreateInstance(_itemInfo, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { item, null, -1 }, null);
                 _selectJustThisItem_1.Invoke(selectionChanger, new object[] { info, assumeInItemsCollection });
             }
         }
@@ -104,7 +104,7 @@ namespace Controls.Internal
 
         public static bool ContainsSelectedItem(this Selector selector, object value)
         {
-            object selectedItems = selector.GetType().InvokeMember("_selectedItems", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField, null, selector, AutomationNotifier.NO_PARAMS);
+            object selectedItems = typeof(Selector).InvokeMember("_selectedItems", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField, null, selector, AutomationNotifier.NO_PARAMS);
             return (bool)_internalSelectedItemsStorage.InvokeMember("Contains", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, selectedItems, new object[] { value });
         }
 
