@@ -9,14 +9,14 @@ namespace Enterprise.Tests
     [Collection("Installer programs")]
     public class Part015Tests
     {
-        // An applicationHost.config with the given sites ("name|port"), for the Microsoft.Web.Administration stand-in.
+        // An applicationHost.config with the given sites ("name|port", or "name|port|protocol"), for the Microsoft.Web.Administration stand-in.
         static string Config(params string[] sites)
         {
             string path = Path.Combine(Path.GetTempPath(), "p015-" + Guid.NewGuid() + ".config");
             new XElement("configuration", new XElement("system.applicationHost", new XElement("sites",
                 sites.Select(s => new XElement("site", new XAttribute("name", s.Split('|')[0]),
                     new XElement("application", new XAttribute("path", "/")),
-                    new XElement("bindings", new XElement("binding", new XAttribute("protocol", "http"),
+                    new XElement("bindings", new XElement("binding", new XAttribute("protocol", s.Split('|').ElementAtOrDefault(2) ?? "http"),
                         new XAttribute("bindingInformation", "*:" + s.Split('|')[1] + ":")))))))).Save(path);
             Environment.SetEnvironmentVariable("APPLICATIONHOST_CONFIG", path);
             return path;
@@ -30,7 +30,7 @@ namespace Enterprise.Tests
         [Fact]
         public void AddsTheApplicationToThePort80Site()
         {
-            string path = Config("Intranet|8080", "Public|80");
+            string path = Config("Services|808|net.tcp", "Intranet|8080", "Public|80");
             IIS7Admin.Program.Main(new[] { "/srv/demo", "demo", "1" });
             Assert.Equal(new[] { "/=", "/demo=/srv/demo" }, Apps(path, "Public"));
             Assert.Equal(new[] { "/=" }, Apps(path, "Intranet"));

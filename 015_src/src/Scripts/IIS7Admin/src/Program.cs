@@ -17,7 +17,7 @@ namespace IIS7Admin
 			{
 				foreach (Binding binding in site.Bindings)
 				{
-					if (binding.EndPoint.Port == 80)
+					if (binding.EndPoint != null && binding.EndPoint.Port == 80)
 					{
 						_selected = site;
 						break;
