@@ -78,8 +78,7 @@ namespace Enterprise.Tests
         {
             Assert.Equal(0, Run(support, baseDir, "I", "GAC_NET20"));
             Assert.Equal(0, Run(support, baseDir, "U", "GAC_NET20", "7.0.20"));
-            // As written, the fifth argument is both the product name and the version.
-            Assert.Equal(new[] { "/i " + Path.Combine(support, "EO.Web.dll"), "/u 7.0.20,Version=7.0.20.2" }, Log("gacutil_net20", 2));
+            Assert.Equal(new[] { "/i " + Path.Combine(support, "EO.Web.dll"), "/u EO.Web,Version=7.0.20.2" }, Log("gacutil_net20", 2));
         }
 
         [Fact]

@@ -56,8 +56,8 @@ namespace msetup
 					string sampleDir_Net11 = Path.Combine(sampleDir,"Samples");
 					string sampleDir_Net20 = supportDir;
 					string sampleDir_WFSample = Path.Combine(sampleDir_Net20,"Samples");
-                    if (args.Length > 4)
-                        m_Product = args[4]; //Product=EO.Web (default) or EO.WinForm
+                    if (args.Length > 4 && !(args[2] == "U" && args[3].StartsWith("GAC_")))
+                        m_Product = args[4]; //Product=EO.Web (default) or EO.WinForm; for GAC uninstall args[4] is the version
                     //Install or Uninstall
 					switch(args[2])
 					{
