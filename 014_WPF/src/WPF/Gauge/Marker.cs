@@ -21,16 +21,8 @@ namespace LorlaNor.Gauge
             RadialPanel.SetRingAlignment( this, RingAlignment.Center );
 
             var ringDescriptor = DependencyPropertyDescriptor.FromProperty( RadialPanel.RingProperty, typeof( Marker ) );
-            EventHandler ringChanged = ( o, e ) =>
-            {
-                var panel = VisualTreeFinder.FindAncestor<CircularScalePanel>( this );
-                if ( panel != null )
-                {
-                    panel.InvalidateArrange();
-                }
-            };
             var alignmentDescriptor = DependencyPropertyDescriptor.FromProperty( RadialPanel.RingAlignmentProperty, typeof( Marker ) );
-            EventHandler alignmentChanged = ( o, e ) =>
+            EventHandler placementChanged = ( o, e ) =>
             {
                 var panel = VisualTreeFinder.FindAncestor<CircularScalePanel>( this );
                 if ( panel != null )
@@ -40,15 +32,15 @@ namespace LorlaNor.Gauge
             };
             Loaded += ( s, e ) =>
             {
-                ringDescriptor.RemoveValueChanged( this, ringChanged );
-                ringDescriptor.AddValueChanged( this, ringChanged );
-                alignmentDescriptor.RemoveValueChanged( this, alignmentChanged );
-                alignmentDescriptor.AddValueChanged( this, alignmentChanged );
+                ringDescriptor.RemoveValueChanged( this, placementChanged );
+                ringDescriptor.AddValueChanged( this, placementChanged );
+                alignmentDescriptor.RemoveValueChanged( this, placementChanged );
+                alignmentDescriptor.AddValueChanged( this, placementChanged );
             };
             Unloaded += ( s, e ) =>
             {
-                ringDescriptor.RemoveValueChanged( this, ringChanged );
-                alignmentDescriptor.RemoveValueChanged( this, alignmentChanged );
+                ringDescriptor.RemoveValueChanged( this, placementChanged );
+                alignmentDescriptor.RemoveValueChanged( this, placementChanged );
             };
         }
 
