@@ -91,7 +91,7 @@ namespace msetup
 										return SafeDoToolBox(supportDir,true,false);
 									}
 								case "SAMPLE_11":
-                                    if(m_Product == "EO.Web")return 0;
+                                    if(m_Product == "EO.Web")return E_OK;
                                     string winformDir_11 = Path.Combine(supportDir,"Samples");
                                     ModifyVSProjFile(Path.Combine(winformDir_11,"CS\\EOWinFormDemo_2003.csproj"));
                                     ModifyVSProjFile(Path.Combine(winformDir_11,"CS\\EOWinFormDemo_2005.csproj"));
@@ -99,7 +99,7 @@ namespace msetup
                                     ModifyVSProjFile(Path.Combine(winformDir_11,"VB\\EOWinFormDemo_2003.vbproj"));
                                     ModifyVSProjFile(Path.Combine(winformDir_11,"VB\\EOWinFormDemo_2005.vbproj"));
                                     ModifyVSProjFile(Path.Combine(winformDir_11,"VB\\EOWinFormDemo_2008.vbproj"));
-									return 0;
+									return E_OK;
 								case "SAMPLE_20":
 									SetupSample(sampleDir_Net20,sampleDir_WFSample,baseDir,true,false);
 									return DoIISApp(baseDir,sampleDir_WFSample,true,false);
@@ -146,7 +146,7 @@ namespace msetup
 					string supportDir	= args[0].Trim();
 					string instDir		= args[1].Trim();
 					SetupWinFormControls(instDir,supportDir);
-					return 0;
+					return E_OK;
 				}
 				return E_INVALID_ARG; 
 			}
@@ -269,7 +269,7 @@ namespace msetup
 			{
                 if (bNet11)
                 {
-                    if (!DoToolBox_VS_Via_Automation(instDir, bAdd, true, false)) return -2;
+                    if (!DoToolBox_VS_Via_Automation(instDir, bAdd, true, false)) return E_FAILED_TO_ADD_CONTROL;
                 }
                 else
                 {
@@ -283,7 +283,7 @@ namespace msetup
 				OnException(e);
 				return E_FAILED_TO_ADD_CONTROL;
 			}
-			return 0;
+			return E_OK;
 		}
 
 		private static void OnException(Exception e)
@@ -846,7 +846,7 @@ namespace msetup
 				Program.RunExe(targetPath, string.Format("/u " + m_Product + ",Version={0}",version));
 			}
 
-			return 0;
+			return E_OK;
 
 		}
 		#endregion
