@@ -23,10 +23,6 @@ namespace Controls.Internal
                 values.Add(element, value);
         }
 
-        internal T siml(DependencyObject element) { return Get(element); }
-
-        internal void icfn(DependencyObject element, T value) { Set(element, value); }
-
-        internal void duox(DependencyObject element) { values.Remove(element); }
+        internal void Remove(DependencyObject element) { values.Remove(element); }
     }
 }

@@ -14,8 +14,6 @@ namespace Controls.Internal
     {
         internal static readonly object[] NO_PARAMS = new object[0];
 
-        internal static readonly object[] vwnj = NO_PARAMS;
-
         internal static BaseValueSourceInternal DeterminePropertyBaseValueSource(DependencyObject element, DependencyProperty property, PropertyMetadata metadata, out bool isSet)
         {
             BaseValueSource source = DependencyPropertyHelper.GetValueSource(element, property).BaseValueSource;

@@ -12,16 +12,16 @@ namespace Controls.Internal
     {
         internal  void Detach( DependencyObject element)
         {
-            BindingExpression bindingExpression = siml(element);
+            BindingExpression bindingExpression = Get(element);
             if (bindingExpression != null)
             {
                 BindingExpressionInternals.DetachBinding(bindingExpression);
             }
-            base.duox(element);
+            base.Remove(element);
         }
         internal  void Attach( DependencyObject element, BindingExpression expression)
         {
-            base.icfn(element, expression);
+            base.Set(element, expression);
             BindingExpressionInternals.AttachBinding(expression, element);
         }
     }

@@ -8,15 +8,15 @@ namespace Controls.Internal
 	{
 		private static Type layoutManagerType;
 
-		internal static gxba GetLayoutManager(Dispatcher dispatcher)
+		internal static ContextLayoutManager GetLayoutManager(Dispatcher dispatcher)
 		{
 			layoutManagerType = typeof(System.Windows.ContentElement).Assembly.GetType("System.Windows.ContextLayoutManager");
-			return new gxba(layoutManagerType.InvokeMember("From", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, null, new object[1] { dispatcher }));
+			return new ContextLayoutManager(layoutManagerType.InvokeMember("From", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, null, new object[1] { dispatcher }));
 		}
 
 		internal static void ForceLayoutUpdate(object layoutManager)
 		{
-			layoutManagerType.InvokeMember("UpdateLayout", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, layoutManager, AutomationNotifier.vwnj);
+			layoutManagerType.InvokeMember("UpdateLayout", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, layoutManager, AutomationNotifier.NO_PARAMS);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Controls.Internal
 
         internal static bool AreClose(double value1, double value2)
         {
-            return DoubleUtil2.AreClose(value1, value2);
+            return DoubleUtil.AreClose(value1, value2);
         }
 
         internal static bool AreClose(Point point1, Point point2)
@@ -53,17 +53,5 @@ namespace Controls.Internal
         internal static bool IsFinite(double value) { return !double.IsNaN(value) && !double.IsInfinity(value); }
 
         internal static bool IsValid(double value) { return IsFinite(value); }
-
-        // Obfuscated names used by callers.
-        internal static bool xqph(double value1, double value2) { return AreClose(value1, value2); }
-        internal static bool xqph(Point point1, Point point2) { return AreClose(point1, point2); }
-        internal static bool xqph(Size size1, Size size2) { return AreClose(size1, size2); }
-        internal static bool xqph(Rect rect1, Rect rect2) { return AreClose(rect1, rect2); }
-        internal static bool xqpj(double value1, double value2) { return GreaterThan(value1, value2); }
-        internal static bool xqpk(double value1, double value2) { return GreaterThanOrClose(value1, value2); }
-        internal static bool xqpm(double value) { return IsNaN(value); }
-        internal static bool xqpo(double value1, double value2) { return LessThan(value1, value2); }
-        internal static bool xqpp(double value1, double value2) { return LessThanOrClose(value1, value2); }
-        internal static bool dhrg(double value) { return IsZero(value); }
     }
 }

@@ -7,7 +7,7 @@ namespace Controls.Internal
 	{
 		internal static bool IsUserInitiated(this EventArgs e)
 		{
-			return (bool)e.GetType().InvokeMember("UserInitiated", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, e, AutomationNotifier.vwnj);
+			return (bool)e.GetType().InvokeMember("UserInitiated", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, e, AutomationNotifier.NO_PARAMS);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Controls.Internal
 	{
 		internal static Key GetRealKey(object keyEventArgs)
 		{
-			return (Key)keyEventArgs.GetType().InvokeMember("RealKey", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, keyEventArgs, AutomationNotifier.vwnj);
+			return (Key)keyEventArgs.GetType().InvokeMember("RealKey", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, keyEventArgs, AutomationNotifier.NO_PARAMS);
 		}
 	}
 }

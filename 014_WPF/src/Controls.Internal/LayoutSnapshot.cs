@@ -17,7 +17,7 @@ namespace Controls.Internal
         }
         public bool IsEquivalentTo(LayoutSnapshot other)
         {
-            return other != null && (DoubleComparer.xqph(this.Size, other.Size) & DoubleComparer.xqph(this.Bounds, other.Bounds));
+            return other != null && (DoubleComparer.AreClose(this.Size, other.Size) & DoubleComparer.AreClose(this.Bounds, other.Bounds));
         }
         public System.Windows.Size Size
         {

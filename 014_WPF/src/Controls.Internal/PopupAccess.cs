@@ -9,7 +9,7 @@ namespace Controls.Internal
 	{
 		internal static void RepositionPopup(this Popup popup)
 		{
-			popup.GetType().InvokeMember("Reposition", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, popup, AutomationNotifier.vwnj);
+			popup.GetType().InvokeMember("Reposition", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, popup, AutomationNotifier.NO_PARAMS);
 		}
 
 		internal static void SetDropOpposite(this Popup popup, bool dropOpposite)

@@ -11,35 +11,35 @@ namespace Controls.Internal
     [Obfuscation(Exclude=false, Feature="rename", ApplyToMembers=true)]
     class PropertyChangeWatcher<T> : IDisposable
     {
-        DependencyObject jfvi;
-        DependencyPropertyDescriptor jfvj;
-        Action jfvk;
+        DependencyObject element;
+        DependencyPropertyDescriptor descriptor;
+        Action action;
 
         /// <summary>
         /// Creates a new object and adds the associated action immediately.
         /// </summary>
         public PropertyChangeWatcher(DependencyObject element, DependencyProperty property, Action action)
         {
-            jfvi = element;
-            jfvk = action;
-            jfvj = DependencyPropertyDescriptor.FromProperty(property, typeof(T));
-            if(jfvj != null)
+            this.element = element;
+            this.action = action;
+            descriptor = DependencyPropertyDescriptor.FromProperty(property, typeof(T));
+            if(descriptor != null)
             {
-                jfvj.AddValueChanged(element, OnEventHandled);
+                descriptor.AddValueChanged(element, OnEventHandled);
             }
         }
 
         void OnEventHandled(object sender, EventArgs e)
         {
-            if (jfvk != null) jfvk();
+            if (action != null) action();
         }
 
         public void Dispose()
         {
-            if(jfvj != null)
+            if(descriptor != null)
             {
-                jfvj.RemoveValueChanged(jfvi, OnEventHandled);
-                jfvj = null;                
+                descriptor.RemoveValueChanged(element, OnEventHandled);
+                descriptor = null;                
             }
         }
     }

@@ -7,7 +7,7 @@ namespace Controls.Internal
 	{
 		internal static bool IsUserInitiated(this RoutedEventArgs e)
 		{
-			return (bool)typeof(System.Windows.RoutedEventArgs).InvokeMember("UserInitiated", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, e, AutomationNotifier.vwnj);
+			return (bool)typeof(System.Windows.RoutedEventArgs).InvokeMember("UserInitiated", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty, null, e, AutomationNotifier.NO_PARAMS);
 		}
 	}
 }

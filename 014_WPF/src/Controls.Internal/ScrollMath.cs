@@ -6,7 +6,7 @@ namespace Controls.Internal
 	{
 		internal static double ValidateScrollDimension(double value, string parameterName)
 		{
-			if (DoubleComparer.xqpm(value))
+			if (DoubleComparer.IsNaN(value))
 			{
 				throw new ArgumentOutOfRangeException(parameterName, ResourceStrings.GetResourceString("ScrollViewer_CannotBeNaN", parameterName));
 			}
@@ -28,8 +28,8 @@ namespace Controls.Internal
 
 		internal static double ComputeAdjustedOffset(double topView, double bottomView, double topChild, double bottomChild)
 		{
-			bool isAbove = DoubleComparer.xqpo(topChild, topView) && DoubleComparer.xqpo(bottomChild, bottomView);
-			bool isBelow = DoubleComparer.xqpj(bottomChild, bottomView) && DoubleComparer.xqpj(topChild, topView);
+			bool isAbove = DoubleComparer.LessThan(topChild, topView) && DoubleComparer.LessThan(bottomChild, bottomView);
+			bool isBelow = DoubleComparer.GreaterThan(bottomChild, bottomView) && DoubleComparer.GreaterThan(topChild, topView);
 			bool isLarger = bottomChild - topChild > bottomView - topView;
 			if (isAbove && !isLarger)
 			{

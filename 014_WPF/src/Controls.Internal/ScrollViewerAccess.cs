@@ -16,7 +16,7 @@ namespace Controls.Internal
 
 		internal static bool IsInChildInvalidateMeasure(this ScrollViewer scrollViewer)
 		{
-			return (bool)typeof(System.Windows.Controls.ScrollViewer).InvokeMember("InChildInvalidateMeasure", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField, null, scrollViewer, AutomationNotifier.vwnj);
+			return (bool)typeof(System.Windows.Controls.ScrollViewer).InvokeMember("InChildInvalidateMeasure", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField, null, scrollViewer, AutomationNotifier.NO_PARAMS);
 		}
 
 		internal static void SetChildInvalidateMeasure(this ScrollViewer scrollViewer, bool value)

@@ -52,7 +52,7 @@ namespace Controls.Internal
         /// PartsChanged.
         /// </summary>
         [Obfuscation(Feature = "rename", Exclude = true)]
-        public event ItemCallback PartsChanged;
+        public event TemplatePartsChangedEventHandler PartsChanged;
 
         #endregion Events
 

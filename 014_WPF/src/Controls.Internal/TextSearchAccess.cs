@@ -23,7 +23,7 @@ namespace Controls.Internal
 
 		public static string GetCurrentPrefix(this TextSearch textSearch)
 		{
-			return (string)textSearch.GetType().InvokeMember("GetCurrentPrefix", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, textSearch, AutomationNotifier.vwnj);
+			return (string)textSearch.GetType().InvokeMember("GetCurrentPrefix", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, textSearch, AutomationNotifier.NO_PARAMS);
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Controls.Internal
 		{
 			Delegate current = GetTreeChangeDelegate();
 			Type type = typeof(FrameworkElement).Assembly.GetType("System.Windows.VisitedCallback`1").MakeGenericType(GetTreeChangeInfoType());
-			SetTreeChangeDelegate(Delegate.Combine(current, gxax.wcnn(type, null, callback.Method)));
+			SetTreeChangeDelegate(Delegate.Combine(current, Delegate.CreateDelegate(type, null, callback.Method)));
 		}
 
 		internal static Delegate GetTreeChangeDelegate()

@@ -137,7 +137,7 @@ namespace LorlaNor.Gauge.Shapes {
             if (DependencyPropertyHelper.GetValueSource(this, Shape.StrokeDashArrayProperty).BaseValueSource != BaseValueSource.Default) {
                 strokeDashArray = base.StrokeDashArray;
             }
-            if ((strokeDashArray != null) || !DoubleComparer.dhrg(base.StrokeDashOffset)) {
+            if ((strokeDashArray != null) || !DoubleComparer.IsZero(base.StrokeDashOffset)) {
                 pen.DashStyle = new DashStyle(strokeDashArray, base.StrokeDashOffset);
             }
             return pen;
@@ -151,7 +151,7 @@ namespace LorlaNor.Gauge.Shapes {
             double height = rcLayout.Height;
             width -= this.Padding * 2.0;
             height -= this.Padding * 2.0;
-            if (DoubleComparer.xqpp(width, 0.0) || DoubleComparer.xqpp(height, 0.0)) {
+            if (DoubleComparer.LessThanOrClose(width, 0.0) || DoubleComparer.LessThanOrClose(height, 0.0)) {
                 return new RectangleGeometry();
             }
             Point origin = new Point();

@@ -173,7 +173,7 @@ namespace LorlaNor.Primitives
         static extern bool DestroyWindow(IntPtr hwnd);
 
         /// <summary>Destroys a pop-up window handle.</summary>
-        static bool X(IntPtr handle)
+        static bool DestroyWindowHandle(IntPtr handle)
         {
             return DestroyWindow(handle);
         }

@@ -34,7 +34,7 @@ namespace LorlaNor.Primitives
 
             protected override bool ReleaseHandle()
             {
-                return X(handle);
+                return DestroyWindowHandle(handle);
             }
 
             public override bool IsInvalid

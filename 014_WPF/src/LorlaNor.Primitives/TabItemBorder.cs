@@ -159,7 +159,7 @@ namespace LorlaNor.Primitives
             backgroundGeometry.Freeze();
 
             StreamGeometry borderGeometry = null;
-            if (DoubleComparer.xqpj(renderSize.Width, 0) && DoubleComparer.xqpj(renderSize.Height, 0))
+            if (DoubleComparer.GreaterThan(renderSize.Width, 0) && DoubleComparer.GreaterThan(renderSize.Height, 0))
             {
                 borderGeometry = new StreamGeometry();
                 using (StreamGeometryContext ctx = borderGeometry.Open())
@@ -307,7 +307,7 @@ namespace LorlaNor.Primitives
                 Point p3 = new Point(p1.X
                     + (p1.Y - p0.Y) * cos / sin, p0.Y);
 
-                if (!DoubleComparer.xqpp(p1.Y, p0.Y) && !DoubleComparer.xqpk(p3.X, p0.X))
+                if (!DoubleComparer.LessThanOrClose(p1.Y, p0.Y) && !DoubleComparer.GreaterThanOrClose(p3.X, p0.X))
                 {
                     points2[0] = p0;
                     points2[1] = p3;
@@ -320,11 +320,11 @@ namespace LorlaNor.Primitives
 
                 height = Math.Max(points[2].Y, points2[2].Y);
 
-                points[3] = DoubleComparer.xqpk(points[2].Y, height)
+                points[3] = DoubleComparer.GreaterThanOrClose(points[2].Y, height)
                     ? points[2]
                     : new Point(points[2].X
                         - (height - points[2].Y) * cos / sin, height);
-                points2[3] = DoubleComparer.xqpk(points2[2].Y, height)
+                points2[3] = DoubleComparer.GreaterThanOrClose(points2[2].Y, height)
                     ? points2[2]
                     : new Point(points2[2].X
                         - (height - points2[2].Y) * cos / sin, height);
@@ -332,11 +332,11 @@ namespace LorlaNor.Primitives
 
             static Size ProcessCornerRadius(double cornerRadius, double angle)
             {
-                if (DoubleComparer.xqph(cornerRadius, 0))
+                if (DoubleComparer.AreClose(cornerRadius, 0))
                     return new Size();
-                if (DoubleComparer.xqph(angle, 0))
+                if (DoubleComparer.AreClose(angle, 0))
                     return new Size();
-                if (DoubleComparer.xqph(angle, 90))
+                if (DoubleComparer.AreClose(angle, 90))
                     return new Size(cornerRadius, cornerRadius);
 
                 return new Size(cornerRadius * Math.Sin(angle),
@@ -504,16 +504,16 @@ namespace LorlaNor.Primitives
                 {
                     if (fromStart)
                         ctx.BeginFigure(points[7], true, true);
-                    if (!DoubleComparer.xqph(points[7], points[6]))
+                    if (!DoubleComparer.AreClose(points[7], points[6]))
                         ctx.QuadraticBezierTo(points[6], points[5],
                             true, false);
-                    if (!DoubleComparer.xqph(points[5], points[4]))
+                    if (!DoubleComparer.AreClose(points[5], points[4]))
                         ctx.LineTo(points[4], true, false);
-                    if (!DoubleComparer.xqph(points[4], points[3]))
+                    if (!DoubleComparer.AreClose(points[4], points[3]))
                         ctx.LineTo(points[3], true, false);
-                    if (!DoubleComparer.xqph(points[3], points[2]))
+                    if (!DoubleComparer.AreClose(points[3], points[2]))
                         ctx.LineTo(points[2], true, false);
-                    if (!DoubleComparer.xqph(points[2], points[1]))
+                    if (!DoubleComparer.AreClose(points[2], points[1]))
                         ctx.QuadraticBezierTo(points[1], points[0],
                             true, false);
                 }
@@ -521,16 +521,16 @@ namespace LorlaNor.Primitives
                 {
                     if (fromStart)
                         ctx.BeginFigure(points[0], true, true);
-                    if (!DoubleComparer.xqph(points[0], points[1]))
+                    if (!DoubleComparer.AreClose(points[0], points[1]))
                         ctx.QuadraticBezierTo(points[1], points[2],
                             true, false);
-                    if (!DoubleComparer.xqph(points[2], points[3]))
+                    if (!DoubleComparer.AreClose(points[2], points[3]))
                         ctx.LineTo(points[3], true, false);
-                    if (!DoubleComparer.xqph(points[3], points[4]))
+                    if (!DoubleComparer.AreClose(points[3], points[4]))
                         ctx.LineTo(points[4], true, false);
-                    if (!DoubleComparer.xqph(points[4], points[5]))
+                    if (!DoubleComparer.AreClose(points[4], points[5]))
                         ctx.LineTo(points[5], true, false);
-                    if (!DoubleComparer.xqph(points[5], points[6]))
+                    if (!DoubleComparer.AreClose(points[5], points[6]))
                         ctx.QuadraticBezierTo(points[6], points[7],
                             true, false);
                 }
@@ -563,9 +563,9 @@ namespace LorlaNor.Primitives
                 rightGeometry.Build(ctx, false, backgroundOrBorder, false);
                 if (backgroundOrBorder)
                 {
-                    if (!DoubleComparer.xqph(rightGeometry.leftPoints[7].Y, rightGeometry.rightPoints[7].Y))
+                    if (!DoubleComparer.AreClose(rightGeometry.leftPoints[7].Y, rightGeometry.rightPoints[7].Y))
                     {
-                        if (!DoubleComparer.xqph(rightGeometry.leftPoints[7].X, finalSizeWidth))
+                        if (!DoubleComparer.AreClose(rightGeometry.leftPoints[7].X, finalSizeWidth))
                             ctx.LineTo(new Point(
                                 finalSizeWidth,
                                 rightGeometry.leftPoints[7].Y),
@@ -573,16 +573,16 @@ namespace LorlaNor.Primitives
                         ctx.LineTo(new Point(finalSizeWidth,
                             rightGeometry.rightPoints[7].Y),
                             true, false);
-                        if (!DoubleComparer.xqph(rightGeometry.rightPoints[7].X, finalSizeWidth))
+                        if (!DoubleComparer.AreClose(rightGeometry.rightPoints[7].X, finalSizeWidth))
                             ctx.LineTo(rightGeometry.rightPoints[7],
                                 true, false);
                     }
                     ctx.LineTo(leftGeometry.rightPoints[7], true, false);
-                    if (DoubleComparer.xqph(leftGeometry.leftPoints[7].Y, leftGeometry.rightPoints[7].Y))
+                    if (DoubleComparer.AreClose(leftGeometry.leftPoints[7].Y, leftGeometry.rightPoints[7].Y))
                         ctx.LineTo(leftGeometry.leftPoints[7], true, false);
                     else
                     {
-                        if (!DoubleComparer.xqph(leftGeometry.rightPoints[7].X, 0))
+                        if (!DoubleComparer.AreClose(leftGeometry.rightPoints[7].X, 0))
                             ctx.LineTo(new Point(
                                 0,
                                 leftGeometry.rightPoints[7].Y),
@@ -590,7 +590,7 @@ namespace LorlaNor.Primitives
                         ctx.LineTo(new Point(0,
                             leftGeometry.leftPoints[7].Y),
                             true, false);
-                        if (!DoubleComparer.xqph(leftGeometry.leftPoints[7].X, 0))
+                        if (!DoubleComparer.AreClose(leftGeometry.leftPoints[7].X, 0))
                             ctx.LineTo(leftGeometry.leftPoints[7],
                                 true, false);
 

@@ -76,7 +76,7 @@ namespace LorlaNor
 
         // Internal Methods (1) 
 
-        internal event ItemStateCallback VisualChildrenChanged;
+        internal event VisualChildrenChangedEventHandler VisualChildrenChanged;
 
         // Private Methods (3) 
 

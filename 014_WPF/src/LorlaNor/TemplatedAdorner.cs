@@ -14,38 +14,38 @@ namespace LorlaNor
     [Obfuscation(Exclude=false, Feature="rename", ApplyToMembers=true)]
     class TemplatedAdorner : Adorner, IDisposable
     {
-        FrameworkElement nktr;
-        ContentPresenter tivv;
+        FrameworkElement control;
+        ContentPresenter contentPresenter;
 
         /// <summary>
         /// The control may not be loaded when the constructor is called, so we have to wait.
         /// </summary>
-        RoutedEventHandler tivw;
+        RoutedEventHandler loadedHandler;
 
-        AdornerLayer xctj;
-        UIElement huwi;
-        Transform tivx = Transform.Identity;
+        AdornerLayer adornerLayer;
+        UIElement templateRoot;
+        Transform contentTransform = Transform.Identity;
 
         /// <summary>
         /// Creates a new TemplatedAdorner for the specified element.
         /// </summary>
         public TemplatedAdorner(FrameworkElement control, DataTemplate template) : base(control)
         {
-            nktr = control;
+            this.control = control;
 
             if (template != null)
             {
-                tivv = new System.Windows.Controls.ContentPresenter();
-                tivv.Content = control;
-                tivv.ContentTemplate = template;
+                contentPresenter = new System.Windows.Controls.ContentPresenter();
+                contentPresenter.Content = control;
+                contentPresenter.ContentTemplate = template;
 
-                AddLogicalChild(tivv);
-                AddVisualChild(tivv);
+                AddLogicalChild(contentPresenter);
+                AddVisualChild(contentPresenter);
 
                 //We need contents
-                tivv.ApplyTemplate();
+                contentPresenter.ApplyTemplate();
 
-                huwi = VisualTreeHelper.GetChild(tivv, 0) as UIElement;
+                templateRoot = VisualTreeHelper.GetChild(contentPresenter, 0) as UIElement;
                 
                 if (control.IsLoaded)
                 {                    
@@ -53,8 +53,8 @@ namespace LorlaNor
                 }
                 else
                 {
-                    tivw = new RoutedEventHandler(OnLoaded);                    
-                    control.Loaded += tivw;
+                    loadedHandler = new RoutedEventHandler(OnLoaded);                    
+                    control.Loaded += loadedHandler;
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace LorlaNor
         /// </summary>
         public ContentPresenter Content
         {
-            get { return tivv; }
+            get { return contentPresenter; }
         }
 
         /// <summary>
@@ -72,21 +72,21 @@ namespace LorlaNor
         /// </summary>
         public Transform ContentTransform
         {
-            get { return tivx; }
+            get { return contentTransform; }
             set
             {
-                tivx = value;
-                if(huwi != null)
+                contentTransform = value;
+                if(templateRoot != null)
                 {
-                    huwi.RenderTransform = value;
+                    templateRoot.RenderTransform = value;
                 }
             }
         }
 
         protected override System.Windows.Size ArrangeOverride(System.Windows.Size finalSize)
         {
-            if (tivv != null)
-                tivv.Arrange(new Rect(0, 0, finalSize.Width, finalSize.Height));
+            if (contentPresenter != null)
+                contentPresenter.Arrange(new Rect(0, 0, finalSize.Width, finalSize.Height));
 
             return finalSize;
         }
@@ -94,44 +94,44 @@ namespace LorlaNor
         protected override Visual GetVisualChild(int index)
         {
             if (index != 0) throw new ArgumentOutOfRangeException("index");
-            return tivv;
+            return contentPresenter;
         }
 
         protected override int VisualChildrenCount
         {
-            get { return tivv == null ? 0 : 1; }
+            get { return contentPresenter == null ? 0 : 1; }
         }
 
         void ShowMyself()
         {
-            if (xctj != null) throw new InvalidOperationException();
+            if (adornerLayer != null) throw new InvalidOperationException();
 
-            xctj = AdornerLayer.GetAdornerLayer(AdornedElement);
-            if (xctj != null)
+            adornerLayer = AdornerLayer.GetAdornerLayer(AdornedElement);
+            if (adornerLayer != null)
             {                
-                xctj.Add(this);
+                adornerLayer.Add(this);
             }
         }
 
         public void Dispose()
         {
-            if (tivw != null)
+            if (loadedHandler != null)
             {
-                nktr.Loaded -= tivw;
-                tivw = null;
+                control.Loaded -= loadedHandler;
+                loadedHandler = null;
             }
 
-            if (xctj != null)
+            if (adornerLayer != null)
             {
-                xctj.Remove(this);
-                xctj = null;
+                adornerLayer.Remove(this);
+                adornerLayer = null;
             }
         }
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
-            nktr.Loaded -= tivw;
-            tivw = null;
+            control.Loaded -= loadedHandler;
+            loadedHandler = null;
             ShowMyself();
         }
     }

@@ -3,11 +3,11 @@ namespace Controls.Internal
     /// <summary>
     /// Wraps WPF's internal ContextLayoutManager of a dispatcher.
     /// </summary>
-    internal sealed class gxba
+    internal sealed class ContextLayoutManager
     {
         internal readonly object LayoutManager;
 
-        internal gxba(object layoutManager)
+        internal ContextLayoutManager(object layoutManager)
         {
             LayoutManager = layoutManager;
         }

@@ -1,0 +1,11 @@
+using System.Reflection;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Controls.Internal
+{
+	internal static class WindowAccess
+	{
+		internal static RoutedCommand CancelDialogCommand => (RoutedCommand)typeof(Window).InvokeMember("DialogCancelCommand", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.GetField, null, null, AutomationNotifier.NO_PARAMS);
+	}
+}
