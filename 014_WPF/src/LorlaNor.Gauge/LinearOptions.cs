@@ -13,12 +13,12 @@ namespace LorlaNor.Gauge
         /// Identifies the <see cref="VerticalAlignment"/> dependency property.
         /// </summary>
         [Obfuscation(Feature = "rename", Exclude = true)]
-        public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(LinearOptions), new FrameworkPropertyMetadata(VerticalAlignment.Stretch), qbnm => qbnm is VerticalAlignment && ((VerticalAlignment)qbnm == VerticalAlignment.Top || (VerticalAlignment)qbnm == VerticalAlignment.Bottom || (VerticalAlignment)qbnm == VerticalAlignment.Center || (VerticalAlignment)qbnm == VerticalAlignment.Stretch));
+        public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(LinearOptions), new FrameworkPropertyMetadata(VerticalAlignment.Stretch), value => value is VerticalAlignment && ((VerticalAlignment)value == VerticalAlignment.Top || (VerticalAlignment)value == VerticalAlignment.Bottom || (VerticalAlignment)value == VerticalAlignment.Center || (VerticalAlignment)value == VerticalAlignment.Stretch));
         /// <summary>
         /// Identifies the <see cref="HorizontalAlignment"/> dependency property.
         /// </summary>
         [Obfuscation(Feature = "rename", Exclude = true)]
-        public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(LinearOptions), new FrameworkPropertyMetadata(HorizontalAlignment.Stretch), qbnn => qbnn is HorizontalAlignment && ((HorizontalAlignment)qbnn == HorizontalAlignment.Left || (HorizontalAlignment)qbnn == HorizontalAlignment.Center || (HorizontalAlignment)qbnn == HorizontalAlignment.Right || (HorizontalAlignment)qbnn == HorizontalAlignment.Stretch));
+        public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(LinearOptions), new FrameworkPropertyMetadata(HorizontalAlignment.Stretch), value => value is HorizontalAlignment && ((HorizontalAlignment)value == HorizontalAlignment.Left || (HorizontalAlignment)value == HorizontalAlignment.Center || (HorizontalAlignment)value == HorizontalAlignment.Right || (HorizontalAlignment)value == HorizontalAlignment.Stretch));
 
         /// <summary>
         /// Gets or sets the vertical alignment of the linear element of the owner.

@@ -26,12 +26,12 @@ namespace LorlaNor.Gauge
             ItemsControl.ItemsPanelProperty.OverrideMetadata(typeof(RollingTickBar), new FrameworkPropertyMetadata(template));
         }
 
-        internal override void BindToScaleAndOptions(LinearScaleBase epr, Options eps)
+        internal override void BindToScaleAndOptions(LinearScaleBase scale, Options options)
         {
-            base.BindToScaleAndOptions(epr, eps);
-            BindingHelper.BindTwoWay(epr, RollingScale.ViewPortSizeProperty, this, ViewPortSizeProperty);
-            BindingHelper.BindTwoWay(epr, RollingScale.ValueProperty, this, ValueProperty);
-            BindingHelper.BindTwoWay(epr, RollingScale.IncludeOutRangeValuesProperty, this, IncludeOutRangeValuesProperty);
+            base.BindToScaleAndOptions(scale, options);
+            BindingHelper.BindTwoWay(scale, RollingScale.ViewPortSizeProperty, this, ViewPortSizeProperty);
+            BindingHelper.BindTwoWay(scale, RollingScale.ValueProperty, this, ValueProperty);
+            BindingHelper.BindTwoWay(scale, RollingScale.IncludeOutRangeValuesProperty, this, IncludeOutRangeValuesProperty);
         }
 
         internal override void ClearBindings()

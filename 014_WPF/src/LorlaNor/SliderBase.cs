@@ -869,25 +869,25 @@ namespace LorlaNor
         }
 
 
-        internal static bool IsValidTickFrequency(object ame)
+        internal static bool IsValidTickFrequency(object value)
         {
-            double d = (double)ame;
+            double d = (double)value;
             return !DoubleComparer.IsNaN(d) && !double.IsInfinity(d);
         }
 
-        private static void OnMinimumPropertyChanged(DependencyObject amf, DependencyPropertyChangedEventArgs amg)
+        private static void OnMinimumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SliderBase sliderBase = (SliderBase)amf;
-            sliderBase.OnMinimumChanged((double)amg.OldValue, (double)amg.NewValue);
+            SliderBase sliderBase = (SliderBase)d;
+            sliderBase.OnMinimumChanged((double)e.OldValue, (double)e.NewValue);
             sliderBase.UpdateTicks();
 
         }
 
 
-        private static void OnMaximumPropertyChanged(DependencyObject amh, DependencyPropertyChangedEventArgs ami)
+        private static void OnMaximumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SliderBase sliderBase = (SliderBase)amh;
-            sliderBase.OnMaximumChanged((double)ami.OldValue, (double)ami.NewValue);
+            SliderBase sliderBase = (SliderBase)d;
+            sliderBase.OnMaximumChanged((double)e.OldValue, (double)e.NewValue);
             sliderBase.UpdateTicks();
 
         }
@@ -905,34 +905,34 @@ namespace LorlaNor
         }
 
 
-        private static void HandleMouseDown(object amj, MouseButtonEventArgs amk)
+        private static void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (amk.ChangedButton == MouseButton.Left)
+            if (e.ChangedButton == MouseButton.Left)
             {
-                SliderBase slider = (SliderBase)amj;
+                SliderBase slider = (SliderBase)sender;
                 if (!slider.IsKeyboardFocusWithin)
                 {
-                    amk.Handled = slider.Focus() || amk.Handled;
+                    e.Handled = slider.Focus() || e.Handled;
                 }
             }
 
         }
 
-        private static void HandleThumbDragStarted(object aml, DragStartedEventArgs amm)
+        private static void HandleThumbDragStarted(object sender, DragStartedEventArgs e)
         {
-            ((SliderBase)aml).OnThumbDragStarted(amm);
+            ((SliderBase)sender).OnThumbDragStarted(e);
         }
 
 
-        private static void HandleThumbDragDelta(object amn, DragDeltaEventArgs amo)
+        private static void HandleThumbDragDelta(object sender, DragDeltaEventArgs e)
         {
-            ((SliderBase)amn).OnThumbDragDelta(amo);
+            ((SliderBase)sender).OnThumbDragDelta(e);
         }
 
 
-        private static void HandleThumbDragCompleted(object amp, DragCompletedEventArgs amq)
+        private static void HandleThumbDragCompleted(object sender, DragCompletedEventArgs e)
         {
-            ((SliderBase)amp).OnThumbDragCompleted(amq);
+            ((SliderBase)sender).OnThumbDragCompleted(e);
         }
 
         #endregion
@@ -954,9 +954,9 @@ namespace LorlaNor
             CommandHelper.RegisterCommandHandler(typeof(SliderBase), decreaseSmallCommand, new ExecutedRoutedEventHandler(HandleDecreaseSmall), new SliderArrowKeyGesture(Key.Down, Key.Up, false), new SliderArrowKeyGesture(Key.Left, Key.Right, true));
 
         }
-        private static void HandleIncreaseLarge(object amr, ExecutedRoutedEventArgs ams)
+        private static void HandleIncreaseLarge(object sender, ExecutedRoutedEventArgs e)
         {
-            SliderBase slider = amr as SliderBase;
+            SliderBase slider = sender as SliderBase;
             if (slider != null)
             {
                 slider.OnIncreaseLarge();
@@ -970,9 +970,9 @@ namespace LorlaNor
         {
         }
 
-        private static void HandleDecreaseLarge(object amt, ExecutedRoutedEventArgs amu)
+        private static void HandleDecreaseLarge(object sender, ExecutedRoutedEventArgs e)
         {
-            SliderBase slider = amt as SliderBase;
+            SliderBase slider = sender as SliderBase;
             if (slider != null)
             {
                 slider.OnDecreaseLarge();
@@ -985,9 +985,9 @@ namespace LorlaNor
         protected virtual void OnDecreaseLarge()
         {
         }
-        private static void HandleIncreaseSmall(object amv, ExecutedRoutedEventArgs amw)
+        private static void HandleIncreaseSmall(object sender, ExecutedRoutedEventArgs e)
         {
-            SliderBase slider = amv as SliderBase;
+            SliderBase slider = sender as SliderBase;
             if (slider != null)
             {
                 slider.OnIncreaseSmall();
@@ -1009,9 +1009,9 @@ namespace LorlaNor
             UpdateTicks();
         }
 
-        private static void HandleDecreaseSmall(object amx, ExecutedRoutedEventArgs amy)
+        private static void HandleDecreaseSmall(object sender, ExecutedRoutedEventArgs e)
         {
-            SliderBase slider = amx as SliderBase;
+            SliderBase slider = sender as SliderBase;
             if (slider != null)
             {
                 slider.OnDecreaseSmall();
@@ -1038,7 +1038,7 @@ namespace LorlaNor
         #region Private Methods
 
         // Snaps a value to the closest tick.
-        internal double SnapToTick(double amz)
+        internal double SnapToTick(double value)
         {
             // Snapping the thumb to ticks should only occur when isSnapToTickEnabled is set
             if (IsSnapToTickEnabled)
@@ -1057,17 +1057,17 @@ namespace LorlaNor
                     for (int i = 0; i < ticks.Count; i++)
                     {
                         double tick = ticks[i];
-                        if (DoubleComparer.AreClose(tick, amz))
+                        if (DoubleComparer.AreClose(tick, value))
                         {
                             // Break; we don't need to do any snapping
-                            return amz;
+                            return value;
                         }
                         // Closest tick below the value
-                        if (DoubleComparer.LessThan(tick, amz) && DoubleComparer.GreaterThan(tick, minimum))
+                        if (DoubleComparer.LessThan(tick, value) && DoubleComparer.GreaterThan(tick, minimum))
                         {
                             minimum = tick;
                         }
-                        else if (DoubleComparer.GreaterThan(tick, amz))
+                        else if (DoubleComparer.GreaterThan(tick, value))
                         {
                             if (DoubleComparer.LessThan(tick, maximum))
                             {
@@ -1079,14 +1079,14 @@ namespace LorlaNor
                 else if (DoubleComparer.GreaterThan(TickFrequency, 0.0))
                 {
                     // Find the two ticks that the value lines up between
-                    minimum = Minimum + Math.Round((amz - Minimum) / TickFrequency) * TickFrequency;
+                    minimum = Minimum + Math.Round((value - Minimum) / TickFrequency) * TickFrequency;
                     maximum = Math.Min(Maximum, minimum + TickFrequency);
                 }
 
                 // Find closest tick and set value to that tick
-                amz = DoubleComparer.GreaterThanOrClose(amz, (minimum + maximum) * 0.5) ? maximum : minimum;
+                value = DoubleComparer.GreaterThanOrClose(value, (minimum + maximum) * 0.5) ? maximum : minimum;
             }
-            return amz;
+            return value;
         }
 
         /// <summary>
@@ -1146,29 +1146,29 @@ namespace LorlaNor
         }
 
 
-        private CustomPopupPlacement[] PlaceToolTip(Size ana, Size anb, Point anc)
+        private CustomPopupPlacement[] PlaceToolTip(Size popupSize, Size targetSize, Point offset)
         {
             switch (AutoToolTipPlacement)
             {
             case AutoToolTipPlacement.TopLeft:
                 if (Orientation == Orientation.Horizontal)
                 {
-                    return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point((anb.Width - ana.Width) * 0.5, -ana.Height), PopupPrimaryAxis.Horizontal) };
+                    return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point((targetSize.Width - popupSize.Width) * 0.5, -popupSize.Height), PopupPrimaryAxis.Horizontal) };
                 }
-                return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point(-ana.Width, (anb.Height - ana.Height) * 0.5), PopupPrimaryAxis.Vertical) };
+                return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point(-popupSize.Width, (targetSize.Height - popupSize.Height) * 0.5), PopupPrimaryAxis.Vertical) };
             case AutoToolTipPlacement.BottomRight:
                 if (Orientation == Orientation.Horizontal)
                 {
-                    return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point((anb.Width - ana.Width) * 0.5, anb.Height), PopupPrimaryAxis.Horizontal) };
+                    return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point((targetSize.Width - popupSize.Width) * 0.5, targetSize.Height), PopupPrimaryAxis.Horizontal) };
                 }
-                return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point(anb.Width, (anb.Height - ana.Height) * 0.5), PopupPrimaryAxis.Vertical) };
+                return new CustomPopupPlacement[] { new CustomPopupPlacement(new Point(targetSize.Width, (targetSize.Height - popupSize.Height) * 0.5), PopupPrimaryAxis.Vertical) };
             default:
                 return new CustomPopupPlacement[0];
             }
         }
 
 
-        internal virtual string FormatThumbValue(Thumb eoo)
+        internal virtual string FormatThumbValue(Thumb thumb)
         {
             NumberFormatInfo numberFormatInfo = (NumberFormatInfo)NumberFormatInfo.CurrentInfo.Clone();
             numberFormatInfo.NumberDecimalDigits = AutoToolTipPrecision;
