@@ -513,7 +513,7 @@ namespace LorlaNor
     [Obfuscation( Feature = "rename", Exclude = true, ApplyToMembers = false )]
     public class MaskMaskedEditSegment : PatternMaskedEditSegment
     {
-        private MaskEditor m_rt;
+        private MaskEditor m_maskEditor;
 
         /// <summary>        
         /// Identifies the Mask dependency property.
@@ -532,9 +532,9 @@ namespace LorlaNor
                                                                 {
                                                                     MaskMaskedEditSegment segment = (MaskMaskedEditSegment)d;
                                                                     if ( e.NewValue != null )
-                                                                        segment.m_rt = new MaskEditor( segment );
+                                                                        segment.m_maskEditor = new MaskEditor( segment );
                                                                     else
-                                                                        segment.m_rt = null;
+                                                                        segment.m_maskEditor = null;
                                                                     segment.OnClear();
                                                                 } ) );
 
@@ -889,11 +889,11 @@ namespace LorlaNor
         /// <returns>The editor text.</returns>
         protected override string GetEditorText( ref int nDefCaretIndex )
         {
-            if ( m_rt == null )
+            if ( m_maskEditor == null )
                 return string.Empty;
 
-            m_rt.Format( m_szText );
-            return m_rt.Result;
+            m_maskEditor.Format( m_szText );
+            return m_maskEditor.Result;
         }
 
         /// <summary>
@@ -902,11 +902,11 @@ namespace LorlaNor
         /// <returns>The maximum length.</returns>
         protected override int GetMaxEditorLength()
         {
-            if ( m_rt == null )
+            if ( m_maskEditor == null )
                 return 5;
 
 
-            return m_rt.GetMaxLength();
+            return m_maskEditor.GetMaxLength();
         }
 
         /// <summary>
@@ -964,8 +964,8 @@ namespace LorlaNor
             
             szText = FixMutatedText( szText );
             
-            if ( m_rt != null )
-                caretIndex = m_rt.FindNextEditable( caretIndex );
+            if ( m_maskEditor != null )
+                caretIndex = m_maskEditor.FindNextEditable( caretIndex );
 
             UpdateText( szText, caretIndex );
         }
@@ -977,12 +977,12 @@ namespace LorlaNor
         /// <returns>The formatted text.</returns>
         private string FixMutatedText( string szText )
         {
-            if ( m_rt == null )
+            if ( m_maskEditor == null )
                 return string.Empty;
 
             bool bIsValid;
-            m_rt.Format( szText, out bIsValid );
-            return m_rt.Result;
+            m_maskEditor.Format( szText, out bIsValid );
+            return m_maskEditor.Result;
         }
 
         /// <summary>
@@ -991,11 +991,11 @@ namespace LorlaNor
         /// <returns>True if valid; false otherwise.</returns>        
         protected override bool GetIsValid()
         {
-            if ( m_rt == null )
+            if ( m_maskEditor == null )
                 return true;
 
             bool bIsValid;
-            m_rt.Format( m_szText, out bIsValid );
+            m_maskEditor.Format( m_szText, out bIsValid );
             return bIsValid;
         }
 
@@ -1007,13 +1007,13 @@ namespace LorlaNor
         /// <returns>The matched text, or null value if matched nothing.</returns>
         protected override string TryMatchText( ref string text )
         {
-            if ( m_rt == null )
+            if ( m_maskEditor == null )
                 return null;
 
             bool bIsValid;
-            m_rt.Format( ref text, out bIsValid );
+            m_maskEditor.Format( ref text, out bIsValid );
             
-            return m_rt.Result;
+            return m_maskEditor.Result;
         }
 
         /// <summary>
