@@ -102,7 +102,7 @@ namespace Controls.Internal{
 			this.markers.Clear();
 
 			Double startAngle, endAngle;
-			ArcGeometry.NormalizeAngles((IAngleRange)scale, out startAngle, out endAngle);
+			ArcGeometry.NormalizeAngles(scale, out startAngle, out endAngle);
 
 			Double step = (endAngle - startAngle) / (scale.Maximum - scale.Minimum);
 			foreach (Marker marker in markers) {
@@ -177,7 +177,7 @@ namespace Controls.Internal{
 				return;
 
 			Double startAngle, endAngle;
-			ArcGeometry.NormalizeAngles((IAngleRange)scale, out startAngle, out endAngle);
+			ArcGeometry.NormalizeAngles(scale, out startAngle, out endAngle);
 			Double step = (endAngle - startAngle) / (scale.Maximum - scale.Minimum);
 			Double angle = startAngle + (marker.Value - scale.Minimum) * step;
 

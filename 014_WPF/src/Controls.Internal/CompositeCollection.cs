@@ -40,7 +40,7 @@ namespace Controls.Internal
             }
             set
             {
-                if ((object)this.sink != (object)value)
+                if (sink != value)
                 {
                     if (this.sink != null)
                     {

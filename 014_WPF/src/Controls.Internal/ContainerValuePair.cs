@@ -51,7 +51,7 @@ namespace Controls.Internal
         [global::System.Diagnostics.DebuggerHidden]
         public override string ToString()
         {
-            return string.Format((IFormatProvider)null, "{{ container = {0}, value = {1} }}", new object[]
+            return string.Format(null, "{{ container = {0}, value = {1} }}", new object[]
             {
                 this._container != null ? this._container.ToString() : null,
                 this._value != null ? this._value.ToString() : null

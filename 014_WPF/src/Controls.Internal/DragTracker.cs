@@ -17,7 +17,7 @@ namespace Controls.Internal
         {
             IntPoint lpPoint = new IntPoint();
             DropTargetStateHelper.GetCursorPos(ref lpPoint);
-            return w.PointFromScreen(new Point((double) lpPoint.X, (double) lpPoint.Y));
+            return w.PointFromScreen(new Point(lpPoint.X, lpPoint.Y));
         }
 
         public static bool IsPointerOver(UIElement element)

@@ -66,7 +66,7 @@ namespace Controls.Internal
             {
                 bool isGlide = (int)this.Effect < 9;
                 int exponent = isGlide ? 3 : 2;
-                double progress = 1 - (System.Math.Pow((double)(this.Duration - frame), (double)exponent) / System.Math.Pow((double)this.Duration, (double)exponent));
+                double progress = 1 - (System.Math.Pow(this.Duration - frame, exponent) / System.Math.Pow(Duration, exponent));
                 double width = this.Size.Width * progress;
                 double height = this.Size.Height * progress;
                 transform = null;

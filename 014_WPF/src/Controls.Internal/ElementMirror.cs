@@ -99,7 +99,7 @@ namespace Controls.Internal
         }
         protected virtual UIElement CreateMirrorElement(int id, object item)
         {
-            return (UIElement)((T)item);
+            return (T)item;
         }
         protected virtual void OnMirrorRemoving(int id, UIElement element)
         {

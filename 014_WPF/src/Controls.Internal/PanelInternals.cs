@@ -9,21 +9,21 @@ namespace Controls.Internal
         public static bool HasLogicalOrientation(this Panel target)
         {
             return (bool)target.GetType().InvokeMember("HasLogicalOrientation",
-                BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic, (Binder)null /* default binding */,
+                BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic, null /* default binding */,
                 target, AutomationNotifier.NO_PARAMS);
         }
 
         public static Orientation GetLogicalOrientation(this Panel target)
         {
             return (Orientation)target.GetType().InvokeMember("LogicalOrientation",
-                BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic, (Binder)null /* default binding */,
+                BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic, null /* default binding */,
                 target, AutomationNotifier.NO_PARAMS);
         }
 
         public static void InvalidateZState(this Panel target)
         {
             typeof(Panel).InvokeMember("InvalidateZState",
-                BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.NonPublic, (Binder)null /* default binding */,
+                BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.NonPublic, null /* default binding */,
                 target, AutomationNotifier.NO_PARAMS);
         }
     }

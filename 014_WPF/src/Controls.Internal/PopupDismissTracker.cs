@@ -48,7 +48,7 @@ namespace Controls.Internal
             if (trackers == null)
             {
                 trackers = new System.Collections.Generic.List<PopupDismissTracker>();
-                element.SetValue(PopupDismissTracker.TrackersProperty, (object)trackers);
+                element.SetValue(PopupDismissTracker.TrackersProperty, trackers);
             }
             
             return (trackers);

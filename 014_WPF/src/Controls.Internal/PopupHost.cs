@@ -8,7 +8,7 @@ namespace Controls.Internal
         
         static PopupHost()
         {
-            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(PopupHost), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)true));
+            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(PopupHost), new System.Windows.FrameworkPropertyMetadata(true));
         }
         
         internal PopupHost()
@@ -35,10 +35,10 @@ namespace Controls.Internal
         private void BuildVisualTree()
         {
             this.clipDecorator = new System.Windows.Controls.Decorator();
-            this.AddVisualChild((System.Windows.Media.Visual)this.clipDecorator);
+            this.AddVisualChild(clipDecorator);
             this.clipDecorator.ClipToBounds = true;
             this.contentHost = new PopupHost.PopupContentHost();
-            this.clipDecorator.Child = (System.Windows.UIElement)this.contentHost;
+            this.clipDecorator.Child = contentHost;
         }
         
         protected override System.Windows.Size MeasureOverride(System.Windows.Size constraint)
@@ -65,28 +65,28 @@ namespace Controls.Internal
         {
             System.Windows.Data.Binding binding = new System.Windows.Data.Binding("Width");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.WidthProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.WidthProperty, binding);
             binding = new System.Windows.Data.Binding("Height");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.HeightProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.HeightProperty, binding);
             binding = new System.Windows.Data.Binding("MinWidth");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.MinWidthProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.MinWidthProperty, binding);
             binding = new System.Windows.Data.Binding("MinHeight");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.MinHeightProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.MinHeightProperty, binding);
             binding = new System.Windows.Data.Binding("MaxWidth");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.MaxWidthProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.MaxWidthProperty, binding);
             binding = new System.Windows.Data.Binding("MaxHeight");
             binding.Mode = System.Windows.Data.BindingMode.OneWay;
-            binding.Source = (object)popup;
-            this.contentHost.SetBinding(System.Windows.FrameworkElement.MaxHeightProperty, (System.Windows.Data.BindingBase)binding);
+            binding.Source = popup;
+            this.contentHost.SetBinding(System.Windows.FrameworkElement.MaxHeightProperty, binding);
         }
         
         internal System.Windows.Vector ContentOffset
@@ -155,13 +155,13 @@ namespace Controls.Internal
                     System.Windows.UIElement oldChild = DecoratorChildAccess.GetDecoratorChild(this);
                     if (oldChild != value)
                     {
-                        this.RemoveVisualChild((System.Windows.Media.Visual)oldChild);
-                        this.RemoveVisualChild((System.Windows.Media.Visual)this.AdornerLayer);
+                        this.RemoveVisualChild(oldChild);
+                        this.RemoveVisualChild(AdornerLayer);
                         DecoratorChildAccess.SetDecoratorChild(this, value);
                         if (value != null)
                         {
-                            this.AddVisualChild((System.Windows.Media.Visual)value);
-                            this.AddVisualChild((System.Windows.Media.Visual)this.AdornerLayer);
+                            this.AddVisualChild(value);
+                            this.AddVisualChild(AdornerLayer);
                         }
                         
                         this.InvalidateMeasure();

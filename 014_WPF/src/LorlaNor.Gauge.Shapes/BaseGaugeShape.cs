@@ -11,7 +11,7 @@ namespace LorlaNor.Gauge.Shapes {
     public abstract class BaseGaugeShape : Shape {
         private Rect _layoutRect;
         [Obfuscation(Feature="rename", Exclude=true)]
-        public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(double), typeof(BaseGaugeShape), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender, null, new CoerceValueCallback((d, value) => ((double) value < 0.0) ? (object) 0.0 : value)));
+        public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(double), typeof(BaseGaugeShape), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender, null, new CoerceValueCallback((d, value) => ((double) value < 0.0) ? 0.0 : value)));
         [Obfuscation(Feature="rename", Exclude=true)]
         public static readonly DependencyProperty RotationProperty = DependencyProperty.Register("Rotation", typeof(Rotation), typeof(BaseGaugeShape), new FrameworkPropertyMetadata(Rotation.Rotate0, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(BaseGaugeShape.OnRotationChanged)));
         public static readonly DependencyProperty CapRadiusProperty = DependencyProperty.Register("CapRadius", typeof(double), typeof(BaseGaugeShape), new FrameworkPropertyMetadata(60.0, FrameworkPropertyMetadataOptions.AffectsRender));

@@ -133,12 +133,12 @@ namespace LorlaNor.Gauge
         [Obfuscation( Feature = "rename", Exclude = true )]
         public static readonly DependencyProperty OriginXProperty
             = DependencyProperty.Register( "OriginX", typeof( Unit ), typeof( CircularScale ), new FrameworkPropertyMetadata(
-                (Unit)new Unit( 1 / 2.0, UnitType.Percentage ), new PropertyChangedCallback( OnOriginXChanged ) ) );
+                new Unit(1 / 2.0, UnitType.Percentage), new PropertyChangedCallback( OnOriginXChanged ) ) );
 
         [Obfuscation( Feature = "rename", Exclude = true )]
         public static readonly DependencyProperty OriginYProperty = DependencyProperty.Register( "OriginY", typeof( Unit ),
             typeof( CircularScale ),
-            new FrameworkPropertyMetadata( (Unit)new Unit( 1 / 2.0, UnitType.Percentage ), new PropertyChangedCallback( OnOriginYChanged ) ) );
+            new FrameworkPropertyMetadata(new Unit(1 / 2.0, UnitType.Percentage), new PropertyChangedCallback( OnOriginYChanged ) ) );
 
         [Obfuscation( Feature = "rename", Exclude = true )]
         public static readonly DependencyProperty LineOptionsProperty

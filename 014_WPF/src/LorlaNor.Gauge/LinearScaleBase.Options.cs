@@ -56,7 +56,7 @@ namespace LorlaNor.Gauge
         public static readonly DependencyProperty LineStyleProperty =
                    DependencyProperty.Register("LineStyle", typeof(Style),
                     typeof(LinearScaleBase),
-                    new FrameworkPropertyMetadata((PropertyChangedCallback)null));//set it to null to use the style in the default style.
+                    new FrameworkPropertyMetadata(null));//set it to null to use the style in the default style.
         /// <summary>
         /// Identifies the ShowRangeBar dependency property.
         /// </summary>

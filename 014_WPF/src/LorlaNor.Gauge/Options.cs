@@ -80,7 +80,7 @@ namespace LorlaNor.Gauge
         public static readonly DependencyProperty TemplateProperty = DependencyProperty.Register("Template", typeof(DataTemplate), typeof(Options), new FrameworkPropertyMetadata(default(PropertyChangedCallback)));
 
         [Obfuscation(Feature = "rename", Exclude = true)]
-        public static readonly DependencyProperty TemplateSelectorProperty = DependencyProperty.Register("TemplateSelector", typeof(DataTemplateSelector), typeof(Options), new FrameworkPropertyMetadata((object)null, FrameworkPropertyMetadataOptions.None, TemplateSelectorCallbacks.Instance.OnTemplateSelectorChanged));
+        public static readonly DependencyProperty TemplateSelectorProperty = DependencyProperty.Register("TemplateSelector", typeof(DataTemplateSelector), typeof(Options), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None, TemplateSelectorCallbacks.Instance.OnTemplateSelectorChanged));
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(Options), new FrameworkPropertyMetadata(default(PropertyChangedCallback)));

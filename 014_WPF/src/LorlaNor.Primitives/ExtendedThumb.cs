@@ -10,7 +10,7 @@ namespace LorlaNor.Primitives {
     public class ExtendedThumb : Thumb, ICommandSource {
         public static readonly DependencyProperty CommandProperty =
             DependencyProperty.Register("Command", typeof(ICommand), typeof(ExtendedThumb),
-                                        new FrameworkPropertyMetadata((ICommand)null, new PropertyChangedCallback(OnCommandChanged)));
+                                        new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnCommandChanged)));
         public static readonly DependencyProperty CommandParameterProperty =
             DependencyProperty.Register("CommandParameter", typeof(object), typeof(ExtendedThumb),
                                         new FrameworkPropertyMetadata((object)null));

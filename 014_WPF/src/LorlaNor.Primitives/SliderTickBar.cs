@@ -18,18 +18,18 @@ namespace LorlaNor.Primitives
         
         static SliderTickBar()
         {
-            SliderTickBar.MinimumProperty = System.Windows.Controls.Primitives.RangeBase.MinimumProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)0.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
-            SliderTickBar.MaximumProperty = System.Windows.Controls.Primitives.RangeBase.MaximumProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)100.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
-            SliderTickBar.ReservedSpaceProperty = System.Windows.DependencyProperty.Register("ReservedSpace", typeof(double), typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)0.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
-            SliderTickBar.PlacementProperty = System.Windows.DependencyProperty.Register("Placement", typeof(System.Windows.Controls.Primitives.TickBarPlacement), typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)System.Windows.Controls.Primitives.TickBarPlacement.Top, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange), new System.Windows.ValidateValueCallback(LorlaNor.Primitives.SliderTickBar.IsValidPlacement));
-            SliderTickBar.IsDirectionReversedProperty = LorlaNor.SliderBase.IsDirectionReversedProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)false, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
-            SliderTickBar.OrientationProperty = System.Windows.DependencyProperty.Register("Orientation", typeof(System.Windows.Controls.Orientation), typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)System.Windows.Controls.Orientation.Horizontal), new System.Windows.ValidateValueCallback(LorlaNor.Primitives.RangeTrack.IsValidOrientation));
-            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)true));
-            System.Windows.Controls.ItemsControl.ItemsSourceProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)null, System.Windows.FrameworkPropertyMetadataOptions.AffectsMeasure | System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
+            SliderTickBar.MinimumProperty = System.Windows.Controls.Primitives.RangeBase.MinimumProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(0.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
+            SliderTickBar.MaximumProperty = System.Windows.Controls.Primitives.RangeBase.MaximumProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(100.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
+            SliderTickBar.ReservedSpaceProperty = System.Windows.DependencyProperty.Register("ReservedSpace", typeof(double), typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(0.0, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
+            SliderTickBar.PlacementProperty = System.Windows.DependencyProperty.Register("Placement", typeof(System.Windows.Controls.Primitives.TickBarPlacement), typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(System.Windows.Controls.Primitives.TickBarPlacement.Top, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange), new System.Windows.ValidateValueCallback(LorlaNor.Primitives.SliderTickBar.IsValidPlacement));
+            SliderTickBar.IsDirectionReversedProperty = LorlaNor.SliderBase.IsDirectionReversedProperty.AddOwner(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(false, System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
+            SliderTickBar.OrientationProperty = System.Windows.DependencyProperty.Register("Orientation", typeof(System.Windows.Controls.Orientation), typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(System.Windows.Controls.Orientation.Horizontal), new System.Windows.ValidateValueCallback(LorlaNor.Primitives.RangeTrack.IsValidOrientation));
+            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(true));
+            System.Windows.Controls.ItemsControl.ItemsSourceProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(null, System.Windows.FrameworkPropertyMetadataOptions.AffectsMeasure | System.Windows.FrameworkPropertyMetadataOptions.AffectsArrange));
             
             System.Windows.Controls.ItemsPanelTemplate panelTemplate = new System.Windows.Controls.ItemsPanelTemplate(new System.Windows.FrameworkElementFactory(typeof(LorlaNor.Primitives.SliderTicksPanel)));
             panelTemplate.Seal();
-            System.Windows.Controls.ItemsControl.ItemsPanelProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)panelTemplate));
+            System.Windows.Controls.ItemsControl.ItemsPanelProperty.OverrideMetadata(typeof(LorlaNor.Primitives.SliderTickBar), new System.Windows.FrameworkPropertyMetadata(panelTemplate));
         }
         
         [System.ComponentModel.Bindable(true)]
@@ -42,7 +42,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                this.SetValue(LorlaNor.Primitives.SliderTickBar.OrientationProperty, (object)value);
+                this.SetValue(LorlaNor.Primitives.SliderTickBar.OrientationProperty, value);
             }
         }
         
@@ -70,7 +70,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                this.SetValue(LorlaNor.Primitives.SliderTickBar.PlacementProperty, (object)value);
+                this.SetValue(LorlaNor.Primitives.SliderTickBar.PlacementProperty, value);
             }
         }
         
@@ -84,7 +84,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                this.SetValue(LorlaNor.Primitives.SliderTickBar.ReservedSpaceProperty, (object)value);
+                this.SetValue(LorlaNor.Primitives.SliderTickBar.ReservedSpaceProperty, value);
             }
         }
         
@@ -98,7 +98,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                this.SetValue(LorlaNor.Primitives.SliderTickBar.MaximumProperty, (object)value);
+                this.SetValue(LorlaNor.Primitives.SliderTickBar.MaximumProperty, value);
             }
         }
         
@@ -112,7 +112,7 @@ namespace LorlaNor.Primitives
             }
             set
             {
-                this.SetValue(LorlaNor.Primitives.SliderTickBar.MinimumProperty, (object)value);
+                this.SetValue(LorlaNor.Primitives.SliderTickBar.MinimumProperty, value);
             }
         }
         

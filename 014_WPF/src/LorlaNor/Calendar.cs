@@ -604,7 +604,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty TodayButtonStyleProperty = DependencyProperty.Register("TodayButtonStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style TodayButtonStyle {
@@ -664,7 +664,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty DayButtonStyleProperty = DependencyProperty.Register("DayButtonStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style DayButtonStyle {
@@ -676,7 +676,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty DayHeaderStyleProperty = DependencyProperty.Register("DayHeaderStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style DayHeaderStyle {
@@ -688,7 +688,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty DayHeaderSeparatorStyleProperty = DependencyProperty.Register("DayHeaderSeparatorStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style DayHeaderSeparatorStyle {
@@ -700,7 +700,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty WeekNumberSeparatorStyleProperty = DependencyProperty.Register("WeekNumberSeparatorStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style WeekNumberSeparatorStyle {
@@ -712,7 +712,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty WeekButtonStyleProperty = DependencyProperty.Register("WeekButtonStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style WeekButtonStyle {
@@ -724,7 +724,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty MonthSelectorStyleProperty = DependencyProperty.Register("MonthSelectorStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style MonthSelectorStyle {
@@ -736,7 +736,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty MonthStyleProperty = DependencyProperty.Register("MonthStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style MonthStyle {
@@ -748,7 +748,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty MonthHeaderStyleProperty = DependencyProperty.Register("MonthHeaderStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style MonthHeaderStyle {
@@ -760,7 +760,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty NextButtonStyleProperty = DependencyProperty.Register("NextButtonStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style NextButtonStyle {
@@ -772,7 +772,7 @@ namespace LorlaNor {
 
         [Obfuscation(Feature = "rename", Exclude = true)]
         public static readonly DependencyProperty PreviousButtonStyleProperty = DependencyProperty.Register("PreviousButtonStyle", typeof(Style), typeof(Calendar),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
         [Bindable(true), Obfuscation(Feature = "rename", Exclude = true)]
         public Style PreviousButtonStyle {

@@ -520,7 +520,7 @@ namespace LorlaNor
             int weekNumber = 0;
             int startDay = (int)dateTime.DayOfWeek;
             int firstDay = (int)this.OwnerCalendar.FirstDayOfWeek;
-            dateTime = ((firstDay > startDay) ? dateTime.AddDays((double)(firstDay - startDay - 7)) : dateTime.AddDays((double)(firstDay - startDay)));
+            dateTime = ((firstDay > startDay) ? dateTime.AddDays(firstDay - startDay - 7) : dateTime.AddDays(firstDay - startDay));
             while (dateTime <= date)
             {
                 dateTime = dateTime.AddDays(7.0);

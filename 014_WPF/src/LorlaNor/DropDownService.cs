@@ -114,7 +114,7 @@ namespace LorlaNor {
 		[System.Reflection.Obfuscation(Feature = "rename", Exclude = true)]
         public static object GetContent(FrameworkElement e)
         {
-            return (object)e.GetValue(ContentProperty);
+            return e.GetValue(ContentProperty);
         }
         /// <summary>
         /// Sets the drop-down content.

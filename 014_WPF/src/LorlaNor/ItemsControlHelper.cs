@@ -213,11 +213,11 @@ namespace LorlaNor
                 throw new Exception("targetContainer1 and targetContainer2 must be items of an LorlaNor ListBox or TreeView and can not be both null.");
             }
 
-            if ((object)item1.GetParentItemsControl() == item2)
+            if (item1.GetParentItemsControl() == item2)
             {
                 return InsertItem((ItemsControl)item2, 0, itemToInsert);
             }
-            if ((object)item2.GetParentItemsControl() == item1)
+            if (item2.GetParentItemsControl() == item1)
             {
                 return InsertItem((ItemsControl)item1, 0, itemToInsert);
             }
@@ -271,7 +271,7 @@ namespace LorlaNor
         {
             for (; cic != null; cic = cic.GetParentItemsControl() as IItemsHost)
             {
-                if ((object)cic == ctr)
+                if (cic == ctr)
                 {
                     return true;
                 }

@@ -125,20 +125,20 @@ namespace LorlaNor
             try
             {
                 Monitor.Enter(hashtable, ref lockWasTaken);
-                ArrayList arrayList = (ArrayList)s_GroupNameMapping[(object)groupName];
+                ArrayList arrayList = (ArrayList)s_GroupNameMapping[groupName];
                 if (arrayList == null)
                 {
                     arrayList = new ArrayList(1);
-                    s_GroupNameMapping[(object)groupName] = (object)arrayList;
+                    s_GroupNameMapping[groupName] = arrayList;
                 }
                 else
-                    SparingWeakDictionaryRemove(arrayList, (object)null);
-                arrayList.Add((object)new WeakReference((object)radioButton));
+                    SparingWeakDictionaryRemove(arrayList, null);
+                arrayList.Add(new WeakReference(radioButton));
             }
             finally
             {
                 if (lockWasTaken)
-                    Monitor.Exit((object)hashtable);
+                    Monitor.Exit(hashtable);
             }
             s_Selector.Set(radioButton, groupName);
         }
@@ -177,20 +177,20 @@ namespace LorlaNor
                 try
                 {
                     Monitor.Enter(hashtable, ref lockWasTaken);
-                    ArrayList arrayList = (ArrayList)s_GroupNameMapping[(object)groupName];
+                    ArrayList arrayList = (ArrayList)s_GroupNameMapping[groupName];
                     if (arrayList != null)
                     {
-                        SparingWeakDictionaryRemove(arrayList, (object)radioButton);
+                        SparingWeakDictionaryRemove(arrayList, radioButton);
                         if (arrayList.Count == 0)
-                            s_GroupNameMapping.Remove((object)groupName);
+                            s_GroupNameMapping.Remove(groupName);
                     }
                 }
                 finally
                 {
                     if (lockWasTaken)
-                        Monitor.Exit((object)hashtable);
+                        Monitor.Exit(hashtable);
                 }
-                s_Selector.Set(radioButton, (string)null);
+                s_Selector.Set(radioButton, null);
             }
         }
 
@@ -213,7 +213,7 @@ namespace LorlaNor
                 try
                 {
                     Monitor.Enter(ht, ref lockWasTaken);
-                    ArrayList arrayList = (ArrayList)ht[(object)groupName];
+                    ArrayList arrayList = (ArrayList)ht[groupName];
                     for (int i = 0; i < arrayList.Count; )
                     {
                         RadioButton radioButton = ((WeakReference)arrayList[i]).Target as RadioButton;
@@ -238,7 +238,7 @@ namespace LorlaNor
                 finally
                 {
                     if (lockWasTaken)
-                        Monitor.Exit((object)hashtable);
+                        Monitor.Exit(hashtable);
                 }
             }
             else

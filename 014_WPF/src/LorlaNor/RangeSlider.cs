@@ -32,7 +32,7 @@ namespace LorlaNor
         static RangeSlider()
         {
             MiddleThumbStyleProperty = DependencyProperty.Register("MiddleThumbStyle", typeof(Style), typeof(RangeSlider), new FrameworkPropertyMetadata(null));
-            RangeEndProperty = DependencyProperty.Register("RangeEnd", typeof(double), typeof(RangeSlider), new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+            RangeEndProperty = DependencyProperty.Register("RangeEnd", typeof(double), typeof(RangeSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
             {
                 RangeSlider rs = (RangeSlider)d;
                 double oldValue = (double)e.OldValue;
@@ -53,7 +53,7 @@ namespace LorlaNor
                 }
                 return num;
             }), new ValidateValueCallback(SliderBase.IsValidTickFrequency));
-            RangeStartProperty = DependencyProperty.Register("RangeStart", typeof(double), typeof(RangeSlider), new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
+            RangeStartProperty = DependencyProperty.Register("RangeStart", typeof(double), typeof(RangeSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e)
             {
                 RangeSlider rs = (RangeSlider)d;
                 double oldValue = (double)e.OldValue;

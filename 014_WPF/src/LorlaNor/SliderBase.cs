@@ -44,49 +44,49 @@ namespace LorlaNor
                                                "TrackBackgroundStyle",
                                                typeof(Style),
                                                typeof(SliderBase),
-                                               new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                               new FrameworkPropertyMetadata(null));
 
             DecreaseButtonStyleProperty = DependencyProperty.Register(
                                               "DecreaseButtonStyle",
                                               typeof(Style),
                                               typeof(SliderBase),
-                                              new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                              new FrameworkPropertyMetadata(null));
 
             IncreaseButtonStyleProperty = DependencyProperty.Register(
                                               "IncreaseButtonStyle",
                                               typeof(Style),
                                               typeof(SliderBase),
-                                              new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                              new FrameworkPropertyMetadata(null));
 
             TopLeftTickTemplateProperty = DependencyProperty.Register(
                                               "TopLeftTickTemplate",
                                               typeof(DataTemplate),
                                               typeof(SliderBase),
-                                              new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                              new FrameworkPropertyMetadata(null));
 
             TopLeftTickTemplateSelectorProperty = DependencyProperty.Register(
                     "TopLeftTickTemplateSelector",
                     typeof(DataTemplateSelector),
                     typeof(SliderBase),
-                    new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                    new FrameworkPropertyMetadata(null));
 
             BottomRightTickTemplateProperty = DependencyProperty.Register(
                                                   "BottomRightTickTemplate",
                                                   typeof(DataTemplate),
                                                   typeof(SliderBase),
-                                                  new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                                  new FrameworkPropertyMetadata(null));
 
             BottomRightTickTemplateSelectorProperty = DependencyProperty.Register(
                         "BottomRightTickTemplateSelector",
                         typeof(DataTemplateSelector),
                         typeof(SliderBase),
-                        new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                        new FrameworkPropertyMetadata(null));
 
             ThumbStyleProperty = DependencyProperty.Register(
                                      "ThumbStyle",
                                      typeof(Style),
                                      typeof(SliderBase),
-                                     new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                                     new FrameworkPropertyMetadata(null));
 
             OrientationProperty = DependencyProperty.Register(
                                       "Orientation",

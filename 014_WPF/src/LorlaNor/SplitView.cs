@@ -98,7 +98,7 @@ public class SplitView : FrameworkElement, IThemedControl
 
         SwapViewProperty = DependencyProperty.Register("SwapView", typeof(bool), typeof(SplitView),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange, null,
-                (d, value) => ((SplitView)d).CollapseState != SplitterCollapseState.Middle ? (object)false : value));
+                (d, value) => ((SplitView)d).CollapseState != SplitterCollapseState.Middle ? false : value));
 
         SplitterModeProperty = DependencyProperty.Register("SplitterMode", typeof(SplitterMode), typeof(SplitView),
             new FrameworkPropertyMetadata(SplitterMode.Basic, FrameworkPropertyMetadataOptions.AffectsMeasure,
@@ -169,7 +169,7 @@ public class SplitView : FrameworkElement, IThemedControl
 
                     view.CoerceValue(SwapViewProperty);
                 },
-                (d, value) => ((SplitView)d).SplitterMode == SplitterMode.Basic ? (object)SplitterCollapseState.Middle : value));
+                (d, value) => ((SplitView)d).SplitterMode == SplitterMode.Basic ? SplitterCollapseState.Middle : value));
     }
 
     [Reflection.Obfuscation(Exclude = true, Feature = "rename")]
