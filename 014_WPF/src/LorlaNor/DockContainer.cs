@@ -157,16 +157,16 @@ namespace LorlaNor
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            this._viewLayer = ThemeHelper.FindRequiredElement<System.Windows.Controls.Border>(this, "dockViewLayer");
+            this._viewLayer = ThemeHelper.FindRequiredElement<System.Windows.Controls.Border>(this, FEATURE_VIEW_LAYER);
             this._views.RootBorder = this._viewLayer;
-            this._leftAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, "leftAutoHideView");
-            this._leftAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, "leftAutoHideTray"));
-            this._topAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, "topAutoHideView");
-            this._topAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, "topAutoHideTray"));
-            this._rightAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, "rightAutoHideView");
-            this._rightAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, "rightAutoHideTray"));
-            this._bottomAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, "bottomAutoHideView");
-            this._bottomAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, "bottomAutoHideTray"));
+            this._leftAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, FEATURE_LEFT_AUTO_HIDE_VIEW);
+            this._leftAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, FEATURE_LEFT_AUTO_HIDE_TRAY));
+            this._topAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, FEATURE_TOP_AUTO_HIDE_VIEW);
+            this._topAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, FEATURE_TOP_AUTO_HIDE_TRAY));
+            this._rightAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, FEATURE_RIGHT_AUTO_HIDE_VIEW);
+            this._rightAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, FEATURE_RIGHT_AUTO_HIDE_TRAY));
+            this._bottomAutoHideView = ThemeHelper.FindRequiredElement<DockView>(this, FEATURE_BOTTOM_AUTO_HIDE_VIEW);
+            this._bottomAutoHideView.SetAutoHideInfo(this, ThemeHelper.FindRequiredElement<AutoHideTray>(this, FEATURE_BOTTOM_AUTO_HIDE_TRAY));
             this._bodyGrid = ThemeHelper.FindRequiredElement<Grid>(this, "bodyGrid");
             this._autoHidePopup = ThemeHelper.FindRequiredElement<Popup>(this, "autoHidePopup");
             this._autoHidePopup.KeyDismissEnabled = true;

@@ -20,7 +20,7 @@ namespace LorlaNor
         {
             FrameworkPropertyMetadata typeMetadata = new FrameworkPropertyMetadata(EffectType.None);
             TypeProperty = DependencyProperty.Register("Type", typeof(EffectType), typeof(Effect), typeMetadata);
-            DurationProperty = DependencyProperty.Register("Duration", typeof(int), typeof(Effect), new FrameworkPropertyMetadata(300));
+            DurationProperty = DependencyProperty.Register("Duration", typeof(int), typeof(Effect), new FrameworkPropertyMetadata(DefaultDuration));
         }
 
         public Effect() : this(EffectType.None, 0)
@@ -48,7 +48,7 @@ namespace LorlaNor
             {
                 if (Effect.defaultDropDownEffect == null)
                 {
-                    Effect.defaultDropDownEffect = new Effect(EffectType.GlideTopToBottom, 300, true);
+                    Effect.defaultDropDownEffect = new Effect(EffectType.GlideTopToBottom, DefaultDuration, true);
                 }
                 return Effect.defaultDropDownEffect;
             }
