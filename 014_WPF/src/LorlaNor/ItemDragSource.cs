@@ -269,16 +269,16 @@ namespace LorlaNor
             return  Keyboard.IsKeyDown(Key.LeftCtrl) == true || Keyboard.IsKeyDown(Key.RightCtrl);
         }
 
-        internal static bool ResolveExpandState(UIElement e, bool flag, bool pvl)
+        internal static bool IsDropAllowed(UIElement e, bool checkParent, bool fallback)
         {
             IItemsHost tvi = e as IItemsHost;
             if (tvi == null)
             {
-                return pvl;
+                return fallback;
             }
-            if (flag)
+            if (checkParent)
             {
-                return ResolveExpandState(tvi.GetParentItemsControl(), false, pvl);
+                return IsDropAllowed(tvi.GetParentItemsControl(), false, fallback);
             }
             else
             {
@@ -417,17 +417,17 @@ namespace LorlaNor
                 dobj.SourceItem = item;
                 DependencyObject dragSource = _SourceElement;
 
-                bool kj;
+                bool move;
                 if (this._SourceElement2.IsDragActive())
                 {
-                    kj = !IsCopyModifierPressed(ea);
+                    move = !IsCopyModifierPressed(ea);
                 }
                 else
                 {
-                    kj = true;
+                    move = true;
                 }
                 DataObject obj = new DataObject(DragDataFormat.Name, dobj);
-                System.Windows.DragDrop.DoDragDrop(dragSource, obj, kj ? DragDropEffects.Move : DragDropEffects.Copy);
+                System.Windows.DragDrop.DoDragDrop(dragSource, obj, move ? DragDropEffects.Move : DragDropEffects.Copy);
 
                 if (_LastTarget != null)
                 {

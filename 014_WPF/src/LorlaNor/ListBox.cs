@@ -936,7 +936,7 @@ namespace LorlaNor {
         }
 
         private void _HandleItemDragEvent( ItemDragOverEventArgs args, bool isDrop ) {
-            if( !ItemDragSource.ResolveExpandState( args.TargetItemContainer1, args.TargetItemContainer2 != null, true ) ) {
+            if( !ItemDragSource.IsDropAllowed( args.TargetItemContainer1, args.TargetItemContainer2 != null, true ) ) {
                 args.Canceled = true;
                 return;
             }
