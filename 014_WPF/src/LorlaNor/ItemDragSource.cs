@@ -17,7 +17,7 @@ namespace LorlaNor
         public ItemDragSource(FrameworkElement source)
         {
             _SourceElement = source;
-            _SourceElement2 = (IItemsHost)source;
+            _SourceItemsHost = (IItemsHost)source;
         }
 
         public void Attach(FrameworkElement sourceItem, FrameworkElement sourceContainer)
@@ -27,8 +27,8 @@ namespace LorlaNor
             {
                 Detach();
             }
-            _SourceContainer = sourceItem;
-            _SourceContainer2 = sourceContainer;
+            _SourceItem = sourceItem;
+            _SourceContainer = sourceContainer;
             if (enabled)
             {
                 Activate();
@@ -38,7 +38,7 @@ namespace LorlaNor
 
         public FrameworkElement HostElement
         {
-            get { return _SourceContainer2; }
+            get { return _SourceContainer; }
         }
 
 
@@ -47,10 +47,10 @@ namespace LorlaNor
         public void Detach()
         {
             _Enabled = false;
-            if (_Adorner != null)
+            if (_DragTracker != null)
             {
-                _Adorner.Dispose();
-                _Adorner = null;
+                _DragTracker.Dispose();
+                _DragTracker = null;
             }
             DetachDropAdorner();
         }
@@ -62,14 +62,14 @@ namespace LorlaNor
             }
 
             _Enabled = true;
-            if (_SourceContainer == null || _SourceContainer2 == null)
+            if (_SourceItem == null || _SourceContainer == null)
             {
                 return;
             }
             Detach();
             _Enabled = true;
-            _Adorner = new DragTracker(_SourceContainer, TimeSpan.MinValue, false);
-            _Adorner.CanStartDrag += new Func<bool>(HandleMouseDraged);
+            _DragTracker = new DragTracker(_SourceItem, TimeSpan.MinValue, false);
+            _DragTracker.CanStartDrag += new Func<bool>(HandleMouseDraged);
         }
 
         DragAdorner _DropIndicatorAdorner;
@@ -95,7 +95,7 @@ namespace LorlaNor
 
         private void EventHandler_Drop(DragEventArgs e, bool drop)
         {
-            Point posTargetContainer = e.GetPosition(this._SourceContainer2);
+            Point posTargetContainer = e.GetPosition(this._SourceContainer);
 
             _DropIndicatorAdorner.Visibility = Visibility.Visible;
             _DropIndicatorAdorner.SetOffset(posTargetContainer.X - _DropIndicatorAdorner_OffsetInSource.X, posTargetContainer.Y - _DropIndicatorAdorner_OffsetInSource.Y);
@@ -376,20 +376,20 @@ namespace LorlaNor
             ScrollDown,
         }
 
-        FrameworkElement _SourceContainer2;
+        FrameworkElement _SourceContainer;
         FrameworkElement _SourceElement;
-        IItemsHost _SourceElement2;
+        IItemsHost _SourceItemsHost;
         bool _Enabled;
 
-        FrameworkElement _SourceContainer;
+        FrameworkElement _SourceItem;
 
         bool HandleMouseDraged()
         {
-            ItemsControl ic = this._SourceElement2.GetItemsControl();
+            ItemsControl ic = this._SourceItemsHost.GetItemsControl();
 
             object item = ItemsControlHelper.ItemFromContainer(this._SourceElement);
 
-            ItemDragEventArgs ea = new ItemDragEventArgs(_SourceElement2.RearrangeEvent(), item, this._SourceElement);
+            ItemDragEventArgs ea = new ItemDragEventArgs(_SourceItemsHost.RearrangeEvent(), item, this._SourceElement);
 
             ic.RaiseEvent(ea);
 
@@ -403,10 +403,10 @@ namespace LorlaNor
                 window.Drop += DragDrop;
                 window.DragLeave += DragLeave;
                 _WindowDrag = window;
-                _DropIndicatorAdorner = new DragAdorner(ic, _SourceContainer2);
-                _DropIndicatorAdorner_OffsetInSource = _Adorner.ElementStartPoint;
-                Point posK = _SourceContainer.PointToScreen(new Point(0, 0));
-                posK = _SourceContainer2.PointFromScreen(posK);
+                _DropIndicatorAdorner = new DragAdorner(ic, _SourceContainer);
+                _DropIndicatorAdorner_OffsetInSource = _DragTracker.ElementStartPoint;
+                Point posK = _SourceItem.PointToScreen(new Point(0, 0));
+                posK = _SourceContainer.PointFromScreen(posK);
                 _DropIndicatorAdorner_OffsetInSource = new Point(
                     _DropIndicatorAdorner_OffsetInSource.X + posK.X,
                     _DropIndicatorAdorner_OffsetInSource.Y + posK.Y);
@@ -418,7 +418,7 @@ namespace LorlaNor
                 DependencyObject dragSource = _SourceElement;
 
                 bool move;
-                if (this._SourceElement2.IsDragActive())
+                if (this._SourceItemsHost.IsDragActive())
                 {
                     move = !IsCopyModifierPressed(ea);
                 }
@@ -443,9 +443,9 @@ namespace LorlaNor
                 _WindowDrag = null;
                 DetachDropAdorner();
             }
-            if (_Adorner != null)
+            if (_DragTracker != null)
             {
-                _Adorner.Cancel();
+                _DragTracker.Cancel();
             }
             return false;
         }
@@ -558,7 +558,7 @@ namespace LorlaNor
         }
 
         Window _WindowDrag;
-        DragTracker _Adorner;
+        DragTracker _DragTracker;
         Point _DropIndicatorAdorner_OffsetInSource;
         private IItemDragDropHandler _LastTarget;
     }
