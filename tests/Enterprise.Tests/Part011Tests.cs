@@ -36,11 +36,11 @@ namespace Enterprise.Tests
             Assert.Null(DataUri.Parse("data:text/plain"));
         }
 
-        private class Releasable : ospl
+        private class Releasable : IReleasable
         {
             public bool Released;
 
-            public void kdxv()
+            public void Release()
             {
                 Released = true;
             }

@@ -46,7 +46,7 @@ namespace Host.Internal {
                 if (activate == true) {
                     ActivationContextData actctx = new ActivationContextData();
                     actctx.Size = Marshal.SizeOf(typeof(ActivationContextData));
-                    var name = VELTELIX.Base.Runtime.orap();
+                    var name = VELTELIX.Base.Runtime.GetManifestModuleName();
                     if ((string.IsNullOrEmpty(name) ? false : true) == true) {
                         var i = name[0] == 'm' ? 101 : 1;
                         actctx.Source = name.Substring(1);

@@ -10,7 +10,7 @@ namespace Host.Internal
         /// The original file of the assembly (its code base, also when the assembly was shadow-copied),
         /// or null when the assembly was not loaded from a file on disk.
         /// </summary>
-        public static string dcya(Assembly assembly)
+        public static string GetOriginalPath(Assembly assembly)
         {
             if (assembly.IsDynamic)
             {

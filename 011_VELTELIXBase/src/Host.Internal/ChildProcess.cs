@@ -204,12 +204,12 @@ namespace Host.Internal
             get => this.pipeMonitor.processInfo.ProcessIdValue;
         }
 
-        protected virtual void OnOutputReceived(nint atow, int atox)
+        protected virtual void OnOutputReceived(nint buffer, int length)
         {
             if (this.output != null)
             {
-                byte[] array_ = new byte[atox];
-                Marshal.Copy(atow, array_, 0, atox);
+                byte[] array_ = new byte[length];
+                Marshal.Copy(buffer, array_, 0, length);
                 string s_ = System.Text.Encoding.UTF8.GetString(array_);
                 this.AppendOutput(s_);
             }
@@ -223,9 +223,9 @@ namespace Host.Internal
             }
         }
 
-        protected virtual void OnError(string atpa)
+        protected virtual void OnError(string message)
         {
-            AppendOutput(atpa);
+            AppendOutput(message);
         }
 
         public static string RunAndCapture(string fileName, string arguments, string workingDirectory)
@@ -360,7 +360,7 @@ namespace Host.Internal
             /// </summary>
             private static Dictionary<int, PipeMonitor> monitorsByPid;
 
-            private ChunkBuffer2 buffer;
+            private ChunkBuffer buffer;
 
             private bool monitoring;
 
@@ -380,7 +380,7 @@ namespace Host.Internal
             public PipeMonitor(ChildProcess owner)
             {
                 this.owner = owner;
-                this.buffer = new ChunkBuffer2(false);
+                this.buffer = new ChunkBuffer(false);
 
                 this.currentProcess = NativeMethods.GetCurrentProcess();
                 this.startupInfo = new StartupInfo();
@@ -421,7 +421,7 @@ namespace Host.Internal
                 CloseHandleSafe(ref this.startupInfo.StdOutput);
                 CloseHandleSafe(ref this.startupInfo.StdError);
                 this.startupInfo.Flags &= ~ChildProcess.StartfUseStdHandles;
-                ChunkBuffer2 eventHandlers_ = System.Threading.Interlocked.Exchange(ref this.buffer, null);
+                ChunkBuffer eventHandlers_ = System.Threading.Interlocked.Exchange(ref this.buffer, null);
                 if (eventHandlers_ != null)
                 {
                     eventHandlers_.Release();
@@ -535,7 +535,7 @@ namespace Host.Internal
             /// </summary>
             private void OnReadCompleted(nint handle, int bytesRead)
             {
-                ChunkBuffer2 eventHandlers_ = this.buffer;
+                ChunkBuffer eventHandlers_ = this.buffer;
                 if (eventHandlers_ == null) return;
 
                 if (bytesRead > 0)

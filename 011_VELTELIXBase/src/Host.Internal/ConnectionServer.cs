@@ -53,14 +53,14 @@ namespace Host.Internal
             });
         }
 
-        public class Message2 : Host.Internal.EnumRecord<TMessageType>
+        public class MessageHeader : Host.Internal.EnumRecord<TMessageType>
         {
-            public Message2(TMessageType value)
+            public MessageHeader(TMessageType value)
                 : base(value)
             {
             }
 
-            public Message2()
+            public MessageHeader()
                 : base()
             {
             }
@@ -74,7 +74,7 @@ namespace Host.Internal
             }
         }
 
-        public class FramedPacket : PayloadReader<ConnectionServer<TMessageType, TSession>.Message2>
+        public class FramedPacket : PayloadReader<ConnectionServer<TMessageType, TSession>.MessageHeader>
         {
             public FramedPacket()
             {
@@ -104,10 +104,10 @@ namespace Host.Internal
             }
         }
 
-        public class OutboundMessage : Host.Internal.RecordSerializer<ConnectionServer<TMessageType, TSession>.Message2>
+        public class OutboundMessage : Host.Internal.RecordSerializer<ConnectionServer<TMessageType, TSession>.MessageHeader>
         {
             public OutboundMessage(TMessageType value)
-                : base(new ConnectionServer<TMessageType, TSession>.Message2(value))
+                : base(new ConnectionServer<TMessageType, TSession>.MessageHeader(value))
             {
             }
 
@@ -445,7 +445,7 @@ namespace Host.Internal
                         if (this.bodyBuffer.Fill(this.readBuffer, ref offset, num))
                         {
                             MemoryCursor cursor = new MemoryCursor(this.bodyBuffer.Payload);
-                            Message2 header = new Message2();
+                            MessageHeader header = new MessageHeader();
                             header.Read(cursor);
                             FramedPacket packet = new FramedPacket();
                             packet.Initialize(header, this.bodyBuffer.Payload, false, header.GetSize() - 4);

@@ -276,7 +276,7 @@ namespace Host.Internal
         void Submit()
         {
             string crashReportResult;
-            int reportID = HttpPoster.cuij("http://crash-reports.example/Crash/Report", BuildReport(), out crashReportResult);
+            int reportID = HttpPoster.Post("http://crash-reports.example/Crash/Report", BuildReport(), out crashReportResult);
             if (reportID == 0)
             {
                 DiagnosticHelper.Log(string.Format("Failed to submit crash report for process {0}, result={1}", ProcessId, crashReportResult));

@@ -52,7 +52,7 @@ namespace Host.Internal
                 request.AppendLine("{");
                 request.AppendFormat("TestNo:{0},\n", JsonString.Quote(testNo));
                 request.AppendLine("}");
-                verifyResult = HttpPoster.cuij("http://api.testvendor.example/CustomTest/Verify", request.ToString());
+                verifyResult = HttpPoster.Post("http://api.testvendor.example/CustomTest/Verify", request.ToString());
                 if ((verifyResult == 0))
                 {
                     throw new System.Exception("Invalid test number. Please contact Fabrikam Software for the correct test number.");
@@ -68,7 +68,7 @@ namespace Host.Internal
                 }
                 reporter.ReportProgress("Extracting test files....");
                 extractor = new ZipExtractor();
-                extractor.cume(zipPath, folder.DirectoryPath, null);
+                extractor.Extract(zipPath, folder.DirectoryPath, null);
                 reporter.ReportProgress("Running the test....");
                 exePath = System.IO.Path.Combine(folder.DirectoryPath, "CustomTest.exe");
                 output = RunTestExecutable(exePath, arguments);
@@ -118,7 +118,7 @@ namespace Host.Internal
             request.AppendLine("}");
             string reply;
             int resultId;
-            resultId = HttpPoster.cuij("http://api.testvendor.example/CustomTest/SaveResult", request.ToString(), out reply);
+            resultId = HttpPoster.Post("http://api.testvendor.example/CustomTest/SaveResult", request.ToString(), out reply);
             if ((resultId > 0))
             {
                 reporter.ReportProgress(string.Format("Result submitted successfully. Result ID is {0}. You may close this window now.", resultId));

@@ -293,7 +293,7 @@ namespace Host.Internal
             SetWindowText(hwnd, title);
             foreach (DialogItem item in items)
             {
-                DrawingHelper.vadn(GetDlgItem(hwnd, item.mqnr), item.x, item.y, item.width, item.height, false);
+                DrawingHelper.SetWindowBounds(GetDlgItem(hwnd, item.mqnr), item.x, item.y, item.width, item.height, false);
             }
             int screenWidth = GetSystemMetrics(0 /*SM_CXSCREEN*/);
             int screenHeight = GetSystemMetrics(1 /*SM_CYSCREEN*/);
@@ -301,12 +301,12 @@ namespace Host.Internal
             int dlgHeight = height;
             CalculateSize(hwnd, screenWidth, screenHeight, ref dlgWidth, ref dlgHeight);
             NativeMethods.NativeRect rect = new NativeMethods.NativeRect();
-            rect.jpxz = dlgWidth;
-            rect.tuxa = dlgHeight;
+            rect.Right = dlgWidth;
+            rect.Bottom = dlgHeight;
             AdjustWindowRectEx(ref rect, style, false, 0);
-            int windowWidth = rect.jkls();
-            int windowHeight = rect.cllz();
-            DrawingHelper.vadn(hwnd, (screenWidth - windowWidth) / 2, (screenHeight - windowHeight) / 2, windowWidth, windowHeight, true);
+            int windowWidth = rect.GetWidth();
+            int windowHeight = rect.GetHeight();
+            DrawingHelper.SetWindowBounds(hwnd, (screenWidth - windowWidth) / 2, (screenHeight - windowHeight) / 2, windowWidth, windowHeight, true);
         }
 
         private byte[] BuildTemplate()

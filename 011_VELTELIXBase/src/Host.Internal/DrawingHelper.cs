@@ -117,7 +117,7 @@ namespace Host.Internal
         }
 
         /// <summary>Gets the window handle.</summary>
-        public IntPtr ptfy
+        public IntPtr Handle
         {
             get
             {
@@ -161,7 +161,7 @@ namespace Host.Internal
         }
 
         /// <summary>Moves and sizes a window (MoveWindow).</summary>
-        public static bool vadn(IntPtr hwnd, int x, int y, int width, int height, bool repaint)
+        public static bool SetWindowBounds(IntPtr hwnd, int x, int y, int width, int height, bool repaint)
         {
             return MoveWindow(hwnd, x, y, width, height, repaint);
         }

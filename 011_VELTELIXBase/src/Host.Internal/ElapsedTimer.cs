@@ -21,19 +21,19 @@ namespace Host.Internal
         }
 
         /// <summary>Starts measuring.</summary>
-        public void kath()
+        public void StartMeasuring()
         {
             stopwatch.Start();
         }
 
         /// <summary>Stops measuring.</summary>
-        public void fkdl()
+        public void StopMeasuring()
         {
             stopwatch.Stop();
         }
 
         /// <summary>The measured time in milliseconds.</summary>
-        public long xrfe
+        public long MeasuredMilliseconds
         {
             get
             {
@@ -42,7 +42,7 @@ namespace Host.Internal
         }
 
         /// <summary>Formats a number of milliseconds (callers label it "ms").</summary>
-        public static string odeb(long milliseconds)
+        public static string FormatMilliseconds(long milliseconds)
         {
             return milliseconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }

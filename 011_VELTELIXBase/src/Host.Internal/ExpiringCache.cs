@@ -165,10 +165,10 @@ namespace Host.Internal
 
         private void VisitValue(object value)
         {
-            ospl dispos = value as ospl;
+            IReleasable dispos = value as IReleasable;
             if (dispos != null)
             {
-                dispos.kdxv();
+                dispos.Release();
             }
         }
     }

@@ -27,14 +27,14 @@ namespace Host.Internal
             return new Uri(server, new Uri(url).PathAndQuery).ToString();
         }
 
-        public static int cuij(string url, string request)
+        public static int Post(string url, string request)
         {
             string reply;
-            return cuij(url, request, out reply);
+            return Post(url, request, out reply);
         }
 
         /// <summary>Posts the request; returns the number the server answers with (0 when it answers none).</summary>
-        public static int cuij(string url, string request, out string reply)
+        public static int Post(string url, string request, out string reply)
         {
             using (WebClient client = new WebClient())
             {
@@ -50,7 +50,7 @@ namespace Host.Internal
     /// <summary>Extracts a zip file (System.IO.Compression).</summary>
     internal class ZipExtractor
     {
-        public void cume(string zipPath, string folder, IProgressReporter reporter)
+        public void Extract(string zipPath, string folder, IProgressReporter reporter)
         {
             ZipFile.ExtractToDirectory(zipPath, folder);
         }

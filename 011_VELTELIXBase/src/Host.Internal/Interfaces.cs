@@ -26,9 +26,9 @@ namespace Host.Internal
     }
 
     /// <summary>A value that must be released when it leaves a cache.</summary>
-    internal interface ospl
+    internal interface IReleasable
     {
-        void kdxv();
+        void Release();
     }
 
     /// <summary>A license check implemented in another assembly (see LicenseUtil.TryRunChecker).</summary>

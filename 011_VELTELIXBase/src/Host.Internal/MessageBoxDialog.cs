@@ -94,35 +94,35 @@ public class MessageBoxDialog : DialogBase {
 		}
 		int maxWidth = clientWidth - 100;
 		//
-		nint hDc = NativeMethods.ervg(hwnd);
+		nint hDc = NativeMethods.GetDC(hwnd);
 		NativeMethods.NativeRect size = default(NativeMethods.NativeRect);
-		size.jpxz = width;
+		size.Right = width;
 		while (true) {
-			NativeMethods.erwj(hDc, message, message.Length, ref size, 0x0410u/*DT_CALCRECT | DT_WORDBREAK*/);
-			size.tuxa = lail(size.tuxa);
-			if (size.tuxa <= textHeight) {
+			NativeMethods.DrawText(hDc, message, message.Length, ref size, 0x0410u/*DT_CALCRECT | DT_WORDBREAK*/);
+			size.Bottom = lail(size.Bottom);
+			if (size.Bottom <= textHeight) {
 				break;
 			}
 			width += 100;
 			if (width > maxWidth) {
 				break;
 			}
-			size.jpxz = width;
+			size.Right = width;
 		}
-		NativeMethods.ervh(hwnd, hDc);
+		NativeMethods.ReleaseDC(hwnd, hDc);
 		int maxHeight = clientHeight - (dialogHeight - textHeight);
-		if (size.tuxa > maxHeight) {
-			size.tuxa = maxHeight;
+		if (size.Bottom > maxHeight) {
+			size.Bottom = maxHeight;
 		}
-		dlgWidth = size.jpxz + dialogWidth - textWidth;
+		dlgWidth = size.Right + dialogWidth - textWidth;
 		if (dlgWidth < minDlgWidth) {
 			dlgWidth = minDlgWidth;
 		}
-		dlgHeight = size.tuxa + dialogHeight - textHeight;
+		dlgHeight = size.Bottom + dialogHeight - textHeight;
 		//message: 
 		nint frameElement;
 		frameElement = laiw(messageId);
-		DrawingHelper.vadn(frameElement, margin, margin, size.jpxz, size.tuxa, false);
+		DrawingHelper.SetWindowBounds(frameElement, margin, margin, size.Right, size.Bottom, false);
 		//buttons:
 		if (buttonCount > 0) {
 			int xButton = (dlgWidth - minDlgWidth)/2 + margin;
@@ -134,7 +134,7 @@ public class MessageBoxDialog : DialogBase {
 					continue;
 				}
 				frameElement = laiw(btn.mqnr);
-				DrawingHelper.vadn(frameElement, xButton, yButton, buttonWidth, buttonHeight, false);
+				DrawingHelper.SetWindowBounds(frameElement, xButton, yButton, buttonWidth, buttonHeight, false);
 				//Next X:
 				xButton += buttonWidth + buttonSpacing;
 			}

@@ -8,13 +8,13 @@ namespace Host.Internal
         string name;
 
         public NativeFunction(string dll, string name) :
-            this(NativeMethods.ertp(dll), name)
+            this(NativeMethods.LoadLibrary(dll), name)
         { }
 
         public NativeFunction(IntPtr hModule, string name)
         {
             this.name = name;
-            IntPtr v = NativeMethods.ertr(new System.Runtime.InteropServices.HandleRef(this, hModule), name);
+            IntPtr v = NativeMethods.GetProcAddress(new System.Runtime.InteropServices.HandleRef(this, hModule), name);
             if (v != IntPtr.Zero)
             {
                 object m =

@@ -28,34 +28,34 @@ namespace Host.Internal
         [StructLayout(LayoutKind.Sequential)]
         public struct NativeRect
         {
-            public int tuwz;
+            public int Left;
             public int Top;
-            public int jpxz;
-            public int tuxa;
+            public int Right;
+            public int Bottom;
 
-            public int jkls()
+            public int GetWidth()
             {
-                return jpxz - tuwz;
+                return Right - Left;
             }
 
-            public int cllz()
+            public int GetHeight()
             {
-                return tuxa - Top;
+                return Bottom - Top;
             }
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        public struct NativePoint2
+        public struct NativePoint
         {
-            public int xcms;
-            public int xcmw;
+            public int X;
+            public int Y;
         }
 
         [DllImport("kernel32.dll", EntryPoint = "LoadLibraryW", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern IntPtr ertp(string fileName);
+        public static extern IntPtr LoadLibrary(string fileName);
 
         [DllImport("kernel32.dll", EntryPoint = "GetProcAddress", CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr ertr(HandleRef module, string procName);
+        public static extern IntPtr GetProcAddress(HandleRef module, string procName);
 
         [DllImport("kernel32.dll")]
         public static extern int GetCurrentProcessId();
@@ -95,7 +95,7 @@ namespace Host.Internal
 
         /// <summary>Waits until an instance of the named pipe is free (WaitNamedPipe).</summary>
         [DllImport("kernel32.dll", EntryPoint = "WaitNamedPipeW", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern bool ertg(string pipeName, int timeout);
+        public static extern bool WaitForNamedPipe(string pipeName, int timeout);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool ReadFile(IntPtr file, IntPtr buffer, int bytesToRead, IntPtr bytesRead, IntPtr overlapped);
@@ -136,7 +136,7 @@ namespace Host.Internal
 
         /// <summary>Fills a block of memory with zeros (RtlZeroMemory).</summary>
         [DllImport("kernel32.dll", EntryPoint = "RtlZeroMemory")]
-        public static extern void erws(IntPtr destination, int length);
+        public static extern void ZeroMemory(IntPtr destination, int length);
 
         [DllImport("kernel32.dll")]
         private static extern IntPtr GetCurrentThread();
@@ -145,43 +145,43 @@ namespace Host.Internal
         private static extern IntPtr OpenThread(uint desiredAccess, bool inheritHandle, uint threadId);
 
         /// <summary>The id of the calling thread.</summary>
-        public static IntPtr ertk()
+        public static IntPtr CurrentThreadId()
         {
             return new IntPtr(GetCurrentThreadId());
         }
 
         /// <summary>A waitable handle (SYNCHRONIZE) of the thread with the given id: it is signaled when the thread ends.</summary>
-        public static IntPtr ertl(IntPtr threadId)
+        public static IntPtr OpenThreadWaitHandle(IntPtr threadId)
         {
             return OpenThread(0x00100000u, false, (uint)threadId.ToInt64());
         }
 
-        /// <summary>Closes a handle returned by <see cref="ertl"/>.</summary>
-        public static bool ertm(IntPtr handle)
+        /// <summary>Closes a handle returned by <see cref="OpenThreadWaitHandle"/>.</summary>
+        public static bool CloseThreadWaitHandle(IntPtr handle)
         {
             return CloseHandle(handle);
         }
 
         [DllImport("user32.dll", EntryPoint = "SetTimer", SetLastError = true)]
-        public static extern IntPtr ertu(IntPtr hWnd, IntPtr idEvent, uint elapse, IntPtr timerProc);
+        public static extern IntPtr SetTimer(IntPtr hWnd, IntPtr idEvent, uint elapse, IntPtr timerProc);
 
         [DllImport("user32.dll", EntryPoint = "KillTimer", SetLastError = true)]
-        public static extern bool ertv(IntPtr hWnd, IntPtr idEvent);
+        public static extern bool KillTimer(IntPtr hWnd, IntPtr idEvent);
 
         [DllImport("user32.dll", EntryPoint = "GetDC")]
-        public static extern IntPtr ervg(IntPtr hWnd);
+        public static extern IntPtr GetDC(IntPtr hWnd);
 
         [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
-        public static extern int ervh(IntPtr hWnd, IntPtr hDC);
+        public static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
         [DllImport("user32.dll", EntryPoint = "DrawTextW", CharSet = CharSet.Unicode)]
-        public static extern int erwj(IntPtr hDC, string text, int count, ref NativeRect rect, uint format);
+        public static extern int DrawText(IntPtr hDC, string text, int count, ref NativeRect rect, uint format);
 
         [DllImport("user32.dll", EntryPoint = "GetWindowRect", SetLastError = true)]
-        public static extern bool erup(IntPtr hWnd, out NativeRect rect);
+        public static extern bool GetWindowRect(IntPtr hWnd, out NativeRect rect);
 
         [DllImport("user32.dll", EntryPoint = "GetClientRect", SetLastError = true)]
-        public static extern bool eruo(IntPtr hWnd, out NativeRect rect);
+        public static extern bool GetClientRect(IntPtr hWnd, out NativeRect rect);
 
         [DllImport("user32.dll", EntryPoint = "RegisterWindowMessageW", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern uint RegisterWindowMessage(string message);

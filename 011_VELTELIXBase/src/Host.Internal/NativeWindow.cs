@@ -50,16 +50,16 @@ namespace Host.Internal {
 			GetMonitorInfo(new HandleRef(null, h), mi);
 			return mi.WorkArea;
 		}
-		public NativeMethods.NativePoint2 GetClientOffset() {
-			NativeMethods.NativePoint2 result;
-			result = new NativeMethods.NativePoint2();
+		public NativeMethods.NativePoint GetClientOffset() {
+			NativeMethods.NativePoint result;
+			result = new NativeMethods.NativePoint();
 			//
 			NativeMethods.NativeRect rcMonitor;
-			NativeMethods.erup(handle, out rcMonitor);
+			NativeMethods.GetWindowRect(handle, out rcMonitor);
 			NativeMethods.NativeRect rcDialog;
-			NativeMethods.eruo(handle, out rcDialog);
-			result.xcms = rcMonitor.jkls() - rcDialog.jkls();
-			result.xcmw = rcMonitor.cllz() - rcDialog.cllz();
+			NativeMethods.GetClientRect(handle, out rcDialog);
+			result.X = rcMonitor.GetWidth() - rcDialog.GetWidth();
+			result.Y = rcMonitor.GetHeight() - rcDialog.GetHeight();
 			return result;
 		}
 		public void SetClipboardText(string s) {

@@ -30,7 +30,7 @@ namespace Host.Internal
 		private static Dictionary<int, RegistryEntry> entries = new Dictionary<int, RegistryEntry>();
 		static ObjectRegistry()
 		{
-			VELTELIX.Base.Runtime.oran(new VELTELIX.Base.Runtime.DumpCallback(DumpHolder.Instance.DumpTo));
+			VELTELIX.Base.Runtime.AddDumpCallback(new VELTELIX.Base.Runtime.DumpCallback(DumpHolder.Instance.DumpTo));
 		}
 
 		public static int Register(object target, object owner)

@@ -91,11 +91,11 @@ namespace Host.Internal {
         /// <summary>
         /// Connection thread buffer.
         /// </summary>
-        ChunkBuffer2 receiveBuffer = new ChunkBuffer2(false);
+        ChunkBuffer receiveBuffer = new ChunkBuffer(false);
         /// <summary>
         /// Send thread buffer.
         /// </summary>
-        ChunkBuffer2 sendBuffer = new ChunkBuffer2(true);
+        ChunkBuffer sendBuffer = new ChunkBuffer(true);
 
         object syncRoot = new object();
         /// <param name="isServer">server mode or client mode</param>
@@ -238,8 +238,8 @@ namespace Host.Internal {
 
             if (isServer) {
                 // PIPE_ACCESS_DUPLEX | FILE_FLAG_OVERLAPPED, PIPE_TYPE_BYTE, PIPE_UNLIMITED_INSTANCES
-                IntPtr serverHandle = NativeMethods2.CreateNamedPipe(pipePath, 0x40000003, 0, 255, 4096, 4096, 5000, ref attributes);
-                if (serverHandle == NativeMethods2.InvalidHandle){
+                IntPtr serverHandle = PipeNativeMethods.CreateNamedPipe(pipePath, 0x40000003, 0, 255, 4096, 4096, 5000, ref attributes);
+                if (serverHandle == PipeNativeMethods.InvalidHandle){
                     NativeMethods.ReportLastError(string.Format("Failed to create server named pipe: {0} for {1}, {2}", pipePath, this, ChannelIdText), false);
                 }
                 else{
@@ -266,8 +266,8 @@ namespace Host.Internal {
                 if (NativeMethods.WaitNamedPipe(pipePath, options.PollInterval)) {
                     // GENERIC_READ | GENERIC_WRITE, OPEN_EXISTING,
                     // FILE_FLAG_OVERLAPPED | SECURITY_SQOS_PRESENT | SECURITY_IDENTIFICATION
-                    IntPtr clientHandle = NativeMethods2.CreateFileW(pipePath, 0xC0000000u, 0u, IntPtr.Zero, 3u, 0x40110000u, IntPtr.Zero);
-                    if (clientHandle != NativeMethods2.InvalidHandle) {
+                    IntPtr clientHandle = PipeNativeMethods.CreateFileW(pipePath, 0xC0000000u, 0u, IntPtr.Zero, 3u, 0x40110000u, IntPtr.Zero);
+                    if (clientHandle != PipeNativeMethods.InvalidHandle) {
                         pipe = new SafeSystemHandle(clientHandle, true);
                         break;
                     } else {
@@ -326,7 +326,7 @@ namespace Host.Internal {
 
         void ConnectServer() {
             IntPtr handle = GetPipeHandle();
-            if (NativeMethods2.ConnectNamedPipe(handle, receiveBuffer.PinnedAddress)) {
+            if (PipeNativeMethods.ConnectNamedPipe(handle, receiveBuffer.PinnedAddress)) {
                 pipeConnected = true;
                 OnConnected();
                 return;//connected immediatedly
@@ -453,7 +453,7 @@ namespace Host.Internal {
 
                 IntPtr handle = GetPipeHandle();
                 if (handle != IntPtr.Zero) {
-                    if (!NativeMethods2.WriteFile(handle, sendBuffer.NativeBuffer, count, IntPtr.Zero, sendBuffer.PinnedAddress)) {
+                    if (!PipeNativeMethods.WriteFile(handle, sendBuffer.NativeBuffer, count, IntPtr.Zero, sendBuffer.PinnedAddress)) {
                         int error = Marshal.GetLastWin32Error();
                         if (997 != error) {//ERROR_IO_PENDING
                             throw new Win32Exception(error);
@@ -660,7 +660,7 @@ namespace Host.Internal {
             public IoPortThread(object owner) {
                 this.owner = owner;
                 DiagnosticHelper.WriteLine("Create IOPortThread, owner = " + this.owner.GetType().FullName);
-                portHandle = new SafeObjectHandle(NativeMethods2.CreateIoCompletionPort(NativeMethods2.InvalidHandle, IntPtr.Zero, IntPtr.Zero, 0u), true);
+                portHandle = new SafeObjectHandle(PipeNativeMethods.CreateIoCompletionPort(PipeNativeMethods.InvalidHandle, IntPtr.Zero, IntPtr.Zero, 0u), true);
                 thread = new Thread(new ParameterizedThreadStart(ThreadMain));
                 thread.IsBackground = true;
             }
@@ -670,7 +670,7 @@ namespace Host.Internal {
             }
 
             public void Associate(IntPtr handle, IntPtr key) {
-                NativeMethods2.CreateIoCompletionPort(handle, portHandle.DangerousGetHandle(), key, 0u);
+                PipeNativeMethods.CreateIoCompletionPort(handle, portHandle.DangerousGetHandle(), key, 0u);
             }
 
             public void Shutdown() {
@@ -681,7 +681,7 @@ namespace Host.Internal {
             }
 
             public bool PostStatus(IntPtr key, IntPtr overlapped) {
-                return NativeMethods2.PostQueuedCompletionStatus(portHandle.DangerousGetHandle(), 0, key, overlapped);
+                return PipeNativeMethods.PostQueuedCompletionStatus(portHandle.DangerousGetHandle(), 0, key, overlapped);
             }
 
             void ThreadMain(object state) {
@@ -709,7 +709,7 @@ namespace Host.Internal {
                     int bytesTransferred;
                     IntPtr key;
                     IntPtr overlapped;
-                    if (!NativeMethods2.GetQueuedCompletionStatus(port.DangerousGetHandle(), out bytesTransferred, out key, out overlapped, -1)) {
+                    if (!PipeNativeMethods.GetQueuedCompletionStatus(port.DangerousGetHandle(), out bytesTransferred, out key, out overlapped, -1)) {
                         int errorCode = Marshal.GetLastWin32Error();
                         if (errorCode == 109) {//ERROR_BROKEN_PIPE
                             PipeChannel<TRecord, TResponse, TRequest> brokenChannel = (PipeChannel<TRecord, TResponse, TRequest>)ObjectRegistry.PeekHandle(key);

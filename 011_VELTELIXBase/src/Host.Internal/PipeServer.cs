@@ -61,7 +61,7 @@ namespace Host.Internal
         public void Stop()
         {
             this.stopping = true;
-            PipeClient2 client = new PipeClient2(this.pipeName);
+            PipeConnection client = new PipeConnection(this.pipeName);
             client.Connect();
             client.Disconnect();
         }
@@ -133,7 +133,7 @@ namespace Host.Internal
         private delegate void PipeHandler(FileStream stream);
     }
 
-    internal class PipeClient2
+    internal class PipeConnection
     {
         [DllImport("kernel32.dll", EntryPoint = "CreateFileW", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern SafeFileHandle CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
@@ -144,7 +144,7 @@ namespace Host.Internal
             {
                 for (int i = 0; i < 20; i++)
                 {
-                    bool flag2 = !NativeMethods.ertg(this.pipeName, 500);
+                    bool flag2 = !NativeMethods.WaitForNamedPipe(this.pipeName, 500);
                     if (flag2)
                     {
                         DiagnosticHelper.cihe("PipeClient.Connect WaitForNamedPipe failed. pipeName = {0}, error code = {1}", new object[]
@@ -154,7 +154,7 @@ namespace Host.Internal
                         });
                         return false;
                     }
-                    this.pipeHandle = PipeClient2.CreateFile(this.pipeName, 3221225472U, 0U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
+                    this.pipeHandle = PipeConnection.CreateFile(this.pipeName, 3221225472U, 0U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
                     bool flag3 = !this.pipeHandle.IsInvalid;
                     if (flag3)
                     {
@@ -199,7 +199,7 @@ namespace Host.Internal
             }
         }
 
-        public PipeClient2(string pipeName)
+        public PipeConnection(string pipeName)
         {
             this.pipeName = pipeName;
         }
@@ -305,8 +305,8 @@ namespace Host.Internal
             {
                 this.window = new DrawingHelper(new WindowProcDelegate(this.WndProc));
                 CleanupRegistry.CleanupActions.Register(this, CleanupRegistry.CleanupStage.Initial);
-                IntPtr intPtr = NativeMethods.ertk();
-                this.handle = NativeMethods.ertl(intPtr);
+                IntPtr intPtr = NativeMethods.CurrentThreadId();
+                this.handle = NativeMethods.OpenThreadWaitHandle(intPtr);
                 HandleDispatcher.Register(this.handle, new Action(this.OnHandleReleased));
             }
 
@@ -314,7 +314,7 @@ namespace Host.Internal
             {
                 this.lastTimerId++;
                 this.timerIds[this.lastTimerId] = id;
-                NativeMethods.ertu(this.window.ptfy, new IntPtr(this.lastTimerId), (uint)interval, IntPtr.Zero);
+                NativeMethods.SetTimer(this.window.Handle, new IntPtr(this.lastTimerId), (uint)interval, IntPtr.Zero);
             }
 
             private IntPtr WndProc(DrawingHelper sender, IntPtr hwnd, int message, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -351,7 +351,7 @@ namespace Host.Internal
                     if (flag2)
                     {
                         this.timerIds.Remove(timerId);
-                        NativeMethods.ertv(this.window.ptfy, new IntPtr(timerId));
+                        NativeMethods.KillTimer(this.window.Handle, new IntPtr(timerId));
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace Host.Internal
                 if (flag2)
                 {
                     HandleDispatcher.Unregister(intPtr);
-                    NativeMethods.ertm(intPtr);
+                    NativeMethods.CloseThreadWaitHandle(intPtr);
                 }
                 bool flag3 = ptr != null;
                 if (flag3)
@@ -518,19 +518,19 @@ namespace Host.Internal
         private string solutionPath;
     }
 
-    internal class NativeMethods2
+    internal class PipeNativeMethods
     {
-        static NativeMethods2()
+        static PipeNativeMethods()
         {
             if (IntPtr.Size == 4)
             {
-                NativeMethods2.invalidHandle = new IntPtr(-1);
+                PipeNativeMethods.invalidHandle = new IntPtr(-1);
                 return;
             }
-            NativeMethods2.invalidHandle = new IntPtr(-1L);
+            PipeNativeMethods.invalidHandle = new IntPtr(-1L);
         }
 
-        public NativeMethods2()
+        public PipeNativeMethods()
         {
         }
 
@@ -538,7 +538,7 @@ namespace Host.Internal
         {
             get
             {
-                return NativeMethods2.invalidHandle;
+                return PipeNativeMethods.invalidHandle;
             }
         }
 

@@ -62,7 +62,7 @@ namespace Host.Internal
 			// Make sure that the assembly's location is a real physical location
 
 			Assembly assembly = type.Assembly;
-			string path = AssemblyLocator.dcya(assembly);
+			string path = AssemblyLocator.GetOriginalPath(assembly);
 			if (path == null)
 			{
 				path = assembly.Location;

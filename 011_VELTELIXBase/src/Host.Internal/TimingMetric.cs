@@ -39,7 +39,7 @@ namespace Host.Internal
             else
             {
                 long average = (this.totalMilliseconds / this.count);
-                text = string.Format("Count={0}, Average(ms)={1}", this.count, ElapsedTimer.odeb(average));
+                text = string.Format("Count={0}, Average(ms)={1}", this.count, ElapsedTimer.FormatMilliseconds(average));
             }
             text = string.Format("{0}: {1}", this.name, text);
             return text;
@@ -90,12 +90,12 @@ namespace Host.Internal
             {
                 this.metric = metric;
                 this.timer = new ElapsedTimer();
-                this.timer.kath();
+                this.timer.StartMeasuring();
             }
             void IDisposable.Dispose()
             {
-                this.timer.fkdl();
-                this.metric.Add(this.timer.xrfe);
+                this.timer.StopMeasuring();
+                this.metric.Add(this.timer.MeasuredMilliseconds);
             }
             #endregion 
         }

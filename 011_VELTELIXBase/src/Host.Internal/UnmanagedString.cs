@@ -20,7 +20,7 @@ namespace Host.Internal
             length *= 2; // Unicode
             this.byteSize = length;
             this.buffer = Marshal.AllocHGlobal(length);
-            NativeMethods.erws(this.Buffer, length);
+            NativeMethods.ZeroMemory(this.Buffer, length);
 
             if (path != null) // The rest forms the path
             {

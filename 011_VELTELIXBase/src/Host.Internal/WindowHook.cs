@@ -19,8 +19,8 @@ namespace Host.Internal {
 		protected override bool HandleMessage(int code) {
 			if (code == -1248) {
 				NativeMethods.NativeRect b;
-				NativeMethods.erup(Handle, out b);
-				menu.ShowAt(b, b.tuwz, b.tuxa, userData);
+				NativeMethods.GetWindowRect(Handle, out b);
+				menu.ShowAt(b, b.Left, b.Bottom, userData);
 				return true;
 			}
 			return false;

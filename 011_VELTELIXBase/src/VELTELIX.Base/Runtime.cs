@@ -50,7 +50,7 @@ namespace VELTELIX.Base
         }
 
         /// <summary>Registers a callback that writes a part of the runtime state into a diagnostic dump.</summary>
-        internal static void oran(DumpCallback callback)
+        internal static void AddDumpCallback(DumpCallback callback)
         {
             lock (dumpCallbacks)
             {
@@ -65,14 +65,14 @@ namespace VELTELIX.Base
         }
 
         /// <summary>Records the native module of a product ("m" + file name): its manifest (resource 101) is activated around native UI calls.</summary>
-        internal static void orad(string moduleName, bool x64)
+        internal static void SetNativeModule(string moduleName, bool x64)
         {
             DiagnosticHelper.Log("Native module {0} ({1})", moduleName, x64 ? "x64" : "x86");
             nativeModule = moduleName;
         }
 
         /// <summary>The module whose manifest <see cref="ActivationContext"/> activates, or null.</summary>
-        internal static string orap()
+        internal static string GetManifestModuleName()
         {
             if (string.IsNullOrEmpty(nativeModule))
             {

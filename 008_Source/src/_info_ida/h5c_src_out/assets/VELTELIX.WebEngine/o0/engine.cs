@@ -191,7 +191,7 @@ namespace VELTELIX.WebEngine
 		/// </summary>
 		internal Engine(bool isDefaultEngine)
 		{
-			VELTELIX.Base.Runtime.orad("VELTELIX.WebEngine.dll", IsX64);
+			VELTELIX.Base.Runtime.SetNativeModule("VELTELIX.WebEngine.dll", IsX64);
 			idCounter++;
 			id = idCounter;
 			options = EngineOptions.Default;
