@@ -546,7 +546,7 @@ namespace Host.Internal
                 if (!eventHandlers_.IsOpen)
                 {
                     NativeMethods.ReadFile(handle, eventHandlers_.NativeBuffer,
-                        4096, IntPtr.Zero, eventHandlers_.PinnedAddress);
+                        ChunkBuffer.BufferSize, IntPtr.Zero, eventHandlers_.PinnedAddress);
                     eventHandlers_.IsOpen = true;
                 }
             }

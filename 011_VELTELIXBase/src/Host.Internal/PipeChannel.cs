@@ -238,7 +238,7 @@ namespace Host.Internal {
 
             if (isServer) {
                 // PIPE_ACCESS_DUPLEX | FILE_FLAG_OVERLAPPED, PIPE_TYPE_BYTE, PIPE_UNLIMITED_INSTANCES
-                IntPtr serverHandle = PipeNativeMethods.CreateNamedPipe(pipePath, 0x40000003, 0, 255, 4096, 4096, 5000, ref attributes);
+                IntPtr serverHandle = PipeNativeMethods.CreateNamedPipe(pipePath, 0x40000003, 0, PipeNativeMethods.PipeUnlimitedInstances, 4096, 4096, 5000, ref attributes);
                 if (serverHandle == PipeNativeMethods.InvalidHandle){
                     NativeMethods.ReportLastError(string.Format("Failed to create server named pipe: {0} for {1}, {2}", pipePath, this, ChannelIdText), false);
                 }
@@ -266,13 +266,13 @@ namespace Host.Internal {
                 if (NativeMethods.WaitNamedPipe(pipePath, options.PollInterval)) {
                     // GENERIC_READ | GENERIC_WRITE, OPEN_EXISTING,
                     // FILE_FLAG_OVERLAPPED | SECURITY_SQOS_PRESENT | SECURITY_IDENTIFICATION
-                    IntPtr clientHandle = PipeNativeMethods.CreateFileW(pipePath, 0xC0000000u, 0u, IntPtr.Zero, 3u, 0x40110000u, IntPtr.Zero);
+                    IntPtr clientHandle = PipeNativeMethods.CreateFileW(pipePath, PipeNativeMethods.GenericRead | PipeNativeMethods.GenericWrite, 0u, IntPtr.Zero, PipeNativeMethods.OpenExisting, 0x40110000u, IntPtr.Zero);
                     if (clientHandle != PipeNativeMethods.InvalidHandle) {
                         pipe = new SafeSystemHandle(clientHandle, true);
                         break;
                     } else {
                         errorCode = Marshal.GetLastWin32Error();
-                        if (errorCode == 231) {//ERROR_PIPE_BUSY
+                        if (errorCode == PipeNativeMethods.ErrorPipeBusy) {
                             --i;
                         } else {
                             break;
@@ -333,7 +333,7 @@ namespace Host.Internal {
             }
             int dwLastError = Marshal.GetLastWin32Error();
 
-            if (dwLastError == 535) {
+            if (dwLastError == PipeNativeMethods.ErrorPipeConnected) {
                 //ERROR_PIPE_CONNECTED. There is a client process already connected to the named pipe.               
                 pipeConnected = true;
                 if (receiveBuffer.IsOpen) {
@@ -428,7 +428,7 @@ namespace Host.Internal {
                 IntPtr handle = GetPipeHandle();
                 if (handle == IntPtr.Zero) { return; }
 
-                if (!NativeMethods.ReadFile(handle, receiveBuffer.NativeBuffer, 4096, IntPtr.Zero, receiveBuffer.PinnedAddress)) {
+                if (!NativeMethods.ReadFile(handle, receiveBuffer.NativeBuffer, ChunkBuffer.BufferSize, IntPtr.Zero, receiveBuffer.PinnedAddress)) {
                     var error = Marshal.GetLastWin32Error();
                     if (error != 997) {//ERROR_IO_PENDING
                         throw new Win32Exception(error);
@@ -445,8 +445,8 @@ namespace Host.Internal {
                 var offset = sendBuffer.GetFirstOffset();
 
                 int count = chunk.Length - offset;
-                if (count > 4096) {
-                    count = 4096;
+                if (count > ChunkBuffer.BufferSize) {
+                    count = ChunkBuffer.BufferSize;
                 }
 
                 Marshal.Copy(chunk, offset, sendBuffer.NativeBuffer, count);
@@ -711,7 +711,7 @@ namespace Host.Internal {
                     IntPtr overlapped;
                     if (!PipeNativeMethods.GetQueuedCompletionStatus(port.DangerousGetHandle(), out bytesTransferred, out key, out overlapped, -1)) {
                         int errorCode = Marshal.GetLastWin32Error();
-                        if (errorCode == 109) {//ERROR_BROKEN_PIPE
+                        if (errorCode == PipeNativeMethods.ErrorBrokenPipe) {
                             PipeChannel<TRecord, TResponse, TRequest> brokenChannel = (PipeChannel<TRecord, TResponse, TRequest>)ObjectRegistry.PeekHandle(key);
                             if (brokenChannel != null) {
                                 brokenChannel.ReleaseBuffers();

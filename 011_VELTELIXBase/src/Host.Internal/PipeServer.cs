@@ -39,7 +39,7 @@ namespace Host.Internal
             attributes.InheritHandle = true;
             while (!this.stopping)
             {
-                this.pipeHandle = PipeServer.CreateNamedPipe(this.pipeName, 3U, 0U, 255U, 4096U, 4096U, 0U, ref attributes);
+                this.pipeHandle = PipeServer.CreateNamedPipe(this.pipeName, PipeServer.PipeAccessDuplex, 0U, 255U, 4096U, 4096U, 0U, ref attributes);
                 bool isInvalid = this.pipeHandle.IsInvalid;
                 if (isInvalid)
                 {
@@ -71,7 +71,7 @@ namespace Host.Internal
             SafeFileHandle safeFileHandle = (SafeFileHandle)state;
             try
             {
-                FileStream fileStream = new FileStream(safeFileHandle, FileAccess.ReadWrite, 4096, false);
+                FileStream fileStream = new FileStream(safeFileHandle, FileAccess.ReadWrite, PipeServer.BufferSize, false);
                 using (fileStream)
                 {
                     PipeServer.PipeHandler handler = new PipeServer.PipeHandler(this.OnStreamConnected);
@@ -154,15 +154,15 @@ namespace Host.Internal
                         });
                         return false;
                     }
-                    this.pipeHandle = PipeConnection.CreateFile(this.pipeName, 3221225472U, 0U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
+                    this.pipeHandle = PipeConnection.CreateFile(this.pipeName, PipeConnection.GenericRead | PipeConnection.GenericWrite, 0U, IntPtr.Zero, PipeConnection.OpenExisting, 0U, IntPtr.Zero);
                     bool flag3 = !this.pipeHandle.IsInvalid;
                     if (flag3)
                     {
-                        this.stream = new FileStream(this.pipeHandle, FileAccess.ReadWrite, 4096, false);
+                        this.stream = new FileStream(this.pipeHandle, FileAccess.ReadWrite, PipeConnection.BufferSize, false);
                         return true;
                     }
                     int lastWin32Error = Marshal.GetLastWin32Error();
-                    bool flag4 = lastWin32Error == 231;
+                    bool flag4 = lastWin32Error == PipeNativeMethods.ErrorPipeBusy;
                     if (flag4)
                     {
                         RandomDelay.RandomSleep(1000);
