@@ -47,8 +47,7 @@ namespace Host.Internal
                     break;
                 }
                 int num = PipeServer.ConnectNamedPipe(this.pipeHandle, IntPtr.Zero);
-                bool flag = this.stopping || num == 0;
-                if (flag)
+                if (this.stopping || num == 0)
                 {
                     break;
                 }
@@ -83,8 +82,7 @@ namespace Host.Internal
             {
                 try
                 {
-                    bool flag = !safeFileHandle.IsClosed;
-                    if (flag)
+                    if (!safeFileHandle.IsClosed)
                     {
                         safeFileHandle.Close();
                     }
@@ -144,8 +142,7 @@ namespace Host.Internal
             {
                 for (int i = 0; i < 20; i++)
                 {
-                    bool flag2 = !NativeMethods.WaitForNamedPipe(this.pipeName, 500);
-                    if (flag2)
+                    if (!NativeMethods.WaitForNamedPipe(this.pipeName, 500))
                     {
                         DiagnosticHelper.cihe("PipeClient.Connect WaitForNamedPipe failed. pipeName = {0}, error code = {1}", new object[]
                         {
@@ -155,15 +152,13 @@ namespace Host.Internal
                         return false;
                     }
                     this.pipeHandle = PipeConnection.CreateFile(this.pipeName, PipeConnection.GenericRead | PipeConnection.GenericWrite, 0U, IntPtr.Zero, PipeConnection.OpenExisting, 0U, IntPtr.Zero);
-                    bool flag3 = !this.pipeHandle.IsInvalid;
-                    if (flag3)
+                    if (!this.pipeHandle.IsInvalid)
                     {
                         this.stream = new FileStream(this.pipeHandle, FileAccess.ReadWrite, PipeConnection.BufferSize, false);
                         return true;
                     }
                     int lastWin32Error = Marshal.GetLastWin32Error();
-                    bool flag4 = lastWin32Error == PipeNativeMethods.ErrorPipeBusy;
-                    if (flag4)
+                    if (lastWin32Error == PipeNativeMethods.ErrorPipeBusy)
                     {
                         RandomDelay.RandomSleep(1000);
                     }
@@ -184,14 +179,12 @@ namespace Host.Internal
         {
             lock (this)
             {
-                bool flag = this.stream != null;
-                if (flag)
+                if (this.stream != null)
                 {
                     this.stream.Close();
                     this.stream = null;
                 }
-                bool flag2 = this.pipeHandle != null;
-                if (flag2)
+                if (this.pipeHandle != null)
                 {
                     this.pipeHandle.Close();
                     this.pipeHandle = null;
@@ -226,14 +219,12 @@ namespace Host.Internal
             WaitRegistry.RegistrationEntry entry = null;
             lock (typeof(WaitRegistry))
             {
-                bool flag = !WaitRegistry.entries.TryGetValue(id, out entry);
-                if (flag)
+                if (!WaitRegistry.entries.TryGetValue(id, out entry))
                 {
                     return false;
                 }
             }
-            bool flag2 = entry.Callback != null;
-            if (flag2)
+            if (entry.Callback != null)
             {
                 entry.Callback();
             }
@@ -247,8 +238,7 @@ namespace Host.Internal
             entry.Id = num;
             entry.Callback = callback;
             entry.Recurring = recurring;
-            bool flag = WaitRegistry.watcher == null || WaitRegistry.watcher.IsDisposed;
-            if (flag)
+            if (WaitRegistry.watcher == null || WaitRegistry.watcher.IsDisposed)
             {
                 WaitRegistry.watcher = new WaitRegistry.WaitWatcher();
             }
@@ -319,11 +309,9 @@ namespace Host.Internal
 
             private IntPtr WndProc(DrawingHelper sender, IntPtr hwnd, int message, IntPtr wParam, IntPtr lParam, ref bool handled)
             {
-                bool flag = message == 275;
-                if (flag)
+                if (message == 275)
                 {
-                    bool flag2 = this.inCallback;
-                    if (flag2)
+                    if (this.inCallback)
                     {
                         return IntPtr.Zero;
                     }
@@ -344,11 +332,9 @@ namespace Host.Internal
             private void OnTimer(int timerId)
             {
                 int key;
-                bool flag = this.timerIds.TryGetValue(timerId, out key);
-                if (flag)
+                if (this.timerIds.TryGetValue(timerId, out key))
                 {
-                    bool flag2 = !WaitRegistry.Fire(key);
-                    if (flag2)
+                    if (!WaitRegistry.Fire(key))
                     {
                         this.timerIds.Remove(timerId);
                         NativeMethods.KillTimer(this.window.Handle, new IntPtr(timerId));
@@ -375,8 +361,7 @@ namespace Host.Internal
                 DrawingHelper ptr = null;
                 lock (this)
                 {
-                    bool flag = this.handle == IntPtr.Zero;
-                    if (flag)
+                    if (this.handle == IntPtr.Zero)
                     {
                         return;
                     }
@@ -385,14 +370,12 @@ namespace Host.Internal
                     this.handle = IntPtr.Zero;
                     this.window = null;
                 }
-                bool flag2 = intPtr != IntPtr.Zero;
-                if (flag2)
+                if (intPtr != IntPtr.Zero)
                 {
                     HandleDispatcher.Unregister(intPtr);
                     NativeMethods.CloseThreadWaitHandle(intPtr);
                 }
-                bool flag3 = ptr != null;
-                if (flag3)
+                if (ptr != null)
                 {
                     ptr.Dispose();
                 }
@@ -468,26 +451,22 @@ namespace Host.Internal
                 try
                 {
                     IDesignerHost designerHost = (IDesignerHost)this.site.GetService(typeof(IDesignerHost));
-                    bool flag2 = designerHost != null;
-                    if (flag2)
+                    if (designerHost != null)
                     {
                         Type type = ReflectionHelper.FindType("System.Web.UI.Design.IWebApplication");
                         Type type2 = ReflectionHelper.FindType("System.Web.UI.Design.IProjectItem");
                         object service = designerHost.GetService(type);
-                        bool flag3 = service != null;
-                        if (flag3)
+                        if (service != null)
                         {
                             object value = type.InvokeMember("RootProjectItem", BindingFlags.GetProperty, null, service, null);
-                            bool flag4 = value != null;
-                            if (flag4)
+                            if (value != null)
                             {
                                 this.physicalPath = (type2.InvokeMember("PhysicalPath", BindingFlags.GetProperty, null, value, null) as string);
                             }
                         }
                     }
                     Type type3 = ReflectionHelper.FindType("EnvDTE.DTE");
-                    bool flag5 = type3 != null;
-                    if (flag5)
+                    if (type3 != null)
                     {
                         object service2 = this.site.GetService(type3);
                         object value2 = ReflectionHelper.GetPropertyValue(service2, "Solution");
@@ -617,8 +596,7 @@ namespace Host.Internal
         {
             get
             {
-                bool flag = ThreadFlags.current == null;
-                if (flag)
+                if (ThreadFlags.current == null)
                 {
                     ThreadFlags.current = new ThreadFlags();
                 }
