@@ -230,15 +230,15 @@ namespace Host.Internal
 
         public static string RunAndCapture(string fileName, string arguments, string workingDirectory)
         {
-            ChildProcess loader_ = new ChildProcess(true);
-            loader_.Start(fileName, arguments, workingDirectory);
-            if (loader_.ProcessId > 0)
+            ChildProcess child = new ChildProcess(true);
+            child.Start(fileName, arguments, workingDirectory);
+            if (child.ProcessId > 0)
             {
-                Process process_ = Process.GetProcessById(loader_.ProcessId);
-                loader_.Resume(false);
-                process_.WaitForExit();
+                Process process = Process.GetProcessById(child.ProcessId);
+                child.Resume(false);
+                process.WaitForExit();
             }
-            return loader_.output.ToString();
+            return child.output.ToString();
         }
 
         private const int StartfUseStdHandles = 0x0100;
@@ -421,10 +421,10 @@ namespace Host.Internal
                 CloseHandleSafe(ref this.startupInfo.StdOutput);
                 CloseHandleSafe(ref this.startupInfo.StdError);
                 this.startupInfo.Flags &= ~ChildProcess.StartfUseStdHandles;
-                ChunkBuffer eventHandlers_ = System.Threading.Interlocked.Exchange(ref this.buffer, null);
-                if (eventHandlers_ != null)
+                ChunkBuffer buffer = System.Threading.Interlocked.Exchange(ref this.buffer, null);
+                if (buffer != null)
                 {
-                    eventHandlers_.Release();
+                    buffer.Release();
                 }
             }
 
@@ -535,19 +535,19 @@ namespace Host.Internal
             /// </summary>
             private void OnReadCompleted(nint handle, int bytesRead)
             {
-                ChunkBuffer eventHandlers_ = this.buffer;
-                if (eventHandlers_ == null) return;
+                ChunkBuffer buffer = this.buffer;
+                if (buffer == null) return;
 
                 if (bytesRead > 0)
                 {
-                    eventHandlers_.IsOpen = false;
+                    buffer.IsOpen = false;
                     this.owner.OnOutputReceived(this.buffer.NativeBuffer, bytesRead);
                 }
-                if (!eventHandlers_.IsOpen)
+                if (!buffer.IsOpen)
                 {
-                    NativeMethods.ReadFile(handle, eventHandlers_.NativeBuffer,
-                        ChunkBuffer.BufferSize, IntPtr.Zero, eventHandlers_.PinnedAddress);
-                    eventHandlers_.IsOpen = true;
+                    NativeMethods.ReadFile(handle, buffer.NativeBuffer,
+                        ChunkBuffer.BufferSize, IntPtr.Zero, buffer.PinnedAddress);
+                    buffer.IsOpen = true;
                 }
             }
 
