@@ -99,8 +99,7 @@ namespace Host.Internal
             {
                 int length = b.ReadInt();
                 byte[] msg = b.ReadBytes(length - 4);
-                FramedPacket packet = new FramedPacket(msg, false);
-                return packet;
+                return new FramedPacket(msg, false);
             }
         }
 

@@ -116,8 +116,7 @@ namespace Host.Internal
                 {
                     return string.Empty;
                 }
-                string s = Marshal.PtrToStringUni(p, r);
-                return s;
+                return Marshal.PtrToStringUni(p, r);
         	}
         	finally
         	{

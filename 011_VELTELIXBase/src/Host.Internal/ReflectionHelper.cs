@@ -57,8 +57,7 @@ namespace Host.Internal {
         public static object GetPropertyValue(object target, BindingFlags flags, string propertyName) {
             if ((target == null ? false : true) == false) return null;
             Type type = target.GetType();
-            object obj0 = type.InvokeMember(propertyName, BindingFlags.GetProperty | flags, null, target, null);
-            return obj0;
+            return type.InvokeMember(propertyName, BindingFlags.GetProperty | flags, null, target, null);
         }
 
         public static void SetPropertyValue(object target, BindingFlags flags, string propertyName, object value) {
@@ -77,8 +76,7 @@ namespace Host.Internal {
 
         public static object InvokeMethod(object target, string methodName, object[] args) {
             Type type = target.GetType();
-            object obj0 = type.InvokeMember(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, target, args);
-            return obj0;
+            return type.InvokeMember(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, target, args);
         }
 
         [ComImportAttribute()]

@@ -97,8 +97,7 @@ namespace Host.Internal {
 						dataLen -= 2;//remove the "NULL" character
 					}
 				}
-				string wcharResult = Encoding.Unicode.GetString(data, 0, dataLen);
-				return wcharResult;
+				return Encoding.Unicode.GetString(data, 0, dataLen);
 			}
 		}
 		public static string ReadString(BinaryReader reader, Boolean isNULL) {

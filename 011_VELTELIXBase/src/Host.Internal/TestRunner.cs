@@ -171,8 +171,7 @@ namespace Host.Internal
 
         public override string ToString()
         {
-            string d = string.Format("Test {0}", (int)_cmd + 1);
-            return d;
+            return string.Format("Test {0}", (int)_cmd + 1);
         }
 
         public TestKind Kind
