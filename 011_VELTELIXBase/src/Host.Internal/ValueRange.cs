@@ -43,8 +43,8 @@ namespace Host.Internal {
 		private ValueRange()
 			: this(DefaultMax) {
 		}
-		public void GetBounds(bool responsesess, out int start, out int end) {
-			if (responsesess != inverted) {
+		public void GetBounds(bool isServer, out int start, out int end) {
+			if (isServer != inverted) {
 				start = lowerStart;
 				end = lowerEnd;
 			} else {
@@ -52,10 +52,10 @@ namespace Host.Internal {
 				end = upperEnd;
 			}
 		}
-		public bool Contains(bool responsesess, int Session) {
+		public bool Contains(bool isServer, int value) {
 			int start, end;
-			GetBounds(responsesess, out start, out end);
-			return Session >= start && Session <= end;
+			GetBounds(isServer, out start, out end);
+			return value >= start && value <= end;
 		}
 		private ValueRange CreateInverted() {
 			ValueRange result = new ValueRange(lowerStart, lowerEnd, upperEnd);
