@@ -205,7 +205,7 @@ namespace Host.Internal
     {
         private const int DefaultEntryLimit = 50000;
 
-        internal static int EntryLimit = 50000;
+        internal static int EntryLimit = DefaultEntryLimit;
 
         private static int processId;
 

@@ -176,7 +176,7 @@ namespace Host.Internal
     internal class IntValueCache<TKey> : ExpiringCache<TKey, int>
     {
 
-        public IntValueCache(int maxsec = 30) : base(maxsec)
+        public IntValueCache(int maxsec = DefaultExpirySeconds) : base(maxsec)
         {
         }
     }
@@ -185,7 +185,7 @@ namespace Host.Internal
     {
         int lastId;
 
-        public SequencedCache(int maxsec = 30) : base(maxsec)
+        public SequencedCache(int maxsec = DefaultExpirySeconds) : base(maxsec)
         {
         }
 

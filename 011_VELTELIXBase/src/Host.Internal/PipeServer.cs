@@ -40,8 +40,7 @@ namespace Host.Internal
             while (!this.stopping)
             {
                 this.pipeHandle = PipeServer.CreateNamedPipe(this.pipeName, PipeServer.PipeAccessDuplex, 0U, 255U, 4096U, 4096U, 0U, ref attributes);
-                bool isInvalid = this.pipeHandle.IsInvalid;
-                if (isInvalid)
+                if (this.pipeHandle.IsInvalid)
                 {
                     this.ReportError("Failed to create named pipe.");
                     break;
