@@ -317,7 +317,7 @@ static void *new_pipe(int fd, int overlapped, struct listener *listener)
     return handle;
 }
 
-/* Server end of a pipe (ANSI name, as PipeNativeMethods declares it). */
+/* Server end of a pipe (ANSI name, as NativeMethods2 declares it). */
 void *CreateNamedPipe(const char *name, int openMode, int pipeMode, int maxInstances, unsigned outSize, unsigned inSize, unsigned timeout, void *attributes)
 {
     struct sockaddr_un address;

@@ -360,7 +360,7 @@ namespace Host.Internal
             /// </summary>
             private static Dictionary<int, PipeMonitor> monitorsByPid;
 
-            private ChunkBuffer buffer;
+            private ChunkBuffer2 buffer;
 
             private bool monitoring;
 
@@ -380,7 +380,7 @@ namespace Host.Internal
             public PipeMonitor(ChildProcess owner)
             {
                 this.owner = owner;
-                this.buffer = new ChunkBuffer(false);
+                this.buffer = new ChunkBuffer2(false);
 
                 this.currentProcess = NativeMethods.GetCurrentProcess();
                 this.startupInfo = new StartupInfo();
@@ -421,7 +421,7 @@ namespace Host.Internal
                 CloseHandleSafe(ref this.startupInfo.StdOutput);
                 CloseHandleSafe(ref this.startupInfo.StdError);
                 this.startupInfo.Flags &= ~ChildProcess.StartfUseStdHandles;
-                ChunkBuffer buffer = System.Threading.Interlocked.Exchange(ref this.buffer, null);
+                ChunkBuffer2 buffer = System.Threading.Interlocked.Exchange(ref this.buffer, null);
                 if (buffer != null)
                 {
                     buffer.Release();
@@ -535,7 +535,7 @@ namespace Host.Internal
             /// </summary>
             private void OnReadCompleted(nint handle, int bytesRead)
             {
-                ChunkBuffer buffer = this.buffer;
+                ChunkBuffer2 buffer = this.buffer;
                 if (buffer == null) return;
 
                 if (bytesRead > 0)
@@ -546,7 +546,7 @@ namespace Host.Internal
                 if (!buffer.IsOpen)
                 {
                     NativeMethods.ReadFile(handle, buffer.NativeBuffer,
-                        ChunkBuffer.BufferSize, IntPtr.Zero, buffer.PinnedAddress);
+                        ChunkBuffer2.BufferSize, IntPtr.Zero, buffer.PinnedAddress);
                     buffer.IsOpen = true;
                 }
             }

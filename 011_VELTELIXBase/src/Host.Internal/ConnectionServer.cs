@@ -53,14 +53,14 @@ namespace Host.Internal
             });
         }
 
-        public class MessageHeader : Host.Internal.EnumRecord<TMessageType>
+        public class Message2 : Host.Internal.EnumRecord<TMessageType>
         {
-            public MessageHeader(TMessageType value)
+            public Message2(TMessageType value)
                 : base(value)
             {
             }
 
-            public MessageHeader()
+            public Message2()
                 : base()
             {
             }
@@ -74,7 +74,7 @@ namespace Host.Internal
             }
         }
 
-        public class FramedPacket : PayloadReader<ConnectionServer<TMessageType, TSession>.MessageHeader>
+        public class FramedPacket : PayloadReader<ConnectionServer<TMessageType, TSession>.Message2>
         {
             public FramedPacket()
             {
@@ -103,10 +103,10 @@ namespace Host.Internal
             }
         }
 
-        public class OutboundMessage : Host.Internal.RecordSerializer<ConnectionServer<TMessageType, TSession>.MessageHeader>
+        public class OutboundMessage : Host.Internal.RecordSerializer<ConnectionServer<TMessageType, TSession>.Message2>
         {
             public OutboundMessage(TMessageType value)
-                : base(new ConnectionServer<TMessageType, TSession>.MessageHeader(value))
+                : base(new ConnectionServer<TMessageType, TSession>.Message2(value))
             {
             }
 
@@ -444,7 +444,7 @@ namespace Host.Internal
                         if (this.bodyBuffer.Fill(this.readBuffer, ref offset, num))
                         {
                             MemoryCursor cursor = new MemoryCursor(this.bodyBuffer.Payload);
-                            MessageHeader header = new MessageHeader();
+                            Message2 header = new Message2();
                             header.Read(cursor);
                             FramedPacket packet = new FramedPacket();
                             packet.Initialize(header, this.bodyBuffer.Payload, false, header.GetSize() - 4);

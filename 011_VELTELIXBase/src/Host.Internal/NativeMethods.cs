@@ -45,7 +45,7 @@ namespace Host.Internal
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        public struct NativePoint
+        public struct NativePoint2
         {
             public int X;
             public int Y;

@@ -50,9 +50,9 @@ namespace Host.Internal {
 			GetMonitorInfo(new HandleRef(null, h), mi);
 			return mi.WorkArea;
 		}
-		public NativeMethods.NativePoint GetClientOffset() {
-			NativeMethods.NativePoint result;
-			result = new NativeMethods.NativePoint();
+		public NativeMethods.NativePoint2 GetClientOffset() {
+			NativeMethods.NativePoint2 result;
+			result = new NativeMethods.NativePoint2();
 			//
 			NativeMethods.NativeRect rcMonitor;
 			NativeMethods.GetWindowRect(handle, out rcMonitor);

@@ -91,11 +91,11 @@ namespace Host.Internal {
         /// <summary>
         /// Connection thread buffer.
         /// </summary>
-        ChunkBuffer receiveBuffer = new ChunkBuffer(false);
+        ChunkBuffer2 receiveBuffer = new ChunkBuffer2(false);
         /// <summary>
         /// Send thread buffer.
         /// </summary>
-        ChunkBuffer sendBuffer = new ChunkBuffer(true);
+        ChunkBuffer2 sendBuffer = new ChunkBuffer2(true);
 
         object syncRoot = new object();
         /// <param name="isServer">server mode or client mode</param>
@@ -238,8 +238,8 @@ namespace Host.Internal {
 
             if (isServer) {
                 // PIPE_ACCESS_DUPLEX | FILE_FLAG_OVERLAPPED, PIPE_TYPE_BYTE, PIPE_UNLIMITED_INSTANCES
-                IntPtr serverHandle = PipeNativeMethods.CreateNamedPipe(pipePath, 0x40000003, 0, PipeNativeMethods.PipeUnlimitedInstances, 4096, 4096, 5000, ref attributes);
-                if (serverHandle == PipeNativeMethods.InvalidHandle){
+                IntPtr serverHandle = NativeMethods2.CreateNamedPipe(pipePath, 0x40000003, 0, NativeMethods2.PipeUnlimitedInstances, 4096, 4096, 5000, ref attributes);
+                if (serverHandle == NativeMethods2.InvalidHandle){
                     NativeMethods.ReportLastError(string.Format("Failed to create server named pipe: {0} for {1}, {2}", pipePath, this, ChannelIdText), false);
                 }
                 else{
@@ -266,13 +266,13 @@ namespace Host.Internal {
                 if (NativeMethods.WaitNamedPipe(pipePath, options.PollInterval)) {
                     // GENERIC_READ | GENERIC_WRITE, OPEN_EXISTING,
                     // FILE_FLAG_OVERLAPPED | SECURITY_SQOS_PRESENT | SECURITY_IDENTIFICATION
-                    IntPtr clientHandle = PipeNativeMethods.CreateFileW(pipePath, PipeNativeMethods.GenericRead | PipeNativeMethods.GenericWrite, 0u, IntPtr.Zero, PipeNativeMethods.OpenExisting, 0x40110000u, IntPtr.Zero);
-                    if (clientHandle != PipeNativeMethods.InvalidHandle) {
+                    IntPtr clientHandle = NativeMethods2.CreateFileW(pipePath, NativeMethods2.GenericRead | NativeMethods2.GenericWrite, 0u, IntPtr.Zero, NativeMethods2.OpenExisting, 0x40110000u, IntPtr.Zero);
+                    if (clientHandle != NativeMethods2.InvalidHandle) {
                         pipe = new SafeSystemHandle(clientHandle, true);
                         break;
                     } else {
                         errorCode = Marshal.GetLastWin32Error();
-                        if (errorCode == PipeNativeMethods.ErrorPipeBusy) {
+                        if (errorCode == NativeMethods2.ErrorPipeBusy) {
                             --i;
                         } else {
                             break;
@@ -326,14 +326,14 @@ namespace Host.Internal {
 
         void ConnectServer() {
             IntPtr handle = GetPipeHandle();
-            if (PipeNativeMethods.ConnectNamedPipe(handle, receiveBuffer.PinnedAddress)) {
+            if (NativeMethods2.ConnectNamedPipe(handle, receiveBuffer.PinnedAddress)) {
                 pipeConnected = true;
                 OnConnected();
                 return;//connected immediatedly
             }
             int dwLastError = Marshal.GetLastWin32Error();
 
-            if (dwLastError == PipeNativeMethods.ErrorPipeConnected) {
+            if (dwLastError == NativeMethods2.ErrorPipeConnected) {
                 //ERROR_PIPE_CONNECTED. There is a client process already connected to the named pipe.               
                 pipeConnected = true;
                 if (receiveBuffer.IsOpen) {
@@ -428,7 +428,7 @@ namespace Host.Internal {
                 IntPtr handle = GetPipeHandle();
                 if (handle == IntPtr.Zero) { return; }
 
-                if (!NativeMethods.ReadFile(handle, receiveBuffer.NativeBuffer, ChunkBuffer.BufferSize, IntPtr.Zero, receiveBuffer.PinnedAddress)) {
+                if (!NativeMethods.ReadFile(handle, receiveBuffer.NativeBuffer, ChunkBuffer2.BufferSize, IntPtr.Zero, receiveBuffer.PinnedAddress)) {
                     var error = Marshal.GetLastWin32Error();
                     if (error != 997) {//ERROR_IO_PENDING
                         throw new Win32Exception(error);
@@ -445,15 +445,15 @@ namespace Host.Internal {
                 var offset = sendBuffer.GetFirstOffset();
 
                 int count = chunk.Length - offset;
-                if (count > ChunkBuffer.BufferSize) {
-                    count = ChunkBuffer.BufferSize;
+                if (count > ChunkBuffer2.BufferSize) {
+                    count = ChunkBuffer2.BufferSize;
                 }
 
                 Marshal.Copy(chunk, offset, sendBuffer.NativeBuffer, count);
 
                 IntPtr handle = GetPipeHandle();
                 if (handle != IntPtr.Zero) {
-                    if (!PipeNativeMethods.WriteFile(handle, sendBuffer.NativeBuffer, count, IntPtr.Zero, sendBuffer.PinnedAddress)) {
+                    if (!NativeMethods2.WriteFile(handle, sendBuffer.NativeBuffer, count, IntPtr.Zero, sendBuffer.PinnedAddress)) {
                         int error = Marshal.GetLastWin32Error();
                         if (997 != error) {//ERROR_IO_PENDING
                             throw new Win32Exception(error);
@@ -660,7 +660,7 @@ namespace Host.Internal {
             public IoPortThread(object owner) {
                 this.owner = owner;
                 DiagnosticHelper.WriteLine("Create IOPortThread, owner = " + this.owner.GetType().FullName);
-                portHandle = new SafeObjectHandle(PipeNativeMethods.CreateIoCompletionPort(PipeNativeMethods.InvalidHandle, IntPtr.Zero, IntPtr.Zero, 0u), true);
+                portHandle = new SafeObjectHandle(NativeMethods2.CreateIoCompletionPort(NativeMethods2.InvalidHandle, IntPtr.Zero, IntPtr.Zero, 0u), true);
                 thread = new Thread(new ParameterizedThreadStart(ThreadMain));
                 thread.IsBackground = true;
             }
@@ -670,7 +670,7 @@ namespace Host.Internal {
             }
 
             public void Associate(IntPtr handle, IntPtr key) {
-                PipeNativeMethods.CreateIoCompletionPort(handle, portHandle.DangerousGetHandle(), key, 0u);
+                NativeMethods2.CreateIoCompletionPort(handle, portHandle.DangerousGetHandle(), key, 0u);
             }
 
             public void Shutdown() {
@@ -681,7 +681,7 @@ namespace Host.Internal {
             }
 
             public bool PostStatus(IntPtr key, IntPtr overlapped) {
-                return PipeNativeMethods.PostQueuedCompletionStatus(portHandle.DangerousGetHandle(), 0, key, overlapped);
+                return NativeMethods2.PostQueuedCompletionStatus(portHandle.DangerousGetHandle(), 0, key, overlapped);
             }
 
             void ThreadMain(object state) {
@@ -709,9 +709,9 @@ namespace Host.Internal {
                     int bytesTransferred;
                     IntPtr key;
                     IntPtr overlapped;
-                    if (!PipeNativeMethods.GetQueuedCompletionStatus(port.DangerousGetHandle(), out bytesTransferred, out key, out overlapped, -1)) {
+                    if (!NativeMethods2.GetQueuedCompletionStatus(port.DangerousGetHandle(), out bytesTransferred, out key, out overlapped, -1)) {
                         int errorCode = Marshal.GetLastWin32Error();
-                        if (errorCode == PipeNativeMethods.ErrorBrokenPipe) {
+                        if (errorCode == NativeMethods2.ErrorBrokenPipe) {
                             PipeChannel<TRecord, TResponse, TRequest> brokenChannel = (PipeChannel<TRecord, TResponse, TRequest>)ObjectRegistry.PeekHandle(key);
                             if (brokenChannel != null) {
                                 brokenChannel.ReleaseBuffers();

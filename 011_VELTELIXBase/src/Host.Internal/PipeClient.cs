@@ -11,7 +11,7 @@ namespace Host.Internal {
 		#region model
 		private string pipeName;//pipe name for binding
 		private PayloadWriter requestWriter;//for serializing the request
-		private PipeConnection pipe;
+		private PipeClient2 pipe;
 		#endregion model
 		public PipeClient(string pipeName) {
 			this.pipeName = pipeName;
@@ -34,7 +34,7 @@ namespace Host.Internal {
 				return false;
 			}
 			string sServer = IpcNaming.PipePath(pipeName);
-			PipeConnection pipeClient = new PipeConnection( sServer);
+			PipeClient2 pipeClient = new PipeClient2( sServer);
 			if (!pipeClient.Connect()) {
 				DiagnosticHelper.cihe("Can not connect to pipe '{0}'", sServer);
 				return false;

@@ -59,7 +59,7 @@ namespace Host.Internal
         public void Stop()
         {
             this.stopping = true;
-            PipeConnection client = new PipeConnection(this.pipeName);
+            PipeClient2 client = new PipeClient2(this.pipeName);
             client.Connect();
             client.Disconnect();
         }
@@ -130,7 +130,7 @@ namespace Host.Internal
         private delegate void PipeHandler(FileStream stream);
     }
 
-    internal class PipeConnection
+    internal class PipeClient2
     {
         [DllImport("kernel32.dll", EntryPoint = "CreateFileW", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern SafeFileHandle CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
@@ -150,14 +150,14 @@ namespace Host.Internal
                         });
                         return false;
                     }
-                    this.pipeHandle = PipeConnection.CreateFile(this.pipeName, PipeConnection.GenericRead | PipeConnection.GenericWrite, 0U, IntPtr.Zero, PipeConnection.OpenExisting, 0U, IntPtr.Zero);
+                    this.pipeHandle = PipeClient2.CreateFile(this.pipeName, PipeClient2.GenericRead | PipeClient2.GenericWrite, 0U, IntPtr.Zero, PipeClient2.OpenExisting, 0U, IntPtr.Zero);
                     if (!this.pipeHandle.IsInvalid)
                     {
-                        this.stream = new FileStream(this.pipeHandle, FileAccess.ReadWrite, PipeConnection.BufferSize, false);
+                        this.stream = new FileStream(this.pipeHandle, FileAccess.ReadWrite, PipeClient2.BufferSize, false);
                         return true;
                     }
                     int lastWin32Error = Marshal.GetLastWin32Error();
-                    if (lastWin32Error == PipeNativeMethods.ErrorPipeBusy)
+                    if (lastWin32Error == NativeMethods2.ErrorPipeBusy)
                     {
                         RandomDelay.RandomSleep(1000);
                     }
@@ -191,7 +191,7 @@ namespace Host.Internal
             }
         }
 
-        public PipeConnection(string pipeName)
+        public PipeClient2(string pipeName)
         {
             this.pipeName = pipeName;
         }
@@ -496,19 +496,19 @@ namespace Host.Internal
         private string solutionPath;
     }
 
-    internal class PipeNativeMethods
+    internal class NativeMethods2
     {
-        static PipeNativeMethods()
+        static NativeMethods2()
         {
             if (IntPtr.Size == 4)
             {
-                PipeNativeMethods.invalidHandle = new IntPtr(-1);
+                NativeMethods2.invalidHandle = new IntPtr(-1);
                 return;
             }
-            PipeNativeMethods.invalidHandle = new IntPtr(-1L);
+            NativeMethods2.invalidHandle = new IntPtr(-1L);
         }
 
-        public PipeNativeMethods()
+        public NativeMethods2()
         {
         }
 
@@ -516,7 +516,7 @@ namespace Host.Internal
         {
             get
             {
-                return PipeNativeMethods.invalidHandle;
+                return NativeMethods2.invalidHandle;
             }
         }
 

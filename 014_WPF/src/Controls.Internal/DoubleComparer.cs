@@ -12,7 +12,7 @@ namespace Controls.Internal
 
         internal static bool AreClose(double value1, double value2)
         {
-            return DoubleUtil.AreClose(value1, value2);
+            return DoubleUtil2.AreClose(value1, value2);
         }
 
         internal static bool AreClose(Point point1, Point point2)

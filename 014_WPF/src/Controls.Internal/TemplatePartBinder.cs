@@ -52,7 +52,7 @@ namespace Controls.Internal
         /// PartsChanged.
         /// </summary>
         [Obfuscation(Feature = "rename", Exclude = true)]
-        public event TemplatePartsChangedEventHandler PartsChanged;
+        public event ItemCallback PartsChanged;
 
         #endregion Events
 

@@ -672,7 +672,7 @@ namespace LorlaNor.Gauge
             }
 
             ScaleTick lastLabelItem = result[ result.Count - 1 ];
-            if( !DoubleUtil.AreClose( lastLabelItem.Value, Maximum ) )
+            if( !DoubleUtil2.AreClose( lastLabelItem.Value, Maximum ) )
             {
                 result.Add( new ScaleTick { Value = Maximum, IsLast = true, IsMajor = true } );
             }
@@ -696,7 +696,7 @@ namespace LorlaNor.Gauge
             double max = Maximum;
             for( double n = min; n < max; n += MinorInterval )
             {
-                if( !majorItems.Where( item => item.Value <= n ).Any( item => DoubleUtil.AreClose( n, item.Value ) ) )
+                if( !majorItems.Where( item => item.Value <= n ).Any( item => DoubleUtil2.AreClose( n, item.Value ) ) )
                 {
                     var item = new ScaleTick { Value = n };
                     result.Add( item );

@@ -406,7 +406,7 @@ namespace LorlaNor.Gauge
 					while (num < nums.Count)
 					{
 						double item = nums[num];
-						if (DoubleUtil.AreClose(k, item))
+						if (DoubleUtil2.AreClose(k, item))
 						{
 							flag1 = true;
 							break;
@@ -432,7 +432,7 @@ namespace LorlaNor.Gauge
 							while (num1 < nums.Count)
 							{
 								double item1 = nums[num1];
-								if (DoubleUtil.AreClose(l, item1))
+								if (DoubleUtil2.AreClose(l, item1))
 								{
 									flag2 = true;
 									break;
@@ -454,7 +454,7 @@ namespace LorlaNor.Gauge
 							while (num2 < nums.Count)
 							{
 								double item2 = nums[num2];
-								if (DoubleUtil.AreClose(m, item2))
+								if (DoubleUtil2.AreClose(m, item2))
 								{
 									flag3 = true;
 									break;

@@ -76,7 +76,7 @@ namespace LorlaNor
 
         // Internal Methods (1) 
 
-        internal event VisualChildrenChangedEventHandler VisualChildrenChanged;
+        internal event ItemStateCallback VisualChildrenChanged;
 
         // Private Methods (3) 
 

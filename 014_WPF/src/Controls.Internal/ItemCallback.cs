@@ -2,5 +2,5 @@ namespace Controls.Internal {
     using System.Reflection;
 
     [Obfuscation(ApplyToMembers=true, Feature="rename", Exclude=false)]
-    internal delegate void TemplatePartsChangedEventHandler(object sender, TemplatePartsChangedEventArgs e);
+    internal delegate void ItemCallback(object sender, TemplatePartsChangedEventArgs e);
 }

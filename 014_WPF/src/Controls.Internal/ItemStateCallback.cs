@@ -2,5 +2,5 @@ namespace Controls.Internal {
     using System.Reflection;
 
     [Obfuscation(ApplyToMembers=true, Feature="rename", Exclude=false)]
-    internal delegate void VisualChildrenChangedEventHandler(object sender, VisualChildrenChangedEventArgs e);
+    internal delegate void ItemStateCallback(object sender, VisualChildrenChangedEventArgs e);
 }

@@ -1,7 +1,7 @@
 namespace Controls.Internal {
     using System;
 
-    internal static class DoubleUtil {
+    internal static class DoubleUtil2 {
         private const double Tolerance = 0.0001;
 
         internal static bool AreClose(double value1, double value2) {

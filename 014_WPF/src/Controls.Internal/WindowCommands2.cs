@@ -4,7 +4,7 @@ using System.Windows.Input;
 
 namespace Controls.Internal
 {
-	internal static class WindowAccess
+	internal static class WindowCommands2
 	{
 		internal static RoutedCommand CancelDialogCommand => (RoutedCommand)typeof(Window).InvokeMember("DialogCancelCommand", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.GetField, null, null, AutomationNotifier.NO_PARAMS);
 	}

@@ -10,7 +10,7 @@ namespace Host.Internal {
 	/// Queue of received byte chunks, read through a cursor.
 	/// Also holds a native receive buffer and a pinned overlapped structure.
 	/// </summary>
-	internal class ChunkBuffer : ReadCursor {
+	internal class ChunkBuffer2 : ReadCursor {
 		public const int BufferSize = 4096;
 		#region Members
 		private bool flag;
@@ -24,7 +24,7 @@ namespace Host.Internal {
 		private LinkedList<byte[]> chunks = new LinkedList<byte[]>();
 		private byte[] intBuffer = new byte[4];
 		#endregion
-		public ChunkBuffer(bool flag) {
+		public ChunkBuffer2(bool flag) {
 			this.flag = flag;
 			overlappedHandle = GCHandle.Alloc(overlapped, GCHandleType.Pinned);
 			pinnedAddress = overlappedHandle.AddrOfPinnedObject();
