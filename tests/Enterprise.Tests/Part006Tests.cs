@@ -276,7 +276,7 @@ namespace Enterprise.Tests
         }
 
         // Job: the Grid builder's "Edit Columns..." opens the grid column editor (GridColumnsForm, its resources in
-        // ColumnsForm.resx); a column added from its Add menu and edited in its property grid reaches the grid.
+        // GridColumnsForm.resx); a column added from its Add menu and edited in its property grid reaches the grid.
         [Fact]
         public void GridColumnEditorAddsColumnToGrid()
         {
