@@ -1,5 +1,5 @@
 // The designer's code names several VELTELIX.Web (009) types under other names; these aliases join each
-// name to the type that stands for it (see ../shared/parts/006.md, "Under other names").
+// name to the type that stands for it.
 global using ControlEditorBase = App.Internal.IDesignerEditor;
 global using DesignContext = App.Internal.TypeEditContext;
 global using ComponentHolder = App.Internal.ComponentEditContext;
