@@ -22,7 +22,7 @@ namespace Borders.Internal
 
         public string RootPath
         {
-            get { return new SiteNameResolver(this.site).lbkz; }
+            get { return new SiteNameResolver(this.site).PhysicalRootPath; }
         }
     }
 
@@ -39,11 +39,11 @@ namespace Borders.Internal
         /// <summary>The root path the previews of the site's forms resolve against.</summary>
         public string Context
         {
-            get { return this.lbkz; }
+            get { return this.PhysicalRootPath; }
         }
 
         /// <summary>The web application's physical root path, or null outside a web project.</summary>
-        public string lbkz
+        public string PhysicalRootPath
         {
             get
             {

@@ -26,8 +26,8 @@ namespace Borders.Internal
             }
 
             // register the preview service with the design host
-            PreviewService taxonomyCache = PreviewService.GetInstance();
-            App.Internal.DesignerServices.inys.yhue(taxonomyCache);
+            PreviewService previewService = PreviewService.GetInstance();
+            App.Internal.DesignerServices.inys.yhue(previewService);
                    
             BaseBuilderForm dialog = null;
             if (controlType == "Dialog")
@@ -42,12 +42,12 @@ namespace Borders.Internal
             }
             else if (controlType == "Calendar")
             {
-                dialog = new CalendarBuilderForm2();
+                dialog = new CalendarBuilderForm();
                 dialog.Configure(null, "Calendar");
             }
             else if (controlType == "Grid")
             {
-                dialog = new CalendarBuilderForm();
+                dialog = new GridBuilderForm();
                 dialog.Configure(null, "Grid");
             }
             else if (controlType == "Splitter")
@@ -57,7 +57,7 @@ namespace Borders.Internal
             }
             else if (controlType == "ToolBar")
             {
-                dialog = new ToolBarDemo();
+                dialog = new ToolBarBuilder();
                 dialog.Configure(null, "ToolBar");
             }
             else if (controlType == "Editor")
@@ -102,31 +102,31 @@ namespace Borders.Internal
                 }
 
                 // initialize with one control
-                NavigatorBuilderForm ide3 = new NavigatorBuilderForm();
-                ide3.Attach(null, uiType);
+                NavigatorBuilderForm navigatorForm = new NavigatorBuilderForm();
+                navigatorForm.Attach(null, uiType);
 
-                dialog = ide3;
+                dialog = navigatorForm;
             }
 
             //show form
             Application.Run(dialog);
         }
 
-        public static string NormalizeMode(string at)
+        public static string NormalizeMode(string mode)
         {
             // Menu and context menu controls share the same mode
-            if (at == "Menu" || at == "ContextMenu" || at == "PageContextMenu")
+            if (mode == "Menu" || mode == "ContextMenu" || mode == "PageContextMenu")
             {
                 return "Menu";
             }
 
-            return at;
+            return mode;
         }
     }
 
-    class ToolBarDemo : BaseBuilderForm
+    class ToolBarBuilder : BaseBuilderForm
     {
-        public ToolBarDemo()
+        public ToolBarBuilder()
         {
             HidePreview = true;
         }
@@ -136,17 +136,17 @@ namespace Borders.Internal
             return new ToolBarEditorForm();
         }
 
-        public override Object CreateControl(string sj)
+        public override Object CreateControl(string name)
         {
             return new VELTELIX.Web.ToolBar();
         }
 
-        protected override WebControl CloneControl(WebControl sx)
+        protected override WebControl CloneControl(WebControl source)
         {
-            VELTELIX.Web.ToolBar oblist = new VELTELIX.Web.ToolBar();
+            VELTELIX.Web.ToolBar toolBar = new VELTELIX.Web.ToolBar();
 
-            ((CalendarAdapter)oblist).AddChild(sx);
-            return oblist;
+            ((CalendarAdapter)toolBar).AddChild(source);
+            return toolBar;
         }
         public override WebControl[] GetAvailableControls()
         {
@@ -155,26 +155,26 @@ namespace Borders.Internal
             return controls;
         }
 
-        public override void LoadControl(string te, bool tf)
+        public override void LoadControl(string id, bool skinOnly)
         {
-            VELTELIX.Web.ToolBar oBlist = (VELTELIX.Web.ToolBar)EditedControl;
-            VELTELIX.Web.ToolBar node = ToolBarSamples.FindToolBar(te);
+            VELTELIX.Web.ToolBar toolBar = (VELTELIX.Web.ToolBar)EditedControl;
+            VELTELIX.Web.ToolBar template = ToolBarSamples.FindToolBar(id);
 
-            oBlist.ControlSkinID = "None";
+            toolBar.ControlSkinID = "None";
 
-            if (node != null)
+            if (template != null)
             {
-                oBlist.CopyFrom(node, oBlist.Items.Count == 0);
+                toolBar.CopyFrom(template, toolBar.Items.Count == 0);
             }
         }
 
-        protected override void CopyControlSettings(WebControl ug, WebControl uh)
+        protected override void CopyControlSettings(WebControl target, WebControl source)
         {
-            VELTELIX.Web.ToolBar oBlist = (VELTELIX.Web.ToolBar)ug;
-            VELTELIX.Web.ToolBar item = (VELTELIX.Web.ToolBar)uh;
+            VELTELIX.Web.ToolBar toolBar = (VELTELIX.Web.ToolBar)target;
+            VELTELIX.Web.ToolBar template = (VELTELIX.Web.ToolBar)source;
 
 
-            oBlist.CopyFrom(item, true);
+            toolBar.CopyFrom(template, true);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace Borders.Internal
                     }
                     writer.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
                     writer.Write("<HTML><HEAD><style type=\"text/css\">");
-                    foreach (string item in StyleSheets.mbkd())
+                    foreach (string item in StyleSheets.GetStyleSheets())
                     {
                         writer.WriteLine(item);
                     }

@@ -7,7 +7,7 @@ namespace Borders.Internal
     /// (its CssFile, "~/" meaning the web application root the preview serves).</summary>
     internal static class StyleSheets
     {
-        public static IEnumerable mbkd()
+        public static IEnumerable GetStyleSheets()
         {
             ArrayList sheets = new ArrayList();
             VELTELIX.Web.WebControl control = PreviewService.PreviewControl as VELTELIX.Web.WebControl;

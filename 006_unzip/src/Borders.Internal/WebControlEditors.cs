@@ -34,7 +34,7 @@ namespace Borders.Internal
                 else if (control is VELTELIX.Web.Calendar)
                 {
                     VELTELIX.Web.Calendar calendar = (VELTELIX.Web.Calendar) control;
-                    CalendarBuilderForm2 calendarForm = new CalendarBuilderForm2();
+                    CalendarBuilderForm calendarForm = new CalendarBuilderForm();
                     calendarForm.ShowInTaskbar = false;
                     calendarForm.Configure(calendar, "Calendar");
                     changed = calendarForm.ShowDialog() == DialogResult.OK;
@@ -78,7 +78,7 @@ namespace Borders.Internal
                     }
                     else
                     {
-                        CalendarBuilderForm gridForm = new CalendarBuilderForm();
+                        GridBuilderForm gridForm = new GridBuilderForm();
                         gridForm.ShowInTaskbar = false;
                         gridForm.Configure(grid, "Grid");
                         changed = gridForm.ShowDialog() == DialogResult.OK;
@@ -101,7 +101,7 @@ namespace Borders.Internal
                 else if (control is VELTELIX.Web.ToolBar)
                 {
                     VELTELIX.Web.ToolBar toolBar = (VELTELIX.Web.ToolBar) control;
-                    ToolBarDemo toolBarForm = new ToolBarDemo();
+                    ToolBarBuilder toolBarForm = new ToolBarBuilder();
                     toolBarForm.ShowInTaskbar = false;
                     toolBarForm.Configure(toolBar, "ToolBar");
                     changed = toolBarForm.ShowDialog() == DialogResult.OK;
@@ -176,7 +176,7 @@ namespace Borders.Internal
 
         public string GetDisplayName(ISite site)
         {
-            return new SiteNameResolver(site).lbkz;
+            return new SiteNameResolver(site).PhysicalRootPath;
         }
 
         public bool EditExpandDirection(IWindowsFormsEditorService service, ref ExpandDirection direction, ExpandDirection defaultDirection, Type controlType)

@@ -6,13 +6,13 @@ using VELTELIX.Web;
 namespace Borders.Internal
 {
 	/// <summary>
-	/// Summary description for CalendarBuilderForm.
+	/// Summary description for GridBuilderForm.
 	/// </summary>
-	internal class CalendarBuilderForm : BaseBuilderForm
+	internal class GridBuilderForm : BaseBuilderForm
 	{
 		private System.ComponentModel.Container components = null;
 
-		public CalendarBuilderForm() : base()
+		public GridBuilderForm() : base()
 		{
 			InitializeComponent();
 			this.HidePreview = true;
@@ -39,7 +39,7 @@ namespace Borders.Internal
 		private void InitializeComponent()
 		{
 			//
-			// CalendarBuilderForm
+			// GridBuilderForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(620, 498);

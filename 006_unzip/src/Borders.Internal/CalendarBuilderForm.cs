@@ -6,11 +6,11 @@ namespace Borders.Internal
     using System.Drawing;
     using System.Windows.Forms;
 
-    internal class CalendarBuilderForm2 : BaseBuilderForm
+    internal class CalendarBuilderForm : BaseBuilderForm
     {
         private Container components;
 
-        public CalendarBuilderForm2()
+        public CalendarBuilderForm()
         {
             this.InitializeComponent();
         }
@@ -73,18 +73,18 @@ namespace Borders.Internal
             return c;
         }
 
-        protected override void CopyControlSettings(VELTELIX.Web.WebControl source, VELTELIX.Web.WebControl target)
+        protected override void CopyControlSettings(VELTELIX.Web.WebControl target, VELTELIX.Web.WebControl source)
         {
-            VELTELIX.Web.Calendar c = (VELTELIX.Web.Calendar) source;
-            VELTELIX.Web.Calendar calendar2 = (VELTELIX.Web.Calendar) target;
-            c.CopyFrom(calendar2, true);
+            VELTELIX.Web.Calendar calendar = (VELTELIX.Web.Calendar) target;
+            VELTELIX.Web.Calendar template = (VELTELIX.Web.Calendar) source;
+            calendar.CopyFrom(template, true);
         }
 
-        public void ApplySkinTo(VELTELIX.Web.Calendar myGrid, string skinName, bool isCss)
+        public void ApplySkinTo(VELTELIX.Web.Calendar target, string skinName, bool isCss)
         {
             if (isCss)
             {
-                myGrid.ControlSkinID = skinName;
+                target.ControlSkinID = skinName;
             }
             else
             {
@@ -92,11 +92,11 @@ namespace Borders.Internal
                 VELTELIX.Web.Calendar calendar = CalendarSamples.GetSkin(skinName);
                 if (calendar != null)
                 {
-                    myGrid.CopyFrom(calendar, false);
+                    target.CopyFrom(calendar, false);
                 }
-                if (myGrid.VisibleDate == minValue)
+                if (target.VisibleDate == minValue)
                 {
-                    myGrid.VisibleDate = DateTime.Today;
+                    target.VisibleDate = DateTime.Today;
                 }
                 this.EditedCalendar.ControlSkinID = "None";
             }
