@@ -33,19 +33,19 @@ namespace Borders.Internal
 
         public override void LoadControl(string skinId, bool freeTemplate)
         {
-            VELTELIX.Web.ComboBox t1 = (VELTELIX.Web.ComboBox)this.EditedControl;
-            VELTELIX.Web.ComboBox t2 = ComboBoxSkins.GetComboBox(skinId);
-            t1.ControlSkinID = "None";
-            if (t2 != null)
+            VELTELIX.Web.ComboBox comboBox = (VELTELIX.Web.ComboBox)this.EditedControl;
+            VELTELIX.Web.ComboBox template = ComboBoxSkins.GetComboBox(skinId);
+            comboBox.ControlSkinID = "None";
+            if (template != null)
             {
-                t1.CopyFrom(t2, false);
+                comboBox.CopyFrom(template, false);
             }
         }
         protected override void CopyControlSettings(WebControl target, WebControl source)
         {
-            VELTELIX.Web.ComboBox t1 = (VELTELIX.Web.ComboBox)target;
-            VELTELIX.Web.ComboBox t2 = (VELTELIX.Web.ComboBox)source;
-            t1.CopyFrom(t2, true);
+            VELTELIX.Web.ComboBox comboBox = (VELTELIX.Web.ComboBox)target;
+            VELTELIX.Web.ComboBox template = (VELTELIX.Web.ComboBox)source;
+            comboBox.CopyFrom(template, true);
         }
 
         #region Component Designer generated code
@@ -111,19 +111,19 @@ namespace Borders.Internal
 
         public override void LoadControl(string skinId, bool freeTemplate)
         {
-            VELTELIX.Web.ColorPicker t1 = (VELTELIX.Web.ColorPicker)this.EditedControl;
-            VELTELIX.Web.ColorPicker t2 = ColorPickerSkins.GetPicker(skinId);
-            t1.ControlSkinID = "None";
-            if (t2 != null)
+            VELTELIX.Web.ColorPicker colorPicker = (VELTELIX.Web.ColorPicker)this.EditedControl;
+            VELTELIX.Web.ColorPicker template = ColorPickerSkins.GetPicker(skinId);
+            colorPicker.ControlSkinID = "None";
+            if (template != null)
             {
-                t1.CopyFrom(t2);
+                colorPicker.CopyFrom(template);
             }
         }
         protected override void CopyControlSettings(WebControl target, WebControl source)
         {
-            VELTELIX.Web.ColorPicker t1 = (VELTELIX.Web.ColorPicker)target;
-            VELTELIX.Web.ColorPicker t2 = (VELTELIX.Web.ColorPicker)source;
-            t1.CopyFrom(t2);
+            VELTELIX.Web.ColorPicker colorPicker = (VELTELIX.Web.ColorPicker)target;
+            VELTELIX.Web.ColorPicker template = (VELTELIX.Web.ColorPicker)source;
+            colorPicker.CopyFrom(template);
         }
 
     }

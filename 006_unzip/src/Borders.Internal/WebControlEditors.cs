@@ -218,7 +218,7 @@ namespace Borders.Internal
                     text = template.Text;
                 }
                 ArrayList lines = new ArrayList();
-                int minIndent = 0x7fffffff;
+                int minIndent = int.MaxValue;
                 using (StringReader reader = new StringReader(text ?? string.Empty))
                 {
                     string rawLine;
@@ -326,12 +326,12 @@ namespace Borders.Internal
                 catch
                 {
                 }
-                string str2 = System.IO.Path.Combine(path, "eo_web.ashx");
+                string handlerPath = System.IO.Path.Combine(path, "eo_web.ashx");
                 try
                 {
-                    if (!System.IO.File.Exists(str2))
+                    if (!System.IO.File.Exists(handlerPath))
                     {
-                        using (System.IO.StreamWriter writer = new System.IO.StreamWriter(str2, false))
+                        using (System.IO.StreamWriter writer = new System.IO.StreamWriter(handlerPath, false))
                         {
                             writer.WriteLine("<%@ WebHandler Class=\"EO.Web.Runtime\" %>");
                         }
