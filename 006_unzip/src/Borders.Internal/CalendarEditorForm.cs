@@ -233,7 +233,7 @@ namespace Borders.Internal
                     {
                         string text = this.Translate("This {0} does not have any appearance settings, do you want to start the {0} from a built-in template?");
                         this.hasNagged = true;
-                        if (MessageBoxes.NativeMethods.MessageBox(this.Host.Handle, text, this.Host.Text, 0x24) == 6)
+                        if (MessageBoxes.NativeMethods.MessageBox(this.Host.Handle, text, this.Host.Text, MessageBoxes.NativeMethods.ButtonsYesNo | MessageBoxes.NativeMethods.IconQuestion) == MessageBoxes.NativeMethods.ResultYes)
                         {
                             this.BeginInvoke(new EventHandler(this.OnStartFromTemplate), new object[] { null, null });
                             return;

@@ -141,7 +141,7 @@ namespace Borders.Internal
             Pen penRed = new Pen(Color.Red, 1f);
             StringFormat sf = new StringFormat();
             sf.Alignment = sf.LineAlignment = StringAlignment.Center;
-            g.DrawString(this.GetTypeName(), this.Font, Brushes.Black, new RectangleF((float) this.rectPopup.Left, (float) this.rectPopup.Top, (float) this.rectPopup.Width, (float) this.rectPopup.Height), sf);
+            g.DrawString(this.GetTypeName(), this.Font, Brushes.Black, new RectangleF(this.rectPopup.Left, this.rectPopup.Top, this.rectPopup.Width, this.rectPopup.Height), sf);
             g.DrawRectangle(penBlack, this.rectPopup);
             ExpandDirection dir = this.SelectedDirection;
             if (dir == ExpandDirection.Auto)
@@ -192,13 +192,12 @@ namespace Borders.Internal
             {
                 StringFormat sf = new StringFormat();
                 sf.Alignment = sf.LineAlignment = StringAlignment.Center;
-                g.DrawString(str, this.Font, Brushes.Black, new RectangleF((float) rect.Left, (float) rect.Top, (float) rect.Width, (float) rect.Height), sf);
+                g.DrawString(str, this.Font, Brushes.Black, new RectangleF(rect.Left, rect.Top, rect.Width, rect.Height), sf);
             }
         }
 
         private ExpandDirection HitTest(Point pt)
         {
-            ExpandDirection itemRect = 0;
             if (!this.ClientRect().Contains(pt))
             {
                 return ExpandDirection.Auto;
@@ -221,7 +220,7 @@ namespace Borders.Internal
                 {
                     return ExpandDirection.Bottom;
                 }
-                return itemRect;
+                return ExpandDirection.Auto;
             }
             if (pt.Y < this.rectPopup.Top)
             {

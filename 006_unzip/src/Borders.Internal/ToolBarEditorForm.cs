@@ -728,7 +728,7 @@ namespace Borders.Internal
 							{
 								string message = Translate("This {0} does not have any style settings, do you want to start the {0} from a built-in template?");
 								templatePromptShown = true;
-								if (MessageBoxes.NativeMethods.MessageBox(Host.Handle, message, Host.Text, 36) == 6)
+								if (MessageBoxes.NativeMethods.MessageBox(Host.Handle, message, Host.Text, MessageBoxes.NativeMethods.ButtonsYesNo | MessageBoxes.NativeMethods.IconQuestion) == MessageBoxes.NativeMethods.ResultYes)
 								{
 									BeginInvoke(new EventHandler(OnStartFromTemplate), new object[] { null, null });
 									return;
