@@ -110,6 +110,6 @@ namespace Borders.Internal
     {
         public abstract IDisposable CreateScope(System.Windows.Forms.Control owner);
 
-        public abstract void ApplyScope(IDisposable scope, VELTELIX.Web.WebControl control, object value, string name);
+        public abstract void ApplyScope(IDisposable scope, VELTELIX.Web.WebControl control, object value, string rootPath);
     }
 }

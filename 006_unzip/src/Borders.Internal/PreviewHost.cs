@@ -25,17 +25,17 @@ namespace Borders.Internal
             Dispose(false);
         }
 
-        public void Attach(WebControl anOwner, object content, string aHostDirectory)
+        public void Attach(WebControl aControl, object content, string aHostDirectory)
         {
-            PreviewService.PreviewControl = anOwner;
-            ((DesignSettings)((ControlBase)anOwner).Options).Value = content;
+            PreviewService.PreviewControl = aControl;
+            ((DesignSettings)((ControlBase)aControl).Options).Value = content;
 
             if (aHostDirectory == null)
             {
-                aHostDirectory = ((AppearanceSettings)anOwner).Caption;
+                aHostDirectory = ((AppearanceSettings)aControl).Caption;
             }
 
-            PreviewService.PreviewHtml = aHostDirectory;
+            PreviewService.HostDirectory = aHostDirectory;
 
             if (_baseNavigated)
             {

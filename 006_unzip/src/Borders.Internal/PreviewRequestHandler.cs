@@ -55,7 +55,7 @@ namespace Borders.Internal
 
             try
             {
-                DesignHost.Instance.BeginRequest(_url, PreviewService.PreviewHtml);
+                DesignHost.Instance.BeginRequest(_url, PreviewService.HostDirectory);
 
                 if (_path.IndexOf("eo_web.ashx") >= 0)
                 {
@@ -162,9 +162,9 @@ namespace Borders.Internal
                 }
             }
 
-            if (PreviewService.PreviewHtml != null)
+            if (PreviewService.HostDirectory != null)
             {
-                aPath = Path.Combine(PreviewService.PreviewHtml, aPath);
+                aPath = Path.Combine(PreviewService.HostDirectory, aPath);
             }
 
             ServeFile(aPath, false);

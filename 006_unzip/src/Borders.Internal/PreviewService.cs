@@ -11,7 +11,7 @@ namespace Borders.Internal
     internal class PreviewService : HostServiceBase
     {
         private static PreviewService instance;
-        private string previewHtml;
+        private string hostDirectory;
         private System.Web.UI.Control previewControl;
 
         private PreviewService()
@@ -149,20 +149,20 @@ namespace Borders.Internal
             return new PreviewHost(owner);
         }
 
-        public override void ApplyScope(IDisposable scope, WebControl control, object value, string name)
+        public override void ApplyScope(IDisposable scope, WebControl control, object value, string rootPath)
         {
-            ((PreviewHost) scope).Attach(control, value, name);
+            ((PreviewHost) scope).Attach(control, value, rootPath);
         }
 
-        public static string PreviewHtml
+        public static string HostDirectory
         {
             get
             {
-                return instance.previewHtml;
+                return instance.hostDirectory;
             }
             set
             {
-                instance.previewHtml = value;
+                instance.hostDirectory = value;
             }
         }
 

@@ -11,7 +11,7 @@ namespace Borders.Internal
         {
             ArrayList sheets = new ArrayList();
             VELTELIX.Web.WebControl control = PreviewService.PreviewControl as VELTELIX.Web.WebControl;
-            string root = PreviewService.PreviewHtml;
+            string root = PreviewService.HostDirectory;
             if (control == null || string.IsNullOrEmpty(control.CssFile) || string.IsNullOrEmpty(root))
                 return sheets;
             string path = Path.Combine(root, control.CssFile.TrimStart('~', '/', '\\'));
