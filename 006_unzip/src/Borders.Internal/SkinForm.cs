@@ -281,7 +281,7 @@ namespace Borders.Internal
             {
                 if (waitCursor != null)
                 {
-                    ((IDisposable)waitCursor).Dispose();
+                    waitCursor.Dispose();
                 }
             }
         }

@@ -87,7 +87,7 @@ namespace Borders.Internal
 			}
 		}
 
-		private String[] imageUrls = new String[16];
+		private String[] imageUrls = new String[(int)ImageKind.Count];
 		private Pen highlightPen = new Pen(Color.Red, 1);
 		private ImageSlot[] plusMinusSlots = 
 			{			

@@ -164,7 +164,7 @@ namespace Borders.Internal
             {
                 if (session != null)
                 {
-                    ((IDisposable) session).Dispose();
+                    session.Dispose();
                 }
             }
         }
