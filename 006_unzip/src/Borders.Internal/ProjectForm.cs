@@ -274,15 +274,15 @@ namespace Borders.Internal
                 if (this.Host is NavigatorBuilderForm)
                 {
                     BaseNavigator navigator = null;
-                    NavigatorBuilderForm service = NavigatorBuilderForm.FindBuilder(this);
-                    TemplateKind uIType = service.Kind;
-                    if (uIType == TemplateKind.Unknown)
+                    NavigatorBuilderForm builder = NavigatorBuilderForm.FindBuilder(this);
+                    TemplateKind builderKind = builder.Kind;
+                    if (builderKind == TemplateKind.Unknown)
                     {
-                        navigator = (BaseNavigator) service.CreateControl(this.GetMenuType());
+                        navigator = (BaseNavigator) builder.CreateControl(this.GetMenuType());
                     }
                     else
                     {
-                        navigator = NavigatorFactory.CreateNavigator(uIType);
+                        navigator = NavigatorFactory.CreateNavigator(builderKind);
                     }
                     navigator.Width = System.Web.UI.WebControls.Unit.Parse("200px");
                     control = navigator;
@@ -337,7 +337,7 @@ namespace Borders.Internal
 
         private void OnLoadCommand(object sender, EventArgs e)
         {
-            NavigatorBuilderForm service = this.Host as NavigatorBuilderForm;
+            NavigatorBuilderForm builder = this.Host as NavigatorBuilderForm;
             try
             {
                 using (StreamReader reader = new StreamReader(this.txtPath.Text))
@@ -349,9 +349,9 @@ namespace Borders.Internal
                     {
                         menuType = TemplateKind.Unknown;
                     }
-                    TemplateKind uIType = service == null ? TemplateKind.Unknown : service.Kind;
+                    TemplateKind builderKind = builder == null ? TemplateKind.Unknown : builder.Kind;
                     // other builders: the control must be of the kind the builder creates
-                    if (menuType != uIType || (service == null && !this.Host.CreateControl(this.GetMenuType()).GetType().IsInstanceOfType(c)))
+                    if (menuType != builderKind || (builder == null && !this.Host.CreateControl(this.GetMenuType()).GetType().IsInstanceOfType(c)))
                     {
                         MessageBoxes.ErrorBox.Show(this, string.Format("Can not load {0} with {1} Builder.", c.GetType().Name, this.Host.FormattedControlName));
                     }
