@@ -23,13 +23,13 @@ namespace Borders.Internal
         
         public override void LoadControl(string skinName,bool singleObject)
         {
-            VELTELIX.Web.Dialog skin = (VELTELIX.Web.Dialog)this.EditedControl;
-            VELTELIX.Web.Dialog control = DialogFactory.GetPreset(skinName);
-            skin.ControlSkinID = "None";
-            if (control != null)
+            VELTELIX.Web.Dialog dialog = (VELTELIX.Web.Dialog)this.EditedControl;
+            VELTELIX.Web.Dialog template = DialogFactory.GetPreset(skinName);
+            dialog.ControlSkinID = "None";
+            if (template != null)
             {
-                skin.CopyFrom(control, true);
-                skin.InitialState = default(VELTELIX.Web.DialogState);
+                dialog.CopyFrom(template, true);
+                dialog.InitialState = VELTELIX.Web.DialogState.Hidden;
             }
         }
         

@@ -96,7 +96,7 @@ namespace Borders.Internal
 		//====================================================================================
 		// LoadControl()
 		//====================================================================================	
-		public override void LoadControl(string name, bool preview)
+		public override void LoadControl(string name, bool skinOnly)
 		{
 			VELTELIX.Web.Grid grid = this.Grid;
 			VELTELIX.Web.Grid scheme = GridCatalog.GetGrid(name);
