@@ -122,14 +122,14 @@ namespace Enterprise.Tests
                 case "Dialog": { var b = new DialogBuilder(); b.Configure(null, name); return b; }
                 case "Splitter": { var b = new SplitterEditorProvider(); b.Configure(null, name); return b; }
                 case "Editor": { var b = new EditorBuilder(); b.Configure(null, name); return b; }
-                case "ToolBar": { var b = new ToolBarBuilder(); b.Configure(null, name); return b; }
+                case "ToolBar": { var b = new ToolBarDemo(); b.Configure(null, name); return b; }
                 case "ColorPicker": { var b = new ColorPickerBuilderForm(); b.Configure(null, name); return b; }
                 case "ComboBox": { var b = new ComboBoxBuilderForm(); b.Configure(null, name); return b; }
                 case "List": { var b = new ListBoxBuilder(); b.Configure(null, name); return b; }
                 case "Rating": { var b = new RatingBuilder(); b.Configure(null, name); return b; }
                 case "Slider": { var b = new SliderBuilder(); b.Configure(null, name); return b; }
-                case "Calendar": { var b = new CalendarBuilderForm(); b.Configure(null, name); return b; }
-                case "Grid": { var b = new GridBuilderForm(); b.Configure(null, name); return b; }
+                case "Calendar": { var b = new CalendarBuilderForm2(); b.Configure(null, name); return b; }
+                case "Grid": { var b = new CalendarBuilderForm(); b.Configure(null, name); return b; }
                 
                 default:
                 {

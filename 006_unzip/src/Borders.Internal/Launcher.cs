@@ -42,12 +42,12 @@ namespace Borders.Internal
             }
             else if (controlType == "Calendar")
             {
-                dialog = new CalendarBuilderForm();
+                dialog = new CalendarBuilderForm2();
                 dialog.Configure(null, "Calendar");
             }
             else if (controlType == "Grid")
             {
-                dialog = new GridBuilderForm();
+                dialog = new CalendarBuilderForm();
                 dialog.Configure(null, "Grid");
             }
             else if (controlType == "Splitter")
@@ -57,7 +57,7 @@ namespace Borders.Internal
             }
             else if (controlType == "ToolBar")
             {
-                dialog = new ToolBarBuilder();
+                dialog = new ToolBarDemo();
                 dialog.Configure(null, "ToolBar");
             }
             else if (controlType == "Editor")
@@ -124,9 +124,9 @@ namespace Borders.Internal
         }
     }
 
-    class ToolBarBuilder : BaseBuilderForm
+    class ToolBarDemo : BaseBuilderForm
     {
-        public ToolBarBuilder()
+        public ToolBarDemo()
         {
             HidePreview = true;
         }

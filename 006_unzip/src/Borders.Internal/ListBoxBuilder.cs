@@ -33,7 +33,7 @@ namespace Borders.Internal
 
         public override VELTELIX.Web.WebControl[] GetAvailableControls() {
             VELTELIX.Web.WebControl[] controls;
-            controls = ListBoxCatalog.GetAllListBoxes();
+            controls = MaskCatalog.GetAllListBoxes();
             return controls;
         }
 
@@ -41,7 +41,7 @@ namespace Borders.Internal
             VELTELIX.Web.ListBox listBox;
             listBox = ((VELTELIX.Web.ListBox)base.EditedControl);
             VELTELIX.Web.ListBox template;
-            template = ListBoxCatalog.GetListBox(name);
+            template = MaskCatalog.GetListBox(name);
             listBox.ControlSkinID = "None";
             if ((template!=null))
                 listBox.CopyFrom(template,false);

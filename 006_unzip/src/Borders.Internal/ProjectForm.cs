@@ -287,7 +287,7 @@ namespace Borders.Internal
                     navigator.Width = System.Web.UI.WebControls.Unit.Parse("200px");
                     control = navigator;
                 }
-                else if (this.Host is CalendarBuilderForm)
+                else if (this.Host is CalendarBuilderForm2)
                 {
                     control = (VELTELIX.Web.Calendar) this.Host.CreateControl(this.GetMenuType());
                 }
@@ -299,7 +299,7 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Dialog) this.Host.CreateControl(null);
                 }
-                else if (this.Host is GridBuilderForm)
+                else if (this.Host is CalendarBuilderForm)
                 {
                     control = (VELTELIX.Web.Grid) this.Host.CreateControl(null);
                 }
@@ -307,7 +307,7 @@ namespace Borders.Internal
                 {
                     control = (VELTELIX.Web.Splitter) this.Host.CreateControl(null);
                 }
-                else if (this.Host is ToolBarBuilder)
+                else if (this.Host is ToolBarDemo)
                 {
                     control = (VELTELIX.Web.ToolBar) this.Host.CreateControl(null);
                 }

@@ -34,7 +34,7 @@ namespace Borders.Internal
                 else if (control is VELTELIX.Web.Calendar)
                 {
                     VELTELIX.Web.Calendar calendar = (VELTELIX.Web.Calendar) control;
-                    CalendarBuilderForm calendarForm = new CalendarBuilderForm();
+                    CalendarBuilderForm2 calendarForm = new CalendarBuilderForm2();
                     calendarForm.ShowInTaskbar = false;
                     calendarForm.Configure(calendar, "Calendar");
                     changed = calendarForm.ShowDialog() == DialogResult.OK;
@@ -78,7 +78,7 @@ namespace Borders.Internal
                     }
                     else
                     {
-                        GridBuilderForm gridForm = new GridBuilderForm();
+                        CalendarBuilderForm gridForm = new CalendarBuilderForm();
                         gridForm.ShowInTaskbar = false;
                         gridForm.Configure(grid, "Grid");
                         changed = gridForm.ShowDialog() == DialogResult.OK;
@@ -101,7 +101,7 @@ namespace Borders.Internal
                 else if (control is VELTELIX.Web.ToolBar)
                 {
                     VELTELIX.Web.ToolBar toolBar = (VELTELIX.Web.ToolBar) control;
-                    ToolBarBuilder toolBarForm = new ToolBarBuilder();
+                    ToolBarDemo toolBarForm = new ToolBarDemo();
                     toolBarForm.ShowInTaskbar = false;
                     toolBarForm.Configure(toolBar, "ToolBar");
                     changed = toolBarForm.ShowDialog() == DialogResult.OK;
