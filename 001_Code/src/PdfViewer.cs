@@ -169,7 +169,7 @@ namespace Pdf.Internal
         }
         void OpenExternalUrl(string url)
         {
-            _host.WebView.knnp(
+            _host.WebView.RunTask(
                 new TaskProducer<WaitableTask>(delegate()
                 {
                     _host.tvqi(url);
@@ -233,7 +233,7 @@ namespace Pdf.Internal
             script = string.Format(
                 @"{0};{1}.__pdfViewer.getResult();",
                 script,
-                engine.tjdr);
+                engine.EOAPIVarName);
             ScriptTask task = _host.WebView
                 .QueueScriptTask(script);
             task.OnDone(

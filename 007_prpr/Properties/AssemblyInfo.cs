@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// VELTELIX.Pdf's HtmlToPdf pipeline calls the WebView's internal renderer-command members (knpz, knoe, knnp, knpp).
+// VELTELIX.Pdf's HtmlToPdf pipeline calls the WebView's internal renderer-command members (SendRendererCommand, LoadRequest, RunTask, CopyPageImage).
 [assembly: InternalsVisibleTo("VELTELIX.Pdf")]
 [assembly: InternalsVisibleTo("Enterprise.Tests")]

@@ -346,7 +346,7 @@ namespace Enterprise.Tests
 
             TypedRecordHandle command = new TypedRecordHandle(ObjectKind.GeneratePdf);
             foreach (float value in new float[] { 612, 792, 36, 36, 36, 36 }) command.WriteFloat(value);
-            RecordEnvelope answer = view.knpz(command, true);
+            RecordEnvelope answer = view.SendRendererCommand(command, true);
 
             Assert.Equal(0, answer.ReadInt());
             byte[] pdf = answer.ReadBytes(answer.ReadInt());

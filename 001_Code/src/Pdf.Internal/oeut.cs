@@ -3,7 +3,7 @@ using Host.Internal;
 namespace Pdf.Internal
 {
     /// <summary>
-    /// Commands the HTML to PDF renderer takes (sent with WebView.knpz). The native engine's numbers are not
+    /// Commands the HTML to PDF renderer takes (sent with WebView.SendRendererCommand). The native engine's numbers are not
     /// in the source; they take this range of ObjectKind.
     /// </summary>
     internal enum oeur

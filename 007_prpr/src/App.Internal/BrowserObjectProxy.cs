@@ -33,7 +33,7 @@ namespace App.Internal
 
             if (proxy != null)
             {
-                if (proxy.BrowserObject != null) proxy.BrowserObject.mkex(context);
+                if (proxy.BrowserObject != null) proxy.BrowserObject.SetContext(context);
                 return proxy;
             }
 
@@ -43,7 +43,7 @@ namespace App.Internal
                 if (instances.TryGetValue(id, out reference) && reference.IsAlive) proxy = (BrowserObjectProxy)reference.Target;
                 if (proxy != null)
                 {
-                    if (proxy.BrowserObject != null) proxy.BrowserObject.mkex(context);
+                    if (proxy.BrowserObject != null) proxy.BrowserObject.SetContext(context);
                     return proxy;
                 }
                 proxy = new BrowserObjectProxy(host, key);
@@ -52,8 +52,8 @@ namespace App.Internal
             if(typeof(T)!=typeof(DefaultBrowserObject))
             {
                 T wb = new T();
-                wb.loel(proxy);
-                wb.mkex(context);
+                wb.AttachProxy(proxy);
+                wb.SetContext(context);
                 proxy.BrowserObject = wb;
             }
 
@@ -93,17 +93,17 @@ namespace App.Internal
 
             if (BrowserObject != null)
             {
-                BrowserObject.brbn();
+                BrowserObject.DetachProxy();
             }
             var owner = host;
             if (owner != null && !superseded)
             {
-                if (!owner.lqfq)
+                if (!owner.destroyed)
                 {
                     global::Host.Internal.TypedRecordHandle request = new global::Host.Internal.TypedRecordHandle(global::Host.Internal.ObjectKind.Request_IDRelease);
                     releasedKey.WriteTo(request);
                     request.WriteBool(false);
-                    owner.qdco(request);
+                    owner.PostMessage(request);
                 }                
             }
         }

@@ -260,9 +260,9 @@ namespace App.Internal
                 throw new InvalidOperationException("This Response has already ended.");
             }
 
-            if (!response.ywtn)
+            if (!response.headersSent)
             {
-                response.ywtn = true;
+                response.headersSent = true;
                 lock (this)
                 {
                     if (bytes != null)

@@ -24,7 +24,7 @@ namespace App.Internal
         {
             messageId = FormUtils.erts("eo.webbrowser.msg");
 
-            VELTELIX.WebEngine.Engine.gsvw = this_messageCallback;
+            VELTELIX.WebEngine.Engine.messageHandler = this_messageCallback;
         }
 
         private static void this_messageCallback(VELTELIX.WebEngine.Engine engine, MessageChannel param, MessageReader message)

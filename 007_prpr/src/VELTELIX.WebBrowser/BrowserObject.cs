@@ -18,16 +18,16 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Attaches the proxy.
         /// </summary>
-        internal void loel(BrowserObjectProxy proxy) { this.proxy = proxy; }
+        internal void AttachProxy(BrowserObjectProxy proxy) { this.proxy = proxy; }
 
         /// <summary>
         /// Sets the context object the engine's message came with.
         /// </summary>
-        internal void mkex(object context) { this.context = context; }
+        internal void SetContext(object context) { this.context = context; }
 
         /// <summary>
         /// Detaches the proxy when it is released.
         /// </summary>
-        internal void brbn() { proxy = null; }
+        internal void DetachProxy() { proxy = null; }
     }
 }

@@ -62,7 +62,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// The task failed with an exception (the view or its engine went away), not with a network error.
         /// </summary>
-        internal bool dswo()
+        internal bool HasException()
         {
             return Exception != null;
         }
@@ -70,7 +70,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Throws the exception the task failed with.
         /// </summary>
-        internal void dswq()
+        internal void RethrowException()
         {
             throw new Exception(Exception.Message, Exception);
         }

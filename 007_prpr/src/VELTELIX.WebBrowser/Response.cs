@@ -22,11 +22,11 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// True once the first bytes are written: the header section is then sent and can not change.
         /// </summary>
-        internal bool ywtn;
+        internal bool headersSent;
 
         internal Response() { }
 
-        internal Response(bool headersSent) { ywtn = headersSent; }
+        internal Response(bool headersSent) { this.headersSent = headersSent; }
 
         public int StatusCode { get { return statusCode; } set { CheckHeaders(); statusCode = value; } }
 
@@ -51,7 +51,7 @@ namespace VELTELIX.WebBrowser
 
         public string RedirectLocation { get { return redirectLocation; } set { CheckHeaders(); redirectLocation = value; } }
 
-        public bool HeadersSent { get { return ywtn; } }
+        public bool HeadersSent { get { return headersSent; } }
 
         private HeaderCollection HeaderSet
         {
@@ -64,7 +64,7 @@ namespace VELTELIX.WebBrowser
 
         private void CheckHeaders()
         {
-            if (ywtn) throw new NotSupportedException("The header section of the Response object has already been sent.");
+            if (headersSent) throw new NotSupportedException("The header section of the Response object has already been sent.");
         }
 
         internal void OnHeadersChanged() { }
@@ -84,7 +84,7 @@ namespace VELTELIX.WebBrowser
         public void Write(byte[] data, int offset, int count)
         {
             if (ended) throw new InvalidOperationException("This Response has already ended.");
-            ywtn = true;
+            headersSent = true;
             body.Write(data, offset, count);
         }
 
@@ -93,7 +93,7 @@ namespace VELTELIX.WebBrowser
         /// </summary>
         public void End()
         {
-            ywtn = true;
+            headersSent = true;
             ended = true;
         }
 

@@ -65,7 +65,7 @@ namespace VELTELIX.WebBrowser
     }
 
     /// <summary>
-    /// Produces a task when the view's thread runs it (WebView.knnp).
+    /// Produces a task when the view's thread runs it (WebView.RunTask).
     /// </summary>
     internal delegate T TaskProducer<T>();
 }

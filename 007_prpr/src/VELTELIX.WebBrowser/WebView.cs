@@ -42,7 +42,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// True once the view is destroyed.
         /// </summary>
-        internal bool lqfq;
+        internal bool destroyed;
 
         static WebView()
         {
@@ -152,7 +152,7 @@ namespace VELTELIX.WebBrowser
         /// </summary>
         public NavigationTask LoadUrl(string url)
         {
-            return knoe(new Request(url), false);
+            return LoadRequest(new Request(url), false);
         }
 
         /// <summary>
@@ -186,13 +186,13 @@ namespace VELTELIX.WebBrowser
         /// </summary>
         public NavigationTask LoadRequest(Request request)
         {
-            return knoe(request, false);
+            return LoadRequest(request, false);
         }
 
         /// <summary>
         /// Loads a request (method, headers, cookies and post data as given); noCache bypasses the cache.
         /// </summary>
-        internal NavigationTask knoe(Request request, bool noCache)
+        internal NavigationTask LoadRequest(Request request, bool noCache)
         {
             NavigationTask task = new NavigationTask(this, request.Url);
             lastTask = task;
@@ -211,7 +211,7 @@ namespace VELTELIX.WebBrowser
         /// </summary>
         public NavigationTask Reload()
         {
-            if (lastRequest != null) return knoe(lastRequest, true);
+            if (lastRequest != null) return LoadRequest(lastRequest, true);
             if (lastHtml != null) return LoadHtml(lastHtml, lastTask.Url);
             return LoadUrl(url);
         }
@@ -321,7 +321,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Runs the producer for the view: queued on a worker thread, or at once when queued is false.
         /// </summary>
-        internal void knnp(TaskProducer<WaitableTask> producer, bool queued)
+        internal void RunTask(TaskProducer<WaitableTask> producer, bool queued)
         {
             if (queued) ThreadPool.QueueUserWorkItem(delegate { producer(); });
             else producer();
@@ -330,7 +330,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Sends a command to the view's renderer and returns its answer (null if the view or engine is gone).
         /// </summary>
-        internal RecordEnvelope knpz(TypedRecordHandle command, bool waitForReply)
+        internal RecordEnvelope SendRendererCommand(TypedRecordHandle command, bool waitForReply)
         {
             TypedRecordHandle m = NewMessage(ObjectKind.RendererCommand);
             byte[] bytes = command.Serialize();
@@ -342,7 +342,7 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Copies a page image the renderer left in memory (32 bits per pixel, top-down rows).
         /// </summary>
-        internal static Image knpp(IntPtr handle, int width, int height)
+        internal static Image CopyPageImage(IntPtr handle, int width, int height)
         {
             using (Bitmap shared = new Bitmap(width, height, width * 4, PixelFormat.Format32bppArgb, handle))
             {
@@ -362,8 +362,8 @@ namespace VELTELIX.WebBrowser
         {
             lock (this)
             {
-                if (lqfq) return;
-                lqfq = true;
+                if (destroyed) return;
+                destroyed = true;
             }
             if (created) SendMessage(NewMessage(ObjectKind.DestroyView), true);
             lock (views) views.Remove(id);
@@ -403,9 +403,9 @@ namespace VELTELIX.WebBrowser
         /// <summary>
         /// Posts a message to the engine without waiting.
         /// </summary>
-        internal void qdco(TypedRecordHandle message)
+        internal void PostMessage(TypedRecordHandle message)
         {
-            if (!lqfq) SendMessage(message, false);
+            if (!destroyed) SendMessage(message, false);
         }
 
         private static void OnEngineMessage(VELTELIX.WebEngine.Engine engine, ChannelBase channel, RecordEnvelope message)

@@ -14,12 +14,12 @@ namespace Host.Internal
         /// <summary>
         /// Clears the collection.
         /// </summary>
-        internal void ulgg() { Clear(); }
+        internal void ClearValues() { Clear(); }
 
         /// <summary>
         /// Fills the collection from a cookie value ("a=1&amp;b=2"; an item without '=' has a null name).
         /// </summary>
-        internal void ulgd( string text )
+        internal void Parse( string text )
         {
             foreach ( string item in text.Split( '&' ) )
             {
@@ -60,7 +60,7 @@ namespace Host.Internal
     /// </summary>
     internal static class CookieNameMatcher
     {
-        internal static bool lvif( string name, string expected )
+        internal static bool Matches( string name, string expected )
         {
             return string.Equals( name, expected, StringComparison.OrdinalIgnoreCase );
         }
@@ -71,7 +71,7 @@ namespace Host.Internal
     /// </summary>
     internal static class DateFormatter
     {
-        internal static string sloq( DateTime value )
+        internal static string Format( DateTime value )
         {
             return value.ToUniversalTime().ToString( "ddd, dd-MMM-yyyy HH':'mm':'ss 'GMT'", System.Globalization.DateTimeFormatInfo.InvariantInfo );
         }

@@ -142,7 +142,7 @@ namespace VELTELIX.WebEngine
                 if ( hasExpires && expires != DateTime.MinValue )
                 {
                     sb.Append( "; expires=" );
-                    sb.Append( Host.Internal.DateFormatter.sloq( expires ) );
+                    sb.Append( Host.Internal.DateFormatter.Format( expires ) );
                 }
 
                 if (!string.IsNullOrEmpty(path))
@@ -206,7 +206,7 @@ namespace VELTELIX.WebEngine
             set {
                 if ( values != null )
                 {
-                    values.ulgg();
+                    values.ClearValues();
                     values.Add( null, value );
                 }
                 else rawValue = value;
@@ -226,7 +226,7 @@ namespace VELTELIX.WebEngine
                     if ( rawValue != null )
                     {
                         if ( rawValue.IndexOf( '&' ) >= 0 || rawValue.IndexOf( '=' ) >= 0 )
-                            values.ulgd( rawValue );
+                            values.Parse( rawValue );
                         else
                             values.Add( null, rawValue );
                         rawValue = null;

@@ -43,9 +43,9 @@ namespace VELTELIX.WebEngine
                         string name = nameValue.Name;
                         if ( name != null && name.Length > 0 && name[ 0 ] == '$' )
                         {
-                            if ( CookieNameMatcher.lvif( name, "$Path" ) )
+                            if ( CookieNameMatcher.Matches( name, "$Path" ) )
                                 lastCookie.Path = nameValue.Value;
-                            else if ( CookieNameMatcher.lvif( name, "$Domain" ) )
+                            else if ( CookieNameMatcher.Matches( name, "$Domain" ) )
                                 lastCookie.Domain = nameValue.Value;
                             continue;
                         }

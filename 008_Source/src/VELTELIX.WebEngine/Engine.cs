@@ -351,7 +351,7 @@ namespace VELTELIX.WebEngine
 		/// <summary>
 		/// Creates a named engine (not the default one) with a copy of the given options.
 		/// </summary>
-		internal static Engine wxrj(string engineName, EngineOptions engineOptions, bool isDefaultEngine)
+		internal static Engine CreateWithOptions(string engineName, EngineOptions engineOptions, bool isDefaultEngine)
 		{
 			Engine engine = CreateInternal(engineName, null, isDefaultEngine);
 			if (engineOptions != null)
@@ -365,7 +365,7 @@ namespace VELTELIX.WebEngine
 		/// <summary>
 		/// A short description of the engine for logs.
 		/// </summary>
-		internal string ypve()
+		internal string GetDescription()
 		{
 			return string.Format("ID={0} Name={1} {2}", id, name, GetHostVersion());
 		}
@@ -373,7 +373,7 @@ namespace VELTELIX.WebEngine
 		/// <summary>
 		/// Whether the engine's process is killed when it does not exit on Stop (set for HTML to PDF engines).
 		/// </summary>
-		bool EngineInternals.bdpj
+		bool EngineInternals.KillOnStop
 		{
 			get { return killOnStop; }
 			set { killOnStop = value; }
@@ -381,7 +381,7 @@ namespace VELTELIX.WebEngine
 
 		private bool killOnStop;
 
-		string EngineInternals.tjdr
+		string EngineInternals.EOAPIVarName
 		{
 			get { return options.EOAPIVarName; }
 		}

@@ -7,7 +7,7 @@ namespace VELTELIX.WebEngine
     /// </summary>
     public class EngineEventArgs : EventArgs
     {
-        private object tlag;
+        private object data;
 
         internal EngineEventArgs(object data) { this.Data = data; }
 
@@ -16,8 +16,8 @@ namespace VELTELIX.WebEngine
         /// </summary>
         public object Data
         {
-            get { return tlag; }
-            set { tlag = value; }
+            get { return data; }
+            set { data = value; }
         }
     }
 }

@@ -8,11 +8,11 @@ namespace VELTELIX.WebEngine
         /// <summary>
         /// Kill the engine's process when it does not exit on Stop.
         /// </summary>
-        bool bdpj { get; set; }
+        bool KillOnStop { get; set; }
 
         /// <summary>
         /// The name of the engine's JavaScript API object in pages ("eoapi" unless EngineOptions.EOAPIVarName says otherwise).
         /// </summary>
-        string tjdr { get; }
+        string EOAPIVarName { get; }
     }
 }

@@ -220,7 +220,7 @@ namespace Pdf.Internal
         {
             if (e.FunctionName == "eopdf.convert")
             {
-                this.webView.knnp(new TaskProducer<WaitableTask>(this.OnConvertTrigger), true);
+                this.webView.RunTask(new TaskProducer<WaitableTask>(this.OnConvertTrigger), true);
                 return;
             }
             if (e.FunctionName == "eopdf.resetTrigger")
@@ -252,7 +252,7 @@ namespace Pdf.Internal
                 this.webView.EvalScript(text, true);
                 return;
             }
-            oeut request = new oeut(oeur.EatMemory); command.WriteValue(request); this.webView.knpz(request, false);
+            oeut request = new oeut(oeur.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
         }
 
         public object InvokeCallback(WebViewCallback callback, object args)
@@ -321,9 +321,9 @@ namespace Pdf.Internal
             {
                 this.ThrowTimeout(string.Format("while waiting the page to be loaded, taskId = {0}", navigationTask.ID));
             }
-            if (navigationTask.dswo())
+            if (navigationTask.HasException())
             {
-                navigationTask.dswq();
+                navigationTask.RethrowException();
             }
             if (this.loadFailure != null && this.loadFailure.Task == navigationTask)
             {
@@ -445,7 +445,7 @@ namespace Pdf.Internal
             NavigationTask result;
             try
             {
-                NavigationTask navigationTask = this.webView.knoe(request, this.loadOptions.NoCache);
+                NavigationTask navigationTask = this.webView.LoadRequest(request, this.loadOptions.NoCache);
                 Log.rsyt(string.Format("Blink.Session.Load, url = {0}, taskId = {1}", url, navigationTask.ID));
                 result = navigationTask;
             }
@@ -523,7 +523,7 @@ namespace Pdf.Internal
                 writeArgs(writer);
             }
             stream.Close();
-            oeuu response = this.webView.knpz(request, true);
+            oeuu response = this.webView.SendRendererCommand(request, true);
             if (response == null)
             {
                 if (quiet)
@@ -1374,7 +1374,7 @@ namespace Pdf.Internal
                             IntPtr handle = new IntPtr(binaryReader.ReadInt64());
                             int width = binaryReader.ReadInt32();
                             int height = binaryReader.ReadInt32();
-                            this.pageImages.Add(WebView.knpp(handle, width, height));
+                            this.pageImages.Add(WebView.CopyPageImage(handle, width, height));
                             reply.bhwf(true);
                             break;
                         }

@@ -26,7 +26,7 @@ namespace Pdf.Internal
         public PdfEngineHost(EnginePool owner)
         {
             pool = owner;
-            engine = VELTELIX.WebEngine.Engine.wxrj("HTML to PDF Engine", owner.Options, false);
+            engine = VELTELIX.WebEngine.Engine.CreateWithOptions("HTML to PDF Engine", owner.Options, false);
             engine.AllowRestart = true;
             string cacheFolder = VELTELIX.Pdf.HtmlToPdf.CacheFolder;
             if (!string.IsNullOrEmpty(cacheFolder))
@@ -47,7 +47,7 @@ namespace Pdf.Internal
             engine.Options.ExtraCommandLineArgs = args;
             if (owner.Options.dolg != null)
                 engine.Options.Proxy = owner.Options.dolg;
-            (engine as VELTELIX.WebEngine.EngineInternals).bdpj = true;
+            (engine as VELTELIX.WebEngine.EngineInternals).KillOnStop = true;
             engine.Stopped += new VELTELIX.WebEngine.EngineEventHandler(engine_Stopped);
             recycleLimit = BaseRecycleCount + TimeJitter.bvah(BaseRecycleCount);
         }

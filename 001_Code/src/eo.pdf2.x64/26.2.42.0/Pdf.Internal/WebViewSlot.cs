@@ -59,7 +59,7 @@ namespace Pdf.Internal
             {
                 this.engine = engine;
                 closeReason = null;
-                Log.rsyt("Checkout WebView on engine " + engine.ypve());
+                Log.rsyt("Checkout WebView on engine " + engine.GetDescription());
                 threadRunner.Post(delegate
                 {
                     try
