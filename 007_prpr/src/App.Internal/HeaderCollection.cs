@@ -5,8 +5,8 @@ namespace App.Internal {
     private string contentEncoding;
     private int contentLength;
     private string contentType;
-    private bool locked;
-    public bool Locked { get { return locked; } set { locked = value; } }
+    private bool modified;
+    public bool Modified { get { return modified; } set { modified = value; } }
     internal HeaderCollection(App.Internal.NetworkRequest ownerRequest) { request = ownerRequest; }
     internal HeaderCollection(VELTELIX.WebBrowser.Response ownerResponse) { response = ownerResponse; }
 
@@ -16,20 +16,20 @@ namespace App.Internal {
         if (response.HeadersSent) throw new System.NotSupportedException("This headers collection can not be modified because the header section of the Response object has already been sent.");
         response.OnHeadersChanged();
       }
-      Locked = true;
+      Modified = true;
     }
-    public void MakeReadOnly() { Locked = false; this.IsReadOnly = true; }
+    public void MakeReadOnly() { Modified = false; this.IsReadOnly = true; }
     public override void Clear() { EnsureModifiable(); base.Clear(); }
     public override void Add(string name, string value) {
-      if (HandleSpecialHeader(HeaderOperation.Add2, name, value)) return;
+      if (HandleSpecialHeader(HeaderOperation.Add, name, value)) return;
       EnsureModifiable(); base.Add(name, value);
     }
     public override void Set(string name, string value) {
-      if (HandleSpecialHeader(HeaderOperation.Set2, name, value)) return;
+      if (HandleSpecialHeader(HeaderOperation.Set, name, value)) return;
       EnsureModifiable(); base.Set(name, value);
     }
     public override void Remove(string name) {
-      if (HandleSpecialHeader(HeaderOperation.Remove2, name, null)) return;
+      if (HandleSpecialHeader(HeaderOperation.Remove, name, null)) return;
       EnsureModifiable(); base.Remove(name);
     }
     // A request's Cookie header reads its Cookies, as setting or removing it changes them (HandleSpecialHeader).
@@ -40,8 +40,8 @@ namespace App.Internal {
       return sb.Length > 0 ? sb.ToString() : null;
     }
     enum HeaderOperation {
-      Add2, Set2,
-      Remove2,
+      Add, Set,
+      Remove,
     }
     private bool HandleSpecialHeader(HeaderOperation operation, string name, string value) {
       string lowerName = name;
@@ -49,8 +49,8 @@ namespace App.Internal {
       if (request != null) {
         if (lowerName == "cookie") {
           switch(operation) {
-            case HeaderOperation.Add2:
-            case HeaderOperation.Set2: {
+            case HeaderOperation.Add:
+            case HeaderOperation.Set: {
               var cookies = new VELTELIX.WebEngine.CookieCollection(value, false);
               foreach (string key in cookies) {
                 var cookie = cookies[key];
@@ -58,7 +58,7 @@ namespace App.Internal {
               }
               break;
             }
-            case HeaderOperation.Remove2: request.Cookies.Clear(); break;
+            case HeaderOperation.Remove: request.Cookies.Clear(); break;
           }
           return true;
         }
@@ -66,43 +66,43 @@ namespace App.Internal {
       if (response != null) {
         if (lowerName == "set-cookie") {
           switch(operation) {
-            case HeaderOperation.Add2:
-            case HeaderOperation.Set2: {
+            case HeaderOperation.Add:
+            case HeaderOperation.Set: {
               var cookie = VELTELIX.WebEngine.Cookie.Parse(value);
               response.Cookies.Add(cookie);
               break;
             }
-            case HeaderOperation.Remove2: response.Cookies.Clear(); break;
+            case HeaderOperation.Remove: response.Cookies.Clear(); break;
           }
           return true;
         } else if (lowerName == "location") {
           switch(operation) {
-            case HeaderOperation.Add2:
-            case HeaderOperation.Set2: response.RedirectLocation = value; break;
-            case HeaderOperation.Remove2: response.RedirectLocation = null; break;
+            case HeaderOperation.Add:
+            case HeaderOperation.Set: response.RedirectLocation = value; break;
+            case HeaderOperation.Remove: response.RedirectLocation = null; break;
           }
           return true;
         }
       }
       if (lowerName == "content-encoding") {
         switch(operation) {
-          case HeaderOperation.Add2:
-          case HeaderOperation.Set2: ContentEncoding = value; break;
-          case HeaderOperation.Remove2: ContentEncoding = null; break;
+          case HeaderOperation.Add:
+          case HeaderOperation.Set: ContentEncoding = value; break;
+          case HeaderOperation.Remove: ContentEncoding = null; break;
         }
         return true;
       } else if (lowerName == "content-length") {
         switch(operation) {
-          case HeaderOperation.Add2:
-          case HeaderOperation.Set2: { int len = 0; int.TryParse(value, out len); ContentLength = len; break; }
-          case HeaderOperation.Remove2: ContentLength = 0; break;
+          case HeaderOperation.Add:
+          case HeaderOperation.Set: { int len = 0; int.TryParse(value, out len); ContentLength = len; break; }
+          case HeaderOperation.Remove: ContentLength = 0; break;
         }
         return true;
       } else if (lowerName == "content-type") {
         switch(operation) {
-          case HeaderOperation.Add2:
-          case HeaderOperation.Set2: ContentType = value; break;
-          case HeaderOperation.Remove2: ContentType = null; break;
+          case HeaderOperation.Add:
+          case HeaderOperation.Set: ContentType = value; break;
+          case HeaderOperation.Remove: ContentType = null; break;
         }
         return true;
       }

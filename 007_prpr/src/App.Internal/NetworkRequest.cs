@@ -69,7 +69,7 @@ namespace App.Internal
 			}
 			if (this.headers != null)
 			{
-				this.headers.Locked = false;
+				this.headers.Modified = false;
 			}
 			int num = reader.ReadInt();
 			if (num > 0)
@@ -95,7 +95,7 @@ namespace App.Internal
 					this.postData.Add(postDataItem);
 					num2++;
 				}
-				this.postData.Locked = false;
+				this.postData.Modified = false;
 			}
 			this.isReadOnly = readOnly;
 		}
@@ -218,7 +218,7 @@ namespace App.Internal
 				writer.WriteString(this.url, false);
 				writer.WriteString(this.method, false);
 			}
-			if ((this.headers != null && this.headers.Locked) || this.CookiesModified())
+			if ((this.headers != null && this.headers.Modified) || this.CookiesModified())
 			{
 				writer.WriteInt(2);
 				string[] array = (this.headers == null) ? new string[0] : this.headers.AllKeys;
@@ -279,7 +279,7 @@ namespace App.Internal
 				}
 				writer.WriteInt(this.headerOptions);
 			}
-			if (this.postData != null && this.postData.Locked)
+			if (this.postData != null && this.postData.Modified)
 			{
 				writer.WriteInt(3);
 				writer.WriteInt(this.postData.Count);

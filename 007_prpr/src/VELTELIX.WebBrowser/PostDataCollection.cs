@@ -9,14 +9,14 @@ namespace VELTELIX.WebBrowser
     public class PostDataCollection : Collection<PostDataItem>
     {
         private NetworkRequest request;
-        private bool locked;
+        private bool modified;
 
         internal PostDataCollection(NetworkRequest request) { this.request = request; }
 
         /// <summary>
         /// True once the items were changed after the engine sent them (the changed list goes back to it).
         /// </summary>
-        internal bool Locked { get { return locked; } set { locked = value; } }
+        internal bool Modified { get { return modified; } set { modified = value; } }
 
         protected override void InsertItem(int index, PostDataItem item) { Modify(); base.InsertItem(index, item); }
 
@@ -29,7 +29,7 @@ namespace VELTELIX.WebBrowser
         private void Modify()
         {
             if (request != null && request.IsReadOnly) throw new System.NotSupportedException("This Request object can not be modified.");
-            locked = true;
+            modified = true;
         }
     }
 }
