@@ -316,7 +316,7 @@ namespace Host.Internal {
             }
 
 
-            TypedRecordHandle defaultSessionMsg = new TypedRecordHandle(ObjectKind.Kind76);
+            TypedRecordHandle defaultSessionMsg = new TypedRecordHandle(ObjectKind.DefaultSession);
             EngineOptions.ApplyProxy(defaultSessionMsg, Options.Proxy);
             _controlChannel.Call(defaultSessionMsg);            
 
@@ -473,7 +473,7 @@ namespace Host.Internal {
         internal override int[] QueryChildProcessIDs() {
             try {
                 if (_controlChannel != null) {
-                    TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.Kind101);
+                    TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.QueryChildProcessIDs);
                     RecordEnvelope ansMsg = _controlChannel.Call(callMsg, true);
                     if (ansMsg != null) {
                         List<int> ids = new List<int>();
@@ -611,7 +611,7 @@ namespace Host.Internal {
         }
 
         internal VELTELIX.WebEngine.Cookie[] ReadCookies(string url, bool includeHttpOnly) {
-            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.Kind108);
+            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.GetCookies);
             callMsg.PutString(url, false);
             callMsg.PutBool(includeHttpOnly);
             RecordEnvelope ansMsg = CallCookieOperation(callMsg, "GetCookies", true);
@@ -642,7 +642,7 @@ namespace Host.Internal {
         }
 
         internal bool WriteCookie(string url, VELTELIX.WebEngine.Cookie cookie) {
-            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.Kind109);
+            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.SetCookie);
             callMsg.PutString(url, false);
             callMsg.PutString(cookie.Name, false);
             callMsg.PutString(cookie.Value, false);
@@ -666,14 +666,14 @@ namespace Host.Internal {
         }
 
         internal void DeleteCookies(string url, string name) {
-            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.Kind110);
+            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.DeleteCookies);
             callMsg.PutString(url, false);
             callMsg.PutString(name, false);
             CallCookieOperation(callMsg, "DeleteCookies", true);
         }
 
         internal void FlushCookieStore() {
-            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.Kind111);
+            TypedRecordHandle callMsg = new TypedRecordHandle(ObjectKind.FlushCookieStore);
             callMsg.PutString(string.Empty, false);
             CallCookieOperation(callMsg, "FlushCookieStore", true);
         }

@@ -135,7 +135,7 @@ namespace VELTELIX.WebEngine
             }
             else
             {
-                engine.SendRequest(ObjectKind.Kind40, (m) =>
+                engine.SendRequest(ObjectKind.SetOption, (m) =>
                 {
                     m.WriteInt((int)MutableField.PXY);
                     ApplyProxy(m, value);
