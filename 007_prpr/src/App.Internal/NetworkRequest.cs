@@ -214,13 +214,13 @@ namespace App.Internal
 		{
 			if (this.urlChanged || this.methodChanged)
 			{
-				writer.WriteInt(1);
+				writer.WriteInt((int)RequestPart.Url);
 				writer.WriteString(this.url, false);
 				writer.WriteString(this.method, false);
 			}
 			if ((this.headers != null && this.headers.Modified) || this.CookiesModified())
 			{
-				writer.WriteInt(2);
+				writer.WriteInt((int)RequestPart.Headers);
 				string[] array = (this.headers == null) ? new string[0] : this.headers.AllKeys;
 				int num = array.Length;
 				if (this.cookies != null && this.cookies.Count > 0)
@@ -281,14 +281,14 @@ namespace App.Internal
 			}
 			if (this.postData != null && this.postData.Modified)
 			{
-				writer.WriteInt(3);
+				writer.WriteInt((int)RequestPart.PostData);
 				writer.WriteInt(this.postData.Count);
 				for (int k = 0; k < this.postData.Count; k++)
 				{
 					this.postData[k].WriteTo(writer);
 				}
 			}
-			writer.WriteInt(0);
+			writer.WriteInt((int)RequestPart.None);
 		}
 
 		private bool CookiesModified()

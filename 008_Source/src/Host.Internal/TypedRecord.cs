@@ -66,8 +66,7 @@ namespace Host.Internal
 		/// Creates a request based on a response.
 		/// </summary>
 		public static TypedRecordHandle FromMessage( RecordEnvelope message ) {
-			TypedRecordHandle handle = new TypedRecordHandle( message.Kind, ((RecordHolder<TypedRecord>)message).Value );
-			return handle;
+			return new TypedRecordHandle( message.Kind, message.Value );
 		}
 
 		/// <summary>

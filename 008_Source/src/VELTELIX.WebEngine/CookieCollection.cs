@@ -240,7 +240,7 @@ namespace VELTELIX.WebEngine
 
             for (int i = 0; i < src.Count; i++)
             {
-                Cookie item = (Cookie)src[i];
+                Cookie item = src[i];
                 System.Net.Cookie netItem = item;
                 dest.Add(netItem);
             }
