@@ -33,8 +33,7 @@ namespace App.Internal
         //create an 8 byte value. This immediately makes it a very unique number.
         public long ToLong()
         {
-            long id = ((long)threadId << 32) + contextId;
-            return id;
+            return ((long)threadId << 32) + contextId;
         }
 
         public static bool IsEmpty(RequestKey key)
