@@ -293,7 +293,7 @@ namespace Host.Internal {
             }
 
             // Send version to agent
-            TypedRecordHandle versionMsg = new TypedRecordHandle(ObjectKind.Kind1);
+            TypedRecordHandle versionMsg = new TypedRecordHandle(ObjectKind.Version);
             int major = Process.GetCurrentProcess().Id;
             versionMsg.PutInt32(major);
             versionMsg.PutBool(true);

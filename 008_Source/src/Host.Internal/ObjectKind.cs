@@ -16,7 +16,7 @@ namespace Host.Internal
     internal enum ObjectKind {
         TypeMask = 0xf000,
         None = 0,
-        Kind1 = 1,
+        Version = 1,
         Kind2 = 2,
         Kind3 = 3,
         Kind4 = 4,
