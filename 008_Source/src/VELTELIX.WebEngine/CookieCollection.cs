@@ -43,9 +43,9 @@ namespace VELTELIX.WebEngine
                         string name = nameValue.Name;
                         if ( name != null && name.Length > 0 && name[ 0 ] == '$' )
                         {
-                            if ( CookieNameMatcher.lvif( name, "$Path" ) )
+                            if ( CookieNameMatcher.Matches( name, "$Path" ) )
                                 lastCookie.Path = nameValue.Value;
-                            else if ( CookieNameMatcher.lvif( name, "$Domain" ) )
+                            else if ( CookieNameMatcher.Matches( name, "$Domain" ) )
                                 lastCookie.Domain = nameValue.Value;
                             continue;
                         }
@@ -240,7 +240,7 @@ namespace VELTELIX.WebEngine
 
             for (int i = 0; i < src.Count; i++)
             {
-                Cookie item = (Cookie)src[i];
+                Cookie item = src[i];
                 System.Net.Cookie netItem = item;
                 dest.Add(netItem);
             }

@@ -69,7 +69,7 @@ namespace App.Internal
 			}
 			if (this.headers != null)
 			{
-				this.headers.Locked = false;
+				this.headers.Modified = false;
 			}
 			int num = reader.ReadInt();
 			if (num > 0)
@@ -95,7 +95,7 @@ namespace App.Internal
 					this.postData.Add(postDataItem);
 					num2++;
 				}
-				this.postData.Locked = false;
+				this.postData.Modified = false;
 			}
 			this.isReadOnly = readOnly;
 		}
@@ -214,13 +214,13 @@ namespace App.Internal
 		{
 			if (this.urlChanged || this.methodChanged)
 			{
-				writer.WriteInt(1);
+				writer.WriteInt((int)RequestPart.Url);
 				writer.WriteString(this.url, false);
 				writer.WriteString(this.method, false);
 			}
-			if ((this.headers != null && this.headers.Locked) || this.CookiesModified())
+			if ((this.headers != null && this.headers.Modified) || this.CookiesModified())
 			{
-				writer.WriteInt(2);
+				writer.WriteInt((int)RequestPart.Headers);
 				string[] array = (this.headers == null) ? new string[0] : this.headers.AllKeys;
 				int num = array.Length;
 				if (this.cookies != null && this.cookies.Count > 0)
@@ -279,16 +279,16 @@ namespace App.Internal
 				}
 				writer.WriteInt(this.headerOptions);
 			}
-			if (this.postData != null && this.postData.Locked)
+			if (this.postData != null && this.postData.Modified)
 			{
-				writer.WriteInt(3);
+				writer.WriteInt((int)RequestPart.PostData);
 				writer.WriteInt(this.postData.Count);
 				for (int k = 0; k < this.postData.Count; k++)
 				{
 					this.postData[k].WriteTo(writer);
 				}
 			}
-			writer.WriteInt(0);
+			writer.WriteInt((int)RequestPart.None);
 		}
 
 		private bool CookiesModified()
