@@ -47,7 +47,7 @@ public class ControlFrame : global::VELTELIX.Web.WebControl ,INamingContainer
 	}
 	protected internal override string GetFallbackContent()
 	{
-		ControlFrame frame=(ControlFrame)DesignerServices.inys.yhud(this);
+		ControlFrame frame=(ControlFrame)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 		CopyStyleAndId(this,frame);
 		frame.UpdateDesignMode();frame.EnsureChildControls();
 		StringBuilder sb=new StringBuilder();

@@ -72,7 +72,7 @@ namespace VELTELIX.Web {
 		/// </summary>
 		protected internal override string GetFallbackContent() {
 			DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
-			Dialog copy = (Dialog)DesignerServices.inys.yhud(this);
+			Dialog copy = (Dialog)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 			CopyStyleAndId(this, copy);
 			_cmdButtons.Clear();
 			copy.UpdateDesignMode();

@@ -534,7 +534,7 @@ namespace App.Internal {
         }
 
         /// <summary>Built-in TreeView check box images (see TreeViewCheckBoxImages).</summary>
-        public static TreeImageDefaults inyo {
+        public static TreeImageDefaults CheckBoxImages {
             get { return TreeImageDefaults.Instance; }
         }
 

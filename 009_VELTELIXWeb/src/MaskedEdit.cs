@@ -451,7 +451,7 @@ namespace VELTELIX.Web{
 			
 			DesignerServices.PropertyFilterHost.RegisterRenderer ( this, (IStyledRenderer)GetState() );
 			
-			MaskedEdit copy=(MaskedEdit)DesignerServices.inys.yhud(this);
+			MaskedEdit copy=(MaskedEdit)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 			CopyStyleAndId(this,copy);
 			copy.UpdateDesignMode();
 			

@@ -309,7 +309,7 @@ namespace VELTELIX.Web {
         }
 
         internal static bool IsRuntimeActive() {
-            return (DesignerServices.inys != null) && (DesignerServices.inys.vcag != null);
+            return (DesignerServices.ActiveRenderHost != null) && (DesignerServices.ActiveRenderHost.Output != null);
         }
 
         internal bool CheckRuntime() {
@@ -324,7 +324,7 @@ namespace VELTELIX.Web {
             this.UpdateDesignMode();
             if (this.designMode) {
                 if (IsRuntimeActive() == false) {
-                    ControlDesignerBase.eskl();
+                    ControlDesignerBase.EnsureServices();
                     string result = this.GetFallbackContent();
                     writer.Write(result);
                     return;
@@ -433,8 +433,8 @@ namespace VELTELIX.Web {
             : base(tag) {
             this.stateNode = CreateStateNode();
             Control.CheckRuntimeVersion();
-            DesignerServices.inyn.ouqd(false, null);
-            this.lifecycle = DesignerServices.ipnb(implType);
+            DesignerServices.RuntimeConfig.EnsureStarted(false, null);
+            this.lifecycle = DesignerServices.CreateRenderer(implType);
             this.GetLifecycle().ApplyControl(this);
         }
 
@@ -479,7 +479,7 @@ namespace VELTELIX.Web {
             set {
                 this.Site = value;
                 if (((value) != null) && (value.DesignMode == true)) {
-                    SiteHelper.ywsc(value);
+                    SiteHelper.AttachSite(value);
                 }
             }
         }

@@ -507,7 +507,7 @@ namespace VELTELIX.Web
                         message = string.Format("{0}, SourceUrl={1}", message, sourceUrl);
                     throw new System.Exception(message);
                 }
-                App.Internal.DesignerServices.inyn.ouri(context, response, fileName);
+                App.Internal.DesignerServices.RuntimeConfig.SetDownloadHeaders(context, response, fileName);
                 if (contentLength > 0)
                     response.AddHeader("Content-Length", contentLength.ToString());
                 headerWritten = true;

@@ -5,7 +5,7 @@
 // (Name-Sub="..." the sub-properties), child elements are inner properties, collections (their items added) and
 // templates (kept as markup and built into controls when instantiated), or the items or text of a default inner
 // property. Compiled into VELTELIX.Web (009): its
-// design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Project tab fall back on it when VELTELIX.Web's
+// design-time preview copy (RenderHost.CreatePreviewCopy) and VELTELIX.Web.Design's Project tab fall back on it when VELTELIX.Web's
 // DesignerHost.FindParent / FindControl meet Mono's unimplemented persister and parser.
 using System;
 using System.Collections;

@@ -4,7 +4,7 @@
 // Name-Sub="..."), inner properties, collections and templates as child elements, the items or text of a default
 // inner property straight inside the tag; values that markup can't give
 // back (no conversion from text) are left out. ControlMarkupParser (stubs/ControlParser) reads it back. Compiled into
-// VELTELIX.Web (009): its design-time preview copy (RenderHost.yhud) and VELTELIX.Web.Design's Deploy tab fall back on
+// VELTELIX.Web (009): its design-time preview copy (RenderHost.CreatePreviewCopy) and VELTELIX.Web.Design's Deploy tab fall back on
 // it when VELTELIX.Web's DesignerHost.FindParent / ResolveName meet Mono's unimplemented persister.
 using System.Collections;
 using System.ComponentModel;

@@ -73,12 +73,12 @@ namespace Borders.Internal
         /// <summary>Starts serving one preview request: VELTELIX.Web renders into a fresh context.</summary>
         public void BeginRequest(string url, string hostDirectory)
         {
-            DesignerServices.inys.vcag = new PreviewRenderContext(url, new System.IO.MemoryStream());
+            DesignerServices.ActiveRenderHost.Output = new PreviewRenderContext(url, new System.IO.MemoryStream());
         }
 
         public void EndRequest()
         {
-            DesignerServices.inys.vcag = null;
+            DesignerServices.ActiveRenderHost.Output = null;
         }
 
         /// <summary>Writes the resource VELTELIX.Web registered under the id (eo_web.ashx?id=...) into the current context.</summary>
@@ -89,7 +89,7 @@ namespace Borders.Internal
 
         public PreviewRenderContext CurrentContext
         {
-            get { return DesignerServices.inys.vcag; }
+            get { return DesignerServices.ActiveRenderHost.Output; }
         }
     }
 

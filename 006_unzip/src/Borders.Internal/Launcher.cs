@@ -27,7 +27,7 @@ namespace Borders.Internal
 
             // register the preview service with the design host
             PreviewService previewService = PreviewService.GetInstance();
-            App.Internal.DesignerServices.inys.yhue(previewService);
+            App.Internal.DesignerServices.ActiveRenderHost.SetPreviewService(previewService);
                    
             BaseBuilderForm dialog = null;
             if (controlType == "Dialog")

@@ -32,7 +32,7 @@ namespace Borders.Internal
         {
             try
             {
-                System.Web.UI.Control control = App.Internal.DesignerServices.inys.yhud(source);
+                System.Web.UI.Control control = App.Internal.DesignerServices.ActiveRenderHost.CreatePreviewCopy(source);
                 control.ID = "preview";
                 if (source is ControlBase)
                 {
@@ -44,8 +44,8 @@ namespace Borders.Internal
                         ((DesignSettings) previewBase.Options).Value = settings.Value;
                     }
                 }
-                PreviewRenderContext renderContext = App.Internal.DesignerServices.inys.vcag;
-                HtmlTextWriter writer = renderContext.jclj;
+                PreviewRenderContext renderContext = App.Internal.DesignerServices.ActiveRenderHost.Output;
+                HtmlTextWriter writer = renderContext.HtmlWriter;
                 string s = null;
                 if (fullPage)
                 {
@@ -127,7 +127,7 @@ namespace Borders.Internal
                     writer.Write("</BODY></HTML>");
                 }
                 writer.Flush();
-                return renderContext.jcli;
+                return renderContext.WrittenText;
             }
             catch (Exception)
             {

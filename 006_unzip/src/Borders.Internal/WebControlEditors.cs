@@ -194,7 +194,7 @@ namespace Borders.Internal
         public void Reset()
         {
             PreviewService previewService = PreviewService.GetInstance();
-            App.Internal.DesignerServices.inys.yhue(previewService);
+            App.Internal.DesignerServices.ActiveRenderHost.SetPreviewService(previewService);
         }
 
         public VELTELIX.Web.ClientTemplate EditClientTemplate(ITypeDescriptorContext context, IServiceProvider provider, VELTELIX.Web.ClientTemplate template, ref bool changed)

@@ -79,10 +79,10 @@ namespace App.Internal
         private readonly ListBox list = new ListBox();
 
         /// <summary>Whether an image was picked.</summary>
-        internal bool ncst;
+        internal bool Picked;
 
         /// <summary>The picked image.</summary>
-        internal string urxd;
+        internal string PickedImage;
 
         public ImageDropDown(TypeEditContext context, IWindowsFormsEditorService editorService, string value)
         {
@@ -93,8 +93,8 @@ namespace App.Internal
             list.SelectedItem = value;
             list.Click += delegate
             {
-                urxd = list.SelectedItem as string;
-                ncst = urxd != null;
+                PickedImage = list.SelectedItem as string;
+                Picked = PickedImage != null;
                 this.editorService.CloseDropDown();
             };
             Controls.Add(list);
@@ -124,7 +124,7 @@ namespace App.Internal
     /// <summary>Where the help file lies when no NuGet tools folder has it: beside VELTELIX.Web.dll.</summary>
     internal static class HelpDefaults
     {
-        public static string ywsd()
+        public static string GetAssemblyDirectory()
         {
             return Path.GetDirectoryName(typeof(HelpDefaults).Assembly.Location);
         }
@@ -134,13 +134,13 @@ namespace App.Internal
     internal static class ComInvokeHelper
     {
         /// <summary>Reads a property of a COM object.</summary>
-        public static object rvgk(object target, string name)
+        public static object GetProperty(object target, string name)
         {
             return target.GetType().InvokeMember(name, BindingFlags.GetProperty, null, target, null);
         }
 
         /// <summary>Gives the object as the given interface, or null when it does not implement it.</summary>
-        public static object rvgi(object target, Type type)
+        public static object AsInterface(object target, Type type)
         {
             return type.IsInstanceOfType(target) ? target : null;
         }
@@ -149,7 +149,7 @@ namespace App.Internal
     /// <summary>Keeps a control and the renderer the designer gave it together.</summary>
     internal static class ControlPersistence
     {
-        public static void vktk(System.Web.UI.Control control, WebControlAdapter renderer)
+        public static void AttachRenderer(System.Web.UI.Control control, WebControlAdapter renderer)
         {
             renderer.ApplyControl(control);
         }
@@ -157,7 +157,7 @@ namespace App.Internal
 
     /// <summary>A rectangle value - four sides (left, top, right, bottom) in an <see cref="IndexedState"/> - sent to the
     /// client script as an array (_fx_Rect_InitFromArray).</summary>
-    internal class mdmg : IndexedState
+    internal class RectangleState : IndexedState
     {
     }
 }

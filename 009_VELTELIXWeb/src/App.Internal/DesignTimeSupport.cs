@@ -14,7 +14,7 @@ namespace App.Internal
     internal class BorderImagesConverter : ExpandableObjectConverter
     {
         /// <summary>Set while the edit dialog of a control runs with border images.</summary>
-        internal static bool ykiy;
+        internal static bool EditingBorderImages;
 
         private readonly string[] names;
 
@@ -37,7 +37,7 @@ namespace App.Internal
         /// <summary>The border image properties of a control wrapping another control stay hidden at design time.</summary>
         internal static bool IsHiddenProperty(PropertyDescriptor descriptor)
         {
-            return descriptor.PropertyType == typeof(VELTELIX.Web.BorderImages) && !ykiy;
+            return descriptor.PropertyType == typeof(VELTELIX.Web.BorderImages) && !EditingBorderImages;
         }
 
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
@@ -107,13 +107,13 @@ namespace App.Internal
     internal class ControlDesignerBase : ControlDesigner
     {
         /// <summary>Makes sure the designer services are up before a control renders its design-time HTML.</summary>
-        internal static void eskl()
+        internal static void EnsureServices()
         {
             DesignerServices.GetService(typeof(IStringResolver));
         }
 
         /// <summary>Tells the designer host that the control changed after its edit dialog.</summary>
-        internal void eskk()
+        internal void NotifyComponentChanged()
         {
             RaiseComponentChanged(null, null, null);
         }

@@ -30,13 +30,13 @@ namespace App.Internal
             get { return options; }
         }
 
-        public static RuntimeOptions inyn
+        public static RuntimeOptions RuntimeConfig
         {
             get { return options; }
         }
 
-        /// <summary>The offline render host, else the design-time host (preview); its vcag is null when pages are served by ASP.NET.</summary>
-        public static RenderHost inys
+        /// <summary>The offline render host, else the design-time host (preview); its Output is null when pages are served by ASP.NET.</summary>
+        public static RenderHost ActiveRenderHost
         {
             get { return RenderHost.Current ?? RenderHost.Designer; }
         }
@@ -74,11 +74,11 @@ namespace App.Internal
 
         public Hashtable GetExecutionFlowData(bool reset)
         {
-            return ContextStore.pmuw(reset);
+            return ContextStore.GetTable(reset);
         }
 
         /// <summary>Creates the renderer of a control: the type itself, or the renderer class implementing the interface.</summary>
-        public static object ipnb(Type implType)
+        public static object CreateRenderer(Type implType)
         {
             EnsureInitialized();
             Type type = RendererTypes.Resolve(implType);
@@ -86,7 +86,7 @@ namespace App.Internal
         }
 
         /// <summary>Opens a compiled client script module ("JSFiles\Name.js.jm").</summary>
-        public static Stream wtyd(string name)
+        public static Stream OpenResourceStream(string name)
         {
             if (!name.EndsWith(".js.jm", StringComparison.OrdinalIgnoreCase))
             {
@@ -193,13 +193,13 @@ namespace App.Internal
         internal const string DefaultHandlerPath = "~/eo_web.ashx";
 
         /// <summary>The text of a masked edit segment as its mask takes it; marks the segment valid or not.</summary>
-        public string ouqn(VELTELIX.Web.MaskedEditSegment segment, string text)
+        public string GetSegmentText(VELTELIX.Web.MaskedEditSegment segment, string text)
         {
             return MaskSegmentProcessor.GetSegmentText(segment, text);
         }
 
         /// <summary>Starts the runtime on first use (every control's constructor calls it).</summary>
-        public void ouqd(bool designMode, object context)
+        public void EnsureStarted(bool designMode, object context)
         {
             DesignerServices.Engine.Start();
         }
@@ -255,7 +255,7 @@ namespace App.Internal
         }
 
         /// <summary>The content type of the output.</summary>
-        public string irff;
+        public string MimeType;
 
         public string Url
         {
@@ -280,13 +280,13 @@ namespace App.Internal
         private HtmlTextWriter htmlWriter;
 
         /// <summary>An HtmlTextWriter over the output (the designer's preview renders controls with it).</summary>
-        public HtmlTextWriter jclj
+        public HtmlTextWriter HtmlWriter
         {
             get { return htmlWriter ?? (htmlWriter = new HtmlTextWriter(writer)); }
         }
 
         /// <summary>The text written so far, when the output is a MemoryStream.</summary>
-        public string jcli
+        public string WrittenText
         {
             get
             {
@@ -299,7 +299,7 @@ namespace App.Internal
 
         public string ContentType
         {
-            get { return irff; }
+            get { return MimeType; }
         }
 
         public MemoryStream Content
@@ -314,7 +314,7 @@ namespace App.Internal
         [ThreadStatic]
         private static RenderHost current;
 
-        /// <summary>The design-time host of this process (DesignerServices.inys outside offline renders).</summary>
+        /// <summary>The design-time host of this process (DesignerServices.ActiveRenderHost outside offline renders).</summary>
         internal static readonly RenderHost Designer = new RenderHost(null);
 
         private OutputContext context;
@@ -341,19 +341,19 @@ namespace App.Internal
         }
 
         /// <summary>Set while an offline render (or a preview of the designer) runs.</summary>
-        public OutputContext vcag
+        public OutputContext Output
         {
             get { return Context; }
             set { Context = value; }
         }
 
         /// <summary>Registers the designer's preview service with this host.</summary>
-        public void yhue(object service)
+        public void SetPreviewService(object service)
         {
             this.service = service;
         }
 
-        public OutputContext yhuf()
+        public OutputContext GetOutput()
         {
             return Context;
         }
@@ -365,7 +365,7 @@ namespace App.Internal
 
         /// <summary>A copy of a control to render for a preview: the control's markup read back (DesignerHost.FindParent),
         /// so that it carries all the control persists - items, templates, styles - on a page of its own.</summary>
-        public System.Web.UI.Control yhud(System.Web.UI.Control control)
+        public System.Web.UI.Control CreatePreviewCopy(System.Web.UI.Control control)
         {
             System.Web.UI.Control copy;
             try
@@ -391,7 +391,7 @@ namespace App.Internal
     {
         public OutputContext CreateBinder()
         {
-            return RenderHost.Current == null ? null : RenderHost.Current.yhuf();
+            return RenderHost.Current == null ? null : RenderHost.Current.GetOutput();
         }
 
         public void BindValue(string name, string value) { throw new NotSupportedException("Design-time data binding."); }

@@ -36,7 +36,7 @@ namespace App.Internal
         }
 
         /// <summary>The spelling engine behind CacheLookup (gayont6.cs).</summary>
-        public static SpellingCache inyu
+        public static SpellingCache Spelling
         {
             get { return spellingCache; }
         }
@@ -56,7 +56,7 @@ namespace App.Internal
         /// <summary>The configured handler URL (web.config eo handler path), or null for the default virtual URL.</summary>
         public string GetHandlerUrl()
         {
-            return DesignerServices.inyn.ouqf();
+            return DesignerServices.RuntimeConfig.GetConfiguredHandlerUrl();
         }
 
         /// <summary>Makes sure the handler that serves a rendered captcha image URL is registered.</summary>
@@ -68,27 +68,27 @@ namespace App.Internal
 
     /// <summary>
     /// The spelling engine of CacheLookup: a language's word list opened by its key (loaded before by the
-    /// SpellChecker, or through ivbf), the misspelt words of a text and the suggestions for a word.
+    /// SpellChecker, or through LoadDictionary), the misspelt words of a text and the suggestions for a word.
     /// </summary>
     internal class SpellingCache
     {
         private SpellDictionary current;
 
         /// <summary>Opens the word list of a language loaded before; it serves the lookups that follow.</summary>
-        public object wuhn(string key)
+        public object OpenDictionary(string key)
         {
             current = SpellDictionary.Find(key);
             return current;
         }
 
         /// <summary>Loads the word files of a directory as the word list of a language and opens it.</summary>
-        public void ivbf(string key, string path)
+        public void LoadDictionary(string key, string path)
         {
             current = SpellDictionary.Load(key, path);
         }
 
         /// <summary>The misspelt words of a text (character index, word number, word, suggestions).</summary>
-        public ProviderEntry[] vktk(string input)
+        public ProviderEntry[] FindMisspelledWords(string input)
         {
             if (current == null)
                 return new ProviderEntry[0];
@@ -96,9 +96,9 @@ namespace App.Internal
         }
 
         /// <summary>At most <paramref name="count"/> suggestions for a word (none when the word is known).</summary>
-        public string[] veek(string word, int count)
+        public string[] GetSuggestions(string word, int count)
         {
-            ProviderEntry[] found = vktk(word);
+            ProviderEntry[] found = FindMisspelledWords(word);
             if (found.Length == 0)
                 return new string[0];
             string[] tags = found[0].Tags;

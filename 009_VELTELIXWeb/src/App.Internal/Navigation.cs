@@ -254,8 +254,8 @@ namespace App.Internal
     }
 
     /// <summary>The four paddings (left, top, right, bottom) of an item's text part or images, kept in the item state:
-    /// a rectangle (<see cref="mdmg"/>), so the define call sends it as one.</summary>
-    internal class PaddingStateBag : mdmg
+    /// a rectangle (<see cref="RectangleState"/>), so the define call sends it as one.</summary>
+    internal class PaddingStateBag : RectangleState
     {
     }
 }

@@ -73,23 +73,23 @@ namespace App.Internal
         /// <summary>Escapes text for a JavaScript string literal, quoted or not (callback scripts).</summary>
         public static string EscapeString(string text, bool addQuotes)
         {
-            return addQuotes ? xmiz(text) : Escape(text);
+            return addQuotes ? QuoteString(text) : Escape(text);
         }
 
         /// <summary>A quoted JavaScript string literal, or null when the text is null.</summary>
-        public static string xmiz(string text)
+        public static string QuoteString(string text)
         {
             return text == null ? "null" : "\"" + Escape(text) + "\"";
         }
 
-        /// <summary>As <see cref="xmiz(string)"/>; the escaping keeps it safe inside an HTML attribute too.</summary>
-        public static string xmiz(string text, bool forAttribute)
+        /// <summary>As <see cref="QuoteString(string)"/>; the escaping keeps it safe inside an HTML attribute too.</summary>
+        public static string QuoteString(string text, bool forAttribute)
         {
-            return forAttribute ? xmix(xmiz(text)) : xmiz(text);
+            return forAttribute ? EncodeAttribute(QuoteString(text)) : QuoteString(text);
         }
 
         /// <summary>Encodes a script for an HTML attribute value.</summary>
-        public static string xmix(string script)
+        public static string EncodeAttribute(string script)
         {
             return HttpUtility.HtmlAttributeEncode(script);
         }
@@ -232,7 +232,7 @@ namespace App.Internal
         private static Hashtable offline;
 
         /// <summary>Gets the table of the current request; <paramref name="reset"/> starts a new one.</summary>
-        public static Hashtable pmuw(bool reset)
+        public static Hashtable GetTable(bool reset)
         {
             HttpContext context = HttpContext.Current;
             Hashtable table = context != null ? (Hashtable)context.Items[Key] : offline;
@@ -258,7 +258,7 @@ namespace App.Internal
                 CultureInfo culture = CultureInfo.CurrentCulture;
                 DateTimeFormatInfo dates = culture.DateTimeFormat;
                 return string.Format("{0}.r.culture={{name:{1},months:{2},days:{3},firstDay:{4}}};",
-                    ScriptLibrary.ScriptNamespace, ScriptEscaper.xmiz(culture.Name),
+                    ScriptLibrary.ScriptNamespace, ScriptEscaper.QuoteString(culture.Name),
                     ToArray(dates.MonthNames), ToArray(dates.DayNames), (int)dates.FirstDayOfWeek);
             }
 
@@ -266,7 +266,7 @@ namespace App.Internal
             {
                 string[] quoted = new string[values.Length];
                 for (int i = 0; i < values.Length; i++)
-                    quoted[i] = ScriptEscaper.xmiz(values[i]);
+                    quoted[i] = ScriptEscaper.QuoteString(values[i]);
                 return "[" + string.Join(",", quoted) + "]";
             }
         }
@@ -285,7 +285,7 @@ namespace App.Internal
     /// <summary>Attaches a control sited on a design surface to the design-time editor.</summary>
     internal static class SiteHelper
     {
-        public static void ywsc(ISite site)
+        public static void AttachSite(ISite site)
         {
             IDesignerEditor editor = DesignerServices.DesignerEditor;
             if (editor != null && site.Component != null)

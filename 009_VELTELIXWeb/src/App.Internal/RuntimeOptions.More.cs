@@ -8,26 +8,26 @@ namespace App.Internal
     internal partial class RuntimeOptions
     {
         /// <summary>The configured handler URL (web.config eo/handler path) when one other than eo_web.ashx is set, else null.</summary>
-        public string ouqf()
+        public string GetConfiguredHandlerUrl()
         {
             return UsesHandler ? GetHandlerUrl() : null;
         }
 
         /// <summary>Marks the response as a file download named fileName (Content-Disposition: attachment).</summary>
-        public void ouri(object browser, HttpResponse response, string fileName)
+        public void SetDownloadHeaders(object browser, HttpResponse response, string fileName)
         {
             string encoded = HttpUtility.UrlPathEncode(fileName ?? string.Empty);
             response.AddHeader("Content-Disposition", "attachment; filename=\"" + encoded + "\"; filename*=UTF-8''" + encoded);
         }
 
         /// <summary>Adds a word to the spell checker's dictionary of a language (global: of every language).</summary>
-        public void lqkv(string lang, string word, bool global)
+        public void AddWordToDictionary(string lang, string word, bool global)
         {
             SpellCheckerRenderer.AddWordsToDictionary(global ? null : lang, word, false);
         }
 
         /// <summary>The ASPXToPDF control of the page being processed, or null.</summary>
-        public VELTELIX.Web.ASPXToPDF ourr()
+        public VELTELIX.Web.ASPXToPDF FindAspxToPdf()
         {
             Page page = HttpContext.Current == null ? null : HttpContext.Current.Handler as Page;
             if (page == null)

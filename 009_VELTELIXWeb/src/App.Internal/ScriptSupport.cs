@@ -72,7 +72,7 @@ namespace App.Internal
     {
         private StringTablePair first;
         private StringTablePair second;
-        protected MemoryStream psey;
+        protected MemoryStream sourceStream;
 
         /// <summary>Local function symbols.</summary>
         public StringTablePair First
@@ -106,7 +106,7 @@ namespace App.Internal
             }
 
             /// <summary>Copies the renames into the given table.</summary>
-            public void uppk(Hashtable target)
+            public void CopyTo(Hashtable target)
             {
                 lock (typeof(ScriptLibrary))
                 {

@@ -168,7 +168,7 @@ namespace App.Internal
             WriteStyle(writer, style, inline, null);
         }
 
-        internal static void mbkz(HtmlTextWriter writer, ElementStyle style)
+        internal static void WriteStyleAttribute(HtmlTextWriter writer, ElementStyle style)
         {
             WriteStyle(writer, style, true, null);
         }
@@ -299,7 +299,7 @@ namespace App.Internal
         }
 
         /// <summary>The HTML of each part of a grid pager (the client rebuilds the pager from them).</summary>
-        internal string[] mblg(System.Web.UI.Control pager, bool designMode)
+        internal string[] GetPagerPartsHtml(System.Web.UI.Control pager, bool designMode)
         {
             string[] parts = new string[pager.Controls.Count];
             for (int i = 0; i < parts.Length; i++)

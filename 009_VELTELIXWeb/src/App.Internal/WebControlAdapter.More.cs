@@ -79,17 +79,17 @@ namespace App.Internal
         }
 
         /// <summary>Writes an element style (class and inline style, with an extra class) into an open tag.</summary>
-        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode)
+        internal static void WriteStyleAttribute(HtmlTextWriter writer, ElementStyle style, bool designMode)
         {
             WriteStyle(writer, style, true, null);
         }
 
-        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle)
+        internal static void WriteStyleAttribute(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle)
         {
             WriteStyle(writer, style, true, null);
         }
 
-        internal static void mbkz(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle, string extraClass)
+        internal static void WriteStyleAttribute(HtmlTextWriter writer, ElementStyle style, bool designMode, string extraStyle, string extraClass)
         {
             WriteStyle(writer, style, true, extraClass);
         }

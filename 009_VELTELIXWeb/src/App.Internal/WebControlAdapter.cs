@@ -13,7 +13,7 @@ namespace App.Internal
     /// (init, load, pre-render, render) to it. The base class registers the client script modules the
     /// control needs, writes the page-wide script header once, the licence flag of the control and,
     /// when the control runs without a licence, the trial notice. Renderers of the single controls derive
-    /// from it (the DesignerServices engine picks the one named by the control, see DesignerServices.ipnb).
+    /// from it (the DesignerServices engine picks the one named by the control, see DesignerServices.CreateRenderer).
     /// </summary>
     internal partial class WebControlAdapter : IStyledRenderer
     {

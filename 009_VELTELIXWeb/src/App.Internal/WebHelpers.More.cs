@@ -8,7 +8,7 @@ namespace App.Internal
     internal static class UrlEncoder
     {
         /// <summary>Escapes the characters a URL may not hold as they are (spaces, non-ASCII ...), keeping its structure.</summary>
-        public static string gqtu(string url)
+        public static string EscapeUrl(string url)
         {
             return Uri.EscapeUriString(Uri.UnescapeDataString(url));
         }

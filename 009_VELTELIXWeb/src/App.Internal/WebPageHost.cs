@@ -117,7 +117,7 @@ namespace App.Internal
         /// <summary>Runtime.ResetState: clears the per-request render state of the control's page.</summary>
         public void ResetState(System.Web.UI.Control control)
         {
-            ContextStore.pmuw(true);
+            ContextStore.GetTable(true);
         }
 
         /// <summary>Invokes "Type.Method" of this assembly (Runtime's internal IExt entry).</summary>
@@ -152,7 +152,7 @@ namespace App.Internal
         void IWebPageHost.EndProcess(IAsyncResult result) { HandEndStaticResourceRequestAsync(result); }
         void IWebPageHost.RegisterControl(System.Web.UI.Control control) { ResetState(control); }
         object IWebPageHost.InvokeMethod(string methodName, object[] args) { return LoadAndInvoke(methodName, args); }
-        Hashtable IWebPageHost.GetSettings(bool create) { return ContextStore.pmuw(false); }
+        Hashtable IWebPageHost.GetSettings(bool create) { return ContextStore.GetTable(false); }
 
         // Members whose jobs come with the controls of the later 009 issues.
         string IWebPageHost.GetCssClass() { throw Later(); }

@@ -170,7 +170,7 @@ namespace VELTELIX.Web
 
                 if (HasState())
                 {
-                    if (App.Internal.DesignerServices.inys.vcag == null)
+                    if (App.Internal.DesignerServices.ActiveRenderHost.Output == null)
                     {
                         //we need to set the size of the divider to match the images size as close as possible.
                         Size s = Control.GetImageSize(HostBrowserWriter, value);
@@ -505,7 +505,7 @@ namespace VELTELIX.Web
 
         protected internal override string GetFallbackContent()
         {
-            Splitter clone = (Splitter)App.Internal.DesignerServices.inys.yhud(this);
+            Splitter clone = (Splitter)App.Internal.DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 
             CopyStyleAndId(this, clone);
             clone.UpdateDesignMode();

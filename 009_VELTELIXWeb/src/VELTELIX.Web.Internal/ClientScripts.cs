@@ -55,7 +55,7 @@ namespace App.Internal
 						StringWriter stringWriter = new StringWriter(buffer);
 						new LosFormatter().Serialize((System.IO.TextWriter) stringWriter,keys);
 						stringWriter.Flush();
-						styleKeys = ScriptEscaper.xmiz(buffer.ToString(),true);
+						styleKeys = ScriptEscaper.QuoteString(buffer.ToString(),true);
 					}
 					catch
 					{}
@@ -209,7 +209,7 @@ namespace App.Internal
 		{
 			get
 			{
-				return ContextStore.pmuw(false);
+				return ContextStore.GetTable(false);
 			}
 		}
 
@@ -292,7 +292,7 @@ namespace App.Internal
 						licenseScript,
 						GetObjectName(control.ClientID),
 						Emitter.GetFunctionName("_fx_DefineObject"),
-						ScriptEscaper.xmiz(control.ID),
+						ScriptEscaper.QuoteString(control.ID),
 						typeScript,
 						data});
 
@@ -358,7 +358,7 @@ namespace App.Internal
 				// encode the script so that it can be stored in a hidden field
 				script = script.Replace("\"","\\!");
 				script = script.Replace("&","\\~");
-				script = ScriptEscaper.xmix(script);
+				script = ScriptEscaper.EncodeAttribute(script);
 				script = script.Replace("<", "\\1");
 				script = script.Replace(">", "\\2");
 

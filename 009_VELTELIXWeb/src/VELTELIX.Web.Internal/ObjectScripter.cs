@@ -24,7 +24,7 @@ namespace App.Internal
 		private string constructorName;
 		private CallbackTypeInfo typeInfo;
 		private static CallbackTypeInfo[] typeInfos = new CallbackTypeInfo[]{
-			new CallbackTypeInfo(typeof(mdmg),"_fx_Rect_InitFromArray"),
+			new CallbackTypeInfo(typeof(RectangleState),"_fx_Rect_InitFromArray"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemText),"_fx_MenuItemText"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemImages),"_fx_NavigationItemImagesWrapper"),
 			new CallbackTypeInfo(typeof(VELTELIX.Web.NavigationItemStyles),"_fx_MenuItemStyles"),
@@ -223,7 +223,7 @@ namespace App.Internal
 		{
 			if (text==null)
 				text = string.Empty;
-			return ScriptEscaper.xmiz(text);
+			return ScriptEscaper.QuoteString(text);
 		}
 
 		static string SerializeValue(ScriptLibrary library,Type valueType,object value)

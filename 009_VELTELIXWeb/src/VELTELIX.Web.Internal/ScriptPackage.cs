@@ -38,7 +38,7 @@ namespace App.Internal
 			resourceName = name;
 			name = String.Format("JSFiles\\{0}.js.jm",name);
 			
-			Stream stream = DesignerServices.wtyd(name);
+			Stream stream = DesignerServices.OpenResourceStream(name);
 			using (stream)
 			{
 				// process the jm file
@@ -58,8 +58,8 @@ namespace App.Internal
 					StringReader mapReader = new StringReader(mapText);
 					nameMap.Load(mapReader);
 
-					nameMap.Prefixed.uppk(ScriptLibrary.m_overriddenNames);
-					nameMap.Plain.uppk(ScriptLibrary.m_overriddenNames);
+					nameMap.Prefixed.CopyTo(ScriptLibrary.m_overriddenNames);
+					nameMap.Plain.CopyTo(ScriptLibrary.m_overriddenNames);
 				}
 
 				// read the source code bytes
@@ -69,7 +69,7 @@ namespace App.Internal
 
 				resourceBytes = new byte[length];
 				stream.Read(resourceBytes,0,length);
-				psey = new MemoryStream(resourceBytes);
+				sourceStream = new MemoryStream(resourceBytes);
 			}
 		}
 

@@ -51,8 +51,8 @@ namespace VELTELIX.Web {
 		protected Control(Type implType) {
 			_trackers_ = _new_trackers();
 			CheckRuntimeVersion();
-			DesignerServices.inyn.ouqd(false, null);
-			_cached_impl = DesignerServices.ipnb(implType);
+			DesignerServices.RuntimeConfig.EnsureStarted(false, null);
+			_cached_impl = DesignerServices.CreateRenderer(implType);
 			GetImplementationState().ApplyControl(this);
 		}
 		/// <summary>Mark this item as being initialized so we can allow tracker initialization.</summary>
@@ -260,7 +260,7 @@ namespace VELTELIX.Web {
 			_optimizeOnPreRender(null, null);
 		}
 		internal static bool HasDesignHost() {
-			return DesignerServices.inys != null && DesignerServices.inys.vcag != null;
+			return DesignerServices.ActiveRenderHost != null && DesignerServices.ActiveRenderHost.Output != null;
 		}
 		internal bool IsDesignTimeMode() {
 			return DesignerServices.PropertyFilterHost.IsDesignMode();
@@ -275,7 +275,7 @@ namespace VELTELIX.Web {
 		protected override void Render(System.Web.UI.HtmlTextWriter writer) {
 			UpdateDesignModeFlag();
 			if(HasState() && !WebControlBase.IsRuntimeActive()) {
-				ControlDesignerBase.eskl();
+				ControlDesignerBase.EnsureServices();
 				string str = GetDesignTimeHtml();
 				writer.Write(str);
 			} else {
@@ -456,13 +456,13 @@ namespace VELTELIX.Web {
 			string title = "Edit " + ctl.GetType().Name;
 			try {
 				bool changed = false;
-				BorderImagesConverter.ykiy = useBorderImages;
+				BorderImagesConverter.EditingBorderImages = useBorderImages;
 				changed = DesignerServices.DesignerEditor.CanAcceptValue(ctl, context);
 				if(changed) {
 					if(designer is ControlDesignerBase) {
-						((ControlDesignerBase)designer).eskk();
+						((ControlDesignerBase)designer).NotifyComponentChanged();
 					} else if(designer is ControlFrameDesigner) {
-						((ControlFrameDesigner)designer).eskk();
+						((ControlFrameDesigner)designer).NotifyComponentChanged();
 					}
 					designer.UpdateDesignTimeHtml();
 				}
@@ -484,7 +484,7 @@ namespace VELTELIX.Web {
 				}
 				throw ex;
 			} finally {
-				BorderImagesConverter.ykiy = false;
+				BorderImagesConverter.EditingBorderImages = false;
 			}
 		}
 		internal static Size GetImageSize(IStyledRenderer renderer, string url) {
@@ -553,7 +553,7 @@ namespace VELTELIX.Web {
 			set {
 				Site = value;
 				if(value != null && value.DesignMode) {
-					SiteHelper.ywsc(value);
+					SiteHelper.AttachSite(value);
 				}
 			}
 		}

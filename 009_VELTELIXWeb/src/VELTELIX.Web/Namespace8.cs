@@ -330,7 +330,7 @@ namespace App.Internal
 
         public void RegisterRenderer(System.Web.UI.Control control,IStyledRenderer renderer)
         {
-            ControlPersistence.vktk(control, (WebControlAdapter)renderer);
+            ControlPersistence.AttachRenderer(control, (WebControlAdapter)renderer);
         }
 
         public string GetNamingContainerId()
@@ -731,23 +731,23 @@ namespace App.Internal
         {
             [DllImport("ole32.dll", EntryPoint = "CreateBindCtx")] static extern int CreateBindCtx(int reserved, out System.Runtime.InteropServices.UCOMIBindCtx bindContext); [DllImport("ole32.dll", EntryPoint = "GetRunningObjectTable")] static extern int GetRunningObjectTable(int reserved, out System.Runtime.InteropServices.UCOMIRunningObjectTable table); object FindRunningObject(string prefix, string suffix) { try { int fetched; System.Runtime.InteropServices.UCOMIEnumMoniker monikers; System.Runtime.InteropServices.UCOMIRunningObjectTable table; GetRunningObjectTable(0, out table); table.EnumRunning(out monikers); monikers.Reset(); System.Runtime.InteropServices.UCOMIMoniker[] moniker = new System.Runtime.InteropServices.UCOMIMoniker[1]; while (monikers.Next(1, moniker, out fetched) == 0) { System.Runtime.InteropServices.UCOMIBindCtx bindContext; CreateBindCtx(0, out bindContext); string displayName; moniker[0].GetDisplayName(bindContext, null, out displayName); if (displayName.StartsWith(prefix) && displayName.EndsWith(suffix)) { object runningObject; table.GetObject(moniker[0], out runningObject); return runningObject; } } } catch { } return null; }
             static object dte; object Dte { get { if (dte == null) { dte = FindRunningObject("!VisualStudio.DTE", System.Diagnostics.Process.GetCurrentProcess().Id.ToString(System.Globalization.CultureInfo.InvariantCulture)); } return dte; } }
-            public string GetSolutionDirectory() { try { object ide = Dte; object solution = ComInvokeHelper.rvgk(ide, "Solution"); String path = ComInvokeHelper.rvgk(solution, "FullName") as String; path = System.IO.Path.GetDirectoryName(path); return path; } catch { } return null; }
+            public string GetSolutionDirectory() { try { object ide = Dte; object solution = ComInvokeHelper.GetProperty(ide, "Solution"); String path = ComInvokeHelper.GetProperty(solution, "FullName") as String; path = System.IO.Path.GetDirectoryName(path); return path; } catch { } return null; }
             public string GetStartupProjectPath()
             {
                 try
                 {
                     object ide = Dte;
-                    Array projects = ComInvokeHelper.rvgk(ide, "ActiveSolutionProjects") as Array;
+                    Array projects = ComInvokeHelper.GetProperty(ide, "ActiveSolutionProjects") as Array;
                     if (projects == null || projects.Length == 0) return null;
                     object project = projects.GetValue(0);
-                    Object properties = ComInvokeHelper.rvgk(project, "Properties");
-                    IEnumerable propertyList = ComInvokeHelper.rvgi(properties, typeof(IEnumerable)) as IEnumerable;
+                    Object properties = ComInvokeHelper.GetProperty(project, "Properties");
+                    IEnumerable propertyList = ComInvokeHelper.AsInterface(properties, typeof(IEnumerable)) as IEnumerable;
                     foreach (Object property in propertyList)
                     {
-                        String name = ComInvokeHelper.rvgk(property, "Name") as String;
+                        String name = ComInvokeHelper.GetProperty(property, "Name") as String;
                         if (name == "FullPath")
                         {
-                            string fullPath = ComInvokeHelper.rvgk(property, "Value").ToString();
+                            string fullPath = ComInvokeHelper.GetProperty(property, "Value").ToString();
                             return fullPath;
                         }
                     }

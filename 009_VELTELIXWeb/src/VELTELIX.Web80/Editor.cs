@@ -1268,7 +1268,7 @@ namespace VELTELIX.Web
         {
             DesignerServices.PropertyFilterHost.RegisterRenderer( this, (IStyledRenderer)GetState() );
 
-            Editor tmp = (Editor)DesignerServices.inys.yhud( this );
+            Editor tmp = (Editor)DesignerServices.ActiveRenderHost.CreatePreviewCopy( this );
             CopyStyleAndId( this, tmp );
 
             tmp.UpdateDesignMode();
@@ -1337,7 +1337,7 @@ namespace VELTELIX.Web
 			GetRenderer().Open();
 
 
-			if ( DesignerServices.inys.vcag == null )
+			if ( DesignerServices.ActiveRenderHost.Output == null )
 			{
 				// Build dialog content info
 				ArrayList	infoList = mDialogContentList;

@@ -342,7 +342,7 @@ namespace VELTELIX.Web
 	  protected internal override string GetFallbackContent() {
 	    DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 	    
-		Rating tempRate = (Rating)DesignerServices.inys.yhud(this);
+		Rating tempRate = (Rating)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 			CopyStyleAndId(this, tempRate);
       tempRate.UpdateDesignMode();
 			string result = tempRate.GetLifecycle().GetTagName9();

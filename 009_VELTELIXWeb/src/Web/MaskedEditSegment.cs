@@ -197,7 +197,7 @@ namespace VELTELIX.Web
 				string text = SerializableStateBag.GetString(ReadState(), 1, (string)null);
 				if (( ownerCollection != null ) && ( ownerCollection.Owner != null ) && !ownerCollection.Owner.IsSynced() && !WebControlBase.IsRuntimeActive())
 				{
-					text = DesignerServices.inyn.ouqn(this, text);
+					text = DesignerServices.RuntimeConfig.GetSegmentText(this, text);
 				}
 				return text;
 			}
@@ -352,7 +352,7 @@ namespace VELTELIX.Web
 				if (!this._dirty)
 				{
 					string text = SerializableStateBag.GetString(ReadState(), 1, (string)null);
-					DesignerServices.inyn.ouqn(this, text);
+					DesignerServices.RuntimeConfig.GetSegmentText(this, text);
 				}
 				return this._isValid;
 			}

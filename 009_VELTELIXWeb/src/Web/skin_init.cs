@@ -52,7 +52,7 @@ namespace App.Internal
 		private static VELTELIX.Web.ToolBar CreateToolBar(string skin_id, string description)
 		{
 			VELTELIX.Web.ToolBar v = new VELTELIX.Web.ToolBar();
-			v.uyll();
+			v.MarkAsSkin();
 			skin_table_[skin_id] = v;
 			v.ControlSkinID = skin_id;
 			v.DesignOptions.Description = description;

@@ -71,7 +71,7 @@ public class AJAXUploader : WebControl, INamingContainer, IKeyHandler, IPostBack
 
     protected internal override string GetFallbackContent(){
         DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
-        AJAXUploader ext = (AJAXUploader)DesignerServices.inys.yhud(this);
+        AJAXUploader ext = (AJAXUploader)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
         CopyStyleAndId(this, ext);
         string s = ext.UICore.GetTagName12();
         return s;

@@ -70,7 +70,7 @@ namespace VELTELIX.Web
     {
       get
       {
-        return DesignerServices.inyn.ourr();
+        return DesignerServices.RuntimeConfig.FindAspxToPdf();
       }
     }
 
@@ -106,7 +106,7 @@ namespace VELTELIX.Web
       Uri pageUrl=Page.Request.Url;
       String baseUrl=String.Format("{0}://{1}{2}",pageUrl.Scheme,pageUrl.Authority,pageUrl.
       AbsolutePath);
-      baseUrl=UrlEncoder.gqtu(baseUrl);
+      baseUrl=UrlEncoder.EscapeUrl(baseUrl);
       PdfBridge.EnsureLoaded();
       PdfBridge.SetBaseUrl(baseUrl);
       if(BeforeRender!=null)BeforeRender(this,EventArgs.Empty);
@@ -147,7 +147,7 @@ namespace VELTELIX.Web
         response.ContentType="application/pdf";
         if(ResultAsDownload)
         {
-          DesignerServices.inyn.ouri(state,response,resultFileName);
+          DesignerServices.RuntimeConfig.SetDownloadHeaders(state,response,resultFileName);
         }
       }
     }

@@ -109,19 +109,19 @@ namespace VELTELIX.Web {
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property)]
 		public class DefaultClientTemplateAttribute : Attribute{
-		private string knos;
+		private string templateText;
 		/// <summary>
 		/// Initializes a new instance of the DefaultClientTemplateAttribute class using the specified client template.
 		/// </summary>
 		/// <param name="template">The template string.</param>
 		public DefaultClientTemplateAttribute(string template){
-			knos=template;
+			templateText=template;
 		}
 		/// <summary>
 		/// Gets the client template of this attribute.
 		/// </summary>
 		public string Value{
-			get{return knos;}
+			get{return templateText;}
 		}
 	}
 

@@ -286,7 +286,7 @@ namespace App.Internal
             {
                 return a;
             }
-            return HelpDefaults.ywsd();
+            return HelpDefaults.GetAssemblyDirectory();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

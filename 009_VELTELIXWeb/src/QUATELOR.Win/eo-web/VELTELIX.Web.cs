@@ -219,7 +219,7 @@ namespace VELTELIX.Web {
 			if(!Visible && !dirty) return null;
 			bool hasValue = false;
 			string[] urls = new string[6];
-			string[] defaults = App.Internal.DesignerServices.inyo.enpp();
+			string[] defaults = App.Internal.DesignerServices.CheckBoxImages.enpp();
 			App.Internal.IStyledRenderer renderer = (App.Internal.IStyledRenderer) treeView.GetState();
 			for(int j=0;j<urls.Length;j++) {
 				urls[j] = treeView.GetCheckBoxImageUrl(j);

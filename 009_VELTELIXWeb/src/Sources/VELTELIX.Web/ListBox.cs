@@ -1081,7 +1081,7 @@ namespace VELTELIX.Web {
         protected internal override string GetFallbackContent() {
             DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 
-            ListBox copiedControl = (ListBox)DesignerServices.inys.yhud(this);
+            ListBox copiedControl = (ListBox)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
             CopyStyleAndId(this, copiedControl);
 
             copiedControl.UpdateDesignMode();

@@ -31,7 +31,7 @@ namespace App.Internal
 		{
 			base.ConfigureScripts();
 			if (DesignerServices.PropertyFilterHost.IsAttached(this.HostControl) &&
-				DesignerServices.inys.vcag == null)
+				DesignerServices.ActiveRenderHost.Output == null)
 				return;
 
 			RenderCssFile(this.Splitter, false);
@@ -125,7 +125,7 @@ namespace App.Internal
 			output.WriteLine("</table>");
 			RenderAttributes(output);
 
-			if (IsDesignMode() && DesignerServices.inys.vcag == null)
+			if (IsDesignMode() && DesignerServices.ActiveRenderHost.Output == null)
 				return;
 
 			bool hasClientEvents = NeedClientSide(output);

@@ -130,8 +130,8 @@ namespace App.Internal {
 		public bool EditText(TypeEditContext context, IWindowsFormsEditorService editorService, ref string value) {
 			using (ImageDropDown auo = new ImageDropDown(context, editorService, value)) {
 				editorService.DropDownControl(auo);
-				if (auo.ncst) {
-					value = auo.urxd;
+				if (auo.Picked) {
+					value = auo.PickedImage;
 					return true;
 				}
 			}

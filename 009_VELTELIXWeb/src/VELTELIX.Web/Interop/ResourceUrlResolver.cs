@@ -27,8 +27,8 @@ namespace App.Internal
 			if (useVirtualUrl) return url;
 
 			OutputContext ctx = null;
-			if (DesignerServices.inys!=null) {
-				ctx = DesignerServices.inys.yhuf();
+			if (DesignerServices.ActiveRenderHost!=null) {
+				ctx = DesignerServices.ActiveRenderHost.GetOutput();
 			}
 
 			if (ctx != null) return url;

@@ -16,7 +16,7 @@ namespace App.Internal
         {
             base.ConfigureScripts();
 
-            if(!IsDesignMode() || DesignerServices.inys.vcag != null)
+            if(!IsDesignMode() || DesignerServices.ActiveRenderHost.Output != null)
             {
                 RenderCssFile(this.ToolBar, false);
                 AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");//TOOLBAR_SCRIPT

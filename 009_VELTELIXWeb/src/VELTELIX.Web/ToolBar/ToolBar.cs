@@ -207,7 +207,7 @@ namespace VELTELIX.Web
         }
 
         /// <summary>Marks this tool bar as a built-in skin (ToolBarPresets).</summary>
-        internal void uyll()
+        internal void MarkAsSkin()
         {
             isSkin = true;
         }

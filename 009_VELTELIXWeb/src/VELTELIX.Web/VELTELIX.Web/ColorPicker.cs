@@ -170,7 +170,7 @@ namespace VELTELIX.Web
 		protected internal override string GetFallbackContent()
 		{
 			DesignerServices.PropertyFilterHost.RegisterRenderer( this , (IStyledRenderer)GetState() );
-			ColorPicker copy = (ColorPicker)DesignerServices.inys.yhud( this );
+			ColorPicker copy = (ColorPicker)DesignerServices.ActiveRenderHost.CreatePreviewCopy( this );
 			CopyStyleAndId( this , copy );
 			copy.UpdateDesignMode();
 			return copy.GetRenderer().GetTagName3();

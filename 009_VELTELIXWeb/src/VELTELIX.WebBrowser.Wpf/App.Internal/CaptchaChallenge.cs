@@ -221,7 +221,7 @@ namespace App.Internal
         {
             //Get file name
             string value = string.Format("Captcha\\Voices.{0}.mp3", c);
-            Stream file1 = DesignerServices.wtyd(value);
+            Stream file1 = DesignerServices.OpenResourceStream(value);
 
             //Load and decode
             try

@@ -422,7 +422,7 @@ namespace VELTELIX.Web
 		protected internal override string GetFallbackContent()
 		{
 			DesignerServices.PropertyFilterHost.RegisterRenderer(this,(IStyledRenderer)GetState());
-			ProgressBar newControl = (ProgressBar)DesignerServices.inys.yhud(this);
+			ProgressBar newControl = (ProgressBar)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 			// Save control specific information to the new object 
 			CopyStyleAndId(this, newControl);
 			newControl.UpdateDesignMode();

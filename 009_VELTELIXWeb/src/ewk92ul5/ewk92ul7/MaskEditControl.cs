@@ -64,7 +64,7 @@ namespace App.Internal
 		{
 			base.ConfigureScripts();
 			if(!DesignerServices.PropertyFilterHost.IsAttached(HostControl) || 
-				DesignerServices.inys.vcag!=null)
+				DesignerServices.ActiveRenderHost.Output!=null)
 			{
 				RenderCssFile(MaskedEdit,false);
 				AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");

@@ -8,7 +8,7 @@ namespace App.Internal
 		public static void RenderPager(GridRenderer renderer,VELTELIX.Web.Grid grid,System.Web.UI.HtmlTextWriter writer,System.Web.UI.Control pager,bool designMode)
 		{
 			IGridRenderer gridRenderer=grid;
-			string[] headers=renderer.mblg(pager,designMode);
+			string[] headers=renderer.GetPagerPartsHtml(pager,designMode);
 			gridRenderer.SetHeaders(headers);
 			
 			System.Web.UI.Control placeHolder;
@@ -169,7 +169,7 @@ namespace App.Internal
 			buffer.HtmlWriter.Write(string.Format("<input type=\"text\" id=\"{0}_gototb\" ",
 				grid.ClientID));
 			
-			WebControlAdapter.mbkz(buffer.HtmlWriter,grid.GoToBoxStyle);
+			WebControlAdapter.WriteStyleAttribute(buffer.HtmlWriter,grid.GoToBoxStyle);
 			buffer.HtmlWriter.Write(" size=\"9\" />");
 			return buffer.Reset(false);
 		}

@@ -705,7 +705,7 @@ public class ComboBox : WebControl, IPostBackDataHandler, IPairSink
     protected internal override string GetFallbackContent()
     {
         DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)this.GetState());
-        ComboBox copy = (ComboBox)DesignerServices.inys.yhud(this);
+        ComboBox copy = (ComboBox)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
         this.CopyStyleAndId(this, copy);
         copy.UpdateDesignMode();
         string html = copy.GetRenderer().GetTagName4();

@@ -33,7 +33,7 @@ namespace App.Internal
 		{
 			base.ConfigureScripts();
 			#region Include Scripts & Style Sheets
-			if (!(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.inys.vcag == null))
+			if (!(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.ActiveRenderHost.Output == null))
 			{
 				RenderCssFile(DialogControl,false) ;
 				AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
@@ -221,7 +221,7 @@ namespace App.Internal
 			}
 
 			tw.Write( "><tr><td height=\"100%\"" ) ;
-			WebControlAdapter.mbkz(
+			WebControlAdapter.WriteStyleAttribute(
 				tw
 				, c.ContentStyleActive
 				, ! isModuleDialogResponse
@@ -283,7 +283,7 @@ namespace App.Internal
 			bool positionRelative = false ;
 			
 			w.Write( "{0} " , open ) ;
-			WebControlAdapter.mbkz(
+			WebControlAdapter.WriteStyleAttribute(
 				w
 				, c.HeaderStyleActive
 				, ! isModuleDialogResponse
@@ -448,7 +448,7 @@ namespace App.Internal
 			w.Write( "{0} id=\"{1}_footer\" " , open , c.ClientID ) ;
 			if( ! isModuleDialogResponse )
 				w.Write( "style=\"text-align:center\" " ) ;
-			WebControlAdapter.mbkz(
+			WebControlAdapter.WriteStyleAttribute(
 				w
 				, c.FooterStyleActive
 				, ! isModuleDialogResponse
@@ -487,7 +487,7 @@ namespace App.Internal
 						case MsgBoxButtonType.Custom:
 						{
 							w.Write( "<div {0} " , call ) ;
-							WebControlAdapter.mbkz( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
+							WebControlAdapter.WriteStyleAttribute( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
 							w.Write( ">" ) ;
 							w.Write( btn.Text ) ;
 							w.Write( "</div>" ) ;
@@ -496,7 +496,7 @@ namespace App.Internal
 						case MsgBoxButtonType.LinkButton:
 						{
 							w.Write( "<a href=\"javascript:void(0);\" {0} " , call ) ;
-							WebControlAdapter.mbkz( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
+							WebControlAdapter.WriteStyleAttribute( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
 							w.Write( ">" ) ;
 							w.Write( btn.Text ) ;
 							w.Write( "</a>" ) ;
@@ -508,7 +508,7 @@ namespace App.Internal
 								"<img {0} src=\"{1}\" "
 								, call
 								, ( isModuleDialogResponse ? GetStyleName( btn.Text ) : GetClientScript( btn.Text ) ) ) ;
-							WebControlAdapter.mbkz( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
+							WebControlAdapter.WriteStyleAttribute( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
 							w.Write( " />" ) ;
 							break ;
 						}
@@ -518,7 +518,7 @@ namespace App.Internal
 								"<input type=\"button\" {0} value=\"{1}\" "
 								, call
 								, System.Web.HttpUtility.HtmlEncode( btn.Text ) ) ;
-							WebControlAdapter.mbkz( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
+							WebControlAdapter.WriteStyleAttribute( w , box.MsgBoxButtonStyle , !isModuleDialogResponse ) ;
 							w.Write( " />" ) ;
 							break ;
 						}
@@ -612,7 +612,7 @@ namespace App.Internal
 						, DialogControl.ClientID
 						) ;
 					w.Write( "<td valign=\"top\" " ) ;
-					WebControlAdapter.mbkz( w , msgBox.MsgBoxIconStyle , ! isModuleDialogResponse ) ;
+					WebControlAdapter.WriteStyleAttribute( w , msgBox.MsgBoxIconStyle , ! isModuleDialogResponse ) ;
 					w.Write(
 						"><img id=\"{0}_msg_i\" alt=\"\""
 						, DialogControl.ClientID
@@ -631,7 +631,7 @@ namespace App.Internal
 						"<td valign=\"top\" id=\"{0}_msg_t\" "
 						, DialogControl.ClientID
 						) ;
-					WebControlAdapter.mbkz(
+					WebControlAdapter.WriteStyleAttribute(
 						w
 						, msgBox.MsgBoxTextStyle
 						, !isModuleDialogResponse
@@ -648,7 +648,7 @@ namespace App.Internal
 					"<div id=\"{0}_msg_t\""
 					, DialogControl.ClientID
 					) ;
-				WebControlAdapter.mbkz(
+				WebControlAdapter.WriteStyleAttribute(
 					w
 					, msgBox.MsgBoxTextStyle
 					, !isModuleDialogResponse
@@ -692,7 +692,7 @@ namespace App.Internal
 						, DialogControl.ClientID
 						, contentUrl
 						) ;
-					WebControlAdapter.mbkz(
+					WebControlAdapter.WriteStyleAttribute(
 						w
 						, c.ContentFrameStyle
 						, !isModuleDialogResponse );

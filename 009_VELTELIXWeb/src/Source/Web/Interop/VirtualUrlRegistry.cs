@@ -195,8 +195,8 @@ namespace App.Internal {
 
 				response.AppendHeader("Content-Type", contentType);
 			} else {
-				OutputContext context = DesignerServices.inys.yhuf();
-				context.irff = contentType;
+				OutputContext context = DesignerServices.ActiveRenderHost.GetOutput();
+				context.MimeType = contentType;
 			}
 		}
 
@@ -231,9 +231,9 @@ namespace App.Internal {
 					if (overridePath!=null) return overridePath;
 
 					if (url == null) {
-						if (DesignerServices.inyn!=null) {
-							if (DesignerServices.inyn.UsesHandler) 
-								url = DesignerServices.inyn.GetHandlerUrl() + "?id=" +  id.ToString();
+						if (DesignerServices.RuntimeConfig!=null) {
+							if (DesignerServices.RuntimeConfig.UsesHandler) 
+								url = DesignerServices.RuntimeConfig.GetHandlerUrl() + "?id=" +  id.ToString();
 							else 
 								url = HandlerUrlPrefix +  id.ToString();
 						} else url = HandlerUrlPrefix +  id.ToString();

@@ -52,7 +52,7 @@ namespace App.Internal
 			if (s != null)
 				s = ctl.ResolveUrl(s);
 			else
-				s = DesignerServices.inyn.ouqf();
+				s = DesignerServices.RuntimeConfig.GetConfiguredHandlerUrl();
 			if (s == null)
 				s = GetHandlerUrl();
 			else
@@ -216,7 +216,7 @@ namespace App.Internal
 			response.ClearHeaders();
 			response.ClearContent();
 			response.ContentType = "application/x-force-download";
-			DesignerServices.inyn.ouri(browser, response, s2);
+			DesignerServices.RuntimeConfig.SetDownloadHeaders(browser, response, s2);
 			try
 			{
 				byte[] array = new byte[51200];

@@ -543,7 +543,7 @@ namespace VELTELIX.Web
         protected internal override string GetFallbackContent()
         {
             DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
-            FileExplorer node = (FileExplorer)DesignerServices.inys.yhud(this);
+            FileExplorer node = (FileExplorer)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
             CopyStyleAndId(this, node);
 
             node.UpdateDesignMode();

@@ -14,7 +14,7 @@ namespace App.Internal{
         protected override void ConfigureScripts(){
             base.ConfigureScripts();
 
-            if(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.inys.vcag == null)return;
+            if(DesignerServices.PropertyFilterHost.IsAttached(HostControl) && DesignerServices.ActiveRenderHost.Output == null)return;
            
             RenderCssFile(ExplorerControl , false);
             AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");

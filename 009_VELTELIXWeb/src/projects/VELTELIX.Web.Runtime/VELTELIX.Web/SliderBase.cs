@@ -616,7 +616,7 @@ namespace VELTELIX.Web
         {
             DesignerServices.PropertyFilterHost.RegisterRenderer(this, (IStyledRenderer)GetState());
 
-            SliderBase wc = (SliderBase)DesignerServices.inys.yhud(this);
+            SliderBase wc = (SliderBase)DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
             CopyStyleAndId(this, wc);
             wc.UpdateDesignMode();
 

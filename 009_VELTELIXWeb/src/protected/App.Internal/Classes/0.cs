@@ -428,8 +428,8 @@ namespace App.Internal
         private static void WriteStyleBlock(CssBlock2 block, Page page, HtmlTextWriter writer, BaseNavigator navigator)
         {
             OutputContext output = null;
-            if (DesignerServices.inys != null)
-                output = DesignerServices.inys.yhuf();
+            if (DesignerServices.ActiveRenderHost != null)
+                output = DesignerServices.ActiveRenderHost.GetOutput();
             if (output != null)
             {
                 output.Writer.Write(block.Css);

@@ -21,7 +21,7 @@ namespace App.Internal
 
 		public string FormatText(string text, bool flag)
 		{
-			return ScriptEscaper.xmiz(text, flag);
+			return ScriptEscaper.QuoteString(text, flag);
 		}
 
 		public string Quote(string name)

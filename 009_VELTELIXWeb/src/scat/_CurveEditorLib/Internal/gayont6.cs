@@ -8,22 +8,22 @@ namespace App.Internal
 
 		public CacheLookup(string key)
 		{
-            handle = DesignerServices.inyu.wuhn(key);
+            handle = DesignerServices.Spelling.OpenDictionary(key);
 		}
 		
 		public static void SetEntry(string content, string path)
 		{
-			DesignerServices.inyu.ivbf(content, path);
+			DesignerServices.Spelling.LoadDictionary(content, path);
 		}
 
 		public ProviderEntry[] FindEntries(string input)
 		{
-			return DesignerServices.inyu.vktk(input);
+			return DesignerServices.Spelling.FindMisspelledWords(input);
 		}
 
 		public string[] GetValues(string input, int group)
 		{
-			return DesignerServices.inyu.veek(input, group);
+			return DesignerServices.Spelling.GetSuggestions(input, group);
 		}
 	}
 

@@ -76,7 +76,7 @@ namespace App.Internal {
             base.ConfigureScripts();
 
             if (!DesignerServices.PropertyFilterHost.IsAttached(HostControl) ||
-                DesignerServices.inys.vcag != null) {
+                DesignerServices.ActiveRenderHost.Output != null) {
                 RenderCssFile(BarControl, false);
                 AddScriptFeature("32F403C0-44D7-4D40-AC53-1A5C3B1DCAA6");
                 AddScriptFeature("07112A06-6CEB-4A35-B9DE-2B5621D4AC71");

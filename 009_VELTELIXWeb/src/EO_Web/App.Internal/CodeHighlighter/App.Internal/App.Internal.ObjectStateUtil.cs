@@ -36,7 +36,7 @@ namespace App.Internal
 
 		private static StateEntry GetRootState(string cookieName, string encodedState)
 		{
-			Hashtable cache = ContextStore.pmuw(false);
+			Hashtable cache = ContextStore.GetTable(false);
 
 			if (encodedState == null)
 			{

@@ -570,7 +570,7 @@ namespace VELTELIX.Web
         /// </summary>
         public static void AddCustomWord(string lang, string word, bool @global)
         {
-            DesignerServices.inyn.lqkv(lang, word, @global);
+            DesignerServices.RuntimeConfig.AddWordToDictionary(lang, word, @global);
         }
 
         /// <summary>
