@@ -22,109 +22,109 @@ namespace App.Internal
 	{
 		public SkinCatalog() { }
 
-		static SkinNavigatorCollection sxoo;
-		static SkinNavigatorCollection sxop;
-		static SkinNavigatorCollection sxoq;
-		static SkinNavigatorCollection sxor;
-		static SkinNavigatorCollection sxos;
+		static SkinNavigatorCollection menuSkins;
+		static SkinNavigatorCollection slideMenuSkins;
+		static SkinNavigatorCollection tabStripSkins;
+		static SkinNavigatorCollection treeViewSkins;
+		static SkinNavigatorCollection toolBarSkins;
 
 		
 		static SkinCatalog()
 		{
-			sxoo = new SkinNavigatorCollection(NavigatorType.Menu);
-			sxop = new SkinNavigatorCollection(NavigatorType.SlideMenu);
-			sxoq = new SkinNavigatorCollection(NavigatorType.TabStrip);
-			sxor = new SkinNavigatorCollection(NavigatorType.TreeView);
-			sxos = new SkinNavigatorCollection(NavigatorType.ToolBar);
-			aadf();
-			aadr();
-			aadz();
-			aaek();
+			menuSkins = new SkinNavigatorCollection(NavigatorType.Menu);
+			slideMenuSkins = new SkinNavigatorCollection(NavigatorType.SlideMenu);
+			tabStripSkins = new SkinNavigatorCollection(NavigatorType.TabStrip);
+			treeViewSkins = new SkinNavigatorCollection(NavigatorType.TreeView);
+			toolBarSkins = new SkinNavigatorCollection(NavigatorType.ToolBar);
+			AddMenuSkins();
+			AddSlideMenuSkins();
+			AddTabStripSkins();
+			AddTreeViewSkins();
 		}
 
 		
-		static void aadf()
+		static void AddMenuSkins()
 		{
 			VELTELIX.Web.Menu sem;
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadg(sem);
-			sxoo["MSDN"] = sem;
+			ApplyMenuMsdn(sem);
+			menuSkins["MSDN"] = sem;
 			sem.DesignOptions.Description = "<b>MSDN</b> skin creates menu that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadh(sem, false);
-			sxoo["Office2003"] = sem;
+			ApplyMenuOffice2003(sem, false);
+			menuSkins["Office2003"] = sem;
 			sem.DesignOptions.Description = "<b>Office2003</b> skin replicates Office 2003 menu style with side image and glide effects.";
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadi(sem, false);
-			sxoo["Office2003_XPStyle"] = sem;
+			ApplyMenuOffice2003XPStyle(sem, false);
+			menuSkins["Office2003_XPStyle"] = sem;
 			sem.DesignOptions.Description = "<b>Office2003_XPStyle</b> skin replicates Microsoft Office 2003 XP Theme mode menu style with side image and glide effects.";
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadi(sem, true);
-			sxoo["Office2003_XPStyle_RTL"] = sem;
+			ApplyMenuOffice2003XPStyle(sem, true);
+			menuSkins["Office2003_XPStyle_RTL"] = sem;
 			sem.RightToLeft = true;
 			sem.DesignOptions.Left = 150;
 			sem.DesignOptions.Description = "<b>Office2003_XPStyle_RTL</b> skin renders from right to left. Start from this skin if you work with Hebrew or Arabic languages.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadj(sem);
-			sxoo["OfficeXP"] = sem;
+			ApplyMenuOfficeXP(sem);
+			menuSkins["OfficeXP"] = sem;
 			sem.DesignOptions.Description = "<b>OfficeXP</b> skin replicates Microsoft Office XP menu style with side image and fade effects.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aado(sem);
-			sxoo["Windows_Vista"] = sem;
+			ApplyMenuWindowsVista(sem);
+			menuSkins["Windows_Vista"] = sem;
 			sem.DesignOptions.Description = "<b>Windows_Vista</b>: Windows Vista style menu. Please maximize Menu Builder for better viewing this menu.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadk(sem);
-			sxoo["RoundCorners"] = sem;
+			ApplyMenuRoundCorners(sem);
+			menuSkins["RoundCorners"] = sem;
 			sem.DesignOptions.Description = "<b>RoundCorners</b>: RoundCorners uses images and CSS style to implement a menu with round corners.";
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadl(sem);
-			sxoo["Simple3D"] = sem;
+			ApplyMenuSimple3D(sem);
+			menuSkins["Simple3D"] = sem;
 			sem.DesignOptions.Description = "<b>Simple3D</b> uses CSS border attributes to implement a 3D looking menu.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadm(sem);
-			sxoo["RedTabs"] = sem;
+			ApplyMenuRedTabs(sem);
+			menuSkins["RedTabs"] = sem;
 			sem.DesignOptions.Description = "<b>RedTabs</b> uses horizontal sub menu to achieve a tab style menu.";
 			
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadn(sem);
-			sxoo["Style1"] = sem;
+			ApplyMenuStyle1(sem);
+			menuSkins["Style1"] = sem;
 			sem.DesignOptions.Description = "<b>Style1</b>: simple and clean. This skin features normal style, hover style and selected style.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadp(sem);
-			sxoo["Style2"] = sem;
+			ApplyMenuStyle2(sem);
+			menuSkins["Style2"] = sem;
 			sem.DesignOptions.Description = "<b>Style2</b>: another simple style.";
 
 			sem = new VELTELIX.Web.Menu();
 			sem.ApplySkinOverride();
-			aadq(sem);
-			sxoo["Style3"] = sem;
+			ApplyMenuStyle3(sem);
+			menuSkins["Style3"] = sem;
 			sem.DesignOptions.Description = "<b>Style3</b>: another simple style.";
 
 		}
 
 		
-		static void aadg(VELTELIX.Web.Menu bar)
+		static void ApplyMenuMsdn(VELTELIX.Web.Menu bar)
 		{
 			VELTELIX.Web.MenuItem sen;
 			
@@ -153,7 +153,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadh(VELTELIX.Web.Menu bas, bool bat)
+		static void ApplyMenuOffice2003(VELTELIX.Web.Menu bas, bool bat)
 		{
 			bas.CheckIconUrl = "OfficeCheckIcon";
 			bas.Width = System.Web.UI.WebControls.Unit.Parse("200px");
@@ -221,9 +221,9 @@ namespace App.Internal
 		}
 
 		
-		static void aadi(VELTELIX.Web.Menu bau, bool bav)
+		static void ApplyMenuOffice2003XPStyle(VELTELIX.Web.Menu bau, bool bav)
 		{
-			aadh(bau, bav);
+			ApplyMenuOffice2003(bau, bav);
 			bau.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#ABC7F6");		
 			//TopLevelItem
 			VELTELIX.Web.MenuItem sfm;
@@ -270,9 +270,9 @@ namespace App.Internal
 		}
 
 		
-		static void aadj(VELTELIX.Web.Menu baw)
+		static void ApplyMenuOfficeXP(VELTELIX.Web.Menu baw)
 		{
-			aadh(baw, false);
+			ApplyMenuOffice2003(baw, false);
 			VELTELIX.Web.MenuItem sfp;
 			sfp = baw.LookItems.TopLevelItem;
 			sfp.SubMenu.SideImage = "OfficeXPSideBar";
@@ -289,7 +289,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadk(VELTELIX.Web.Menu bax)
+		static void ApplyMenuRoundCorners(VELTELIX.Web.Menu bax)
 		{
 			VELTELIX.Web.MenuItem sfr;
 			bax.Width = new System.Web.UI.WebControls.Unit("200px");
@@ -453,7 +453,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadl(VELTELIX.Web.Menu bay)
+		static void ApplyMenuSimple3D(VELTELIX.Web.Menu bay)
 		{
 			VELTELIX.Web.MenuItem  sfs;
 			bay.Width =new  System.Web.UI.WebControls.Unit("500px");
@@ -494,7 +494,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadm(VELTELIX.Web.Menu baz)
+		static void ApplyMenuRedTabs(VELTELIX.Web.Menu baz)
 		{
 			VELTELIX.Web.MenuItem  sfq;
 			baz.Width = new  System.Web.UI.WebControls.Unit("300px");
@@ -613,7 +613,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadn(VELTELIX.Web.Menu bba)
+		static void ApplyMenuStyle1(VELTELIX.Web.Menu bba)
 		{
 			VELTELIX.Web.MenuItem  sfr;
 			bba.Orientation = VELTELIX.Web.Orientation.Vertical;
@@ -643,7 +643,7 @@ namespace App.Internal
 		}
 
 		
-		static void aado(VELTELIX.Web.Menu bbb)
+		static void ApplyMenuWindowsVista(VELTELIX.Web.Menu bbb)
 		{
 			bbb.Width = new  System.Web.UI.WebControls.Unit("300px");
 			bbb.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
@@ -711,7 +711,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadp(VELTELIX.Web.Menu bbc)
+		static void ApplyMenuStyle2(VELTELIX.Web.Menu bbc)
 		{
 			//Menu
 			bbc.Width = new  System.Web.UI.WebControls.Unit("150px");
@@ -750,7 +750,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadq(VELTELIX.Web.Menu bbd)
+		static void ApplyMenuStyle3(VELTELIX.Web.Menu bbd)
 		{
 			bbd.Width = new  System.Web.UI.WebControls.Unit("300px");
 			
@@ -799,60 +799,60 @@ namespace App.Internal
 		}
 
 		
-		static void aadr()
+		static void AddSlideMenuSkins()
 		{
 			VELTELIX.Web.SlideMenu sfs;
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();
-			aads(sfs);
-			sxop["Phthalo_Green"] = sfs;
+			ApplySlideMenuPhthaloGreen(sfs);
+			slideMenuSkins["Phthalo_Green"] = sfs;
 			sfs.DesignOptions.Description = "<b>Phthalo_Green</b> demonstrates the basic feature of VELTELIX.Web Slide Menu.";
 			
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();
-			aadt(sfs);
-			sxop["WindowsXP_Blue"] = sfs;
+			ApplySlideMenuWindowsXPBlue(sfs);
+			slideMenuSkins["WindowsXP_Blue"] = sfs;
 			sfs.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>false</font> so that each pane can expand/collapse independently.";
 
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();
-			aadu(sfs);
-			sxop["WindowsXP_Blue_SingleExpand"] = sfs;
+			ApplySlideMenuWindowsXPBlueSingleExpand(sfs);
+			slideMenuSkins["WindowsXP_Blue_SingleExpand"] = sfs;
 			sfs.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>true</font> so that only one pane can be expanded at any time.";
 
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();
-			aadv(sfs);
-			sxop["NewsSlide"] = sfs;
+			ApplySlideMenuNewsSlide(sfs);
+			slideMenuSkins["NewsSlide"] = sfs;
 			sfs.DesignOptions.Description = "<b>NewsSlide</b> is a simple sliding menu with any arbitrary HTML code in the sliding pane.";
 			
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();
-			aadw(sfs);
-			sxop["Outlook2003"] = sfs;
+			ApplySlideMenuOutlook2003(sfs);
+			slideMenuSkins["Outlook2003"] = sfs;
 			sfs.DesignOptions.Description = "<b>Outlook2003</b> duplicates outlook 2003's navigation pane.";
 			
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();			
-			aadx(sfs,true);
-			sxop["Style1"] = sfs;
+			ApplySlideMenuStyle1Or2(sfs,true);
+			slideMenuSkins["Style1"] = sfs;
 			sfs.DesignOptions.Description = "<b>Style1</b>: A simple slide menu with <b>SingleExpand</b> set to false.";
 			
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();									
-			aadx(sfs,false);
-			sxop["Style2"] = sfs;
+			ApplySlideMenuStyle1Or2(sfs,false);
+			slideMenuSkins["Style2"] = sfs;
 			sfs.DesignOptions.Description = "<b>Style2</b>: Another simple slide menu with <b>SingleExpand</b> set to false.";
 			
 			sfs = new VELTELIX.Web.SlideMenu();
 			sfs.ApplySkinOverride();						
-			aady(sfs);
-			sxop["Style3"] = sfs;									
+			ApplySlideMenuStyle3(sfs);
+			slideMenuSkins["Style3"] = sfs;									
 			sfs.DesignOptions.Description = "<b>Style3</b>: A simple style usings CSS and background images.";
 		}
 
 		
-		static void aads(VELTELIX.Web.SlideMenu bbe)
+		static void ApplySlideMenuPhthaloGreen(VELTELIX.Web.SlideMenu bbe)
 		{
 			bbe.SlidePaneHeight = 120;
 			
@@ -904,7 +904,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadt(VELTELIX.Web.SlideMenu bbf)
+		static void ApplySlideMenuWindowsXPBlue(VELTELIX.Web.SlideMenu bbf)
 		{
 			bbf.SingleExpand = false;
 			bbf.Width = new System.Web.UI.WebControls.Unit(195,System.Web.UI.WebControls.UnitType.Pixel);
@@ -947,14 +947,14 @@ namespace App.Internal
 		}
 
 		
-		static void aadu(VELTELIX.Web.SlideMenu bbg)
+		static void ApplySlideMenuWindowsXPBlueSingleExpand(VELTELIX.Web.SlideMenu bbg)
 		{
-			aadt(bbg);
+			ApplySlideMenuWindowsXPBlue(bbg);
 			bbg.SingleExpand = true;
 		}
 
 		
-		static void aadv(VELTELIX.Web.SlideMenu bbh)
+		static void ApplySlideMenuNewsSlide(VELTELIX.Web.SlideMenu bbh)
 		{
 			bbh.Width = new System.Web.UI.WebControls.Unit("160px");
 			bbh.SlidePaneHeight = 80;
@@ -979,7 +979,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadw(VELTELIX.Web.SlideMenu bbi)
+		static void ApplySlideMenuOutlook2003(VELTELIX.Web.SlideMenu bbi)
 		{
 			bbi.Width = new System.Web.UI.WebControls.Unit("200px");
 			bbi.SlidePaneHeight = 170;
@@ -1061,7 +1061,7 @@ namespace App.Internal
 		}
 
 		
-		static void aadx(VELTELIX.Web.SlideMenu bbj, bool bbk)
+		static void ApplySlideMenuStyle1Or2(VELTELIX.Web.SlideMenu bbj, bool bbk)
 		{
 			//Menu
 			bbj.Width = new System.Web.UI.WebControls.Unit("160px");
@@ -1123,7 +1123,7 @@ namespace App.Internal
 		}
 
 		
-		static void aady(VELTELIX.Web.SlideMenu bbl)
+		static void ApplySlideMenuStyle3(VELTELIX.Web.SlideMenu bbl)
 		{
 			//Menu
 			bbl.Width = new System.Web.UI.WebControls.Unit("220px");
@@ -1170,102 +1170,102 @@ namespace App.Internal
 		}
 
 		
-		static void aadz()
+		static void AddTabStripSkins()
 		{
 			VELTELIX.Web.TabStrip sft;
 		
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaea(sft);
-			sxoq["Simple_Gray"] = sft;
+			ApplyTabStripSimpleGray(sft);
+			tabStripSkins["Simple_Gray"] = sft;
 			sft.DesignOptions.Description = "<b>Simple_Gray</b> achieves a simple tab strip only using CSS styles.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaeb(sft,false);
-			sxoq["WindowsXP"] = sft;
+			ApplyTabStripWindowsXP(sft,false);
+			tabStripSkins["WindowsXP"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsXP</b> replicates Windows XP style tab strip.";
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaeb(sft,true);
-			sxoq["WindowsXP_MultiRow"] = sft;
+			ApplyTabStripWindowsXP(sft,true);
+			tabStripSkins["WindowsXP_MultiRow"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsXP_MultiRow</b> replicates Windows XP multi-row style tab strip.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaec(sft,false);
-			sxoq["WindowsMCE"] = sft;
+			ApplyTabStripWindowsMCE(sft,false);
+			tabStripSkins["WindowsMCE"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Media Center Edition style tab strip.";
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaec(sft,true);
-			sxoq["WindowsMCE_MultiRow"] = sft;
+			ApplyTabStripWindowsMCE(sft,true);
+			tabStripSkins["WindowsMCE_MultiRow"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Media Center Edition multi-row style tab strip.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaed(sft,false);
-			sxoq["WindowsVista"] = sft;
+			ApplyTabStripWindowsVista(sft,false);
+			tabStripSkins["WindowsVista"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Vista style tab strip.";
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaed(sft,true);
-			sxoq["WindowsVista_MultiRow"] = sft;
+			ApplyTabStripWindowsVista(sft,true);
+			tabStripSkins["WindowsVista_MultiRow"] = sft;
 			sft.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Vista style multi-row tab strip.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaee(sft);
-			sxoq["VS2005"] = sft;
+			ApplyTabStripVS2005(sft);
+			tabStripSkins["VS2005"] = sft;
 			sft.DesignOptions.Description = "<b>VS2005</b> replicates Visual Studio 2005 code editor tab strip with overlapping corners.";
 			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaej(sft,true);
-			sxoq["VS2005_2"] = sft;
+			ApplyTabStripVS2005_2Or3(sft,true);
+			tabStripSkins["VS2005_2"] = sft;
 			sft.DesignOptions.Description = "<b>VS2005_2</b> replicates Visual Studio 2005 style tab strip with two rows.";
 			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaej(sft,false);
-			sxoq["VS2005_3"] = sft;
+			ApplyTabStripVS2005_2Or3(sft,false);
+			tabStripSkins["VS2005_3"] = sft;
 			sft.DesignOptions.Description = "<b>VS2005_3</b> is similar to <b>VS2005_2</b> but aligns to the right.";
 			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaei(sft);
-			sxoq["Windows2K"] = sft;
+			ApplyTabStripWindows2K(sft);
+			tabStripSkins["Windows2K"] = sft;
 			sft.DesignOptions.Description = "<b>Windows2K</b> replicates Windows 2000 style tab strip.";
 			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(212,208,200);
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaef(sft);
-			sxoq["Style1"] = sft;
+			ApplyTabStripStyle1(sft);
+			tabStripSkins["Style1"] = sft;
 			sft.DesignOptions.Description = "Similar to <b>VS2005</b> but with different color scheme.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaeg(sft);
-			sxoq["Style2"] = sft;
+			ApplyTabStripStyle2(sft);
+			tabStripSkins["Style2"] = sft;
 			sft.DesignOptions.Description = "Similar to <b>Style1</b> but with two rows.";
 			
 			sft = new VELTELIX.Web.TabStrip();
 			sft.ApplySkinOverride();
-			aaeh(sft);
-			sxoq["Style3"] = sft;
+			ApplyTabStripStyle3(sft);
+			tabStripSkins["Style3"] = sft;
 			sft.DesignOptions.Description = "A simple and clean tab strip.";
 			
 		}
 
 		
-		static void aaea(VELTELIX.Web.TabStrip bbm)
+		static void ApplyTabStripSimpleGray(VELTELIX.Web.TabStrip bbm)
 		{
 			bbm.Width=new System.Web.UI.WebControls.Unit(350);
 
@@ -1289,7 +1289,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaeb(VELTELIX.Web.TabStrip bbn, bool bbo)
+		static void ApplyTabStripWindowsXP(VELTELIX.Web.TabStrip bbn, bool bbo)
 		{
 			
 			if ( bbo == true )
@@ -1339,7 +1339,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaec(VELTELIX.Web.TabStrip bbp, bool bbq)
+		static void ApplyTabStripWindowsMCE(VELTELIX.Web.TabStrip bbp, bool bbq)
 		{
 
 			if ( bbq == true )
@@ -1389,7 +1389,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaed(VELTELIX.Web.TabStrip bbr, bool bbs)
+		static void ApplyTabStripWindowsVista(VELTELIX.Web.TabStrip bbr, bool bbs)
 		{
 
 			if ( bbs == true )
@@ -1438,7 +1438,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaee(VELTELIX.Web.TabStrip bbt)
+		static void ApplyTabStripVS2005(VELTELIX.Web.TabStrip bbt)
 		{
 			VELTELIX.Web.TabItem sft;
 			sft = bbt.LookItems.Default;
@@ -1459,7 +1459,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaef(VELTELIX.Web.TabStrip bbu)
+		static void ApplyTabStripStyle1(VELTELIX.Web.TabStrip bbu)
 		{
 			VELTELIX.Web.TabItem sft;
 			sft = bbu.LookItems.Default;
@@ -1482,7 +1482,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaeg(VELTELIX.Web.TabStrip bbv)
+		static void ApplyTabStripStyle2(VELTELIX.Web.TabStrip bbv)
 		{
 			VELTELIX.Web.TabItem sft;
 			sft = bbv.LookItems.TopGroup;
@@ -1524,7 +1524,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaeh(VELTELIX.Web.TabStrip bbw)
+		static void ApplyTabStripStyle3(VELTELIX.Web.TabStrip bbw)
 		{
 			VELTELIX.Web.TabItem sft;
 			sft = bbw.LookItems.Default;
@@ -1549,7 +1549,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaei(VELTELIX.Web.TabStrip bbx)
+		static void ApplyTabStripWindows2K(VELTELIX.Web.TabStrip bbx)
 		{
 			VELTELIX.Web.TabItem sft;
             sft = bbx.LookItems.Default;
@@ -1573,7 +1573,7 @@ namespace App.Internal
           }
 
 		
-		static void aaej(VELTELIX.Web.TabStrip bby, bool bbz)
+		static void ApplyTabStripVS2005_2Or3(VELTELIX.Web.TabStrip bby, bool bbz)
 		{
 		
 		    VELTELIX.Web.TabItem sft, sgm;
@@ -1619,61 +1619,61 @@ namespace App.Internal
 		}
 
 		
-		static void aaek()
+		static void AddTreeViewSkins()
 		{
 			VELTELIX.Web.TreeView sfq;	
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aael(sfq);
-			sxor["MSDN"] = sfq;
+			ApplyTreeViewMsdn(sfq);
+			treeViewSkins["MSDN"] = sfq;
 			sfq.DesignOptions.Description = "<b>MSDN</b> creates tree view that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
 			
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaem(sfq, true);
-			sxor["MSHelp"] = sfq;
+			ApplyTreeViewMSHelp(sfq, true);
+			treeViewSkins["MSHelp"] = sfq;
 			sfq.DesignOptions.Description = "<b>MSHelp</b> creates tree view that looks like that of Microsoft Document Explorer.";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaem(sfq, false);
-			sxor["MSHelp2"] = sfq;
+			ApplyTreeViewMSHelp(sfq, false);
+			treeViewSkins["MSHelp2"] = sfq;
 			sfq.DesignOptions.Description = "<b>MSHelp2</b> is similar to MSHelp but with no node images.";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaeo(sfq,false, false);
-			sxor["Explorer"] = sfq;
+			ApplyTreeViewExplorer(sfq,false, false);
+			treeViewSkins["Explorer"] = sfq;
 			sfq.DesignOptions.Description = "<b>Explorer</b> replicates Windows Explorer.";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaeo(sfq,true, false);
-			sxor["Explorer_WithCheckBox"] = sfq;
+			ApplyTreeViewExplorer(sfq,true, false);
+			treeViewSkins["Explorer_WithCheckBox"] = sfq;
 			sfq.DesignOptions.Description = "<b>Explorer</b> skin replicates Windows Explorer but with a check box on each node.";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaeo(sfq,false,true);
-			sxor["Explorer_FilesOnly"] = sfq;
+			ApplyTreeViewExplorer(sfq,false,true);
+			treeViewSkins["Explorer_FilesOnly"] = sfq;
 			sfq.DesignOptions.Description = "<b>Explorer</b> replicates Windows file explorer.";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaep(sfq);
-			sxor["Outlook"] = sfq;
+			ApplyTreeViewOutlook(sfq);
+			treeViewSkins["Outlook"] = sfq;
 			sfq.DesignOptions.Description = "<b>Outlook</b> skin replicates Microsoft Outlook 2003 style folder list with a margin (Margin.Visible is true).";
 
 			sfq = new VELTELIX.Web.TreeView();
 			sfq.ApplySkinOverride();
-			aaeq(sfq);
-			sxor["MSN_Messenger"] = sfq;
+			ApplyTreeViewMsnMessenger(sfq);
+			treeViewSkins["MSN_Messenger"] = sfq;
 			sfq.DesignOptions.Description = "<b>MSN</b> skin replicates MSN Messenger's contact list.";
 
 		}
 
 		
-		static void aael(VELTELIX.Web.TreeView bca)
+		static void ApplyTreeViewMsdn(VELTELIX.Web.TreeView bca)
 		{
 			bca.Width = new System.Web.UI.WebControls.Unit("200px");
 			bca.Height = new System.Web.UI.WebControls.Unit("250px");
@@ -1688,11 +1688,11 @@ namespace App.Internal
 			bca.TopGroup.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
 			bca.LineImages.PlusMinusOnly = true;
 
-			aaen(bca);
+			AddMsdnSampleNodes(bca);
 		}
 
 		
-		static void aaem(VELTELIX.Web.TreeView bcb, bool bcc)
+		static void ApplyTreeViewMSHelp(VELTELIX.Web.TreeView bcb, bool bcc)
 		{
 			bcb.Width = new System.Web.UI.WebControls.Unit("200px");
 			bcb.Height = new System.Web.UI.WebControls.Unit("250px");
@@ -1713,12 +1713,12 @@ namespace App.Internal
 
 			bcb.LineImages.PlusMinusOnly = false;
 
-			aaen(bcb);
+			AddMsdnSampleNodes(bcb);
 
 		}
 
 		
-		static void aaen(VELTELIX.Web.TreeView bcd)
+		static void AddMsdnSampleNodes(VELTELIX.Web.TreeView bcd)
 		{
 			VELTELIX.Web.TreeNode sep;
 			sep = bcd.Nodes.Add("Welcome to MSDN Library");
@@ -1737,7 +1737,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaeo(VELTELIX.Web.TreeView bce, bool bcf, bool bcg)
+		static void ApplyTreeViewExplorer(VELTELIX.Web.TreeView bce, bool bcf, bool bcg)
 		{
 			bce.Width =new  System.Web.UI.WebControls.Unit("200px");
 			bce.Height =new  System.Web.UI.WebControls.Unit("250px");
@@ -1794,7 +1794,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaep(VELTELIX.Web.TreeView bch)
+		static void ApplyTreeViewOutlook(VELTELIX.Web.TreeView bch)
 		{
 			bch.Width = new System.Web.UI.WebControls.Unit("230px");
 			bch.Height = new System.Web.UI.WebControls.Unit("260px");
@@ -1844,7 +1844,7 @@ namespace App.Internal
 		}
 
 		
-		static void aaeq(VELTELIX.Web.TreeView bci)
+		static void ApplyTreeViewMsnMessenger(VELTELIX.Web.TreeView bci)
 		{
 			bci.Width = new System.Web.UI.WebControls.Unit("230px");
 			bci.Height = new System.Web.UI.WebControls.Unit("260px");
@@ -1881,21 +1881,21 @@ namespace App.Internal
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static SkinNavigatorCollection Menus
 		{
-			get { return sxoo; }
+			get { return menuSkins; }
 		}
 
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static SkinNavigatorCollection SlideMenus
 		{
-			get { return sxop; }
+			get { return slideMenuSkins; }
 		}
 
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static SkinNavigatorCollection TabStrips
 		{
-			get { return sxoq; }
+			get { return tabStripSkins; }
 		}
 
 
@@ -1905,15 +1905,15 @@ namespace App.Internal
 			switch ( bcj )
 			{
 				case NavigatorType.TabStrip:
-					return sxoq;
+					return tabStripSkins;
 				case NavigatorType.SlideMenu:
-					return sxop;
+					return slideMenuSkins;
 				case NavigatorType.TreeView:
-					return sxor;
+					return treeViewSkins;
 			    case NavigatorType.ToolBar:
-					return sxos;
+					return toolBarSkins;
 			}
-			return sxoo;
+			return menuSkins;
 		}
 
 		
@@ -1949,15 +1949,15 @@ namespace App.Internal
 			switch ( bcr )
 			{
 				case NavigatorType.TabStrip:
-					sxoq[bcq] = sfk; break;
+					tabStripSkins[bcq] = sfk; break;
 				case NavigatorType.SlideMenu:
-					sxop[bcq] = sfk; break;
+					slideMenuSkins[bcq] = sfk; break;
 				case NavigatorType.TreeView:
-					sxor[bcq] = sfk; break;
+					treeViewSkins[bcq] = sfk; break;
 				case NavigatorType.ToolBar:
-					sxos[bcq] = sfk; break;
+					toolBarSkins[bcq] = sfk; break;
 				default:
-					sxoo[bcq] = sfk;  break;
+					menuSkins[bcq] = sfk;  break;
 			}
 		}
 	}

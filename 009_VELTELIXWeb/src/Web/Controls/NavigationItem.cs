@@ -13,7 +13,7 @@ namespace VELTELIX.Web {
     [TypeConverter(typeof(NavigationItemTextConverter))]
     [RefreshProperties(RefreshProperties.All)]
     public class NavigationItemText : IPropertyFilter, ITypeResolver, IPartProvider {
-        private NavigationItem itemv;
+        private NavigationItem item;
         private ElementPaddings paddings2;
         private PairedStateNode layout2;
         private SerializableStateBag GetState() { return this.layout2.State; }
@@ -29,7 +29,7 @@ namespace VELTELIX.Web {
         }
         internal NavigationItemText(NavigationItem item) {
             this.layout2 = this.CreateState();
-            this.itemv = item;
+            this.item = item;
         }
         internal void CopyFrom(NavigationItemText toCopy) {
             if (toCopy.paddings2 != null) {
@@ -128,7 +128,7 @@ namespace VELTELIX.Web {
             set { this.GetEnsuredState()[3] = (int)value; }
         }
         PropertyDescriptor IPropertyFilter.FilterProperty(PropertyDescriptor egm) {
-            if (this.itemv != null && this.itemv.IsLookItem) {
+            if (this.item != null && this.item.IsLookItem) {
                 if (egm.Name == "Html") {
                     return null;
                 }
@@ -136,8 +136,8 @@ namespace VELTELIX.Web {
             return egm;
         }
         object ITypeResolver.Resolve(Type eis) {
-            if (eis == typeof(IComponent) && this.itemv != null) {
-                return this.itemv.navigator;
+            if (eis == typeof(IComponent) && this.item != null) {
+                return this.item.navigator;
             }
             return null;
         }
@@ -202,7 +202,7 @@ namespace VELTELIX.Web {
     [EditorAttribute(typeof(NavigationItemImagesUrlEditor), typeof(UITypeEditor))]
     [RefreshProperties(RefreshProperties.All)]
     public class NavigationItemImages : ITypeResolver, IPartProvider {
-        private NavigationItem itemv;
+        private NavigationItem item;
         private ElementPaddings paddings2;
         private PairedStateNode layout2;
         private const int StateSize = 10;
@@ -346,7 +346,7 @@ namespace VELTELIX.Web {
         }
         internal NavigationItemImages(NavigationItem item) {
             this.layout2 = CreateState();
-            this.itemv = item;
+            this.item = item;
         }
         internal virtual void CopyFrom(NavigationItemImages src) {
             if (src.paddings2 != null) {
@@ -399,7 +399,7 @@ namespace VELTELIX.Web {
             }
         }
         internal void ResolveUrls() {
-            BaseNavigator pag = this.itemv.navigator;
+            BaseNavigator pag = this.item.navigator;
             if (this.GetState() != null && pag != null)
                 for (int i = 0; i < 7; i++) {
                     string mmm = SerializableStateBag.GetString(this.GetState(), i);
@@ -418,8 +418,8 @@ namespace VELTELIX.Web {
 
         /// <exclude/>
         object ITypeResolver.Resolve(Type eit) {
-            if (eit == typeof(IComponent) && this.itemv != null) {
-                return this.itemv.navigator;
+            if (eit == typeof(IComponent) && this.item != null) {
+                return this.item.navigator;
             }
             return null;
         }

@@ -12,10 +12,10 @@ namespace VELTELIX.Web {
     public abstract class NavigationItemCollection : System.Collections.IEnumerable, IList, System.Collections.ICollection, IPartProvider {
 
         private NavigationItem parentItem;
-        private ManagedStateList itemv;
+        private ManagedStateList items;
 
         internal abstract NavigationItem CreateItem();
-        StateNode IPartProvider.GetPart() { return ((IPartProvider)this.itemv).GetPart(); }
+        StateNode IPartProvider.GetPart() { return ((IPartProvider)this.items).GetPart(); }
 
         private void OnItemAdded(int aes, NavigationItem aet) {
             this.AttachItem(aet);
@@ -37,8 +37,8 @@ namespace VELTELIX.Web {
         }
     
         private void OnCleared() {
-            for (int i = 0; i < this.itemv.Count2; i++) {
-                this.DetachItem((NavigationItem)this.itemv[i]);
+            for (int i = 0; i < this.items.Count2; i++) {
+                this.DetachItem((NavigationItem)this.items[i]);
             }
         }
     
@@ -47,7 +47,7 @@ namespace VELTELIX.Web {
         public NavigationItemCollection() {Control.ThrowConstructorNotSupported();}
 
         internal NavigationItemCollection(NavigationItem ael) {
-            this.itemv = new NavigationItemCollectionAdapter(this);
+            this.items = new NavigationItemCollectionAdapter(this);
             if (ael == null) {
                 throw new ArgumentException();
             }
@@ -60,7 +60,7 @@ namespace VELTELIX.Web {
         /// </summary>
         /// <returns>An enumerator that can be used to iterate through the collection.</returns>
         public IEnumerator GetEnumerator() {
-            return this.itemv.GetEnumerator();
+            return this.items.GetEnumerator();
         }
 
         #endregion
@@ -78,8 +78,8 @@ namespace VELTELIX.Web {
         }
 
         int IList.Add(object value) {
-            this.itemv.Add3((IPartProvider)value);
-            return this.itemv.Count2 - 1;
+            this.items.Add3((IPartProvider)value);
+            return this.items.Count2 - 1;
         }
         /// <summary>
         /// Determines the index of a specific item in the IList.
@@ -87,14 +87,14 @@ namespace VELTELIX.Web {
         /// <param name="value">The object to locate in the IList.</param>
         /// <returns>The index of the item if found in the IList; otherwise, -1.</returns>
         int IList.IndexOf(object value) {
-            return this.itemv.IndexOfItem(value);
+            return this.items.IndexOfItem(value);
         }
 
         object IList.this[int index]
         {
             get
             {
-                return this.itemv[index];
+                return this.items[index];
             }
             set
             {
@@ -103,7 +103,7 @@ namespace VELTELIX.Web {
 
         }
         internal NavigationItem GetItem(int aey) {
-            return (NavigationItem)this.itemv[aey];
+            return (NavigationItem)this.items[aey];
         }
 
         
@@ -112,15 +112,15 @@ namespace VELTELIX.Web {
         /// </summary>
         /// <param name="index">Index of the item to remove.</param>
         public void RemoveAt(int index) {
-            this.itemv.RemoveItemAt(index);
+            this.items.RemoveItemAt(index);
         }
 
         void IList.Insert(int index, object value) {
-            this.itemv.InsertItem(index, (IPartProvider)value);
+            this.items.InsertItem(index, (IPartProvider)value);
         }
 
         void IList.Remove(object value) {
-            this.itemv.RemoveItem(value);
+            this.items.RemoveItem(value);
         }
         /// <summary>
         /// Determines whether the IList contains a specific value.
@@ -128,14 +128,14 @@ namespace VELTELIX.Web {
         /// <param name="value">The object to locate in the IList.</param>
         /// <returns>True if the Object is found in the IList; otherwise, false.</returns>
         bool IList.Contains(object value) {
-            return (this.itemv.IndexOfItem(value) >= 0);
+            return (this.items.IndexOfItem(value) >= 0);
         }
 
         /// <summary>
         /// Removes all items from the IList.
         /// </summary>
         public void Clear() {
-            this.itemv.ClearItems();
+            this.items.ClearItems();
         }
         #endregion
 
@@ -165,7 +165,7 @@ namespace VELTELIX.Web {
         /// </summary>
         public int Count {
             get {
-                return this.itemv.Count2;
+                return this.items.Count2;
             }
         }
 
@@ -175,7 +175,7 @@ namespace VELTELIX.Web {
         /// <param name="array">The one-dimensional Array that is the destination of the values copied from ICollection.</param>
         /// <param name="index">The index of array at which copying begins.</param>
         public void CopyTo(Array array, int index) {
-            this.itemv.CopyItemsTo(array, index);
+            this.items.CopyItemsTo(array, index);
         }
 
         /// <summary>
@@ -189,8 +189,8 @@ namespace VELTELIX.Web {
         }
         #endregion
         void UpdateIndexes() {
-            for (int i = 0; i < this.itemv.Count2; i++) {
-                NavigationItem mt = (NavigationItem)this.itemv[i];
+            for (int i = 0; i < this.items.Count2; i++) {
+                NavigationItem mt = (NavigationItem)this.items[i];
                 mt.index = i;
             }
         }
@@ -218,7 +218,7 @@ namespace VELTELIX.Web {
             try {
                 while (en.MoveNext()) {
                     NavigationItem mt = (NavigationItem)en.Current;
-                    this.itemv.Add3(mt);
+                    this.items.Add3(mt);
                 }
             } finally {
                 IDisposable disposable = en as IDisposable;
