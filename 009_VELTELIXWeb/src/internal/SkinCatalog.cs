@@ -45,91 +45,91 @@ namespace App.Internal
 		
 		static void AddMenuSkins()
 		{
-			VELTELIX.Web.Menu sem;
+			VELTELIX.Web.Menu skin;
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuMsdn(sem);
-			menuSkins["MSDN"] = sem;
-			sem.DesignOptions.Description = "<b>MSDN</b> skin creates menu that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuMsdn(skin);
+			menuSkins["MSDN"] = skin;
+			skin.DesignOptions.Description = "<b>MSDN</b> skin creates menu that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuOffice2003(sem, false);
-			menuSkins["Office2003"] = sem;
-			sem.DesignOptions.Description = "<b>Office2003</b> skin replicates Office 2003 menu style with side image and glide effects.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuOffice2003(skin, false);
+			menuSkins["Office2003"] = skin;
+			skin.DesignOptions.Description = "<b>Office2003</b> skin replicates Office 2003 menu style with side image and glide effects.";
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuOffice2003XPStyle(sem, false);
-			menuSkins["Office2003_XPStyle"] = sem;
-			sem.DesignOptions.Description = "<b>Office2003_XPStyle</b> skin replicates Microsoft Office 2003 XP Theme mode menu style with side image and glide effects.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuOffice2003XPStyle(skin, false);
+			menuSkins["Office2003_XPStyle"] = skin;
+			skin.DesignOptions.Description = "<b>Office2003_XPStyle</b> skin replicates Microsoft Office 2003 XP Theme mode menu style with side image and glide effects.";
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuOffice2003XPStyle(sem, true);
-			menuSkins["Office2003_XPStyle_RTL"] = sem;
-			sem.RightToLeft = true;
-			sem.DesignOptions.Left = 150;
-			sem.DesignOptions.Description = "<b>Office2003_XPStyle_RTL</b> skin renders from right to left. Start from this skin if you work with Hebrew or Arabic languages.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuOffice2003XPStyle(skin, true);
+			menuSkins["Office2003_XPStyle_RTL"] = skin;
+			skin.RightToLeft = true;
+			skin.DesignOptions.Left = 150;
+			skin.DesignOptions.Description = "<b>Office2003_XPStyle_RTL</b> skin renders from right to left. Start from this skin if you work with Hebrew or Arabic languages.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuOfficeXP(sem);
-			menuSkins["OfficeXP"] = sem;
-			sem.DesignOptions.Description = "<b>OfficeXP</b> skin replicates Microsoft Office XP menu style with side image and fade effects.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuOfficeXP(skin);
+			menuSkins["OfficeXP"] = skin;
+			skin.DesignOptions.Description = "<b>OfficeXP</b> skin replicates Microsoft Office XP menu style with side image and fade effects.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuWindowsVista(sem);
-			menuSkins["Windows_Vista"] = sem;
-			sem.DesignOptions.Description = "<b>Windows_Vista</b>: Windows Vista style menu. Please maximize Menu Builder for better viewing this menu.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuWindowsVista(skin);
+			menuSkins["Windows_Vista"] = skin;
+			skin.DesignOptions.Description = "<b>Windows_Vista</b>: Windows Vista style menu. Please maximize Menu Builder for better viewing this menu.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuRoundCorners(sem);
-			menuSkins["RoundCorners"] = sem;
-			sem.DesignOptions.Description = "<b>RoundCorners</b>: RoundCorners uses images and CSS style to implement a menu with round corners.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuRoundCorners(skin);
+			menuSkins["RoundCorners"] = skin;
+			skin.DesignOptions.Description = "<b>RoundCorners</b>: RoundCorners uses images and CSS style to implement a menu with round corners.";
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuSimple3D(sem);
-			menuSkins["Simple3D"] = sem;
-			sem.DesignOptions.Description = "<b>Simple3D</b> uses CSS border attributes to implement a 3D looking menu.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuSimple3D(skin);
+			menuSkins["Simple3D"] = skin;
+			skin.DesignOptions.Description = "<b>Simple3D</b> uses CSS border attributes to implement a 3D looking menu.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuRedTabs(sem);
-			menuSkins["RedTabs"] = sem;
-			sem.DesignOptions.Description = "<b>RedTabs</b> uses horizontal sub menu to achieve a tab style menu.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuRedTabs(skin);
+			menuSkins["RedTabs"] = skin;
+			skin.DesignOptions.Description = "<b>RedTabs</b> uses horizontal sub menu to achieve a tab style menu.";
 			
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuStyle1(sem);
-			menuSkins["Style1"] = sem;
-			sem.DesignOptions.Description = "<b>Style1</b>: simple and clean. This skin features normal style, hover style and selected style.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuStyle1(skin);
+			menuSkins["Style1"] = skin;
+			skin.DesignOptions.Description = "<b>Style1</b>: simple and clean. This skin features normal style, hover style and selected style.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuStyle2(sem);
-			menuSkins["Style2"] = sem;
-			sem.DesignOptions.Description = "<b>Style2</b>: another simple style.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuStyle2(skin);
+			menuSkins["Style2"] = skin;
+			skin.DesignOptions.Description = "<b>Style2</b>: another simple style.";
 
-			sem = new VELTELIX.Web.Menu();
-			sem.ApplySkinOverride();
-			ApplyMenuStyle3(sem);
-			menuSkins["Style3"] = sem;
-			sem.DesignOptions.Description = "<b>Style3</b>: another simple style.";
+			skin = new VELTELIX.Web.Menu();
+			skin.ApplySkinOverride();
+			ApplyMenuStyle3(skin);
+			menuSkins["Style3"] = skin;
+			skin.DesignOptions.Description = "<b>Style3</b>: another simple style.";
 
 		}
 
 		
-		static void ApplyMenuMsdn(VELTELIX.Web.Menu bar)
+		static void ApplyMenuMsdn(VELTELIX.Web.Menu menu)
 		{
 			VELTELIX.Web.MenuItem sen;
 			
-			bar.Width =new  System.Web.UI.WebControls.Unit("360px");
-			sen = bar.LookItems.Default;
+			menu.Width =new  System.Web.UI.WebControls.Unit("360px");
+			sen = menu.LookItems.Default;
 			sen.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
 			sen.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 4px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 4px; border-bottom: #999999 1px solid; padding-bottom: 1px; ";
 			sen.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
@@ -139,26 +139,26 @@ namespace App.Internal
 			sen.SubMenu.LeftIconCellWidth=12;
 			
 			VELTELIX.Web.MenuItem seo;
-			seo = bar.LookItems.Separator;
+			seo = menu.LookItems.Separator;
 			seo.NormalStyle.CssText="width: 1px; height: 1px; background-color: gray; margin: 2px";
 			
-			VELTELIX.Web.MenuItem  sep = bar.Items.Add("MSDN Home");
-			sep = bar.Items.Add("Library");
-			sep = bar.Items.Add("Download");
+			VELTELIX.Web.MenuItem  sep = menu.Items.Add("MSDN Home");
+			sep = menu.Items.Add("Library");
+			sep = menu.Items.Add("Download");
 			sep.SubItems.Add("Developer Downloads");
 			sep.SubItems.Add("Subscriber Downloads");
 			sep.SubItems.Add("Microsoft Download Center");
-			bar.Items.Add("My MSDN");
+			menu.Items.Add("My MSDN");
 		
 		}
 
 		
-		static void ApplyMenuOffice2003(VELTELIX.Web.Menu bas, bool bat)
+		static void ApplyMenuOffice2003(VELTELIX.Web.Menu menu, bool rightToLeft)
 		{
-			bas.CheckIconUrl = "OfficeCheckIcon";
-			bas.Width = System.Web.UI.WebControls.Unit.Parse("200px");
+			menu.CheckIconUrl = "OfficeCheckIcon";
+			menu.Width = System.Web.UI.WebControls.Unit.Parse("200px");
 			VELTELIX.Web.MenuItem sfj;
-			sfj = bas.LookItems.TopLevelItem;
+			sfj = menu.LookItems.TopLevelItem;
 			sfj.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
 			sfj.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
 			sfj.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
@@ -172,14 +172,14 @@ namespace App.Internal
 			sfj.Height = 24;
 			
 			VELTELIX.Web.MenuItem sfk;
-			sfk = bas.LookItems.Separator;
-			if ( bat == true )	
+			sfk = menu.LookItems.Separator;
+			if ( rightToLeft == true )	
 			sfk.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-right:30px;width:1px;";
 			else 
 			sfk.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-left:30px;width:1px;";
 						
 			VELTELIX.Web.MenuItem sfl;
-			sfl = bas.LookItems.Default;
+			sfl = menu.LookItems.Default;
 			sfl.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;";
 			sfl.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
 			sfl.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
@@ -190,14 +190,14 @@ namespace App.Internal
 			sfl.SubMenu.SideImage="Office2003SideBar";
 			sfl.SubMenu.ItemSpacing=3;
 			sfl.SubMenu.LeftIconCellWidth = 25;
-			if ( bat == true )	
+			if ( rightToLeft == true )	
 			sfl.Text.Padding.Left = 30;
 			else 
 			sfl.Text.Padding.Right = 30;
 			sfl.Height = 24;
 
 
-			VELTELIX.Web.MenuItem  sev = bas.Items.Add("Format");
+			VELTELIX.Web.MenuItem  sev = menu.Items.Add("Format");
 			sev.SubItems.Add("Styles...");
 			sev.SubItems.AddSeparator();
 			sev.SubItems.Add(null,"Foreground Color...","00000101");
@@ -216,30 +216,30 @@ namespace App.Internal
 			sev.SubItems.AddSeparator();
 			sev.SubItems.Add("Order");
 			
-			VELTELIX.Web.MenuItem  sex = bas.Items.Add("Layout");
+			VELTELIX.Web.MenuItem  sex = menu.Items.Add("Layout");
 			sex.SubItems.Add(null,"More Items");
 		}
 
 		
-		static void ApplyMenuOffice2003XPStyle(VELTELIX.Web.Menu bau, bool bav)
+		static void ApplyMenuOffice2003XPStyle(VELTELIX.Web.Menu menu, bool rightToLeft)
 		{
-			ApplyMenuOffice2003(bau, bav);
-			bau.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#ABC7F6");		
+			ApplyMenuOffice2003(menu, rightToLeft);
+			menu.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#ABC7F6");		
 			//TopLevelItem
 			VELTELIX.Web.MenuItem sfm;
-			sfm = bau.LookItems.TopLevelItem;
+			sfm = menu.LookItems.TopLevelItem;
 			sfm.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
 			sfm.HoverStyle.CssText = "background-color:#C0D6F4;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
 			sfm.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
 			sfm.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;color:gray";
 			sfm.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sfm.SubMenu.SideImage = bav == true? "Office2003SideBar3":"Office2003SideBar2";
+			sfm.SubMenu.SideImage = rightToLeft == true? "Office2003SideBar3":"Office2003SideBar2";
 			sfm.Height = 24;
 			
 			//Default
 			VELTELIX.Web.MenuItem sfn;
-			sfn = bau.LookItems.Default;
-			if ( bav == true )
+			sfn = menu.LookItems.Default;
+			if ( rightToLeft == true )
 		    {
 				sfn.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:2px;padding-top:1px;";
 				sfn.HoverStyle.CssText = "background-color:#FFEEC2;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:1px;padding-top:0px;";
@@ -262,25 +262,25 @@ namespace App.Internal
 			
 			//Separator
 			VELTELIX.Web.MenuItem sfo;
-			sfo = bau.LookItems.Separator;
+			sfo = menu.LookItems.Separator;
 			sfo.NormalStyle.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#6A8CCB");
 
-			bau.CheckIconUrl = "OfficeCheckIcon2";
+			menu.CheckIconUrl = "OfficeCheckIcon2";
 			
 		}
 
 		
-		static void ApplyMenuOfficeXP(VELTELIX.Web.Menu baw)
+		static void ApplyMenuOfficeXP(VELTELIX.Web.Menu menu)
 		{
-			ApplyMenuOffice2003(baw, false);
+			ApplyMenuOffice2003(menu, false);
 			VELTELIX.Web.MenuItem sfp;
-			sfp = baw.LookItems.TopLevelItem;
+			sfp = menu.LookItems.TopLevelItem;
 			sfp.SubMenu.SideImage = "OfficeXPSideBar";
 			sfp.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
 			sfp.SubMenu.ExpandEffect.Duration = 150;
 			sfp.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.Fade;
 			sfp.SubMenu.CollapseEffect.Duration = 150;
-			VELTELIX.Web.MenuItem  sfq = baw.LookItems.Default;
+			VELTELIX.Web.MenuItem  sfq = menu.LookItems.Default;
 			sfq.SubMenu.SideImage = "OfficeXPSideBar";
 			sfq.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
 			sfq.SubMenu.ExpandEffect.Duration = 150;
@@ -289,17 +289,17 @@ namespace App.Internal
 		}
 
 		
-		static void ApplyMenuRoundCorners(VELTELIX.Web.Menu bax)
+		static void ApplyMenuRoundCorners(VELTELIX.Web.Menu menu)
 		{
 			VELTELIX.Web.MenuItem sfr;
-			bax.Width = new System.Web.UI.WebControls.Unit("200px");
-			bax.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
+			menu.Width = new System.Web.UI.WebControls.Unit("200px");
+			menu.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
 
-			bax.TopGroup.Style.CssText = "border-left-width: 1px; font-size: 12px; border-left-color: #e0e0e0; background-image: url(00000300); padding-bottom: 0px; cursor: hand; color: #555555; padding-top: 0px; font-family: arial";
-			bax.TopGroup.ItemSpacing=1;
+			menu.TopGroup.Style.CssText = "border-left-width: 1px; font-size: 12px; border-left-color: #e0e0e0; background-image: url(00000300); padding-bottom: 0px; cursor: hand; color: #555555; padding-top: 0px; font-family: arial";
+			menu.TopGroup.ItemSpacing=1;
 			
 			//Top level item
-			sfr = bax.LookItems.TopLevelItem;
+			sfr = menu.LookItems.TopLevelItem;
 			sfr.LeftIcon.Url = "00000300";
 			sfr.LeftIcon.HoverUrl = "00000304";
 			sfr.Image.Url = "00000300";
@@ -313,7 +313,7 @@ namespace App.Internal
 			sfr.SubMenu.OffsetY=-6;
 		
 			//Default
-			sfr = bax.LookItems.Default;
+			sfr = menu.LookItems.Default;
 			sfr.HoverStyle.CssText = "background-color:#dddddd;border-left-color:#dfdfdf;border-left-style:solid;border-left-width:1px;border-right-color:#dfdfdf;border-right-style:solid;border-right-width:1px;color:#C00000;";
 			sfr.NormalStyle.CssText = "border-right: #dfdfdf 1px solid; border-left: #dfdfdf 1px solid; color: #333333";
 			sfr.Height=23;
@@ -327,7 +327,7 @@ namespace App.Internal
 			sfr.Image.Url = "00000314";
 			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
 			sfr.RightIcon.Url =  "00000315";
-			bax.LookItems.Add(sfr);
+			menu.LookItems.Add(sfr);
 			
 			//Submenu bottom
 			sfr = new VELTELIX.Web.MenuItem();
@@ -336,7 +336,7 @@ namespace App.Internal
 			sfr.Image.Url = "00000312";
 			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
 			sfr.RightIcon.Url =  "00000311";
-			bax.LookItems.Add(sfr);
+			menu.LookItems.Add(sfr);
 
 			//Submenu top
 			sfr = new VELTELIX.Web.MenuItem();
@@ -345,24 +345,24 @@ namespace App.Internal
 			sfr.Image.Url = "00000307";
 			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
 			sfr.RightIcon.Url = "00000309";
-			bax.LookItems.Add(sfr);
+			menu.LookItems.Add(sfr);
 
 
 			// ********** Items *************
 			VELTELIX.Web.MenuItem  sep;
-			sep = bax.Items.Add("(");
+			sep = menu.Items.Add("(");
 			sep.LookID = "None";
 			sep.Image.Url = "00000301";
 			
-			sep = bax.Items.Add("HOME");
+			sep = menu.Items.Add("HOME");
 			sep.LookID = "None";
 			sep.Text.Padding.Right = 6;
 
-			sep = bax.Items.Add("|");
+			sep = menu.Items.Add("|");
 			sep.LookID = "None";
 			sep.Image.Url = "00000303";
 
-			sep = bax.Items.Add("SOLUTIONS");
+			sep = menu.Items.Add("SOLUTIONS");
 			VELTELIX.Web.MenuItem seq,seo,  sp;
 			seq = sep.SubItems.Add(string.Empty);
 			seq.LookID = "submenu_top";
@@ -388,11 +388,11 @@ namespace App.Internal
 			sp.LookID = "submenu_bottom";
 			sp.ItemID = "bottom_border";
 	
-			sep = bax.Items.Add("|");
+			sep = menu.Items.Add("|");
 			sep.LookID = "None";
 			sep.Image.Url = "00000303";
 
-			sep = bax.Items.Add("DOWNLOADS");
+			sep = menu.Items.Add("DOWNLOADS");
 			seq = sep.SubItems.Add(string.Empty);
 			seq.LookID = "submenu_top";
 			seq.ItemID = "top_border";
@@ -406,11 +406,11 @@ namespace App.Internal
 			sp.LookID = "submenu_bottom";
 			sp.ItemID = "bottom_border";
 	
-			sep = bax.Items.Add("|");
+			sep = menu.Items.Add("|");
 			sep.LookID = "None";
 			sep.Image.Url = "00000303";
 
-			sep = bax.Items.Add("SUPPORT");
+			sep = menu.Items.Add("SUPPORT");
 			seq = sep.SubItems.Add(string.Empty);
 			seq.LookID = "submenu_top";
 			seq.ItemID = "top_border";
@@ -424,11 +424,11 @@ namespace App.Internal
 			sp.LookID = "submenu_bottom";
 			sp.ItemID = "bottom_border";
 			
-			sep = bax.Items.Add("|");
+			sep = menu.Items.Add("|");
 			sep.LookID = "None";
 			sep.Image.Url = "00000303";
 			
-			sep = bax.Items.Add("COMPANY");
+			sep = menu.Items.Add("COMPANY");
 			seq = sep.SubItems.Add(string.Empty);
 			seq.LookID = "submenu_top";
 			seq.ItemID = "top_border";
@@ -442,26 +442,26 @@ namespace App.Internal
 			sp.LookID = "submenu_bottom";
 			sp.ItemID = "bottom_border";
 			
-			sep = bax.Items.Add("-");
+			sep = menu.Items.Add("-");
 			sep.Image.Url = "Blank";
 			sep.LookID = "None";
 			sep.Width=50;
 
-			sep = bax.Items.Add(")");
+			sep = menu.Items.Add(")");
 			sep.LookID = "None";
 			sep.Image.Url = "00000302";
 		}
 
 		
-		static void ApplyMenuSimple3D(VELTELIX.Web.Menu bay)
+		static void ApplyMenuSimple3D(VELTELIX.Web.Menu menu)
 		{
 			VELTELIX.Web.MenuItem  sfs;
-			bay.Width =new  System.Web.UI.WebControls.Unit("500px");
+			menu.Width =new  System.Web.UI.WebControls.Unit("500px");
 	
-	        sfs = bay.LookItems.Separator;
+	        sfs = menu.LookItems.Separator;
             sfs.NormalStyle.CssText = "border-right: #6e7d8d 1px solid; border-top: #abc3dc 1px solid; margin: 2px; border-left: #abc3dc 1px solid; width: 1px; border-bottom: #6e7d8d 1px solid; height: 1px";
             
-            sfs = bay.LookItems.Default;
+            sfs = menu.LookItems.Default;
 	        sfs.HoverStyle.CssText = "border-right: #000f28 1px solid; padding-right: 4px; border-top: #587ea6 1px solid; padding-left: 4px; padding-bottom: 1px; border-left: #587ea6 1px solid; padding-top: 1px; border-bottom: #000f28 1px solid; background-color: #4f6276";
 	        sfs.NormalStyle.CssText = "padding-right: 5px; padding-left: 5px; padding-bottom: 2px; color: white; border-top-style: none; padding-top: 2px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
 	        sfs.LeftIcon.Url = "00020004";
@@ -472,38 +472,38 @@ namespace App.Internal
 	        sfs.IsSeparator = true;
 	        sfs.ItemID = "h_separator";
 	        sfs.NormalStyle.CssText = "border-top: #6e7d8d 1px solid; border-bottom: #abc3dc 1px; background-color: #abc3dc";
-	        bay.LookItems.Add (sfs);
+	        menu.LookItems.Add (sfs);
 
-			bay.Items.Add("MSDN Home");
-			bay.Items.AddSeparator();
-			bay.Items.Add("Library");
-			bay.Items.AddSeparator();
+			menu.Items.Add("MSDN Home");
+			menu.Items.AddSeparator();
+			menu.Items.Add("Library");
+			menu.Items.AddSeparator();
 			
 			
-			VELTELIX.Web.MenuItem seq  = bay.Items.Add("Download");
+			VELTELIX.Web.MenuItem seq  = menu.Items.Add("Download");
 			seq.SubItems.Add ("Developer Download");
 			seq.SubItems.Add ("Subscriber Downloads");
 			seq.SubItems.Add ("Microsoft Download Center");
 
 			seq.SubItems.AddSeparator ().LookID = "h_separator";
 			seq.SubItems.Add ("Security Updates");
-			bay.Items.AddSeparator ();
+			menu.Items.AddSeparator ();
 
-			bay.Items.Add ("My MSDN");
+			menu.Items.Add ("My MSDN");
 
 		}
 
 		
-		static void ApplyMenuRedTabs(VELTELIX.Web.Menu baz)
+		static void ApplyMenuRedTabs(VELTELIX.Web.Menu menu)
 		{
 			VELTELIX.Web.MenuItem  sfq;
-			baz.Width = new  System.Web.UI.WebControls.Unit("300px");
-			baz.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
-			baz.TopGroup.Style.CssText = "font-weight: bold; font-size: 12px; cursor: hand; color: white; font-family: arial; background-color: white";
-			baz.TopGroup.ItemSpacing = 2;
+			menu.Width = new  System.Web.UI.WebControls.Unit("300px");
+			menu.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
+			menu.TopGroup.Style.CssText = "font-weight: bold; font-size: 12px; cursor: hand; color: white; font-family: arial; background-color: white";
+			menu.TopGroup.ItemSpacing = 2;
 
 			//Top level item
-			sfq = baz.LookItems.TopLevelItem;
+			sfq = menu.LookItems.TopLevelItem;
 			sfq.NormalStyle.CssText = "background-color:#CC0000;";
 			sfq.HoverStyle.CssText = "background-color:#313131;";
 			sfq.LeftIcon.Url = "00000400";
@@ -515,11 +515,11 @@ namespace App.Internal
 			sfq.SubMenu.ItemSpacing=6;
 			
 			//Separator
-			baz.LookItems.Separator .NormalStyle.CssText = "margin-top: 3px; margin-bottom: 3px; width: 1px; height: 1px; background-color: white";
+			menu.LookItems.Separator .NormalStyle.CssText = "margin-top: 3px; margin-bottom: 3px; width: 1px; height: 1px; background-color: white";
 
 
 			//Default item
-			sfq = baz.LookItems.Default;
+			sfq = menu.LookItems.Default;
 			sfq.NormalStyle.CssText = "border-top: #727272 1px solid; color: white; text-decoration: none";
 			sfq.HoverStyle.CssText = "border-top: #313131 1px solid; color: #ffff00; background-color: #727272";
 			sfq.Text.Padding.Left = 10;
@@ -536,11 +536,11 @@ namespace App.Internal
 			sfq.SubMenu.ShadowDepth=0;
 			sfq.SubMenu.OffsetY=5;
 			sfq.SubMenu.ItemSpacing=0;
-			baz.LookItems.Add(sfq);
+			menu.LookItems.Add(sfq);
 
 
 			// ********** Items *************
-			VELTELIX.Web.MenuItem  sgv = baz.Items.Add("Consumer");
+			VELTELIX.Web.MenuItem  sgv = menu.Items.Add("Consumer");
 			sgv.Expanded = true;
 			sgv.Width = 82;
 			sgv.SubMenu.Width = 500;
@@ -586,7 +586,7 @@ namespace App.Internal
 			
 
 
-			sgv = baz.Items.Add("Business");
+			sgv = menu.Items.Add("Business");
 			sgv.Width=76;
 			sgv.SubMenu.Width = 500;
 			sgv.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
@@ -599,7 +599,7 @@ namespace App.Internal
 			sgv.SubItems.Add("Other").LookID = "second_level";
 
 
-			sgv = baz.Items.Add("Services");
+			sgv = menu.Items.Add("Services");
 			sgv.Width=74;
 			sgv.SubMenu.Width = 500;
 			sgv.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
@@ -613,15 +613,15 @@ namespace App.Internal
 		}
 
 		
-		static void ApplyMenuStyle1(VELTELIX.Web.Menu bba)
+		static void ApplyMenuStyle1(VELTELIX.Web.Menu menu)
 		{
 			VELTELIX.Web.MenuItem  sfr;
-			bba.Orientation = VELTELIX.Web.Orientation.Vertical;
-			bba.Width = System.Web.UI.WebControls.Unit.Parse("120px");
-			bba.SubMenuIconUrl="Blank";
+			menu.Orientation = VELTELIX.Web.Orientation.Vertical;
+			menu.Width = System.Web.UI.WebControls.Unit.Parse("120px");
+			menu.SubMenuIconUrl="Blank";
 
 			//Default item
-			sfr = bba.LookItems.Default;
+			sfr = menu.LookItems.Default;
 			sfr.NormalStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
 			sfr.HoverStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
 			sfr.SelectedStyle.CssText = "BORDER-RIGHT: #003000 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #003000 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #003000 1px solid; COLOR: white; PADDING-TOP: 2px; BORDER-BOTTOM: #003000 1px solid; BACKGROUND-COLOR: #316531";
@@ -633,28 +633,28 @@ namespace App.Internal
 			sfr.LeftIcon.HoverUrl = "Triangle1";
 			sfr.LeftIcon.SelectedUrl = "Blank";
 			
-			bba.Items.Add("My Account");
-			VELTELIX.Web.MenuItem  sep = bba.Items.Add("Our Products");
-			bba.Items.Add("Contact Us");
-			bba.Items.Add("Frequently Asked<br />Questions");
+			menu.Items.Add("My Account");
+			VELTELIX.Web.MenuItem  sep = menu.Items.Add("Our Products");
+			menu.Items.Add("Contact Us");
+			menu.Items.Add("Frequently Asked<br />Questions");
 			sep.SubItems.Add("Product 1");
 			sep.SubItems.Add("Product 2");
 			sep.SubItems.Add("Product 3");
 		}
 
 		
-		static void ApplyMenuWindowsVista(VELTELIX.Web.Menu bbb)
+		static void ApplyMenuWindowsVista(VELTELIX.Web.Menu menu)
 		{
-			bbb.Width = new  System.Web.UI.WebControls.Unit("300px");
-			bbb.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
+			menu.Width = new  System.Web.UI.WebControls.Unit("300px");
+			menu.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
 
 			//Top group
-			bbb.TopGroup.Style.CssText = "background-image:url(00000200);color:white;font-family:Verdana;font-size:12px;padding-bottom:5px;padding-left:5px;padding-right:5px;padding-top:5px;";
-			bbb.TopGroup.ItemSpacing = 6;
+			menu.TopGroup.Style.CssText = "background-image:url(00000200);color:white;font-family:Verdana;font-size:12px;padding-bottom:5px;padding-left:5px;padding-right:5px;padding-top:5px;";
+			menu.TopGroup.ItemSpacing = 6;
 			
 			//Top level item
 			VELTELIX.Web.MenuItem sfr;
-			sfr = bbb.LookItems.TopLevelItem;
+			sfr = menu.LookItems.TopLevelItem;
 			sfr.NormalStyle.CssText="padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
 			sfr.HoverStyle.CssText="border-bottom-color:#255068;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#255068;border-left-style:solid;border-left-width:1px;border-right-color:#255068;border-right-style:solid;border-right-width:1px;border-top-color:#255068;border-top-style:solid;border-top-width:1px;padding-bottom:3px;padding-left:4px;padding-right:4px;padding-top:3px;";
 			sfr.Image.Url="Blank";
@@ -666,11 +666,11 @@ namespace App.Internal
 			sfr.SubMenu.ItemSpacing=2;
 			
 			//Separator
-			sfr = bbb.LookItems.Separator;
+			sfr = menu.LookItems.Separator;
 			sfr.NormalStyle.CssText="margin-left: 28px; width: 1px; height: 1px; background-color: #e0e0e0;";
 			
 			//Default
-			sfr = bbb.LookItems.Default;
+			sfr = menu.LookItems.Default;
 			sfr.NormalStyle.CssText="padding-right: 5px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px;";
 			sfr.HoverStyle.CssText = "border-right: #a8d8eb 1px solid; padding-right: 4px; border-top: #a8d8eb 1px solid; padding-left: 1px; padding-bottom: 1px; border-left: #a8d8eb 1px solid; padding-top: 1px; border-bottom: #a8d8eb 1px solid";
 			sfr.Image.Url="Blank";
@@ -684,7 +684,7 @@ namespace App.Internal
 			sfr.Height = 24;
 
 			VELTELIX.Web.MenuItem  sgj;
-			sgj = bbb.Items.Add("Organize");
+			sgj = menu.Items.Add("Organize");
 			sgj.LeftIcon.Url = "00000201";
 			sgj.SubItems.Add("New Folder");
 			sgj.SubItems.AddSeparator();
@@ -706,27 +706,27 @@ namespace App.Internal
 			sgj.SubItems.AddSeparator();
 			sgj.SubItems.Add("Close");
 			
-			bbb.Items.Add("Explore").LeftIcon.Url = "00000202";
-			bbb.Items.Add("Share").LeftIcon.Url = "00000203";
+			menu.Items.Add("Explore").LeftIcon.Url = "00000202";
+			menu.Items.Add("Share").LeftIcon.Url = "00000203";
 		}
 
 		
-		static void ApplyMenuStyle2(VELTELIX.Web.Menu bbc)
+		static void ApplyMenuStyle2(VELTELIX.Web.Menu menu)
 		{
 			//Menu
-			bbc.Width = new  System.Web.UI.WebControls.Unit("150px");
-			bbc.Orientation = VELTELIX.Web.Orientation.Vertical;
-			bbc.TopGroup.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
+			menu.Width = new  System.Web.UI.WebControls.Unit("150px");
+			menu.Orientation = VELTELIX.Web.Orientation.Vertical;
+			menu.TopGroup.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
 
 			VELTELIX.Web.MenuItem sfr;
-			sfr = bbc.LookItems.TopLevelItem;
+			sfr = menu.LookItems.TopLevelItem;
 			sfr.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
 			sfr.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
 			sfr.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
 			sfr.SubMenu.OffsetX=-1;
 			sfr.LeftIcon.Url = "00020004";
 
-			sfr = bbc.LookItems.Default;
+			sfr = menu.LookItems.Default;
 			sfr.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
 			sfr.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
 			sfr.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
@@ -736,7 +736,7 @@ namespace App.Internal
 			VELTELIX.Web.MenuItem  sfs;
 			VELTELIX.Web.MenuItem  sep;
 
-			sfs = bbc.Items.Add("FOR RESIDENTS");
+			sfs = menu.Items.Add("FOR RESIDENTS");
 			sfs.SubItems.Add("Community Services");
 			sfs.SubItems.Add("Education");
 			sfs.SubItems.Add("History");
@@ -744,23 +744,23 @@ namespace App.Internal
 			sfs.SubItems.Add("Special Events");
 			sfs.SubItems.Add("Demographics");
 
-			sep = bbc.Items.Add("FOR BUSINESS");
-			sep = bbc.Items.Add("SPECIAL EVENTS");
-			sep = bbc.Items.Add("RESOURCES");
+			sep = menu.Items.Add("FOR BUSINESS");
+			sep = menu.Items.Add("SPECIAL EVENTS");
+			sep = menu.Items.Add("RESOURCES");
 		}
 
 		
-		static void ApplyMenuStyle3(VELTELIX.Web.Menu bbd)
+		static void ApplyMenuStyle3(VELTELIX.Web.Menu menu)
 		{
-			bbd.Width = new  System.Web.UI.WebControls.Unit("300px");
+			menu.Width = new  System.Web.UI.WebControls.Unit("300px");
 			
 			//Top group
-			bbd.TopGroup.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 10px; border-top: #cb3e00 2px solid; padding-left: 10px; font-size: 12px; background-image: url(00020005); padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; font-family: arial";
-			bbd.LookItems.Separator.NormalStyle.CssText="width: 1px; height: 1px; background-color:#e0e0e0;";
+			menu.TopGroup.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 10px; border-top: #cb3e00 2px solid; padding-left: 10px; font-size: 12px; background-image: url(00020005); padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; font-family: arial";
+			menu.LookItems.Separator.NormalStyle.CssText="width: 1px; height: 1px; background-color:#e0e0e0;";
 			
 			//Top level item
 			VELTELIX.Web.MenuItem sfr;
-			sfr = bbd.LookItems.TopLevelItem;
+			sfr = menu.LookItems.TopLevelItem;
 			sfr.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
 			sfr.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
 			sfr.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
@@ -771,7 +771,7 @@ namespace App.Internal
 			
 
 			//Default item
-			sfr = bbd.LookItems.Default;
+			sfr = menu.LookItems.Default;
 			sfr.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
 			sfr.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
 			sfr.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
@@ -780,90 +780,90 @@ namespace App.Internal
 			sfr.SubMenu.OffsetY=-4;
 			sfr.SubMenu.ItemSpacing=5;
 		
-			bbd.Items.Add("Home");
-			bbd.Items.AddSeparator();
-			VELTELIX.Web.MenuItem  sep = bbd.Items.Add("Services");
+			menu.Items.Add("Home");
+			menu.Items.AddSeparator();
+			VELTELIX.Web.MenuItem  sep = menu.Items.Add("Services");
 			sep.SubItems.Add("Website Design");
 			sep.SubItems.Add("Logo Design");
 			sep.SubItems.Add("Stationary Design");
-			bbd.Items.AddSeparator();
-			sep = bbd.Items.Add("Packages");
+			menu.Items.AddSeparator();
+			sep = menu.Items.Add("Packages");
 			sep.SubItems.Add("Bronze Package");
 			sep.SubItems.Add("Silver Package");
 			sep.SubItems.Add("Gold Package");
 			sep.SubItems.Add("Platinum Package");
-			bbd.Items.AddSeparator();
-			bbd.Items.Add("Company");
-			bbd.Items.AddSeparator();
-			bbd.Items.Add("Support");
+			menu.Items.AddSeparator();
+			menu.Items.Add("Company");
+			menu.Items.AddSeparator();
+			menu.Items.Add("Support");
 		}
 
 		
 		static void AddSlideMenuSkins()
 		{
-			VELTELIX.Web.SlideMenu sfs;
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();
-			ApplySlideMenuPhthaloGreen(sfs);
-			slideMenuSkins["Phthalo_Green"] = sfs;
-			sfs.DesignOptions.Description = "<b>Phthalo_Green</b> demonstrates the basic feature of VELTELIX.Web Slide Menu.";
+			VELTELIX.Web.SlideMenu skin;
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();
+			ApplySlideMenuPhthaloGreen(skin);
+			slideMenuSkins["Phthalo_Green"] = skin;
+			skin.DesignOptions.Description = "<b>Phthalo_Green</b> demonstrates the basic feature of VELTELIX.Web Slide Menu.";
 			
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();
-			ApplySlideMenuWindowsXPBlue(sfs);
-			slideMenuSkins["WindowsXP_Blue"] = sfs;
-			sfs.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>false</font> so that each pane can expand/collapse independently.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();
+			ApplySlideMenuWindowsXPBlue(skin);
+			slideMenuSkins["WindowsXP_Blue"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>false</font> so that each pane can expand/collapse independently.";
 
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();
-			ApplySlideMenuWindowsXPBlueSingleExpand(sfs);
-			slideMenuSkins["WindowsXP_Blue_SingleExpand"] = sfs;
-			sfs.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>true</font> so that only one pane can be expanded at any time.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();
+			ApplySlideMenuWindowsXPBlueSingleExpand(skin);
+			slideMenuSkins["WindowsXP_Blue_SingleExpand"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsXP_Blue</b> implements Windows XP style slide menu. <font color='#215DC6'>SingleExpand</font> is set to <font color='#215DC6'>true</font> so that only one pane can be expanded at any time.";
 
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();
-			ApplySlideMenuNewsSlide(sfs);
-			slideMenuSkins["NewsSlide"] = sfs;
-			sfs.DesignOptions.Description = "<b>NewsSlide</b> is a simple sliding menu with any arbitrary HTML code in the sliding pane.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();
+			ApplySlideMenuNewsSlide(skin);
+			slideMenuSkins["NewsSlide"] = skin;
+			skin.DesignOptions.Description = "<b>NewsSlide</b> is a simple sliding menu with any arbitrary HTML code in the sliding pane.";
 			
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();
-			ApplySlideMenuOutlook2003(sfs);
-			slideMenuSkins["Outlook2003"] = sfs;
-			sfs.DesignOptions.Description = "<b>Outlook2003</b> duplicates outlook 2003's navigation pane.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();
+			ApplySlideMenuOutlook2003(skin);
+			slideMenuSkins["Outlook2003"] = skin;
+			skin.DesignOptions.Description = "<b>Outlook2003</b> duplicates outlook 2003's navigation pane.";
 			
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();			
-			ApplySlideMenuStyle1Or2(sfs,true);
-			slideMenuSkins["Style1"] = sfs;
-			sfs.DesignOptions.Description = "<b>Style1</b>: A simple slide menu with <b>SingleExpand</b> set to false.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();			
+			ApplySlideMenuStyle1Or2(skin,true);
+			slideMenuSkins["Style1"] = skin;
+			skin.DesignOptions.Description = "<b>Style1</b>: A simple slide menu with <b>SingleExpand</b> set to false.";
 			
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();									
-			ApplySlideMenuStyle1Or2(sfs,false);
-			slideMenuSkins["Style2"] = sfs;
-			sfs.DesignOptions.Description = "<b>Style2</b>: Another simple slide menu with <b>SingleExpand</b> set to false.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();									
+			ApplySlideMenuStyle1Or2(skin,false);
+			slideMenuSkins["Style2"] = skin;
+			skin.DesignOptions.Description = "<b>Style2</b>: Another simple slide menu with <b>SingleExpand</b> set to false.";
 			
-			sfs = new VELTELIX.Web.SlideMenu();
-			sfs.ApplySkinOverride();						
-			ApplySlideMenuStyle3(sfs);
-			slideMenuSkins["Style3"] = sfs;									
-			sfs.DesignOptions.Description = "<b>Style3</b>: A simple style usings CSS and background images.";
+			skin = new VELTELIX.Web.SlideMenu();
+			skin.ApplySkinOverride();						
+			ApplySlideMenuStyle3(skin);
+			slideMenuSkins["Style3"] = skin;									
+			skin.DesignOptions.Description = "<b>Style3</b>: A simple style usings CSS and background images.";
 		}
 
 		
-		static void ApplySlideMenuPhthaloGreen(VELTELIX.Web.SlideMenu bbe)
+		static void ApplySlideMenuPhthaloGreen(VELTELIX.Web.SlideMenu slideMenu)
 		{
-			bbe.SlidePaneHeight = 120;
+			slideMenu.SlidePaneHeight = 120;
 			
-			bbe.Width = new System.Web.UI.WebControls.Unit(120,System.Web.UI.WebControls.UnitType.Pixel);
+			slideMenu.Width = new System.Web.UI.WebControls.Unit(120,System.Web.UI.WebControls.UnitType.Pixel);
 			
 			VELTELIX.Web.MenuItem sfl,sgc;
-			sfl = bbe.LookItems.TopGroup;
+			sfl = slideMenu.LookItems.TopGroup;
 			sfl.SubMenu.Style.CssText = "FONT-SIZE: 8pt; CURSOR: hand; COLOR: #003000; BORDER-TOP-STYLE: none; FONT-FAMILY: Verdana; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BORDER-BOTTOM-STYLE: none";
 			sfl.SubMenu.ItemSpacing= 1;
 
-			sgc = bbe.LookItems.TopLevelItem;
+			sgc = slideMenu.LookItems.TopLevelItem;
 			sgc.NormalStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
 			sgc.HoverStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
 			sgc.SelectedStyle.CssText="background-color:#316531;border-bottom-color:#003000;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#003000;border-left-style:solid;border-left-width:1px;border-right-color:#003000;border-right-style:solid;border-right-width:1px;border-top-color:#003000;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:2px;padding-left:3px;padding-right:5px;padding-top:2px;";
@@ -872,7 +872,7 @@ namespace App.Internal
 			sgc.SubMenu.ItemSpacing= 1;
 			
 			VELTELIX.Web.MenuItem sgd;
-			sgd = bbe.LookItems.Default;
+			sgd = slideMenu.LookItems.Default;
 			sgd.NormalStyle.CssText="color:#003000;";
 			sgd.HoverStyle.CssText="color:#9C6500;";
 			sgd.SelectedStyle.CssText="background-color:Silver;";
@@ -884,19 +884,19 @@ namespace App.Internal
 			sgd.Height=15;
 			
 			VELTELIX.Web.MenuItem sep;
-			sep = bbe.Items.Add("Home");
+			sep = slideMenu.Items.Add("Home");
 			sep.SubItems.Add("Bedding");
 			sep.SubItems.Add("Kitchen");
 			sep.SubItems.Add("Patio");
 			sep.SubItems.Add("See All");
 			
-			sep = bbe.Items.Add("Furniture");
+			sep = slideMenu.Items.Add("Furniture");
 			sep.SubItems.Add("Bed Room");
 			sep.SubItems.Add("Living Room");
 			sep.SubItems.Add("Home Office");
 			sep.SubItems.Add("See All");
 			
-			sep = bbe.Items.Add("Electronics");			
+			sep = slideMenu.Items.Add("Electronics");			
 			sep.SubItems.Add("Digital Cameras");
 			sep.SubItems.Add("Audio");
 			sep.SubItems.Add("Televisions");
@@ -904,19 +904,19 @@ namespace App.Internal
 		}
 
 		
-		static void ApplySlideMenuWindowsXPBlue(VELTELIX.Web.SlideMenu bbf)
+		static void ApplySlideMenuWindowsXPBlue(VELTELIX.Web.SlideMenu slideMenu)
 		{
-			bbf.SingleExpand = false;
-			bbf.Width = new System.Web.UI.WebControls.Unit(195,System.Web.UI.WebControls.UnitType.Pixel);
-			bbf.SlidePaneHeight=130;
+			slideMenu.SingleExpand = false;
+			slideMenu.Width = new System.Web.UI.WebControls.Unit(195,System.Web.UI.WebControls.UnitType.Pixel);
+			slideMenu.SlidePaneHeight=130;
 			
 			VELTELIX.Web.MenuItem sge,sfq;
-			sge = bbf.LookItems.TopGroup;
+			sge = slideMenu.LookItems.TopGroup;
 			sge.SubMenu.Style.CssText ="PADDING-RIGHT: 5px; PADDING-LEFT: 5px; FONT-WEIGHT: bold; FONT-SIZE: 11px; PADDING-BOTTOM: 5px; CURSOR: hand; PADDING-TOP: 5px; FONT-FAMILY: tahoma; BACKGROUND-COLOR: #6b7dde";
 			sge.SubMenu.LeftIconCellWidth = 13;
 			sge.SubMenu.ItemSpacing=15;
 
-			sfq = bbf.LookItems.TopLevelItem;
+			sfq = slideMenu.LookItems.TopLevelItem;
 			sfq.NormalStyle.CssText = "background-image:url(\"00000001\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
 			sfq.HoverStyle.CssText = "background-image:url(\"00000002\");color:#428EFF;background-position-x: right; background-repeat: no-repeat;background-color:white;";
 			sfq.SelectedStyle.CssText = "background-image:url(\"00000003\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
@@ -926,20 +926,20 @@ namespace App.Internal
 			sfq.SubMenu.LeftIconCellWidth = 19;
 			sfq.SubMenu.ItemSpacing= 5;
 			
-			sfq = bbf.LookItems.Default;
+			sfq = slideMenu.LookItems.Default;
 			sfq.NormalStyle.CssText = "color:#215DC6;";
 			sfq.HoverStyle.CssText="COLOR: #428eff; TEXT-DECORATION: underline";
 			
 			VELTELIX.Web.MenuItem  sep;
-			sep = bbf.Items.Add("CD Writing Tasks");
+			sep = slideMenu.Items.Add("CD Writing Tasks");
 			sep.SubItems.Add(null,"Write these files to CD","00000011");
 			
-			sep = bbf.Items.Add("File and Folder Tasks");
+			sep = slideMenu.Items.Add("File and Folder Tasks");
 			sep.SubItems.Add(null,"Make a new folder","00000007");
 			sep.SubItems.Add(null,"Publish this folder to the <br> Web","00000008");
 			sep.SubItems.Add(null,"Share this folder","00000009");
 			
-			sep = bbf.Items.Add("Other Places");
+			sep = slideMenu.Items.Add("Other Places");
 			sep.SubItems.Add(null,"My Computer","00000005");
 			sep.SubItems.Add(null,"My Documents","00000004");
 			sep.SubItems.Add(null,"Shared Documents","00000010");
@@ -947,50 +947,50 @@ namespace App.Internal
 		}
 
 		
-		static void ApplySlideMenuWindowsXPBlueSingleExpand(VELTELIX.Web.SlideMenu bbg)
+		static void ApplySlideMenuWindowsXPBlueSingleExpand(VELTELIX.Web.SlideMenu slideMenu)
 		{
-			ApplySlideMenuWindowsXPBlue(bbg);
-			bbg.SingleExpand = true;
+			ApplySlideMenuWindowsXPBlue(slideMenu);
+			slideMenu.SingleExpand = true;
 		}
 
 		
-		static void ApplySlideMenuNewsSlide(VELTELIX.Web.SlideMenu bbh)
+		static void ApplySlideMenuNewsSlide(VELTELIX.Web.SlideMenu slideMenu)
 		{
-			bbh.Width = new System.Web.UI.WebControls.Unit("160px");
-			bbh.SlidePaneHeight = 80;
-			bbh.TopGroup.Style.CssText = "font-size: 12px; cursor: hand; font-family: arial";
+			slideMenu.Width = new System.Web.UI.WebControls.Unit("160px");
+			slideMenu.SlidePaneHeight = 80;
+			slideMenu.TopGroup.Style.CssText = "font-size: 12px; cursor: hand; font-family: arial";
 			
 			VELTELIX.Web.MenuItem sfq;
-			sfq = bbh.LookItems.TopLevelItem;
+			sfq = slideMenu.LookItems.TopLevelItem;
 			sfq.NormalStyle.CssText = "background-color:White;border-bottom-color:#dddddd;border-bottom-style:solid;border-bottom-width:1px;color:#000099;";
 			sfq.Height = 22;
 			sfq.SelectedStyle.CssText = "background-color:#CDE6F7;color:#000099;";
 			sfq.LeftIcon.Url ="00020007";
 			sfq.LeftIcon.ExpandedUrl = "00020006";
 			
-			sfq = bbh.LookItems.Default;
+			sfq = slideMenu.LookItems.Default;
 			sfq.Text.NoWrap = false;
 			sfq.Text.Padding.Left = 20;
 
-			bbh.Items.Add("News Headline 1").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
-			bbh.Items.Add("News Headline 2").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
-			bbh.Items.Add("News Headline 3").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
-			bbh.Items.Add("News Headline 4").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
+			slideMenu.Items.Add("News Headline 1").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
+			slideMenu.Items.Add("News Headline 2").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
+			slideMenu.Items.Add("News Headline 3").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
+			slideMenu.Items.Add("News Headline 4").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
 		}
 
 		
-		static void ApplySlideMenuOutlook2003(VELTELIX.Web.SlideMenu bbi)
+		static void ApplySlideMenuOutlook2003(VELTELIX.Web.SlideMenu slideMenu)
 		{
-			bbi.Width = new System.Web.UI.WebControls.Unit("200px");
-			bbi.SlidePaneHeight = 170;
+			slideMenu.Width = new System.Web.UI.WebControls.Unit("200px");
+			slideMenu.SlidePaneHeight = 170;
 			
 			VELTELIX.Web.MenuItem sfj;
 			string sep;
-			sfj = bbi.LookItems.TopGroup;
+			sfj = slideMenu.LookItems.TopGroup;
 			sfj.SubMenu.Style.CssText = "border-right: #002d96 1px solid; border-top: #002d96 1px solid; font-weight: bold; font-size: 11px; border-left: #002d96 1px solid; cursor: hand; font-family: tahoma";
 
 			//Top level item
-			sfj = bbi.LookItems.TopLevelItem;
+			sfj = slideMenu.LookItems.TopLevelItem;
 			sfj.Height = 31;
 			sfj.HoverStyle.CssText = "border-bottom: #002d96 1px solid";
 			sfj.NormalStyle.CssText = "border-bottom: #002d96 1px solid";
@@ -1002,7 +1002,7 @@ namespace App.Internal
 			sfj.SubMenu.Style.CssText = "padding-right: 10px; padding-left: 10px; font-size: 11px; padding-bottom: 2px; padding-top: 2px; border-bottom: #002d96 1px solid; font-family: tahoma";
 			
 			//Default level item
-			sfj = bbi.LookItems.Default;
+			sfj = slideMenu.LookItems.Default;
 			sfj.Height = 20;
 			sfj.LeftIcon.Padding.Right= 5;
 			sfj.HoverStyle.CssText = "font-weight: normal; text-decoration: underline";
@@ -1015,14 +1015,14 @@ namespace App.Internal
 			sfj.Height = 20;
 			sfj.LeftIcon.Padding.Right= 5;
 			sfj.Text.NoWrap = false;
-			bbi.LookItems.Add(sfj);
+			slideMenu.LookItems.Add(sfj);
 
 			
 			sep = "Place an VELTELIX.Web {0} at here. See the full demo at <a href=\"http://www.vendor-demos.example/Demo/Default.aspx?id=SlideMenu_Outlook2003\" target=\"_blank\">here</a>.";
 			
 			//Top Items
 			VELTELIX.Web.MenuItem sfk;
-			sfk = bbi.Items.Add("Mail");
+			sfk = slideMenu.Items.Add("Mail");
 			sfk.LeftIcon.Url = "00000506";
 			sfk.SubItems.Add("Drafts").LeftIcon.Url = "00030404";
 			sfk.SubItems.Add("Inbox").LeftIcon.Url = "00030408";
@@ -1033,11 +1033,11 @@ namespace App.Internal
 			sfk.SubItems.Add("Sent Items").LeftIcon.Url = "00030416";
 			sfk.SubItems.Add("Tasks").LeftIcon.Url = "00030418";
 
-			sfk = bbi.Items.Add("Calendar");
+			sfk = slideMenu.Items.Add("Calendar");
 			sfk.LeftIcon.Url = "00000503";
 			sfk.SubItems.Add(string.Format(sep,"Calendar")).LookID = "plain_text";
 
-			sfk = bbi.Items.Add("Contacts");
+			sfk = slideMenu.Items.Add("Contacts");
 			sfk.LeftIcon.Url = "00000504";
 			sfk.SubItems.Add("Address Cards").LeftIcon.Url = "00030402";
 			sfk.SubItems.Add("Detailed Address Cards").LeftIcon.Url = "00030402";
@@ -1047,7 +1047,7 @@ namespace App.Internal
 			sfk.SubItems.Add("By Location").LeftIcon.Url = "00030402";
 			sfk.SubItems.Add("By Follow-up Flag").LeftIcon.Url = "00030402";
 
-			sfk = bbi.Items.Add("Tasks");
+			sfk = slideMenu.Items.Add("Tasks");
 			sfk.LeftIcon.Url = "00000508";
 			sfk.SubItems.Add("Simple List").LeftIcon.Url = "00030418";
 			sfk.SubItems.Add("Detailed List").LeftIcon.Url = "00030418";
@@ -1055,25 +1055,25 @@ namespace App.Internal
 			sfk.SubItems.Add("Next Seven Days").LeftIcon.Url = "00030418";
 			sfk.SubItems.Add("Overdue Tasks").LeftIcon.Url = "00030418";
 
-			sfk = bbi.Items.Add("Folders");
+			sfk = slideMenu.Items.Add("Folders");
 			sfk.LeftIcon.Url = "00000505";
 			sfk.SubItems.Add(string.Format(sep,"TreeView")).LookID = "plain_text";
 		}
 
 		
-		static void ApplySlideMenuStyle1Or2(VELTELIX.Web.SlideMenu bbj, bool bbk)
+		static void ApplySlideMenuStyle1Or2(VELTELIX.Web.SlideMenu slideMenu, bool style1)
 		{
 			//Menu
-			bbj.Width = new System.Web.UI.WebControls.Unit("160px");
-			bbj.SingleExpand = false;
-			bbj.TopGroup.Style.CssText = "font-weight: bold; font-size: 12px; cursor: hand; color: #cccccc; font-family: verdana";
-			bbj.TopGroup.ItemSpacing=1;
+			slideMenu.Width = new System.Web.UI.WebControls.Unit("160px");
+			slideMenu.SingleExpand = false;
+			slideMenu.TopGroup.Style.CssText = "font-weight: bold; font-size: 12px; cursor: hand; color: #cccccc; font-family: verdana";
+			slideMenu.TopGroup.ItemSpacing=1;
 
 			//Top Level Items
 			VELTELIX.Web.MenuItem sfk;
-			sfk = bbj.LookItems.TopLevelItem;
+			sfk = slideMenu.LookItems.TopLevelItem;
 			sfk.Height = 22;
-			if ( bbk == true)
+			if ( style1 == true)
 		    {
 			   sfk.NormalStyle.CssText = "padding-left: 5px; color:Lavender; background-color: #3b3b3b";
 			   sfk.HoverStyle.CssText = "padding-left: 5px; color: white; background-color: #0066ff";
@@ -1091,9 +1091,9 @@ namespace App.Internal
 			sfk.LeftIcon.ExpandedUrl = "00020008";
 			
 			//Default
-			sfk = bbj.LookItems.Default;
+			sfk = slideMenu.LookItems.Default;
 			sfk.Height = 22;
-			if ( bbk == true)
+			if ( style1 == true)
 			{
 			   sfk.HoverStyle.CssText = "padding-left: 15px; color: #0066ff; background-color: #cccccc";
 				sfk.NormalStyle.CssText = "padding-left: 15px; color: white; background-color: #bbbbbb";
@@ -1106,55 +1106,55 @@ namespace App.Internal
 
 			//Items
 			VELTELIX.Web.MenuItem sep;
-			sep = bbj.Items.Add("Category 1");
+			sep = slideMenu.Items.Add("Category 1");
 			sep.SubItems.Add("Child Item 1");
 			sep.SubItems.Add("Child Item 2");
 			sep.SubItems.Add("Child Item 3");
 			
-			sep = bbj.Items.Add("Category 2");
+			sep = slideMenu.Items.Add("Category 2");
 			sep.SubItems.Add("Child Item 1");
 			sep.SubItems.Add("Child Item 2");
 			sep.SubItems.Add("Child Item 3");
 			
-			sep = bbj.Items.Add("Category 3");
+			sep = slideMenu.Items.Add("Category 3");
 			sep.SubItems.Add("Child Item 1");
 			sep.SubItems.Add("Child Item 2");
 			sep.SubItems.Add("Child Item 3");
 		}
 
 		
-		static void ApplySlideMenuStyle3(VELTELIX.Web.SlideMenu bbl)
+		static void ApplySlideMenuStyle3(VELTELIX.Web.SlideMenu slideMenu)
 		{
 			//Menu
-			bbl.Width = new System.Web.UI.WebControls.Unit("220px");
-			bbl.SingleExpand = false;
+			slideMenu.Width = new System.Web.UI.WebControls.Unit("220px");
+			slideMenu.SingleExpand = false;
 			
 			//Items
 			VELTELIX.Web.MenuItem  sep;
-			sep = bbl.Items.Add("My Account");
+			sep = slideMenu.Items.Add("My Account");
 			sep.SubItems.Add("email and password");
 			sep.SubItems.Add("my address book");
 			sep.SubItems.Add("Shipping preferences");
 			sep.SubItems.Add("subscriptions");
-			sep = bbl.Items.Add("My Orders");
+			sep = slideMenu.Items.Add("My Orders");
 			sep.SubItems.Add("order status");
 			sep.SubItems.Add("most recent orders");
 			sep.SubItems.Add("orders in past 6 months");
 			sep.SubItems.Add("all orders");
 			sep.SubItems.Add("returns");
-			sep = bbl.Items.Add("My Support");
+			sep = slideMenu.Items.Add("My Support");
 			sep.SubItems.Add("customer support");
 			sep.SubItems.Add("community forum");
 			sep.SubItems.Add("service contract");
 
 			//Top group
 			VELTELIX.Web.MenuItem  sfk;
-			sfk= bbl.LookItems.TopGroup;
+			sfk= slideMenu.LookItems.TopGroup;
 			sfk.SubMenu.Style.CssText = "border-right: #beb6a4 1px solid; font-weight: bold; font-size: 12px; border-left: #beb6a4 1px solid; cursor: hand; color: #4a4a44; font-family: verdana";
 			sfk.SubMenu.LeftIconCellWidth = 10;
 
 			//Top level items
-			sfk = bbl.LookItems.TopLevelItem;
+			sfk = slideMenu.LookItems.TopLevelItem;
 			sfk.Height = 30;
 			sfk.Image.Url = "00000600";
 			sfk.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
@@ -1162,7 +1162,7 @@ namespace App.Internal
 			sfk.SubMenu.LeftIconCellWidth = 10;
 
 			//Default
-			sfk= bbl.LookItems.Default;
+			sfk= slideMenu.LookItems.Default;
 			sfk.Height = 34;
 			sfk.Image.Url = "00000601";
 			sfk.Image.HoverUrl = "00000602";
@@ -1172,108 +1172,108 @@ namespace App.Internal
 		
 		static void AddTabStripSkins()
 		{
-			VELTELIX.Web.TabStrip sft;
+			VELTELIX.Web.TabStrip skin;
 		
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripSimpleGray(sft);
-			tabStripSkins["Simple_Gray"] = sft;
-			sft.DesignOptions.Description = "<b>Simple_Gray</b> achieves a simple tab strip only using CSS styles.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripSimpleGray(skin);
+			tabStripSkins["Simple_Gray"] = skin;
+			skin.DesignOptions.Description = "<b>Simple_Gray</b> achieves a simple tab strip only using CSS styles.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsXP(sft,false);
-			tabStripSkins["WindowsXP"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsXP</b> replicates Windows XP style tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsXP(skin,false);
+			tabStripSkins["WindowsXP"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsXP</b> replicates Windows XP style tab strip.";
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsXP(sft,true);
-			tabStripSkins["WindowsXP_MultiRow"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsXP_MultiRow</b> replicates Windows XP multi-row style tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsXP(skin,true);
+			tabStripSkins["WindowsXP_MultiRow"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsXP_MultiRow</b> replicates Windows XP multi-row style tab strip.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsMCE(sft,false);
-			tabStripSkins["WindowsMCE"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Media Center Edition style tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsMCE(skin,false);
+			tabStripSkins["WindowsMCE"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Media Center Edition style tab strip.";
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsMCE(sft,true);
-			tabStripSkins["WindowsMCE_MultiRow"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Media Center Edition multi-row style tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsMCE(skin,true);
+			tabStripSkins["WindowsMCE_MultiRow"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Media Center Edition multi-row style tab strip.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsVista(sft,false);
-			tabStripSkins["WindowsVista"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Vista style tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsVista(skin,false);
+			tabStripSkins["WindowsVista"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsMCE</b> replicates Windows Vista style tab strip.";
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindowsVista(sft,true);
-			tabStripSkins["WindowsVista_MultiRow"] = sft;
-			sft.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Vista style multi-row tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindowsVista(skin,true);
+			tabStripSkins["WindowsVista_MultiRow"] = skin;
+			skin.DesignOptions.Description = "<b>WindowsMCE_MultiRow</b> replicates Windows Vista style multi-row tab strip.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripVS2005(sft);
-			tabStripSkins["VS2005"] = sft;
-			sft.DesignOptions.Description = "<b>VS2005</b> replicates Visual Studio 2005 code editor tab strip with overlapping corners.";
-			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripVS2005(skin);
+			tabStripSkins["VS2005"] = skin;
+			skin.DesignOptions.Description = "<b>VS2005</b> replicates Visual Studio 2005 code editor tab strip with overlapping corners.";
+			skin.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripVS2005_2Or3(sft,true);
-			tabStripSkins["VS2005_2"] = sft;
-			sft.DesignOptions.Description = "<b>VS2005_2</b> replicates Visual Studio 2005 style tab strip with two rows.";
-			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripVS2005_2Or3(skin,true);
+			tabStripSkins["VS2005_2"] = skin;
+			skin.DesignOptions.Description = "<b>VS2005_2</b> replicates Visual Studio 2005 style tab strip with two rows.";
+			skin.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripVS2005_2Or3(sft,false);
-			tabStripSkins["VS2005_3"] = sft;
-			sft.DesignOptions.Description = "<b>VS2005_3</b> is similar to <b>VS2005_2</b> but aligns to the right.";
-			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripVS2005_2Or3(skin,false);
+			tabStripSkins["VS2005_3"] = skin;
+			skin.DesignOptions.Description = "<b>VS2005_3</b> is similar to <b>VS2005_2</b> but aligns to the right.";
+			skin.DesignOptions.BackColor= System.Drawing.Color.FromArgb(239,235,222);
 
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripWindows2K(sft);
-			tabStripSkins["Windows2K"] = sft;
-			sft.DesignOptions.Description = "<b>Windows2K</b> replicates Windows 2000 style tab strip.";
-			sft.DesignOptions.BackColor= System.Drawing.Color.FromArgb(212,208,200);
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripWindows2K(skin);
+			tabStripSkins["Windows2K"] = skin;
+			skin.DesignOptions.Description = "<b>Windows2K</b> replicates Windows 2000 style tab strip.";
+			skin.DesignOptions.BackColor= System.Drawing.Color.FromArgb(212,208,200);
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripStyle1(sft);
-			tabStripSkins["Style1"] = sft;
-			sft.DesignOptions.Description = "Similar to <b>VS2005</b> but with different color scheme.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripStyle1(skin);
+			tabStripSkins["Style1"] = skin;
+			skin.DesignOptions.Description = "Similar to <b>VS2005</b> but with different color scheme.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripStyle2(sft);
-			tabStripSkins["Style2"] = sft;
-			sft.DesignOptions.Description = "Similar to <b>Style1</b> but with two rows.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripStyle2(skin);
+			tabStripSkins["Style2"] = skin;
+			skin.DesignOptions.Description = "Similar to <b>Style1</b> but with two rows.";
 			
-			sft = new VELTELIX.Web.TabStrip();
-			sft.ApplySkinOverride();
-			ApplyTabStripStyle3(sft);
-			tabStripSkins["Style3"] = sft;
-			sft.DesignOptions.Description = "A simple and clean tab strip.";
+			skin = new VELTELIX.Web.TabStrip();
+			skin.ApplySkinOverride();
+			ApplyTabStripStyle3(skin);
+			tabStripSkins["Style3"] = skin;
+			skin.DesignOptions.Description = "A simple and clean tab strip.";
 			
 		}
 
 		
-		static void ApplyTabStripSimpleGray(VELTELIX.Web.TabStrip bbm)
+		static void ApplyTabStripSimpleGray(VELTELIX.Web.TabStrip tabStrip)
 		{
-			bbm.Width=new System.Web.UI.WebControls.Unit(350);
+			tabStrip.Width=new System.Web.UI.WebControls.Unit(350);
 
 			VELTELIX.Web.TabItem sft,sgk;
-			sft = bbm.LookItems.TopGroup;
+			sft = tabStrip.LookItems.TopGroup;
 			sft.SubGroup.Style.CssText="background-color:white;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;color:black;cursor:hand;font-family:verdana;font-size:9pt;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
-			sgk = bbm.LookItems.Default;
+			sgk = tabStrip.LookItems.Default;
 			sgk.NormalStyle.CssText="PADDING-RIGHT: 2px; PADDING-LEFT: 2px; PADDING-BOTTOM: 4px; PADDING-TOP: 4px";
 			sgk.HoverStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: #f1f1f1; BORDER-BOTTOM-STYLE: none";
 			sgk.SelectedStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: white; BORDER-BOTTOM-STYLE: none";
@@ -1282,26 +1282,26 @@ namespace App.Internal
 			sgk.SubGroup.ItemSpacing=3;
 			
 			VELTELIX.Web.TabItem sep;
-			sep = bbm.Items.Add("Furniture");
-			sep = bbm.Items.Add("Appliance");
-			sep = bbm.Items.Add("Electronics");
-			sep = bbm.Items.Add("Services");
+			sep = tabStrip.Items.Add("Furniture");
+			sep = tabStrip.Items.Add("Appliance");
+			sep = tabStrip.Items.Add("Electronics");
+			sep = tabStrip.Items.Add("Services");
 		}
 
 		
-		static void ApplyTabStripWindowsXP(VELTELIX.Web.TabStrip bbn, bool bbo)
+		static void ApplyTabStripWindowsXP(VELTELIX.Web.TabStrip tabStrip, bool multiRow)
 		{
 			
-			if ( bbo == true )
+			if ( multiRow == true )
 			{
-				bbn.MultiRow = true;
-				bbn.Width = new System.Web.UI.WebControls.Unit("400px");
-			    bbn.RowSpacing = -3;
+				tabStrip.MultiRow = true;
+				tabStrip.Width = new System.Web.UI.WebControls.Unit("400px");
+			    tabStrip.RowSpacing = -3;
 			}
 			
 			VELTELIX.Web.TabItem sft;
 			
-			sft = bbn.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.Height = 21;
 			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010001); background-repeat: repeat-x";
 			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010002); background-repeat: repeat-x";
@@ -1318,40 +1318,40 @@ namespace App.Internal
 			sft.SubGroup.ItemSpacing=1;
 		
 			
-			if ( bbo == true )
+			if ( multiRow == true )
 			{
-			    bbn.Items.Add("General").Width = 120;
-			    bbn.Items.Add("Computer Name").Width = 153;
-			    bbn.Items.Add("Hardware").Width = 124;
-			    bbn.Items.Add("Advanced").Width = 124;
-			    bbn.Items.Add("Automatic Updates").Width = 163;
-			    bbn.Items.Add("Remote").Width = 110;
+			    tabStrip.Items.Add("General").Width = 120;
+			    tabStrip.Items.Add("Computer Name").Width = 153;
+			    tabStrip.Items.Add("Hardware").Width = 124;
+			    tabStrip.Items.Add("Advanced").Width = 124;
+			    tabStrip.Items.Add("Automatic Updates").Width = 163;
+			    tabStrip.Items.Add("Remote").Width = 110;
 			}
 			else 
 			{
-				bbn.Items.Add("Themes");
-				bbn.Items.Add("Desktop");
-				bbn.Items.Add("Screen Saver");
-				bbn.Items.Add("Appearance");
-				bbn.Items.Add("Settings");
+				tabStrip.Items.Add("Themes");
+				tabStrip.Items.Add("Desktop");
+				tabStrip.Items.Add("Screen Saver");
+				tabStrip.Items.Add("Appearance");
+				tabStrip.Items.Add("Settings");
 			}
 
 		}
 
 		
-		static void ApplyTabStripWindowsMCE(VELTELIX.Web.TabStrip bbp, bool bbq)
+		static void ApplyTabStripWindowsMCE(VELTELIX.Web.TabStrip tabStrip, bool multiRow)
 		{
 
-			if ( bbq == true )
+			if ( multiRow == true )
 			{
-				bbp.MultiRow = true;
-				bbp.Width = new System.Web.UI.WebControls.Unit("400px");
-			    bbp.RowSpacing = -3;
+				tabStrip.MultiRow = true;
+				tabStrip.Width = new System.Web.UI.WebControls.Unit("400px");
+			    tabStrip.RowSpacing = -3;
 			}
 			
 			VELTELIX.Web.TabItem sft;
 			
-			sft = bbp.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.Height = 21;
 			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010401); background-repeat: repeat-x";
 			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010402); background-repeat: repeat-x";
@@ -1368,40 +1368,40 @@ namespace App.Internal
 			sft.SubGroup.ItemSpacing=1;
 			
 			
-			if ( bbq == true )
+			if ( multiRow == true )
 			{
-			    bbp.Items.Add("General").Width = 120;
-			    bbp.Items.Add("Computer Name").Width = 153;
-			    bbp.Items.Add("Hardware").Width = 124;
-			    bbp.Items.Add("Advanced").Width = 124;
-			    bbp.Items.Add("Automatic Updates").Width = 163;
-			    bbp.Items.Add("Remote").Width = 110;
+			    tabStrip.Items.Add("General").Width = 120;
+			    tabStrip.Items.Add("Computer Name").Width = 153;
+			    tabStrip.Items.Add("Hardware").Width = 124;
+			    tabStrip.Items.Add("Advanced").Width = 124;
+			    tabStrip.Items.Add("Automatic Updates").Width = 163;
+			    tabStrip.Items.Add("Remote").Width = 110;
 			}
 			else 
 			{
-				bbp.Items.Add("Themes");
-				bbp.Items.Add("Desktop");
-				bbp.Items.Add("Screen Saver");
-				bbp.Items.Add("Appearance");
-				bbp.Items.Add("Settings");
+				tabStrip.Items.Add("Themes");
+				tabStrip.Items.Add("Desktop");
+				tabStrip.Items.Add("Screen Saver");
+				tabStrip.Items.Add("Appearance");
+				tabStrip.Items.Add("Settings");
 			}
 
 		}
 
 		
-		static void ApplyTabStripWindowsVista(VELTELIX.Web.TabStrip bbr, bool bbs)
+		static void ApplyTabStripWindowsVista(VELTELIX.Web.TabStrip tabStrip, bool multiRow)
 		{
 
-			if ( bbs == true )
+			if ( multiRow == true )
 			{
-				bbr.MultiRow = true;
-				bbr.Width = new System.Web.UI.WebControls.Unit("400px");
-			    bbr.RowSpacing = -3;
+				tabStrip.MultiRow = true;
+				tabStrip.Width = new System.Web.UI.WebControls.Unit("400px");
+			    tabStrip.RowSpacing = -3;
 			}
 			
 			VELTELIX.Web.TabItem sft;
 			
-			sft = bbr.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.Height = 21;
 			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010501); background-repeat: repeat-x";
 			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010502); background-repeat: repeat-x";
@@ -1417,31 +1417,31 @@ namespace App.Internal
 			sft.SubGroup.Style.CssText="background-image:url(00010510);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif',Verdana;font-size:8.25pt;";
 			sft.SubGroup.ItemSpacing=1;
 
-			if ( bbs == true )
+			if ( multiRow == true )
 			{
-			    bbr.Items.Add("General").Width = 120;
-			    bbr.Items.Add("Computer Name").Width = 153;
-			    bbr.Items.Add("Hardware").Width = 124;
-			    bbr.Items.Add("Advanced").Width = 124;
-			    bbr.Items.Add("Automatic Updates").Width = 163;
-			    bbr.Items.Add("Remote").Width = 110;
+			    tabStrip.Items.Add("General").Width = 120;
+			    tabStrip.Items.Add("Computer Name").Width = 153;
+			    tabStrip.Items.Add("Hardware").Width = 124;
+			    tabStrip.Items.Add("Advanced").Width = 124;
+			    tabStrip.Items.Add("Automatic Updates").Width = 163;
+			    tabStrip.Items.Add("Remote").Width = 110;
 			}
 			else 
 			{
-				bbr.Items.Add("Themes");
-				bbr.Items.Add("Desktop");
-				bbr.Items.Add("Screen Saver");
-				bbr.Items.Add("Appearance");
-				bbr.Items.Add("Settings");
+				tabStrip.Items.Add("Themes");
+				tabStrip.Items.Add("Desktop");
+				tabStrip.Items.Add("Screen Saver");
+				tabStrip.Items.Add("Appearance");
+				tabStrip.Items.Add("Settings");
 			}
 
 		}
 
 		
-		static void ApplyTabStripVS2005(VELTELIX.Web.TabStrip bbt)
+		static void ApplyTabStripVS2005(VELTELIX.Web.TabStrip tabStrip)
 		{
 			VELTELIX.Web.TabItem sft;
-			sft = bbt.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.LeftIcon.Url="00010201";
 			sft.LeftIcon.SelectedUrl="00010204";
 			sft.RightIcon.Url="00010203";
@@ -1453,16 +1453,16 @@ namespace App.Internal
 			sft.SubGroup.Style.CssText = "font-family: tahoma; font-size: 8pt; background-image: url(00010200); background-repeat: repeat-x; cursor: hand;";
 			sft.SubGroup.OverlapDepth=8;
 			
-			bbt.Items.Add("Themes");
-            bbt.Items.Add("Desktop");
-            bbt.Items.Add("Screen Saver"); 
+			tabStrip.Items.Add("Themes");
+            tabStrip.Items.Add("Desktop");
+            tabStrip.Items.Add("Screen Saver"); 
 		}
 
 		
-		static void ApplyTabStripStyle1(VELTELIX.Web.TabStrip bbu)
+		static void ApplyTabStripStyle1(VELTELIX.Web.TabStrip tabStrip)
 		{
 			VELTELIX.Web.TabItem sft;
-			sft = bbu.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.LeftIcon.Url="00010221";
 			sft.LeftIcon.SelectedUrl="00010224";
 			sft.RightIcon.Url="00010223";
@@ -1476,21 +1476,21 @@ namespace App.Internal
 			sft.NormalStyle.CssText="color: #606060";
 			sft.SelectedStyle.CssText="color: #2f4761; font-weight: bold;";
 			
-			bbu.Items.Add("Themes");
-            bbu.Items.Add("Desktop");
-            bbu.Items.Add("Screen Saver"); 
+			tabStrip.Items.Add("Themes");
+            tabStrip.Items.Add("Desktop");
+            tabStrip.Items.Add("Screen Saver"); 
 		}
 
 		
-		static void ApplyTabStripStyle2(VELTELIX.Web.TabStrip bbv)
+		static void ApplyTabStripStyle2(VELTELIX.Web.TabStrip tabStrip)
 		{
 			VELTELIX.Web.TabItem sft;
-			sft = bbv.LookItems.TopGroup;
+			sft = tabStrip.LookItems.TopGroup;
 			sft.SubGroup.OverlapDepth = 8;
 			sft.SubGroup.Style.CssText="background-image:url(00010220);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;";
 			
 			VELTELIX.Web.TabItem sgk, sgl;
-			sgk = bbv.LookItems.TopLevelItem;
+			sgk = tabStrip.LookItems.TopLevelItem;
 			sgk.Image.BackgroundRepeat=VELTELIX.Web.BackgroundRepeat.RepeatX;
 			sgk.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
 			sgk.Image.Url="00010222";
@@ -1504,7 +1504,7 @@ namespace App.Internal
 			sgk.SubGroup.ItemSpacing=5;
 			sgk.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
 			
-			sgl = bbv.LookItems.Default;
+			sgl = tabStrip.LookItems.Default;
 			sgl.NormalStyle.CssText="color: #606060; text-decoration: none";
 			sgl.HoverStyle.CssText="color:#2f4761;text-decoration:underline;";
 			sgl.SelectedStyle.CssText="color:#2f4761;font-weight:bold;";
@@ -1512,22 +1512,22 @@ namespace App.Internal
 			sgl.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
 			
 			VELTELIX.Web.TabItem seq;
-			seq = bbv.Items.Add("Themes");
+			seq = tabStrip.Items.Add("Themes");
 			seq.SubItems.Add("Winows XP");
 			seq.SubItems.Add("Windows Classic");
-			seq = bbv.Items.Add("Desktop");
+			seq = tabStrip.Items.Add("Desktop");
 			seq.SubItems.Add("Background");
 			seq.SubItems.Add("Customize");
-			seq = bbv.Items.Add("Screen Saver");
+			seq = tabStrip.Items.Add("Screen Saver");
 			seq.SubItems.Add("None");
 			seq.SubItems.Add("3D Text");
 		}
 
 		
-		static void ApplyTabStripStyle3(VELTELIX.Web.TabStrip bbw)
+		static void ApplyTabStripStyle3(VELTELIX.Web.TabStrip tabStrip)
 		{
 			VELTELIX.Web.TabItem sft;
-			sft = bbw.LookItems.Default;
+			sft = tabStrip.LookItems.Default;
 			sft.Height = 21;
 			sft.NormalStyle.CssText="background-image: url(00010602); background-repeat: repeat-x; font-weight: normal; color: black;";
 			sft.SelectedStyle.CssText="background-image: url(00010603); background-repeat: repeat-x; font-weight: bold; color: #ff7e00;";
@@ -1540,19 +1540,19 @@ namespace App.Internal
 			sft.SubGroup.Style.CssText="background-image:url(00010601);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:Verdana;font-size:12px;";
 			sft.SubGroup.ItemSpacing=1;
 			
-			bbw.Items.Add("Themes");
-            bbw.Items.Add("Desktop");
-            bbw.Items.Add("Screen Saver");
-            bbw.Items.Add("Appearance");
-            bbw.Items.Add("Settings");
+			tabStrip.Items.Add("Themes");
+            tabStrip.Items.Add("Desktop");
+            tabStrip.Items.Add("Screen Saver");
+            tabStrip.Items.Add("Appearance");
+            tabStrip.Items.Add("Settings");
 
 		}
 
 		
-		static void ApplyTabStripWindows2K(VELTELIX.Web.TabStrip bbx)
+		static void ApplyTabStripWindows2K(VELTELIX.Web.TabStrip tabStrip)
 		{
 			VELTELIX.Web.TabItem sft;
-            sft = bbx.LookItems.Default;
+            sft = tabStrip.LookItems.Default;
             sft.LeftIcon.Url = "00010301";
 			sft.LeftIcon.SelectedUrl="00010304";
 			sft.RightIcon.Url="00010303";
@@ -1567,21 +1567,21 @@ namespace App.Internal
 			sft.SelectedStyle.CssText="position: relative; top: 0px";
 			sft.SubGroup.Style.CssText="font-family: tahoma; font-size: 8pt; background-image: url(00010300); background-repeat: repeat-x; cursor: hand;";
 			
-			bbx.Items.Add("Themes");
-            bbx.Items.Add("Desktop");
-            bbx.Items.Add("Screen Saver"); 	
+			tabStrip.Items.Add("Themes");
+            tabStrip.Items.Add("Desktop");
+            tabStrip.Items.Add("Screen Saver"); 	
           }
 
 		
-		static void ApplyTabStripVS2005_2Or3(VELTELIX.Web.TabStrip bby, bool bbz)
+		static void ApplyTabStripVS2005_2Or3(VELTELIX.Web.TabStrip tabStrip, bool style2)
 		{
 		
 		    VELTELIX.Web.TabItem sft, sgm;
-			sft = bby.LookItems.TopGroup;
+			sft = tabStrip.LookItems.TopGroup;
             sft.SubGroup.Style.CssText = "background-image:url(00010200);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-left:2px;padding-right:2px;";
 			sft.SubGroup.OverlapDepth = 8;
             
-            sgm = bby.LookItems.TopLevelItem;
+            sgm = tabStrip.LookItems.TopLevelItem;
             sgm.LeftIcon.Url="00010201";
 			sgm.LeftIcon.SelectedUrl="00010204";
 			sgm.RightIcon.Url="00010203";
@@ -1593,7 +1593,7 @@ namespace App.Internal
 			sgm.SubGroup.Style.CssText="padding-right: 3px; padding-left: 3px; font-size: 8pt; background-position-y: bottom; background-image: url(00010200); padding-bottom: 1px; cursor: hand; background-repeat: repeat-x; font-family: tahoma; background-color: white";
 			sgm.SubGroup.OverlapDepth=8;
 			
-			VELTELIX.Web.TabItem sgn = bby.LookItems.Default;
+			VELTELIX.Web.TabItem sgn = tabStrip.LookItems.Default;
 			sgn.NormalStyle.CssText = "text-decoration: none";
 			sgn.HoverStyle.CssText = "text-decoration: underline";
 			sgn.SelectedStyle.CssText = "text-decoration: none";
@@ -1602,82 +1602,82 @@ namespace App.Internal
 			
 			VELTELIX.Web.TabItem  seq;
 
-			seq = bby.Items.Add("Themes");
+			seq = tabStrip.Items.Add("Themes");
 			seq.SubItems.Add("Winows XP");
 			seq.SubItems.Add("Windows Classic");
 			
-			seq = bby.Items.Add("Desktop");
+			seq = tabStrip.Items.Add("Desktop");
 			seq.SubItems.Add("Background");
 			seq.SubItems.Add("Customize");
 			
-			seq = bby.Items.Add("Screen Saver");
+			seq = tabStrip.Items.Add("Screen Saver");
 			seq.SubItems.Add("None");
 			seq.SubItems.Add("3D Text");
 
-			if ( bbz == false )
-			  bby.TopLevelItemAlign = VELTELIX.Web.TopLevelItemAlign.Right;
+			if ( style2 == false )
+			  tabStrip.TopLevelItemAlign = VELTELIX.Web.TopLevelItemAlign.Right;
 		}
 
 		
 		static void AddTreeViewSkins()
 		{
-			VELTELIX.Web.TreeView sfq;	
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewMsdn(sfq);
-			treeViewSkins["MSDN"] = sfq;
-			sfq.DesignOptions.Description = "<b>MSDN</b> creates tree view that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
+			VELTELIX.Web.TreeView skin;	
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewMsdn(skin);
+			treeViewSkins["MSDN"] = skin;
+			skin.DesignOptions.Description = "<b>MSDN</b> creates tree view that looks like that of <a href='http://msdn.microsoft.com'>msdn.microsoft.com</a>.";
 			
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewMSHelp(sfq, true);
-			treeViewSkins["MSHelp"] = sfq;
-			sfq.DesignOptions.Description = "<b>MSHelp</b> creates tree view that looks like that of Microsoft Document Explorer.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewMSHelp(skin, true);
+			treeViewSkins["MSHelp"] = skin;
+			skin.DesignOptions.Description = "<b>MSHelp</b> creates tree view that looks like that of Microsoft Document Explorer.";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewMSHelp(sfq, false);
-			treeViewSkins["MSHelp2"] = sfq;
-			sfq.DesignOptions.Description = "<b>MSHelp2</b> is similar to MSHelp but with no node images.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewMSHelp(skin, false);
+			treeViewSkins["MSHelp2"] = skin;
+			skin.DesignOptions.Description = "<b>MSHelp2</b> is similar to MSHelp but with no node images.";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewExplorer(sfq,false, false);
-			treeViewSkins["Explorer"] = sfq;
-			sfq.DesignOptions.Description = "<b>Explorer</b> replicates Windows Explorer.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewExplorer(skin,false, false);
+			treeViewSkins["Explorer"] = skin;
+			skin.DesignOptions.Description = "<b>Explorer</b> replicates Windows Explorer.";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewExplorer(sfq,true, false);
-			treeViewSkins["Explorer_WithCheckBox"] = sfq;
-			sfq.DesignOptions.Description = "<b>Explorer</b> skin replicates Windows Explorer but with a check box on each node.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewExplorer(skin,true, false);
+			treeViewSkins["Explorer_WithCheckBox"] = skin;
+			skin.DesignOptions.Description = "<b>Explorer</b> skin replicates Windows Explorer but with a check box on each node.";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewExplorer(sfq,false,true);
-			treeViewSkins["Explorer_FilesOnly"] = sfq;
-			sfq.DesignOptions.Description = "<b>Explorer</b> replicates Windows file explorer.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewExplorer(skin,false,true);
+			treeViewSkins["Explorer_FilesOnly"] = skin;
+			skin.DesignOptions.Description = "<b>Explorer</b> replicates Windows file explorer.";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewOutlook(sfq);
-			treeViewSkins["Outlook"] = sfq;
-			sfq.DesignOptions.Description = "<b>Outlook</b> skin replicates Microsoft Outlook 2003 style folder list with a margin (Margin.Visible is true).";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewOutlook(skin);
+			treeViewSkins["Outlook"] = skin;
+			skin.DesignOptions.Description = "<b>Outlook</b> skin replicates Microsoft Outlook 2003 style folder list with a margin (Margin.Visible is true).";
 
-			sfq = new VELTELIX.Web.TreeView();
-			sfq.ApplySkinOverride();
-			ApplyTreeViewMsnMessenger(sfq);
-			treeViewSkins["MSN_Messenger"] = sfq;
-			sfq.DesignOptions.Description = "<b>MSN</b> skin replicates MSN Messenger's contact list.";
+			skin = new VELTELIX.Web.TreeView();
+			skin.ApplySkinOverride();
+			ApplyTreeViewMsnMessenger(skin);
+			treeViewSkins["MSN_Messenger"] = skin;
+			skin.DesignOptions.Description = "<b>MSN</b> skin replicates MSN Messenger's contact list.";
 
 		}
 
 		
-		static void ApplyTreeViewMsdn(VELTELIX.Web.TreeView bca)
+		static void ApplyTreeViewMsdn(VELTELIX.Web.TreeView treeView)
 		{
-			bca.Width = new System.Web.UI.WebControls.Unit("200px");
-			bca.Height = new System.Web.UI.WebControls.Unit("250px");
-			VELTELIX.Web.TreeNode sfq = bca.LookNodes.Default;
+			treeView.Width = new System.Web.UI.WebControls.Unit("200px");
+			treeView.Height = new System.Web.UI.WebControls.Unit("250px");
+			VELTELIX.Web.TreeNode sfq = treeView.LookNodes.Default;
 			sfq.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
 			sfq.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 1px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 1px; border-bottom: #999999 1px solid; padding-bottom: 1px;";
 			sfq.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
@@ -1685,70 +1685,70 @@ namespace App.Internal
             sfq.SubGroup.ItemSpacing=2;
             sfq.TextMargin=0;
 			
-			bca.TopGroup.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
-			bca.LineImages.PlusMinusOnly = true;
+			treeView.TopGroup.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
+			treeView.LineImages.PlusMinusOnly = true;
 
-			AddMsdnSampleNodes(bca);
+			AddMsdnSampleNodes(treeView);
 		}
 
 		
-		static void ApplyTreeViewMSHelp(VELTELIX.Web.TreeView bcb, bool bcc)
+		static void ApplyTreeViewMSHelp(VELTELIX.Web.TreeView treeView, bool style1)
 		{
-			bcb.Width = new System.Web.UI.WebControls.Unit("200px");
-			bcb.Height = new System.Web.UI.WebControls.Unit("250px");
-			bcb.AutoSelectSource = VELTELIX.Web.NavigatorAutoSelectSource.ItemClick;
+			treeView.Width = new System.Web.UI.WebControls.Unit("200px");
+			treeView.Height = new System.Web.UI.WebControls.Unit("250px");
+			treeView.AutoSelectSource = VELTELIX.Web.NavigatorAutoSelectSource.ItemClick;
 
-			VELTELIX.Web.TreeNode sfq = bcb.LookNodes.Default;
+			VELTELIX.Web.TreeNode sfq = treeView.LookNodes.Default;
 			sfq.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
 			sfq.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
 			sfq.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
-			bcb.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			treeView.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 
-			if ( bcc == true )
+			if ( style1 == true )
 			{
 			   sfq.ImageUrl = "00030203";
 			   sfq.ExpandedImageUrl = "00030202";
 			   sfq.CollapsedImageUrl = "00030201";
 			}
 
-			bcb.LineImages.PlusMinusOnly = false;
+			treeView.LineImages.PlusMinusOnly = false;
 
-			AddMsdnSampleNodes(bcb);
+			AddMsdnSampleNodes(treeView);
 
 		}
 
 		
-		static void AddMsdnSampleNodes(VELTELIX.Web.TreeView bcd)
+		static void AddMsdnSampleNodes(VELTELIX.Web.TreeView treeView)
 		{
 			VELTELIX.Web.TreeNode sep;
-			sep = bcd.Nodes.Add("Welcome to MSDN Library");
+			sep = treeView.Nodes.Add("Welcome to MSDN Library");
 			sep.ChildNodes.Add("How to Use the MSDN Library Table of Contents");
-			sep = bcd.Nodes.Add("Development Tools and Languages");
+			sep = treeView.Nodes.Add("Development Tools and Languages");
 			sep.ChildNodes.Add("Visual Studio 2005");
 			sep.ChildNodes.Add("Visual Studio.NET");
 			sep.ChildNodes.Add(".NET Framework SDK");
-			sep = bcd.Nodes.Add(".NET Development");
+			sep = treeView.Nodes.Add(".NET Development");
 			sep.ChildNodes.Add(".NET Framework Class Library");
 			sep.ChildNodes.Add(".NET Framework SDK");
 			sep.ChildNodes.Add("Articles and Overviews");
-			bcd.Nodes.Add("Web Development");
-			bcd.Nodes.Add("Win32 and COM Development");
-			bcd.Nodes.Add("MSDN Library Archive");
+			treeView.Nodes.Add("Web Development");
+			treeView.Nodes.Add("Win32 and COM Development");
+			treeView.Nodes.Add("MSDN Library Archive");
 		}
 
 		
-		static void ApplyTreeViewExplorer(VELTELIX.Web.TreeView bce, bool bcf, bool bcg)
+		static void ApplyTreeViewExplorer(VELTELIX.Web.TreeView treeView, bool withCheckBoxes, bool filesOnly)
 		{
-			bce.Width =new  System.Web.UI.WebControls.Unit("200px");
-			bce.Height =new  System.Web.UI.WebControls.Unit("250px");
+			treeView.Width =new  System.Web.UI.WebControls.Unit("200px");
+			treeView.Height =new  System.Web.UI.WebControls.Unit("250px");
 			
-			if ( bcf == true)
+			if ( withCheckBoxes == true)
 			{
-			    bce.CheckBoxImages.Visible = true;
-			    bce.CheckBoxImages.Margin=3;
+			    treeView.CheckBoxImages.Visible = true;
+			    treeView.CheckBoxImages.Margin=3;
 			}
 
-            VELTELIX.Web.TreeNode sgi = bce.LookNodes.Default;
+            VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
             
             sgi.ImageUrl="00030301";
             sgi.CollapsedImageUrl = "00030301";
@@ -1756,14 +1756,14 @@ namespace App.Internal
 			sgi.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
 			sgi.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
 			sgi.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
-			bce.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			treeView.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
 			VELTELIX.Web.TreeNodeCollection sep=null;
-			if  ( bcg == true)
-				sep = bce.Nodes;
+			if  ( filesOnly == true)
+				sep = treeView.Nodes;
 			else  
 			{
-				VELTELIX.Web.TreeNode se = bce.Nodes.Add("Desktop");
+				VELTELIX.Web.TreeNode se = treeView.Nodes.Add("Desktop");
 			    se.ImageUrl = "00030303";
 			    se.ChildNodes.Add ("My Documents").ImageUrl = "00030304";
 			    VELTELIX.Web.TreeNode sek = se.ChildNodes.Add ("My Computer");
@@ -1794,23 +1794,23 @@ namespace App.Internal
 		}
 
 		
-		static void ApplyTreeViewOutlook(VELTELIX.Web.TreeView bch)
+		static void ApplyTreeViewOutlook(VELTELIX.Web.TreeView treeView)
 		{
-			bch.Width = new System.Web.UI.WebControls.Unit("230px");
-			bch.Height = new System.Web.UI.WebControls.Unit("260px");
-			bch.Margin.Visible = true;
-			bch.Margin .Width= 24;
+			treeView.Width = new System.Web.UI.WebControls.Unit("230px");
+			treeView.Height = new System.Web.UI.WebControls.Unit("260px");
+			treeView.Margin.Visible = true;
+			treeView.Margin .Width= 24;
 			
-			VELTELIX.Web.TreeNode sgi = bch.LookNodes.Default;
+			VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
 			sgi.ImageUrl = "00030407";
 			
 			sgi.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
             sgi.NormalStyle.CssText="padding-right: 1px; padding-left: 1px; padding-bottom: 1px; color: black; border-top-style: none; padding-top: 1px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
 			sgi.SelectedStyle.CssText="background-color:Silver;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
-			bch.TopGroup.Style.CssText="background-image:url('00030417');background-repeat:repeat-y;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:11px;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			treeView.TopGroup.Style.CssText="background-image:url('00030417');background-repeat:repeat-y;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:11px;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
 			VELTELIX.Web.TreeNode sep;
-			sep = bch.Nodes.Add("Personal Folders");
+			sep = treeView.Nodes.Add("Personal Folders");
 			sep.ImageUrl = "00030406";
 			sep.ChildNodes.Add ("Calendar").ImageUrl = "00030401";
 			sep.ChildNodes.Add ("Contacts").ImageUrl = "00030402";
@@ -1837,22 +1837,22 @@ namespace App.Internal
 			sep.ChildNodes.Add ("Sent Items").ImageUrl = "00030416";
 			sep.ChildNodes.Add ("Tasks").ImageUrl = "00030418";
 			
-			sep = bch.Nodes.Add ("Archive Folders");
+			sep = treeView.Nodes.Add ("Archive Folders");
 			sep.ImageUrl = "00030407";
 			sep.ChildNodes.Add ("Inbox").ImageUrl = "00030408";
 			
 		}
 
 		
-		static void ApplyTreeViewMsnMessenger(VELTELIX.Web.TreeView bci)
+		static void ApplyTreeViewMsnMessenger(VELTELIX.Web.TreeView treeView)
 		{
-			bci.Width = new System.Web.UI.WebControls.Unit("230px");
-			bci.Height = new System.Web.UI.WebControls.Unit("260px");
-			bci.LineImages.Visible = false;
+			treeView.Width = new System.Web.UI.WebControls.Unit("230px");
+			treeView.Height = new System.Web.UI.WebControls.Unit("260px");
+			treeView.LineImages.Visible = false;
 			
-			bci.TopGroup.Style.CssText="cursor:hand;font-family:Tahoma;font-size:9pt;";
+			treeView.TopGroup.Style.CssText="cursor:hand;font-family:Tahoma;font-size:9pt;";
 
-			VELTELIX.Web.TreeNode sgi = bci.LookNodes.Default;
+			VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
 			sgi.ImageUrl = "00030503";
 			sgi.CollapsedImageUrl = "00030501";
 			sgi.ExpandedImageUrl = "00030502";
@@ -1860,16 +1860,16 @@ namespace App.Internal
 			sgi.SelectedStyle.CssText = "border-right: #8396c3 1px solid; padding-right: 2px; border-top: #8396c3 1px solid; padding-left: 2px; padding-bottom: 0px; border-left: #8396c3 1px solid; padding-top: 0px; border-bottom: #8396c3 1px solid; background-color: #f2f5fb";
 			sgi.SubGroup.ItemSpacing = 4;
 			
-			VELTELIX.Web.TreeNode sep = bci.Nodes.Add("<b>Online (3)</b>");
+			VELTELIX.Web.TreeNode sep = treeView.Nodes.Add("<b>Online (3)</b>");
 			sep.ChildNodes.Add("Contact 1").ImageUrl = "00030503";
 			sep.ChildNodes.Add("Contact 2").ImageUrl = "00030503";
 			sep.ChildNodes.Add("Contact 3").ImageUrl = "00030503";
 
-			sep = bci.Nodes.Add("<b>Mobile (2)</b>");
+			sep = treeView.Nodes.Add("<b>Mobile (2)</b>");
 			sep.ChildNodes.Add("Contact 4").ImageUrl = "00030504";
 			sep.ChildNodes.Add("Contact 5").ImageUrl = "00030504";
 	
-			sep = bci.Nodes.Add("<b>Offline (4)</b>");
+			sep = treeView.Nodes.Add("<b>Offline (4)</b>");
 			sep.ChildNodes.Add("Contact 6").ImageUrl = "00030505";
 			sep.ChildNodes.Add("Contact 7").ImageUrl = "00030505";
 			sep.ChildNodes.Add("Contact 8").ImageUrl = "00030505";
@@ -1900,9 +1900,9 @@ namespace App.Internal
 
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static SkinNavigatorCollection GetSkins(NavigatorType bcj)
+		public static SkinNavigatorCollection GetSkins(NavigatorType type)
 		{
-			switch ( bcj )
+			switch ( type )
 			{
 				case NavigatorType.TabStrip:
 					return tabStripSkins;
@@ -1918,46 +1918,46 @@ namespace App.Internal
 
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static SkinNavigatorCollection GetSkins(VELTELIX.Web.BaseNavigator bck)
+		public static SkinNavigatorCollection GetSkins(VELTELIX.Web.BaseNavigator navigator)
 		{
-			return GetSkins(ControlKindResolver.GetNavigatorType(bck));
+			return GetSkins(ControlKindResolver.GetNavigatorType(navigator));
 		}
 
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static string[] GetSkinNames(NavigatorType bcl)
+		public static string[] GetSkinNames(NavigatorType type)
 		{
-			return GetSkins(bcl).GetDefaultSkinIds();
+			return GetSkins(type).GetDefaultSkinIds();
 		}
 
 		
-		internal static void ApplyNamedSkin ( NavigatorType bcm, string bcn,VELTELIX.Web.BaseNavigator bco)
+		internal static void ApplyNamedSkin ( NavigatorType type, string skinId,VELTELIX.Web.BaseNavigator navigator)
 		{
-			SkinNavigatorCollection sfq = GetSkins(bcm);
-			VELTELIX.Web.BaseNavigator sfu = sfq[bcn];
-			if ( sfu != null )
-			((INavigationBuilder)(bco)).Attach(sfu,null);
+			SkinNavigatorCollection skins = GetSkins(type);
+			VELTELIX.Web.BaseNavigator skin = skins[skinId];
+			if ( skin != null )
+			((INavigationBuilder)(navigator)).Attach(skin,null);
 		}
 
 		
-		public static void RegisterSkin(string bcp, string bcq, NavigatorType bcr)
+		public static void RegisterSkin(string fileName, string skinId, NavigatorType type)
 		{
-			if ( bcq == null || bcq == string.Empty)
+			if ( skinId == null || skinId == string.Empty)
               throw new System.ArgumentException("A skin ID must be provided.");
 
-			VELTELIX.Web.BaseNavigator sfk = VELTELIX.Web.BaseNavigator.LoadFromFile(bcp,bcr);
-			switch ( bcr )
+			VELTELIX.Web.BaseNavigator skin = VELTELIX.Web.BaseNavigator.LoadFromFile(fileName,type);
+			switch ( type )
 			{
 				case NavigatorType.TabStrip:
-					tabStripSkins[bcq] = sfk; break;
+					tabStripSkins[skinId] = skin; break;
 				case NavigatorType.SlideMenu:
-					slideMenuSkins[bcq] = sfk; break;
+					slideMenuSkins[skinId] = skin; break;
 				case NavigatorType.TreeView:
-					treeViewSkins[bcq] = sfk; break;
+					treeViewSkins[skinId] = skin; break;
 				case NavigatorType.ToolBar:
-					toolBarSkins[bcq] = sfk; break;
+					toolBarSkins[skinId] = skin; break;
 				default:
-					menuSkins[bcq] = sfk;  break;
+					menuSkins[skinId] = skin;  break;
 			}
 		}
 	}
