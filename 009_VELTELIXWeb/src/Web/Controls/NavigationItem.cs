@@ -127,16 +127,16 @@ namespace VELTELIX.Web {
             get { return (VerticalAlign)SerializableStateBag.GetInt(this.GetState(), 3, (int)VerticalAlign.NotSet); }
             set { this.GetEnsuredState()[3] = (int)value; }
         }
-        PropertyDescriptor IPropertyFilter.FilterProperty(PropertyDescriptor egm) {
+        PropertyDescriptor IPropertyFilter.FilterProperty(PropertyDescriptor property) {
             if (this.item != null && this.item.IsLookItem) {
-                if (egm.Name == "Html") {
+                if (property.Name == "Html") {
                     return null;
                 }
             }
-            return egm;
+            return property;
         }
-        object ITypeResolver.Resolve(Type eis) {
-            if (eis == typeof(IComponent) && this.item != null) {
+        object ITypeResolver.Resolve(Type type) {
+            if (type == typeof(IComponent) && this.item != null) {
                 return this.item.navigator;
             }
             return null;
@@ -417,21 +417,21 @@ namespace VELTELIX.Web {
         }
 
         /// <exclude/>
-        object ITypeResolver.Resolve(Type eit) {
-            if (eit == typeof(IComponent) && this.item != null) {
+        object ITypeResolver.Resolve(Type type) {
+            if (type == typeof(IComponent) && this.item != null) {
                 return this.item.navigator;
             }
             return null;
         }
 
         private class NavigationItemImagesChildren : PairedStateNode {
-            NavigationItemImages mmmm;
-            public NavigationItemImagesChildren(NavigationItemImages mmm) : base(null, 0, StateSize) {this.mmmm = mmm;}
+            NavigationItemImages owner;
+            public NavigationItemImagesChildren(NavigationItemImages owner) : base(null, 0, StateSize) {this.owner = owner;}
             protected override IPartProvider[] GetChildren() {
-                return new IPartProvider[] { this.mmmm.paddings2 };
+                return new IPartProvider[] { this.owner.paddings2 };
             }
             protected override IPartProvider CreateChild(int ehh) {
-                return this.mmmm.Padding;
+                return this.owner.Padding;
             }
         }
         internal abstract class NavigationItemImagesConverterBase : global::App.Internal.BorderImagesConverter {
@@ -445,9 +445,9 @@ namespace VELTELIX.Web {
             }
             public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
                 if (value is string) {
-                    var niiw = this.CreateItem();
-                    niiw.Url = (string)value;
-                    return niiw;
+                    var images = this.CreateItem();
+                    images.Url = (string)value;
+                    return images;
                 }
                 return base.ConvertFrom(context, culture, value);
             }

@@ -17,22 +17,22 @@ namespace VELTELIX.Web {
         internal abstract NavigationItem CreateItem();
         StateNode IPartProvider.GetPart() { return ((IPartProvider)this.items).GetPart(); }
 
-        private void OnItemAdded(int aes, NavigationItem aet) {
-            this.AttachItem(aet);
+        private void OnItemAdded(int index, NavigationItem item) {
+            this.AttachItem(item);
             this.UpdateIndexes();
-            if (aet.Selected) {
-                aet.OnFlagChanged(NavigationStyle.Bit16, true);
+            if (item.Selected) {
+                item.OnFlagChanged(NavigationStyle.Bit16, true);
             }
-            if (aet.Expanded) {
-                aet.OnFlagChanged(NavigationStyle.Bit20, true);
+            if (item.Expanded) {
+                item.OnFlagChanged(NavigationStyle.Bit20, true);
             }
         }
 
-        private void OnItemReplacing(int aeu, NavigationItem aev) {
-            this.DetachItem(aev);
+        private void OnItemReplacing(int index, NavigationItem item) {
+            this.DetachItem(item);
         }
 
-        private void OnItemRemoving(int aew) {
+        private void OnItemRemoving(int index) {
             this.UpdateIndexes();
         }
     
@@ -46,12 +46,12 @@ namespace VELTELIX.Web {
         /// <exclude/>
         public NavigationItemCollection() {Control.ThrowConstructorNotSupported();}
 
-        internal NavigationItemCollection(NavigationItem ael) {
+        internal NavigationItemCollection(NavigationItem parent) {
             this.items = new NavigationItemCollectionAdapter(this);
-            if (ael == null) {
+            if (parent == null) {
                 throw new ArgumentException();
             }
-            this.parentItem = ael;
+            this.parentItem = parent;
         }
         #region IEnumerable Members
 
@@ -102,8 +102,8 @@ namespace VELTELIX.Web {
             }
 
         }
-        internal NavigationItem GetItem(int aey) {
-            return (NavigationItem)this.items[aey];
+        internal NavigationItem GetItem(int index) {
+            return (NavigationItem)this.items[index];
         }
 
         
@@ -194,19 +194,19 @@ namespace VELTELIX.Web {
                 mt.index = i;
             }
         }
-        private void AttachItem(NavigationItem aez) {
-            aez.parentItem = this.parentItem;
-            if (aez.navigator != null) {
-                string txt = aez.ItemID;
+        private void AttachItem(NavigationItem item) {
+            item.parentItem = this.parentItem;
+            if (item.navigator != null) {
+                string txt = item.ItemID;
                 if (txt != null) txt += " ";
                 throw new Exception(string.Format("Command item {0}already belongs to a control.", txt));
             }
             if (this.parentItem.navigator != null) {
-                aez.SetNavigator(parentItem.navigator, false);
+                item.SetNavigator(parentItem.navigator, false);
             }
         }
-        private void DetachItem(NavigationItem afa) {
-            afa.SetNavigator(null, true);
+        private void DetachItem(NavigationItem item) {
+            item.SetNavigator(null, true);
         }
         /// <summary>
         /// Adds a range of items to the end of current collection.
@@ -258,23 +258,23 @@ namespace VELTELIX.Web {
         }
         
         private class NavigationItemCollectionAdapter : ManagedStateList {
-            NavigationItemCollection mmmm;
-            public NavigationItemCollectionAdapter(NavigationItemCollection mmm) { this.mmmm = mmm;}
+            NavigationItemCollection owner;
+            public NavigationItemCollectionAdapter(NavigationItemCollection owner) { this.owner = owner;}
             protected override IPartProvider CreateItem(string eoi) {
-                var tvoo = this.mmmm.CreateItem();
-                return tvoo;
+                var item = this.owner.CreateItem();
+                return item;
             }
             protected override void OnItemAdded(int epe, IPartProvider epf) {
-                this.mmmm.OnItemAdded(epe, (NavigationItem)epf);
+                this.owner.OnItemAdded(epe, (NavigationItem)epf);
             }
             protected override void OnItemReplacing(int eps, IPartProvider ept) {
-                this.mmmm.OnItemReplacing(eps, (NavigationItem)ept);
+                this.owner.OnItemReplacing(eps, (NavigationItem)ept);
             }
             protected override void OnItemRemoving(int epu) {
-                this.mmmm.OnItemRemoving(epu);
+                this.owner.OnItemRemoving(epu);
             }
             protected override void OnCleared() {
-                this.mmmm.OnCleared();
+                this.owner.OnCleared();
             }
         }
     }
