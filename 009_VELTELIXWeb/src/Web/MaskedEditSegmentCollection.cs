@@ -100,7 +100,7 @@ namespace VELTELIX.Web
 		/// </returns>
 		public int Add(MaskedEditSegment segment)
 		{
-			return ((IList)this).Add((object)segment);
+			return ((IList)this).Add(segment);
 		}
 
 		int System.Collections.IList.IndexOf (object value)
@@ -119,7 +119,7 @@ namespace VELTELIX.Web
 		/// </returns>
 		public int IndexOf(MaskedEditSegment segment)
 		{
-			return ((IList)this).IndexOf((object)segment);
+			return ((IList)this).IndexOf(segment);
 		}
 
 		object System.Collections.IList.this[int index]
@@ -177,7 +177,7 @@ namespace VELTELIX.Web
 		/// </param>
 		public void Remove(MaskedEditSegment segment)
 		{
-			((IList)this).Remove((object)segment);
+			((IList)this).Remove(segment);
 		}
 
 		bool System.Collections.IList.Contains (object value)
@@ -196,7 +196,7 @@ namespace VELTELIX.Web
 		/// </returns>
 		public bool Contains(MaskedEditSegment segment)
 		{
-			return ((IList)this).Contains((object)segment);
+			return ((IList)this).Contains(segment);
 		}
 
 		/// <summary>

@@ -142,7 +142,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 	protected internal override string GetFallbackContent()
 	{
 		App.Internal.DesignerServices.PropertyFilterHost.RegisterRenderer(this, (App.Internal.IStyledRenderer)GetState());
-		Captcha cloned=(Captcha)(object)App.Internal.DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
+		Captcha cloned=(Captcha)App.Internal.DesignerServices.ActiveRenderHost.CreatePreviewCopy(this);
 		CopyStyleAndId(this,cloned);
 		cloned.UpdateDesignMode();
 		string result=cloned.IStyle().GetTagName2();

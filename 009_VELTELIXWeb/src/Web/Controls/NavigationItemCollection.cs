@@ -261,8 +261,7 @@ namespace VELTELIX.Web {
             NavigationItemCollection owner;
             public NavigationItemCollectionAdapter(NavigationItemCollection owner) { this.owner = owner;}
             protected override IPartProvider CreateItem(string eoi) {
-                var item = this.owner.CreateItem();
-                return item;
+                return this.owner.CreateItem();
             }
             protected override void OnItemAdded(int epe, IPartProvider epf) {
                 this.owner.OnItemAdded(epe, (NavigationItem)epf);

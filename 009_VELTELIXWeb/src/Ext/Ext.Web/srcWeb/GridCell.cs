@@ -606,8 +606,7 @@ namespace VELTELIX.Web
 
             public bool Matches(object item)
             {
-                bool flag = ((GridItemStyleSet)item).IsTransient;
-                return flag;
+                return ((GridItemStyleSet)item).IsTransient;
             }
 
 

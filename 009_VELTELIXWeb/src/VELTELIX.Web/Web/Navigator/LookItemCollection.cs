@@ -52,7 +52,7 @@ namespace VELTELIX.Web
             for (int i = 0; i < this.itemList.Count2; i++)
             {
                 IEditableNavigation navigation = (IEditableNavigation) this.itemList[i];
-                if (!this.IsItemAllowed(((NavigationItem) ((object) navigation)).ItemID) || navigation.IsEmpty)
+                if (!this.IsItemAllowed(((NavigationItem) navigation).ItemID) || navigation.IsEmpty)
                 {
                     this.itemList.RemoveItemAt(i);
                     i--;

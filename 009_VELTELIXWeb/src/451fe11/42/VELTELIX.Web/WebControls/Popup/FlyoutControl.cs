@@ -17,7 +17,7 @@ namespace App.Internal {
         }
 
         Flyout OwnerFlyout {
-            get { return (Flyout)(object)HostControl; }
+            get { return (Flyout)HostControl; }
         }
         
         public void Render(HtmlTextWriter writer) {
