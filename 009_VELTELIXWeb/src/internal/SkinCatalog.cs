@@ -126,28 +126,28 @@ namespace App.Internal
 		
 		static void ApplyMenuMsdn(VELTELIX.Web.Menu menu)
 		{
-			VELTELIX.Web.MenuItem sen;
+			VELTELIX.Web.MenuItem defaultLook;
 			
 			menu.Width =new  System.Web.UI.WebControls.Unit("360px");
-			sen = menu.LookItems.Default;
-			sen.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
-			sen.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 4px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 4px; border-bottom: #999999 1px solid; padding-bottom: 1px; ";
-			sen.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
-			sen.SelectedStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 4px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 4px; PADDING-BOTTOM: 1px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 1px; BORDER-BOTTOM: #999999 1px solid; BACKGROUND-COLOR: white; ";
-			sen.SubMenu.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
-			sen.SubMenu.ItemSpacing=3;
-			sen.SubMenu.LeftIconCellWidth=12;
+			defaultLook = menu.LookItems.Default;
+			defaultLook.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
+			defaultLook.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 4px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 4px; border-bottom: #999999 1px solid; padding-bottom: 1px; ";
+			defaultLook.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 5px; padding-left: 5px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
+			defaultLook.SelectedStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 4px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 4px; PADDING-BOTTOM: 1px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 1px; BORDER-BOTTOM: #999999 1px solid; BACKGROUND-COLOR: white; ";
+			defaultLook.SubMenu.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
+			defaultLook.SubMenu.ItemSpacing=3;
+			defaultLook.SubMenu.LeftIconCellWidth=12;
 			
-			VELTELIX.Web.MenuItem seo;
-			seo = menu.LookItems.Separator;
-			seo.NormalStyle.CssText="width: 1px; height: 1px; background-color: gray; margin: 2px";
+			VELTELIX.Web.MenuItem separatorLook;
+			separatorLook = menu.LookItems.Separator;
+			separatorLook.NormalStyle.CssText="width: 1px; height: 1px; background-color: gray; margin: 2px";
 			
-			VELTELIX.Web.MenuItem  sep = menu.Items.Add("MSDN Home");
-			sep = menu.Items.Add("Library");
-			sep = menu.Items.Add("Download");
-			sep.SubItems.Add("Developer Downloads");
-			sep.SubItems.Add("Subscriber Downloads");
-			sep.SubItems.Add("Microsoft Download Center");
+			VELTELIX.Web.MenuItem  item = menu.Items.Add("MSDN Home");
+			item = menu.Items.Add("Library");
+			item = menu.Items.Add("Download");
+			item.SubItems.Add("Developer Downloads");
+			item.SubItems.Add("Subscriber Downloads");
+			item.SubItems.Add("Microsoft Download Center");
 			menu.Items.Add("My MSDN");
 		
 		}
@@ -157,67 +157,67 @@ namespace App.Internal
 		{
 			menu.CheckIconUrl = "OfficeCheckIcon";
 			menu.Width = System.Web.UI.WebControls.Unit.Parse("200px");
-			VELTELIX.Web.MenuItem sfj;
-			sfj = menu.LookItems.TopLevelItem;
-			sfj.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
-			sfj.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
-			sfj.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
-			sfj.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;color:lightgrey";
-			sfj.SubMenu.Style.CssText = "background-color:#fcfcf9;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sfj.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
-			sfj.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
-			sfj.SubMenu.SideImage="Office2003SideBar";
-			sfj.SubMenu.ItemSpacing=3;
-			sfj.SubMenu.LeftIconCellWidth = 25;
-			sfj.Height = 24;
+			VELTELIX.Web.MenuItem topLevelLook;
+			topLevelLook = menu.LookItems.TopLevelItem;
+			topLevelLook.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
+			topLevelLook.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
+			topLevelLook.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
+			topLevelLook.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;color:lightgrey";
+			topLevelLook.SubMenu.Style.CssText = "background-color:#fcfcf9;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+			topLevelLook.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
+			topLevelLook.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
+			topLevelLook.SubMenu.SideImage="Office2003SideBar";
+			topLevelLook.SubMenu.ItemSpacing=3;
+			topLevelLook.SubMenu.LeftIconCellWidth = 25;
+			topLevelLook.Height = 24;
 			
-			VELTELIX.Web.MenuItem sfk;
-			sfk = menu.LookItems.Separator;
+			VELTELIX.Web.MenuItem separatorLook;
+			separatorLook = menu.LookItems.Separator;
 			if ( rightToLeft == true )	
-			sfk.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-right:30px;width:1px;";
+			separatorLook.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-right:30px;width:1px;";
 			else 
-			sfk.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-left:30px;width:1px;";
+			separatorLook.Styles.Normal.CssText = "background-color:#c5c2b8;height:1px;margin-left:30px;width:1px;";
 						
-			VELTELIX.Web.MenuItem sfl;
-			sfl = menu.LookItems.Default;
-			sfl.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;";
-			sfl.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
-			sfl.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
-			sfl.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;color:lightgrey";
-			sfl.SubMenu.Style.CssText = "background-color:#fcfcf9;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sfl.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
-			sfl.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
-			sfl.SubMenu.SideImage="Office2003SideBar";
-			sfl.SubMenu.ItemSpacing=3;
-			sfl.SubMenu.LeftIconCellWidth = 25;
+			VELTELIX.Web.MenuItem defaultLook;
+			defaultLook = menu.LookItems.Default;
+			defaultLook.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;";
+			defaultLook.HoverStyle.CssText = "background-color:#c1d2ee;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
+			defaultLook.SelectedStyle.CssText = "background-color:white;border-bottom-color:#316ac5;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#316ac5;border-left-style:solid;border-left-width:1px;border-right-color:#316ac5;border-right-style:solid;border-right-width:1px;border-top-color:#316ac5;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
+			defaultLook.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;color:lightgrey";
+			defaultLook.SubMenu.Style.CssText = "background-color:#fcfcf9;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+			defaultLook.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
+			defaultLook.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.GlideTopToBottom;
+			defaultLook.SubMenu.SideImage="Office2003SideBar";
+			defaultLook.SubMenu.ItemSpacing=3;
+			defaultLook.SubMenu.LeftIconCellWidth = 25;
 			if ( rightToLeft == true )	
-			sfl.Text.Padding.Left = 30;
+			defaultLook.Text.Padding.Left = 30;
 			else 
-			sfl.Text.Padding.Right = 30;
-			sfl.Height = 24;
+			defaultLook.Text.Padding.Right = 30;
+			defaultLook.Height = 24;
 
 
-			VELTELIX.Web.MenuItem  sev = menu.Items.Add("Format");
-			sev.SubItems.Add("Styles...");
-			sev.SubItems.AddSeparator();
-			sev.SubItems.Add(null,"Foreground Color...","00000101");
-			sev.SubItems.Add(null,"Background Color...","00000100");
-			sev.SubItems.AddSeparator();
-			VELTELIX.Web.MenuItem sew;
-			sew = sev.SubItems.Add("Font");
-			sew.SubItems.Add(null,"Bold");
-			sew.SubItems.Add("Italic");
-			sew.SubItems.Add("Underline");
-			sew.SubItems[0].Checked = true;
-			sew.SubMenu.ItemSpacing=3;
-			sev.SubItems.AddSeparator();
-			sev.SubItems.Add("Horizontal Spacing");
-			sev.SubItems.Add("Vertical Spacing");
-			sev.SubItems.AddSeparator();
-			sev.SubItems.Add("Order");
+			VELTELIX.Web.MenuItem  formatItem = menu.Items.Add("Format");
+			formatItem.SubItems.Add("Styles...");
+			formatItem.SubItems.AddSeparator();
+			formatItem.SubItems.Add(null,"Foreground Color...","00000101");
+			formatItem.SubItems.Add(null,"Background Color...","00000100");
+			formatItem.SubItems.AddSeparator();
+			VELTELIX.Web.MenuItem subItem;
+			subItem = formatItem.SubItems.Add("Font");
+			subItem.SubItems.Add(null,"Bold");
+			subItem.SubItems.Add("Italic");
+			subItem.SubItems.Add("Underline");
+			subItem.SubItems[0].Checked = true;
+			subItem.SubMenu.ItemSpacing=3;
+			formatItem.SubItems.AddSeparator();
+			formatItem.SubItems.Add("Horizontal Spacing");
+			formatItem.SubItems.Add("Vertical Spacing");
+			formatItem.SubItems.AddSeparator();
+			formatItem.SubItems.Add("Order");
 			
-			VELTELIX.Web.MenuItem  sex = menu.Items.Add("Layout");
-			sex.SubItems.Add(null,"More Items");
+			VELTELIX.Web.MenuItem  layoutItem = menu.Items.Add("Layout");
+			layoutItem.SubItems.Add(null,"More Items");
 		}
 
 		
@@ -226,44 +226,44 @@ namespace App.Internal
 			ApplyMenuOffice2003(menu, rightToLeft);
 			menu.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#ABC7F6");		
 			//TopLevelItem
-			VELTELIX.Web.MenuItem sfm;
-			sfm = menu.LookItems.TopLevelItem;
-			sfm.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
-			sfm.HoverStyle.CssText = "background-color:#C0D6F4;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
-			sfm.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
-			sfm.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;color:gray";
-			sfm.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sfm.SubMenu.SideImage = rightToLeft == true? "Office2003SideBar3":"Office2003SideBar2";
-			sfm.Height = 24;
+			VELTELIX.Web.MenuItem topLevelLook;
+			topLevelLook = menu.LookItems.TopLevelItem;
+			topLevelLook.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;";
+			topLevelLook.HoverStyle.CssText = "background-color:#C0D6F4;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
+			topLevelLook.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:4px;padding-top:0px;padding-bottom:0px;";
+			topLevelLook.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:5px;padding-top:1px;color:gray";
+			topLevelLook.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+			topLevelLook.SubMenu.SideImage = rightToLeft == true? "Office2003SideBar3":"Office2003SideBar2";
+			topLevelLook.Height = 24;
 			
 			//Default
-			VELTELIX.Web.MenuItem sfn;
-			sfn = menu.LookItems.Default;
+			VELTELIX.Web.MenuItem defaultLook;
+			defaultLook = menu.LookItems.Default;
 			if ( rightToLeft == true )
 		    {
-				sfn.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:2px;padding-top:1px;";
-				sfn.HoverStyle.CssText = "background-color:#FFEEC2;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:1px;padding-top:0px;";
-				sfn.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:1px;padding-top:0px;";
-				sfn.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:2px;padding-top:1px;color:gray";
-				sfn.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-				sfn.SubMenu.SideImage = "Office2003SideBar3";
+				defaultLook.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:2px;padding-top:1px;";
+				defaultLook.HoverStyle.CssText = "background-color:#FFEEC2;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:1px;padding-top:0px;";
+				defaultLook.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:4px;padding-right:1px;padding-top:0px;";
+				defaultLook.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:5px;padding-right:2px;padding-top:1px;color:gray";
+				defaultLook.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+				defaultLook.SubMenu.SideImage = "Office2003SideBar3";
 			}
 			else 
 			{
-				sfn.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;";
-				sfn.HoverStyle.CssText = "background-color:#FFEEC2;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
-				sfn.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
-				sfn.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;color:gray";
-				sfn.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-				sfn.SubMenu.SideImage = "Office2003SideBar2";
+				defaultLook.NormalStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;";
+				defaultLook.HoverStyle.CssText = "background-color:#FFEEC2;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
+				defaultLook.SelectedStyle.CssText = "background-color:white;border-bottom-color:#000080;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#000080;border-left-style:solid;border-left-width:1px;border-right-color:#000080;border-right-style:solid;border-right-width:1px;border-top-color:#000080;border-top-style:solid;border-top-width:1px;padding-left:1px;padding-right:4px;padding-top:0px;";
+				defaultLook.DisabledStyle.CssText = "background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;padding-bottom:1px;padding-left:2px;padding-right:5px;padding-top:1px;color:gray";
+				defaultLook.SubMenu.Style.CssText = "background-color:#F6F6F6;border-bottom-color:#002D96;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#002D96;border-left-style:solid;border-left-width:1px;border-right-color:#002D96;border-right-style:solid;border-right-width:1px;border-top-color:#002D96;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+				defaultLook.SubMenu.SideImage = "Office2003SideBar2";
 			}
-			sfn.Height = 24;
+			defaultLook.Height = 24;
 
 			
 			//Separator
-			VELTELIX.Web.MenuItem sfo;
-			sfo = menu.LookItems.Separator;
-			sfo.NormalStyle.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#6A8CCB");
+			VELTELIX.Web.MenuItem separatorLook;
+			separatorLook = menu.LookItems.Separator;
+			separatorLook.NormalStyle.BackColor = VELTELIX.Web.InlineStyle.ParseColor("#6A8CCB");
 
 			menu.CheckIconUrl = "OfficeCheckIcon2";
 			
@@ -273,25 +273,25 @@ namespace App.Internal
 		static void ApplyMenuOfficeXP(VELTELIX.Web.Menu menu)
 		{
 			ApplyMenuOffice2003(menu, false);
-			VELTELIX.Web.MenuItem sfp;
-			sfp = menu.LookItems.TopLevelItem;
-			sfp.SubMenu.SideImage = "OfficeXPSideBar";
-			sfp.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
-			sfp.SubMenu.ExpandEffect.Duration = 150;
-			sfp.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.Fade;
-			sfp.SubMenu.CollapseEffect.Duration = 150;
-			VELTELIX.Web.MenuItem  sfq = menu.LookItems.Default;
-			sfq.SubMenu.SideImage = "OfficeXPSideBar";
-			sfq.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
-			sfq.SubMenu.ExpandEffect.Duration = 150;
-			sfq.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.Fade;
-			sfq.SubMenu.CollapseEffect.Duration = 150;
+			VELTELIX.Web.MenuItem topLevelLook;
+			topLevelLook = menu.LookItems.TopLevelItem;
+			topLevelLook.SubMenu.SideImage = "OfficeXPSideBar";
+			topLevelLook.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
+			topLevelLook.SubMenu.ExpandEffect.Duration = 150;
+			topLevelLook.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.Fade;
+			topLevelLook.SubMenu.CollapseEffect.Duration = 150;
+			VELTELIX.Web.MenuItem  defaultLook = menu.LookItems.Default;
+			defaultLook.SubMenu.SideImage = "OfficeXPSideBar";
+			defaultLook.SubMenu.ExpandEffect.Type = VELTELIX.Web.EffectType.Fade;
+			defaultLook.SubMenu.ExpandEffect.Duration = 150;
+			defaultLook.SubMenu.CollapseEffect.Type = VELTELIX.Web.EffectType.Fade;
+			defaultLook.SubMenu.CollapseEffect.Duration = 150;
 		}
 
 		
 		static void ApplyMenuRoundCorners(VELTELIX.Web.Menu menu)
 		{
-			VELTELIX.Web.MenuItem sfr;
+			VELTELIX.Web.MenuItem look;
 			menu.Width = new System.Web.UI.WebControls.Unit("200px");
 			menu.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
 
@@ -299,180 +299,180 @@ namespace App.Internal
 			menu.TopGroup.ItemSpacing=1;
 			
 			//Top level item
-			sfr = menu.LookItems.TopLevelItem;
-			sfr.LeftIcon.Url = "00000300";
-			sfr.LeftIcon.HoverUrl = "00000304";
-			sfr.Image.Url = "00000300";
-			sfr.Image.HoverUrl = "00000306";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sfr.RightIcon.Url = "00000300";
-			sfr.RightIcon.HoverUrl = "00000305";
-			sfr.SubMenu.Style.CssText = "font-size: 12px; cursor: hand; font-family: arial; background-color: #f7f7f7;";
-			sfr.SubMenu.OffsetX=0;
-			sfr.SubMenu.ShadowDepth=0;
-			sfr.SubMenu.OffsetY=-6;
+			look = menu.LookItems.TopLevelItem;
+			look.LeftIcon.Url = "00000300";
+			look.LeftIcon.HoverUrl = "00000304";
+			look.Image.Url = "00000300";
+			look.Image.HoverUrl = "00000306";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			look.RightIcon.Url = "00000300";
+			look.RightIcon.HoverUrl = "00000305";
+			look.SubMenu.Style.CssText = "font-size: 12px; cursor: hand; font-family: arial; background-color: #f7f7f7;";
+			look.SubMenu.OffsetX=0;
+			look.SubMenu.ShadowDepth=0;
+			look.SubMenu.OffsetY=-6;
 		
 			//Default
-			sfr = menu.LookItems.Default;
-			sfr.HoverStyle.CssText = "background-color:#dddddd;border-left-color:#dfdfdf;border-left-style:solid;border-left-width:1px;border-right-color:#dfdfdf;border-right-style:solid;border-right-width:1px;color:#C00000;";
-			sfr.NormalStyle.CssText = "border-right: #dfdfdf 1px solid; border-left: #dfdfdf 1px solid; color: #333333";
-			sfr.Height=23;
-			sfr.Text.Padding.Left = 7;
-			sfr.Text.Padding.Right = 20;
+			look = menu.LookItems.Default;
+			look.HoverStyle.CssText = "background-color:#dddddd;border-left-color:#dfdfdf;border-left-style:solid;border-left-width:1px;border-right-color:#dfdfdf;border-right-style:solid;border-right-width:1px;color:#C00000;";
+			look.NormalStyle.CssText = "border-right: #dfdfdf 1px solid; border-left: #dfdfdf 1px solid; color: #333333";
+			look.Height=23;
+			look.Text.Padding.Left = 7;
+			look.Text.Padding.Right = 20;
 
 			//Separator
-			sfr = new VELTELIX.Web.MenuItem();
-			sfr.ItemID = "separator";
-			sfr.LeftIcon.Url = "00000313";
-			sfr.Image.Url = "00000314";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sfr.RightIcon.Url =  "00000315";
-			menu.LookItems.Add(sfr);
+			look = new VELTELIX.Web.MenuItem();
+			look.ItemID = "separator";
+			look.LeftIcon.Url = "00000313";
+			look.Image.Url = "00000314";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			look.RightIcon.Url =  "00000315";
+			menu.LookItems.Add(look);
 			
 			//Submenu bottom
-			sfr = new VELTELIX.Web.MenuItem();
-			sfr.ItemID = "submenu_bottom";
-			sfr.LeftIcon.Url = "00000310";
-			sfr.Image.Url = "00000312";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sfr.RightIcon.Url =  "00000311";
-			menu.LookItems.Add(sfr);
+			look = new VELTELIX.Web.MenuItem();
+			look.ItemID = "submenu_bottom";
+			look.LeftIcon.Url = "00000310";
+			look.Image.Url = "00000312";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			look.RightIcon.Url =  "00000311";
+			menu.LookItems.Add(look);
 
 			//Submenu top
-			sfr = new VELTELIX.Web.MenuItem();
-			sfr.ItemID = "submenu_top";
-			sfr.LeftIcon.Url = "00000308";
-			sfr.Image.Url = "00000307";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sfr.RightIcon.Url = "00000309";
-			menu.LookItems.Add(sfr);
+			look = new VELTELIX.Web.MenuItem();
+			look.ItemID = "submenu_top";
+			look.LeftIcon.Url = "00000308";
+			look.Image.Url = "00000307";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			look.RightIcon.Url = "00000309";
+			menu.LookItems.Add(look);
 
 
 			// ********** Items *************
-			VELTELIX.Web.MenuItem  sep;
-			sep = menu.Items.Add("(");
-			sep.LookID = "None";
-			sep.Image.Url = "00000301";
+			VELTELIX.Web.MenuItem  item;
+			item = menu.Items.Add("(");
+			item.LookID = "None";
+			item.Image.Url = "00000301";
 			
-			sep = menu.Items.Add("HOME");
-			sep.LookID = "None";
-			sep.Text.Padding.Right = 6;
+			item = menu.Items.Add("HOME");
+			item.LookID = "None";
+			item.Text.Padding.Right = 6;
 
-			sep = menu.Items.Add("|");
-			sep.LookID = "None";
-			sep.Image.Url = "00000303";
+			item = menu.Items.Add("|");
+			item.LookID = "None";
+			item.Image.Url = "00000303";
 
-			sep = menu.Items.Add("SOLUTIONS");
-			VELTELIX.Web.MenuItem seq,seo,  sp;
-			seq = sep.SubItems.Add(string.Empty);
-			seq.LookID = "submenu_top";
-			seq.ItemID = "top_border";
+			item = menu.Items.Add("SOLUTIONS");
+			VELTELIX.Web.MenuItem topBorderItem,separatorItem,  bottomBorderItem;
+			topBorderItem = item.SubItems.Add(string.Empty);
+			topBorderItem.LookID = "submenu_top";
+			topBorderItem.ItemID = "top_border";
 			
-			sep.SubItems.Add("Education");
-			sep.SubItems.Add("Financial Services");
-			sep.SubItems.Add("Government");
-			sep.SubItems.Add("Manufacturing");
-			sep.SubItems.Add("Telecommunications");
+			item.SubItems.Add("Education");
+			item.SubItems.Add("Financial Services");
+			item.SubItems.Add("Government");
+			item.SubItems.Add("Manufacturing");
+			item.SubItems.Add("Telecommunications");
 
             
-			seo = sep.SubItems.Add(string.Empty);
-			seo.LookID = "separator";
-			seo.ItemID = "separator";
+			separatorItem = item.SubItems.Add(string.Empty);
+			separatorItem.LookID = "separator";
+			separatorItem.ItemID = "separator";
 			
-			sep.SubItems.Add("Training and eLearning");
-			sep.SubItems.Add("Video and Audio");
-			sep.SubItems.Add("Web Conferencing");
-			sep.SubItems.Add("Web Publishing");
+			item.SubItems.Add("Training and eLearning");
+			item.SubItems.Add("Video and Audio");
+			item.SubItems.Add("Web Conferencing");
+			item.SubItems.Add("Web Publishing");
 
-			sp = sep.SubItems.Add(string.Empty);
-			sp.LookID = "submenu_bottom";
-			sp.ItemID = "bottom_border";
+			bottomBorderItem = item.SubItems.Add(string.Empty);
+			bottomBorderItem.LookID = "submenu_bottom";
+			bottomBorderItem.ItemID = "bottom_border";
 	
-			sep = menu.Items.Add("|");
-			sep.LookID = "None";
-			sep.Image.Url = "00000303";
+			item = menu.Items.Add("|");
+			item.LookID = "None";
+			item.Image.Url = "00000303";
 
-			sep = menu.Items.Add("DOWNLOADS");
-			seq = sep.SubItems.Add(string.Empty);
-			seq.LookID = "submenu_top";
-			seq.ItemID = "top_border";
+			item = menu.Items.Add("DOWNLOADS");
+			topBorderItem = item.SubItems.Add(string.Empty);
+			topBorderItem.LookID = "submenu_top";
+			topBorderItem.ItemID = "top_border";
 			
-			sep.SubItems.Add("Download Home");
-			sep.SubItems.Add("Trial Downloads");
-			sep.SubItems.Add("Upgrades");
-			sep.SubItems.Add("Platinum Package");
+			item.SubItems.Add("Download Home");
+			item.SubItems.Add("Trial Downloads");
+			item.SubItems.Add("Upgrades");
+			item.SubItems.Add("Platinum Package");
 
-			sp = sep.SubItems.Add(string.Empty);
-			sp.LookID = "submenu_bottom";
-			sp.ItemID = "bottom_border";
+			bottomBorderItem = item.SubItems.Add(string.Empty);
+			bottomBorderItem.LookID = "submenu_bottom";
+			bottomBorderItem.ItemID = "bottom_border";
 	
-			sep = menu.Items.Add("|");
-			sep.LookID = "None";
-			sep.Image.Url = "00000303";
+			item = menu.Items.Add("|");
+			item.LookID = "None";
+			item.Image.Url = "00000303";
 
-			sep = menu.Items.Add("SUPPORT");
-			seq = sep.SubItems.Add(string.Empty);
-			seq.LookID = "submenu_top";
-			seq.ItemID = "top_border";
+			item = menu.Items.Add("SUPPORT");
+			topBorderItem = item.SubItems.Add(string.Empty);
+			topBorderItem.LookID = "submenu_top";
+			topBorderItem.ItemID = "top_border";
 			
-			sep.SubItems.Add("Support Home");
-			sep.SubItems.Add("Customer Service");
-			sep.SubItems.Add("Documentations");
-			sep.SubItems.Add("Training");
+			item.SubItems.Add("Support Home");
+			item.SubItems.Add("Customer Service");
+			item.SubItems.Add("Documentations");
+			item.SubItems.Add("Training");
 
-			sp = sep.SubItems.Add(string.Empty);
-			sp.LookID = "submenu_bottom";
-			sp.ItemID = "bottom_border";
+			bottomBorderItem = item.SubItems.Add(string.Empty);
+			bottomBorderItem.LookID = "submenu_bottom";
+			bottomBorderItem.ItemID = "bottom_border";
 			
-			sep = menu.Items.Add("|");
-			sep.LookID = "None";
-			sep.Image.Url = "00000303";
+			item = menu.Items.Add("|");
+			item.LookID = "None";
+			item.Image.Url = "00000303";
 			
-			sep = menu.Items.Add("COMPANY");
-			seq = sep.SubItems.Add(string.Empty);
-			seq.LookID = "submenu_top";
-			seq.ItemID = "top_border";
+			item = menu.Items.Add("COMPANY");
+			topBorderItem = item.SubItems.Add(string.Empty);
+			topBorderItem.LookID = "submenu_top";
+			topBorderItem.ItemID = "top_border";
 			
-			sep.SubItems.Add("Support Home");
-			sep.SubItems.Add("Training");
-			sep.SubItems.Add("Documentation");
-			sep.SubItems.Add("Forums");
+			item.SubItems.Add("Support Home");
+			item.SubItems.Add("Training");
+			item.SubItems.Add("Documentation");
+			item.SubItems.Add("Forums");
 
-			sp = sep.SubItems.Add(string.Empty);
-			sp.LookID = "submenu_bottom";
-			sp.ItemID = "bottom_border";
+			bottomBorderItem = item.SubItems.Add(string.Empty);
+			bottomBorderItem.LookID = "submenu_bottom";
+			bottomBorderItem.ItemID = "bottom_border";
 			
-			sep = menu.Items.Add("-");
-			sep.Image.Url = "Blank";
-			sep.LookID = "None";
-			sep.Width=50;
+			item = menu.Items.Add("-");
+			item.Image.Url = "Blank";
+			item.LookID = "None";
+			item.Width=50;
 
-			sep = menu.Items.Add(")");
-			sep.LookID = "None";
-			sep.Image.Url = "00000302";
+			item = menu.Items.Add(")");
+			item.LookID = "None";
+			item.Image.Url = "00000302";
 		}
 
 		
 		static void ApplyMenuSimple3D(VELTELIX.Web.Menu menu)
 		{
-			VELTELIX.Web.MenuItem  sfs;
+			VELTELIX.Web.MenuItem  look;
 			menu.Width =new  System.Web.UI.WebControls.Unit("500px");
 	
-	        sfs = menu.LookItems.Separator;
-            sfs.NormalStyle.CssText = "border-right: #6e7d8d 1px solid; border-top: #abc3dc 1px solid; margin: 2px; border-left: #abc3dc 1px solid; width: 1px; border-bottom: #6e7d8d 1px solid; height: 1px";
+	        look = menu.LookItems.Separator;
+            look.NormalStyle.CssText = "border-right: #6e7d8d 1px solid; border-top: #abc3dc 1px solid; margin: 2px; border-left: #abc3dc 1px solid; width: 1px; border-bottom: #6e7d8d 1px solid; height: 1px";
             
-            sfs = menu.LookItems.Default;
-	        sfs.HoverStyle.CssText = "border-right: #000f28 1px solid; padding-right: 4px; border-top: #587ea6 1px solid; padding-left: 4px; padding-bottom: 1px; border-left: #587ea6 1px solid; padding-top: 1px; border-bottom: #000f28 1px solid; background-color: #4f6276";
-	        sfs.NormalStyle.CssText = "padding-right: 5px; padding-left: 5px; padding-bottom: 2px; color: white; border-top-style: none; padding-top: 2px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
-	        sfs.LeftIcon.Url = "00020004";
-	        sfs.SubMenu.Style.CssText = "background-color:#899cb0;border-bottom-color:#6e7d8d;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#abc3dc;border-left-style:solid;border-left-width:1px;border-right-color:#6e7d8d;border-right-style:solid;border-right-width:1px;border-top-color:#abc3dc;border-top-style:solid;border-top-width:1px;color:White;cursor:hand;font-family:Arial;font-size:9pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
-	        sfs.SubMenu.ItemSpacing=3;
+            look = menu.LookItems.Default;
+	        look.HoverStyle.CssText = "border-right: #000f28 1px solid; padding-right: 4px; border-top: #587ea6 1px solid; padding-left: 4px; padding-bottom: 1px; border-left: #587ea6 1px solid; padding-top: 1px; border-bottom: #000f28 1px solid; background-color: #4f6276";
+	        look.NormalStyle.CssText = "padding-right: 5px; padding-left: 5px; padding-bottom: 2px; color: white; border-top-style: none; padding-top: 2px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
+	        look.LeftIcon.Url = "00020004";
+	        look.SubMenu.Style.CssText = "background-color:#899cb0;border-bottom-color:#6e7d8d;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#abc3dc;border-left-style:solid;border-left-width:1px;border-right-color:#6e7d8d;border-right-style:solid;border-right-width:1px;border-top-color:#abc3dc;border-top-style:solid;border-top-width:1px;color:White;cursor:hand;font-family:Arial;font-size:9pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+	        look.SubMenu.ItemSpacing=3;
 	        
-	        sfs = new VELTELIX.Web.MenuItem();
-	        sfs.IsSeparator = true;
-	        sfs.ItemID = "h_separator";
-	        sfs.NormalStyle.CssText = "border-top: #6e7d8d 1px solid; border-bottom: #abc3dc 1px; background-color: #abc3dc";
-	        menu.LookItems.Add (sfs);
+	        look = new VELTELIX.Web.MenuItem();
+	        look.IsSeparator = true;
+	        look.ItemID = "h_separator";
+	        look.NormalStyle.CssText = "border-top: #6e7d8d 1px solid; border-bottom: #abc3dc 1px; background-color: #abc3dc";
+	        menu.LookItems.Add (look);
 
 			menu.Items.Add("MSDN Home");
 			menu.Items.AddSeparator();
@@ -480,13 +480,13 @@ namespace App.Internal
 			menu.Items.AddSeparator();
 			
 			
-			VELTELIX.Web.MenuItem seq  = menu.Items.Add("Download");
-			seq.SubItems.Add ("Developer Download");
-			seq.SubItems.Add ("Subscriber Downloads");
-			seq.SubItems.Add ("Microsoft Download Center");
+			VELTELIX.Web.MenuItem item  = menu.Items.Add("Download");
+			item.SubItems.Add ("Developer Download");
+			item.SubItems.Add ("Subscriber Downloads");
+			item.SubItems.Add ("Microsoft Download Center");
 
-			seq.SubItems.AddSeparator ().LookID = "h_separator";
-			seq.SubItems.Add ("Security Updates");
+			item.SubItems.AddSeparator ().LookID = "h_separator";
+			item.SubItems.Add ("Security Updates");
 			menu.Items.AddSeparator ();
 
 			menu.Items.Add ("My MSDN");
@@ -496,150 +496,150 @@ namespace App.Internal
 		
 		static void ApplyMenuRedTabs(VELTELIX.Web.Menu menu)
 		{
-			VELTELIX.Web.MenuItem  sfq;
+			VELTELIX.Web.MenuItem  look;
 			menu.Width = new  System.Web.UI.WebControls.Unit("300px");
 			menu.SubMenuPositionConfine = VELTELIX.Web.SubMenuPositionConfine.None;
 			menu.TopGroup.Style.CssText = "font-weight: bold; font-size: 12px; cursor: hand; color: white; font-family: arial; background-color: white";
 			menu.TopGroup.ItemSpacing = 2;
 
 			//Top level item
-			sfq = menu.LookItems.TopLevelItem;
-			sfq.NormalStyle.CssText = "background-color:#CC0000;";
-			sfq.HoverStyle.CssText = "background-color:#313131;";
-			sfq.LeftIcon.Url = "00000400";
-			sfq.LeftIcon.HoverUrl = "00000402";
-			sfq.RightIcon.Url = "00000401";
-			sfq.RightIcon.HoverUrl = "00000403";
-			sfq.SubMenu.Style.CssText =  "padding-right: 6px; padding-left: 6px; font-size: 12px; padding-bottom: 6px; cursor: hand; color: white; padding-top: 6px; font-family: arial; background-color: #313131";
-			sfq.SubMenu.ShadowDepth=0;
-			sfq.SubMenu.ItemSpacing=6;
+			look = menu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText = "background-color:#CC0000;";
+			look.HoverStyle.CssText = "background-color:#313131;";
+			look.LeftIcon.Url = "00000400";
+			look.LeftIcon.HoverUrl = "00000402";
+			look.RightIcon.Url = "00000401";
+			look.RightIcon.HoverUrl = "00000403";
+			look.SubMenu.Style.CssText =  "padding-right: 6px; padding-left: 6px; font-size: 12px; padding-bottom: 6px; cursor: hand; color: white; padding-top: 6px; font-family: arial; background-color: #313131";
+			look.SubMenu.ShadowDepth=0;
+			look.SubMenu.ItemSpacing=6;
 			
 			//Separator
 			menu.LookItems.Separator .NormalStyle.CssText = "margin-top: 3px; margin-bottom: 3px; width: 1px; height: 1px; background-color: white";
 
 
 			//Default item
-			sfq = menu.LookItems.Default;
-			sfq.NormalStyle.CssText = "border-top: #727272 1px solid; color: white; text-decoration: none";
-			sfq.HoverStyle.CssText = "border-top: #313131 1px solid; color: #ffff00; background-color: #727272";
-			sfq.Text.Padding.Left = 10;
-			sfq.Text.Padding.Right = 20;
-			sfq.Height =22;
+			look = menu.LookItems.Default;
+			look.NormalStyle.CssText = "border-top: #727272 1px solid; color: white; text-decoration: none";
+			look.HoverStyle.CssText = "border-top: #313131 1px solid; color: #ffff00; background-color: #727272";
+			look.Text.Padding.Left = 10;
+			look.Text.Padding.Right = 20;
+			look.Height =22;
 			
 			//Second level item
-			sfq = new VELTELIX.Web.MenuItem();
-			sfq.IsSeparator=true;
-			sfq.ItemID="second_level";
-			sfq.NormalStyle.CssText = "color: white; text-decoration: none";
-			sfq.HoverStyle.CssText = "color: #ffff00; text-decoration: underline";
-			sfq.SubMenu.Style.CssText = "font-size: 12px; cursor: hand; color: white; font-family: arial; background-color: #313131";
-			sfq.SubMenu.ShadowDepth=0;
-			sfq.SubMenu.OffsetY=5;
-			sfq.SubMenu.ItemSpacing=0;
-			menu.LookItems.Add(sfq);
+			look = new VELTELIX.Web.MenuItem();
+			look.IsSeparator=true;
+			look.ItemID="second_level";
+			look.NormalStyle.CssText = "color: white; text-decoration: none";
+			look.HoverStyle.CssText = "color: #ffff00; text-decoration: underline";
+			look.SubMenu.Style.CssText = "font-size: 12px; cursor: hand; color: white; font-family: arial; background-color: #313131";
+			look.SubMenu.ShadowDepth=0;
+			look.SubMenu.OffsetY=5;
+			look.SubMenu.ItemSpacing=0;
+			menu.LookItems.Add(look);
 
 
 			// ********** Items *************
-			VELTELIX.Web.MenuItem  sgv = menu.Items.Add("Consumer");
-			sgv.Expanded = true;
-			sgv.Width = 82;
-			sgv.SubMenu.Width = 500;
-			sgv.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
+			VELTELIX.Web.MenuItem  item = menu.Items.Add("Consumer");
+			item.Expanded = true;
+			item.Width = 82;
+			item.SubMenu.Width = 500;
+			item.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
 
-			VELTELIX.Web.MenuItem sel;
-			sel = sgv.SubItems.Add("Computers & Peripherals");
-			sel.LookID = "second_level";
-			sel.SubItems.Add("Desktop Systems");
-			sel.SubItems.Add("Notebooks and Tablet PCs");
-			sel.SubItems.Add("Monitors");
-			sel.SubItems.Add("Printers");
-			sel.SubItems.Add("Projectors");
-			sel.SubItems.Add("Networking");
+			VELTELIX.Web.MenuItem subItem;
+			subItem = item.SubItems.Add("Computers & Peripherals");
+			subItem.LookID = "second_level";
+			subItem.SubItems.Add("Desktop Systems");
+			subItem.SubItems.Add("Notebooks and Tablet PCs");
+			subItem.SubItems.Add("Monitors");
+			subItem.SubItems.Add("Printers");
+			subItem.SubItems.Add("Projectors");
+			subItem.SubItems.Add("Networking");
 
-			sgv.SubItems.AddSeparator();
+			item.SubItems.AddSeparator();
 			
-			sel = sgv.SubItems.Add("Upgrades");
-			sel.LookID = "second_level";
-			sel.SubItems.Add("Memory");
-			sel.SubItems.Add("Motherboards");
-			sel.SubItems.Add("Processors");
-			sel.SubItems.Add("Sound Cards");
-			sel.SubItems.Add("Video Cards");
-			sel.SubItems.Add("Hard Drives");
+			subItem = item.SubItems.Add("Upgrades");
+			subItem.LookID = "second_level";
+			subItem.SubItems.Add("Memory");
+			subItem.SubItems.Add("Motherboards");
+			subItem.SubItems.Add("Processors");
+			subItem.SubItems.Add("Sound Cards");
+			subItem.SubItems.Add("Video Cards");
+			subItem.SubItems.Add("Hard Drives");
 			
-			sgv.SubItems.AddSeparator();
+			item.SubItems.AddSeparator();
 
-			sel = sgv.SubItems.Add("Software");
-			sel.LookID = "second_level";
-			sel.SubItems.Add("AntiVirus/Internet Security");
-			sel.SubItems.Add("Word Processors");
-			sel.SubItems.Add("Programming");
-			sel.SubItems.Add("Accounting");
+			subItem = item.SubItems.Add("Software");
+			subItem.LookID = "second_level";
+			subItem.SubItems.Add("AntiVirus/Internet Security");
+			subItem.SubItems.Add("Word Processors");
+			subItem.SubItems.Add("Programming");
+			subItem.SubItems.Add("Accounting");
 			
-			sgv.SubItems.AddSeparator();
+			item.SubItems.AddSeparator();
 			
-			sel = sgv.SubItems.Add("Accessories");
-			sel.LookID = "second_level";
-			sel.SubItems.Add("Batteries");
-			sel.SubItems.Add("Cables");
-			sel.SubItems.Add("Media Storage");
+			subItem = item.SubItems.Add("Accessories");
+			subItem.LookID = "second_level";
+			subItem.SubItems.Add("Batteries");
+			subItem.SubItems.Add("Cables");
+			subItem.SubItems.Add("Media Storage");
 			
 
 
-			sgv = menu.Items.Add("Business");
-			sgv.Width=76;
-			sgv.SubMenu.Width = 500;
-			sgv.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
-			sgv.SubMenu.OffsetX=-84;
+			item = menu.Items.Add("Business");
+			item.Width=76;
+			item.SubMenu.Width = 500;
+			item.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
+			item.SubMenu.OffsetX=-84;
 
-			sgv.SubItems.Add("Electronics").LookID = "second_level";
-			sgv.SubItems.AddSeparator();
-			sgv.SubItems.Add("Office Supplies").LookID = "second_level";
-			sgv.SubItems.AddSeparator();
-			sgv.SubItems.Add("Other").LookID = "second_level";
+			item.SubItems.Add("Electronics").LookID = "second_level";
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Office Supplies").LookID = "second_level";
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Other").LookID = "second_level";
 
 
-			sgv = menu.Items.Add("Services");
-			sgv.Width=74;
-			sgv.SubMenu.Width = 500;
-			sgv.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
-			sgv.SubMenu.OffsetX=-162;
+			item = menu.Items.Add("Services");
+			item.Width=74;
+			item.SubMenu.Width = 500;
+			item.SubMenu.Orientation = VELTELIX.Web.Orientation.Horizontal;
+			item.SubMenu.OffsetX=-162;
 
-			sgv.SubItems.Add("Services Plans").LookID = "second_level";
-			sgv.SubItems.AddSeparator();
-			sgv.SubItems.Add("Training").LookID = "second_level";
-			sgv.SubItems.AddSeparator();
-			sgv.SubItems.Add("Customer Service").LookID = "second_level";
+			item.SubItems.Add("Services Plans").LookID = "second_level";
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Training").LookID = "second_level";
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Customer Service").LookID = "second_level";
 		}
 
 		
 		static void ApplyMenuStyle1(VELTELIX.Web.Menu menu)
 		{
-			VELTELIX.Web.MenuItem  sfr;
+			VELTELIX.Web.MenuItem  defaultLook;
 			menu.Orientation = VELTELIX.Web.Orientation.Vertical;
 			menu.Width = System.Web.UI.WebControls.Unit.Parse("120px");
 			menu.SubMenuIconUrl="Blank";
 
 			//Default item
-			sfr = menu.LookItems.Default;
-			sfr.NormalStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
-			sfr.HoverStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
-			sfr.SelectedStyle.CssText = "BORDER-RIGHT: #003000 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #003000 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #003000 1px solid; COLOR: white; PADDING-TOP: 2px; BORDER-BOTTOM: #003000 1px solid; BACKGROUND-COLOR: #316531";
-			sfr.SubMenu.Style.CssText = "PADDING-RIGHT: 2px; PADDING-LEFT: 2px; FONT-SIZE: 8pt; PADDING-BOTTOM: 2px; CURSOR: hand; COLOR: #003000; BORDER-TOP-STYLE: none; PADDING-TOP: 2px; FONT-FAMILY: Verdana; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
-			sfr.SubMenu.ItemSpacing=1;
-			sfr.SubMenu.LeftIconCellWidth = 7;
-			sfr.SubMenu.ShadowDepth=0;
-			sfr.LeftIcon.Url = "Blank";
-			sfr.LeftIcon.HoverUrl = "Triangle1";
-			sfr.LeftIcon.SelectedUrl = "Blank";
+			defaultLook = menu.LookItems.Default;
+			defaultLook.NormalStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
+			defaultLook.HoverStyle.CssText = "BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
+			defaultLook.SelectedStyle.CssText = "BORDER-RIGHT: #003000 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #003000 1px solid; PADDING-LEFT: 5px; PADDING-BOTTOM: 2px; BORDER-LEFT: #003000 1px solid; COLOR: white; PADDING-TOP: 2px; BORDER-BOTTOM: #003000 1px solid; BACKGROUND-COLOR: #316531";
+			defaultLook.SubMenu.Style.CssText = "PADDING-RIGHT: 2px; PADDING-LEFT: 2px; FONT-SIZE: 8pt; PADDING-BOTTOM: 2px; CURSOR: hand; COLOR: #003000; BORDER-TOP-STYLE: none; PADDING-TOP: 2px; FONT-FAMILY: Verdana; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
+			defaultLook.SubMenu.ItemSpacing=1;
+			defaultLook.SubMenu.LeftIconCellWidth = 7;
+			defaultLook.SubMenu.ShadowDepth=0;
+			defaultLook.LeftIcon.Url = "Blank";
+			defaultLook.LeftIcon.HoverUrl = "Triangle1";
+			defaultLook.LeftIcon.SelectedUrl = "Blank";
 			
 			menu.Items.Add("My Account");
-			VELTELIX.Web.MenuItem  sep = menu.Items.Add("Our Products");
+			VELTELIX.Web.MenuItem  item = menu.Items.Add("Our Products");
 			menu.Items.Add("Contact Us");
 			menu.Items.Add("Frequently Asked<br />Questions");
-			sep.SubItems.Add("Product 1");
-			sep.SubItems.Add("Product 2");
-			sep.SubItems.Add("Product 3");
+			item.SubItems.Add("Product 1");
+			item.SubItems.Add("Product 2");
+			item.SubItems.Add("Product 3");
 		}
 
 		
@@ -653,58 +653,58 @@ namespace App.Internal
 			menu.TopGroup.ItemSpacing = 6;
 			
 			//Top level item
-			VELTELIX.Web.MenuItem sfr;
-			sfr = menu.LookItems.TopLevelItem;
-			sfr.NormalStyle.CssText="padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
-			sfr.HoverStyle.CssText="border-bottom-color:#255068;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#255068;border-left-style:solid;border-left-width:1px;border-right-color:#255068;border-right-style:solid;border-right-width:1px;border-top-color:#255068;border-top-style:solid;border-top-width:1px;padding-bottom:3px;padding-left:4px;padding-right:4px;padding-top:3px;";
-			sfr.Image.Url="Blank";
-			sfr.Image.HoverUrl="00000210";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
-			sfr.SubMenu.Style.CssText="background-color:#f1f1f1;border-bottom-color:#979797;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#979797;border-left-style:solid;border-left-width:1px;border-right-color:#979797;border-right-style:solid;border-right-width:1px;border-top-color:#979797;border-top-style:solid;border-top-width:1px;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
-			sfr.SubMenu.SideImage="00000209";
-			sfr.SubMenu.LeftIconCellWidth=28;
-			sfr.SubMenu.ItemSpacing=2;
+			VELTELIX.Web.MenuItem look;
+			look = menu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText="padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
+			look.HoverStyle.CssText="border-bottom-color:#255068;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#255068;border-left-style:solid;border-left-width:1px;border-right-color:#255068;border-right-style:solid;border-right-width:1px;border-top-color:#255068;border-top-style:solid;border-top-width:1px;padding-bottom:3px;padding-left:4px;padding-right:4px;padding-top:3px;";
+			look.Image.Url="Blank";
+			look.Image.HoverUrl="00000210";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
+			look.SubMenu.Style.CssText="background-color:#f1f1f1;border-bottom-color:#979797;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#979797;border-left-style:solid;border-left-width:1px;border-right-color:#979797;border-right-style:solid;border-right-width:1px;border-top-color:#979797;border-top-style:solid;border-top-width:1px;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			look.SubMenu.SideImage="00000209";
+			look.SubMenu.LeftIconCellWidth=28;
+			look.SubMenu.ItemSpacing=2;
 			
 			//Separator
-			sfr = menu.LookItems.Separator;
-			sfr.NormalStyle.CssText="margin-left: 28px; width: 1px; height: 1px; background-color: #e0e0e0;";
+			look = menu.LookItems.Separator;
+			look.NormalStyle.CssText="margin-left: 28px; width: 1px; height: 1px; background-color: #e0e0e0;";
 			
 			//Default
-			sfr = menu.LookItems.Default;
-			sfr.NormalStyle.CssText="padding-right: 5px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px;";
-			sfr.HoverStyle.CssText = "border-right: #a8d8eb 1px solid; padding-right: 4px; border-top: #a8d8eb 1px solid; padding-left: 1px; padding-bottom: 1px; border-left: #a8d8eb 1px solid; padding-top: 1px; border-bottom: #a8d8eb 1px solid";
-			sfr.Image.Url="Blank";
-			sfr.Image.HoverUrl="00000204";
-			sfr.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
-			sfr.Text.Padding.Right=30;
-			sfr.SubMenu.Style.CssText="background-color:#f1f1f1;border-bottom-color:#979797;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#979797;border-left-style:solid;border-left-width:1px;border-right-color:#979797;border-right-style:solid;border-right-width:1px;border-top-color:#979797;border-top-style:solid;border-top-width:1px;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
-			sfr.SubMenu.SideImage="00000209";
-			sfr.SubMenu.LeftIconCellWidth=28;
-			sfr.SubMenu.ItemSpacing=2;
-			sfr.Height = 24;
+			look = menu.LookItems.Default;
+			look.NormalStyle.CssText="padding-right: 5px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px;";
+			look.HoverStyle.CssText = "border-right: #a8d8eb 1px solid; padding-right: 4px; border-top: #a8d8eb 1px solid; padding-left: 1px; padding-bottom: 1px; border-left: #a8d8eb 1px solid; padding-top: 1px; border-bottom: #a8d8eb 1px solid";
+			look.Image.Url="Blank";
+			look.Image.HoverUrl="00000204";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
+			look.Text.Padding.Right=30;
+			look.SubMenu.Style.CssText="background-color:#f1f1f1;border-bottom-color:#979797;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#979797;border-left-style:solid;border-left-width:1px;border-right-color:#979797;border-right-style:solid;border-right-width:1px;border-top-color:#979797;border-top-style:solid;border-top-width:1px;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			look.SubMenu.SideImage="00000209";
+			look.SubMenu.LeftIconCellWidth=28;
+			look.SubMenu.ItemSpacing=2;
+			look.Height = 24;
 
-			VELTELIX.Web.MenuItem  sgj;
-			sgj = menu.Items.Add("Organize");
-			sgj.LeftIcon.Url = "00000201";
-			sgj.SubItems.Add("New Folder");
-			sgj.SubItems.AddSeparator();
-			sgj.SubItems.Add("Cut").LeftIcon.Url = "00000206";
-			sgj.SubItems.Add("Copy").LeftIcon.Url = "00000205";
-			sgj.SubItems.Add("Paste").LeftIcon.Url = "00000207";
-			sgj.SubItems.AddSeparator();
-			VELTELIX.Web.MenuItem  sgk;
-			sgk = sgj.SubItems.Add("Layout");
-			sgk.SubItems.Add("Search Pane").LeftIcon.Url = "00000211";
-			sgk.SubItems.Add("Details Pane").LeftIcon.Url = "00000212";
-			sgk.SubItems.Add("Preview Pane").LeftIcon.Url = "00000213";
-			sgk.SubItems.Add("Navigation Pane").LeftIcon.Url = "00000214";
-			sgj.SubItems.AddSeparator();
-			sgj.SubItems.Add("Folder and Search Options");
-			sgj.SubItems.Add("Delete").LeftIcon.Url = "00000208";
-			sgj.SubItems.Add("Remove Properties");
-			sgj.SubItems.Add("Properties");
-			sgj.SubItems.AddSeparator();
-			sgj.SubItems.Add("Close");
+			VELTELIX.Web.MenuItem  item;
+			item = menu.Items.Add("Organize");
+			item.LeftIcon.Url = "00000201";
+			item.SubItems.Add("New Folder");
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Cut").LeftIcon.Url = "00000206";
+			item.SubItems.Add("Copy").LeftIcon.Url = "00000205";
+			item.SubItems.Add("Paste").LeftIcon.Url = "00000207";
+			item.SubItems.AddSeparator();
+			VELTELIX.Web.MenuItem  subItem;
+			subItem = item.SubItems.Add("Layout");
+			subItem.SubItems.Add("Search Pane").LeftIcon.Url = "00000211";
+			subItem.SubItems.Add("Details Pane").LeftIcon.Url = "00000212";
+			subItem.SubItems.Add("Preview Pane").LeftIcon.Url = "00000213";
+			subItem.SubItems.Add("Navigation Pane").LeftIcon.Url = "00000214";
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Folder and Search Options");
+			item.SubItems.Add("Delete").LeftIcon.Url = "00000208";
+			item.SubItems.Add("Remove Properties");
+			item.SubItems.Add("Properties");
+			item.SubItems.AddSeparator();
+			item.SubItems.Add("Close");
 			
 			menu.Items.Add("Explore").LeftIcon.Url = "00000202";
 			menu.Items.Add("Share").LeftIcon.Url = "00000203";
@@ -718,35 +718,35 @@ namespace App.Internal
 			menu.Orientation = VELTELIX.Web.Orientation.Vertical;
 			menu.TopGroup.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
 
-			VELTELIX.Web.MenuItem sfr;
-			sfr = menu.LookItems.TopLevelItem;
-			sfr.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
-			sfr.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
-			sfr.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
-			sfr.SubMenu.OffsetX=-1;
-			sfr.LeftIcon.Url = "00020004";
+			VELTELIX.Web.MenuItem look;
+			look = menu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
+			look.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
+			look.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
+			look.SubMenu.OffsetX=-1;
+			look.LeftIcon.Url = "00020004";
 
-			sfr = menu.LookItems.Default;
-			sfr.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
-			sfr.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
-			sfr.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
-			sfr.SubMenu.OffsetX=-1;
-			sfr.LeftIcon.Url = "00020004";
+			look = menu.LookItems.Default;
+			look.NormalStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: white; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #758b5c";
+			look.HoverStyle.CssText = "border-right: black 1px solid; padding-right: 3px; border-top: black 1px solid; padding-left: 3px; padding-bottom: 3px; border-left: black 1px solid; color: black; padding-top: 3px; border-bottom: #758b5c 1px; background-color: #967d67";
+			look.SubMenu.Style.CssText = "cursor: hand; border-bottom: black 1px solid;font-weight: bold; font-size: 11px; font-family: verdana;";
+			look.SubMenu.OffsetX=-1;
+			look.LeftIcon.Url = "00020004";
 
-			VELTELIX.Web.MenuItem  sfs;
-			VELTELIX.Web.MenuItem  sep;
+			VELTELIX.Web.MenuItem  residentsItem;
+			VELTELIX.Web.MenuItem  item;
 
-			sfs = menu.Items.Add("FOR RESIDENTS");
-			sfs.SubItems.Add("Community Services");
-			sfs.SubItems.Add("Education");
-			sfs.SubItems.Add("History");
-			sfs.SubItems.Add("Points of Interest");
-			sfs.SubItems.Add("Special Events");
-			sfs.SubItems.Add("Demographics");
+			residentsItem = menu.Items.Add("FOR RESIDENTS");
+			residentsItem.SubItems.Add("Community Services");
+			residentsItem.SubItems.Add("Education");
+			residentsItem.SubItems.Add("History");
+			residentsItem.SubItems.Add("Points of Interest");
+			residentsItem.SubItems.Add("Special Events");
+			residentsItem.SubItems.Add("Demographics");
 
-			sep = menu.Items.Add("FOR BUSINESS");
-			sep = menu.Items.Add("SPECIAL EVENTS");
-			sep = menu.Items.Add("RESOURCES");
+			item = menu.Items.Add("FOR BUSINESS");
+			item = menu.Items.Add("SPECIAL EVENTS");
+			item = menu.Items.Add("RESOURCES");
 		}
 
 		
@@ -759,39 +759,39 @@ namespace App.Internal
 			menu.LookItems.Separator.NormalStyle.CssText="width: 1px; height: 1px; background-color:#e0e0e0;";
 			
 			//Top level item
-			VELTELIX.Web.MenuItem sfr;
-			sfr = menu.LookItems.TopLevelItem;
-			sfr.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
-			sfr.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
-			sfr.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
-			sfr.SubMenu.OffsetX = -3;
-			sfr.SubMenu.ShadowDepth = 0;
-			sfr.SubMenu.OffsetY=3;
-			sfr.SubMenu.ItemSpacing=5;
+			VELTELIX.Web.MenuItem look;
+			look = menu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
+			look.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
+			look.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
+			look.SubMenu.OffsetX = -3;
+			look.SubMenu.ShadowDepth = 0;
+			look.SubMenu.OffsetY=3;
+			look.SubMenu.ItemSpacing=5;
 			
 
 			//Default item
-			sfr = menu.LookItems.Default;
-			sfr.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
-			sfr.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
-			sfr.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
-			sfr.SubMenu.OffsetX = 3;
-			sfr.SubMenu.ShadowDepth = 0;
-			sfr.SubMenu.OffsetY=-4;
-			sfr.SubMenu.ItemSpacing=5;
+			look = menu.LookItems.Default;
+			look.NormalStyle.CssText="padding-left:5px;padding-right:5px;";
+			look.HoverStyle.CssText="color:#F7B00A;padding-left:5px;padding-right:5px;";
+			look.SubMenu.Style.CssText="border-right: #e0e0e0 1px solid; padding-right: 3px; border-top: #e0e0e0 1px solid; padding-left: 3px; font-size: 12px; padding-bottom: 3px; border-left: #e0e0e0 1px solid; cursor: hand; color: #5f7786; padding-top: 3px; border-bottom: #e0e0e0 1px solid; font-family: arial; background-color: #f7f8f9";
+			look.SubMenu.OffsetX = 3;
+			look.SubMenu.ShadowDepth = 0;
+			look.SubMenu.OffsetY=-4;
+			look.SubMenu.ItemSpacing=5;
 		
 			menu.Items.Add("Home");
 			menu.Items.AddSeparator();
-			VELTELIX.Web.MenuItem  sep = menu.Items.Add("Services");
-			sep.SubItems.Add("Website Design");
-			sep.SubItems.Add("Logo Design");
-			sep.SubItems.Add("Stationary Design");
+			VELTELIX.Web.MenuItem  item = menu.Items.Add("Services");
+			item.SubItems.Add("Website Design");
+			item.SubItems.Add("Logo Design");
+			item.SubItems.Add("Stationary Design");
 			menu.Items.AddSeparator();
-			sep = menu.Items.Add("Packages");
-			sep.SubItems.Add("Bronze Package");
-			sep.SubItems.Add("Silver Package");
-			sep.SubItems.Add("Gold Package");
-			sep.SubItems.Add("Platinum Package");
+			item = menu.Items.Add("Packages");
+			item.SubItems.Add("Bronze Package");
+			item.SubItems.Add("Silver Package");
+			item.SubItems.Add("Gold Package");
+			item.SubItems.Add("Platinum Package");
 			menu.Items.AddSeparator();
 			menu.Items.Add("Company");
 			menu.Items.AddSeparator();
@@ -858,49 +858,49 @@ namespace App.Internal
 			
 			slideMenu.Width = new System.Web.UI.WebControls.Unit(120,System.Web.UI.WebControls.UnitType.Pixel);
 			
-			VELTELIX.Web.MenuItem sfl,sgc;
-			sfl = slideMenu.LookItems.TopGroup;
-			sfl.SubMenu.Style.CssText = "FONT-SIZE: 8pt; CURSOR: hand; COLOR: #003000; BORDER-TOP-STYLE: none; FONT-FAMILY: Verdana; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BORDER-BOTTOM-STYLE: none";
-			sfl.SubMenu.ItemSpacing= 1;
+			VELTELIX.Web.MenuItem topGroupLook,topLevelLook;
+			topGroupLook = slideMenu.LookItems.TopGroup;
+			topGroupLook.SubMenu.Style.CssText = "FONT-SIZE: 8pt; CURSOR: hand; COLOR: #003000; BORDER-TOP-STYLE: none; FONT-FAMILY: Verdana; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BORDER-BOTTOM-STYLE: none";
+			topGroupLook.SubMenu.ItemSpacing= 1;
 
-			sgc = slideMenu.LookItems.TopLevelItem;
-			sgc.NormalStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
-			sgc.HoverStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
-			sgc.SelectedStyle.CssText="background-color:#316531;border-bottom-color:#003000;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#003000;border-left-style:solid;border-left-width:1px;border-right-color:#003000;border-right-style:solid;border-right-width:1px;border-top-color:#003000;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:2px;padding-left:3px;padding-right:5px;padding-top:2px;";
-			sgc.SubMenu.Style.CssText="background-color:transparent;border-bottom-color:#9C9A9C;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#9C9A9C;border-left-style:solid;border-left-width:1px;border-right-color:#9C9A9C;border-right-style:solid;border-right-width:1px;border-top-color:#9C9A9C;border-top-style:solid;border-top-width:1px;color:#003000;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
-			sgc.SubMenu.LeftIconCellWidth=2;
-			sgc.SubMenu.ItemSpacing= 1;
+			topLevelLook = slideMenu.LookItems.TopLevelItem;
+			topLevelLook.NormalStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
+			topLevelLook.HoverStyle.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 5px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 3px; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; COLOR: #9c6500; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; BACKGROUND-COLOR: #efefef";
+			topLevelLook.SelectedStyle.CssText="background-color:#316531;border-bottom-color:#003000;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#003000;border-left-style:solid;border-left-width:1px;border-right-color:#003000;border-right-style:solid;border-right-width:1px;border-top-color:#003000;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:2px;padding-left:3px;padding-right:5px;padding-top:2px;";
+			topLevelLook.SubMenu.Style.CssText="background-color:transparent;border-bottom-color:#9C9A9C;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#9C9A9C;border-left-style:solid;border-left-width:1px;border-right-color:#9C9A9C;border-right-style:solid;border-right-width:1px;border-top-color:#9C9A9C;border-top-style:solid;border-top-width:1px;color:#003000;cursor:hand;font-family:Verdana;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
+			topLevelLook.SubMenu.LeftIconCellWidth=2;
+			topLevelLook.SubMenu.ItemSpacing= 1;
 			
-			VELTELIX.Web.MenuItem sgd;
-			sgd = slideMenu.LookItems.Default;
-			sgd.NormalStyle.CssText="color:#003000;";
-			sgd.HoverStyle.CssText="color:#9C6500;";
-			sgd.SelectedStyle.CssText="background-color:Silver;";
-			sgd.DisabledStyle.CssText="color:lightgrey";
-			sgd.SubMenu.Style.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 2px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 2px; FONT-SIZE: 8pt; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; CURSOR: hand; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; FONT-FAMILY: Verdana; BACKGROUND-COLOR: transparent";
-			sgd.SubMenu.ShadowDepth= 0;
-			sgd.SubMenu.ItemSpacing= 1;
-			sgd.SubMenu.OffsetX=2;
-			sgd.Height=15;
+			VELTELIX.Web.MenuItem defaultLook;
+			defaultLook = slideMenu.LookItems.Default;
+			defaultLook.NormalStyle.CssText="color:#003000;";
+			defaultLook.HoverStyle.CssText="color:#9C6500;";
+			defaultLook.SelectedStyle.CssText="background-color:Silver;";
+			defaultLook.DisabledStyle.CssText="color:lightgrey";
+			defaultLook.SubMenu.Style.CssText="BORDER-RIGHT: #9c9a9c 1px solid; PADDING-RIGHT: 2px; BORDER-TOP: #9c9a9c 1px solid; PADDING-LEFT: 2px; FONT-SIZE: 8pt; PADDING-BOTTOM: 2px; BORDER-LEFT: #9c9a9c 1px solid; CURSOR: hand; COLOR: #003000; PADDING-TOP: 2px; BORDER-BOTTOM: #9c9a9c 1px solid; FONT-FAMILY: Verdana; BACKGROUND-COLOR: transparent";
+			defaultLook.SubMenu.ShadowDepth= 0;
+			defaultLook.SubMenu.ItemSpacing= 1;
+			defaultLook.SubMenu.OffsetX=2;
+			defaultLook.Height=15;
 			
-			VELTELIX.Web.MenuItem sep;
-			sep = slideMenu.Items.Add("Home");
-			sep.SubItems.Add("Bedding");
-			sep.SubItems.Add("Kitchen");
-			sep.SubItems.Add("Patio");
-			sep.SubItems.Add("See All");
+			VELTELIX.Web.MenuItem item;
+			item = slideMenu.Items.Add("Home");
+			item.SubItems.Add("Bedding");
+			item.SubItems.Add("Kitchen");
+			item.SubItems.Add("Patio");
+			item.SubItems.Add("See All");
 			
-			sep = slideMenu.Items.Add("Furniture");
-			sep.SubItems.Add("Bed Room");
-			sep.SubItems.Add("Living Room");
-			sep.SubItems.Add("Home Office");
-			sep.SubItems.Add("See All");
+			item = slideMenu.Items.Add("Furniture");
+			item.SubItems.Add("Bed Room");
+			item.SubItems.Add("Living Room");
+			item.SubItems.Add("Home Office");
+			item.SubItems.Add("See All");
 			
-			sep = slideMenu.Items.Add("Electronics");			
-			sep.SubItems.Add("Digital Cameras");
-			sep.SubItems.Add("Audio");
-			sep.SubItems.Add("Televisions");
-			sep.SubItems.Add("See All");
+			item = slideMenu.Items.Add("Electronics");			
+			item.SubItems.Add("Digital Cameras");
+			item.SubItems.Add("Audio");
+			item.SubItems.Add("Televisions");
+			item.SubItems.Add("See All");
 		}
 
 		
@@ -910,40 +910,40 @@ namespace App.Internal
 			slideMenu.Width = new System.Web.UI.WebControls.Unit(195,System.Web.UI.WebControls.UnitType.Pixel);
 			slideMenu.SlidePaneHeight=130;
 			
-			VELTELIX.Web.MenuItem sge,sfq;
-			sge = slideMenu.LookItems.TopGroup;
-			sge.SubMenu.Style.CssText ="PADDING-RIGHT: 5px; PADDING-LEFT: 5px; FONT-WEIGHT: bold; FONT-SIZE: 11px; PADDING-BOTTOM: 5px; CURSOR: hand; PADDING-TOP: 5px; FONT-FAMILY: tahoma; BACKGROUND-COLOR: #6b7dde";
-			sge.SubMenu.LeftIconCellWidth = 13;
-			sge.SubMenu.ItemSpacing=15;
+			VELTELIX.Web.MenuItem topGroupLook,look;
+			topGroupLook = slideMenu.LookItems.TopGroup;
+			topGroupLook.SubMenu.Style.CssText ="PADDING-RIGHT: 5px; PADDING-LEFT: 5px; FONT-WEIGHT: bold; FONT-SIZE: 11px; PADDING-BOTTOM: 5px; CURSOR: hand; PADDING-TOP: 5px; FONT-FAMILY: tahoma; BACKGROUND-COLOR: #6b7dde";
+			topGroupLook.SubMenu.LeftIconCellWidth = 13;
+			topGroupLook.SubMenu.ItemSpacing=15;
 
-			sfq = slideMenu.LookItems.TopLevelItem;
-			sfq.NormalStyle.CssText = "background-image:url(\"00000001\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
-			sfq.HoverStyle.CssText = "background-image:url(\"00000002\");color:#428EFF;background-position-x: right; background-repeat: no-repeat;background-color:white;";
-			sfq.SelectedStyle.CssText = "background-image:url(\"00000003\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
-			sfq.SubMenu.Style.CssText = "BORDER-TOP-WIDTH: 1px; BORDER-RIGHT: white 1px solid; PADDING-RIGHT: 2px; PADDING-LEFT: 13px; FONT-SIZE: 11px; FONT-WEIGHT: normal; PADDING-BOTTOM: 9px; BORDER-LEFT: white 1px solid; CURSOR: hand; COLOR: #215dc6; BORDER-TOP-COLOR: white; PADDING-TOP: 9px; BORDER-BOTTOM: white 1px solid; FONT-FAMILY: tahoma; BACKGROUND-COLOR: #d6dff7";
-			sfq.LeftIcon.Url="00000012";
-			sfq.Height = 25;
-			sfq.SubMenu.LeftIconCellWidth = 19;
-			sfq.SubMenu.ItemSpacing= 5;
+			look = slideMenu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText = "background-image:url(\"00000001\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
+			look.HoverStyle.CssText = "background-image:url(\"00000002\");color:#428EFF;background-position-x: right; background-repeat: no-repeat;background-color:white;";
+			look.SelectedStyle.CssText = "background-image:url(\"00000003\");color:#215DC6;background-position-x: right; background-repeat: no-repeat;background-color:white;";
+			look.SubMenu.Style.CssText = "BORDER-TOP-WIDTH: 1px; BORDER-RIGHT: white 1px solid; PADDING-RIGHT: 2px; PADDING-LEFT: 13px; FONT-SIZE: 11px; FONT-WEIGHT: normal; PADDING-BOTTOM: 9px; BORDER-LEFT: white 1px solid; CURSOR: hand; COLOR: #215dc6; BORDER-TOP-COLOR: white; PADDING-TOP: 9px; BORDER-BOTTOM: white 1px solid; FONT-FAMILY: tahoma; BACKGROUND-COLOR: #d6dff7";
+			look.LeftIcon.Url="00000012";
+			look.Height = 25;
+			look.SubMenu.LeftIconCellWidth = 19;
+			look.SubMenu.ItemSpacing= 5;
 			
-			sfq = slideMenu.LookItems.Default;
-			sfq.NormalStyle.CssText = "color:#215DC6;";
-			sfq.HoverStyle.CssText="COLOR: #428eff; TEXT-DECORATION: underline";
+			look = slideMenu.LookItems.Default;
+			look.NormalStyle.CssText = "color:#215DC6;";
+			look.HoverStyle.CssText="COLOR: #428eff; TEXT-DECORATION: underline";
 			
-			VELTELIX.Web.MenuItem  sep;
-			sep = slideMenu.Items.Add("CD Writing Tasks");
-			sep.SubItems.Add(null,"Write these files to CD","00000011");
+			VELTELIX.Web.MenuItem  item;
+			item = slideMenu.Items.Add("CD Writing Tasks");
+			item.SubItems.Add(null,"Write these files to CD","00000011");
 			
-			sep = slideMenu.Items.Add("File and Folder Tasks");
-			sep.SubItems.Add(null,"Make a new folder","00000007");
-			sep.SubItems.Add(null,"Publish this folder to the <br> Web","00000008");
-			sep.SubItems.Add(null,"Share this folder","00000009");
+			item = slideMenu.Items.Add("File and Folder Tasks");
+			item.SubItems.Add(null,"Make a new folder","00000007");
+			item.SubItems.Add(null,"Publish this folder to the <br> Web","00000008");
+			item.SubItems.Add(null,"Share this folder","00000009");
 			
-			sep = slideMenu.Items.Add("Other Places");
-			sep.SubItems.Add(null,"My Computer","00000005");
-			sep.SubItems.Add(null,"My Documents","00000004");
-			sep.SubItems.Add(null,"Shared Documents","00000010");
-			sep.SubItems.Add(null,"My Network Places","00000006");
+			item = slideMenu.Items.Add("Other Places");
+			item.SubItems.Add(null,"My Computer","00000005");
+			item.SubItems.Add(null,"My Documents","00000004");
+			item.SubItems.Add(null,"Shared Documents","00000010");
+			item.SubItems.Add(null,"My Network Places","00000006");
 		}
 
 		
@@ -960,17 +960,17 @@ namespace App.Internal
 			slideMenu.SlidePaneHeight = 80;
 			slideMenu.TopGroup.Style.CssText = "font-size: 12px; cursor: hand; font-family: arial";
 			
-			VELTELIX.Web.MenuItem sfq;
-			sfq = slideMenu.LookItems.TopLevelItem;
-			sfq.NormalStyle.CssText = "background-color:White;border-bottom-color:#dddddd;border-bottom-style:solid;border-bottom-width:1px;color:#000099;";
-			sfq.Height = 22;
-			sfq.SelectedStyle.CssText = "background-color:#CDE6F7;color:#000099;";
-			sfq.LeftIcon.Url ="00020007";
-			sfq.LeftIcon.ExpandedUrl = "00020006";
+			VELTELIX.Web.MenuItem look;
+			look = slideMenu.LookItems.TopLevelItem;
+			look.NormalStyle.CssText = "background-color:White;border-bottom-color:#dddddd;border-bottom-style:solid;border-bottom-width:1px;color:#000099;";
+			look.Height = 22;
+			look.SelectedStyle.CssText = "background-color:#CDE6F7;color:#000099;";
+			look.LeftIcon.Url ="00020007";
+			look.LeftIcon.ExpandedUrl = "00020006";
 			
-			sfq = slideMenu.LookItems.Default;
-			sfq.Text.NoWrap = false;
-			sfq.Text.Padding.Left = 20;
+			look = slideMenu.LookItems.Default;
+			look.Text.NoWrap = false;
+			look.Text.Padding.Left = 20;
 
 			slideMenu.Items.Add("News Headline 1").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
 			slideMenu.Items.Add("News Headline 2").SubItems.Add("<b>Breaking News</b>: any <font color=\"red\">HTML</font> code here.");
@@ -984,80 +984,80 @@ namespace App.Internal
 			slideMenu.Width = new System.Web.UI.WebControls.Unit("200px");
 			slideMenu.SlidePaneHeight = 170;
 			
-			VELTELIX.Web.MenuItem sfj;
-			string sep;
-			sfj = slideMenu.LookItems.TopGroup;
-			sfj.SubMenu.Style.CssText = "border-right: #002d96 1px solid; border-top: #002d96 1px solid; font-weight: bold; font-size: 11px; border-left: #002d96 1px solid; cursor: hand; font-family: tahoma";
+			VELTELIX.Web.MenuItem look;
+			string contentFormat;
+			look = slideMenu.LookItems.TopGroup;
+			look.SubMenu.Style.CssText = "border-right: #002d96 1px solid; border-top: #002d96 1px solid; font-weight: bold; font-size: 11px; border-left: #002d96 1px solid; cursor: hand; font-family: tahoma";
 
 			//Top level item
-			sfj = slideMenu.LookItems.TopLevelItem;
-			sfj.Height = 31;
-			sfj.HoverStyle.CssText = "border-bottom: #002d96 1px solid";
-			sfj.NormalStyle.CssText = "border-bottom: #002d96 1px solid";
-			sfj.LeftIcon.Padding.Left = 6;
-			sfj.Image.Url = "00000500";
-			sfj.Image.HoverUrl = "00000501";
-			sfj.Image.ExpandedUrl = "00000502";
-			sfj.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
-			sfj.SubMenu.Style.CssText = "padding-right: 10px; padding-left: 10px; font-size: 11px; padding-bottom: 2px; padding-top: 2px; border-bottom: #002d96 1px solid; font-family: tahoma";
+			look = slideMenu.LookItems.TopLevelItem;
+			look.Height = 31;
+			look.HoverStyle.CssText = "border-bottom: #002d96 1px solid";
+			look.NormalStyle.CssText = "border-bottom: #002d96 1px solid";
+			look.LeftIcon.Padding.Left = 6;
+			look.Image.Url = "00000500";
+			look.Image.HoverUrl = "00000501";
+			look.Image.ExpandedUrl = "00000502";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
+			look.SubMenu.Style.CssText = "padding-right: 10px; padding-left: 10px; font-size: 11px; padding-bottom: 2px; padding-top: 2px; border-bottom: #002d96 1px solid; font-family: tahoma";
 			
 			//Default level item
-			sfj = slideMenu.LookItems.Default;
-			sfj.Height = 20;
-			sfj.LeftIcon.Padding.Right= 5;
-			sfj.HoverStyle.CssText = "font-weight: normal; text-decoration: underline";
-			sfj.NormalStyle.CssText = "font-weight: normal; text-decoration: none";
+			look = slideMenu.LookItems.Default;
+			look.Height = 20;
+			look.LeftIcon.Padding.Right= 5;
+			look.HoverStyle.CssText = "font-weight: normal; text-decoration: underline";
+			look.NormalStyle.CssText = "font-weight: normal; text-decoration: none";
 
 			//Plain text item
-			sfj = new VELTELIX.Web.MenuItem();
-			sfj.ItemID = "plain_text";
-			sfj.NormalStyle.CssText = "font-weight: normal;";
-			sfj.Height = 20;
-			sfj.LeftIcon.Padding.Right= 5;
-			sfj.Text.NoWrap = false;
-			slideMenu.LookItems.Add(sfj);
+			look = new VELTELIX.Web.MenuItem();
+			look.ItemID = "plain_text";
+			look.NormalStyle.CssText = "font-weight: normal;";
+			look.Height = 20;
+			look.LeftIcon.Padding.Right= 5;
+			look.Text.NoWrap = false;
+			slideMenu.LookItems.Add(look);
 
 			
-			sep = "Place an VELTELIX.Web {0} at here. See the full demo at <a href=\"http://www.vendor-demos.example/Demo/Default.aspx?id=SlideMenu_Outlook2003\" target=\"_blank\">here</a>.";
+			contentFormat = "Place an VELTELIX.Web {0} at here. See the full demo at <a href=\"http://www.vendor-demos.example/Demo/Default.aspx?id=SlideMenu_Outlook2003\" target=\"_blank\">here</a>.";
 			
 			//Top Items
-			VELTELIX.Web.MenuItem sfk;
-			sfk = slideMenu.Items.Add("Mail");
-			sfk.LeftIcon.Url = "00000506";
-			sfk.SubItems.Add("Drafts").LeftIcon.Url = "00030404";
-			sfk.SubItems.Add("Inbox").LeftIcon.Url = "00030408";
-			sfk.SubItems.Add("Journal").LeftIcon.Url = "00030409";
-			sfk.SubItems.Add("Junk E-mail").LeftIcon.Url = "00030410";
-			sfk.SubItems.Add("Notes").LeftIcon.Url = "00030414";
-			sfk.SubItems.Add("Outbox").LeftIcon.Url = "00030415";
-			sfk.SubItems.Add("Sent Items").LeftIcon.Url = "00030416";
-			sfk.SubItems.Add("Tasks").LeftIcon.Url = "00030418";
+			VELTELIX.Web.MenuItem item;
+			item = slideMenu.Items.Add("Mail");
+			item.LeftIcon.Url = "00000506";
+			item.SubItems.Add("Drafts").LeftIcon.Url = "00030404";
+			item.SubItems.Add("Inbox").LeftIcon.Url = "00030408";
+			item.SubItems.Add("Journal").LeftIcon.Url = "00030409";
+			item.SubItems.Add("Junk E-mail").LeftIcon.Url = "00030410";
+			item.SubItems.Add("Notes").LeftIcon.Url = "00030414";
+			item.SubItems.Add("Outbox").LeftIcon.Url = "00030415";
+			item.SubItems.Add("Sent Items").LeftIcon.Url = "00030416";
+			item.SubItems.Add("Tasks").LeftIcon.Url = "00030418";
 
-			sfk = slideMenu.Items.Add("Calendar");
-			sfk.LeftIcon.Url = "00000503";
-			sfk.SubItems.Add(string.Format(sep,"Calendar")).LookID = "plain_text";
+			item = slideMenu.Items.Add("Calendar");
+			item.LeftIcon.Url = "00000503";
+			item.SubItems.Add(string.Format(contentFormat,"Calendar")).LookID = "plain_text";
 
-			sfk = slideMenu.Items.Add("Contacts");
-			sfk.LeftIcon.Url = "00000504";
-			sfk.SubItems.Add("Address Cards").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("Detailed Address Cards").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("Phone List").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("By Category").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("By Company").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("By Location").LeftIcon.Url = "00030402";
-			sfk.SubItems.Add("By Follow-up Flag").LeftIcon.Url = "00030402";
+			item = slideMenu.Items.Add("Contacts");
+			item.LeftIcon.Url = "00000504";
+			item.SubItems.Add("Address Cards").LeftIcon.Url = "00030402";
+			item.SubItems.Add("Detailed Address Cards").LeftIcon.Url = "00030402";
+			item.SubItems.Add("Phone List").LeftIcon.Url = "00030402";
+			item.SubItems.Add("By Category").LeftIcon.Url = "00030402";
+			item.SubItems.Add("By Company").LeftIcon.Url = "00030402";
+			item.SubItems.Add("By Location").LeftIcon.Url = "00030402";
+			item.SubItems.Add("By Follow-up Flag").LeftIcon.Url = "00030402";
 
-			sfk = slideMenu.Items.Add("Tasks");
-			sfk.LeftIcon.Url = "00000508";
-			sfk.SubItems.Add("Simple List").LeftIcon.Url = "00030418";
-			sfk.SubItems.Add("Detailed List").LeftIcon.Url = "00030418";
-			sfk.SubItems.Add("Active Tasks").LeftIcon.Url = "00030418";
-			sfk.SubItems.Add("Next Seven Days").LeftIcon.Url = "00030418";
-			sfk.SubItems.Add("Overdue Tasks").LeftIcon.Url = "00030418";
+			item = slideMenu.Items.Add("Tasks");
+			item.LeftIcon.Url = "00000508";
+			item.SubItems.Add("Simple List").LeftIcon.Url = "00030418";
+			item.SubItems.Add("Detailed List").LeftIcon.Url = "00030418";
+			item.SubItems.Add("Active Tasks").LeftIcon.Url = "00030418";
+			item.SubItems.Add("Next Seven Days").LeftIcon.Url = "00030418";
+			item.SubItems.Add("Overdue Tasks").LeftIcon.Url = "00030418";
 
-			sfk = slideMenu.Items.Add("Folders");
-			sfk.LeftIcon.Url = "00000505";
-			sfk.SubItems.Add(string.Format(sep,"TreeView")).LookID = "plain_text";
+			item = slideMenu.Items.Add("Folders");
+			item.LeftIcon.Url = "00000505";
+			item.SubItems.Add(string.Format(contentFormat,"TreeView")).LookID = "plain_text";
 		}
 
 		
@@ -1070,56 +1070,56 @@ namespace App.Internal
 			slideMenu.TopGroup.ItemSpacing=1;
 
 			//Top Level Items
-			VELTELIX.Web.MenuItem sfk;
-			sfk = slideMenu.LookItems.TopLevelItem;
-			sfk.Height = 22;
+			VELTELIX.Web.MenuItem look;
+			look = slideMenu.LookItems.TopLevelItem;
+			look.Height = 22;
 			if ( style1 == true)
 		    {
-			   sfk.NormalStyle.CssText = "padding-left: 5px; color:Lavender; background-color: #3b3b3b";
-			   sfk.HoverStyle.CssText = "padding-left: 5px; color: white; background-color: #0066ff";
-  			   sfk.SubMenu.Style.CssText = "font-family:Arial;font-size:12px;font-weight:bold;";
+			   look.NormalStyle.CssText = "padding-left: 5px; color:Lavender; background-color: #3b3b3b";
+			   look.HoverStyle.CssText = "padding-left: 5px; color: white; background-color: #0066ff";
+  			   look.SubMenu.Style.CssText = "font-family:Arial;font-size:12px;font-weight:bold;";
 		    }
 		    else 
 		    {
-				sfk.NormalStyle.CssText = "padding-left: 5px; color: black; background-color: #cccccc";
-				sfk.HoverStyle.CssText = "padding-left: 5px; color: white; background-color: #cccccc";
-				sfk.SubMenu.Style.CssText = "font-family:Arial;font-size:12px;font-weight:bold;";
+				look.NormalStyle.CssText = "padding-left: 5px; color: black; background-color: #cccccc";
+				look.HoverStyle.CssText = "padding-left: 5px; color: white; background-color: #cccccc";
+				look.SubMenu.Style.CssText = "font-family:Arial;font-size:12px;font-weight:bold;";
 		    }
 
-		    sfk.SubMenu.ItemSpacing=1;
-			sfk.LeftIcon.Url = "00020009";
-			sfk.LeftIcon.ExpandedUrl = "00020008";
+		    look.SubMenu.ItemSpacing=1;
+			look.LeftIcon.Url = "00020009";
+			look.LeftIcon.ExpandedUrl = "00020008";
 			
 			//Default
-			sfk = slideMenu.LookItems.Default;
-			sfk.Height = 22;
+			look = slideMenu.LookItems.Default;
+			look.Height = 22;
 			if ( style1 == true)
 			{
-			   sfk.HoverStyle.CssText = "padding-left: 15px; color: #0066ff; background-color: #cccccc";
-				sfk.NormalStyle.CssText = "padding-left: 15px; color: white; background-color: #bbbbbb";
+			   look.HoverStyle.CssText = "padding-left: 15px; color: #0066ff; background-color: #cccccc";
+				look.NormalStyle.CssText = "padding-left: 15px; color: white; background-color: #bbbbbb";
 			}
 			else 
 			{
-				sfk.HoverStyle.CssText = "padding-left: 15px; color: white; background-color: #cccccc";
-				sfk.NormalStyle.CssText = "padding-left: 15px; color: black; background-color: #f0f0f0";
+				look.HoverStyle.CssText = "padding-left: 15px; color: white; background-color: #cccccc";
+				look.NormalStyle.CssText = "padding-left: 15px; color: black; background-color: #f0f0f0";
 			}
 
 			//Items
-			VELTELIX.Web.MenuItem sep;
-			sep = slideMenu.Items.Add("Category 1");
-			sep.SubItems.Add("Child Item 1");
-			sep.SubItems.Add("Child Item 2");
-			sep.SubItems.Add("Child Item 3");
+			VELTELIX.Web.MenuItem item;
+			item = slideMenu.Items.Add("Category 1");
+			item.SubItems.Add("Child Item 1");
+			item.SubItems.Add("Child Item 2");
+			item.SubItems.Add("Child Item 3");
 			
-			sep = slideMenu.Items.Add("Category 2");
-			sep.SubItems.Add("Child Item 1");
-			sep.SubItems.Add("Child Item 2");
-			sep.SubItems.Add("Child Item 3");
+			item = slideMenu.Items.Add("Category 2");
+			item.SubItems.Add("Child Item 1");
+			item.SubItems.Add("Child Item 2");
+			item.SubItems.Add("Child Item 3");
 			
-			sep = slideMenu.Items.Add("Category 3");
-			sep.SubItems.Add("Child Item 1");
-			sep.SubItems.Add("Child Item 2");
-			sep.SubItems.Add("Child Item 3");
+			item = slideMenu.Items.Add("Category 3");
+			item.SubItems.Add("Child Item 1");
+			item.SubItems.Add("Child Item 2");
+			item.SubItems.Add("Child Item 3");
 		}
 
 		
@@ -1130,43 +1130,43 @@ namespace App.Internal
 			slideMenu.SingleExpand = false;
 			
 			//Items
-			VELTELIX.Web.MenuItem  sep;
-			sep = slideMenu.Items.Add("My Account");
-			sep.SubItems.Add("email and password");
-			sep.SubItems.Add("my address book");
-			sep.SubItems.Add("Shipping preferences");
-			sep.SubItems.Add("subscriptions");
-			sep = slideMenu.Items.Add("My Orders");
-			sep.SubItems.Add("order status");
-			sep.SubItems.Add("most recent orders");
-			sep.SubItems.Add("orders in past 6 months");
-			sep.SubItems.Add("all orders");
-			sep.SubItems.Add("returns");
-			sep = slideMenu.Items.Add("My Support");
-			sep.SubItems.Add("customer support");
-			sep.SubItems.Add("community forum");
-			sep.SubItems.Add("service contract");
+			VELTELIX.Web.MenuItem  item;
+			item = slideMenu.Items.Add("My Account");
+			item.SubItems.Add("email and password");
+			item.SubItems.Add("my address book");
+			item.SubItems.Add("Shipping preferences");
+			item.SubItems.Add("subscriptions");
+			item = slideMenu.Items.Add("My Orders");
+			item.SubItems.Add("order status");
+			item.SubItems.Add("most recent orders");
+			item.SubItems.Add("orders in past 6 months");
+			item.SubItems.Add("all orders");
+			item.SubItems.Add("returns");
+			item = slideMenu.Items.Add("My Support");
+			item.SubItems.Add("customer support");
+			item.SubItems.Add("community forum");
+			item.SubItems.Add("service contract");
 
 			//Top group
-			VELTELIX.Web.MenuItem  sfk;
-			sfk= slideMenu.LookItems.TopGroup;
-			sfk.SubMenu.Style.CssText = "border-right: #beb6a4 1px solid; font-weight: bold; font-size: 12px; border-left: #beb6a4 1px solid; cursor: hand; color: #4a4a44; font-family: verdana";
-			sfk.SubMenu.LeftIconCellWidth = 10;
+			VELTELIX.Web.MenuItem  look;
+			look= slideMenu.LookItems.TopGroup;
+			look.SubMenu.Style.CssText = "border-right: #beb6a4 1px solid; font-weight: bold; font-size: 12px; border-left: #beb6a4 1px solid; cursor: hand; color: #4a4a44; font-family: verdana";
+			look.SubMenu.LeftIconCellWidth = 10;
 
 			//Top level items
-			sfk = slideMenu.LookItems.TopLevelItem;
-			sfk.Height = 30;
-			sfk.Image.Url = "00000600";
-			sfk.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
-			sfk.SubMenu.Style.CssText = "color:#555544;font-family:Verdana;font-size:12px;font-weight:normal;";
-			sfk.SubMenu.LeftIconCellWidth = 10;
+			look = slideMenu.LookItems.TopLevelItem;
+			look.Height = 30;
+			look.Image.Url = "00000600";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
+			look.SubMenu.Style.CssText = "color:#555544;font-family:Verdana;font-size:12px;font-weight:normal;";
+			look.SubMenu.LeftIconCellWidth = 10;
 
 			//Default
-			sfk= slideMenu.LookItems.Default;
-			sfk.Height = 34;
-			sfk.Image.Url = "00000601";
-			sfk.Image.HoverUrl = "00000602";
-			sfk.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
+			look= slideMenu.LookItems.Default;
+			look.Height = 34;
+			look.Image.Url = "00000601";
+			look.Image.HoverUrl = "00000602";
+			look.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.ItemBackground;
 		}
 
 		
@@ -1269,23 +1269,23 @@ namespace App.Internal
 		{
 			tabStrip.Width=new System.Web.UI.WebControls.Unit(350);
 
-			VELTELIX.Web.TabItem sft,sgk;
-			sft = tabStrip.LookItems.TopGroup;
-			sft.SubGroup.Style.CssText="background-color:white;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;color:black;cursor:hand;font-family:verdana;font-size:9pt;padding-left:2px;padding-right:2px;padding-top:2px;";
+			VELTELIX.Web.TabItem topGroupLook,defaultLook;
+			topGroupLook = tabStrip.LookItems.TopGroup;
+			topGroupLook.SubGroup.Style.CssText="background-color:white;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;color:black;cursor:hand;font-family:verdana;font-size:9pt;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
-			sgk = tabStrip.LookItems.Default;
-			sgk.NormalStyle.CssText="PADDING-RIGHT: 2px; PADDING-LEFT: 2px; PADDING-BOTTOM: 4px; PADDING-TOP: 4px";
-			sgk.HoverStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: #f1f1f1; BORDER-BOTTOM-STYLE: none";
-			sgk.SelectedStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: white; BORDER-BOTTOM-STYLE: none";
-			sgk.DisabledStyle.CssText="background-color:transparent;color:gray;padding-bottom:4px;padding-left:2px;padding-right:2px;padding-top:4px;";
-			sgk.SubGroup.Style.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 2px; PADDING-LEFT: 2px; FONT-SIZE: 9pt; BORDER-LEFT: #999999 1px solid; CURSOR: hand; COLOR: black; PADDING-TOP: 2px; BORDER-BOTTOM: #999999 1px solid; FONT-FAMILY: verdana; BACKGROUND-COLOR: white";
-			sgk.SubGroup.ItemSpacing=3;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.NormalStyle.CssText="PADDING-RIGHT: 2px; PADDING-LEFT: 2px; PADDING-BOTTOM: 4px; PADDING-TOP: 4px";
+			defaultLook.HoverStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: #f1f1f1; BORDER-BOTTOM-STYLE: none";
+			defaultLook.SelectedStyle.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 1px; BORDER-TOP: #999999 1px solid; PADDING-LEFT: 1px; PADDING-BOTTOM: 5px; BORDER-LEFT: #999999 1px solid; PADDING-TOP: 2px; POSITION: relative; TOP: 1px; BACKGROUND-COLOR: white; BORDER-BOTTOM-STYLE: none";
+			defaultLook.DisabledStyle.CssText="background-color:transparent;color:gray;padding-bottom:4px;padding-left:2px;padding-right:2px;padding-top:4px;";
+			defaultLook.SubGroup.Style.CssText="BORDER-RIGHT: #999999 1px solid; PADDING-RIGHT: 2px; PADDING-LEFT: 2px; FONT-SIZE: 9pt; BORDER-LEFT: #999999 1px solid; CURSOR: hand; COLOR: black; PADDING-TOP: 2px; BORDER-BOTTOM: #999999 1px solid; FONT-FAMILY: verdana; BACKGROUND-COLOR: white";
+			defaultLook.SubGroup.ItemSpacing=3;
 			
-			VELTELIX.Web.TabItem sep;
-			sep = tabStrip.Items.Add("Furniture");
-			sep = tabStrip.Items.Add("Appliance");
-			sep = tabStrip.Items.Add("Electronics");
-			sep = tabStrip.Items.Add("Services");
+			VELTELIX.Web.TabItem item;
+			item = tabStrip.Items.Add("Furniture");
+			item = tabStrip.Items.Add("Appliance");
+			item = tabStrip.Items.Add("Electronics");
+			item = tabStrip.Items.Add("Services");
 		}
 
 		
@@ -1299,23 +1299,23 @@ namespace App.Internal
 			    tabStrip.RowSpacing = -3;
 			}
 			
-			VELTELIX.Web.TabItem sft;
+			VELTELIX.Web.TabItem defaultLook;
 			
-			sft = tabStrip.LookItems.Default;
-			sft.Height = 21;
-			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010001); background-repeat: repeat-x";
-			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010002); background-repeat: repeat-x";
-			sft.SelectedStyle.CssText="background-image: url(00010003); background-repeat: repeat-x";
-			sft.LeftIcon.Url="00010004";
-			sft.LeftIcon.HoverUrl="00010006";
-			sft.LeftIcon.SelectedUrl="00010008";
-			sft.RightIcon.Url="00010005";
-			sft.RightIcon.HoverUrl="00010007";
-			sft.RightIcon.SelectedUrl="00010009";
-			sft.Text.Padding.Top= 1;
-			sft.Text.Padding.Bottom= 2;
-			sft.SubGroup.Style.CssText="background-image:url(00010000);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif', Verdana;font-size:8.25pt;";
-			sft.SubGroup.ItemSpacing=1;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.Height = 21;
+			defaultLook.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010001); background-repeat: repeat-x";
+			defaultLook.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010002); background-repeat: repeat-x";
+			defaultLook.SelectedStyle.CssText="background-image: url(00010003); background-repeat: repeat-x";
+			defaultLook.LeftIcon.Url="00010004";
+			defaultLook.LeftIcon.HoverUrl="00010006";
+			defaultLook.LeftIcon.SelectedUrl="00010008";
+			defaultLook.RightIcon.Url="00010005";
+			defaultLook.RightIcon.HoverUrl="00010007";
+			defaultLook.RightIcon.SelectedUrl="00010009";
+			defaultLook.Text.Padding.Top= 1;
+			defaultLook.Text.Padding.Bottom= 2;
+			defaultLook.SubGroup.Style.CssText="background-image:url(00010000);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif', Verdana;font-size:8.25pt;";
+			defaultLook.SubGroup.ItemSpacing=1;
 		
 			
 			if ( multiRow == true )
@@ -1349,23 +1349,23 @@ namespace App.Internal
 			    tabStrip.RowSpacing = -3;
 			}
 			
-			VELTELIX.Web.TabItem sft;
+			VELTELIX.Web.TabItem defaultLook;
 			
-			sft = tabStrip.LookItems.Default;
-			sft.Height = 21;
-			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010401); background-repeat: repeat-x";
-			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010402); background-repeat: repeat-x";
-			sft.SelectedStyle.CssText="background-image: url(00010403); background-repeat: repeat-x";
-			sft.LeftIcon.Url="00010404";
-			sft.LeftIcon.HoverUrl="00010406";
-			sft.LeftIcon.SelectedUrl="00010408";
-			sft.RightIcon.Url="00010405";
-			sft.RightIcon.HoverUrl="00010407";
-			sft.RightIcon.SelectedUrl="00010409";
-			sft.Text.Padding.Top= 1;
-			sft.Text.Padding.Bottom= 2;
-			sft.SubGroup.Style.CssText="background-image:url(00010410);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif',Verdana;font-size:8.25pt;";
-			sft.SubGroup.ItemSpacing=1;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.Height = 21;
+			defaultLook.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010401); background-repeat: repeat-x";
+			defaultLook.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010402); background-repeat: repeat-x";
+			defaultLook.SelectedStyle.CssText="background-image: url(00010403); background-repeat: repeat-x";
+			defaultLook.LeftIcon.Url="00010404";
+			defaultLook.LeftIcon.HoverUrl="00010406";
+			defaultLook.LeftIcon.SelectedUrl="00010408";
+			defaultLook.RightIcon.Url="00010405";
+			defaultLook.RightIcon.HoverUrl="00010407";
+			defaultLook.RightIcon.SelectedUrl="00010409";
+			defaultLook.Text.Padding.Top= 1;
+			defaultLook.Text.Padding.Bottom= 2;
+			defaultLook.SubGroup.Style.CssText="background-image:url(00010410);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif',Verdana;font-size:8.25pt;";
+			defaultLook.SubGroup.ItemSpacing=1;
 			
 			
 			if ( multiRow == true )
@@ -1399,23 +1399,23 @@ namespace App.Internal
 			    tabStrip.RowSpacing = -3;
 			}
 			
-			VELTELIX.Web.TabItem sft;
+			VELTELIX.Web.TabItem defaultLook;
 			
-			sft = tabStrip.LookItems.Default;
-			sft.Height = 21;
-			sft.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010501); background-repeat: repeat-x";
-			sft.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010502); background-repeat: repeat-x";
-			sft.SelectedStyle.CssText="background-image: url(00010503); background-repeat: repeat-x";
-			sft.LeftIcon.Url="00010504";
-			sft.LeftIcon.HoverUrl="00010506";
-			sft.LeftIcon.SelectedUrl="00010508";
-			sft.RightIcon.Url="00010505";
-			sft.RightIcon.HoverUrl="00010507";
-			sft.RightIcon.SelectedUrl="00010509";
-			sft.Text.Padding.Top= 1;
-			sft.Text.Padding.Bottom= 2;
-			sft.SubGroup.Style.CssText="background-image:url(00010510);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif',Verdana;font-size:8.25pt;";
-			sft.SubGroup.ItemSpacing=1;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.Height = 21;
+			defaultLook.NormalStyle.CssText="position: relative; top: 2px; background-image: url(00010501); background-repeat: repeat-x";
+			defaultLook.HoverStyle.CssText="position: relative; top: 2px; background-image: url(00010502); background-repeat: repeat-x";
+			defaultLook.SelectedStyle.CssText="background-image: url(00010503); background-repeat: repeat-x";
+			defaultLook.LeftIcon.Url="00010504";
+			defaultLook.LeftIcon.HoverUrl="00010506";
+			defaultLook.LeftIcon.SelectedUrl="00010508";
+			defaultLook.RightIcon.Url="00010505";
+			defaultLook.RightIcon.HoverUrl="00010507";
+			defaultLook.RightIcon.SelectedUrl="00010509";
+			defaultLook.Text.Padding.Top= 1;
+			defaultLook.Text.Padding.Bottom= 2;
+			defaultLook.SubGroup.Style.CssText="background-image:url(00010510);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:'Microsoft Sans Serif',Verdana;font-size:8.25pt;";
+			defaultLook.SubGroup.ItemSpacing=1;
 
 			if ( multiRow == true )
 			{
@@ -1440,18 +1440,18 @@ namespace App.Internal
 		
 		static void ApplyTabStripVS2005(VELTELIX.Web.TabStrip tabStrip)
 		{
-			VELTELIX.Web.TabItem sft;
-			sft = tabStrip.LookItems.Default;
-			sft.LeftIcon.Url="00010201";
-			sft.LeftIcon.SelectedUrl="00010204";
-			sft.RightIcon.Url="00010203";
-			sft.RightIcon.SelectedUrl="00010206";
-			sft.Image.Url="00010202";
-			sft.Image.SelectedUrl="00010205";
-			sft.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sft.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
-			sft.SubGroup.Style.CssText = "font-family: tahoma; font-size: 8pt; background-image: url(00010200); background-repeat: repeat-x; cursor: hand;";
-			sft.SubGroup.OverlapDepth=8;
+			VELTELIX.Web.TabItem defaultLook;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.LeftIcon.Url="00010201";
+			defaultLook.LeftIcon.SelectedUrl="00010204";
+			defaultLook.RightIcon.Url="00010203";
+			defaultLook.RightIcon.SelectedUrl="00010206";
+			defaultLook.Image.Url="00010202";
+			defaultLook.Image.SelectedUrl="00010205";
+			defaultLook.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			defaultLook.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
+			defaultLook.SubGroup.Style.CssText = "font-family: tahoma; font-size: 8pt; background-image: url(00010200); background-repeat: repeat-x; cursor: hand;";
+			defaultLook.SubGroup.OverlapDepth=8;
 			
 			tabStrip.Items.Add("Themes");
             tabStrip.Items.Add("Desktop");
@@ -1461,20 +1461,20 @@ namespace App.Internal
 		
 		static void ApplyTabStripStyle1(VELTELIX.Web.TabStrip tabStrip)
 		{
-			VELTELIX.Web.TabItem sft;
-			sft = tabStrip.LookItems.Default;
-			sft.LeftIcon.Url="00010221";
-			sft.LeftIcon.SelectedUrl="00010224";
-			sft.RightIcon.Url="00010223";
-			sft.RightIcon.SelectedUrl="00010226";
-			sft.Image.Url="00010222";
-			sft.Image.SelectedUrl="00010225";
-			sft.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sft.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
-			sft.SubGroup.Style.CssText = "font-family: tahoma; font-size: 8pt; background-image: url(00010220); background-repeat: repeat-x; cursor: hand;";
-			sft.SubGroup.OverlapDepth=8;
-			sft.NormalStyle.CssText="color: #606060";
-			sft.SelectedStyle.CssText="color: #2f4761; font-weight: bold;";
+			VELTELIX.Web.TabItem defaultLook;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.LeftIcon.Url="00010221";
+			defaultLook.LeftIcon.SelectedUrl="00010224";
+			defaultLook.RightIcon.Url="00010223";
+			defaultLook.RightIcon.SelectedUrl="00010226";
+			defaultLook.Image.Url="00010222";
+			defaultLook.Image.SelectedUrl="00010225";
+			defaultLook.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			defaultLook.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
+			defaultLook.SubGroup.Style.CssText = "font-family: tahoma; font-size: 8pt; background-image: url(00010220); background-repeat: repeat-x; cursor: hand;";
+			defaultLook.SubGroup.OverlapDepth=8;
+			defaultLook.NormalStyle.CssText="color: #606060";
+			defaultLook.SelectedStyle.CssText="color: #2f4761; font-weight: bold;";
 			
 			tabStrip.Items.Add("Themes");
             tabStrip.Items.Add("Desktop");
@@ -1484,61 +1484,61 @@ namespace App.Internal
 		
 		static void ApplyTabStripStyle2(VELTELIX.Web.TabStrip tabStrip)
 		{
-			VELTELIX.Web.TabItem sft;
-			sft = tabStrip.LookItems.TopGroup;
-			sft.SubGroup.OverlapDepth = 8;
-			sft.SubGroup.Style.CssText="background-image:url(00010220);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;";
+			VELTELIX.Web.TabItem topGroupLook;
+			topGroupLook = tabStrip.LookItems.TopGroup;
+			topGroupLook.SubGroup.OverlapDepth = 8;
+			topGroupLook.SubGroup.Style.CssText="background-image:url(00010220);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;";
 			
-			VELTELIX.Web.TabItem sgk, sgl;
-			sgk = tabStrip.LookItems.TopLevelItem;
-			sgk.Image.BackgroundRepeat=VELTELIX.Web.BackgroundRepeat.RepeatX;
-			sgk.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sgk.Image.Url="00010222";
-			sgk.Image.SelectedUrl="00010225";
-			sgk.LeftIcon.Url="00010221";
-			sgk.LeftIcon.SelectedUrl="00010224";
-			sgk.RightIcon.Url="00010223";
-			sgk.RightIcon.SelectedUrl="00010226";
-			sgk.NormalStyle.CssText="color: #606060";
-			sgk.SelectedStyle.CssText="color:#2f4761;font-weight:bold;";
-			sgk.SubGroup.ItemSpacing=5;
-			sgk.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
+			VELTELIX.Web.TabItem topLevelLook, defaultLook;
+			topLevelLook = tabStrip.LookItems.TopLevelItem;
+			topLevelLook.Image.BackgroundRepeat=VELTELIX.Web.BackgroundRepeat.RepeatX;
+			topLevelLook.Image.Mode=VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			topLevelLook.Image.Url="00010222";
+			topLevelLook.Image.SelectedUrl="00010225";
+			topLevelLook.LeftIcon.Url="00010221";
+			topLevelLook.LeftIcon.SelectedUrl="00010224";
+			topLevelLook.RightIcon.Url="00010223";
+			topLevelLook.RightIcon.SelectedUrl="00010226";
+			topLevelLook.NormalStyle.CssText="color: #606060";
+			topLevelLook.SelectedStyle.CssText="color:#2f4761;font-weight:bold;";
+			topLevelLook.SubGroup.ItemSpacing=5;
+			topLevelLook.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
 			
-			sgl = tabStrip.LookItems.Default;
-			sgl.NormalStyle.CssText="color: #606060; text-decoration: none";
-			sgl.HoverStyle.CssText="color:#2f4761;text-decoration:underline;";
-			sgl.SelectedStyle.CssText="color:#2f4761;font-weight:bold;";
-			sgl.SubGroup.ItemSpacing=5;
-			sgl.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.NormalStyle.CssText="color: #606060; text-decoration: none";
+			defaultLook.HoverStyle.CssText="color:#2f4761;text-decoration:underline;";
+			defaultLook.SelectedStyle.CssText="color:#2f4761;font-weight:bold;";
+			defaultLook.SubGroup.ItemSpacing=5;
+			defaultLook.SubGroup.Style.CssText="background-image:url(00010220);background-position-y:bottom;background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-bottom:4px;padding-left:5px;padding-right:5px;padding-top:4px;";
 			
-			VELTELIX.Web.TabItem seq;
-			seq = tabStrip.Items.Add("Themes");
-			seq.SubItems.Add("Winows XP");
-			seq.SubItems.Add("Windows Classic");
-			seq = tabStrip.Items.Add("Desktop");
-			seq.SubItems.Add("Background");
-			seq.SubItems.Add("Customize");
-			seq = tabStrip.Items.Add("Screen Saver");
-			seq.SubItems.Add("None");
-			seq.SubItems.Add("3D Text");
+			VELTELIX.Web.TabItem item;
+			item = tabStrip.Items.Add("Themes");
+			item.SubItems.Add("Winows XP");
+			item.SubItems.Add("Windows Classic");
+			item = tabStrip.Items.Add("Desktop");
+			item.SubItems.Add("Background");
+			item.SubItems.Add("Customize");
+			item = tabStrip.Items.Add("Screen Saver");
+			item.SubItems.Add("None");
+			item.SubItems.Add("3D Text");
 		}
 
 		
 		static void ApplyTabStripStyle3(VELTELIX.Web.TabStrip tabStrip)
 		{
-			VELTELIX.Web.TabItem sft;
-			sft = tabStrip.LookItems.Default;
-			sft.Height = 21;
-			sft.NormalStyle.CssText="background-image: url(00010602); background-repeat: repeat-x; font-weight: normal; color: black;";
-			sft.SelectedStyle.CssText="background-image: url(00010603); background-repeat: repeat-x; font-weight: bold; color: #ff7e00;";
-			sft.LeftIcon.Url="00010604";
-			sft.LeftIcon.SelectedUrl="00010605";
-			sft.RightIcon.Url="00010606";
-			sft.RightIcon.SelectedUrl="00010607";
-			sft.Text.Padding.Top= 1;
-			sft.Text.Padding.Bottom= 2;
-			sft.SubGroup.Style.CssText="background-image:url(00010601);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:Verdana;font-size:12px;";
-			sft.SubGroup.ItemSpacing=1;
+			VELTELIX.Web.TabItem defaultLook;
+			defaultLook = tabStrip.LookItems.Default;
+			defaultLook.Height = 21;
+			defaultLook.NormalStyle.CssText="background-image: url(00010602); background-repeat: repeat-x; font-weight: normal; color: black;";
+			defaultLook.SelectedStyle.CssText="background-image: url(00010603); background-repeat: repeat-x; font-weight: bold; color: #ff7e00;";
+			defaultLook.LeftIcon.Url="00010604";
+			defaultLook.LeftIcon.SelectedUrl="00010605";
+			defaultLook.RightIcon.Url="00010606";
+			defaultLook.RightIcon.SelectedUrl="00010607";
+			defaultLook.Text.Padding.Top= 1;
+			defaultLook.Text.Padding.Bottom= 2;
+			defaultLook.SubGroup.Style.CssText="background-image:url(00010601);background-position-y:bottom;background-repeat:repeat-x;color:black;cursor:hand;font-family:Verdana;font-size:12px;";
+			defaultLook.SubGroup.ItemSpacing=1;
 			
 			tabStrip.Items.Add("Themes");
             tabStrip.Items.Add("Desktop");
@@ -1551,21 +1551,21 @@ namespace App.Internal
 		
 		static void ApplyTabStripWindows2K(VELTELIX.Web.TabStrip tabStrip)
 		{
-			VELTELIX.Web.TabItem sft;
-            sft = tabStrip.LookItems.Default;
-            sft.LeftIcon.Url = "00010301";
-			sft.LeftIcon.SelectedUrl="00010304";
-			sft.RightIcon.Url="00010303";
-			sft.RightIcon.SelectedUrl="00010306";
-			sft.Image.Url="00010302";
-			sft.Image.SelectedUrl="00010305";
-			sft.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sft.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
-			sft.Text.Padding.Top = 3;
-			sft.Height=21;
-			sft.NormalStyle.CssText="position: relative; top: 2px;";
-			sft.SelectedStyle.CssText="position: relative; top: 0px";
-			sft.SubGroup.Style.CssText="font-family: tahoma; font-size: 8pt; background-image: url(00010300); background-repeat: repeat-x; cursor: hand;";
+			VELTELIX.Web.TabItem defaultLook;
+            defaultLook = tabStrip.LookItems.Default;
+            defaultLook.LeftIcon.Url = "00010301";
+			defaultLook.LeftIcon.SelectedUrl="00010304";
+			defaultLook.RightIcon.Url="00010303";
+			defaultLook.RightIcon.SelectedUrl="00010306";
+			defaultLook.Image.Url="00010302";
+			defaultLook.Image.SelectedUrl="00010305";
+			defaultLook.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			defaultLook.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
+			defaultLook.Text.Padding.Top = 3;
+			defaultLook.Height=21;
+			defaultLook.NormalStyle.CssText="position: relative; top: 2px;";
+			defaultLook.SelectedStyle.CssText="position: relative; top: 0px";
+			defaultLook.SubGroup.Style.CssText="font-family: tahoma; font-size: 8pt; background-image: url(00010300); background-repeat: repeat-x; cursor: hand;";
 			
 			tabStrip.Items.Add("Themes");
             tabStrip.Items.Add("Desktop");
@@ -1576,43 +1576,43 @@ namespace App.Internal
 		static void ApplyTabStripVS2005_2Or3(VELTELIX.Web.TabStrip tabStrip, bool style2)
 		{
 		
-		    VELTELIX.Web.TabItem sft, sgm;
-			sft = tabStrip.LookItems.TopGroup;
-            sft.SubGroup.Style.CssText = "background-image:url(00010200);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-left:2px;padding-right:2px;";
-			sft.SubGroup.OverlapDepth = 8;
+		    VELTELIX.Web.TabItem topGroupLook, topLevelLook;
+			topGroupLook = tabStrip.LookItems.TopGroup;
+            topGroupLook.SubGroup.Style.CssText = "background-image:url(00010200);background-repeat:repeat-x;cursor:hand;font-family:tahoma;font-size:8pt;padding-left:2px;padding-right:2px;";
+			topGroupLook.SubGroup.OverlapDepth = 8;
             
-            sgm = tabStrip.LookItems.TopLevelItem;
-            sgm.LeftIcon.Url="00010201";
-			sgm.LeftIcon.SelectedUrl="00010204";
-			sgm.RightIcon.Url="00010203";
-			sgm.RightIcon.SelectedUrl="00010206";
-			sgm.Image.Url="00010202";
-			sgm.Image.SelectedUrl="00010205";
-			sgm.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
-			sgm.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
-			sgm.SubGroup.Style.CssText="padding-right: 3px; padding-left: 3px; font-size: 8pt; background-position-y: bottom; background-image: url(00010200); padding-bottom: 1px; cursor: hand; background-repeat: repeat-x; font-family: tahoma; background-color: white";
-			sgm.SubGroup.OverlapDepth=8;
+            topLevelLook = tabStrip.LookItems.TopLevelItem;
+            topLevelLook.LeftIcon.Url="00010201";
+			topLevelLook.LeftIcon.SelectedUrl="00010204";
+			topLevelLook.RightIcon.Url="00010203";
+			topLevelLook.RightIcon.SelectedUrl="00010206";
+			topLevelLook.Image.Url="00010202";
+			topLevelLook.Image.SelectedUrl="00010205";
+			topLevelLook.Image.Mode = VELTELIX.Web.MenuItemImages.ImageMode.TextBackground;
+			topLevelLook.Image.BackgroundRepeat = VELTELIX.Web.BackgroundRepeat.RepeatX;
+			topLevelLook.SubGroup.Style.CssText="padding-right: 3px; padding-left: 3px; font-size: 8pt; background-position-y: bottom; background-image: url(00010200); padding-bottom: 1px; cursor: hand; background-repeat: repeat-x; font-family: tahoma; background-color: white";
+			topLevelLook.SubGroup.OverlapDepth=8;
 			
-			VELTELIX.Web.TabItem sgn = tabStrip.LookItems.Default;
-			sgn.NormalStyle.CssText = "text-decoration: none";
-			sgn.HoverStyle.CssText = "text-decoration: underline";
-			sgn.SelectedStyle.CssText = "text-decoration: none";
-			sgn.Text.Padding.Top = 2;
-			sgn.Text.Padding.Bottom = 3;
+			VELTELIX.Web.TabItem defaultLook = tabStrip.LookItems.Default;
+			defaultLook.NormalStyle.CssText = "text-decoration: none";
+			defaultLook.HoverStyle.CssText = "text-decoration: underline";
+			defaultLook.SelectedStyle.CssText = "text-decoration: none";
+			defaultLook.Text.Padding.Top = 2;
+			defaultLook.Text.Padding.Bottom = 3;
 			
-			VELTELIX.Web.TabItem  seq;
+			VELTELIX.Web.TabItem  item;
 
-			seq = tabStrip.Items.Add("Themes");
-			seq.SubItems.Add("Winows XP");
-			seq.SubItems.Add("Windows Classic");
+			item = tabStrip.Items.Add("Themes");
+			item.SubItems.Add("Winows XP");
+			item.SubItems.Add("Windows Classic");
 			
-			seq = tabStrip.Items.Add("Desktop");
-			seq.SubItems.Add("Background");
-			seq.SubItems.Add("Customize");
+			item = tabStrip.Items.Add("Desktop");
+			item.SubItems.Add("Background");
+			item.SubItems.Add("Customize");
 			
-			seq = tabStrip.Items.Add("Screen Saver");
-			seq.SubItems.Add("None");
-			seq.SubItems.Add("3D Text");
+			item = tabStrip.Items.Add("Screen Saver");
+			item.SubItems.Add("None");
+			item.SubItems.Add("3D Text");
 
 			if ( style2 == false )
 			  tabStrip.TopLevelItemAlign = VELTELIX.Web.TopLevelItemAlign.Right;
@@ -1677,13 +1677,13 @@ namespace App.Internal
 		{
 			treeView.Width = new System.Web.UI.WebControls.Unit("200px");
 			treeView.Height = new System.Web.UI.WebControls.Unit("250px");
-			VELTELIX.Web.TreeNode sfq = treeView.LookNodes.Default;
-			sfq.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
-			sfq.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 1px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 1px; border-bottom: #999999 1px solid; padding-bottom: 1px;";
-			sfq.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
-			sfq.SelectedStyle.CssText="border-right: #999999 1px solid; padding-right: 1px; border-top: #999999 1px solid; padding-left: 1px; padding-bottom: 1px; border-left: #999999 1px solid; padding-top: 1px; border-bottom: #999999 1px solid; background-color: white;";
-            sfq.SubGroup.ItemSpacing=2;
-            sfq.TextMargin=0;
+			VELTELIX.Web.TreeNode defaultLook = treeView.LookNodes.Default;
+			defaultLook.DisabledStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: gray";
+			defaultLook.HoverStyle.CssText="background-color: #cccccc; border-right: #999999 1px solid; padding-right: 1px; border-top: #999999 1px solid; padding-top: 1px; border-left: #999999 1px solid; padding-left: 1px; border-bottom: #999999 1px solid; padding-bottom: 1px;";
+			defaultLook.NormalStyle.CssText="background-color: transparent; border-right-style: none; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px; border-top-style: none; border-left-style: none; border-bottom-style: none; color: black";
+			defaultLook.SelectedStyle.CssText="border-right: #999999 1px solid; padding-right: 1px; border-top: #999999 1px solid; padding-left: 1px; padding-bottom: 1px; border-left: #999999 1px solid; padding-top: 1px; border-bottom: #999999 1px solid; background-color: white;";
+            defaultLook.SubGroup.ItemSpacing=2;
+            defaultLook.TextMargin=0;
 			
 			treeView.TopGroup.Style.CssText="font-size: 9pt; font-family: Verdana; color: black; cursor: hand; background-color: #f1f1f1; border-right: #999999 1px solid; border-top: #999999 1px solid; border-left: #999999 1px solid; border-bottom: #999999 1px solid; padding-right: 2px; padding-left: 2px; padding-bottom: 2px; padding-top: 2px";
 			treeView.LineImages.PlusMinusOnly = true;
@@ -1698,17 +1698,17 @@ namespace App.Internal
 			treeView.Height = new System.Web.UI.WebControls.Unit("250px");
 			treeView.AutoSelectSource = VELTELIX.Web.NavigatorAutoSelectSource.ItemClick;
 
-			VELTELIX.Web.TreeNode sfq = treeView.LookNodes.Default;
-			sfq.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sfq.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
-			sfq.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
+			VELTELIX.Web.TreeNode defaultLook = treeView.LookNodes.Default;
+			defaultLook.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+			defaultLook.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
+			defaultLook.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
 			treeView.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 
 			if ( style1 == true )
 			{
-			   sfq.ImageUrl = "00030203";
-			   sfq.ExpandedImageUrl = "00030202";
-			   sfq.CollapsedImageUrl = "00030201";
+			   defaultLook.ImageUrl = "00030203";
+			   defaultLook.ExpandedImageUrl = "00030202";
+			   defaultLook.CollapsedImageUrl = "00030201";
 			}
 
 			treeView.LineImages.PlusMinusOnly = false;
@@ -1720,17 +1720,17 @@ namespace App.Internal
 		
 		static void AddMsdnSampleNodes(VELTELIX.Web.TreeView treeView)
 		{
-			VELTELIX.Web.TreeNode sep;
-			sep = treeView.Nodes.Add("Welcome to MSDN Library");
-			sep.ChildNodes.Add("How to Use the MSDN Library Table of Contents");
-			sep = treeView.Nodes.Add("Development Tools and Languages");
-			sep.ChildNodes.Add("Visual Studio 2005");
-			sep.ChildNodes.Add("Visual Studio.NET");
-			sep.ChildNodes.Add(".NET Framework SDK");
-			sep = treeView.Nodes.Add(".NET Development");
-			sep.ChildNodes.Add(".NET Framework Class Library");
-			sep.ChildNodes.Add(".NET Framework SDK");
-			sep.ChildNodes.Add("Articles and Overviews");
+			VELTELIX.Web.TreeNode node;
+			node = treeView.Nodes.Add("Welcome to MSDN Library");
+			node.ChildNodes.Add("How to Use the MSDN Library Table of Contents");
+			node = treeView.Nodes.Add("Development Tools and Languages");
+			node.ChildNodes.Add("Visual Studio 2005");
+			node.ChildNodes.Add("Visual Studio.NET");
+			node.ChildNodes.Add(".NET Framework SDK");
+			node = treeView.Nodes.Add(".NET Development");
+			node.ChildNodes.Add(".NET Framework Class Library");
+			node.ChildNodes.Add(".NET Framework SDK");
+			node.ChildNodes.Add("Articles and Overviews");
 			treeView.Nodes.Add("Web Development");
 			treeView.Nodes.Add("Win32 and COM Development");
 			treeView.Nodes.Add("MSDN Library Archive");
@@ -1748,49 +1748,49 @@ namespace App.Internal
 			    treeView.CheckBoxImages.Margin=3;
 			}
 
-            VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
+            VELTELIX.Web.TreeNode defaultLook = treeView.LookNodes.Default;
             
-            sgi.ImageUrl="00030301";
-            sgi.CollapsedImageUrl = "00030301";
-            sgi.ExpandedImageUrl = "00030302";
-			sgi.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-			sgi.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
-			sgi.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
+            defaultLook.ImageUrl="00030301";
+            defaultLook.CollapsedImageUrl = "00030301";
+            defaultLook.ExpandedImageUrl = "00030302";
+			defaultLook.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+			defaultLook.NormalStyle.CssText="PADDING-RIGHT: 1px; PADDING-LEFT: 1px; PADDING-BOTTOM: 1px; COLOR: black; BORDER-TOP-STYLE: none; PADDING-TOP: 1px; BORDER-RIGHT-STYLE: none; BORDER-LEFT-STYLE: none; BACKGROUND-COLOR: transparent; BORDER-BOTTOM-STYLE: none";
+			defaultLook.SelectedStyle.CssText="background-color:#316ac5;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:White;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
 			treeView.TopGroup.Style.CssText="border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:8pt;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
-			VELTELIX.Web.TreeNodeCollection sep=null;
+			VELTELIX.Web.TreeNodeCollection nodes=null;
 			if  ( filesOnly == true)
-				sep = treeView.Nodes;
+				nodes = treeView.Nodes;
 			else  
 			{
-				VELTELIX.Web.TreeNode se = treeView.Nodes.Add("Desktop");
-			    se.ImageUrl = "00030303";
-			    se.ChildNodes.Add ("My Documents").ImageUrl = "00030304";
-			    VELTELIX.Web.TreeNode sek = se.ChildNodes.Add ("My Computer");
-			    sek.ImageUrl = "00030305";
-			    se.ChildNodes.Add ("My Network Places").ImageUrl = "00030306";
-			    se.ChildNodes.Add ("Recycle Bin").ImageUrl = "00030307";
-			    VELTELIX.Web.TreeNode sel = sek.ChildNodes.Add ("Local Disk (C:)");
-			    sel.ImageUrl = "00030308";
-			    sek.ChildNodes.Add ("CD Drive (D:)").ImageUrl = "00030309";
-			    sek.ChildNodes.Add ("Control Panel").ImageUrl = "00030310";
-			    sep = sel.ChildNodes;
+				VELTELIX.Web.TreeNode desktopNode = treeView.Nodes.Add("Desktop");
+			    desktopNode.ImageUrl = "00030303";
+			    desktopNode.ChildNodes.Add ("My Documents").ImageUrl = "00030304";
+			    VELTELIX.Web.TreeNode computerNode = desktopNode.ChildNodes.Add ("My Computer");
+			    computerNode.ImageUrl = "00030305";
+			    desktopNode.ChildNodes.Add ("My Network Places").ImageUrl = "00030306";
+			    desktopNode.ChildNodes.Add ("Recycle Bin").ImageUrl = "00030307";
+			    VELTELIX.Web.TreeNode diskNode = computerNode.ChildNodes.Add ("Local Disk (C:)");
+			    diskNode.ImageUrl = "00030308";
+			    computerNode.ChildNodes.Add ("CD Drive (D:)").ImageUrl = "00030309";
+			    computerNode.ChildNodes.Add ("Control Panel").ImageUrl = "00030310";
+			    nodes = diskNode.ChildNodes;
 			}
 
-			VELTELIX.Web.TreeNode seq;
-			seq = sep.Add ("Documents and Settings");
-			seq.ChildNodes.Add ("Administrator");
-			seq.ChildNodes.Add ("All Users");
-			seq.ChildNodes.Add ("Default User");
-            seq = sep.Add ("Program Files");
-			seq.ChildNodes.Add ("Common Files");
-			seq.ChildNodes.Add ("ComPlus Applications");
-			seq.ChildNodes.Add ("Internet Explorer");
-			seq.ChildNodes.Add ("MSDN");
-            seq = sep.Add ("Windows");
-			seq.ChildNodes.Add ("Fonts");
-			seq.ChildNodes.Add ("Help");
-			seq.ChildNodes.Add ("System32");
+			VELTELIX.Web.TreeNode folderNode;
+			folderNode = nodes.Add ("Documents and Settings");
+			folderNode.ChildNodes.Add ("Administrator");
+			folderNode.ChildNodes.Add ("All Users");
+			folderNode.ChildNodes.Add ("Default User");
+            folderNode = nodes.Add ("Program Files");
+			folderNode.ChildNodes.Add ("Common Files");
+			folderNode.ChildNodes.Add ("ComPlus Applications");
+			folderNode.ChildNodes.Add ("Internet Explorer");
+			folderNode.ChildNodes.Add ("MSDN");
+            folderNode = nodes.Add ("Windows");
+			folderNode.ChildNodes.Add ("Fonts");
+			folderNode.ChildNodes.Add ("Help");
+			folderNode.ChildNodes.Add ("System32");
 		}
 
 		
@@ -1801,45 +1801,45 @@ namespace App.Internal
 			treeView.Margin.Visible = true;
 			treeView.Margin .Width= 24;
 			
-			VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
-			sgi.ImageUrl = "00030407";
+			VELTELIX.Web.TreeNode defaultLook = treeView.LookNodes.Default;
+			defaultLook.ImageUrl = "00030407";
 			
-			sgi.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
-            sgi.NormalStyle.CssText="padding-right: 1px; padding-left: 1px; padding-bottom: 1px; color: black; border-top-style: none; padding-top: 1px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
-			sgi.SelectedStyle.CssText="background-color:Silver;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
+			defaultLook.DisabledStyle.CssText="background-color:transparent;border-bottom-style:none;border-left-style:none;border-right-style:none;border-top-style:none;color:Gray;padding-bottom:1px;padding-left:1px;padding-right:1px;padding-top:1px;";
+            defaultLook.NormalStyle.CssText="padding-right: 1px; padding-left: 1px; padding-bottom: 1px; color: black; border-top-style: none; padding-top: 1px; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none";
+			defaultLook.SelectedStyle.CssText="background-color:Silver;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:white;padding-bottom:0px;padding-left:0px;padding-right:0px;padding-top:0px;";
 			treeView.TopGroup.Style.CssText="background-image:url('00030417');background-repeat:repeat-y;border-bottom-color:#999999;border-bottom-style:solid;border-bottom-width:1px;border-left-color:#999999;border-left-style:solid;border-left-width:1px;border-right-color:#999999;border-right-style:solid;border-right-width:1px;border-top-color:#999999;border-top-style:solid;border-top-width:1px;color:black;cursor:hand;font-family:Tahoma;font-size:11px;padding-bottom:2px;padding-left:2px;padding-right:2px;padding-top:2px;";
 			
-			VELTELIX.Web.TreeNode sep;
-			sep = treeView.Nodes.Add("Personal Folders");
-			sep.ImageUrl = "00030406";
-			sep.ChildNodes.Add ("Calendar").ImageUrl = "00030401";
-			sep.ChildNodes.Add ("Contacts").ImageUrl = "00030402";
+			VELTELIX.Web.TreeNode node;
+			node = treeView.Nodes.Add("Personal Folders");
+			node.ImageUrl = "00030406";
+			node.ChildNodes.Add ("Calendar").ImageUrl = "00030401";
+			node.ChildNodes.Add ("Contacts").ImageUrl = "00030402";
 			VELTELIX.Web.TreeNode se;
-			se = sep.ChildNodes.Add ("<b>Deleted Items</b>&nbsp;<font color=\"blue\">(25)</font>");
+			se = node.ChildNodes.Add ("<b>Deleted Items</b>&nbsp;<font color=\"blue\">(25)</font>");
 			se.ImageUrl = "00030403";
 			se.MarginImageUrl ="00030411";
 			se.ChildNodes.Add ("Today");
 			se.ChildNodes.Add ("Yesterday");
 			se.ChildNodes.Add ("Last Week");
-			sep.ChildNodes.Add ("<b>Drafts</b>&nbsp;<font color=\"green\">(1)</font>").ImageUrl = "00030404";
-			se = sep.ChildNodes.Add ("<b>Inbox</b>&nbsp;<font color=\"blue\">(3)</font>");
+			node.ChildNodes.Add ("<b>Drafts</b>&nbsp;<font color=\"green\">(1)</font>").ImageUrl = "00030404";
+			se = node.ChildNodes.Add ("<b>Inbox</b>&nbsp;<font color=\"blue\">(3)</font>");
 			se.ImageUrl = "00030408";
 			se.MarginImageUrl = "00030412";
 			se.ChildNodes.Add ("Important");
 			se.ChildNodes.Add ("Personal");
 			se.ChildNodes.Add ("Support");
-			sep.ChildNodes.Add ("Journal").ImageUrl = "00030409";
-			sep.ChildNodes.Add ("Junk E-Mail").ImageUrl = "00030410";
-			se = sep.ChildNodes.Add ("Notes");
+			node.ChildNodes.Add ("Journal").ImageUrl = "00030409";
+			node.ChildNodes.Add ("Junk E-Mail").ImageUrl = "00030410";
+			se = node.ChildNodes.Add ("Notes");
 			se.ImageUrl = "00030414";
 			se.MarginImageUrl = "00030413";
-			sep.ChildNodes.Add ("Outbox").ImageUrl = "00030415";
-			sep.ChildNodes.Add ("Sent Items").ImageUrl = "00030416";
-			sep.ChildNodes.Add ("Tasks").ImageUrl = "00030418";
+			node.ChildNodes.Add ("Outbox").ImageUrl = "00030415";
+			node.ChildNodes.Add ("Sent Items").ImageUrl = "00030416";
+			node.ChildNodes.Add ("Tasks").ImageUrl = "00030418";
 			
-			sep = treeView.Nodes.Add ("Archive Folders");
-			sep.ImageUrl = "00030407";
-			sep.ChildNodes.Add ("Inbox").ImageUrl = "00030408";
+			node = treeView.Nodes.Add ("Archive Folders");
+			node.ImageUrl = "00030407";
+			node.ChildNodes.Add ("Inbox").ImageUrl = "00030408";
 			
 		}
 
@@ -1852,28 +1852,28 @@ namespace App.Internal
 			
 			treeView.TopGroup.Style.CssText="cursor:hand;font-family:Tahoma;font-size:9pt;";
 
-			VELTELIX.Web.TreeNode sgi = treeView.LookNodes.Default;
-			sgi.ImageUrl = "00030503";
-			sgi.CollapsedImageUrl = "00030501";
-			sgi.ExpandedImageUrl = "00030502";
-			sgi.NormalStyle.CssText = "padding-right: 3px; padding-left: 3px; padding-bottom: 1px; padding-top: 1px";
-			sgi.SelectedStyle.CssText = "border-right: #8396c3 1px solid; padding-right: 2px; border-top: #8396c3 1px solid; padding-left: 2px; padding-bottom: 0px; border-left: #8396c3 1px solid; padding-top: 0px; border-bottom: #8396c3 1px solid; background-color: #f2f5fb";
-			sgi.SubGroup.ItemSpacing = 4;
+			VELTELIX.Web.TreeNode defaultLook = treeView.LookNodes.Default;
+			defaultLook.ImageUrl = "00030503";
+			defaultLook.CollapsedImageUrl = "00030501";
+			defaultLook.ExpandedImageUrl = "00030502";
+			defaultLook.NormalStyle.CssText = "padding-right: 3px; padding-left: 3px; padding-bottom: 1px; padding-top: 1px";
+			defaultLook.SelectedStyle.CssText = "border-right: #8396c3 1px solid; padding-right: 2px; border-top: #8396c3 1px solid; padding-left: 2px; padding-bottom: 0px; border-left: #8396c3 1px solid; padding-top: 0px; border-bottom: #8396c3 1px solid; background-color: #f2f5fb";
+			defaultLook.SubGroup.ItemSpacing = 4;
 			
-			VELTELIX.Web.TreeNode sep = treeView.Nodes.Add("<b>Online (3)</b>");
-			sep.ChildNodes.Add("Contact 1").ImageUrl = "00030503";
-			sep.ChildNodes.Add("Contact 2").ImageUrl = "00030503";
-			sep.ChildNodes.Add("Contact 3").ImageUrl = "00030503";
+			VELTELIX.Web.TreeNode node = treeView.Nodes.Add("<b>Online (3)</b>");
+			node.ChildNodes.Add("Contact 1").ImageUrl = "00030503";
+			node.ChildNodes.Add("Contact 2").ImageUrl = "00030503";
+			node.ChildNodes.Add("Contact 3").ImageUrl = "00030503";
 
-			sep = treeView.Nodes.Add("<b>Mobile (2)</b>");
-			sep.ChildNodes.Add("Contact 4").ImageUrl = "00030504";
-			sep.ChildNodes.Add("Contact 5").ImageUrl = "00030504";
+			node = treeView.Nodes.Add("<b>Mobile (2)</b>");
+			node.ChildNodes.Add("Contact 4").ImageUrl = "00030504";
+			node.ChildNodes.Add("Contact 5").ImageUrl = "00030504";
 	
-			sep = treeView.Nodes.Add("<b>Offline (4)</b>");
-			sep.ChildNodes.Add("Contact 6").ImageUrl = "00030505";
-			sep.ChildNodes.Add("Contact 7").ImageUrl = "00030505";
-			sep.ChildNodes.Add("Contact 8").ImageUrl = "00030505";
-			sep.ChildNodes.Add("Contact 9").ImageUrl = "00030505";
+			node = treeView.Nodes.Add("<b>Offline (4)</b>");
+			node.ChildNodes.Add("Contact 6").ImageUrl = "00030505";
+			node.ChildNodes.Add("Contact 7").ImageUrl = "00030505";
+			node.ChildNodes.Add("Contact 8").ImageUrl = "00030505";
+			node.ChildNodes.Add("Contact 9").ImageUrl = "00030505";
 			
 		}
 
