@@ -1,7 +1,7 @@
 //alias=u
 // StdUtils, plainest form: constructors the define calls of several controls share (their item collections).
 $$D{_fx_Items}(a){this.d=a;};
-// A rectangle (App.Internal.mdmg: the paddings of an item's text or images), [, left, top, right, bottom] in pixels.
+// A rectangle (App.Internal.RectangleState: the paddings of an item's text or images), [, left, top, right, bottom] in pixels.
 $$D{_fx_Rect_InitFromArray}(a){this.d=a;this.left=a[1];this.top=a[2];this.right=a[3];this.bottom=a[4];};
 // An image button (VELTELIX.Web.ImageInfo / ImageButtonInfo: [, ImageUrl, HoverImageUrl, DownImageUrl,
 // DisabledImageUrl, Width, Height]). show(element, disabled) gives the element its image (as its background) and its

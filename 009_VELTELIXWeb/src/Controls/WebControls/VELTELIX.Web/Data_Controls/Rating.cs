@@ -49,16 +49,16 @@ namespace App.Internal {
             return _result;
         }
 
-        public void Render(HtmlTextWriter eow) {
+        public void Render(HtmlTextWriter writer) {
             // render web control's JS and start tags
-            RenderHeader(eow);
+            RenderHeader(writer);
 
             // render the control
-            RenderStars(eow, false);
+            RenderStars(writer, false);
 
-            bool _bRes = RenderScriptFiles(eow);
+            bool _bRes = RenderScriptFiles(writer);
             ClientScripts.RenderControl(this, _bRes, true,
-                                        eow, null, null, "Rating", GetScriptBuffer());
+                                        writer, null, null, "Rating", GetScriptBuffer());
         }
 
         #endregion
