@@ -430,13 +430,13 @@ namespace VELTELIX.Web {
             protected override IPartProvider[] GetChildren() {
                 return new IPartProvider[] { this.owner.paddings2 };
             }
-            protected override IPartProvider CreateChild(int ehh) {
+            protected override IPartProvider CreateChild(int index) {
                 return this.owner.Padding;
             }
         }
         internal abstract class NavigationItemImagesConverterBase : global::App.Internal.BorderImagesConverter {
             protected abstract NavigationItemImages CreateItem();
-            public NavigationItemImagesConverterBase(string aer) : base(null, aer) { }
+            public NavigationItemImagesConverterBase(string propertyNames) : base(null, propertyNames) { }
             public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
                 if (sourceType == typeof(string)) {
                     return true;

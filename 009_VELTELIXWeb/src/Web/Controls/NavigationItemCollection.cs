@@ -260,17 +260,17 @@ namespace VELTELIX.Web {
         private class NavigationItemCollectionAdapter : ManagedStateList {
             NavigationItemCollection owner;
             public NavigationItemCollectionAdapter(NavigationItemCollection owner) { this.owner = owner;}
-            protected override IPartProvider CreateItem(string eoi) {
+            protected override IPartProvider CreateItem(string key) {
                 return this.owner.CreateItem();
             }
-            protected override void OnItemAdded(int epe, IPartProvider epf) {
-                this.owner.OnItemAdded(epe, (NavigationItem)epf);
+            protected override void OnItemAdded(int index, IPartProvider item) {
+                this.owner.OnItemAdded(index, (NavigationItem)item);
             }
-            protected override void OnItemReplacing(int eps, IPartProvider ept) {
-                this.owner.OnItemReplacing(eps, (NavigationItem)ept);
+            protected override void OnItemReplacing(int index, IPartProvider item) {
+                this.owner.OnItemReplacing(index, (NavigationItem)item);
             }
-            protected override void OnItemRemoving(int epu) {
-                this.owner.OnItemRemoving(epu);
+            protected override void OnItemRemoving(int index) {
+                this.owner.OnItemRemoving(index);
             }
             protected override void OnCleared() {
                 this.owner.OnCleared();

@@ -168,10 +168,10 @@ namespace VELTELIX.Web
             }
         }
 
-        protected override void ApplyState(BaseNavigator eck, bool ecl)
+        protected override void ApplyState(BaseNavigator source, bool full)
         {
-            SlideMenu bc = (SlideMenu)eck;
-            base.ApplyState(eck, ecl);
+            SlideMenu bc = (SlideMenu)source;
+            base.ApplyState(source, full);
             this.SingleExpand = bc.SingleExpand;
             this.SlideEffectDuration = bc.SlideEffectDuration;
             this.SlideEffectType = bc.SlideEffectType;
