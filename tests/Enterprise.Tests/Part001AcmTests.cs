@@ -13,7 +13,7 @@ using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
-    // VELTELIX.Pdf ACM layout (issue 6): AcmRender lays out styled contents into pages; results are checked
+    // VELTELIX.Pdf ACM layout: AcmRender lays out styled contents into pages; results are checked
     // with poppler's pdftotext / pdffonts and the page content streams.
     public class Part001AcmTests
     {

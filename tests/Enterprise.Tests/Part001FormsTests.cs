@@ -12,7 +12,7 @@ using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
-    // VELTELIX.Pdf forms, annotations, bookmarks, viewer preferences, security and PDF/A clean-up (issue 8):
+    // VELTELIX.Pdf forms, annotations, bookmarks, viewer preferences, security and PDF/A clean-up:
     // results are checked with poppler (pdfinfo, pdftotext, pdftohtml) and by loading the saved file back.
     public class Part001FormsTests
     {

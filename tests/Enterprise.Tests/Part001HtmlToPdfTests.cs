@@ -10,7 +10,7 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// HtmlToPdf (001, issue 7) through its own pipeline: HtmlToPdfConverter, PdfRenderer, the engine pool and a
+    /// HtmlToPdf (001) through its own pipeline: HtmlToPdfConverter, PdfRenderer, the engine pool and a
     /// WebView of the in-process stand-in engine (stubs/StandInEngine, chosen by VELTELIX_WEBENGINE_ENGINE),
     /// whose printed pages are read back and placed on the output pages. Checked with poppler's pdftotext/pdfinfo.
     /// </summary>

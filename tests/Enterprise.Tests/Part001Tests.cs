@@ -11,7 +11,7 @@ using static Enterprise.Tests.TestSupport;
 
 namespace Enterprise.Tests
 {
-    // VELTELIX.Pdf document model (issue 5): results are checked with poppler's pdfinfo / pdftotext / pdffonts.
+    // VELTELIX.Pdf document model: results are checked with poppler's pdfinfo / pdftotext / pdffonts.
     public class Part001Tests
     {
         private const string TrialMark = "Created with VELTELIX.Pdf for .NET trial version.";

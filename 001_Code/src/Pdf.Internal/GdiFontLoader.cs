@@ -179,7 +179,7 @@ namespace Pdf.Internal
                     fntData = GetGdiFontData(hFont, ref isTtc);
 
                     // Try loading TTF directly
-#if HTMLTOPDF // font data of TrueType collections is taken from an HTML conversion: issue 7 brings it in
+#if HTMLTOPDF // font data of TrueType collections is taken from an HTML conversion
                     if (isTtc) fntData = ExtractFontData(fontKey);
 #endif
 

@@ -344,7 +344,7 @@ namespace Pdf.Internal
 				if (!options.NoLink)
 					this.RenderBrowserLinks(result, layouter, _drres.Cache);
 
-#if PDFBOOKMARKS // bookmarks (PdfBookmark, HtmlElement.CreateBookmark): issue 8 brings them in
+#if PDFBOOKMARKS // bookmarks (PdfBookmark, HtmlElement.CreateBookmark)
 				// Bookmarks.
 				if (options.AutoBookmark)
 				{

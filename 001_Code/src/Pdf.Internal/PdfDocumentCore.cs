@@ -749,7 +749,7 @@ namespace Pdf.Internal
             return clone;
         }
 
-#if PDFBOOKMARKS // bookmarks (PdfBookmark): issue 8 brings them in
+#if PDFBOOKMARKS // bookmarks (PdfBookmark)
         internal void SetOutlines(PdfBookmark bookmark, int level)
         {
             if (!bookmark.ofbk)
@@ -1110,7 +1110,7 @@ namespace Pdf.Internal
             }
         }
 
-#if HTMLTOPDF // links to HTML elements of converted pages: issue 7 brings it in
+#if HTMLTOPDF // links to HTML elements of converted pages
         internal Dictionary<PdfDictionary, PdfDestination> CollectLinkDestinations(HtmlToPdfResult[] results)
         {
             var destinations = new Dictionary<PdfDictionary, PdfDestination>();

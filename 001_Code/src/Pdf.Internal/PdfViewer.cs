@@ -2,7 +2,7 @@ using VELTELIX.Base;
 using Pdf.Internal;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Drawing;
-#if PDFVIEWER_WEBVIEW // PdfViewerCore needs 007's WebView: issue 7 (HtmlToPdf/WebView) brings it in
+#if PDFVIEWER_WEBVIEW // PdfViewerCore needs 007's WebView
 using VELTELIX.WebBrowser;
 #endif
 using System;

@@ -141,7 +141,7 @@ namespace Pdf.Internal
             if (objects == 0) throw new Exception("No PDF objects found in the input.");
             if (this.encryptDictionary != null)
             {
-                // Issue 8: an encrypted document opens with its password (standard handler, AES); the strings and
+                // An encrypted document opens with its password (standard handler, AES); the strings and
                 // streams of every object are decrypted with the object's key.
                 security.Authenticate(this.encryptDictionary, this.documentId);
                 foreach (PdfObject2 obj in new List<PdfObject2>(this.Document.GetObjects()))

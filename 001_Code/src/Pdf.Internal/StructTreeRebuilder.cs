@@ -379,7 +379,7 @@ namespace Pdf.Internal
                 }
             }
         }
-#if HTMLTOPDF // the HTML-to-PDF side (StructContentMap: HtmlDocument/HtmlBox): issue 7 brings it in
+#if HTMLTOPDF // the HTML-to-PDF side (StructContentMap: HtmlDocument/HtmlBox)
         internal static void AppendParentTreeEntries(PdfDocumentCore document, StructTreeRebuilder.StructContentMap pg)
         {
             var k = document.Catalog.GetDictionary<PdfDictionary>(StructTreeRootName, false);

@@ -45,7 +45,7 @@ namespace Pdf.Internal
     internal static class CookieStringIO
     {
         /// <summary>
-        /// Writes raw bytes to a stream (form field appearances, issue 8).
+        /// Writes raw bytes to a stream (form field appearances).
         /// </summary>
         public static void xkuj(Stream stream, byte[] data)
         {

@@ -112,7 +112,7 @@ namespace VELTELIX.Pdf
         public HtmlElement[] ChildElements { get { return childElements; } }
 
         /// <summary>
-        /// A bookmark titled with the element's text that goes to the element (issue 8: AutoBookmark).
+        /// A bookmark titled with the element's text that goes to the element (AutoBookmark).
         /// </summary>
         public PdfBookmark CreateBookmark()
         {

@@ -2,8 +2,8 @@ namespace VELTELIX.Pdf
 {
     /// <summary>
     /// Converts HTML and URLs to PDF. The licence check names this type and PDF/A clean-up reads
-    /// its options; the conversion members (ConvertHtml, ConvertUrl ...) come with the HtmlToPdf
-    /// issue (issue 7).
+    /// its options; the conversion members (ConvertHtml, ConvertUrl ...) are in
+    /// HtmlToPdf.Convert.cs.
     /// </summary>
     public static partial class HtmlToPdf
     {
@@ -19,7 +19,7 @@ namespace VELTELIX.Pdf
     }
 
     /// <summary>
-    /// Options of HTML to PDF conversions (the rest of them come with issue 7).
+    /// Options of HTML to PDF conversions (the rest of them are in HtmlToPdfOptions.cs).
     /// </summary>
     public partial class HtmlToPdfOptions
     {

@@ -62,7 +62,7 @@ namespace VELTELIX.Pdf
         {
         }
 
-        // Forms and annotations (issue 8): the dictionary under the names their files use, the nearest owner
+        // Forms and annotations: the dictionary under the names their files use, the nearest owner
         // of a type, and the writing of their dictionaries before the document is saved.
         internal PdfDictionary GetRawDictionary()
         {
