@@ -1,5 +1,5 @@
 // Stand-in for the vendor's licence / blacklist server that VELTELIX.Web's licence checker
-// (App.Internal.LicenseChecker, 009 Dev/Common/InstallManager.cs) downloads its blacklist from and sends its
+// (App.Internal.LicenseChecker, 009 src/App.Internal/InstallManager.cs) downloads its blacklist from and sends its
 // reports to. The checker's URL comes from the appSetting "VELTELIX.Web.LicenseServer" (default
 // http://127.0.0.1:8089/). This stand-in always refuses: every request gets 403 and no data, so the checker
 // keeps its built-in blacklist and the controls stay in trial mode.

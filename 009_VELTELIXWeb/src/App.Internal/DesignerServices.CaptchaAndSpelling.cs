@@ -35,7 +35,7 @@ namespace App.Internal
             get { return ClientScripts.Emitter; }
         }
 
-        /// <summary>The spelling engine behind CacheLookup (gayont6.cs).</summary>
+        /// <summary>The spelling engine behind CacheLookup (RewriteRule.cs).</summary>
         public static SpellingCache inyu
         {
             get { return spellingCache; }
