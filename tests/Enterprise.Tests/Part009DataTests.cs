@@ -8,7 +8,7 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 009 data and input controls (issues 13 and 24) on the example site's data page (examples/WebSite/Data.aspx),
+    /// 009 data and input controls on the example site's data page (examples/WebSite/Data.aspx),
     /// served by the xsp4 stand-in. A postback is sent as the page's client scripts send it: the form's fields plus the
     /// controls' client states in the hidden field __eo_obj_states (see Init.js g_States, Grid.js, Calendar.js). The
     /// client-side jobs run in headless chromium (TestSupport.ExampleSite.RunInBrowser: "page loads" counts the page's

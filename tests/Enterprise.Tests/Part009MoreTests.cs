@@ -9,7 +9,7 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Tests of 009, VELTELIX.Web: the containers, AJAX and editor controls (issue 14) on the example site's page
+    /// Tests of 009, VELTELIX.Web: the containers, AJAX and editor controls on the example site's page
     /// More.aspx, served by the xsp4 stand-in; the client-side jobs run in headless chromium (the page in an iframe
     /// of a small harness page that drives it and writes what it saw into the DOM chromium dumps).
     /// </summary>

@@ -6,7 +6,7 @@ using static Enterprise.Tests.TestSupport;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Tests of 009, VELTELIX.Web: the navigation controls (issues 12 and 23) on the example site's page Navigation.aspx,
+    /// Tests of 009, VELTELIX.Web: the navigation controls on the example site's page Navigation.aspx,
     /// served by the xsp4 stand-in; the client-side jobs run in headless chromium (the page in an iframe of a
     /// small harness page that drives it and writes what it saw into the DOM chromium dumps).
     /// </summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace App.Internal
 {
-    /// <summary>Engine services of the 009 issue 14 controls (Captcha).</summary>
+    /// <summary>Engine services of the Captcha, the client scripts and the spell checker.</summary>
     internal partial class DesignerServices
     {
         private static CaptchaService captchaImages;

@@ -4,7 +4,7 @@ using System.Web.UI;
 
 namespace App.Internal
 {
-    /// <summary>Runtime members of the download and PDF controls (Downloader, ASPXToPDF; 009 issue 14).</summary>
+    /// <summary>Runtime members of the download and PDF controls (Downloader, ASPXToPDF).</summary>
     internal partial class RuntimeOptions
     {
         /// <summary>The configured handler URL (web.config eo/handler path) when one other than eo_web.ashx is set, else null.</summary>

@@ -5,7 +5,7 @@ using VELTELIX.Web;
 
 namespace App.Internal
 {
-    /// <summary>Members the renderers of 009 issue 14 (tool bar, tool tip, containers, AJAX controls) call.</summary>
+    /// <summary>Members the renderers of the tool bar, tool tip, containers and AJAX controls call.</summary>
     internal partial class WebControlAdapter
     {
         private const string PrerenderKey = "eo_RenderHookManager";

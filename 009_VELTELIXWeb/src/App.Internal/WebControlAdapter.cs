@@ -363,7 +363,7 @@ namespace App.Internal
 
         public virtual string GetTagName()
         {
-            throw new NotSupportedException("GetTagName belongs to a control of a later 009 issue.");
+            throw new NotSupportedException("GetTagName is not implemented by this control's renderer.");
         }
 
         /// <summary>
@@ -430,12 +430,12 @@ namespace App.Internal
 
         public virtual string GetDisplayText(bool encode)
         {
-            throw new NotSupportedException("GetDisplayText belongs to a control of a later 009 issue.");
+            throw new NotSupportedException("GetDisplayText is not implemented by this control's renderer.");
         }
 
         public virtual bool IsRendered(System.Web.UI.WebControls.WebControl control)
         {
-            throw new NotSupportedException("IsRendered belongs to a control of a later 009 issue.");
+            throw new NotSupportedException("IsRendered is not implemented by this control's renderer.");
         }
 
         public virtual void Reset()

@@ -32,8 +32,8 @@ namespace App.Internal
                 DesignerServices.GetService(typeof(IStringResolver));  // embedded images
                 ResourceRegistry.ReleaseAll();                          // their virtual URLs
                 object licensing = DesignerServices.Licensing;        // licence checker and its blacklist handler
-                object downloads = WebControlAdapter.DownloadHandler;  // Downloader's "dl" handler (issue 14)
-                object uploads = WebControlAdapter.UploadHandler;      // AJAXUploader's "upload" handler (issue 14)
+                object downloads = WebControlAdapter.DownloadHandler;  // Downloader's "dl" handler
+                object uploads = WebControlAdapter.UploadHandler;      // AJAXUploader's "upload" handler
                 started = true;
             }
         }
@@ -154,7 +154,7 @@ namespace App.Internal
         object IWebPageHost.InvokeMethod(string methodName, object[] args) { return LoadAndInvoke(methodName, args); }
         Hashtable IWebPageHost.GetSettings(bool create) { return ContextStore.pmuw(false); }
 
-        // Members whose jobs come with the controls of the later 009 issues.
+        // Members no control of VELTELIX.Web uses: they throw NotSupportedException.
         string IWebPageHost.GetCssClass() { throw Later(); }
         string IWebPageHost.GetScriptPath() { throw Later(); }
         string IWebPageHost.GetHtmlOf(System.Web.UI.Control control, string html) { throw Later(); }
@@ -185,7 +185,7 @@ namespace App.Internal
 
         private static Exception Later()
         {
-            return new NotSupportedException("This engine member belongs to a control of a later 009 issue.");
+            return new NotSupportedException("No control of VELTELIX.Web uses this engine member.");
         }
 
         #endregion

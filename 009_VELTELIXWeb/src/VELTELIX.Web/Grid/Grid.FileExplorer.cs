@@ -4,7 +4,7 @@ using System.Web.UI.WebControls;
 
 namespace VELTELIX.Web
 {
-    /// <summary>Members of the Grid the FileExplorer uses (009 issue 14).</summary>
+    /// <summary>Members of the Grid the FileExplorer uses.</summary>
     public partial class Grid
     {
         private static readonly object InternalCommandKey = new object();
