@@ -2,7 +2,7 @@ using System;
 
 namespace App.Internal
 {
-    /// <summary>Engine services of the 009 issue 14 controls (Captcha).</summary>
+    /// <summary>Engine services of the Captcha, the client scripts and the spell checker.</summary>
     internal partial class DesignerServices
     {
         private static CaptchaService captchaImages;
@@ -35,7 +35,7 @@ namespace App.Internal
             get { return ClientScripts.Emitter; }
         }
 
-        /// <summary>The spelling engine behind CacheLookup (gayont6.cs).</summary>
+        /// <summary>The spelling engine behind CacheLookup (RewriteRule.cs).</summary>
         public static SpellingCache inyu
         {
             get { return spellingCache; }
