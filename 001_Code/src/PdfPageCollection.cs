@@ -67,10 +67,10 @@ namespace VELTELIX.Pdf {
 			for(int i = 0; i < this.Count; i++) {
 				PdfPage page = this[i];
 				if(updatePages) {
-					page.ngkx()["Parent"] = new PdfReference(this.pagesDictionary);
+					page.GetDictionary()["Parent"] = new PdfReference(this.pagesDictionary);
 					page.BuildContent();
 				}
-				kids.Add(new PdfReference(page.ngkx()));
+				kids.Add(new PdfReference(page.GetDictionary()));
 			}
 			this.pagesDictionary["Kids"] = kids;
 			this.pagesDictionary["Count"] = new PdfNumber(this.Count);
@@ -78,23 +78,23 @@ namespace VELTELIX.Pdf {
 
 		protected override void OnItemInserted(object item) {
 			PdfPage page = (PdfPage)item;
-			if(page.ngkx().IndirectObject != null)
-				this.pagesByKey[page.ngkx().IndirectObject] = page;
+			if(page.GetDictionary().IndirectObject != null)
+				this.pagesByKey[page.GetDictionary().IndirectObject] = page;
 			base.OnItemInserted(page);
 		}
 
 		protected override void OnItemRemoving(object item) {
 			PdfPage page = (PdfPage)item;
 			base.OnItemRemoving(page);
-			if(page.ngkx().IndirectObject != null)
-				this.pagesByKey.Remove(page.ngkx().IndirectObject);
+			if(page.GetDictionary().IndirectObject != null)
+				this.pagesByKey.Remove(page.GetDictionary().IndirectObject);
 		}
 
 		internal void RebuildIndex() {
 			this.pagesByKey.Clear();
 			foreach(PdfPage page in this) {
-				if(page.ngkx().IndirectObject != null)
-					this.pagesByKey[page.ngkx().IndirectObject] = page;
+				if(page.GetDictionary().IndirectObject != null)
+					this.pagesByKey[page.GetDictionary().IndirectObject] = page;
 			}
 		}
 

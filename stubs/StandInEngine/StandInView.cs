@@ -34,7 +34,7 @@ namespace StandIn
         private bool closed;
         private int loading;
 
-        // Commands of VELTELIX.Pdf's HTML to PDF renderer (its oeur kinds): convert, convert in integrated mode,
+        // Commands of VELTELIX.Pdf's HTML to PDF renderer (its RendererCommand kinds): convert, convert in integrated mode,
         // eat memory (a test hook of the native renderer; nothing to do here).
         private const int ConvertCommand = 4001, ConvertIntegratedCommand = 4002, EatMemoryCommand = 4003;
 

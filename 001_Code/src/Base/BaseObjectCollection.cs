@@ -42,7 +42,7 @@ namespace VELTELIX.Base
 			foreach (T t in this)
 			{
 				this.OnItemRemoving(t);
-				t.pbbh(null);
+				t.SetOwner(null);
 			}
 			base.ClearItems();
 		}
@@ -51,7 +51,7 @@ namespace VELTELIX.Base
 		{
 			for (int i = dt; i < base.Count; i++)
 			{
-				base[i].pbbg(i);
+				base[i].SetItemIndex(i);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace VELTELIX.Base
 			this.CheckWritable();
 			T t = base[index];
 			this.OnItemRemoving(t);
-			t.pbbh(null);
+			t.SetOwner(null);
 			base.RemoveItem(index);
 			this.UpdateIndexes(index);
 		}
@@ -68,7 +68,7 @@ namespace VELTELIX.Base
 		protected override void InsertItem(int index, T item)
 		{
 			this.CheckWritable();
-			item.pbbh(this.owner);
+			item.SetOwner(this.owner);
 			base.InsertItem(index, item);
 			this.UpdateIndexes(index);
 			this.OnItemInserted(item);

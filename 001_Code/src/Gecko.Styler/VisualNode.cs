@@ -283,9 +283,9 @@ namespace Pdf.Internal
 			// Convert to page
 			pt = this.ToAbsolutePoint(pt);
 			// Convert to the original physical unit.
-			pt = this.page.kkwx(pt);
+			pt = this.page.ToBottomUp(pt);
 			// Convert from device unit to user unit
-			pt = VELTELIX.Pdf.Acm.AcmUnit.oykj(pt);
+			pt = VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(pt);
 			return pt;
 		}
 		
@@ -296,8 +296,8 @@ namespace Pdf.Internal
 			pt = this.ConvertToUnits(pt);
 			return new RectangleF(pt.X, 
 				pt.Y, 
-				VELTELIX.Pdf.Acm.AcmUnit.oykj(rt.Width), 
-				-VELTELIX.Pdf.Acm.AcmUnit.oykj(rt.Height));
+				VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(rt.Width), 
+				-VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(rt.Height));
 		}
 
 		// Check whether this node or one of its ancestors is a push statement

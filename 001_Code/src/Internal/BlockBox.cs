@@ -19,15 +19,15 @@ namespace Pdf.Internal
             : base(parent, block)
         {
             float topOffset = 0;
-            AcmStyle style = block.iwgj();
-            if (block.iwgm())
+            AcmStyle style = block.GetEffectiveStyle();
+            if (block.IsPositioned())
             {
-                float? top = block.iwgj().Top;
-                float? left = block.iwgj().Left;
+                float? top = block.GetEffectiveStyle().Top;
+                float? left = block.GetEffectiveStyle().Left;
                 if (top == null) top = 0f;
                 if (left == null) left = 0f;
                 topOffset = top.Value;
-                leftOffset = left.Value + block.iwgl().Left;
+                leftOffset = left.Value + block.GetMarginBorderPadding().Left;
             }
             LayoutBlock currentLine = parent.CurrentLine;
             this.lineOffset = parent.CurrentLineOffset + topOffset;
@@ -56,7 +56,7 @@ namespace Pdf.Internal
 
         protected void ApplyTopPadding()
         {
-            AcmPadding padding = Content.iwgj().iwgl();
+            AcmPadding padding = Content.GetEffectiveStyle().GetMarginBorderPadding();
             if((padding.Top > 0))
                 AddSpacing(padding.Top, Magnification.Leading, null);
             this.startPosition = GetPosition();
@@ -70,9 +70,9 @@ namespace Pdf.Internal
 
         protected void SplitAcrossPages()
         {
-            AcmStyle style = this.Content.iwgj();
+            AcmStyle style = this.Content.GetEffectiveStyle();
             AcmBlock block = (this.Content as AcmBlock);
-            if ((block.iwgn()
+            if ((block.DrawsBorder()
                         || ((style.Height != null)
                         && (style.Height > 0))))
             {
@@ -109,7 +109,7 @@ namespace Pdf.Internal
 
         protected void ApplyBottomPadding()
         {
-            AcmPadding padding = (this.Content as AcmBlock).iwgl();
+            AcmPadding padding = (this.Content as AcmBlock).GetMarginBorderPadding();
             if((padding.Bottom > 0))
                 AddSpacing(padding.Bottom, Magnification.EndMark, null);
         }
@@ -123,10 +123,10 @@ namespace Pdf.Internal
         {
             RectangleF bounds = line.Bounds;
             float top = this.lineOffset;
-            float left = (Content.iwgl().Left);
+            float left = (Content.GetMarginBorderPadding().Left);
             if (leftOffset != null)
                 left = this.leftOffset.Value;
-            float fullWidth = (bounds.Width - left - Content.iwgl().Right);
+            float fullWidth = (bounds.Width - left - Content.GetMarginBorderPadding().Right);
             float width = fullWidth;
             if (fixedWidth > 0 && fixedWidth < width)
                 width = fixedWidth;
@@ -145,7 +145,7 @@ namespace Pdf.Internal
         {
             if ((Math.Abs(fullWidth - bounds.Width) > Tolerance))
             {
-                AcmHorizontalAlign align = Content.BlockParent.iqjs();
+                AcmHorizontalAlign align = Content.BlockParent.GetHorizontalAlign();
                 if (align == AcmHorizontalAlign.Right)
                 {
                     bounds.X = bounds.X + fullWidth - bounds.Width;
@@ -205,7 +205,7 @@ namespace Pdf.Internal
             {
                 return false;
             }
-            float? width = this.Content.iwgj().Width;
+            float? width = this.Content.GetEffectiveStyle().Width;
             if (width != null)
             {
                 if ((line.Bounds.Width < width.Value))
@@ -231,8 +231,8 @@ namespace Pdf.Internal
             public HorizontalInsetPass(ContentFlow flow)
                 : base(flow, null)
             {
-                leftInset = flow.Content.iwgl().Left;
-                rightInset = flow.Content.iwgl().Right;
+                leftInset = flow.Content.GetMarginBorderPadding().Left;
+                rightInset = flow.Content.GetMarginBorderPadding().Right;
             }
 
             protected override void ProcessItem(LayoutBlock item, float height)
@@ -254,10 +254,10 @@ namespace Pdf.Internal
 
             protected override void ProcessItem(LayoutBlock item, float height)
             {
-                AcmStyle style = base.Owner.Content.iwgj();
+                AcmStyle style = base.Owner.Content.GetEffectiveStyle();
                 float width = item.Bounds.Width;
-                width = width + style.iwgl().Horizontal;
-                RectangleF rect = new RectangleF(-style.iwgl().Left, 0, width, height);
+                width = width + style.GetMarginBorderPadding().Horizontal;
+                RectangleF rect = new RectangleF(-style.GetMarginBorderPadding().Left, 0, width, height);
                 CellBorderBuilder builder = new CellBorderBuilder(item, base.Owner.Content);
                 builder.AddRectangle(rect);
                 builder.CollectFragments(fragments);
@@ -290,7 +290,7 @@ namespace Pdf.Internal
                                 );
                             base.Owner.Parent.AddItem(box);
                         }
-                        if ((((object)item == (object)LastItem) && (base.Owner.Content.iwgm() == false)))
+                        if ((((object)item == (object)LastItem) && (base.Owner.Content.IsPositioned() == false)))
                             base.Owner.Parent.SetPosition(new PositionedMark(item.Parent, rect.Bottom));
                     }
                 }

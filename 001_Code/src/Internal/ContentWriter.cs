@@ -128,7 +128,7 @@ namespace Pdf.Internal {
 			MemoryStream input = new MemoryStream(data);
 			MemoryStream output = new MemoryStream();
 
-			this.security.hfie(this.objectKey.mumg, this.objectKey.lixe, input, output, true);
+			this.security.hfie(this.objectKey.Number, this.objectKey.Generation, input, output, true);
 
 			return output.ToArray();
 		}

@@ -36,7 +36,7 @@ namespace Pdf.Internal {
 		//输出指定对象
 		public void Write(PdfObject2 obj) {
 			this.WriteSeparator();
-			obj.pbbe(this.writer);
+			obj.WriteObject(this.writer);
 		}
 
 		//输出指定对象（数组方式）

@@ -22,7 +22,7 @@ namespace Pdf.Internal
 
 		public BorderGeometry(float height, BreakKind mode, PointF[] left, PointF[] right, AcmPadding padding)
 		{
-			this.pageHeight = (int)Math.Round((double)AcmUnit.oykj(height));
+			this.pageHeight = (int)Math.Round((double)AcmUnit.InchesToPoints(height));
 			this.splitMode = mode;
 			padding = (AcmPadding)padding.Clone();
 			switch (mode)
@@ -211,7 +211,7 @@ namespace Pdf.Internal
 		{
 			for (int i = 0; i < points.Length; i++)
 			{
-				points[i] = AcmUnit.oykj(points[i]);
+				points[i] = AcmUnit.InchesToPoints(points[i]);
 			}
 		}
 
@@ -246,7 +246,7 @@ namespace Pdf.Internal
 		private PdfPathContent CreateLinePath(AcmLineInfo line)
 		{
 			PdfPathContent pdfPathContent = new PdfPathContent();
-			float width = AcmUnit.oykj(line.Width);
+			float width = AcmUnit.InchesToPoints(line.Width);
 			pdfPathContent.LineWidth = new float?(width);
 			pdfPathContent.StrokeAdjustment = new bool?(true);
 			if (line.Style == AcmLineStyle.Dashed)
@@ -272,7 +272,7 @@ namespace Pdf.Internal
 
 		public void DrawBorder(PdfContent content, AcmBorder border, float top, float bottom, float upperStep, float lowerStep)
 		{
-			if (border.kugl() && this.splitMode == BreakKind.Whole)
+			if (border.IsUniform() && this.splitMode == BreakKind.Whole)
 			{
 				top += border.Top.Width / 2f;
 				bottom += border.Bottom.Width / 2f;
@@ -286,7 +286,7 @@ namespace Pdf.Internal
 			PdfPathContent[] paths = new PdfPathContent[4];
 			for (int i = 0; i < 4; i++)
 			{
-				AcmLineInfo acmLineInfo = border.kugk()[i];
+				AcmLineInfo acmLineInfo = border.GetSides()[i];
 				if (acmLineInfo.Style != AcmLineStyle.None)
 				{
 					if ((this.splitMode != BreakKind.Top || i != 3) && (this.splitMode != BreakKind.Bottom || i != 1) && (this.splitMode != BreakKind.Always || (i != 1 && i != 3)))
@@ -343,22 +343,22 @@ namespace Pdf.Internal
 
 		private BorderGeometry.BorderWidths GetBorderWidths(AcmBorder border)
 		{
-			BorderGeometry.BorderWidths result = new BorderGeometry.BorderWidths((int)Math.Round((double)AcmUnit.oykj(border.Left.Width)), (int)Math.Round((double)AcmUnit.oykj(border.Top.Width)), (int)Math.Round((double)AcmUnit.oykj(border.Right.Width)), (int)Math.Round((double)AcmUnit.oykj(border.Bottom.Width)));
+			BorderGeometry.BorderWidths result = new BorderGeometry.BorderWidths((int)Math.Round((double)AcmUnit.InchesToPoints(border.Left.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Top.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Right.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Bottom.Width)));
 			return result;
 		}
 
 		private void DrawSide(PointF[] points, PdfPathContent[] paths, bool isLeft, AcmBorder border, float top, float bottom, float upperStep, float lowerStep)
 		{
 			BorderGeometry.BorderWidths widths = this.GetBorderWidths(border);
-			int topOffset = (int)Math.Round((double)AcmUnit.oykj(top));
-			int bottomOffset = (int)Math.Round((double)AcmUnit.oykj(bottom));
-			int upperOffset = (int)Math.Round((double)AcmUnit.oykj(upperStep));
-			int lowerOffset = (int)Math.Round((double)AcmUnit.oykj(lowerStep));
+			int topOffset = (int)Math.Round((double)AcmUnit.InchesToPoints(top));
+			int bottomOffset = (int)Math.Round((double)AcmUnit.InchesToPoints(bottom));
+			int upperOffset = (int)Math.Round((double)AcmUnit.InchesToPoints(upperStep));
+			int lowerOffset = (int)Math.Round((double)AcmUnit.InchesToPoints(lowerStep));
 			Point[] rounded = new Point[points.Length];
 			for (int i = 0; i < points.Length; i++)
 			{
 				PointF point = points[i];
-				rounded[i] = new Point((int)Math.Round((double)AcmUnit.oykj(point.X)), (int)Math.Round((double)AcmUnit.oykj(point.Y)));
+				rounded[i] = new Point((int)Math.Round((double)AcmUnit.InchesToPoints(point.X)), (int)Math.Round((double)AcmUnit.InchesToPoints(point.Y)));
 			}
 			TextAlignment[] sides = new TextAlignment[points.Length - 1];
 			Point[] adjusted = new Point[points.Length];
@@ -461,10 +461,10 @@ namespace Pdf.Internal
 			{
 				return;
 			}
-			top = AcmUnit.oykj(top);
-			bottom = AcmUnit.oykj(bottom);
-			Point start = new Point((int)Math.Round((double)AcmUnit.oykj(from.X)), (int)Math.Round((double)AcmUnit.oykj(from.Y)));
-			Point end = new Point((int)Math.Round((double)AcmUnit.oykj(to.X)), (int)Math.Round((double)AcmUnit.oykj(to.Y)));
+			top = AcmUnit.InchesToPoints(top);
+			bottom = AcmUnit.InchesToPoints(bottom);
+			Point start = new Point((int)Math.Round((double)AcmUnit.InchesToPoints(from.X)), (int)Math.Round((double)AcmUnit.InchesToPoints(from.Y)));
+			Point end = new Point((int)Math.Round((double)AcmUnit.InchesToPoints(to.X)), (int)Math.Round((double)AcmUnit.InchesToPoints(to.Y)));
 			BorderGeometry.BorderWidths widths = this.GetBorderWidths(border);
 			start.X += widths.Left;
 			end.X -= widths.Right;

@@ -33,7 +33,7 @@ namespace Pdf.Internal
 		{
 			this.block = block;
 			this.content = content;
-			this.style = content.iwgj();
+			this.style = content.GetEffectiveStyle();
 			this.pageHeight = block.Page.Size.Height;
 		}
 

@@ -46,43 +46,43 @@ namespace Pdf.Internal
         }
 
         // The stream read.
-        public Stream itdy
+        public Stream InputStream
         {
             get { return this.BaseStream; }
         }
 
         // True at the end of the stream.
-        public bool itdz
+        public bool AtEnd
         {
             get { return this.BaseStream.Position >= this.BaseStream.Length; }
         }
 
         // Reads a tag.
-        public string mkkn(int length)
+        public string ReadTag(int length)
         {
             return this.ReadString(length);
         }
 
         // FWORD / SHORT.
-        public short mkkh()
+        public short ReadShort()
         {
             return this.ReadInt16();
         }
 
         // USHORT.
-        public ushort mkkj()
+        public ushort ReadUShort()
         {
             return this.ReadUInt16();
         }
 
         // ULONG.
-        public uint mkkk()
+        public uint ReadULong()
         {
             return this.ReadUInt32();
         }
 
         // ULONG as a count.
-        public int mkkl()
+        public int ReadCount()
         {
             return (int)this.ReadUInt32();
         }
@@ -149,25 +149,25 @@ namespace Pdf.Internal
         }
 
         // USHORT.
-        public void csjf(uint value)
+        public void WriteUShort(uint value)
         {
             this.WriteUInt16((ushort)value);
         }
 
         // SHORT.
-        public void csjg(int value)
+        public void WriteShort(int value)
         {
             this.WriteInt16((short)value);
         }
 
         // ULONG.
-        public void csjh(uint value)
+        public void WriteULong(uint value)
         {
             this.WriteUInt32(value);
         }
 
         // LONG.
-        public void csji(int value)
+        public void WriteLong(int value)
         {
             this.WriteInt32(value);
         }

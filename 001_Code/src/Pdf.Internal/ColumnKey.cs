@@ -8,30 +8,30 @@ namespace Pdf.Internal
     /// </summary>
     internal struct ColumnKey
     {
-        public int lxer;
-        public int lxes;
-        public int lxet;
-        public int lxeu;
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
 
         public ColumnKey(int x, int y, int width, int height)
         {
-            lxer = x;
-            lxes = y;
-            lxet = x + width;
-            lxeu = y + height;
+            left = x;
+            top = y;
+            right = x + width;
+            bottom = y + height;
         }
 
-        public int Left { get { return lxer; } }
+        public int Left { get { return left; } }
 
-        public int Top { get { return lxes; } }
+        public int Top { get { return top; } }
 
-        public int Right { get { return lxet; } }
+        public int Right { get { return right; } }
 
-        public int Bottom { get { return lxeu; } }
+        public int Bottom { get { return bottom; } }
 
         public static bool operator ==(ColumnKey a, ColumnKey b)
         {
-            return a.lxer == b.lxer && a.lxes == b.lxes && a.lxet == b.lxet && a.lxeu == b.lxeu;
+            return a.left == b.left && a.top == b.top && a.right == b.right && a.bottom == b.bottom;
         }
 
         public static bool operator !=(ColumnKey a, ColumnKey b)
@@ -46,7 +46,7 @@ namespace Pdf.Internal
 
         public override int GetHashCode()
         {
-            return lxer ^ (lxes << 8) ^ (lxet << 16) ^ (lxeu << 24);
+            return left ^ (top << 8) ^ (right << 16) ^ (bottom << 24);
         }
 
         public static explicit operator ColumnKey(Rectangle rect)
@@ -56,7 +56,7 @@ namespace Pdf.Internal
 
         public static explicit operator Rectangle(ColumnKey key)
         {
-            return Rectangle.FromLTRB(key.lxer, key.lxes, key.lxet, key.lxeu);
+            return Rectangle.FromLTRB(key.left, key.top, key.right, key.bottom);
         }
     }
 }

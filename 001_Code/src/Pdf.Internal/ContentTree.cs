@@ -34,7 +34,7 @@ namespace Pdf.Internal
         private void Load()
         {
             this.root = new PdfContent();
-            this.root.pbbh(this.container);
+            this.root.SetOwner(this.container);
             byte[] data = this.ReadExistingContent();
             if (data.Length > 0) this.root.Contents.Add(new PdfRawContent(data));
         }

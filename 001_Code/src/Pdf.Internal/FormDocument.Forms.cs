@@ -16,9 +16,9 @@ namespace Pdf.Internal
                 {
                     PdfDictionary dictionary = core.Catalog.GetDictionary<PdfDictionary>("AcroForm", false) ?? new PdfDictionary();
                     acroForm = new AcroForm(this, dictionary);
-                    acroForm.pbbh(this);
+                    acroForm.SetOwner(this);
                     // The form's root field belongs to the AcroForm: its fields find the document through it.
-                    acroForm.RootFields.OwnerField.pbbh(acroForm);
+                    acroForm.RootFields.OwnerField.SetOwner(acroForm);
                 }
                 return acroForm;
             }
@@ -62,7 +62,7 @@ namespace Pdf.Internal
             {
                 acroForm.WriteFields();
                 acroForm.UpdateTree();
-                core.Catalog["AcroForm"] = new PdfReference(acroForm.ngkx());
+                core.Catalog["AcroForm"] = new PdfReference(acroForm.GetDictionary());
             }
             foreach (PdfPage page in pages) page.WriteAnnotations();
             PdfDocument document = Document;

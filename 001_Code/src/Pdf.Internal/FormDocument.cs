@@ -16,7 +16,7 @@ namespace Pdf.Internal
         public FormDocument(PdfDocument owner, PdfDocumentCore core)
         {
             this.core = core;
-            this.pbbh(owner);
+            this.SetOwner(owner);
             this.fontManager = new FontManager(owner);
             PdfDictionary catalog = core.Catalog;
             if (catalog == null)
@@ -61,7 +61,7 @@ namespace Pdf.Internal
 
         public PdfDocument Document
         {
-            get { return this.pbbk<PdfDocument>(); }
+            get { return this.GetOwner<PdfDocument>(); }
         }
 
         // Renders every page (the trial mark, the glyphs the text uses), writes the fonts and the
@@ -88,7 +88,7 @@ namespace Pdf.Internal
         {
             foreach (PdfPage page in source.pages)
             {
-                PdfDictionary dictionary = page.ngkx();
+                PdfDictionary dictionary = page.GetDictionary();
                 foreach (string key in InheritedKeys)
                 {
                     if (dictionary.HasKey(key)) continue;
@@ -114,7 +114,7 @@ namespace Pdf.Internal
             foreach (PdfPage page in source.pages)
             {
                 PdfObject2 copy;
-                if (!objectMap.TryGetValue(page.ngkx(), out copy)) continue;
+                if (!objectMap.TryGetValue(page.GetDictionary(), out copy)) continue;
                 this.pages.Add(new PdfPage((PdfDictionary)copy, null));
             }
         }

@@ -13,7 +13,7 @@ namespace Pdf.Internal
     /// </summary>
     internal static class Log
     {
-        public static void rsyt(string message)
+        public static void Write(string message)
         {
             Logger.Log(message);
         }
@@ -22,12 +22,12 @@ namespace Pdf.Internal
     /// <summary>
     /// JavaScript literals for scripts built on the host.
     /// </summary>
-    internal static class fgqg
+    internal static class JavaScriptLiteral
     {
         /// <summary>
         /// A JavaScript string literal for value ("null" when value is null).
         /// </summary>
-        public static string gfrb(string value)
+        public static string Quote(string value)
         {
             if (value == null) return "null";
             StringBuilder sb = new StringBuilder("\"");
@@ -56,7 +56,7 @@ namespace Pdf.Internal
         /// The base URL of a document URL: up to and including the last '/' of its path (null if url is no
         /// absolute URL).
         /// </summary>
-        public static string ppkf(string url)
+        public static string GetBaseUrl(string url)
         {
             Uri uri;
             if (string.IsNullOrEmpty(url) || !Uri.TryCreate(url, UriKind.Absolute, out uri)) return null;
@@ -69,32 +69,32 @@ namespace Pdf.Internal
     /// <summary>
     /// Debug settings of the pipeline.
     /// </summary>
-    internal static class fgpk
+    internal static class DebugSettings
     {
         /// <summary>
         /// When set (environment variable VELTELIX_PDF_DUMP), every PDF the renderer returns is also written
         /// to this file (numbered when it exists).
         /// </summary>
-        public static string foyp = System.Environment.GetEnvironmentVariable("VELTELIX_PDF_DUMP");
+        public static string DumpFile = System.Environment.GetEnvironmentVariable("VELTELIX_PDF_DUMP");
     }
 
-    internal static class fgry
+    internal static class CurrentProcess
     {
         /// <summary>
         /// The id of this process (the renderer writes page images into its memory).
         /// </summary>
-        public static int kvoq()
+        public static int GetId()
         {
             return Process.GetCurrentProcess().Id;
         }
     }
 
-    internal static class dlts
+    internal static class DebuggerState
     {
         /// <summary>
         /// Whether a debugger is attached (waits then never time out).
         /// </summary>
-        public static bool glal()
+        public static bool IsAttached()
         {
             return Debugger.IsAttached;
         }
@@ -103,14 +103,14 @@ namespace Pdf.Internal
     /// <summary>
     /// Measures elapsed time from its creation.
     /// </summary>
-    internal class fgrt
+    internal class StopwatchTimer
     {
         private readonly Stopwatch watch = Stopwatch.StartNew();
 
         /// <summary>
         /// Milliseconds since creation.
         /// </summary>
-        public int fyvp()
+        public int ElapsedMilliseconds()
         {
             return (int)watch.ElapsedMilliseconds;
         }
@@ -123,7 +123,7 @@ namespace Pdf.Internal
         /// <summary>
         /// A random value in [0, range), so that engines do not all recycle at once.
         /// </summary>
-        public static int bvah(int range)
+        public static int Next(int range)
         {
             lock (random) return range <= 0 ? 0 : random.Next(range);
         }
@@ -165,7 +165,7 @@ namespace Pdf.Internal
     /// </summary>
     internal static class AppHost
     {
-        internal enum pfwb
+        internal enum StopOrder
         {
             Startup = 0,
             Normal = 1,
@@ -173,22 +173,22 @@ namespace Pdf.Internal
             Last = 3
         }
 
-        internal interface pfwc
+        internal interface IService
         {
-            pfwb ServiceOrder { get; }
+            StopOrder ServiceOrder { get; }
 
             void Start();
 
             void Stop();
         }
 
-        private static readonly List<pfwc> services = new List<pfwc>();
+        private static readonly List<IService> services = new List<IService>();
         private static bool hooked;
 
         /// <summary>
         /// Registers and starts a service.
         /// </summary>
-        public static void ybhg(pfwc service)
+        public static void Register(IService service)
         {
             lock (services)
             {
@@ -208,15 +208,15 @@ namespace Pdf.Internal
 
         private static void Shutdown()
         {
-            pfwe.RunAll();
-            pfwc[] list;
+            ShutdownCallbacks.RunAll();
+            IService[] list;
             lock (services)
             {
                 list = services.ToArray();
                 services.Clear();
             }
             Array.Sort(list, (a, b) => b.ServiceOrder.CompareTo(a.ServiceOrder));
-            foreach (pfwc service in list)
+            foreach (IService service in list)
             {
                 try { service.Stop(); } catch (Exception ex) { Logger.Log("Service stop failed: " + ex.Message); }
             }
@@ -225,30 +225,30 @@ namespace Pdf.Internal
         /// <summary>
         /// Callbacks run when the application shuts down.
         /// </summary>
-        internal static class pfwe
+        internal static class ShutdownCallbacks
         {
-            private static readonly List<KeyValuePair<System.Action, pfwb>> callbacks = new List<KeyValuePair<System.Action, pfwb>>();
+            private static readonly List<KeyValuePair<System.Action, StopOrder>> callbacks = new List<KeyValuePair<System.Action, StopOrder>>();
 
-            public static void ybhg(System.Action callback, pfwb order)
+            public static void Add(System.Action callback, StopOrder order)
             {
                 lock (services) Hook();
-                lock (callbacks) callbacks.Add(new KeyValuePair<System.Action, pfwb>(callback, order));
+                lock (callbacks) callbacks.Add(new KeyValuePair<System.Action, StopOrder>(callback, order));
             }
 
-            public static void pfte(System.Action callback)
+            public static void Remove(System.Action callback)
             {
                 lock (callbacks) callbacks.RemoveAll(c => c.Key == callback);
             }
 
             internal static void RunAll()
             {
-                KeyValuePair<System.Action, pfwb>[] list;
+                KeyValuePair<System.Action, StopOrder>[] list;
                 lock (callbacks)
                 {
                     list = callbacks.OrderBy(c => c.Value).ToArray();
                     callbacks.Clear();
                 }
-                foreach (KeyValuePair<System.Action, pfwb> c in list)
+                foreach (KeyValuePair<System.Action, StopOrder> c in list)
                 {
                     try { c.Key(); } catch (Exception ex) { Logger.Log("Shutdown callback failed: " + ex.Message); }
                 }

@@ -57,11 +57,11 @@ namespace Pdf.Internal
                     annot["A"] = action;
                 }
                 page.Document.pyay().AddObject(annot);
-                PdfArray annots = page.ngkx().GetDictionary<PdfArray>("Annots", false);
+                PdfArray annots = page.GetDictionary().GetDictionary<PdfArray>("Annots", false);
                 if (annots == null)
                 {
                     annots = new PdfArray();
-                    page.ngkx()["Annots"] = annots;
+                    page.GetDictionary()["Annots"] = annots;
                 }
                 annots.Add(annot);
             }

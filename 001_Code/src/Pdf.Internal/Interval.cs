@@ -9,32 +9,32 @@ namespace Pdf.Internal
     /// </summary>
     internal class Interval
     {
-        public int sayv;
-        public int sayw;
+        public int start;
+        public int end;
 
         public Interval(int start, int end)
         {
-            this.sayv = start;
-            this.sayw = end;
+            this.start = start;
+            this.end = end;
         }
 
-        public int Start { get { return sayv; } }
+        public int Start { get { return start; } }
 
-        public int End { get { return sayw; } }
+        public int End { get { return end; } }
 
         // The same range seen as a vertical band (top, bottom).
-        public int mqux { get { return sayv; } set { sayv = value; } }
+        public int Top { get { return start; } set { start = value; } }
 
-        public int mquy { get { return sayw; } set { sayw = value; } }
+        public int Bottom { get { return end; } set { end = value; } }
 
         public virtual Interval Clone()
         {
-            return hfhy();
+            return Copy();
         }
 
-        public virtual Interval hfhy()
+        public virtual Interval Copy()
         {
-            return new Interval(sayv, sayw);
+            return new Interval(start, end);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Pdf.Internal
         /// nothing is left. A plain interval has no content besides its range: union keeps it, subtraction
         /// removes it.
         /// </summary>
-        protected virtual bool emci(Interval other, bool union)
+        protected virtual bool Combine(Interval other, bool union)
         {
             return union;
         }
@@ -50,7 +50,7 @@ namespace Pdf.Internal
         /// <summary>
         /// Whether this interval carries the same content as other (so that touching ones merge).
         /// </summary>
-        protected virtual bool mysl(Interval other)
+        protected virtual bool HasSameContent(Interval other)
         {
             return true;
         }
@@ -58,11 +58,11 @@ namespace Pdf.Internal
         /// <summary>
         /// Unites (union) or subtracts (!union) the intervals of second from those of first, in place.
         /// </summary>
-        public static void emci<T>(List<T> first, List<T> second, bool union) where T : Interval
+        public static void Combine<T>(List<T> first, List<T> second, bool union) where T : Interval
         {
             List<int> points = new List<int>();
-            foreach (T i in first) { points.Add(i.sayv); points.Add(i.sayw); }
-            foreach (T i in second) { points.Add(i.sayv); points.Add(i.sayw); }
+            foreach (T i in first) { points.Add(i.start); points.Add(i.end); }
+            foreach (T i in second) { points.Add(i.start); points.Add(i.end); }
             points.Sort();
             List<T> result = new List<T>();
             for (int k = 0; k + 1 < points.Count; k++)
@@ -75,7 +75,7 @@ namespace Pdf.Internal
                 if (a != null)
                 {
                     piece = Slice(a, start, end);
-                    if (b != null && !piece.emci(Slice(b, start, end), union)) piece = null;
+                    if (b != null && !piece.Combine(Slice(b, start, end), union)) piece = null;
                 }
                 else if (b != null && union)
                 {
@@ -93,14 +93,14 @@ namespace Pdf.Internal
         /// </summary>
         public static void pybb<T>(List<T> list) where T : Interval
         {
-            list.RemoveAll(i => i.sayw <= i.sayv);
-            list.Sort((x, y) => x.sayv.CompareTo(y.sayv));
+            list.RemoveAll(i => i.end <= i.start);
+            list.Sort((x, y) => x.start.CompareTo(y.start));
             for (int k = 0; k + 1 < list.Count; )
             {
                 T current = list[k], next = list[k + 1];
-                if (next.sayv <= current.sayw && current.mysl(next))
+                if (next.start <= current.end && current.HasSameContent(next))
                 {
-                    if (next.sayw > current.sayw) current.sayw = next.sayw;
+                    if (next.end > current.end) current.end = next.end;
                     list.RemoveAt(k + 1);
                 }
                 else
@@ -114,22 +114,22 @@ namespace Pdf.Internal
         {
             foreach (T i in list)
             {
-                if (i.sayv <= start && i.sayw >= end) return i;
+                if (i.start <= start && i.end >= end) return i;
             }
             return null;
         }
 
         private static T Slice<T>(T source, int start, int end) where T : Interval
         {
-            T copy = (T)source.hfhy();
-            copy.sayv = start;
-            copy.sayw = end;
+            T copy = (T)source.Copy();
+            copy.start = start;
+            copy.end = end;
             return copy;
         }
 
         public override string ToString()
         {
-            return string.Format("[{0}, {1})", sayv, sayw);
+            return string.Format("[{0}, {1})", start, end);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Pdf.Internal
         /// <summary>
         /// The empty array of T.
         /// </summary>
-        public static readonly T[] giai = new T[0];
+        public static readonly T[] Empty = new T[0];
     }
 
     internal static class KeyNormalizer
@@ -87,7 +87,7 @@ namespace Pdf.Internal
         /// <summary>
         /// An anchor name as a key: URL-decoded, trimmed, lower case.
         /// </summary>
-        public static string tsme(string name)
+        public static string Normalize(string name)
         {
             if (name == null) return null;
             return Uri.UnescapeDataString(name).Trim().ToLowerInvariant();
@@ -142,41 +142,41 @@ namespace Pdf.Internal
 
     /// <summary>
     /// A table whose header and footer rows repeat on every page it spans (in CSS pixels of the page):
-    /// sicf..sicg the table, rwmc the start of its body, rwme the header height, rwmf the footer height.
-    /// rwmg is the table's box (marked while a page break runs through it).
+    /// Top..Bottom the table, BodyTop the start of its body, HeaderHeight the header height, FooterHeight the footer height.
+    /// Table is the table's box (marked while a page break runs through it).
     /// </summary>
     internal class LayoutSpan
     {
-        public HtmlBox rwmg;
-        public int sicf;
-        public int sicg;
-        public int rwmc;
-        public int rwme;
-        public int rwmf;
+        public HtmlBox Table;
+        public int Top;
+        public int Bottom;
+        public int BodyTop;
+        public int HeaderHeight;
+        public int FooterHeight;
 
         public LayoutSpan(HtmlBox table, int top, int bottom, int headerHeight, int footerHeight)
         {
-            rwmg = table;
-            sicf = top;
-            sicg = bottom;
-            rwme = headerHeight;
-            rwmf = footerHeight;
-            rwmc = top + headerHeight;
+            Table = table;
+            Top = top;
+            Bottom = bottom;
+            HeaderHeight = headerHeight;
+            FooterHeight = footerHeight;
+            BodyTop = top + headerHeight;
         }
 
         // The end of the table body (where the footer starts).
-        public int pinh { get { return sicg - rwmf; } }
+        public int BodyBottom { get { return Bottom - FooterHeight; } }
 
         /// <summary>Height added at the top of a continuation page (the repeated header).</summary>
-        public int Height { get { return rwme; } }
+        public int Height { get { return HeaderHeight; } }
 
-        public int HeadOffset { get { return rwme; } }
+        public int HeadOffset { get { return HeaderHeight; } }
 
-        public int HeadExtent { get { return rwme; } }
+        public int HeadExtent { get { return HeaderHeight; } }
 
-        public int TailOffset { get { return rwmf; } }
+        public int TailOffset { get { return FooterHeight; } }
 
-        public int TailExtent { get { return rwmf; } }
+        public int TailExtent { get { return FooterHeight; } }
 
         private readonly List<HtmlElement> links = new List<HtmlElement>();
 
@@ -188,7 +188,7 @@ namespace Pdf.Internal
             foreach (HtmlElement e in elements)
             {
                 Rectangle b = e.Box.Bounds;
-                if ((b.Top >= sicf && b.Bottom <= rwmc) || (b.Top >= pinh && b.Bottom <= sicg)) links.Add(e);
+                if ((b.Top >= Top && b.Bottom <= BodyTop) || (b.Top >= BodyBottom && b.Bottom <= Bottom)) links.Add(e);
             }
         }
 
@@ -200,9 +200,9 @@ namespace Pdf.Internal
             foreach (HtmlElement e in links)
             {
                 Rectangle b = e.Box.Bounds;
-                bool inHead = b.Top >= sicf && b.Bottom <= rwmc;
+                bool inHead = b.Top >= Top && b.Bottom <= BodyTop;
                 if (inHead != head) continue;
-                int shift = head ? offset - (b.Top - sicf) : offset - (b.Top - pinh);
+                int shift = head ? offset - (b.Top - Top) : offset - (b.Top - BodyBottom);
                 e.CreateRepeatedLink(layouter, pageSlice, shift).Render(cache);
             }
         }

@@ -20,23 +20,5 @@ namespace Pdf.Internal
             this.CopyTo(items);
             return items;
         }
-
-        // Adds an item.
-        public void xkvi(T item)
-        {
-            this.Add(item);
-        }
-
-        // Removes an item.
-        public void rkdj(T item)
-        {
-            this.Remove(item);
-        }
-
-        // Returns true if the set holds the item.
-        public bool lpog(T item)
-        {
-            return this.Contains(item);
-        }
     }
 }

@@ -4,31 +4,31 @@ namespace Pdf.Internal
     public class PdfObjectKey
     {
         // Object number.
-        internal int mumg;
+        internal int Number;
 
         // Generation number.
-        internal int lixe;
+        internal int Generation;
 
         public PdfObjectKey(int number, int generation)
         {
-            this.mumg = number;
-            this.lixe = generation;
+            this.Number = number;
+            this.Generation = generation;
         }
 
         public override bool Equals(object obj)
         {
             PdfObjectKey other = obj as PdfObjectKey;
-            return other != null && other.mumg == this.mumg && other.lixe == this.lixe;
+            return other != null && other.Number == this.Number && other.Generation == this.Generation;
         }
 
         public override int GetHashCode()
         {
-            return (this.mumg * 397) ^ this.lixe;
+            return (this.Number * 397) ^ this.Generation;
         }
 
         public override string ToString()
         {
-            return string.Format("{0} {1}", this.mumg, this.lixe);
+            return string.Format("{0} {1}", this.Number, this.Generation);
         }
     }
 }

@@ -147,7 +147,7 @@ namespace Pdf.Internal
                 foreach (PdfObject2 obj in new List<PdfObject2>(this.Document.GetObjects()))
                 {
                     if (obj == this.encryptDictionary || obj.IndirectObject == null || (obj is PdfStream && ((PdfStream)obj).TypeName == "XRef")) continue;
-                    Decrypt(obj, security, obj.IndirectObject.mumg, obj.IndirectObject.lixe);
+                    Decrypt(obj, security, obj.IndirectObject.Number, obj.IndirectObject.Generation);
                 }
             }
             // Object streams are read once decrypted; an object read after one of them is put back where its

@@ -183,11 +183,11 @@ namespace Pdf.Internal
 (object)inline.Parent != (object)currentInline)
                 throw new InvalidOperationException();
             currentInline = inline;
-            lineBuilder.AppendRun(Token.CreateOpen(inline.iwgj().iwgl().Left));
+            lineBuilder.AppendRun(Token.CreateOpen(inline.GetEffectiveStyle().GetMarginBorderPadding().Left));
         }
         public void EndBlock()
         {
-            lineBuilder.AppendRun(Token.CreateClose(currentInline.iwgj().iwgl().Right));
+            lineBuilder.AppendRun(Token.CreateClose(currentInline.GetEffectiveStyle().GetMarginBorderPadding().Right));
             currentInline = currentInline.Parent;
             if (
               (object)currentInline == (object)content)
@@ -270,7 +270,7 @@ namespace Pdf.Internal
             node = node.Parent;
             while (node != null && node.IsInline)
             {
-                AcmPadding padding = node.iwgl();
+                AcmPadding padding = node.GetMarginBorderPadding();
                 left += padding.Left;
                 right += padding.Right;
                 node = node.Parent;
@@ -291,7 +291,7 @@ namespace Pdf.Internal
             float leftPadding = 0;
             float rightPadding = 0;
             GetInlinePadding(target, out leftPadding, out rightPadding);
-            AcmStyle style = target.iwgj();
+            AcmStyle style = target.GetEffectiveStyle();
             List<CellBorderBuilder> fragments = new List<CellBorderBuilder>();
             for (int index = first; index < last; index++)
             {
@@ -497,7 +497,7 @@ null;
         {
             if ((object)target == (object)content)
                 verticalShift = Math.Max(0, ComputeVerticalShift());
-            AcmHorizontalAlign align = content.iqjs();
+            AcmHorizontalAlign align = content.GetHorizontalAlign();
             if (align != AcmHorizontalAlign.Left)
             {
                 for (int index = 0; index < items.Count; index++)
@@ -516,7 +516,7 @@ null;
         {
             if (items.Count == 0)
                 return 0;
-            AcmVerticalAlign align = content.iqjt();
+            AcmVerticalAlign align = content.GetVerticalAlign();
             if (align == AcmVerticalAlign.Top)
                 return 0;
             if (spacerHeight + seekGap == 0)
@@ -550,7 +550,7 @@ null;
                 while (enumerator.MoveNext())
                 {
                     AcmContent child = enumerator.Current;
-                    if (child.iwgm())
+                    if (child.IsPositioned())
                         return false;
                     if (child is AcmPageBreak)
                         return false;
@@ -639,7 +639,7 @@ null, Magnification.Zoom400, null));
                     item.SetContainerAndBounds(line, new RectangleF(0, y, line.Width,
 0));
                     nested.LayoutBlock(line, y);
-                    nested = nested.Content.iwgk().Flow;
+                    nested = nested.Content.GetRenderNode().Flow;
                     index++;
                     item = items[index];
                     line = nested.CurrentLine.Parent;
@@ -750,7 +750,7 @@ new RectangleF(0, y, line.Width, endOffset - y), 0, 0, 0, null, Magnification.Zo
             }
             if (sizedStart != null)
                 contentHeight += Math.Max(y - sizedStart.Value, 0);
-            height = content.iwgj().Height;
+            height = content.GetEffectiveStyle().Height;
             if (height != null &&
               height.Value > contentHeight)
             {

@@ -15,14 +15,14 @@ namespace VELTELIX.Base
         private IItemContainer items;
 
         // Sets the owner (called by BaseObjectCollection).
-        internal void pbbh(BaseObject newOwner)
+        internal void SetOwner(BaseObject newOwner)
         {
             this.owner = newOwner;
             if (newOwner == null) this.itemIndex = -1;
         }
 
         // Sets the index in the owner's collection.
-        internal void pbbg(int index)
+        internal void SetItemIndex(int index)
         {
             this.itemIndex = index;
         }
@@ -38,7 +38,7 @@ namespace VELTELIX.Base
         }
 
         // Returns the owner as T.
-        internal T pbbk<T>() where T : class
+        internal T GetOwner<T>() where T : class
         {
             return this.owner as T;
         }
@@ -55,7 +55,7 @@ namespace VELTELIX.Base
 
         // Returns true if this object is the given object or lies inside it (the given object is
         // this object or one of its ancestors).
-        internal bool pbbl(BaseObject other)
+        internal bool IsInside(BaseObject other)
         {
             for (BaseObject item = this; item != null; item = item.owner)
             {
@@ -65,12 +65,12 @@ namespace VELTELIX.Base
         }
 
         // Returns the nearest object that is an ancestor (or self) of both.
-        internal static T pbbm<T>(T first, T second) where T : BaseObject
+        internal static T FindCommonAncestor<T>(T first, T second) where T : BaseObject
         {
             for (BaseObject item = first; item != null; item = item.owner)
             {
                 T candidate = item as T;
-                if (candidate != null && second.pbbl(candidate)) return candidate;
+                if (candidate != null && second.IsInside(candidate)) return candidate;
             }
             return null;
         }
@@ -87,13 +87,13 @@ namespace VELTELIX.Base
         }
 
         // True if the object has child items.
-        internal bool ofbk
+        internal bool HasChildItems
         {
             get { return this.HasItems; }
         }
 
         // The child items.
-        internal IItemContainer ofbl
+        internal IItemContainer ChildItems
         {
             get { return this.Items; }
         }
@@ -116,9 +116,9 @@ namespace VELTELIX.Base
         internal static void SetChild<T>(ref T field, T value, BaseObject newOwner) where T : BaseObject
         {
             if (object.ReferenceEquals(field, value)) return;
-            if (field != null && field.owner == newOwner) field.pbbh(null);
+            if (field != null && field.owner == newOwner) field.SetOwner(null);
             field = value;
-            if (value != null) value.pbbh(newOwner);
+            if (value != null) value.SetOwner(newOwner);
         }
 
         internal static void SetOwnedValue<T>(ref T field, T value, BaseObject newOwner) where T : BaseObject
@@ -127,7 +127,7 @@ namespace VELTELIX.Base
         }
 
         // Writes the object to the output.
-        internal void pbbe(object output)
+        internal void WriteObject(object output)
         {
             this.WriteContent(output);
         }

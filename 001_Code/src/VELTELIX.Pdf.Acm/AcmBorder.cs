@@ -124,19 +124,19 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // The space the four sides take, as a padding.
-        internal AcmPadding mluc()
+        internal AcmPadding GetWidths()
         {
             return new AcmPadding(this.left.Width, this.top.Width, this.right.Width, this.bottom.Width);
         }
 
         // The sides in the order left, top, right, bottom (the order of TextAlignment's side values).
-        internal AcmLineInfo[] kugk()
+        internal AcmLineInfo[] GetSides()
         {
             return new AcmLineInfo[] { this.left, this.top, this.right, this.bottom };
         }
 
         // True if all four sides are drawn with the same line (the border is then one closed path).
-        internal bool kugl()
+        internal bool IsUniform()
         {
             return this.left.Style != AcmLineStyle.None && this.left.SameAs(this.top) && this.left.SameAs(this.right) && this.left.SameAs(this.bottom);
         }

@@ -89,12 +89,6 @@ namespace VELTELIX.Pdf.Acm
             set { this.styleSheet = value; }
         }
 
-        // Index of this content in its parent's children.
-        internal int ofbm
-        {
-            get { return this.ItemIndex; }
-        }
-
         internal bool IsBlock
         {
             get { return this is AcmBlock; }
@@ -149,7 +143,7 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // The own style of this content for a layout: Style completed by ApplyStyle.
-        internal AcmStyle iqjr()
+        internal AcmStyle CreateOwnStyle()
         {
             this.ownStyle = this.Style.Clone();
             this.ApplyStyle(this.ownStyle);
@@ -157,46 +151,46 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // Takes the style merged from the own, the named and the parent's style.
-        internal virtual void lvvt(AcmStyle style)
+        internal virtual void SetEffectiveStyle(AcmStyle style)
         {
             if (style.Display == null) style.Display = AcmDisplay.Visible;
             this.effectiveStyle = style;
         }
 
         // The style in effect (after a layout; the own style before).
-        internal AcmStyle iwgj()
+        internal AcmStyle GetEffectiveStyle()
         {
             return this.effectiveStyle ?? this.GetOwnStyle();
         }
 
         // Margin, border and padding together.
-        internal AcmPadding iwgl()
+        internal AcmPadding GetMarginBorderPadding()
         {
-            return this.iwgj().iwgl();
+            return this.GetEffectiveStyle().GetMarginBorderPadding();
         }
 
         // True if the block is placed at the position its style gives (Top/Left) instead of in the flow.
-        internal bool iwgm()
+        internal bool IsPositioned()
         {
-            AcmStyle style = this.iwgj();
+            AcmStyle style = this.GetEffectiveStyle();
             return style.Top != null || style.Left != null;
         }
 
         // True if the block's size must be measured exactly when it is arranged: it draws a border.
-        internal bool iwgn()
+        internal bool DrawsBorder()
         {
-            return this.iwgj().Border.IsVisible;
+            return this.GetEffectiveStyle().Border.IsVisible;
         }
 
-        internal AcmHorizontalAlign iqjs()
+        internal AcmHorizontalAlign GetHorizontalAlign()
         {
-            AcmHorizontalAlign? align = this.iwgj().HorizontalAlign;
+            AcmHorizontalAlign? align = this.GetEffectiveStyle().HorizontalAlign;
             return align ?? AcmHorizontalAlign.Left;
         }
 
-        internal AcmVerticalAlign iqjt()
+        internal AcmVerticalAlign GetVerticalAlign()
         {
-            AcmVerticalAlign? align = this.iwgj().VerticalAlign;
+            AcmVerticalAlign? align = this.GetEffectiveStyle().VerticalAlign;
             return align ?? AcmVerticalAlign.Top;
         }
 
@@ -205,18 +199,18 @@ namespace VELTELIX.Pdf.Acm
         #region Layout
 
         // The render node of the last layout.
-        internal ContentRenderNode iwgk()
+        internal ContentRenderNode GetRenderNode()
         {
             return this.renderNode;
         }
 
         // Lays out this content and its children under the parent's render node.
-        internal virtual void vyve(ContentRenderNode parentNode)
+        internal virtual void LayOut(ContentRenderNode parentNode)
         {
             ContentRenderNode node = this.StartLayout(parentNode);
             bool inline = this.IsInline && !node.IsSuppressed;
             if (inline) node.Flow.BeginBlock(this);
-            this.vypn(node);
+            this.AddOwnItems(node);
             this.LayoutChildren(node);
             if (inline) node.Flow.EndBlock();
             node.EndLayout();
@@ -235,12 +229,12 @@ namespace VELTELIX.Pdf.Acm
         {
             foreach (AcmContent child in this.Children)
             {
-                child.vyve(node);
+                child.LayOut(node);
             }
         }
 
         // Adds this content's own items (text, breaks) to the flow.
-        internal virtual void vypn(ContentRenderNode node)
+        internal virtual void AddOwnItems(ContentRenderNode node)
         {
         }
 
@@ -273,13 +267,13 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // After the layout: applies the style's colours to what the contents add outside the page content.
-        internal void iwgq()
+        internal void ApplyColors()
         {
             this.ForEachLaidOut(delegate (AcmContent content, ContentRenderNode node) { content.ApplyColor(node); });
         }
 
         // After the arrangement: records on which pages each content is (AcmPageEventArgs).
-        internal void iwgr()
+        internal void MarkPages()
         {
             this.ForEachLaidOut(delegate (AcmContent content, ContentRenderNode node)
             {
@@ -290,13 +284,13 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // Before the text is drawn: draws borders and adds the contents' objects to the document.
-        internal void iwgs()
+        internal void AddAllToDocument()
         {
             this.ForEachLaidOut(delegate (AcmContent content, ContentRenderNode node) { content.AddToDocument(node); });
         }
 
         // After the text is drawn: adds annotations (links, form fields).
-        internal void iwgu()
+        internal void EmitAnnotations()
         {
             this.ForEachLaidOut(delegate (AcmContent content, ContentRenderNode node) { content.EmitAnnotation(node); });
         }
@@ -308,7 +302,7 @@ namespace VELTELIX.Pdf.Acm
         // Draws the background and the border of each part of the content (one part per page or column it is on).
         internal virtual void AddToDocument(ContentRenderNode node)
         {
-            AcmStyle style = this.iwgj();
+            AcmStyle style = this.GetEffectiveStyle();
             bool background = !style.BackgroundColor.IsEmpty && style.BackgroundColor.A > 0;
             if (!(background || style.Border.IsVisible) || style.Display != AcmDisplay.Visible) return;
             CellBorderBuilder[] runs = node.GetPageRuns();

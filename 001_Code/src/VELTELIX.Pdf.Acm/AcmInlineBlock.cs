@@ -16,12 +16,12 @@ namespace VELTELIX.Pdf.Acm
 
         internal float LayoutWidth
         {
-            get { return this.iwgj().Width ?? 0f; }
+            get { return this.GetEffectiveStyle().Width ?? 0f; }
         }
 
         internal float LayoutHeight
         {
-            get { return this.iwgj().Height ?? 0f; }
+            get { return this.GetEffectiveStyle().Height ?? 0f; }
         }
 
         // The line the box stands in and the box's lower left corner in the line's coordinates (inches).
@@ -34,12 +34,12 @@ namespace VELTELIX.Pdf.Acm
             RectangleF[] rectangles = runs[0].GetRectangles();
             if (rectangles.Length == 0) return false;
             box = node.GetStartItem();
-            location = new PointF(rectangles[0].Left + this.iwgl().Left, box.Bounds.Top + box.LineWidth);
+            location = new PointF(rectangles[0].Left + this.GetMarginBorderPadding().Left, box.Bounds.Top + box.LineWidth);
             return true;
         }
 
         // The box sits on the baseline of its line.
-        internal override void vypn(ContentRenderNode node)
+        internal override void AddOwnItems(ContentRenderNode node)
         {
             node.Flow.AddObject(this, this.LayoutWidth, this.LayoutHeight, 0f, this.LayoutHeight);
         }

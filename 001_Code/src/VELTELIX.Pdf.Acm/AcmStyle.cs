@@ -179,21 +179,21 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // The whole space between the box's outer edge and its contents: margin, border and padding.
-        internal AcmPadding iwgl()
+        internal AcmPadding GetMarginBorderPadding()
         {
-            return this.Margin + this.Border.mluc() + this.Padding;
+            return this.Margin + this.Border.GetWidths() + this.Padding;
         }
 
         internal AcmPadding GetPadding()
         {
-            return this.iwgl();
+            return this.GetMarginBorderPadding();
         }
 
         internal AcmStyle Clone()
         {
             AcmStyle clone = (AcmStyle)this.MemberwiseClone();
             clone._m_styleSheet = null;
-            clone.pbbh(null);
+            clone.SetOwner(null);
             if (this.margin != null) clone.margin = (AcmPadding)this.margin.Clone();
             if (this.padding != null) clone.padding = (AcmPadding)this.padding.Clone();
             if (this.border != null) clone.border = (AcmBorder)this.border.Clone();
@@ -203,7 +203,7 @@ namespace VELTELIX.Pdf.Acm
         // Merges two styles: the values set in style win, the others come from baseStyle - all of them
         // (a named style), or only the inherited ones (font, colour, line height, alignment, spacing, display) when
         // inheritedOnly (the parent's style). Returns a new style.
-        internal static AcmStyle emci(AcmStyle baseStyle, AcmStyle style, bool inheritedOnly)
+        internal static AcmStyle Merge(AcmStyle baseStyle, AcmStyle style, bool inheritedOnly)
         {
             AcmStyle result = style != null ? style.Clone() : new AcmStyle();
             if (baseStyle == null) return result;

@@ -32,7 +32,7 @@ namespace VELTELIX.Pdf.Acm
             foreach (AcmContent child in this.Children)
             {
                 if (!(child is AcmTableRow)) throw new Exception("An AcmTable can only contain AcmTableRow objects.");
-                child.vyve(node);
+                child.LayOut(node);
             }
         }
 
@@ -49,7 +49,7 @@ namespace VELTELIX.Pdf.Acm
 
         internal void CompleteLayout()
         {
-            this.iwgk().EndLayout();
+            this.GetRenderNode().EndLayout();
         }
     }
 
@@ -67,7 +67,7 @@ namespace VELTELIX.Pdf.Acm
         // The index of the row in its table.
         internal int Index
         {
-            get { return this.ofbm; }
+            get { return this.ItemIndex; }
         }
 
         // The cells are laid out in the table's flow.
@@ -94,8 +94,8 @@ namespace VELTELIX.Pdf.Acm
                 while (column < cells.Length && cells[column] != null) column++;
                 if (column >= cells.Length) throw new Exception("A table row has more cells than the table has columns.");
                 cell.ColumnIndex = column;
-                cell.vyve(node);
-                cells[column] = (TableCellLayout)cell.iwgk().Flow;
+                cell.LayOut(node);
+                cells[column] = (TableCellLayout)cell.GetRenderNode().Flow;
                 column += cell.ColSpan;
             }
             layout.SetPosition(layout.ArrangeRow(layout, top, this, cells));

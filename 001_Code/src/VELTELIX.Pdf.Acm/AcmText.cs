@@ -43,7 +43,7 @@ namespace VELTELIX.Pdf.Acm
         {
             for (AcmContent content = this; content.Parent != null && !content.IsBlock; content = content.Parent)
             {
-                int index = content.ofbm + (start ? -1 : 1);
+                int index = content.ItemIndex + (start ? -1 : 1);
                 if (index < 0 || index >= content.Parent.Children.Count) continue;
                 AcmContent sibling = content.Parent.Children[index];
                 return sibling.IsBlock || (start && sibling is AcmLineBreak);
@@ -52,30 +52,30 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // The width of the laid-out text: its widest line, in points.
-        internal float iwgt()
+        internal float GetLaidOutWidth()
         {
             float width = 0;
             foreach (RectangleF rectangle in this.GetLaidOutRectangles())
             {
                 width = Math.Max(width, rectangle.Width);
             }
-            return AcmUnit.oykj(width);
+            return AcmUnit.InchesToPoints(width);
         }
 
         // The height of the laid-out text: the height of its lines, in points.
-        internal float rihy()
+        internal float GetLaidOutHeight()
         {
             float height = 0;
             foreach (RectangleF rectangle in this.GetLaidOutRectangles())
             {
                 height += rectangle.Height;
             }
-            return AcmUnit.oykj(height);
+            return AcmUnit.InchesToPoints(height);
         }
 
         private RectangleF[] GetLaidOutRectangles()
         {
-            ContentRenderNode node = this.iwgk();
+            ContentRenderNode node = this.GetRenderNode();
             CellBorderBuilder[] runs = node == null ? null : node.GetPageRuns();
             List<RectangleF> rectangles = new List<RectangleF>();
             if (runs != null)
@@ -88,19 +88,19 @@ namespace VELTELIX.Pdf.Acm
         // A length in glyph space units (1/1000 em) of a font of the given size (points), in inches.
         internal static float hrel(float fontSize, float units)
         {
-            return AcmUnit.oyki(units * fontSize / 1000f);
+            return AcmUnit.PointsToInches(units * fontSize / 1000f);
         }
 
         // A length in inches in glyph space units of a font of the given size: the reverse of hrel.
         internal static float ScaleWidth(float fontSize, float width)
         {
-            return AcmUnit.oykj(width) * 1000f / fontSize;
+            return AcmUnit.InchesToPoints(width) * 1000f / fontSize;
         }
 
-        internal override void vypn(ContentRenderNode node)
+        internal override void AddOwnItems(ContentRenderNode node)
         {
             if (string.IsNullOrEmpty(this.text)) return;
-            AcmStyle style = this.iwgj();
+            AcmStyle style = this.GetEffectiveStyle();
             PdfFont font = PdfFont.Create(style.FontName, style.FontSize, style.FontStyle, false);
             FontMetrics metrics = (FontMetrics)font.GetFontInfo();
             float size = font.Size;

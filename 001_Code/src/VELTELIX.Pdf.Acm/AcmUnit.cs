@@ -10,30 +10,30 @@ namespace VELTELIX.Pdf.Acm
         internal const float PointsPerInch = 72f;
 
         // Inches to points.
-        internal static float oykj(float value)
+        internal static float InchesToPoints(float value)
         {
             return value * PointsPerInch;
         }
 
-        internal static PointF oykj(PointF value)
+        internal static PointF InchesToPoints(PointF value)
         {
             return new PointF(value.X * PointsPerInch, value.Y * PointsPerInch);
         }
 
         // Points to inches.
-        internal static float oyki(float value)
+        internal static float PointsToInches(float value)
         {
             return value / PointsPerInch;
         }
 
         internal static float ToPoints(float value)
         {
-            return oykj(value);
+            return InchesToPoints(value);
         }
 
         internal static PointF ToPoints(PointF value)
         {
-            return oykj(value);
+            return InchesToPoints(value);
         }
     }
 }

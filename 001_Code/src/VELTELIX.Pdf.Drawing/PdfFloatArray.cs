@@ -24,13 +24,13 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // The values.
-        internal float[] fery()
+        internal float[] GetArray()
         {
             return this.values;
         }
 
         // Called after a value changed.
-        internal virtual void ferx()
+        internal virtual void OnChanged()
         {
         }
 
@@ -42,7 +42,7 @@ namespace VELTELIX.Pdf.Drawing
         public void SetValues(float[] newValues)
         {
             if (newValues != null) Array.Copy(newValues, this.values, Math.Min(newValues.Length, this.values.Length));
-            this.ferx();
+            this.OnChanged();
         }
 
         // True if every value is 0.
@@ -68,7 +68,7 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // Formats the values as "Name1=v1, Name2=v2".
-        internal string yhnf(string[] names)
+        internal string Format(string[] names)
         {
             StringBuilder text = new StringBuilder();
             for (int i = 0; i < this.values.Length; i++)

@@ -29,12 +29,12 @@ namespace VELTELIX.Pdf.Drawing
         {
         }
 
-        internal float a { get { return this.fery()[0]; } }
-        internal float b { get { return this.fery()[1]; } }
-        internal float c { get { return this.fery()[2]; } }
-        internal float d { get { return this.fery()[3]; } }
-        internal float e { get { return this.fery()[4]; } }
-        internal float f { get { return this.fery()[5]; } }
+        internal float a { get { return this.GetArray()[0]; } }
+        internal float b { get { return this.GetArray()[1]; } }
+        internal float c { get { return this.GetArray()[2]; } }
+        internal float d { get { return this.GetArray()[3]; } }
+        internal float e { get { return this.GetArray()[4]; } }
+        internal float f { get { return this.GetArray()[5]; } }
 
         public static PdfMatrix NewIdentity()
         {
@@ -50,7 +50,7 @@ namespace VELTELIX.Pdf.Drawing
         {
             get
             {
-                float[] v = this.fery();
+                float[] v = this.GetArray();
                 return v[0] == 1 && v[1] == 0 && v[2] == 0 && v[3] == 1 && v[4] == 0 && v[5] == 0;
             }
         }
@@ -64,8 +64,8 @@ namespace VELTELIX.Pdf.Drawing
         public void Multiply(PdfMatrix other)
         {
             if (other == null) return;
-            float[] m = this.fery();
-            float[] n = other.fery();
+            float[] m = this.GetArray();
+            float[] n = other.GetArray();
             float a = m[0] * n[0] + m[1] * n[2];
             float b = m[0] * n[1] + m[1] * n[3];
             float c = m[2] * n[0] + m[3] * n[2];
@@ -73,7 +73,7 @@ namespace VELTELIX.Pdf.Drawing
             float e = m[4] * n[0] + m[5] * n[2] + n[4];
             float f = m[4] * n[1] + m[5] * n[3] + n[5];
             m[0] = a; m[1] = b; m[2] = c; m[3] = d; m[4] = e; m[5] = f;
-            this.ferx();
+            this.OnChanged();
         }
 
         // Applies a transformation before the current one.
@@ -81,8 +81,8 @@ namespace VELTELIX.Pdf.Drawing
         {
             PdfMatrix result = other.Clone();
             result.Multiply(this);
-            Array.Copy(result.fery(), this.fery(), 6);
-            this.ferx();
+            Array.Copy(result.GetArray(), this.GetArray(), 6);
+            this.OnChanged();
         }
 
         public void Translate(float dx, float dy)
@@ -101,7 +101,7 @@ namespace VELTELIX.Pdf.Drawing
         // The matrix as a PDF array.
         internal PdfArray fesb()
         {
-            return new PdfArray(this.fery());
+            return new PdfArray(this.GetArray());
         }
 
         public void Scale(float sx, float sy)
@@ -116,7 +116,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public PointF Transform(PointF point)
         {
-            float[] m = this.fery();
+            float[] m = this.GetArray();
             return new PointF(m[0] * point.X + m[2] * point.Y + m[4], m[1] * point.X + m[3] * point.Y + m[5]);
         }
 
@@ -130,7 +130,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public static implicit operator System.Drawing.Drawing2D.Matrix(PdfMatrix matrix)
         {
-            float[] m = matrix.fery();
+            float[] m = matrix.GetArray();
             return new System.Drawing.Drawing2D.Matrix(m[0], m[1], m[2], m[3], m[4], m[5]);
         }
 
@@ -146,7 +146,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public override string ToString()
         {
-            return this.yhnf(new string[] { "A", "B", "C", "D", "E", "F" });
+            return this.Format(new string[] { "A", "B", "C", "D", "E", "F" });
         }
     }
 }

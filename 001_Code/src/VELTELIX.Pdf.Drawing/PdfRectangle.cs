@@ -25,10 +25,10 @@ namespace VELTELIX.Pdf.Drawing
         {
         }
 
-        public float Left { get { return this.fery()[0]; } set { this.fery()[0] = value; this.ferx(); } }
-        public float Bottom { get { return this.fery()[1]; } set { this.fery()[1] = value; this.ferx(); } }
-        public float Right { get { return this.fery()[2]; } set { this.fery()[2] = value; this.ferx(); } }
-        public float Top { get { return this.fery()[3]; } set { this.fery()[3] = value; this.ferx(); } }
+        public float Left { get { return this.GetArray()[0]; } set { this.GetArray()[0] = value; this.OnChanged(); } }
+        public float Bottom { get { return this.GetArray()[1]; } set { this.GetArray()[1] = value; this.OnChanged(); } }
+        public float Right { get { return this.GetArray()[2]; } set { this.GetArray()[2] = value; this.OnChanged(); } }
+        public float Top { get { return this.GetArray()[3]; } set { this.GetArray()[3] = value; this.OnChanged(); } }
 
         public float Width
         {
@@ -43,7 +43,7 @@ namespace VELTELIX.Pdf.Drawing
         // The rectangle as a PDF array.
         internal PdfArray fesb()
         {
-            return new PdfArray(this.fery());
+            return new PdfArray(this.GetArray());
         }
 
         public static implicit operator RectangleF(PdfRectangle rect)
@@ -63,7 +63,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public override string ToString()
         {
-            return this.yhnf(new string[] { "Left", "Bottom", "Right", "Top" });
+            return this.Format(new string[] { "Left", "Bottom", "Right", "Top" });
         }
     }
 }

@@ -44,11 +44,6 @@ namespace VELTELIX.Pdf
             return this.dictionary;
         }
 
-        internal PdfDictionary ngkx()
-        {
-            return this.GetDictionary();
-        }
-
         /// <summary>
         /// Gets the document this object belongs to; null if it is not in a document.
         /// </summary>

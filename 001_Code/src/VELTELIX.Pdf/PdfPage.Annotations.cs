@@ -16,7 +16,7 @@ namespace VELTELIX.Pdf
 
         internal AnnotationCollection GetAnnotations()
         {
-            if (annotations == null) annotations = new AnnotationCollection(this, ngkx());
+            if (annotations == null) annotations = new AnnotationCollection(this, GetDictionary());
             return annotations;
         }
 
@@ -24,8 +24,8 @@ namespace VELTELIX.Pdf
         internal void WriteAnnotations()
         {
             if (annotations == null) return;
-            if (annotations.Count == 0) ngkx()["Annots"] = null;
-            else ngkx()["Annots"] = annotations.BuildAnnotsArray();
+            if (annotations.Count == 0) GetDictionary()["Annots"] = null;
+            else GetDictionary()["Annots"] = annotations.BuildAnnotsArray();
         }
     }
 }

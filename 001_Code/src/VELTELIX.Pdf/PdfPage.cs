@@ -42,7 +42,7 @@ namespace VELTELIX.Pdf
         // Reads a rectangle entry of the page or of the page tree nodes it inherits from.
         private PdfRectangle GetInheritedBox(string key)
         {
-            for (PdfDictionary node = this.ngkx(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
+            for (PdfDictionary node = this.GetDictionary(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
             {
                 PdfArray box = node.GetDictionary<PdfArray>(key, false);
                 if (box != null && box.Count >= 4)
@@ -60,7 +60,7 @@ namespace VELTELIX.Pdf
         public PdfRectangle MediaBox
         {
             get { return this.GetInheritedBox("MediaBox") ?? new PdfRectangle(0, 0, PdfPageSizes.Letter.Width * 72f, PdfPageSizes.Letter.Height * 72f); }
-            set { this.ngkx()["MediaBox"] = value.fesb(); }
+            set { this.GetDictionary()["MediaBox"] = value.fesb(); }
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace VELTELIX.Pdf
         public PdfRectangle CropBox
         {
             get { return this.GetInheritedBox("CropBox") ?? this.MediaBox; }
-            set { this.ngkx()["CropBox"] = value.fesb(); }
+            set { this.GetDictionary()["CropBox"] = value.fesb(); }
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace VELTELIX.Pdf
             {
                 PdfRectangle box = this.MediaBox;
                 this.MediaBox = new PdfRectangle(box.Left, box.Bottom, box.Left + value.Width * 72f, box.Bottom + value.Height * 72f);
-                if (this.ngkx().HasKey("CropBox")) this.ngkx()["CropBox"] = null;
+                if (this.GetDictionary().HasKey("CropBox")) this.GetDictionary()["CropBox"] = null;
             }
         }
 
@@ -148,7 +148,7 @@ namespace VELTELIX.Pdf
         // The resources of the page or of the page tree node it inherits them from.
         private PdfDictionary GetInheritedResources()
         {
-            for (PdfDictionary node = this.ngkx(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
+            for (PdfDictionary node = this.GetDictionary(); node != null; node = node.GetDictionary<PdfDictionary>("Parent", false))
             {
                 PdfDictionary resources = node.GetDictionary<PdfDictionary>("Resources", false);
                 if (resources != null) return resources;
@@ -160,7 +160,7 @@ namespace VELTELIX.Pdf
         private byte[] GetStoredContent()
         {
             System.IO.MemoryStream output = new System.IO.MemoryStream();
-            PdfObject2 contents = this.ngkx()["Contents"].Resolved;
+            PdfObject2 contents = this.GetDictionary()["Contents"].Resolved;
             PdfArray list = contents as PdfArray ?? new PdfArray(contents == null ? new PdfObject2[0] : new PdfObject2[] { contents });
             foreach (PdfObject2 item in list)
             {

@@ -6,20 +6,20 @@ namespace VELTELIX.Pdf.Acm {
         public AcmParagraph(params AcmContent[] children)
             : base(children){}
 
-        internal override void lvvt(AcmStyle style)
+        internal override void SetEffectiveStyle(AcmStyle style)
         {
-            base.lvvt(style);
-            float? spacing = iwgj().ParagraphSpacing;
+            base.SetEffectiveStyle(style);
+            float? spacing = GetEffectiveStyle().ParagraphSpacing;
             if (spacing == null)
                 spacing = 0.14f;
             AcmPadding margin = this.Style.Margin;
             if (margin.IsEmpty)
             {
-                margin = iwgj().Margin;
+                margin = GetEffectiveStyle().Margin;
                 if (margin.IsEmpty)
                 {
                     margin = new AcmPadding();
-                    iwgj().Margin = margin;
+                    GetEffectiveStyle().Margin = margin;
                 }
                 margin.Bottom = spacing.Value;
             }

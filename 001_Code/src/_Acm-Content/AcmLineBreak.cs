@@ -6,7 +6,7 @@ namespace VELTELIX.Pdf.Acm {
     /// </summary>
     public class AcmLineBreak
         : AcmContent, IFormElement {
-        internal override void vypn(ContentRenderNode node) {
+        internal override void AddOwnItems(ContentRenderNode node) {
             node.Flow.FlushContent();
         }
 

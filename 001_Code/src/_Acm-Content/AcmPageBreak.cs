@@ -3,7 +3,7 @@ using Pdf.Internal;
 namespace VELTELIX.Pdf.Acm {
     public class AcmPageBreak
         : AcmContent, IFormElement {
-        internal override void vypn(ContentRenderNode node) {
+        internal override void AddOwnItems(ContentRenderNode node) {
             node.Flow.FlushContent();
             node.Flow.FillLines();   // Break the page.
         }

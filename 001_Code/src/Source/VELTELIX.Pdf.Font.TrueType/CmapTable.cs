@@ -30,8 +30,8 @@ namespace Pdf.Internal
 		}
 		protected override void ParseData(BigEndianReader reader)
 		{
-			uint version = reader.mkkj();	// Version
-			uint count = reader.mkkj();	// Subtables in this table.
+			uint version = reader.ReadUShort();	// Version
+			uint count = reader.ReadUShort();	// Subtables in this table.
 			if (count == 0)
 				return;
 
@@ -59,10 +59,10 @@ namespace Pdf.Internal
 
 		private void LoadSubtable(BigEndianReader reader, SubtableHeader header)
 		{
-			StreamMuxer subReader = new StreamMuxer(reader.itdy, true);
+			StreamMuxer subReader = new StreamMuxer(reader.InputStream, true);
 			try
 			{
-				Stream stream = subReader.CreateSubStream(true, false, header.Offset, reader.itdy.Length - header.Offset);
+				Stream stream = subReader.CreateSubStream(true, false, header.Offset, reader.InputStream.Length - header.Offset);
 				try
 				{
 					if (header.EncodingId == 0 || header.EncodingId == 1) // Encoding 0 or 1
@@ -97,29 +97,29 @@ namespace Pdf.Internal
 			else
 			{
 				// Version
-				writer.csjg(0);
+				writer.WriteShort(0);
 
 				// Encoding table
 				if (this.segmentTable == null && this.groupTable == null)
 				{
 					// No valid encoding table.
-					writer.csjg(0);
+					writer.WriteShort(0);
 				}
 				else
 				{
-					writer.csjg(1);
+					writer.WriteShort(1);
 					// Platform 3, Microsoft.
-					writer.csjg(3);
+					writer.WriteShort(3);
 					if (this.segmentTable != null)
 					{
 						if (this.HasDefaultEncoding) // MS encoding 0
-							writer.csjg(0);
+							writer.WriteShort(0);
 						else // MS encoding 1
-							writer.csjg(1);
+							writer.WriteShort(1);
 					}
 					else // MS encoding 10
-						writer.csjg(10);
-					writer.csji(12); // 12 === The length of the header.
+						writer.WriteShort(10);
+					writer.WriteLong(12); // 12 === The length of the header.
 
 					// Encode glyph table.
 					if (this.segmentTable != null)
@@ -282,9 +282,9 @@ namespace Pdf.Internal
 			public int Offset;
 			public SubtableHeader(BigEndianReader reader)
 			{
-				PlatformId = reader.mkkj();
-				EncodingId = reader.mkkj();
-				Offset = reader.mkkl();
+				PlatformId = reader.ReadUShort();
+				EncodingId = reader.ReadUShort();
+				Offset = reader.ReadCount();
 			}
 		}
 		public class CodeRangeMapping : IComparable<CodeRangeMapping>

@@ -23,11 +23,11 @@ namespace Pdf.Internal
 		{
 			BigEndianReader reader = new BigEndianReader(stream);
 
-			this.Version = reader.mkkj();
-			reader.mkkj(); // reserved.
-			this.Length = reader.mkkk();
-			this.Language = reader.mkkk();
-			this.GroupCount = reader.mkkl();
+			this.Version = reader.ReadUShort();
+			reader.ReadUShort(); // reserved.
+			this.Length = reader.ReadULong();
+			this.Language = reader.ReadULong();
+			this.GroupCount = reader.ReadCount();
 
 			groups = new SequentialGroup[this.GroupCount];
 			for (int i = 0; i < groups.Length; i++)
@@ -74,15 +74,15 @@ namespace Pdf.Internal
 
 		public void Write(BigEndianWriter writer)
 		{
-			writer.csjf(12); // Format
-			writer.csjf(0); // Reserved
+			writer.WriteUShort(12); // Format
+			writer.WriteUShort(0); // Reserved
 			// Length in bytes of the subtable.
 			uint length = (uint)(16 + this.GroupCount * 12);
-			writer.csjh(length);
+			writer.WriteULong(length);
 			// Language.
-			writer.csjh(0); // Is always zero for own fonts.
+			writer.WriteULong(0); // Is always zero for own fonts.
 			// Number of sequential-map groups.
-			writer.csji(this.GroupCount);
+			writer.WriteLong(this.GroupCount);
 			// Groups
 			for (int i = 0; i < this.GroupCount; i++)
 			{
@@ -125,9 +125,9 @@ namespace Pdf.Internal
 			/// <param name="reader"></param>
 			public SequentialGroup(BigEndianReader reader)
 			{
-				this.StartCharCode = reader.mkkk();
-				this.EndCharCode = reader.mkkk();
-				this.StartGlyphId = reader.mkkk();
+				this.StartCharCode = reader.ReadULong();
+				this.EndCharCode = reader.ReadULong();
+				this.StartGlyphId = reader.ReadULong();
 			}
 			/// <summary>
 			/// Convert to binary.
@@ -135,9 +135,9 @@ namespace Pdf.Internal
 			/// <param name="writer"></param>
 			public void Write(BigEndianWriter writer)
 			{
-				writer.csjh(this.StartCharCode);
-				writer.csjh(this.EndCharCode);
-				writer.csjh(this.StartGlyphId);
+				writer.WriteULong(this.StartCharCode);
+				writer.WriteULong(this.EndCharCode);
+				writer.WriteULong(this.StartGlyphId);
 			}
 			/// <summary>
 			/// Create a new group from a code range mapping.

@@ -24,8 +24,8 @@ namespace Pdf.Internal
 			BigEndianReader reader = new BigEndianReader(stream);
 
 			// Read subtable header.
-			this.Version = reader.mkkj();
-			this.Length = reader.mkkj();
+			this.Version = reader.ReadUShort();
+			this.Length = reader.ReadUShort();
 
 			this.header = new SegmentHeader(reader);
 
@@ -37,20 +37,20 @@ namespace Pdf.Internal
 			IdRangeOffsets = new ushort[segCount];
 			for (int i = 0; i < segCount; i++)
 			{
-				EndCodes[i] = reader.mkkj();
+				EndCodes[i] = reader.ReadUShort();
 			}
-			reader.mkkj();
+			reader.ReadUShort();
 			for (int i = 0; i < segCount; i++)
 			{
-				StartCodes[i] = reader.mkkj();
-			}
-			for (int i = 0; i < segCount; i++)
-			{
-				IdDeltas[i] = reader.mkkh();
+				StartCodes[i] = reader.ReadUShort();
 			}
 			for (int i = 0; i < segCount; i++)
 			{
-				IdRangeOffsets[i] = reader.mkkj();
+				IdDeltas[i] = reader.ReadShort();
+			}
+			for (int i = 0; i < segCount; i++)
+			{
+				IdRangeOffsets[i] = reader.ReadUShort();
 			}
 
 			// Generate segments.
@@ -70,7 +70,7 @@ namespace Pdf.Internal
 			this.GlyphIdArray = new ushort[glyphCount];
 			for (int i = 0; i < glyphCount; i++)
 			{
-				this.GlyphIdArray[i] = reader.mkkj();
+				this.GlyphIdArray[i] = reader.ReadUShort();
 			}
 		}
 		public Format4Subtable(CmapTable.CodeRangeMapping[] mappings)
@@ -153,9 +153,9 @@ namespace Pdf.Internal
 		public void Write(BigEndianWriter writer)
 		{
 			// Write table header.
-			writer.csjf(4);
+			writer.WriteUShort(4);
 			int length = 8 * this.segments.Length + 16; // Assume no glyph index table.
-			writer.csjg(length);
+			writer.WriteShort(length);
 
 			// Write desc.
 			this.header.Write(writer);
@@ -163,26 +163,26 @@ namespace Pdf.Internal
 			// End code table.
 			foreach (Segment q in this.segments)
 			{
-				writer.csjf(q.EndCode);
+				writer.WriteUShort(q.EndCode);
 			}
-			writer.csjf(0); // Reserved pad.
+			writer.WriteUShort(0); // Reserved pad.
 
 			// Start code table.
 			foreach (Segment q in this.segments)
 			{
-				writer.csjf(q.StartCode);
+				writer.WriteUShort(q.StartCode);
 			}
 
 			// ID delta table.
 			foreach (Segment q in this.segments)
 			{
-				writer.csjg(q.IdDelta);
+				writer.WriteShort(q.IdDelta);
 			}
 
 			// ID range table.
 			foreach (Segment q in this.segments)
 			{
-				writer.csjf(0);
+				writer.WriteUShort(0);
 			}
 		}
 		public void FillCodeMap(Dictionary<int, int> map)
@@ -232,11 +232,11 @@ namespace Pdf.Internal
 			/// <param name="reader"></param>
 			public SegmentHeader(BigEndianReader reader)
 			{
-				this.Format = reader.mkkj();
-				this.SegCountX2 = reader.mkkj();
-				this.SearchRange = reader.mkkj();
-				this.EntrySelector = reader.mkkj();
-				this.RangeShift = reader.mkkj();
+				this.Format = reader.ReadUShort();
+				this.SegCountX2 = reader.ReadUShort();
+				this.SearchRange = reader.ReadUShort();
+				this.EntrySelector = reader.ReadUShort();
+				this.RangeShift = reader.ReadUShort();
 			}
 
 			/// <summary>
@@ -258,11 +258,11 @@ namespace Pdf.Internal
 
 			public void Write(BigEndianWriter writer)
 			{
-				writer.csjf(this.Format);
-				writer.csjf(this.SegCountX2);
-				writer.csjf(this.SearchRange);
-				writer.csjf(this.EntrySelector);
-				writer.csjf(this.RangeShift);
+				writer.WriteUShort(this.Format);
+				writer.WriteUShort(this.SegCountX2);
+				writer.WriteUShort(this.SearchRange);
+				writer.WriteUShort(this.EntrySelector);
+				writer.WriteUShort(this.RangeShift);
 			}
 
 			public int SegmentCount

@@ -90,7 +90,7 @@ namespace Pdf.Internal
                 IndexNode(node);
             }
 
-            objectSet.xkvi(obj);
+            objectSet.Add(obj);
         }
 
         public void RemoveObject(PdfObject2 obj)
@@ -103,7 +103,7 @@ namespace Pdf.Internal
             key = obj.IndirectObject;
             if (key != null) objectNodes.Remove(key);
             if (((PdfObject2)node.Value) == (PdfObject2)catalog) catalog = null;
-            objectSet.rkdj(((PdfObject2)node.Value));
+            objectSet.Remove(((PdfObject2)node.Value));
             objects.Remove(node);
             obj.ListLink = null;
         }
@@ -230,8 +230,8 @@ namespace Pdf.Internal
             objectTable.Rebuild(this);
             if (incrementalUpdate)
             {
-                if (infoKey != null) infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.mumg));
-                LoadObject(parser, rootKey.mumg);
+                if (infoKey != null) infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.Number));
+                LoadObject(parser, rootKey.Number);
                 SetCatalog(null);
                 PdfDictionary pages;
                 pages = ((PdfDictionary)GetResolvedEntry(parser, catalog, "Pages"));
@@ -326,7 +326,7 @@ namespace Pdf.Internal
             value = dictionary[key];
             PdfReference reference;
             reference = value as PdfReference;
-            if (reference != null) return LoadObject(parser, (int)(reference.ReferencedObject.mumg));
+            if (reference != null) return LoadObject(parser, (int)(reference.ReferencedObject.Number));
             else
                 return value;
         }
@@ -359,7 +359,7 @@ namespace Pdf.Internal
             PdfObject2 obj;
             obj = node.Value;
             objectNodes[obj.IndirectObject] = node;
-            generations[obj.IndirectObject.mumg] = obj.IndirectObject.lixe;
+            generations[obj.IndirectObject.Number] = obj.IndirectObject.Generation;
         }
 
         /// <summary>
@@ -467,8 +467,8 @@ namespace Pdf.Internal
                 PdfObjectKey key;
                 key = objectTable.AllocateObject();
                 obj.SetOwner(key);
-                generations[key.mumg] = key.lixe;
-                objectSet.xkvi(obj);
+                generations[key.Number] = key.Generation;
+                objectSet.Add(obj);
                 objectNodes[key] = node;
                 node = node.Next;
             }
@@ -534,7 +534,7 @@ namespace Pdf.Internal
                             writer = new ContentWriter(obj.IndirectObject, documentSecurity);
                         else
                             writer = new ContentWriter();
-                        obj.pbbe(writer);
+                        obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
                         obj.mumi = offset;
                     }
@@ -550,7 +550,7 @@ namespace Pdf.Internal
                             writer = new ContentWriter(obj.IndirectObject, documentSecurity);
                         else
                             writer = new ContentWriter();
-                        obj.pbbe(writer);
+                        obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
                         obj.mumi = offset;
                     }
@@ -567,7 +567,7 @@ namespace Pdf.Internal
                 trailer["Encrypt"] = new PdfReference(encryptDictionary);
             objectTable.Write(writer, incrementalUpdate, objectNodes, generations, trailer);
             writer.WriteLine("trailer");
-            trailer.pbbe(writer);
+            trailer.WriteObject(writer);
             writer.WriteLine("startxref");
             writer.WriteLine(string.Format("{0}", offset));
             writer.WriteLine("%%EOF");
@@ -646,7 +646,7 @@ namespace Pdf.Internal
             System.Collections.Generic.List<PdfObject2> copies = new System.Collections.Generic.List<PdfObject2>();
             foreach (PdfObject2 objCImport in GetObjects())
             {
-                if (filter != null && !filter.lpog(objCImport)) continue;
+                if (filter != null && !filter.Contains(objCImport)) continue;
                 if (excludeCatalog)
                 {
                     if (objCImport == infoDictionary || objCImport == catalog) continue;
@@ -752,11 +752,11 @@ namespace Pdf.Internal
 #if PDFBOOKMARKS // bookmarks (PdfBookmark): issue 8 brings them in
         internal void SetOutlines(PdfBookmark bookmark, int level)
         {
-            if (!bookmark.ofbk)
+            if (!bookmark.HasChildItems)
             {
                 if (outlineRoot == null)
                 {
-                    catalog["Outlines"] = (PdfObject2)new PdfReference(bookmark.ngkx());
+                    catalog["Outlines"] = (PdfObject2)new PdfReference(bookmark.GetDictionary());
                     objectTable.MarkDirty(catalog.IndirectObject);
                 }
                 else
@@ -818,7 +818,7 @@ namespace Pdf.Internal
             {
                 this.document = document;
                 this.dictionary = dictionary;
-                visited.xkvi(dictionary);
+                visited.Add(dictionary);
                 PdfDictionary item = document.GetResolvedEntry(parser, dictionary, "First") as PdfDictionary;
                 PdfDictionary last = document.GetResolvedEntry(parser, dictionary, "Last") as PdfDictionary;
                 List<PdfOutlineNode> items = new List<PdfOutlineNode>();
@@ -826,7 +826,7 @@ namespace Pdf.Internal
                 {
                     while (true)
                     {
-                        if (visited.lpog(item)) break;
+                        if (visited.Contains(item)) break;
                         PdfOutlineNode child = new PdfOutlineNode(document, parser, item, visited);
                         if (child.IsIndirect) items.Add(child);
                         PdfDictionary next = document.GetResolvedEntry(parser, item, "Next") as PdfDictionary;
@@ -876,18 +876,18 @@ namespace Pdf.Internal
                 if (children.Length > 0)
                 {
                     PdfOutlineNode lastChild = children[children.Length - 1];
-                    lastChild.dictionary["Next"] = new PdfReference(bookmarks[0].ngkx());
+                    lastChild.dictionary["Next"] = new PdfReference(bookmarks[0].GetDictionary());
                     document.objectTable.MarkDirty(lastChild.dictionary);
                 }
                 else
                 {
-                    dictionary["First"] = new PdfReference(bookmarks[0].ngkx());
+                    dictionary["First"] = new PdfReference(bookmarks[0].GetDictionary());
                 }
 
-                dictionary["Last"] = new PdfReference(bookmarks[bookmarks.Count - 1].ngkx());
+                dictionary["Last"] = new PdfReference(bookmarks[bookmarks.Count - 1].GetDictionary());
                 document.objectTable.MarkDirty(dictionary);
                 foreach (PdfBookmark bookmark in bookmarks)
-                    bookmark.ngkx()["Parent"] = new PdfReference(dictionary);
+                    bookmark.GetDictionary()["Parent"] = new PdfReference(dictionary);
             }
 
 #endif
@@ -1018,12 +1018,12 @@ namespace Pdf.Internal
                         string fieldName;
                         fieldName = afr.GetString("T");
                         if (fieldName == null) continue;
-                        if (fieldNames.lpog(fieldName))
+                        if (fieldNames.Contains(fieldName))
                         {
                             for (int i = 2; ; i++)
                             {
                                 var f2 = string.Format("{0}_{1}", fieldName, i);
-                                if (!fieldNames.lpog(f2))
+                                if (!fieldNames.Contains(f2))
                                 {
                                     fieldName = f2;
                                     afr.SetString("T", fieldName);
@@ -1033,7 +1033,7 @@ namespace Pdf.Internal
                         }
 
                         // Add to existing fields.
-                        fieldNames.xkvi(fieldName);
+                        fieldNames.Add(fieldName);
                     }
                 }
             }
@@ -1102,7 +1102,7 @@ namespace Pdf.Internal
             {
                 if (obj.IndirectObject != null)
                 {
-                    int number = obj.IndirectObject.mumg;
+                    int number = obj.IndirectObject.Number;
                     if (number > maxNumber) maxNumber = number;
                 }
 
@@ -1232,7 +1232,7 @@ namespace Pdf.Internal
             if (reference != null)
             {
                 var target = reference.Resolved;
-                if (target != null && !objectSet.lpog(target))
+                if (target != null && !objectSet.Contains(target))
                 {
                     AddObject(target);
                 }

@@ -22,7 +22,7 @@ namespace Pdf.Internal
         private WebViewSlot viewSlot;
         private WebView webView;
         private PdfEngineHost engineHost;
-        private fgtr.bioh session;
+        private SharedMemorySessions.Session session;
         private HtmlToPdfOptions loadOptions;
         private HtmlToPdfOptions renderOptions;
         private Size pageSize;
@@ -40,7 +40,7 @@ namespace Pdf.Internal
 
         static PdfRenderer()
         {
-            AppHost.ybhg(new ServerLifetime());
+            AppHost.Register(new ServerLifetime());
         }
 
         public PdfRenderer(ConversionOptions options, HtmlToPdfOptions htmlOptions)
@@ -48,7 +48,7 @@ namespace Pdf.Internal
             this.conversionOptions = options;
             this.loadOptions = htmlOptions;
             this.AttachView();
-            this.session = fgtr.uwpm();
+            this.session = SharedMemorySessions.Open();
         }
 
         private void AttachView()
@@ -252,7 +252,7 @@ namespace Pdf.Internal
                 this.webView.EvalScript(text, true);
                 return;
             }
-            oeut request = new oeut(oeur.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
+            CommandRequest request = new CommandRequest(RendererCommand.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
         }
 
         public object InvokeCallback(WebViewCallback callback, object args)
@@ -305,7 +305,7 @@ namespace Pdf.Internal
                         text = "file:///HtmlToPdf.Options.BaseUrl/NotSet";
                     }
                     navigationTask = this.webView.LoadHtml(urlOrHtml, text);
-                    Log.rsyt(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
+                    Log.Write(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
                     break;
                 case AlignMode.End:
                     {
@@ -367,8 +367,8 @@ namespace Pdf.Internal
         private string CollectFormData(string buttonName, int x, int y, string frameId, out string actionUrl, out string method)
         {
             string script = string.Format("\r\n(function(frameId, buttonName, x, y)\r\n{{\r\n    var actionUrl = null;\r\n    var method = null;\r\n    var names = new Array();\r\n    var values = new Array();\r\n    \r\n    var addValue = function(name, value) \r\n    {{\r\n        if (name == null)\r\n            name = \"\";\r\n        if (value == null)\r\n            value = \"\";\r\n        names.push(name.toString());\r\n        values.push(value.toString());\r\n    }}\r\n\r\n    var checkOptions = function(e, name)\r\n    {{\r\n        var len = e.childNodes.length;\r\n        for(var i = 0; i < len; i++)\r\n        {{\r\n            var e2 = e.childNodes[j];\r\n            if (e2.tagName)\r\n            {{\r\n\t\t\t    var tagName = e2.tagName.toLowerCase();\r\n\t\t\t    if (tagName == \"optgroup\")\r\n                    checkOptions(e2, name);\r\n\t\t\t    else if ((tagName == \"option\") && (e2.selected == true))\r\n                    addValue(name, e2.value);\r\n            }}\r\n        }}\r\n    }};\r\n\r\n    var combineName = function(s1, s2)\r\n    {{\r\n        if (s1)\r\n            return s1 + \".\" + s2;\r\n        else\r\n            return s2;\r\n    }}\r\n\r\n    var collectNodeData = function(node)\r\n    {{\r\n        if (node.nodeType != 1)\r\n            return;\r\n\r\n\t\tvar tagName = node.tagName.toLowerCase();\r\n\t\tif (tagName == \"input\")\r\n\t\t{{\r\n\t\t\tvar type = node.type;\r\n\t\t\tif ((type == \"textarea\") || \r\n                (type == \"text\") || \r\n                (type == \"email\") || \r\n                (type == \"hidden\") || \r\n                (type == \"password\") || \r\n                (type == \"textarea\") ||\r\n\t\t\t    ((type == \"checkbox\" || type == \"radio\") && node.checked))\r\n\t\t\t{{\r\n                addValue(node.name, node.value);\r\n\t\t\t}}\r\n            else if (type == \"select\")\r\n            {{\r\n                checkOptions(node, node.name);\r\n            }}\r\n            else if (type == \"submit\")\r\n            {{\r\n                if (!buttonName || (node.name == buttonName))\r\n                    addValue(node.name, node.value);\r\n            }}\r\n            else if (type == \"image\")\r\n            {{\r\n                if (!buttonName || (node.name == buttonName))\r\n                {{\r\n                    if (node.name)\r\n                        addValue(node.name, node.value);\r\n                    if (x != null)\r\n                        addValue(combineName(node.name, \"x\"), x);\r\n                    if (y != null)\r\n                        addValue(combineName(node.name, \"y\"), y);\r\n                }}\r\n            }}\r\n\t\t}}                        \r\n\r\n        for (var i = 0; i < node.childNodes.length; i++)\r\n            collectNodeData(node.childNodes[i]);\r\n    }}\r\n\r\n    var collectFormData = function(doc)\r\n    {{\r\n        var forms = doc.getElementsByTagName(\"FORM\");\r\n        if (forms && forms.length)\r\n        {{\r\n            var form = forms[0];\r\n            actionUrl = form.action;\r\n            method = form.method;\r\n            collectNodeData(form);\r\n        }};\r\n    }}\r\n\r\n    var doc = document;\r\n    if (frameId)\r\n    {{\r\n        var iframe = document.getElementById(frameId);\r\n        if (!iframe)\r\n            iframe = window.frames[frameId];\r\n        if (iframe)\r\n            doc = iframe.contentWindow.document;\r\n    }}\r\n    if (doc)\r\n        collectFormData(doc);\r\n\r\n    return [actionUrl, method, names, values];\r\n}})({0}, {1}, {2}, {3});\r\n", new object[]{
-                fgqg.gfrb(frameId),
-                fgqg.gfrb(buttonName),
+                JavaScriptLiteral.Quote(frameId),
+                JavaScriptLiteral.Quote(buttonName),
                 this.FormatCoordinate(x),
                 this.FormatCoordinate(y)
             });
@@ -446,7 +446,7 @@ namespace Pdf.Internal
             try
             {
                 NavigationTask navigationTask = this.webView.LoadRequest(request, this.loadOptions.NoCache);
-                Log.rsyt(string.Format("Blink.Session.Load, url = {0}, taskId = {1}", url, navigationTask.ID));
+                Log.Write(string.Format("Blink.Session.Load, url = {0}, taskId = {1}", url, navigationTask.ID));
                 result = navigationTask;
             }
             catch (Exception ex)
@@ -504,26 +504,26 @@ namespace Pdf.Internal
             {
                 return null;
             }
-            this.session.cnys();
-            oeur command = oeur.cyoa;
+            this.session.Touch();
+            RendererCommand command = RendererCommand.Convert;
             if (step == StepKind.Fourth && this.IsIntegratedMode())
             {
-                command = oeur.cyog;
+                command = RendererCommand.ConvertIntegrated;
             }
-            oeut request = new oeut(command);
-            request.wvmd(PdfRenderer.channelName, false);
-            request.yvoi(this.session.yffq);
-            request.wvmd(this.session.txvu, false);
-            Stream stream = this.session.udlj();
+            CommandRequest request = new CommandRequest(command);
+            request.WriteString(PdfRenderer.channelName, false);
+            request.WriteInt(this.session.Id);
+            request.WriteString(this.session.Name, false);
+            Stream stream = this.session.BeginRequest();
             BinaryWriter binaryWriter = new BinaryWriter(stream);
-            fgtk writer = new fgtk(binaryWriter);
-            writer.yvoi((int)step);
+            CommandArgsWriter writer = new CommandArgsWriter(binaryWriter);
+            writer.WriteInt((int)step);
             if (writeArgs != null)
             {
                 writeArgs(writer);
             }
             stream.Close();
-            oeuu response = this.webView.SendRendererCommand(request, true);
+            CommandResponse response = this.webView.SendRendererCommand(request, true);
             if (response == null)
             {
                 if (quiet)
@@ -536,7 +536,7 @@ namespace Pdf.Internal
             {
                 registry.RethrowIfFailed();
             }
-            ErrorKind errorKind = (ErrorKind)response.xqti();
+            ErrorKind errorKind = (ErrorKind)response.ReadInt();
             if (errorKind != default(ErrorKind))
             {
                 if (quiet)
@@ -546,7 +546,7 @@ namespace Pdf.Internal
                 string message = string.Format("Conversion failed. error code = {0}.", (int)errorKind);
                 this.viewSlot.SetError(message);
             }
-            Stream result = this.session.udlk();
+            Stream result = this.session.ReadReply();
             return result;
         }
 
@@ -622,7 +622,7 @@ namespace Pdf.Internal
 
         private void WaitForTriggers()
         {
-            fgrt fgrt = new fgrt();
+            StopwatchTimer timer = new StopwatchTimer();
             int num = this.renderOptions.MaxLoadWaitTime * 3;
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Auto || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
@@ -634,12 +634,12 @@ namespace Pdf.Internal
             }
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Manual || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
-                num -= fgrt.fyvp();
+                num -= timer.ElapsedMilliseconds();
                 if (num < 0)
                 {
                     num = 100;
                 }
-                if (dlts.glal())
+                if (DebuggerState.IsAttached())
                 {
                     num = int.MaxValue;
                 }
@@ -670,11 +670,11 @@ namespace Pdf.Internal
             return (int)Math.Round((double)(value * this.metrics.DpiX / this.scale));
         }
 
-        private void WriteIdList(fgtk writer, string ids)
+        private void WriteIdList(CommandArgsWriter writer, string ids)
         {
             if (string.IsNullOrEmpty(ids))
             {
-                writer.yvoi(0);
+                writer.WriteInt(0);
                 return;
             }
             List<string> list = new List<string>();
@@ -690,10 +690,10 @@ namespace Pdf.Internal
                     list.Add(text);
                 }
             }
-            writer.yvoi(list.Count);
+            writer.WriteInt(list.Count);
             foreach (string text2 in list)
             {
-                writer.wvmd(text2, true);
+                writer.WriteString(text2, true);
             }
         }
 
@@ -751,9 +751,9 @@ namespace Pdf.Internal
             this.scaledPageSize = GeometryUtil.Scale(this.pageSize, num);
         }
 
-        private void WriteLayoutInfo(fgxh<MessageType>.upsm reply, string url, string baseUrl, PageRenderContext context, PaginationContext pagination, out HtmlBox box, out string label, out string metadata, out SpanView[] spans)
+        private void WriteLayoutInfo(RendererMessages<MessageType>.OutgoingMessage reply, string url, string baseUrl, PageRenderContext context, PaginationContext pagination, out HtmlBox box, out string label, out string metadata, out SpanView[] spans)
         {
-            Stream stream = this.session.udlk();
+            Stream stream = this.session.ReadReply();
             BinaryReader binaryReader = new BinaryReader(stream);
             int width = binaryReader.ReadInt32();
             int height = binaryReader.ReadInt32();
@@ -762,13 +762,13 @@ namespace Pdf.Internal
             {
                 this.ComputeScale(layoutSize);
             }
-            string documentUrl = CookieStringIO.ebst(binaryReader);
+            string documentUrl = CookieStringIO.ReadStringOrNull(binaryReader);
             if (string.IsNullOrEmpty(baseUrl))
             {
-                baseUrl = UrlUtil.ppkf(documentUrl);
+                baseUrl = UrlUtil.GetBaseUrl(documentUrl);
             }
-            label = CookieStringIO.ebst(binaryReader);
-            metadata = CookieStringIO.ebst(binaryReader);
+            label = CookieStringIO.ReadStringOrNull(binaryReader);
+            metadata = CookieStringIO.ReadStringOrNull(binaryReader);
             HtmlBox htmlBox = new HtmlBox(binaryReader);
             box = htmlBox;
             if (binaryReader.ReadBoolean())
@@ -806,30 +806,30 @@ namespace Pdf.Internal
                 }
                 spans = paginator.ivxc;
             }
-            reply.bhwf(true);
-            reply.bhwf(pagination.FromSession);
+            reply.WriteBool(true);
+            reply.WriteBool(pagination.FromSession);
             if (!pagination.FromSession && !this.IsIntegratedMode())
             {
                 float num = this.renderOptions.ZoomLevel;
-                reply.yvoi(this.ToPoints(this.pageSize.Width, num, true));
-                reply.yvoi(this.ToPoints(this.pageSize.Height, num, false));
-                reply.bhwd(this.scale * 72f * num / this.metrics.DpiX);
-                reply.yvoi(this.scaledOutputRect.Top);
-                reply.yvoi(this.scaledOutputRect.Left);
+                reply.WriteInt(this.ToPoints(this.pageSize.Width, num, true));
+                reply.WriteInt(this.ToPoints(this.pageSize.Height, num, false));
+                reply.WriteFloat(this.scale * 72f * num / this.metrics.DpiX);
+                reply.WriteInt(this.scaledOutputRect.Top);
+                reply.WriteInt(this.scaledOutputRect.Left);
                 if (array == null)
                 {
-                    reply.yvoi(0);
+                    reply.WriteInt(0);
                 }
                 else
                 {
-                    reply.yvoi(array.Length);
+                    reply.WriteInt(array.Length);
                     for (int j = 0; j < array.Length; j++)
                     {
                         LayoutSpan row = array[j];
-                        reply.bhwd(UnitScale.ScaleDown(row.sicf));
-                        reply.bhwd(UnitScale.ScaleDown(row.pinh));
-                        reply.bhwd(UnitScale.ScaleDown(row.rwme));
-                        reply.bhwd(UnitScale.ScaleDown(row.rwmf));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.Top));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.BodyBottom));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.HeaderHeight));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.FooterHeight));
                     }
                 }
                 int num2 = this.renderOptions.ColumnCount;
@@ -844,19 +844,19 @@ namespace Pdf.Internal
                     num4 = this.ToDeviceUnits(this.columnSpacing);
                     num3 = this.ToDeviceUnits(this.columnWidth);
                 }
-                reply.yvoi(spans.Length);
-                reply.yvoi(num2);
-                reply.yvoi(num3);
-                reply.yvoi(num4);
-                reply.yvoi(this.renderOptions.StartColumnIndex);
+                reply.WriteInt(spans.Length);
+                reply.WriteInt(num2);
+                reply.WriteInt(num3);
+                reply.WriteInt(num4);
+                reply.WriteInt(this.renderOptions.StartColumnIndex);
                 for (int k = 0; k < spans.Length; k++)
                 {
                     SpanView span = spans[k];
-                    reply.bhwd(UnitScale.ScaleDown(span.Start));
-                    reply.bhwd(UnitScale.ScaleDown(span.Length));
-                    reply.bhwd(UnitScale.ScaleDown(span.Marker));
-                    reply.yvoi(span.SourceStart);
-                    reply.yvoi(span.SourceEnd);
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Start));
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Length));
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Marker));
+                    reply.WriteInt(span.SourceStart);
+                    reply.WriteInt(span.SourceEnd);
                 }
             }
         }
@@ -1018,11 +1018,11 @@ namespace Pdf.Internal
 
         private static Stream DumpPdf(Stream pdf)
         {
-            if (fgpk.foyp != null)
+            if (DebugSettings.DumpFile != null)
             {
                 byte[] buffer = new byte[pdf.Length];
                 pdf.Read(buffer, 0, buffer.Length);
-                string text = fgpk.foyp;
+                string text = DebugSettings.DumpFile;
                 string value = text;
                 int num = 1;
                 while (true)
@@ -1082,26 +1082,26 @@ namespace Pdf.Internal
             return this.viewSlot.HasFault;
         }
 
-        private class RenderServer : fgxj<PdfRenderer.MessageType>
+        private class RenderServer : NamedPipeChannel<PdfRenderer.MessageType>
         {
             public RenderServer(string name) : base(name)
             {
             }
 
-            public static fgxh<PdfRenderer.MessageType>.upsm CreateReply(fgxh<PdfRenderer.MessageType>.upsl message, PdfRenderer.MessageType type = PdfRenderer.MessageType.None)
+            public static RendererMessages<PdfRenderer.MessageType>.OutgoingMessage CreateReply(RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, PdfRenderer.MessageType type = PdfRenderer.MessageType.None)
             {
-                return new fgxh<PdfRenderer.MessageType>.upsm(type)
+                return new RendererMessages<PdfRenderer.MessageType>.OutgoingMessage(type)
                 {
-                    pqbt = message.pqbt
+                    Id = message.Id
                 };
             }
 
             protected override void OnMessage(object channel, object message)
             {
-                fgxi<PdfRenderer.MessageType, object>.xwyy typedChannel = (fgxi<PdfRenderer.MessageType, object>.xwyy)channel;
-                fgxh<PdfRenderer.MessageType>.upsl typedMessage = (fgxh<PdfRenderer.MessageType>.upsl)message;
-                Log.rsyt("Session.Server.OnMessage:type=" + ((int)typedMessage.lfrc.uqwm).ToString());
-                switch (typedMessage.lfrc.uqwm)
+                RendererChannel<PdfRenderer.MessageType, object>.Connection typedChannel = (RendererChannel<PdfRenderer.MessageType, object>.Connection)channel;
+                RendererMessages<PdfRenderer.MessageType>.IncomingMessage typedMessage = (RendererMessages<PdfRenderer.MessageType>.IncomingMessage)message;
+                Log.Write("Session.Server.OnMessage:type=" + ((int)typedMessage.Header.Type).ToString());
+                switch (typedMessage.Header.Type)
                 {
                     case PdfRenderer.MessageType.OpenSession:
                         this.HandleOpenSession(typedChannel, typedMessage);
@@ -1115,34 +1115,34 @@ namespace Pdf.Internal
                 }
             }
 
-            private void HandleOpenSession(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            private void HandleOpenSession(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
-                int id = message.xqti();
-                fgtr.bioh session = fgtr.uwpn(id);
-                fgxh<PdfRenderer.MessageType>.upsm reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
+                int id = message.ReadInt();
+                SharedMemorySessions.Session session = SharedMemorySessions.Find(id);
+                RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
                 if (session == null)
                 {
-                    reply.bhwf(false);
+                    reply.WriteBool(false);
                 }
                 else
                 {
-                    session.cnys();
-                    reply.bhwf(true);
+                    session.Touch();
+                    reply.WriteBool(true);
                 }
-                channel.jmor(reply);
+                channel.Send(reply);
             }
 
-            private void HandleSessionInfo(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            private void HandleSessionInfo(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
-                int id = message.xqti();
-                fgtr.bioh session = fgtr.uwpn(id);
-                fgxh<PdfRenderer.MessageType>.upsm reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
+                int id = message.ReadInt();
+                SharedMemorySessions.Session session = SharedMemorySessions.Find(id);
+                RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
                 if (session != null)
                 {
-                    fgtr.bioi info = session.udli();
-                    reply.wvmd(info.vjdh, true);
+                    SharedMemorySessions.SessionInfo info = session.GetInfo();
+                    reply.WriteString(info.MemoryName, true);
                 }
-                channel.jmor(reply);
+                channel.Send(reply);
             }
         }
 
@@ -1195,14 +1195,14 @@ namespace Pdf.Internal
                 }
             }
 
-            public static void DispatchReply(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            public static void DispatchReply(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
                 HandlerClosure closure = new HandlerClosure();
                 closure.channel = channel;
                 closure.message = message;
                 closure.scope = null;
                 closure.reply = PdfRenderer.RenderServer.CreateReply(closure.message, PdfRenderer.MessageType.None);
-                int requestId = closure.message.xqti();
+                int requestId = closure.message.ReadInt();
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
                 bool flag = false;
                 try
@@ -1210,8 +1210,8 @@ namespace Pdf.Internal
                     Monitor.Enter(typeFromHandle, ref flag);
                     if (!PdfRenderer.CallbackRegistry.registry.TryGetValue(requestId, out closure.scope))
                     {
-                        closure.reply.bhwf(false);
-                        closure.channel.jmor(closure.reply);
+                        closure.reply.WriteBool(false);
+                        closure.channel.Send(closure.reply);
                         return;
                     }
                 }
@@ -1247,11 +1247,11 @@ namespace Pdf.Internal
             {
                 public PdfRenderer.CallbackRegistry scope;
 
-                public fgxi<PdfRenderer.MessageType, object>.xwyy channel;
+                public RendererChannel<PdfRenderer.MessageType, object>.Connection channel;
 
-                public fgxh<PdfRenderer.MessageType>.upsl message;
+                public RendererMessages<PdfRenderer.MessageType>.IncomingMessage message;
 
-                public fgxh<PdfRenderer.MessageType>.upsm reply;
+                public RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply;
 
                 internal void RunHandler(object state)
                 {
@@ -1263,29 +1263,29 @@ namespace Pdf.Internal
                     {
                         this.scope.error = ex;
                         this.reply = PdfRenderer.RenderServer.CreateReply(this.message, PdfRenderer.MessageType.None);
-                        this.reply.bhwf(false);
+                        this.reply.WriteBool(false);
                     }
-                    this.channel.jmor(this.reply);
+                    this.channel.Send(this.reply);
                 }
             }
         }
 
-        private class ServerLifetime : AppHost.pfwc
+        private class ServerLifetime : AppHost.IService
         {
-            public AppHost.pfwb ServiceOrder
+            public AppHost.StopOrder ServiceOrder
             {
-                get { return (AppHost.pfwb)3; }
+                get { return AppHost.StopOrder.Last; }
             }
 
             public void Start()
             {
-                PdfRenderer.channelName = fgtq.uula(true);
+                PdfRenderer.channelName = ChannelNames.CreateUniqueName(true);
                 PdfRenderer.server = new RenderServer(PdfRenderer.channelName);
             }
 
             public void Stop()
             {
-                ((fgxi<MessageType, object>)PdfRenderer.server).vhmi();
+                ((RendererChannel<MessageType, object>)PdfRenderer.server).Close();
                 PdfRenderer.server = null;
                 PdfRenderer.channelName = null;
             }
@@ -1295,9 +1295,9 @@ namespace Pdf.Internal
         {
             public int value;
 
-            internal void WriteValue(oeut command)
+            internal void WriteValue(CommandRequest command)
             {
-                command.yvoi(this.value);
+                command.WriteInt(this.value);
             }
         }
 
@@ -1305,9 +1305,9 @@ namespace Pdf.Internal
         {
             public bool flag;
 
-            internal void WriteFlag(fgtk writer)
+            internal void WriteFlag(CommandArgsWriter writer)
             {
-                writer.bhwf(this.flag);
+                writer.WriteBool(this.flag);
             }
         }
 
@@ -1333,9 +1333,9 @@ namespace Pdf.Internal
 
             public List<Image> pageImages;
 
-            internal void HandleMessage(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message, fgxh<PdfRenderer.MessageType>.upsm reply)
+            internal void HandleMessage(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply)
             {
-                switch (message.lfrc.uqwm)
+                switch (message.Header.Type)
                 {
                     case PdfRenderer.MessageType.Layout:
                         this.owner.WriteLayoutInfo(reply, this.url, this.owner.renderOptions.BaseUrl, this.pdfResult, this.pagination, out this.pageInfo, out this.label, out this.metadata, out this.spans);
@@ -1343,23 +1343,23 @@ namespace Pdf.Internal
                         break;
                     case PdfRenderer.MessageType.GeneratePdf:
                         {
-                            reply.bhwf(true);
-                            Stream result = this.owner.session.udlk();
+                            reply.WriteBool(true);
+                            Stream result = this.owner.session.ReadReply();
                             result = PdfRenderer.DumpPdf(result);
                             this.document = new PdfDocument(result);
                             this.document.pybh(this.metadata);
                             if (!this.owner.renderOptions.GeneratePageImages)
                             {
-                                reply.bhwf(false);
+                                reply.WriteBool(false);
                             }
                             else
                             {
-                                reply.bhwf(true);
-                                reply.yvoi(fgry.kvoq());
+                                reply.WriteBool(true);
+                                reply.WriteInt(CurrentProcess.GetId());
                                 float num = this.owner.renderOptions.ZoomLevel;
-                                reply.yvoi((int)Math.Round((double)((float)this.owner.scaledPageSize.Width * num)));
-                                reply.yvoi((int)Math.Round((double)((float)this.owner.scaledPageSize.Height * num)));
-                                reply.bhwd(num);
+                                reply.WriteInt((int)Math.Round((double)((float)this.owner.scaledPageSize.Width * num)));
+                                reply.WriteInt((int)Math.Round((double)((float)this.owner.scaledPageSize.Height * num)));
+                                reply.WriteFloat(num);
                             }
                             break;
                         }
@@ -1369,13 +1369,13 @@ namespace Pdf.Internal
                             {
                                 this.pageImages = new List<Image>();
                             }
-                            Stream stream = this.owner.session.udlk();
+                            Stream stream = this.owner.session.ReadReply();
                             BinaryReader binaryReader = new BinaryReader(stream);
                             IntPtr handle = new IntPtr(binaryReader.ReadInt64());
                             int width = binaryReader.ReadInt32();
                             int height = binaryReader.ReadInt32();
                             this.pageImages.Add(WebView.CopyPageImage(handle, width, height));
-                            reply.bhwf(true);
+                            reply.WriteBool(true);
                             break;
                         }
                 }
@@ -1388,19 +1388,19 @@ namespace Pdf.Internal
 
             public PdfRenderer.ConvertJob job;
 
-            internal void WriteOptions(fgtk writer)
+            internal void WriteOptions(CommandArgsWriter writer)
             {
-                writer.yvoi(this.scope.RequestId);
-                writer.bhwf(this.job.owner.renderOptions.RetrieveNodeText);
+                writer.WriteInt(this.scope.RequestId);
+                writer.WriteBool(this.job.owner.renderOptions.RetrieveNodeText);
                 int jpegQualityLevel = this.job.owner.renderOptions.JpegQualityLevel;
                 if (jpegQualityLevel < 0)
                 {
                     jpegQualityLevel = -1;
                 }
-                writer.yvoi(jpegQualityLevel);
-                writer.bhwf(this.job.owner.renderOptions.UsePrintMedia);
-                writer.bhwf(this.job.owner.renderOptions.GenerateTags);
-                writer.bhwf(this.job.owner.renderOptions.scih);
+                writer.WriteInt(jpegQualityLevel);
+                writer.WriteBool(this.job.owner.renderOptions.UsePrintMedia);
+                writer.WriteBool(this.job.owner.renderOptions.GenerateTags);
+                writer.WriteBool(this.job.owner.renderOptions.scih);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.VisibleElementIds);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.InvisibleElementIds);
             }
@@ -1426,17 +1426,17 @@ namespace Pdf.Internal
 
             public PdfDocument document;
 
-            internal void HandleMessage(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message, fgxh<PdfRenderer.MessageType>.upsm reply)
+            internal void HandleMessage(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply)
             {
-                switch (message.lfrc.uqwm)
+                switch (message.Header.Type)
                 {
                     case PdfRenderer.MessageType.Layout:
                         this.owner.WriteLayoutInfo(reply, this.url, this.owner.renderOptions.BaseUrl, this.pdfResult, this.pagination, out this.pageInfo, out this.label, out this.metadata, out this.spans);
                         break;
                     case PdfRenderer.MessageType.GeneratePdf:
                         {
-                            reply.bhwf(true);
-                            Stream stream = this.owner.session.udlk();
+                            reply.WriteBool(true);
+                            Stream stream = this.owner.session.ReadReply();
                             stream = PdfRenderer.DumpPdf(stream);
                             this.document = new PdfDocument(stream);
                             this.document.pybh(null);
@@ -1452,25 +1452,25 @@ namespace Pdf.Internal
 
             public PdfRenderer.PdfJob job;
 
-            internal void WriteLayout(fgtk writer)
+            internal void WriteLayout(CommandArgsWriter writer)
             {
-                writer.yvoi(this.scope.RequestId);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Width);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Height);
-                writer.bhwd(this.job.owner.renderOptions.OutputArea.Left);
-                writer.bhwd(this.job.owner.renderOptions.OutputArea.Top);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Width - this.job.owner.renderOptions.OutputArea.Right);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Height - this.job.owner.renderOptions.OutputArea.Bottom);
-                writer.bhwd(this.job.owner.renderOptions.ZoomLevel * this.job.owner.scale);
-                writer.bhwf(this.job.owner.renderOptions.GenerateTags);
-                writer.wvmd(this.job.owner.BuildHeaderFooterHtml(true));
-                writer.wvmd(this.job.owner.BuildHeaderFooterHtml(false));
-                writer.yvoi(this.scope.RequestId);
+                writer.WriteInt(this.scope.RequestId);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Width);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Height);
+                writer.WriteFloat(this.job.owner.renderOptions.OutputArea.Left);
+                writer.WriteFloat(this.job.owner.renderOptions.OutputArea.Top);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Width - this.job.owner.renderOptions.OutputArea.Right);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Height - this.job.owner.renderOptions.OutputArea.Bottom);
+                writer.WriteFloat(this.job.owner.renderOptions.ZoomLevel * this.job.owner.scale);
+                writer.WriteBool(this.job.owner.renderOptions.GenerateTags);
+                writer.WriteString(this.job.owner.BuildHeaderFooterHtml(true));
+                writer.WriteString(this.job.owner.BuildHeaderFooterHtml(false));
+                writer.WriteInt(this.scope.RequestId);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.VisibleElementIds);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.InvisibleElementIds);
-                writer.bhwf(this.job.owner.renderOptions.RetrieveNodeText);
-                writer.yvoi((int)this.job.owner.renderOptions.AutoFitX);
-                writer.yvoi((int)this.job.owner.renderOptions.AutoFitY);
+                writer.WriteBool(this.job.owner.renderOptions.RetrieveNodeText);
+                writer.WriteInt((int)this.job.owner.renderOptions.AutoFitX);
+                writer.WriteInt((int)this.job.owner.renderOptions.AutoFitY);
             }
         }
 
@@ -1484,8 +1484,8 @@ namespace Pdf.Internal
             CapturePage = 5
         }
 
-        private delegate void ChannelCallback(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl msg, fgxh<PdfRenderer.MessageType>.upsm reply);
+        private delegate void ChannelCallback(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage msg, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply);
 
-        private delegate void WriterAction(fgtk writer);
+        private delegate void WriterAction(CommandArgsWriter writer);
     }
 }

@@ -58,7 +58,7 @@ namespace VELTELIX.Pdf
 					}
 				}
 				Items . ReadOnlyLocked = true;
-				sewx = false;
+				IsDirty = false;
 			}
 		}
 		protected void SyncItemsWithChildren ( )
@@ -116,7 +116,7 @@ namespace VELTELIX.Pdf
 								fieldValue = itemCollection [ selectedIndexValue ] . GetDisplayText ( ) ;
 						}
 					}
-					sewx = true;
+					IsDirty = true;
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace VELTELIX.Pdf
 			{
 				selectedIndexValue = -1;
 				fieldValue = value;
-				sewx = true;
+				IsDirty = true;
 				if ( value != null && itemCollection != null )
 				{
 					for ( int i = 0 ; i < itemCollection . Count ; i++ )
@@ -187,9 +187,9 @@ namespace VELTELIX.Pdf
 		internal override void PrepareForSerialization ( )
 		{
 			base . PrepareForSerialization ( ) ;
-			if ( sewx && itemCollection != null && itemCollection . Count > 0 )
+			if ( IsDirty && itemCollection != null && itemCollection . Count > 0 )
 			{
-				global::Pdf . Internal . PdfDictionary dictionary = ngkx ( ) ;
+				global::Pdf . Internal . PdfDictionary dictionary = GetDictionary ( ) ;
 				global::Pdf . Internal . PdfArray options = new global::Pdf . Internal . PdfArray ( ) ;
 				foreach ( PdfListItem item in itemCollection )
 				{
@@ -229,12 +229,12 @@ namespace VELTELIX.Pdf
 						}
 						else
 						{
-							if ( seen . lpog ( itemValue ) )
+							if ( seen . Contains ( itemValue ) )
 							{
 								hasDuplicates = true ;
 								break ;
 							}
-							seen . xkvi ( itemValue ) ;
+							seen . Add ( itemValue ) ;
 						}
 					}
 					if ( hasDuplicates )

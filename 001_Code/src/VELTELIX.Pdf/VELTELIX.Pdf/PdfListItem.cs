@@ -58,7 +58,7 @@ namespace VELTELIX.Pdf
 				{
 					itemText = value;
 					if ( owner != null )
-						owner . sewx = true ;
+						owner . IsDirty = true ;
 				}
 			}
 		}
@@ -76,7 +76,7 @@ namespace VELTELIX.Pdf
 				{
 					itemValue = value;
 					if ( owner != null )
-						owner . sewx = true ;
+						owner . IsDirty = true ;
 				}
 			}
 		}
@@ -123,7 +123,7 @@ namespace VELTELIX.Pdf
 			foreach ( PdfListItem item in this )
 				item . owner = null ;
 			base . ClearItems ( ) ;
-			owner . sewx = true ;
+			owner . IsDirty = true ;
 		}
 		/// <summary>
 		/// Inserts an item.
@@ -137,7 +137,7 @@ namespace VELTELIX.Pdf
 				throw new Exception ( "This PdfListItem already belongs to another collection." ) ;
 			item . owner = owner;
 			base . InsertItem ( index , item ) ;
-			owner . sewx = true ;
+			owner . IsDirty = true ;
 		}
 		/// <summary>
 		/// Removes an item.
@@ -148,7 +148,7 @@ namespace VELTELIX.Pdf
 			EnsureWritable ( ) ;
 			this [ index ] . owner = null;
 			base . RemoveItem ( index ) ;
-			owner . sewx = true ;
+			owner . IsDirty = true ;
 		}
 		/// <summary>
 		/// Sets an item. This method isn't available as it won't have the desired

@@ -14,7 +14,7 @@ namespace VELTELIX.Pdf
 		internal PdfRadioButtonField ( global::Pdf.Internal.FormField formField , global::Pdf.Internal.PdfDictionary dictionary ) : base ( formField , global::Pdf.Internal.TokenKind.Operator , dictionary )
 		{
 			loadedFromDocument = true;
-			appearanceCharacteristics = ngkx ( ) . GetDictionary<global::Pdf.Internal.PdfDictionary> ( "MK" , false ) ;
+			appearanceCharacteristics = GetDictionary ( ) . GetDictionary<global::Pdf.Internal.PdfDictionary> ( "MK" , false ) ;
 		}
 		public PdfRadioButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Operator  )
 		{
@@ -25,7 +25,7 @@ namespace VELTELIX.Pdf
 		public PdfRadioButtonGroup Group
 		{
 			get {
-				return ofbj as PdfRadioButtonGroup; 
+				return ParentField as PdfRadioButtonGroup; 
 			}
 		}
 		static void CollectGroups ( Dictionary<string , PdfRadioButtonGroup> groups , PdfFieldCollection fields )
@@ -35,7 +35,7 @@ namespace VELTELIX.Pdf
 				PdfRadioButtonGroup group = field as PdfRadioButtonGroup ;
 				if ( group == null )
 				{
-					if ( ! field . ofbk )
+					if ( ! field . HasChildItems )
 						CollectGroups ( groups , field . Children ) ;
 				}
 				else
@@ -56,7 +56,7 @@ namespace VELTELIX.Pdf
 				PdfRadioButtonField button = field as PdfRadioButtonField ;
 				if ( button == null )
 				{
-					if ( ! field . ofbk )
+					if ( ! field . HasChildItems )
 						MoveButtonsIntoGroups ( document , groups , field . Children ) ;
 					continue ;
 				}
@@ -111,12 +111,12 @@ namespace VELTELIX.Pdf
 		internal override void PrepareForSerialization ( )
 		{
 			base . PrepareForSerialization ( );
-			ngkx ( ) . AddExcludedKey ( "T" ) ;
+			GetDictionary ( ) . AddExcludedKey ( "T" ) ;
 			if ( appearanceCharacteristics == null )
 			{
 				global::Pdf.Internal.PdfDictionary characteristics = new global::Pdf.Internal.PdfDictionary ( ) ;
 				characteristics [ "CA" ] = new global::Pdf.Internal.PdfString ( "l" ) ;
-				ngkx ( ) [ "MK" ] = characteristics;
+				GetDictionary ( ) [ "MK" ] = characteristics;
 			}
 		}
 		/// <summary>
@@ -137,7 +137,7 @@ namespace VELTELIX.Pdf
 				if ( string . IsNullOrEmpty ( value ) )
 					throw new System . ArgumentException ( "The field value can not be null or empty." ) ;
 				tapv ( value ) ;
-				sewx = true;
+				IsDirty = true;
 			}
 		}
 		/// <summary>

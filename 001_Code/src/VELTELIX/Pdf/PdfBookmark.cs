@@ -49,25 +49,25 @@ namespace VELTELIX.Pdf
         internal int WriteOutline()
         {
             int count = 0;
-            PdfDictionary dictionary = ngkx();
+            PdfDictionary dictionary = GetDictionary();
             for (int i = 0; i < ChildNodes.Count; i++)
             {
                 PdfBookmark child = ChildNodes[i];
-                PdfDictionary item = child.ngkx();
+                PdfDictionary item = child.GetDictionary();
                 item.Clear();
                 item["Title"] = new PdfString(child.Text ?? string.Empty);
                 item["Parent"] = new PdfReference(dictionary);
                 if (child.Destination != null) item["Dest"] = child.Destination.ToPdfObject();
-                if (i > 0) item["Prev"] = new PdfReference(ChildNodes[i - 1].ngkx());
-                if (i < ChildNodes.Count - 1) item["Next"] = new PdfReference(ChildNodes[i + 1].ngkx());
+                if (i > 0) item["Prev"] = new PdfReference(ChildNodes[i - 1].GetDictionary());
+                if (i < ChildNodes.Count - 1) item["Next"] = new PdfReference(ChildNodes[i + 1].GetDictionary());
                 int below = child.WriteOutline();
                 if (below > 0) item["Count"] = new PdfNumber(below);
                 count += 1 + below;
             }
             if (ChildNodes.Count > 0)
             {
-                dictionary["First"] = new PdfReference(ChildNodes[0].ngkx());
-                dictionary["Last"] = new PdfReference(ChildNodes[ChildNodes.Count - 1].ngkx());
+                dictionary["First"] = new PdfReference(ChildNodes[0].GetDictionary());
+                dictionary["Last"] = new PdfReference(ChildNodes[ChildNodes.Count - 1].GetDictionary());
             }
             return count;
         }

@@ -22,7 +22,7 @@ namespace VELTELIX.Pdf
             PdfDictionary pageDict = array[0].Resolved as PdfDictionary;
             foreach (PdfPage page in ctx.Pages)
             {
-                if (page.ngkx() != pageDict) continue;
+                if (page.GetDictionary() != pageDict) continue;
                 float top = float.NaN;
                 if (array.Count >= 4 && array[1].ToString() == "XYZ" && array[3].Resolved is PdfNumber)
                     top = ((PdfNumber)array[3].Resolved).FloatValue;

@@ -29,7 +29,7 @@ namespace VELTELIX.Pdf
         internal PdfObject2 flcq()
         {
             PdfArray array = new PdfArray();
-            array.Add(new PdfReference(Page.ngkx()));
+            array.Add(new PdfReference(Page.GetDictionary()));
             array.Add(new PdfName("XYZ"));
             array.Add(new PdfNumber(0));
             array.Add(new PdfNumber(float.IsNaN(Top) ? Page.MediaBox.Top : Top));

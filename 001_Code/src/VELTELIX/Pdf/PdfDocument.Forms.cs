@@ -103,7 +103,7 @@ namespace VELTELIX.Pdf
         internal void WriteOutline()
         {
             if (outline == null || outline.ChildNodes.Count == 0) return;
-            PdfDictionary root = outline.ngkx();
+            PdfDictionary root = outline.GetDictionary();
             root.Clear();
             root.TypeName = "Outlines";
             root["Count"] = new PdfNumber(outline.WriteOutline());

@@ -35,9 +35,9 @@ namespace VELTELIX.Pdf
         private PdfFont font;
         private PdfColor color;
         // Set when a property that the saved dictionary and the appearance depend on changed.
-        internal bool sewx;
+        internal bool IsDirty;
         // Upper limit of the font size when the text is sized to fit (0: none).
-        internal float sewy;
+        internal float MaxFontSize;
         // Set once the appearance was built here: it names that save's fonts, so each later save builds it again.
         private bool appearanceBuilt;
 
@@ -52,7 +52,7 @@ namespace VELTELIX.Pdf
             : base(new PdfDictionary(), null)
         {
             this.kind = kind;
-            this.sewx = true;
+            this.IsDirty = true;
         }
 
         // Creates the field objects of a field dictionary and of the fields below it.
@@ -92,7 +92,7 @@ namespace VELTELIX.Pdf
                     field = new PdfGenericField(null, dictionary, type);
                     break;
             }
-            field.pbbh(parent);
+            field.SetOwner(parent);
             field.formField = new FormField(parent == null ? null : parent.formField, field, dictionary);
             PdfArray kids = dictionary.GetDictionary<PdfArray>("Kids", false);
             if (kids != null)
@@ -108,8 +108,8 @@ namespace VELTELIX.Pdf
                 if (field is PdfRadioButtonGroup) ((PdfRadioButtonGroup)field).LoadItems();
             }
             PdfListField list = field as PdfListField;
-            if (list != null) list.sewx = false;
-            field.sewx = false;
+            if (list != null) list.IsDirty = false;
+            field.IsDirty = false;
             return field;
         }
 
@@ -135,11 +135,11 @@ namespace VELTELIX.Pdf
         /// </summary>
         public string Name
         {
-            get { return ngkx().GetString("T"); }
+            get { return GetDictionary().GetString("T"); }
             set
             {
-                ngkx().SetString("T", value);
-                sewx = true;
+                GetDictionary().SetString("T", value);
+                IsDirty = true;
             }
         }
 
@@ -150,13 +150,13 @@ namespace VELTELIX.Pdf
         {
             get
             {
-                PdfObject2 value = InheritedEntry(ngkx(), "V");
+                PdfObject2 value = InheritedEntry(GetDictionary(), "V");
                 return value == null ? null : value.ToString();
             }
             set
             {
-                ngkx().SetString("V", value);
-                sewx = true;
+                GetDictionary().SetString("V", value);
+                IsDirty = true;
             }
         }
 
@@ -165,7 +165,7 @@ namespace VELTELIX.Pdf
         /// </summary>
         public bool ReadOnly
         {
-            get { return cqwp(FlagBit.ReadOnly); }
+            get { return HasFlag(FlagBit.ReadOnly); }
             set { SetFlag(FlagBit.ReadOnly, value); }
         }
 
@@ -182,7 +182,7 @@ namespace VELTELIX.Pdf
             set
             {
                 color = value;
-                sewx = true;
+                IsDirty = true;
             }
         }
 
@@ -195,12 +195,12 @@ namespace VELTELIX.Pdf
             {
                 if (font != null) return font;
                 PdfFont loaded = formField == null ? null : formField.GetFont();
-                return loaded ?? yqkm();
+                return loaded ?? GetDefaultFont();
             }
             set
             {
                 font = value;
-                sewx = true;
+                IsDirty = true;
             }
         }
 
@@ -211,13 +211,13 @@ namespace VELTELIX.Pdf
         {
             get
             {
-                PdfField parent = ofbj;
-                return parent is FormFieldStub && parent.ofbj == null ? null : parent;
+                PdfField parent = ParentField;
+                return parent is FormFieldStub && parent.ParentField == null ? null : parent;
             }
         }
 
         // The owning field (the form's root stub for top-level fields).
-        internal PdfField ofbj
+        internal PdfField ParentField
         {
             get { return ParentItem as PdfField; }
         }
@@ -256,11 +256,11 @@ namespace VELTELIX.Pdf
         // The appearance characteristics (MK) of the field's widget.
         internal PdfDictionary GetOptions()
         {
-            PdfDictionary options = ngkx().GetDictionary<PdfDictionary>("MK", false);
+            PdfDictionary options = GetDictionary().GetDictionary<PdfDictionary>("MK", false);
             if (options == null)
             {
                 options = new PdfDictionary();
-                ngkx()["MK"] = options;
+                GetDictionary()["MK"] = options;
             }
             return options;
         }
@@ -274,23 +274,23 @@ namespace VELTELIX.Pdf
         internal FormField GetFormField()
         {
             if (formField == null)
-                formField = new FormField(ofbj == null ? null : ofbj.formField, this, ngkx());
+                formField = new FormField(ParentField == null ? null : ParentField.formField, this, GetDictionary());
             return formField;
         }
 
-        internal bool cqwp(FlagBit bit)
+        internal bool HasFlag(FlagBit bit)
         {
-            PdfObject2 flags = InheritedEntry(ngkx(), "Ff");
+            PdfObject2 flags = InheritedEntry(GetDictionary(), "Ff");
             return flags is PdfNumber && (((PdfNumber)flags).IntValue & (int)bit) != 0;
         }
 
         internal void SetFlag(FlagBit bit, bool on)
         {
-            PdfNumber inherited = InheritedEntry(ngkx(), "Ff") as PdfNumber;
+            PdfNumber inherited = InheritedEntry(GetDictionary(), "Ff") as PdfNumber;
             int flags = inherited == null ? 0 : inherited.IntValue;
             flags = on ? flags | (int)bit : flags & ~(int)bit;
-            ngkx()["Ff"] = new PdfNumber(flags);
-            sewx = true;
+            GetDictionary()["Ff"] = new PdfNumber(flags);
+            IsDirty = true;
         }
 
         // The type of the field as PDF writes it (FT); null for fields that only group others.
@@ -313,13 +313,13 @@ namespace VELTELIX.Pdf
         }
 
         // The name of the appearance state that shows the field "on" (check boxes and radio buttons).
-        internal virtual string yqkn()
+        internal virtual string GetOnStateName()
         {
             return null;
         }
 
         // The font used when neither the field nor its appearance gives one.
-        internal PdfFont yqkm()
+        internal PdfFont GetDefaultFont()
         {
             return CreateFont();
         }
@@ -332,14 +332,14 @@ namespace VELTELIX.Pdf
         // The text the field's appearance shows.
         internal virtual string GetDisplayValue(out bool singleLine)
         {
-            singleLine = !cqwp(FlagBit.Multiline);
+            singleLine = !HasFlag(FlagBit.Multiline);
             return Value;
         }
 
         // Writes the field's properties into its dictionary.
         internal virtual void PrepareForSerialization()
         {
-            PdfDictionary dictionary = ngkx();
+            PdfDictionary dictionary = GetDictionary();
             string type = FieldType;
             if (type != null && InheritedEntry(dictionary, "FT") == null) dictionary["FT"] = new PdfName(type);
             int flags = dictionary.GetInt("Ff", 0);
@@ -358,10 +358,10 @@ namespace VELTELIX.Pdf
             foreach (PdfField child in children)
             {
                 child.WriteFields();
-                child.ngkx()["Parent"] = new PdfReference(ngkx());
-                kids.Add(new PdfReference(child.ngkx()));
+                child.GetDictionary()["Parent"] = new PdfReference(GetDictionary());
+                kids.Add(new PdfReference(child.GetDictionary()));
             }
-            ngkx()["Kids"] = kids;
+            GetDictionary()["Kids"] = kids;
         }
 
         // Rebuilds the appearance of changed fields that are placed on a page.
@@ -372,13 +372,13 @@ namespace VELTELIX.Pdf
                 foreach (PdfField child in children) child.UpdateTree();
                 if (!(this is PdfRadioButtonGroup)) return;
             }
-            if (!(sewx || appearanceBuilt) || this is PdfRadioButtonGroup || this is FormFieldStub) return;
-            if (annotation == null && !ngkx().HasKey("Rect")) return;
+            if (!(IsDirty || appearanceBuilt) || this is PdfRadioButtonGroup || this is FormFieldStub) return;
+            if (annotation == null && !GetDictionary().HasKey("Rect")) return;
             FormField appearance = GetFormField();
             if (font != null) appearance.SetFont(font);
             if (color != null) appearance.SetColor(color);
             appearance.RebuildAppearance();
-            sewx = false;
+            IsDirty = false;
             appearanceBuilt = true;
         }
     }

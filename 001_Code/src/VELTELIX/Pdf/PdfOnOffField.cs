@@ -64,11 +64,11 @@ namespace VELTELIX.Pdf
             {
                 if (isOn == value) return;
                 isOn = value;
-                sewx = true;
+                IsDirty = true;
             }
         }
 
-        internal override string yqkn()
+        internal override string GetOnStateName()
         {
             return onStateName;
         }
@@ -77,7 +77,7 @@ namespace VELTELIX.Pdf
         {
             base.PrepareForSerialization();
             tapu();
-            ngkx()["AS"] = new PdfName(isOn ? onStateName : ecbn);
+            GetDictionary()["AS"] = new PdfName(isOn ? onStateName : ecbn);
         }
     }
 
@@ -121,7 +121,7 @@ namespace VELTELIX.Pdf
         internal override void PrepareForSerialization()
         {
             base.PrepareForSerialization();
-            ngkx()["V"] = new PdfName(Checked ? OnStateName : ecbn);
+            GetDictionary()["V"] = new PdfName(Checked ? OnStateName : ecbn);
         }
     }
 }

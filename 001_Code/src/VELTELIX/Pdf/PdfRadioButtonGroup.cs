@@ -50,7 +50,7 @@ namespace VELTELIX.Pdf
                 if (button != null) button.IsChecked = value != null && button.OnStateName == value;
             }
             base.PrepareForSerialization();
-            PdfDictionary dictionary = ngkx();
+            PdfDictionary dictionary = GetDictionary();
             dictionary["V"] = value == null ? null : new PdfName(value);
             // A radio button's "on" state name is its value: no Opt (list of export values), DV or I.
             dictionary["Opt"] = null;

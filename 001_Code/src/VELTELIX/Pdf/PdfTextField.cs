@@ -34,8 +34,8 @@ namespace VELTELIX.Pdf
         {
             get
             {
-                if (cqwp(FlagBit.Password)) return PdfTextFieldMode.Password;
-                return cqwp(FlagBit.Multiline) ? PdfTextFieldMode.MultipleLine : PdfTextFieldMode.SingleLine;
+                if (HasFlag(FlagBit.Password)) return PdfTextFieldMode.Password;
+                return HasFlag(FlagBit.Multiline) ? PdfTextFieldMode.MultipleLine : PdfTextFieldMode.SingleLine;
             }
             set
             {

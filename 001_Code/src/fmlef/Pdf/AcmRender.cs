@@ -87,7 +87,7 @@ namespace VELTELIX.Pdf.Acm
 
     private void ArrangeContent(AcmContent content)
     {
-      ContentRenderNode node = content.iwgk();
+      ContentRenderNode node = content.GetRenderNode();
       if (node != null && content.IsBlock)
       {
         node.Flow.ArrangeContent(content);
@@ -100,7 +100,7 @@ namespace VELTELIX.Pdf.Acm
 
     private void ResetBoundaries(AcmContent content)
     {
-      ContentRenderNode node = content.iwgk();
+      ContentRenderNode node = content.GetRenderNode();
       if (node != null)
       {
         node.ResetBoundaries();
@@ -113,8 +113,8 @@ namespace VELTELIX.Pdf.Acm
 
     private void RenderBlock(AcmBlock block, int maxPages)
     {
-      block.vyve(this.rootNode);
-      block.iwgq();
+      block.LayOut(this.rootNode);
+      block.ApplyColors();
 
       this.pageFlow.FlushContent();
       if (maxPages != int.MaxValue)
@@ -125,7 +125,7 @@ namespace VELTELIX.Pdf.Acm
 
       this.pageFlow.FlushContent();
       this.ResetBoundaries(block);
-      block.iwgr();
+      block.MarkPages();
 
       int firstPageIndex = this.pageFlow.CurrentPage.Index;
       int lastPageIndex = this.pageFlow.CurrentLine.Page.Index;
@@ -133,7 +133,7 @@ namespace VELTELIX.Pdf.Acm
       for (int j = firstPageIndex; j <= lastPageIndex; j++)
       {
         PdfPage page = this.Document.Pages[j];
-        page.kkwz();
+        page.BeginPageContent();
         if (this.BeforeRenderPage != null)
         {
           PageInfo pageInfo = this.GetPageInfo(page);
@@ -141,9 +141,9 @@ namespace VELTELIX.Pdf.Acm
           this.BeforeRenderPage(this, e);
         }
       }
-      block.iwgs();
+      block.AddAllToDocument();
       this.pageFlow.Render(this);
-      block.iwgu();
+      block.EmitAnnotations();
 
       for (int j = firstPageIndex; j <= lastPageIndex; ++j)
       {
@@ -154,7 +154,7 @@ namespace VELTELIX.Pdf.Acm
           AcmPageEventArgs e = new AcmPageEventArgs(page, pageInfo.FirstContent, pageInfo.LastContent);
           this.AfterRenderPage(this, e);
         }
-        page.kkxa();
+        page.EndPageContent();
       }
     }
 
@@ -188,8 +188,8 @@ namespace VELTELIX.Pdf.Acm
     private void CountItems(ContentFlow builder, ObjectSet<ContentFlow> iteratedContainers, int maxElems, ref int totalElems)
     {
       // Avoid iterating containers more than one time
-      if (iteratedContainers.lpog(builder)) return;
-      iteratedContainers.xkvi(builder);
+      if (iteratedContainers.Contains(builder)) return;
+      iteratedContainers.Add(builder);
 
       List<LayoutBox2> list = builder.GetItems();
       int beginTrim = int.MaxValue;

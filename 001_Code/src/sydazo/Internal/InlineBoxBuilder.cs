@@ -41,8 +41,8 @@ namespace Pdf.Internal
             while (!(blockBox== lastContentOfNextContext || !blockBox.IsInline))
             {
                 //Get the box's border, padding, and margin.
-                AcmPadding padding= blockBox.iwgj().Padding;
-                AcmPadding marginFinal= blockBox.iwgj().Margin+ blockBox.iwgj().Border.mluc();
+                AcmPadding padding= blockBox.GetEffectiveStyle().Padding;
+                AcmPadding marginFinal= blockBox.GetEffectiveStyle().Margin+ blockBox.GetEffectiveStyle().Border.GetWidths();
                 //Create ascendant group.
                 lastGroup= new LayoutBox(
                     blockBox,
@@ -108,19 +108,19 @@ namespace Pdf.Internal
                 //Remove deserted instances.
                 if (this.currentAscendant!= content)
                 {
-                    AcmContent ancestor= BaseObject.pbbm(currentAscendant, content);
+                    AcmContent ancestor= BaseObject.FindCommonAncestor(currentAscendant, content);
                     //No ancestor.
                     if (ancestor== null)
                         throw new InvalidOperationException();
                     if (this.lastContentOfNextParsingContext!= null)
                     {
-                        if (!ancestor.pbbl(this.lastContentOfNextParsingContext))
+                        if (!ancestor.IsInside(this.lastContentOfNextParsingContext))
                             throw new InvalidOperationException();
                     }
                     while (this.currentAscendant!= ancestor)
                     {
-                        AcmStyle style= this.currentAscendant.iwgj();
-                        AcmPadding padding= style.iwgl();
+                        AcmStyle style= this.currentAscendant.GetEffectiveStyle();
+                        AcmPadding padding= style.GetMarginBorderPadding();
                         this.rightPaddingSum  -= padding.Right;
                         this.groupChain.RemoveAt(0);
                         this.currentAscendant  = this.currentAscendant.Parent;
@@ -131,8 +131,8 @@ namespace Pdf.Internal
                     while (ascendant!= ancestor)
                     {
                         //Get padding, margin and border.
-                        AcmPadding padding= ascendant.iwgj().Padding;
-                        AcmPadding marginFinal= ascendant.iwgj().Margin+ ascendant.iwgj().Border.mluc();
+                        AcmPadding padding= ascendant.GetEffectiveStyle().Padding;
+                        AcmPadding marginFinal= ascendant.GetEffectiveStyle().Margin+ ascendant.GetEffectiveStyle().Border.GetWidths();
                         //Create a group.
                         LayoutBox group= new LayoutBox(
                             ascendant,

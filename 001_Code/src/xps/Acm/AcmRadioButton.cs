@@ -40,7 +40,7 @@ namespace VELTELIX.Pdf.Acm
             {
                 return;
             }
-            AcmStyle style = iwgj();
+            AcmStyle style = GetEffectiveStyle();
             PdfPathContent pathContent = new PdfPathContent();
             PdfSubPath subPath = new PdfSubPath();
             float x = bounds.Left;

@@ -100,7 +100,7 @@ namespace Pdf.Internal
                 groups[key] = array;
                 return array;
             }
-            else return ArrayCache<RectangleGroup>.giai;
+            else return ArrayCache<RectangleGroup>.Empty;
         }
 
         private class RectangleGroup

@@ -28,7 +28,7 @@ namespace Pdf.Internal
 
         public override Interval Clone()
         {
-            SpanNode copy = new SpanNode(null, sayv, sayw);
+            SpanNode copy = new SpanNode(null, start, end);
             copy.children = new List<SpanNode>();
             for (int i = 0; i < children.Count; i++)
             {
@@ -43,8 +43,8 @@ namespace Pdf.Internal
         public void Insert(int depth, HtmlBox box, int start, int end)
         {
             depth++;
-            if (start < sayv) start = sayv;
-            if (end > sayw) end = sayw;
+            if (start < base.start) start = base.start;
+            if (end > base.end) end = base.end;
             if (start >= end) return;
             int startIndex = FindIndex(start);  //  Find first subrange that starts at or after start.
             int endIndex = FindIndex(end);  //  Find first subrange that starts at or after end.
@@ -54,7 +54,7 @@ namespace Pdf.Internal
             if (children.Count == 1)
             {
                 SpanNode child = children[0];
-                if (child.sayv == sayv && child.sayw == sayw)
+                if (child.start == base.start && child.end == base.end)
                 {
                     //  If it's covering the whole range.
                     if (child.hasFlag) hasFlag = true;
@@ -73,19 +73,19 @@ namespace Pdf.Internal
             //  At this point, [start, end] does not fully fit into any subrange
             //  and should extend the prev following subrange.
             bool close = IsTooClose(depth, start, end, startPrev, endPrev);
-            if (startPrev != null && start < startPrev.sayw)
+            if (startPrev != null && start < startPrev.end)
             {
                 if (close)
                 {
                     //  Their height are too close, merge them.
-                    start = startPrev.sayv;
+                    start = startPrev.start;
                     startIndex--;
                     startPrev = GetPrevious(startIndex);
                 }
                 else
                 {
                     //  extend the previous subrange to cover this new subrange.
-                    start = startPrev.sayw;
+                    start = startPrev.end;
                     startIndex = FindIndex(start);
                     startPrev = GetPrevious(startIndex);
                 }
@@ -94,16 +94,16 @@ namespace Pdf.Internal
 
             //  Now the range has been extended to cover the range start.
             //  Test to see if the range end covers that of the next range.
-            if (endPrev != null && end > endPrev.sayv)
+            if (endPrev != null && end > endPrev.start)
             {
                 if (close)
                 {
                     //  Their height are too close, merge them.
-                    if (end < endPrev.sayw) end = endPrev.sayw;
+                    if (end < endPrev.end) end = endPrev.end;
                 }
                 else
                 {
-                    end = endPrev.sayv;
+                    end = endPrev.start;
                     endIndex--;
                     endPrev = GetPrevious(endIndex);
                 }
@@ -122,8 +122,8 @@ namespace Pdf.Internal
             //  would rather clip one than producing a non-existent overlap,
             //  which manifests itself as blank lines in the EMF-based image
             //  because the text is outside the clipping regions.
-            if (startPrev != null) start = startPrev.sayv;
-            if (endPrev != null && end < endPrev.sayw) end = endPrev.sayw;
+            if (startPrev != null) start = startPrev.start;
+            if (endPrev != null && end < endPrev.end) end = endPrev.end;
             int threshold = ThreadScopedState.Current.PageNumber * 2 / 3;
             return (end - start) < UnitScale.ScaleUp(threshold);
         }
@@ -142,9 +142,9 @@ namespace Pdf.Internal
             depth++;
             if (startIndex == endIndex)
             {
-                if (startPrev != null && start < startPrev.sayw)
+                if (startPrev != null && start < startPrev.end)
                 {
-                    if (end <= startPrev.sayw)
+                    if (end <= startPrev.end)
                     {
                         //  The previous one completely contains this one.
                         startPrev.Insert(depth, box, start, end);
@@ -159,18 +159,18 @@ namespace Pdf.Internal
 
             if ((startIndex + 1) == endIndex)
             {
-                if (start < endPrev.sayv)
+                if (start < endPrev.start)
                 {
                     return false;
                 }
-                if (start == endPrev.sayv)
+                if (start == endPrev.start)
                 {
-                    if (end < endPrev.sayw)
+                    if (end < endPrev.end)
                     {
                         // just add to that range
                         endPrev.Insert(depth, box, start, end);
                     }
-                    else if (end > endPrev.sayw)
+                    else if (end > endPrev.end)
                     {
                         //  wrap the subrange into the new range.
                         SpanNode node = new SpanNode(box, start, end);
@@ -184,7 +184,7 @@ namespace Pdf.Internal
             else
             {
                 //  Merge all intervals between, into one.
-                if ((startPrev == null || start > startPrev.sayw) && end >= endPrev.sayw)
+                if ((startPrev == null || start > startPrev.end) && end >= endPrev.end)
                 {
                     Wrap(box, startIndex, endIndex, start, end);
                     return true;
@@ -203,7 +203,7 @@ namespace Pdf.Internal
                 return 0;
             }
             Interval last = children[children.Count - 1];
-            if (position > last.sayv)
+            if (position > last.start)
             {
                 return children.Count;
             }
@@ -213,8 +213,8 @@ namespace Pdf.Internal
             {
                 int mid = (low + high) / 2;
                 int prevStart = -1, nextStart = int.MaxValue;
-                if (mid > 0) prevStart = children[mid - 1].sayv;
-                if (mid < children.Count) nextStart = children[mid].sayv;
+                if (mid > 0) prevStart = children[mid - 1].start;
+                if (mid < children.Count) nextStart = children[mid].start;
                 if (position > prevStart && position <= nextStart)
                 {
                     return mid;
@@ -229,7 +229,7 @@ namespace Pdf.Internal
         {
             if (index > children.Count) return position;
             int prevEnd = 0;
-            if (index > 0) prevEnd = children[index - 1].sayw;
+            if (index > 0) prevEnd = children[index - 1].end;
             if (position < prevEnd)
             {
                 SpanNode prev = children[index - 1];
@@ -240,13 +240,13 @@ namespace Pdf.Internal
             //  at this point, prevEnd is the end of the previous subrange
             //  and it's <= position, try to find next subrange.
             int result = prevEnd;
-            if (index < children.Count) result = children[index].sayv;
+            if (index < children.Count) result = children[index].start;
             return result;
         }
 
         public SpanNode[] SplitAt(int position, bool hitTest)
         {
-            if (position < sayv || position >= sayw) return null;
+            if (position < start || position >= end) return null;
             SpanNode node = this;
             int offset = 0;
             for (int i = 0; i < children.Count; i++)
@@ -278,8 +278,8 @@ namespace Pdf.Internal
                 //  Fill the current one.
                 return new SpanNode[]
                 {
-                    new SpanNode(null, sayv, position),
-                    new SpanNode(null, position, sayw)
+                    new SpanNode(null, start, position),
+                    new SpanNode(null, position, end)
                 };
             }
 
@@ -292,22 +292,22 @@ namespace Pdf.Internal
             }
 
             SpanNode prev = children[index - 1];
-            if (position >= prev.sayw)
+            if (position >= prev.end)
             {
                 return SplitAt(position, index);
             }
 
             //  Test whether the split point is before or after subrange.
-            if (prev.sayv > sayv)
+            if (prev.start > start)
             {
-                return SplitAt(prev.sayv, index - 1);
+                return SplitAt(prev.start, index - 1);
             }
 
             //  At this point, the subrange is possibly overlapping this range.
             if (hitTest)
             {
                 //  in hit test mode, don't do cutting
-                return SplitAt(prev.sayv, index - 1);
+                return SplitAt(prev.start, index - 1);
             }
             else
             {
@@ -318,13 +318,13 @@ namespace Pdf.Internal
         }
         private SpanNode[] SplitAt(int position, int index)
         {
-            SpanNode first = new SpanNode(null, sayv, position);
+            SpanNode first = new SpanNode(null, start, position);
             for (int i = 0; i < index; i++)
             {
                 first.children.Add(children[i]);
             }
 
-            SpanNode second = new SpanNode(null, position, sayw);
+            SpanNode second = new SpanNode(null, position, end);
             for (int i = index; i < children.Count; i++) second.children.Add(children[i]);
             return new SpanNode[]
             {
@@ -359,7 +359,7 @@ namespace Pdf.Internal
             if (index > 0)
             {
                 SpanNode prev = children[index - 1];
-                if (position < prev.sayw) result = prev;
+                if (position < prev.end) result = prev;
             }
             return result;
         }

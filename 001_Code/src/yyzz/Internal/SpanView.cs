@@ -22,11 +22,11 @@ namespace Pdf.Internal
             this.node = node;
         }
 
-        public int Start { get { return node.sayv; } }
+        public int Start { get { return node.start; } }
         public int End
         {
-            get { return node.sayw; }
-            set { node.sayw = value; }
+            get { return node.end; }
+            set { node.end = value; }
         }
         public int Length { get { return End - Start; } }
 

@@ -46,7 +46,7 @@ namespace Pdf.Internal
 			}
 
 			//需要减去水平边距
-			var padding = Cell.iwgj().GetPadding();
+			var padding = Cell.GetEffectiveStyle().GetPadding();
 			w -= padding.Horizontal;
 
 			var rc = line.Bounds;

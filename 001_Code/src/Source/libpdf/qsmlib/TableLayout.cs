@@ -91,7 +91,7 @@ namespace Pdf.Internal
 				}
 			}
 
-			var rh = row.iwgj().Height;
+			var rh = row.GetEffectiveStyle().Height;
 			if (rh.HasValue)
 			{
 				var old = owner.GetPosition();
@@ -136,14 +136,14 @@ namespace Pdf.Internal
 		protected override float LayoutBlock(LayoutBlock block, float y)
 		{
 			var table = (AcmTable)Content;
-			var dl = table.Parent.iwgk();
+			var dl = table.Parent.GetRenderNode();
 			var env = dl.Flow;
 			var old = env.GetPosition();
 			env.SetPosition(new PositionedMark(block, y));
-			table.Arrange(table.Parent.iwgk());
+			table.Arrange(table.Parent.GetRenderNode());
 			table.CompleteLayout();
 			env.SetPosition(old);
-			var calc = new LayoutPass(table.iwgk().Flow, null);
+			var calc = new LayoutPass(table.GetRenderNode().Flow, null);
 			calc.Layout();
 			return calc.TotalHeight;
 		}

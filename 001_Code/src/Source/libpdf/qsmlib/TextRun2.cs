@@ -45,7 +45,7 @@ namespace Pdf.Internal
 		public void Draw(PdfTextLayer sec)
 		{
 			if (String.IsNullOrEmpty(text)) return;
-			if (content.iwgj().Display.Value != AcmDisplay.Visible) return;
+			if (content.GetEffectiveStyle().Display.Value != AcmDisplay.Visible) return;
 
 			var item = new PdfTextContent();
 			item.SaveGfxState = false;
@@ -131,7 +131,7 @@ namespace Pdf.Internal
 
 						if (pr.Content != last)
 						{
-							var style = pr.Content.iwgj();
+							var style = pr.Content.GetEffectiveStyle();
 							var fontName = style.FontName;
 							var fontSize = style.FontSize;
 							var fontStyle = style.FontStyle;

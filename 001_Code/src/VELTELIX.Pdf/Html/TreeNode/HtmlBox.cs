@@ -68,7 +68,7 @@ namespace Pdf.Internal {
 
         private void EnsureBaseUrl( string pageUrl, ref string baseUrl) {
             if (string.IsNullOrEmpty(baseUrl) && !string.IsNullOrEmpty (pageUrl)) {
-                baseUrl =UrlUtil.ppkf( pageUrl );
+                baseUrl =UrlUtil.GetBaseUrl( pageUrl );
                 if(null == baseUrl)
                     baseUrl = pageUrl;
             }
@@ -348,17 +348,17 @@ namespace Pdf.Internal {
                 }
             }
 
-            rawText = CookieStringIO.ebst (reader);
-            tagName = CookieStringIO.ebst(reader);
+            rawText = CookieStringIO.ReadStringOrNull (reader);
+            tagName = CookieStringIO.ReadStringOrNull(reader);
             if (null != tagName) {
                 bounds = ReadRectangle(reader);
                 fullBounds = ReadRectangle(reader);
-                elementId = CookieStringIO.ebst(reader);
-                name = CookieStringIO.ebst(reader);
-                role = CookieStringIO.ebst(reader);
-                target = CookieStringIO.ebst(reader);
-                href = CookieStringIO.ebst(reader);
-                src = CookieStringIO.ebst(reader);
+                elementId = CookieStringIO.ReadStringOrNull(reader);
+                name = CookieStringIO.ReadStringOrNull(reader);
+                role = CookieStringIO.ReadStringOrNull(reader);
+                target = CookieStringIO.ReadStringOrNull(reader);
+                href = CookieStringIO.ReadStringOrNull(reader);
+                src = CookieStringIO.ReadStringOrNull(reader);
 
                 List<HtmlBox> kids = new List<HtmlBox>();
 
@@ -371,7 +371,7 @@ namespace Pdf.Internal {
                 children = kids.ToArray();
 
             } else {
-                children = ArrayCache<HtmlBox>.giai;
+                children = ArrayCache<HtmlBox>.Empty;
             }
 
 
@@ -386,7 +386,7 @@ namespace Pdf.Internal {
                 overflowX = (OverflowMode)reader.ReadInt32();
                 overflowY = (OverflowMode)reader.ReadInt32();
 
-                extraData = CookieStringIO.ebst(reader);
+                extraData = CookieStringIO.ReadStringOrNull(reader);
             }
 
             this.UpdateVisibility();
@@ -395,7 +395,7 @@ namespace Pdf.Internal {
 
         internal static System.Drawing.Rectangle ReadRectangle(System.IO.BinaryReader reader)
         {
-            System.Drawing.RectangleF rect = CookieStringIO.hqxi(reader);
+            System.Drawing.RectangleF rect = CookieStringIO.ReadRectangle(reader);
             return UnitScale.ScaleUp(rect);
         }
 
@@ -420,9 +420,9 @@ namespace Pdf.Internal {
                 {
                     // processing external named anchor
                     if (null != this.name)
-                        namedAnchors[KeyNormalizer.tsme(this.name.ToLower())] = this;
+                        namedAnchors[KeyNormalizer.Normalize(this.name.ToLower())] = this;
                     else if (null != elementId)
-                        namedAnchors[KeyNormalizer.tsme(elementId.ToLower())] = this;
+                        namedAnchors[KeyNormalizer.Normalize(elementId.ToLower())] = this;
                 }
                 else
                 {
@@ -514,8 +514,8 @@ namespace Pdf.Internal {
             {
                 for (int i = 0; i < fragments.Length; i++)
                 {
-                    fragments[i].lxes += offset;
-                    fragments[i].lxeu += offset;
+                    fragments[i].top += offset;
+                    fragments[i].bottom += offset;
                 }
             }
 
@@ -543,7 +543,7 @@ namespace Pdf.Internal {
             private Region Clone () {
                 Region clone = new Region();
                 foreach (RegionBand band in bands) {
-                    clone.bands.Add((RegionBand)band.hfhy ());
+                    clone.bands.Add((RegionBand)band.Copy ());
                 }
 
                 return clone;
@@ -604,7 +604,7 @@ namespace Pdf.Internal {
 
             private void Normalize (Region other, bool union) {
                 if (null != other)
-                    Interval.emci (bands, other.bands, union);
+                    Interval.Combine (bands, other.bands, union);
 
                 foreach (RegionBand r in bands) {
                     r.Seal ();
@@ -660,14 +660,14 @@ namespace Pdf.Internal {
                     isSealed = true; // It is not new ranges, or is null.
                 }
 
-                protected override bool emci (Interval other, bool union) {
+                protected override bool Combine (Interval other, bool union) {
                     RegionBand r2 = (RegionBand)other;
-                    Interval.emci (intervals, r2.intervals, union);
+                    Interval.Combine (intervals, r2.intervals, union);
                     isSealed = false; // It is new ranges.
                     return intervals.Count > 0;
                 }
 
-                protected override bool mysl (Interval other) {
+                protected override bool HasSameContent (Interval other) {
                     RegionBand r2 = (RegionBand)other;
                     if (intervals.Count != r2.intervals.Count)
                         return false;
@@ -675,7 +675,7 @@ namespace Pdf.Internal {
                     for (int i = 0; i < intervals.Count; i++) {
                         Interval x1 = intervals[i];
                         Interval x2 = r2.intervals[i];
-                        if (x1.sayv != x2.sayv || x1.sayw != x2.sayw)
+                        if (x1.start != x2.start || x1.end != x2.end)
                             return false;
                     }
 
@@ -696,38 +696,38 @@ namespace Pdf.Internal {
                     }
                 }
 
-                public override Interval hfhy () {
-                    RegionBand clip = new RegionBand (this.mqux, mquy);
+                public override Interval Copy () {
+                    RegionBand clip = new RegionBand (this.Top, Bottom);
                     foreach (var zone in intervals) {
-                        clip.intervals.Add ((Interval)zone.hfhy ());
+                        clip.intervals.Add ((Interval)zone.Copy ());
                     }
 
                     return clip;
                 }
 
                 public bool ContainsPoint (int start, int end) {
-                    if (end < this.mqux)
+                    if (end < this.Top)
                         return false;
 
-                    if (start >= this.mquy)
+                    if (start >= this.Bottom)
                         return false;
 
                     return true;
                 }
 
                 public void CollectRectangles (List<Rectangle> result) {
-                    int h = this.mquy - this.mqux;
+                    int h = this.Bottom - this.Top;
 
                     foreach (Interval x in this.intervals) {
-                        Rectangle rect = new Rectangle (x.sayv, this.mqux, x.sayw - x.sayv, h);
+                        Rectangle rect = new Rectangle (x.start, this.Top, x.end - x.start, h);
                         result.Add (rect);
                     }
                 }
 
                 public void ShiftVertically(int offset)
                 {
-                    this.mqux += offset;
-                    this.mquy += offset;
+                    this.Top += offset;
+                    this.Bottom += offset;
                 }
             }
         }

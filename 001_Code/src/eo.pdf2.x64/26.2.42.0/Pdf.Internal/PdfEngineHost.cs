@@ -49,7 +49,7 @@ namespace Pdf.Internal
                 engine.Options.Proxy = owner.Options.dolg;
             (engine as VELTELIX.WebEngine.EngineInternals).KillOnStop = true;
             engine.Stopped += new VELTELIX.WebEngine.EngineEventHandler(engine_Stopped);
-            recycleLimit = BaseRecycleCount + TimeJitter.bvah(BaseRecycleCount);
+            recycleLimit = BaseRecycleCount + TimeJitter.Next(BaseRecycleCount);
         }
 
         private void ShutdownViews()

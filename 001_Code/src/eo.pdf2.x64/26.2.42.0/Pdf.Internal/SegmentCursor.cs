@@ -59,11 +59,11 @@ namespace Pdf.Internal
             int position = origin + offset;
             if (!inside)
             {
-                if (span.rwmg != null)
-                    span.rwmg.rfex = false;
-                if (position >= span.rwmc)
+                if (span.Table != null)
+                    span.Table.rfex = false;
+                if (position >= span.BodyTop)
                 {
-                    if (position >= span.sicg)
+                    if (position >= span.Bottom)
                     {
                         index++;
                     }
@@ -72,21 +72,21 @@ namespace Pdf.Internal
                         if (forward)
                         {
                             endIndex = index;
-                            current += span.rwmf;
+                            current += span.FooterHeight;
                             inside = true;
                             return true;
                         }
 
-                        if (position - span.rwmf < span.rwmc && span.sicf > origin)
+                        if (position - span.FooterHeight < span.BodyTop && span.Top > origin)
                         {
-                            current = span.sicf - origin;
+                            current = span.Top - origin;
                             return true;
                         }
 
                         endIndex = index;
-                        if (span.rwmf > 0)
+                        if (span.FooterHeight > 0)
                         {
-                            current -= span.rwmf;
+                            current -= span.FooterHeight;
                             if (current < 0)
                                 current = 0;
                         }
@@ -96,25 +96,25 @@ namespace Pdf.Internal
                 }
                 else
                 {
-                    if (position > span.sicf)
+                    if (position > span.Top)
                     {
-                        if (span.sicf > origin)
+                        if (span.Top > origin)
                         {
-                            current = span.sicf - origin;
+                            current = span.Top - origin;
                         }
                         else
                         {
                             endIndex = index;
                             if (forward)
-                                current += span.rwmf;
+                                current += span.FooterHeight;
                             else
                             {
-                                current -= span.rwmf;
+                                current -= span.FooterHeight;
                                 if (current < 0)
                                     current = 0;
                             }
-                            if (span.rwmg != null)
-                                span.rwmg.rfex = true;
+                            if (span.Table != null)
+                                span.Table.rfex = true;
                             inside = true;
                         }
                     }
@@ -127,17 +127,17 @@ namespace Pdf.Internal
                 startIndex = index;
                 if (forward)
                 {
-                    current += span.rwme;
+                    current += span.HeaderHeight;
                 }
                 else
                 {
-                    current -= span.rwme;
+                    current -= span.HeaderHeight;
                     if (current < 0)
                         current = 0;
                     position = origin + current;
                 }
 
-                if (position >= span.sicg)
+                if (position >= span.Bottom)
                 {
                     index++;
                     inside = false;
@@ -146,10 +146,10 @@ namespace Pdf.Internal
                 {
                     endIndex = index;
                     if (forward)
-                        current += span.rwmf;
+                        current += span.FooterHeight;
                     else
                     {
-                        current -= span.rwmf;
+                        current -= span.FooterHeight;
                         if (current < 0)
                             current = 0;
                     }
@@ -168,16 +168,16 @@ namespace Pdf.Internal
             int position = origin + offset;
             if (isStart)
             {
-                if (span.sicf < origin && span.sicg > origin)
+                if (span.Top < origin && span.Bottom > origin)
                 {
-                    offset += span.rwme;
+                    offset += span.HeaderHeight;
                 }
             }
             else
             {
-                if (span.sicf < position && span.sicg > position)
+                if (span.Top < position && span.Bottom > position)
                 {
-                    offset += span.rwmf;
+                    offset += span.FooterHeight;
                 }
             }
 

@@ -40,7 +40,7 @@ namespace Pdf.Internal
         public WebViewSlot()
         {
             threadRunner = new VELTELIX.Base.ThreadRunnerBase(VELTELIX.Base.ThreadRunnerBase.ThreadRunnerMode.SingleThread, null);
-            AppHost.pfwe.ybhg(OnAppShutdown, AppHost.pfwb.Shutdown);
+            AppHost.ShutdownCallbacks.Add(OnAppShutdown, AppHost.StopOrder.Shutdown);
         }
         
         private void OnAppShutdown()
@@ -59,7 +59,7 @@ namespace Pdf.Internal
             {
                 this.engine = engine;
                 closeReason = null;
-                Log.rsyt("Checkout WebView on engine " + engine.GetDescription());
+                Log.Write("Checkout WebView on engine " + engine.GetDescription());
                 threadRunner.Post(delegate
                 {
                     try
@@ -111,7 +111,7 @@ namespace Pdf.Internal
             if (Interlocked.Exchange(ref closed, 1) != 0)
                 return;
             closeReason = reason;
-            AppHost.pfwe.pfte(OnAppShutdown);
+            AppHost.ShutdownCallbacks.Remove(OnAppShutdown);
             threadRunner.Post(DestroyView);
         }
 

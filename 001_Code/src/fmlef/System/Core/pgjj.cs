@@ -63,12 +63,12 @@ namespace Pdf.Internal
 
     public void MarkPageVisited(PdfPage page)
     {
-      this.visitedPages.xkvi(page);
+      this.visitedPages.Add(page);
     }
 
     public bool IsPageVisited(PdfPage page)
     {
-      return this.visitedPages.lpog(page);
+      return this.visitedPages.Contains(page);
     }
 
     protected override void OnLineStart()
@@ -95,8 +95,8 @@ namespace Pdf.Internal
         if (sizeF.HasValue)
         {
           pageSize = new PdfSize(sizeF.Value.Width, sizeF.Value.Height);
-          int newWidth = (int)Math.Round((double)AcmUnit.oykj(sizeF.Value.Width));
-          int newHeight = (int)Math.Round((double)AcmUnit.oykj(sizeF.Value.Height));
+          int newWidth = (int)Math.Round((double)AcmUnit.InchesToPoints(sizeF.Value.Width));
+          int newHeight = (int)Math.Round((double)AcmUnit.InchesToPoints(sizeF.Value.Height));
           page.MediaBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
           page.CropBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
         }

@@ -33,7 +33,7 @@ namespace Pdf.Internal
 
       AcmStyle parentStyle = null;
       AcmContent parentContent = this.content.Parent;
-      if (parentContent != null) parentStyle = parentContent.iwgj();
+      if (parentContent != null) parentStyle = parentContent.GetEffectiveStyle();
       if (this.content.StyleSheet != null) this.styleLookup = new ChainedStyleLookup(this.parent.styleLookup, this.content.StyleSheet);
       else this.styleLookup = this.parent.styleLookup;
       AcmStyle linkedStyle = null;
@@ -41,11 +41,11 @@ namespace Pdf.Internal
       {
         linkedStyle = this.styleLookup[this.content.StyleName];
       }
-      AcmStyle mergedStyle = this.content.iqjr();
+      AcmStyle mergedStyle = this.content.CreateOwnStyle();
       
-      mergedStyle = AcmStyle.emci(linkedStyle, mergedStyle, false);
-      mergedStyle = AcmStyle.emci(parentStyle, mergedStyle, true);
-      this.content.lvvt(mergedStyle);
+      mergedStyle = AcmStyle.Merge(linkedStyle, mergedStyle, false);
+      mergedStyle = AcmStyle.Merge(parentStyle, mergedStyle, true);
+      this.content.SetEffectiveStyle(mergedStyle);
     }
 
     public AcmRender Renderer
@@ -143,21 +143,21 @@ namespace Pdf.Internal
       {
         iterator = list[i];
         AcmContent content = iterator.Content;
-        Spacing pos = content.iwgk().startState;
+        Spacing pos = content.GetRenderNode().startState;
 
         if (style.GetEdge(content, true) == default(LayerOrder)
           && style.GetEdge(content, false) == LayerOrder.ivpp)
         {
-          size += content.iwgk().MeasureTrailingOffset();
+          size += content.GetRenderNode().MeasureTrailingOffset();
           break;
         }
 
         int childPos = pos.vuce;
         if (childPos != begin) break;
 
-        if (this.content.pbbl(content))
+        if (this.content.IsInside(content))
         {
-          AcmStyle style3 = content.iwgj();
+          AcmStyle style3 = content.GetEffectiveStyle();
           size += style3.Margin.Top + style3.Border.Top.Width;
         }
       }
@@ -181,12 +181,12 @@ namespace Pdf.Internal
       {
         iterator = list[i];
         AcmContent content = iterator.Content;
-        Spacing pos = content.iwgk().endState;
+        Spacing pos = content.GetRenderNode().endState;
 
         if (style.GetEdge(content, true) == LayerOrder.ivpp
           && style.GetEdge(content, false) == LayerOrder.Back)
         {
-          size += content.iwgk().MeasureLeadingOffset();
+          size += content.GetRenderNode().MeasureLeadingOffset();
           break;
         }
 
@@ -194,9 +194,9 @@ namespace Pdf.Internal
         if (childPos > 0 && pos.vucf == 0 && pos.vucg == 0) childPos--;
         if (childPos != end) break;
 
-        if (this.content.pbbl(content))
+        if (this.content.IsInside(content))
         {
-          AcmStyle style3 = content.iwgj();
+          AcmStyle style3 = content.GetEffectiveStyle();
           size += style3.Margin.Bottom + style3.Border.Bottom.Width;
         }
       }
@@ -211,7 +211,7 @@ namespace Pdf.Internal
       if (formatData == null) return 0;
       float offset = 0;
       AcmContent parentContent = this.content.Parent;
-      this.AccumulateOffset(ref offset, formatData, parentContent, true, this.content.ofbm, parentContent.Children.Count);
+      this.AccumulateOffset(ref offset, formatData, parentContent, true, this.content.ItemIndex, parentContent.Children.Count);
       return offset;
     }
 
@@ -224,7 +224,7 @@ namespace Pdf.Internal
       if (formatData == null) return 0;
       float offset = 0;
       AcmContent parentContent = this.content.Parent;
-      this.AccumulateOffset(ref offset, formatData, parentContent, false, 0, this.content.ofbm + 1);
+      this.AccumulateOffset(ref offset, formatData, parentContent, false, 0, this.content.ItemIndex + 1);
       return offset;
     }
 
@@ -237,7 +237,7 @@ namespace Pdf.Internal
           AcmContent childCont = parentCont.Children[i];
           if (formatData.GetEdge(childCont, !before) == LayerOrder.Back)
           {
-            AcmStyle childStyle = childCont.iwgj();
+            AcmStyle childStyle = childCont.GetEffectiveStyle();
             if (before)
             {
               offset += childStyle.Margin.Top;
@@ -255,7 +255,7 @@ namespace Pdf.Internal
 
         if (formatData.GetEdge(parentCont, !before) != default(LayerOrder))
         {
-          AcmStyle parentStyle = parentCont.iwgj();
+          AcmStyle parentStyle = parentCont.GetEffectiveStyle();
           if (before)
           {
             offset += parentStyle.Margin.Bottom;
@@ -266,7 +266,7 @@ namespace Pdf.Internal
             offset += parentStyle.Margin.Top;
             offset += parentStyle.Border.Top.Width;
           }
-          int childPos = parentCont.ofbm;
+          int childPos = parentCont.ItemIndex;
           parentCont = parentCont.Parent;
           if (parentCont.IsBlock) return;
           if (before)

@@ -120,7 +120,7 @@ namespace Pdf.Internal
         {
             ContentWriter pdfFile = (ContentWriter)output;
             if(objectKey!=null)
-                pdfFile.WriteLine(string.Format("{0} {1} obj", objectKey.mumg, objectKey.lixe));
+                pdfFile.WriteLine(string.Format("{0} {1} obj", objectKey.Number, objectKey.Generation));
             WriteBody(pdfFile);
             if (objectKey != null)
             {
@@ -355,7 +355,7 @@ namespace Pdf.Internal
             if (info == null)
                 writer.Write("null");
             else
-                writer.Write("{0} {1} R", info.mumg, info.lixe);
+                writer.Write("{0} {1} R", info.Number, info.Generation);
         }
         internal override void CollectReferences(IDispatcher dispatcher)
         {

@@ -106,11 +106,11 @@ namespace Pdf.Internal
 
         private void WriteEntry(ContentWriter writer, bool indent, string key, PdfObject2 value)
         {
-            if (m_excludedKeys != null && m_excludedKeys.lpog(key)) return;
+            if (m_excludedKeys != null && m_excludedKeys.Contains(key)) return;
             writer.Write('/');
             writer.Write(PdfName.EscapeName(key));
             writer.Write(' ');
-            value.pbbe(writer);
+            value.WriteObject(writer);
             if (!indent)
                 writer.Write(' ');
             else
@@ -351,7 +351,7 @@ namespace Pdf.Internal
         public void AddExcludedKey(string key)
         {//  Add name to the list of keys skipped when the object is serialized.
             if (m_excludedKeys == null) m_excludedKeys = new ObjectSet<string>();
-            m_excludedKeys.xkvi(key);
+            m_excludedKeys.Add(key);
         }
         private class KeyPropertyDescriptor : PropertyDescriptor
         {

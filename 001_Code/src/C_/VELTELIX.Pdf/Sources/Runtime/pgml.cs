@@ -240,8 +240,8 @@ namespace Pdf.Internal
         {
             // An object not numbered yet (a new document) or not by this table (a document loaded whole, which is
             // renumbered on saving) is written whole anyway.
-            if (key == null || key.mumg >= this.dirty.Count) return;
-            this.dirty[key.mumg] = true;
+            if (key == null || key.Number >= this.dirty.Count) return;
+            this.dirty[key.Number] = true;
         }
 
         public void MarkDirty(PdfObject2 obj)

@@ -190,17 +190,17 @@ namespace Pdf.Internal
                     var tr = t as PdfDictionary;
                     if (tr != null)
                     {
-                        p_tops.xkvi(tr);
+                        p_tops.Add(tr);
                         var p_ancs2 = new KeySet<PdfObject2>();
                         while (true)
                         {
-                            if (p_ancs2.lpog(tr))
+                            if (p_ancs2.Contains(tr))
                                 break;
-                            p_ancs2.xkvi(tr);
+                            p_ancs2.Add(tr);
                             tr = tr.GetDictionary<PdfDictionary>("P", false);
                             if (tr == null)
                                 break;
-                            p_ancs.xkvi(tr);
+                            p_ancs.Add(tr);
                         }
                     }
                 }
@@ -208,12 +208,12 @@ namespace Pdf.Internal
         }
         private static bool PruneStructTree(KeySet<PdfObject2> tops, KeySet<PdfObject2> ancestors, PdfDictionary p)
         {
-            if (p.ListLink == null || tops.lpog(p))
+            if (p.ListLink == null || tops.Contains(p))
             {
                 return true;
             }
 
-            if (!ancestors.lpog(p))
+            if (!ancestors.Contains(p))
                 return false;
 
             var kid_structs = GetKidStructs(p);
@@ -448,9 +448,9 @@ namespace Pdf.Internal
                     continue;
                 foreach (var w in r)
                 {
-                    if (t.lpog(w))
+                    if (t.Contains(w))
                         continue;
-                    t.xkvi(w);
+                    t.Add(w);
                     structs.Add(w);
                 }
             }
@@ -581,12 +581,12 @@ namespace Pdf.Internal
                         ss.SeenMcids[pg] = r;
                     }
 
-                    if (!r.lpog(mcid))
+                    if (!r.Contains(mcid))
                     {
                         var o = new MarkedContentRef();
                         o.Mcid = mcid;
                         o.Page = pg;
-                        r.xkvi(mcid);
+                        r.Add(mcid);
                         ss.Results.Add(o);
                     }
                 }
@@ -616,7 +616,7 @@ namespace Pdf.Internal
                 PdfContent re = sz.oluz();
                 if (re != null)
                 {
-                    var sk = sz.ngkx();
+                    var sk = sz.GetDictionary();
                     ContentIndex af = GetIndex(sk);
                     re.BuildMcidNodeMap(af.McidNodes);
                 }

@@ -157,7 +157,7 @@ namespace Pdf.Internal
 			writer.Write("[");
 			for (int i = 0; i < this.items.Count; i++)
 			{
-				this.items[i].pbbe(writer);
+				this.items[i].WriteObject(writer);
 				if (i < this.items.Count - 1)
 				{
 					writer.Write(' ');

@@ -248,13 +248,13 @@ namespace Pdf.Internal
 				MemoryStream input = new MemoryStream(data);
 				BigEndianReader reader = new BigEndianReader(input);
 				int cid = 0;
-				while (!reader.itdz)
+				while (!reader.AtEnd)
 				{
 					if (this.cidToGidMap == null)
 					{
 						this.cidToGidMap = new Dictionary<int, int>();
 					}
-					ushort gid = reader.mkkj();
+					ushort gid = reader.ReadUShort();
 					this.cidToGidMap[cid] = (int)gid;
 					cid++;
 				}

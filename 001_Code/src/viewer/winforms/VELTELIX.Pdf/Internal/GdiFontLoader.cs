@@ -93,7 +93,7 @@ namespace Pdf.Internal
             lock (typeof(GdiFontLoader))
             {
                 // Support embedded default font
-                if (defaultFontNames.lpog(fontKey.FamilyName))
+                if (defaultFontNames.Contains(fontKey.FamilyName))
                 {
                     fontKey = new FontSpecification(
                         fontKey.FamilyName, false, false, true
@@ -292,19 +292,19 @@ namespace Pdf.Internal
             OpenTypeFont efont = null;
             MemoryStream stream = new MemoryStream(fntData);
             BigEndianReader tagReader = new BigEndianReader(stream);
-            string signature = tagReader.mkkn(4);
+            string signature = tagReader.ReadTag(4);
             if (signature != "ttcf")
             {
                 efont = new OpenTypeFont(fntData, 0);
             }
             else
             {
-                int version = tagReader.mkkl();		//4 is tag, 4 is version
-                int fontCount = tagReader.mkkl();
+                int version = tagReader.ReadCount();		//4 is tag, 4 is version
+                int fontCount = tagReader.ReadCount();
 
                 for (int i = 0; i < fontCount; i++)
                 {
-                    int offset = tagReader.mkkl();
+                    int offset = tagReader.ReadCount();
 
                     efont = new OpenTypeFont(fntData, offset);
                     if (efont.FamilyName == fontKey.FamilyName) break;
@@ -342,7 +342,7 @@ namespace Pdf.Internal
                     if (IsValidFont(font.FontProgram))
                     {
                         // Now the font is treated as default font
-                        defaultFontNames.xkvi(u_family);
+                        defaultFontNames.Add(u_family);
                         systemFonts[fontKey] = font;
                     }
                 }
@@ -373,8 +373,8 @@ namespace Pdf.Internal
             lock (typeof(GdiFontLoader))
             {
                 // Support default embedded font
-                if (defaultFontNames.lpog(u_family))
-                    defaultFontNames.rkdj(u_family);
+                if (defaultFontNames.Contains(u_family))
+                    defaultFontNames.Remove(u_family);
 
                 systemFonts.Remove(fontKey);
             }

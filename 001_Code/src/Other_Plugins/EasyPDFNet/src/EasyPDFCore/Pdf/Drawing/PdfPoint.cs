@@ -22,13 +22,13 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[TypeConverter( typeof( FloatConverter ) )]
 		public float X {
-			get { return fery()[0]; }
-			set { fery()[0] = value; ferx(); }
+			get { return GetArray()[0]; }
+			set { GetArray()[0] = value; OnChanged(); }
 		}
 		[TypeConverter( typeof( FloatConverter ) )]
 		public float Y {
-			get { return fery()[1]; }
-			set { fery()[1] = value; ferx(); }
+			get { return GetArray()[1]; }
+			set { GetArray()[1] = value; OnChanged(); }
 		}
 
 		public static implicit operator PointF( PdfPoint p ) {
@@ -81,7 +81,7 @@ namespace VELTELIX.Pdf.Drawing {
 		}
 
 		public override string ToString() {
-			return yhnf( propertyNames );
+			return Format( propertyNames );
 		}
 
 		public PdfPoint Clone() {

@@ -21,12 +21,12 @@ namespace VELTELIX.Pdf.Drawing {
 		}
 
 		public float Width {
-			get { return fery()[0]; }
-			set { fery()[0] = value; ferx(); }
+			get { return GetArray()[0]; }
+			set { GetArray()[0] = value; OnChanged(); }
 		}
 		public float Height {
-			get { return fery()[1]; }
-			set { fery()[1] = value; ferx(); }
+			get { return GetArray()[1]; }
+			set { GetArray()[1] = value; OnChanged(); }
 		}
 
 		public static implicit operator PointF( PdfSize sz ) {
@@ -71,7 +71,7 @@ namespace VELTELIX.Pdf.Drawing {
 		}
 
 		public override string ToString() {
-			return yhnf( propertyNames );
+			return Format( propertyNames );
 		}
 
 		public PdfSize Clone() {

@@ -46,7 +46,7 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[Browsable( false )]
 		public PdfPath Path {
-			get { return this.pbbk<PdfPath>(); }
+			get { return this.GetOwner<PdfPath>(); }
 		}
 
 		public PdfPoint From {
@@ -56,7 +56,7 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[DefaultValue( false )]
 		public bool Closed {
-			get { return ofbk && ofbl.Count == 1 && ofbl[0] is PdfPathRectSegment ? true : closed; }
+			get { return HasChildItems && ChildItems.Count == 1 && ChildItems[0] is PdfPathRectSegment ? true : closed; }
 			set {
 				if ( closed != value ) {
 					closed = value;
@@ -66,12 +66,12 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[Browsable( false )]
 		public PdfPathSegmentCollection Segments {
-			get { return (PdfPathSegmentCollection)ofbl; }
+			get { return (PdfPathSegmentCollection)ChildItems; }
 		}
 
 		public PdfPoint To {
 			get {
-				if ( ofbk ) {
+				if ( HasChildItems ) {
 					return this.Segments[this.Segments.Count - 1].To;
 				} else {
 					return from;
@@ -96,7 +96,7 @@ namespace VELTELIX.Pdf.Drawing {
 					st = true;
 					if ( !( seg is PdfPathRectSegment ) ) writer.Write( new PdfOperator.MoveToOperator( from.X, from.Y ) );
 				}
-				seg.pbbe( writer );
+				seg.WriteObject( writer );
 			}
 			if ( closed ) writer.Write( new PdfOperator.ClosePathOperator() );
 		}

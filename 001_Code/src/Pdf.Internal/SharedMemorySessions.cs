@@ -11,21 +11,21 @@ namespace Pdf.Internal
     /// request (int32 length + bytes) at offset 0; the renderer writes its answer (int32 length + bytes) at
     /// ReplyOffset. The renderer finds a session by its name (or asks the host for it by id).
     /// </summary>
-    internal static class fgtr
+    internal static class SharedMemorySessions
     {
         internal const int ReplyOffset = 1 << 20;
         internal const int Capacity = 64 << 20;
 
-        private static readonly Dictionary<int, bioh> sessions = new Dictionary<int, bioh>();
+        private static readonly Dictionary<int, Session> sessions = new Dictionary<int, Session>();
         private static int lastId;
 
         /// <summary>
         /// Opens a new session.
         /// </summary>
-        public static bioh uwpm()
+        public static Session Open()
         {
             int id = Interlocked.Increment(ref lastId);
-            bioh session = new bioh(id, fgtq.uula(false) + "_s" + id.ToString());
+            Session session = new Session(id, ChannelNames.CreateUniqueName(false) + "_s" + id.ToString());
             lock (sessions) sessions[id] = session;
             return session;
         }
@@ -33,42 +33,42 @@ namespace Pdf.Internal
         /// <summary>
         /// Finds an open session by id; null when there is none.
         /// </summary>
-        public static bioh uwpn(int id)
+        public static Session Find(int id)
         {
-            bioh session;
+            Session session;
             lock (sessions) sessions.TryGetValue(id, out session);
             return session;
         }
 
-        internal class bioh : IDisposable
+        internal class Session : IDisposable
         {
             private MemoryMappedFile memory;
             private DateTime lastUsed;
 
-            internal bioh(int id, string name)
+            internal Session(int id, string name)
             {
-                yffq = id;
-                txvu = name;
+                Id = id;
+                Name = name;
                 memory = MemoryMappedFile.CreateNew(name, Capacity);
-                cnys();
+                Touch();
             }
 
             /// <summary>
             /// The session id.
             /// </summary>
-            public int yffq { get; private set; }
+            public int Id { get; private set; }
 
             /// <summary>
             /// The name of the shared memory.
             /// </summary>
-            public string txvu { get; private set; }
+            public string Name { get; private set; }
 
             public DateTime LastUsed { get { return lastUsed; } }
 
             /// <summary>
             /// Marks the session as in use (the host before a command, the renderer when it opens it).
             /// </summary>
-            public void cnys()
+            public void Touch()
             {
                 lastUsed = DateTime.Now;
             }
@@ -77,7 +77,7 @@ namespace Pdf.Internal
             /// Starts a request: the returned stream is copied into the shared memory when it is closed.
             /// The previous answer is cleared.
             /// </summary>
-            public Stream udlj()
+            public Stream BeginRequest()
             {
                 WriteBlock(ReplyOffset, new byte[0]);
                 return new RequestStream(this);
@@ -86,7 +86,7 @@ namespace Pdf.Internal
             /// <summary>
             /// Reads the renderer's answer.
             /// </summary>
-            public Stream udlk()
+            public Stream ReadReply()
             {
                 return new MemoryStream(ReadBlock(ReplyOffset), false);
             }
@@ -94,10 +94,10 @@ namespace Pdf.Internal
             /// <summary>
             /// What the renderer may ask about the session by id.
             /// </summary>
-            public bioi udli()
+            public SessionInfo GetInfo()
             {
-                bioi info = new bioi();
-                info.vjdh = txvu;
+                SessionInfo info = new SessionInfo();
+                info.MemoryName = Name;
                 return info;
             }
 
@@ -128,54 +128,54 @@ namespace Pdf.Internal
             private MemoryMappedFile GetMemory()
             {
                 MemoryMappedFile m = memory;
-                if (m == null) throw new ObjectDisposedException(txvu);
+                if (m == null) throw new ObjectDisposedException(Name);
                 return m;
             }
 
             public void Dispose()
             {
-                lock (sessions) sessions.Remove(yffq);
+                lock (sessions) sessions.Remove(Id);
                 MemoryMappedFile m = Interlocked.Exchange(ref memory, null);
                 if (m != null) m.Dispose();
             }
 
             private class RequestStream : MemoryStream
             {
-                private bioh owner;
+                private Session owner;
 
-                public RequestStream(bioh owner)
+                public RequestStream(Session owner)
                 {
                     this.owner = owner;
                 }
 
                 protected override void Dispose(bool disposing)
                 {
-                    bioh o = Interlocked.Exchange(ref owner, null);
+                    Session o = Interlocked.Exchange(ref owner, null);
                     if (o != null) o.WriteBlock(0, ToArray());
                     base.Dispose(disposing);
                 }
             }
         }
 
-        internal class bioi
+        internal class SessionInfo
         {
             /// <summary>
             /// The name of the session's shared memory.
             /// </summary>
-            public string vjdh;
+            public string MemoryName;
         }
     }
 
     /// <summary>
     /// Names of the channels between this process and its renderers.
     /// </summary>
-    internal static class fgtq
+    internal static class ChannelNames
     {
         /// <summary>
         /// A name no other process uses: this process's id and a random part (global: usable across sessions
         /// of the machine).
         /// </summary>
-        public static string uula(bool global)
+        public static string CreateUniqueName(bool global)
         {
             return string.Format("{0}eopdf_{1}_{2}", global ? "Global_" : string.Empty,
                 System.Diagnostics.Process.GetCurrentProcess().Id, Guid.NewGuid().ToString("N"));

@@ -11,33 +11,33 @@ namespace Pdf.Internal
     /// Messages of a renderer channel. On the pipe a message is: int32 byte count of the rest, int32 type,
     /// int32 id, payload. A reply carries the id of the message it answers.
     /// </summary>
-    internal static class fgxh<T> where T : struct
+    internal static class RendererMessages<T> where T : struct
     {
         internal class Header
         {
-            public T uqwm;
+            public T Type;
         }
 
         /// <summary>
         /// A message received from the renderer.
         /// </summary>
-        internal class upsl
+        internal class IncomingMessage
         {
             private readonly BinaryReader reader;
 
-            public upsl(int type, int id, byte[] payload)
+            public IncomingMessage(int type, int id, byte[] payload)
             {
-                lfrc = new Header();
-                lfrc.uqwm = (T)Enum.ToObject(typeof(T), type);
-                pqbt = id;
+                Header = new Header();
+                Header.Type = (T)Enum.ToObject(typeof(T), type);
+                Id = id;
                 reader = new BinaryReader(new MemoryStream(payload, false));
             }
 
-            public Header lfrc { get; private set; }
+            public Header Header { get; private set; }
 
-            public int pqbt { get; private set; }
+            public int Id { get; private set; }
 
-            public int xqti()
+            public int ReadInt()
             {
                 return reader.ReadInt32();
             }
@@ -46,12 +46,12 @@ namespace Pdf.Internal
         /// <summary>
         /// A message (or reply) sent to the renderer.
         /// </summary>
-        internal class upsm
+        internal class OutgoingMessage
         {
             private readonly MemoryStream payload = new MemoryStream();
             private readonly BinaryWriter writer;
 
-            public upsm(T type)
+            public OutgoingMessage(T type)
             {
                 Type = type;
                 writer = new BinaryWriter(payload);
@@ -59,15 +59,15 @@ namespace Pdf.Internal
 
             public T Type { get; private set; }
 
-            public int pqbt { get; set; }
+            public int Id { get; set; }
 
-            public void bhwf(bool value) { writer.Write(value); }
+            public void WriteBool(bool value) { writer.Write(value); }
 
-            public void yvoi(int value) { writer.Write(value); }
+            public void WriteInt(int value) { writer.Write(value); }
 
-            public void bhwd(float value) { writer.Write(value); }
+            public void WriteFloat(float value) { writer.Write(value); }
 
-            public void wvmd(string value, bool terminated = false)
+            public void WriteString(string value, bool terminated = false)
             {
                 StringCodec.WriteString(new BinaryWriterAdapter(writer), value, terminated);
             }
@@ -80,7 +80,7 @@ namespace Pdf.Internal
                 BinaryWriter w = new BinaryWriter(frame);
                 w.Write(body.Length + 8);
                 w.Write(Convert.ToInt32(Type));
-                w.Write(pqbt);
+                w.Write(Id);
                 w.Write(body);
                 w.Flush();
                 return frame.ToArray();
@@ -89,23 +89,23 @@ namespace Pdf.Internal
     }
 
     /// <summary>
-    /// A channel end that takes messages of type T from renderers; xwyy is one connection.
+    /// A channel end that takes messages of type T from renderers; Connection is one connection.
     /// </summary>
-    internal abstract class fgxi<T, TState> where T : struct
+    internal abstract class RendererChannel<T, TState> where T : struct
     {
-        private readonly List<xwyy> connections = new List<xwyy>();
+        private readonly List<Connection> connections = new List<Connection>();
         private volatile bool closed;
 
         protected bool IsClosed { get { return closed; } }
 
         /// <summary>
-        /// Handles a message; replies go through channel (an xwyy), at once or later from any thread.
+        /// Handles a message; replies go through channel (an Connection), at once or later from any thread.
         /// </summary>
         protected abstract void OnMessage(object channel, object message);
 
         protected void Accept(Stream stream)
         {
-            xwyy connection = new xwyy(this, stream);
+            Connection connection = new Connection(this, stream);
             lock (connections) connections.Add(connection);
             Thread thread = new Thread(connection.Run);
             thread.IsBackground = true;
@@ -116,22 +116,22 @@ namespace Pdf.Internal
         /// <summary>
         /// Closes the channel and its connections.
         /// </summary>
-        public virtual void vhmi()
+        public virtual void Close()
         {
             closed = true;
-            xwyy[] open;
+            Connection[] open;
             lock (connections) open = connections.ToArray();
-            foreach (xwyy c in open) c.Close();
+            foreach (Connection c in open) c.Close();
         }
 
-        internal class xwyy
+        internal class Connection
         {
-            private readonly fgxi<T, TState> owner;
+            private readonly RendererChannel<T, TState> owner;
             private readonly Stream stream;
             private readonly object writeLock = new object();
             private bool closed;
 
-            public xwyy(fgxi<T, TState> owner, Stream stream)
+            public Connection(RendererChannel<T, TState> owner, Stream stream)
             {
                 this.owner = owner;
                 this.stream = stream;
@@ -142,7 +142,7 @@ namespace Pdf.Internal
             /// <summary>
             /// Sends a message or reply.
             /// </summary>
-            public void jmor(fgxh<T>.upsm message)
+            public void Send(RendererMessages<T>.OutgoingMessage message)
             {
                 byte[] frame = message.ToFrame();
                 lock (writeLock)
@@ -177,7 +177,7 @@ namespace Pdf.Internal
                         int id = reader.ReadInt32();
                         byte[] payload = reader.ReadBytes(count - 8);
                         if (payload.Length != count - 8) break;
-                        owner.OnMessage(this, new fgxh<T>.upsl(type, id, payload));
+                        owner.OnMessage(this, new RendererMessages<T>.IncomingMessage(type, id, payload));
                     }
                 }
                 catch (EndOfStreamException)
@@ -210,12 +210,12 @@ namespace Pdf.Internal
     /// <summary>
     /// The host end of a renderer channel: a named pipe server that takes any number of connections.
     /// </summary>
-    internal abstract class fgxj<T> : fgxi<T, object> where T : struct
+    internal abstract class NamedPipeChannel<T> : RendererChannel<T, object> where T : struct
     {
         private readonly string name;
         private readonly Thread listener;
 
-        protected fgxj(string name)
+        protected NamedPipeChannel(string name)
         {
             this.name = name;
             listener = new Thread(Listen);
@@ -254,9 +254,9 @@ namespace Pdf.Internal
             }
         }
 
-        public override void vhmi()
+        public override void Close()
         {
-            base.vhmi();
+            base.Close();
             // Wake the listener that waits for a connection.
             try
             {

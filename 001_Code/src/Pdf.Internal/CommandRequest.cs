@@ -6,51 +6,41 @@ namespace Pdf.Internal
     /// Commands the HTML to PDF renderer takes (sent with WebView.SendRendererCommand). The native engine's numbers are not
     /// in the source; they take this range of ObjectKind.
     /// </summary>
-    internal enum oeur
+    internal enum RendererCommand
     {
-        cyoa = 4001,
-        cyog = 4002,
+        Convert = 4001,
+        ConvertIntegrated = 4002,
         EatMemory = 4003
     }
 
     /// <summary>
     /// A renderer command being written.
     /// </summary>
-    internal class oeut : TypedRecordHandle
+    internal class CommandRequest : TypedRecordHandle
     {
-        public oeut(oeur command) : base((ObjectKind)(int)command)
+        public CommandRequest(RendererCommand command) : base((ObjectKind)(int)command)
         {
-        }
-
-        public void yvoi(int value)
-        {
-            WriteInt(value);
-        }
-
-        public void wvmd(string value, bool terminated)
-        {
-            WriteString(value, terminated);
         }
     }
 
     /// <summary>
     /// The renderer's answer to a command: its first value is the error code (0 = done).
     /// </summary>
-    internal class oeuu
+    internal class CommandResponse
     {
         private readonly RecordEnvelope message;
 
-        private oeuu(RecordEnvelope message)
+        private CommandResponse(RecordEnvelope message)
         {
             this.message = message;
         }
 
-        public static implicit operator oeuu(RecordEnvelope message)
+        public static implicit operator CommandResponse(RecordEnvelope message)
         {
-            return message == null ? null : new oeuu(message);
+            return message == null ? null : new CommandResponse(message);
         }
 
-        public int xqti()
+        public int ReadInt()
         {
             return message.ReadInt();
         }

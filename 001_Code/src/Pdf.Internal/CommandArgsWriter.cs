@@ -6,26 +6,26 @@ namespace Pdf.Internal
     /// <summary>
     /// Writes the arguments of a renderer command (little-endian; strings in the project's pipe format).
     /// </summary>
-    internal class fgtk
+    internal class CommandArgsWriter
     {
         private readonly BinaryWriter writer;
 
-        public fgtk(BinaryWriter writer)
+        public CommandArgsWriter(BinaryWriter writer)
         {
             this.writer = writer;
         }
 
-        public void yvoi(int value)
+        public void WriteInt(int value)
         {
             writer.Write(value);
         }
 
-        public void bhwf(bool value)
+        public void WriteBool(bool value)
         {
             writer.Write(value);
         }
 
-        public void bhwd(float value)
+        public void WriteFloat(float value)
         {
             writer.Write(value);
         }
@@ -33,7 +33,7 @@ namespace Pdf.Internal
         /// <summary>
         /// Writes a string: int32 byte count, UTF-16 bytes; terminated adds a NUL character.
         /// </summary>
-        public void wvmd(string value, bool terminated = false)
+        public void WriteString(string value, bool terminated = false)
         {
             StringCodec.WriteString(new BinaryWriterAdapter(writer), value, terminated);
         }
@@ -47,15 +47,15 @@ namespace Pdf.Internal
         /// <summary>
         /// Writes raw bytes to a stream (form field appearances, issue 8).
         /// </summary>
-        public static void xkuj(Stream stream, byte[] data)
+        public static void WriteBytes(Stream stream, byte[] data)
         {
             stream.Write(data, 0, data.Length);
         }
 
         /// <summary>
-        /// Reads a string written by fgtk.wvmd (null when empty).
+        /// Reads a string written by CommandArgsWriter.WriteString (null when empty).
         /// </summary>
-        public static string ebst(BinaryReader reader)
+        public static string ReadStringOrNull(BinaryReader reader)
         {
             string value = StringCodec.ReadString(reader, false);
             return string.IsNullOrEmpty(value) ? null : StringCodec.TrimNull(value);
@@ -74,13 +74,13 @@ namespace Pdf.Internal
         /// </summary>
         public static string ReadString(BinaryReader reader)
         {
-            return ebst(reader);
+            return ReadStringOrNull(reader);
         }
 
         /// <summary>
         /// Reads a rectangle: x, y, width, height as floats.
         /// </summary>
-        public static System.Drawing.RectangleF hqxi(BinaryReader reader)
+        public static System.Drawing.RectangleF ReadRectangle(BinaryReader reader)
         {
             float x = reader.ReadSingle();
             float y = reader.ReadSingle();
