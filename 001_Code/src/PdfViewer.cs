@@ -672,7 +672,7 @@ namespace Pdf.Internal
             actions.Pdfa = isPdfA1;
 
             ObjectWalker walker = new ObjectWalker(new FilterPredicate(actions.FilterObject));
-            walker.gqxz(obj);
+            walker.Walk(obj);
         }
         // Removes the Group entry when it is a transparency group so that the
         // conversion is possible.

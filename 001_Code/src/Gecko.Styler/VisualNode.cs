@@ -496,13 +496,6 @@ namespace Pdf.Internal
 				return leftStrip > 0 || rightStrip > 0;
 			}
 		}
-
-		// The names the ACM layout (ContentFlow, ContentRenderNode) uses: item index, words and
-		// tokens not yet committed, and whether the position is inside an item.
-		public int vuce { get { return groupIndex; } }
-		public int vucf { get { return leftStrip; } }
-		public int vucg { get { return rightStrip; } }
-		public bool vuch { get { return IsGoodSplit; } }
 		#endregion
 
 		#region Implement

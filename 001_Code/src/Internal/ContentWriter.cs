@@ -34,11 +34,6 @@ namespace Pdf.Internal {
 			return b;
 		}
 
-		// The content written so far (as GetBytes).
-		public byte[] yqhq() {
-			return this.GetBytes();
-		}
-
 		//输出到指定的流
 		public int WriteTo(Stream output) {
 			byte[] b = this.GetBytes();
@@ -128,7 +123,7 @@ namespace Pdf.Internal {
 			MemoryStream input = new MemoryStream(data);
 			MemoryStream output = new MemoryStream();
 
-			this.security.hfie(this.objectKey.Number, this.objectKey.Generation, input, output, true);
+			this.security.CryptData(this.objectKey.Number, this.objectKey.Generation, input, output, true);
 
 			return output.ToArray();
 		}

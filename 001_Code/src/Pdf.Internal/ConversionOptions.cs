@@ -5,25 +5,25 @@ namespace Pdf.Internal
 {
     /// <summary>
     /// What decides which engine and view a conversion runs on: the options of the engine the pool creates,
-    /// a view of the caller's own (dolb), JavaScript off (dolf) and the proxy (dolg). dolc is the pool key:
+    /// a view of the caller's own (WebView), JavaScript off (DisableJavaScript) and the proxy (Proxy). PoolKey is the pool key:
     /// conversions with equal keys share engines.
     /// </summary>
     internal class ConversionOptions : EngineOptions
     {
         // A WebView of the caller to convert in (instead of one from the pool).
-        internal object dolb;
+        internal object WebView;
 
         // Runs the page without JavaScript.
-        internal bool dolf;
+        internal bool DisableJavaScript;
 
         // The proxy of the engine (null: none).
-        internal ProxyInfo dolg;
+        internal ProxyInfo Proxy;
 
-        internal string dolc
+        internal string PoolKey
         {
             get
             {
-                return string.Format("js={0};proxy={1}", !dolf, dolg == null ? string.Empty : dolg.ToString());
+                return string.Format("js={0};proxy={1}", !DisableJavaScript, Proxy == null ? string.Empty : Proxy.ToString());
             }
         }
     }

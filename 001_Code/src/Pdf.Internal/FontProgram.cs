@@ -233,15 +233,15 @@ namespace Pdf.Internal
         }
 
         // The Type 1 program for a font specification from the font directories, if there is one.
-        public static FontProgram mogw(FontSpecification font)
+        public static FontProgram FromSpecification(FontSpecification font)
         {
-            return FromName(mogx(font)) ?? FromName(font.FamilyName);
+            return FromName(GetPostScriptName(font)) ?? FromName(font.FamilyName);
         }
 
         // The PostScript name of a font specification: the standard 14 names for the standard
         // families (Arial/Helvetica, Times, Courier, Symbol, ZapfDingbats), else the family name
         // without spaces with ",Bold" / ",Italic" / ",BoldItalic".
-        public static string mogx(FontSpecification font)
+        public static string GetPostScriptName(FontSpecification font)
         {
             string family = font.FamilyName ?? "Helvetica";
             string key = family.Replace(" ", "").ToLowerInvariant();

@@ -8,7 +8,7 @@ namespace Pdf.Internal
         private AcroForm acroForm;
 
         // The document's AcroForm; read from the catalog, or a new one (put into the catalog when saved).
-        public AcroForm apju
+        public AcroForm AcroForm
         {
             get
             {
@@ -25,14 +25,14 @@ namespace Pdf.Internal
         }
 
         // The top-level fields of the form.
-        public PdfFieldCollection rijc
+        public PdfFieldCollection RootFields
         {
-            get { return apju.RootFields; }
+            get { return AcroForm.RootFields; }
         }
 
         public PdfFieldCollection Fields
         {
-            get { return rijc; }
+            get { return RootFields; }
         }
 
         public FormDocument Form
@@ -46,11 +46,6 @@ namespace Pdf.Internal
         }
 
         public FontManager Fonts
-        {
-            get { return fontManager; }
-        }
-
-        public FontManager tnqz
         {
             get { return fontManager; }
         }

@@ -38,11 +38,6 @@ namespace Pdf.Internal
             get { return this.core; }
         }
 
-        public PdfDocumentCore tnqv
-        {
-            get { return this.core; }
-        }
-
         // The fonts the document's text uses (the content source pages are rendered into).
         public FontManager Surface
         {

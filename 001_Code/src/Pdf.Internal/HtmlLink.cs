@@ -43,11 +43,11 @@ namespace Pdf.Internal
                 PdfPage page = rect.Page;
                 if (page == null || rect.Rectangle.Width <= 0 || rect.Rectangle.Height <= 0) continue;
                 PdfDictionary annot = PdfDictionary.Create("Annot", "Link");
-                annot["Rect"] = rect.thtg().fesb();
+                annot["Rect"] = rect.ToPdfRectangle().ToPdfArray();
                 annot["Border"] = new PdfArray(new float[] { 0, 0, 0 });
                 if (target != null && target.Page != null)
                 {
-                    annot["Dest"] = target.CreateDestination().flcq();
+                    annot["Dest"] = target.CreateDestination().ToPdfObject();
                 }
                 else
                 {
@@ -56,7 +56,7 @@ namespace Pdf.Internal
                     action["URI"] = new PdfString(uri);
                     annot["A"] = action;
                 }
-                page.Document.pyay().AddObject(annot);
+                page.Document.GetCore().AddObject(annot);
                 PdfArray annots = page.GetDictionary().GetDictionary<PdfArray>("Annots", false);
                 if (annots == null)
                 {

@@ -91,7 +91,7 @@ namespace Pdf.Internal
         /// Sorts the intervals, drops empty ones and merges the ones that overlap or touch and carry the
         /// same content.
         /// </summary>
-        public static void pybb<T>(List<T> list) where T : Interval
+        public static void Normalize<T>(List<T> list) where T : Interval
         {
             list.RemoveAll(i => i.end <= i.start);
             list.Sort((x, y) => x.start.CompareTo(y.start));

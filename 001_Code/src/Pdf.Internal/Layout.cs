@@ -54,7 +54,7 @@ namespace Pdf.Internal
         /// <summary>
         /// The part of bounds inside the clip area.
         /// </summary>
-        public Rectangle yifb(Rectangle bounds)
+        public Rectangle Clip(Rectangle bounds)
         {
             if (!clip.HasValue) return bounds;
             Rectangle r = Rectangle.Intersect(bounds, clip.Value);
@@ -64,7 +64,7 @@ namespace Pdf.Internal
         /// <summary>
         /// The context for the children of a box with these bounds and overflow.
         /// </summary>
-        public ClipContext yifc(Rectangle bounds, OverflowMode overflowX, OverflowMode overflowY)
+        public ClipContext ForChildren(Rectangle bounds, OverflowMode overflowX, OverflowMode overflowY)
         {
             if (overflowX == OverflowMode.Visible && overflowY == OverflowMode.Visible) return this;
             Rectangle area = clip.HasValue ? clip.Value : new Rectangle(int.MinValue / 2, int.MinValue / 2, int.MaxValue, int.MaxValue);

@@ -4,50 +4,50 @@ namespace Pdf.Internal
     internal static class NameCharacters
     {
         // Two hex digits as bytes (hex strings).
-        public static byte[] fkdg(byte value)
+        public static byte[] ToHexBytes(byte value)
         {
-            string hex = xhov(value);
+            string hex = ToHex(value);
             return new byte[] { (byte)hex[0], (byte)hex[1] };
         }
 
         // End of line (CR or LF).
-        public static bool fkdh(int c)
+        public static bool IsEndOfLine(int c)
         {
             return c == 10 || c == 13;
         }
 
         // Hex digit.
-        public static bool fkdi(char c)
+        public static bool IsHexDigit(char c)
         {
             return (c >= '0' && c <= '9') || (c >= 'a' && c <= 'f') || (c >= 'A' && c <= 'F');
         }
 
         // White-space (NUL, HT, LF, FF, CR, SP).
-        public static bool fkdj(int c)
+        public static bool IsWhiteSpace(int c)
         {
             return c == 0 || c == 9 || c == 10 || c == 12 || c == 13 || c == 32;
         }
 
         // A byte a literal string can hold as it is (printable ASCII or an escapable control).
-        public static bool fkdk(byte c)
+        public static bool IsLiteralByte(byte c)
         {
             return (c >= 32 && c <= 126) || c == 10 || c == 13 || c == 9 || c == 8 || c == 12;
         }
 
         // Letter or digit.
-        public static bool fkdl(char c)
+        public static bool IsLetterOrDigit(char c)
         {
             return (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9');
         }
 
         // Another regular character a name holds without escaping (not a delimiter, not '#').
-        public static bool fkdm(char c)
+        public static bool IsRegularNameChar(char c)
         {
             return c > 32 && c < 127 && "()<>[]{}/%#".IndexOf(c) < 0;
         }
 
         // Two hex digits.
-        public static string xhov(int value)
+        public static string ToHex(int value)
         {
             return (value & 0xFF).ToString("X2");
         }
@@ -56,7 +56,7 @@ namespace Pdf.Internal
     // Runs a loading step of lazily read data (the step runs when it is handed over).
     internal static class LazyLoader
     {
-        public static void fsjs(VELTELIX.Base.Action action)
+        public static void Run(VELTELIX.Base.Action action)
         {
             action();
         }
@@ -65,7 +65,7 @@ namespace Pdf.Internal
     // The version of this library.
     internal static class PdfVersionInfo
     {
-        public static string sxfi()
+        public static string GetVersion()
         {
             return typeof(PdfVersionInfo).Assembly.GetName().Version.ToString();
         }
@@ -84,18 +84,18 @@ namespace Pdf.Internal
             }
         }
 
-        public HashResult xvcc
+        public HashResult Result
         {
             get { return this.result; }
         }
 
         internal class HashResult
         {
-            public readonly byte[] camw;
+            public readonly byte[] Bytes;
 
             public HashResult(byte[] hash)
             {
-                this.camw = hash;
+                this.Bytes = hash;
             }
         }
     }

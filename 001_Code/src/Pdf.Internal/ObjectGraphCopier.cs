@@ -19,7 +19,7 @@ namespace Pdf.Internal
                     originals.Add(reference.Resolved);
                 }
                 return true;
-            }).gqxz(root);
+            }).Walk(root);
             foreach (PdfObject2 original in originals)
             {
                 PdfObject2 copy = original.DeepCopy();

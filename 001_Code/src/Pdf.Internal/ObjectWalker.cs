@@ -15,19 +15,19 @@ namespace Pdf.Internal
         }
 
         // Walks every object of a document.
-        public void gqxz(PdfDocumentCore document)
+        public void Walk(PdfDocumentCore document)
         {
-            this.gqxz(document.GetObjects());
-            this.gqxz(document.GetTrailers());
+            this.Walk(document.GetObjects());
+            this.Walk(document.GetTrailers());
         }
 
-        public void gqxz(IEnumerable<PdfObject2> objects)
+        public void Walk(IEnumerable<PdfObject2> objects)
         {
             List<PdfObject2> list = new List<PdfObject2>(objects);
-            foreach (PdfObject2 obj in list) this.gqxz(obj);
+            foreach (PdfObject2 obj in list) this.Walk(obj);
         }
 
-        public void gqxz(PdfObject2 root)
+        public void Walk(PdfObject2 root)
         {
             if (root == null) return;
             Stack<PdfObject2> pending = new Stack<PdfObject2>();
@@ -59,7 +59,7 @@ namespace Pdf.Internal
         }
 
         // Returns true if the walk reached the object.
-        public bool gqya(PdfObject2 obj)
+        public bool WasReached(PdfObject2 obj)
         {
             return this.visited.Contains(obj);
         }

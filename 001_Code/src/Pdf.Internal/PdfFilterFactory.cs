@@ -9,7 +9,7 @@ namespace Pdf.Internal
     // encodes it (see PdfStream.DecodeWith / EncodeWith).
     internal static class PdfFilterFactory
     {
-        public static IStreamCipher ttya(string filterName)
+        public static IStreamCipher Create(string filterName)
         {
             switch (filterName)
             {

@@ -23,20 +23,14 @@ namespace Pdf.Internal
         {
         }
 
-        // The reader positioned by the document when it loads single objects.
-        public RewindableStream hgyt
-        {
-            get { return this.CurrentReader; }
-        }
-
         // An object the parser had to make up to open the file (none: null).
-        public PdfObject2 dnjb()
+        public PdfObject2 GetRecoveredObject()
         {
             return this.recoveredObject;
         }
 
         // The Encrypt dictionary of the file (written unencrypted), or null.
-        public PdfDictionary dnjc()
+        public PdfDictionary GetEncryptDictionary()
         {
             return this.encryptDictionary;
         }
@@ -55,7 +49,7 @@ namespace Pdf.Internal
 
         private static bool IsWhite(byte c)
         {
-            return NameCharacters.fkdj(c);
+            return NameCharacters.IsWhiteSpace(c);
         }
 
         private static bool IsDigit(byte c)
@@ -94,7 +88,7 @@ namespace Pdf.Internal
         }
 
         // Reads the file.
-        public void fesa(bool incremental, bool strict, PdfDocumentSecurity security)
+        public void ReadFile(bool incremental, bool strict, PdfDocumentSecurity security)
         {
             byte[] data = this.ReadAll();
             if (data.Length < 8 || !Encoding.ASCII.GetString(data, 0, Math.Min(1024, data.Length)).Contains("%PDF-"))
@@ -154,7 +148,7 @@ namespace Pdf.Internal
             // older version in that stream replaced it.
             foreach (PdfObject2 obj in this.objectStreams)
             {
-                if (obj is PdfStream && ((PdfStream)obj).TypeName == "ObjStm") dnjo(this.Document, (PdfStream)obj);
+                if (obj is PdfStream && ((PdfStream)obj).TypeName == "ObjStm") ReadObjectStream(this.Document, (PdfStream)obj);
                 else if (obj.ListLink == null) this.Document.AddObject(obj);
             }
         }
@@ -215,7 +209,7 @@ namespace Pdf.Internal
         }
 
         // Reads the indirect object at the current position.
-        public PdfObject2 dnjn()
+        public PdfObject2 ReadIndirectObject()
         {
             int number = this.ReadInteger();
             int generation = this.ReadInteger();
@@ -227,7 +221,7 @@ namespace Pdf.Internal
         }
 
         // Reads the objects of an object stream into the document.
-        public static void dnjo(PdfDocumentCore document, PdfStream objectStream)
+        public static void ReadObjectStream(PdfDocumentCore document, PdfStream objectStream)
         {
             if (objectStream == null) return;
             int count = objectStream.GetInt("N", 0);
@@ -260,7 +254,7 @@ namespace Pdf.Internal
         }
 
         // The subsection list of a cross-reference stream (its Index entry), null if it has none.
-        public static PdfArray dnje(PdfStream stream)
+        public static PdfArray GetXrefIndex(PdfStream stream)
         {
             return stream.GetDictionary<PdfArray>("Index", false);
         }
@@ -294,7 +288,7 @@ namespace Pdf.Internal
             {
                 int c = reader.ReadByte();
                 if (c == -1) break;
-                if (c == 'E' && NameCharacters.fkdj(previous) && reader.PeekByte() == 'I')
+                if (c == 'E' && NameCharacters.IsWhiteSpace(previous) && reader.PeekByte() == 'I')
                 {
                     reader.WriteByte(c);
                     break;
@@ -304,7 +298,7 @@ namespace Pdf.Internal
             }
             byte[] bytes = data.ToArray();
             int length = bytes.Length;
-            if (length > 0 && NameCharacters.fkdj(bytes[length - 1])) length--;
+            if (length > 0 && NameCharacters.IsWhiteSpace(bytes[length - 1])) length--;
             byte[] imageData = new byte[length];
             Array.Copy(bytes, imageData, length);
             return new PdfStream(dictionary, imageData);

@@ -199,9 +199,9 @@ namespace Pdf.Internal
         }
         public Spacing ResolvePosition(Spacing state)
         {
-            int itemIndex = state.vuce;
-            int lineIndex = state.vucf;
-            int tokenIndex = state.vucg;
+            int itemIndex = state.GroupIndex;
+            int lineIndex = state.LeftStrip;
+            int tokenIndex = state.RightStrip;
             itemIndex += verticalShift;
             while (tokenIndex > 0 || lineIndex > 0)
             {
@@ -284,9 +284,9 @@ namespace Pdf.Internal
                 end = new Spacing(items.Count, 0, 0);
             LayoutBlock line = null;
             CellBorderBuilder border = null;
-            int first = start.vuce;
-            int last = end.vuce;
-            if (end.vuch)
+            int first = start.GroupIndex;
+            int last = end.GroupIndex;
+            if (end.IsGoodSplit)
                 last++;
             float leftPadding = 0;
             float rightPadding = 0;
@@ -296,7 +296,7 @@ namespace Pdf.Internal
             for (int index = first; index < last; index++)
             {
                 LayoutBox2 item = items[index];
-                if (item.osio)
+                if (item.IsBeyondLimit)
                     continue;
                 if ((object)item.Container != (object)line)
                 {
@@ -330,14 +330,14 @@ namespace Pdf.Internal
                     right -= rightPadding;
                     if (right < left)
                         right = left;
-                    if (index == first && start.vuch)
+                    if (index == first && start.IsGoodSplit)
                     {
-                        left = item.MeasureOffset(start.vucf, start.vucg);
+                        left = item.MeasureOffset(start.LeftStrip, start.RightStrip);
                     }
                     if (index == last - 1)
                     {
-                        if (end.vuch)
-                            right = item.MeasureOffset(end.vucf, end.vucg);
+                        if (end.IsGoodSplit)
+                            right = item.MeasureOffset(end.LeftStrip, end.RightStrip);
                         else
                         {
                             bool atBlockEnd = false;
@@ -377,13 +377,13 @@ namespace Pdf.Internal
             {
                 CellBorderBuilder fragment = fragments[index];
                 if (fragments.Length == 1)
-                    fragment.SetSplitMode(BreakKind.royd);
+                    fragment.SetSplitMode(BreakKind.Whole);
                 else if (
 index == 0)
-                    fragment.SetSplitMode(BreakKind.sicf);
+                    fragment.SetSplitMode(BreakKind.Top);
                 else if (
 index == fragments.Length - 1)
-                    fragment.SetSplitMode(BreakKind.sicg);
+                    fragment.SetSplitMode(BreakKind.Bottom);
                 else
                     fragment.SetSplitMode(BreakKind.Always);
             }
@@ -401,7 +401,7 @@ null;
                     continue;
                 if (!item.HasText)
                     continue;
-                if (item.osio)
+                if (item.IsBeyondLimit)
                     continue;
                 if (
                   (object)item.Container.Page != (object)page)
@@ -988,7 +988,7 @@ null;
                     }
                 }
                 LayoutBox2 item = CommitLine(lastIndex, lineBox.RootBox.Height, lineBox.RootBox.Z,
-lineBox.LeftInset, lineBox.RightInset, lineBox.RootBox.ytdd, Magnification.Sized, null);
+lineBox.LeftInset, lineBox.RightInset, lineBox.RootBox.BaselineOffset, Magnification.Sized, null);
                 item.SetLineStyle(lineBox);
             }
             private void CommitLine(int lastIndex)

@@ -53,7 +53,7 @@ namespace VELTELIX.Pdf.Drawing
 
         // The colour of a PDF colour array (1 gray, 3 RGB or 4 CMYK components, e.g. the MK BG/BC entries
         // of a form field); null for no or an empty array.
-        internal static PdfColor htcv(PdfArray array)
+        internal static PdfColor FromArray(PdfArray array)
         {
             if (array == null) return null;
             float[] values = array.ToFloatArray();

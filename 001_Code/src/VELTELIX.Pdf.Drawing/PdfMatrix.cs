@@ -99,7 +99,7 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // The matrix as a PDF array.
-        internal PdfArray fesb()
+        internal PdfArray ToPdfArray()
         {
             return new PdfArray(this.GetArray());
         }

@@ -60,7 +60,7 @@ namespace VELTELIX.Pdf.Drawing
         public abstract PdfPoint To { get; }
 
         // Adds the segment to a GDI+ path that is at the current point.
-        internal abstract void xuvm(RenderContext context, GraphicsPath path, PointF current);
+        internal abstract void AddToPath(RenderContext context, GraphicsPath path, PointF current);
 
         // The operator that writes the segment.
         internal abstract PdfOperator CreateOperator();
@@ -107,7 +107,7 @@ namespace VELTELIX.Pdf.Drawing
             get { return this.to; }
         }
 
-        internal override void xuvm(RenderContext context, GraphicsPath path, PointF current)
+        internal override void AddToPath(RenderContext context, GraphicsPath path, PointF current)
         {
             path.AddLine(current, this.to);
         }
@@ -140,7 +140,7 @@ namespace VELTELIX.Pdf.Drawing
             get { return this.to; }
         }
 
-        internal override void xuvm(RenderContext context, GraphicsPath path, PointF current)
+        internal override void AddToPath(RenderContext context, GraphicsPath path, PointF current)
         {
             PointF c1 = this.first.IsEmpty ? current : this.first;
             PointF c2 = this.second.IsEmpty ? (PointF)this.to : this.second;
@@ -177,7 +177,7 @@ namespace VELTELIX.Pdf.Drawing
             get { return new PdfPoint(this.bounds.X, this.bounds.Y); }
         }
 
-        internal override void xuvm(RenderContext context, GraphicsPath path, PointF current)
+        internal override void AddToPath(RenderContext context, GraphicsPath path, PointF current)
         {
             path.AddRectangle(this.bounds);
         }

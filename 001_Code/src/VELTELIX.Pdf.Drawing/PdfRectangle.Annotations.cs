@@ -17,16 +17,6 @@ namespace VELTELIX.Pdf.Drawing
             return rect;
         }
 
-        internal static PdfRectangle yqhm(PdfDictionary dictionary, string key, bool required)
-        {
-            return FromDictionary(dictionary, key, required);
-        }
-
-        internal PdfArray ToPdfArray()
-        {
-            return fesb();
-        }
-
         // The lower-left corner.
         public PdfPoint Location
         {

@@ -41,7 +41,7 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // The rectangle as a PDF array.
-        internal PdfArray fesb()
+        internal PdfArray ToPdfArray()
         {
             return new PdfArray(this.GetArray());
         }

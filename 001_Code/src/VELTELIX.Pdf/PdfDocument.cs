@@ -60,7 +60,7 @@ namespace VELTELIX.Pdf
         internal bool HideTrialMark { get; set; }
 
         // Set on the scratch documents used to extract font data.
-        internal bool royo { get; set; }
+        internal bool IsFontScratch { get; set; }
 
         // A font resource name every text content uses instead of its own font (null: none).
         internal string FontResourceName { get; set; }
@@ -70,17 +70,12 @@ namespace VELTELIX.Pdf
             return this.impl;
         }
 
-        internal FormDocument pyax()
-        {
-            return this.impl;
-        }
-
         internal FormDocument GetContext()
         {
             return this.impl;
         }
 
-        internal PdfDocumentCore pyay()
+        internal PdfDocumentCore GetCore()
         {
             return this.impl.Core;
         }

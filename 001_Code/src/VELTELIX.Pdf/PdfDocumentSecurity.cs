@@ -37,14 +37,14 @@ namespace VELTELIX.Pdf
         public string OwnerPassword { get; set; }
 
         // Returns a copy of the settings.
-        internal PdfDocumentSecurity hfhy()
+        internal PdfDocumentSecurity Copy()
         {
             return (PdfDocumentSecurity)this.MemberwiseClone();
         }
 
         // Returns the Encrypt dictionary to write for the document ID, or null when the
         // document is not encrypted.
-        internal PdfDictionary pbbe(PdfArray documentId)
+        internal PdfDictionary CreateEncryptDictionary(PdfArray documentId)
         {
             documentKey = null;
             if (string.IsNullOrEmpty(UserPassword) && string.IsNullOrEmpty(OwnerPassword)) return null;
@@ -75,7 +75,7 @@ namespace VELTELIX.Pdf
         }
 
         // Encrypts (or decrypts) the data of an object: without encryption the data is copied.
-        internal void hfie(int objectNumber, int generation, Stream input, Stream output, bool encrypt)
+        internal void CryptData(int objectNumber, int generation, Stream input, Stream output, bool encrypt)
         {
             if (documentKey == null)
             {

@@ -60,7 +60,7 @@ namespace VELTELIX.Pdf
         public PdfRectangle MediaBox
         {
             get { return this.GetInheritedBox("MediaBox") ?? new PdfRectangle(0, 0, PdfPageSizes.Letter.Width * 72f, PdfPageSizes.Letter.Height * 72f); }
-            set { this.GetDictionary()["MediaBox"] = value.fesb(); }
+            set { this.GetDictionary()["MediaBox"] = value.ToPdfArray(); }
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace VELTELIX.Pdf
         public PdfRectangle CropBox
         {
             get { return this.GetInheritedBox("CropBox") ?? this.MediaBox; }
-            set { this.GetDictionary()["CropBox"] = value.fesb(); }
+            set { this.GetDictionary()["CropBox"] = value.ToPdfArray(); }
         }
 
         /// <summary>
@@ -91,15 +91,9 @@ namespace VELTELIX.Pdf
         }
 
         // Scale of the page's raster output (device pixels per point, see RenderContext).
-        internal int jfuf
+        internal int RasterScale
         {
             get { return 1; }
-        }
-
-        // The root content of the page.
-        internal PdfContent oluz()
-        {
-            return this.GetRootContent();
         }
 
         // Maps a box given relative to the page's media box origin to default user space
@@ -184,7 +178,7 @@ namespace VELTELIX.Pdf
             if (document == null) throw new System.InvalidOperationException("The page must be added to a document first.");
             PdfDocumentCore core = document.GetDocumentImpl().Core;
             PdfStream form = PdfDictionary.Create<PdfStream>("XObject", "Form");
-            form["BBox"] = source.MediaBox.fesb();
+            form["BBox"] = source.MediaBox.ToPdfArray();
             PdfDictionary resources = source.GetInheritedResources();
             if (resources != null) form["Resources"] = ObjectGraphCopier.Copy(resources, core);
             form["Filter"] = new PdfName("FlateDecode");

@@ -13,7 +13,7 @@ TokenLine[] lines;
 bool hasText;
 InlineBoxBuilder lineStyle;
 ContentFlow layoutContext;
-internal bool osio;// beyond the page limit of RenderWithLimit: not drawn
+internal bool IsBeyondLimit;// beyond the page limit of RenderWithLimit: not drawn
 public LayoutBox2(LayoutBlock container,RectangleF bounds,float leftIndent,float rightIndent,float lineWidth,TokenLine[] lines,Magnification kind,ContentFlow layoutContext){
 this.container=container;
 this.bounds=bounds;

@@ -44,7 +44,7 @@ namespace Pdf.Internal
 
         public PdfDocumentCore(System.IO.Stream stream, PdfDocumentSecurity documentSecurity, bool incremental, bool parserFlag)
         {
-            if (documentSecurity != null) security = documentSecurity.hfhy();
+            if (documentSecurity != null) security = documentSecurity.Copy();
             Load(stream, incremental, parserFlag);
         }
 
@@ -55,7 +55,7 @@ namespace Pdf.Internal
 
         public PdfDocumentCore(string path, PdfDocumentSecurity documentSecurity = null)
         {
-            if (documentSecurity != null) security = documentSecurity.hfhy();
+            if (documentSecurity != null) security = documentSecurity.Copy();
             Load(path);
         }
 
@@ -197,14 +197,14 @@ namespace Pdf.Internal
             input = new RewindableStream(stream);
             StreamHelper parser;
             parser = new StreamHelper(this, input);
-            parser.fesa(incremental, parserFlag, Security);
+            parser.ReadFile(incremental, parserFlag, Security);
             BuildDocument(parser);
-            recovered = parser.dnjb() != null;
-            unencryptedDictionary = parser.dnjc();
+            recovered = parser.GetRecoveredObject() != null;
+            unencryptedDictionary = parser.GetEncryptDictionary();
             if (recovered && !incremental)
             {
                 recovered = false;
-                RemoveObject(((PdfObject2)parser.dnjb()));
+                RemoveObject(((PdfObject2)parser.GetRecoveredObject()));
             }
         }
 
@@ -247,7 +247,7 @@ namespace Pdf.Internal
             }
 
             SetCatalog(null);
-            new ObjectWalker(new FilterPredicate(ResolveReference)).gqxz(this);
+            new ObjectWalker(new FilterPredicate(ResolveReference)).Walk(this);
             if (incrementalUpdate)
             {
                 lastLoadedNode = objects.Last;
@@ -281,7 +281,7 @@ namespace Pdf.Internal
             PdfDocumentCore.PdfMaxNumberTracker tracker;
             tracker = new PdfDocumentCore.PdfMaxNumberTracker();
             tracker.maxNumber = -(1);
-            new ObjectWalker(new FilterPredicate(tracker.VisitObject)).gqxz(this);
+            new ObjectWalker(new FilterPredicate(tracker.VisitObject)).Walk(this);
             return tracker.maxNumber;
         }
 
@@ -306,15 +306,15 @@ namespace Pdf.Internal
                 {
                     LoadObject(parser, entry.StreamNumber);
                     objectStream = ((PdfStream)FindObject(key));
-                    StreamHelper.dnjo(this, objectStream);
+                    StreamHelper.ReadObjectStream(this, objectStream);
                 }
 
                 return FindObject(new PdfObjectKey(number, 0));
             }
             else
             {
-                parser.hgyt.Position = entry.Number;
-                obj = parser.dnjn();
+                parser.CurrentReader.Position = entry.Number;
+                obj = parser.ReadIndirectObject();
                 AddObject(obj);
                 return obj;
             }
@@ -370,7 +370,7 @@ namespace Pdf.Internal
             if (version > pdfVersion) pdfVersion = version;
         }
 
-        internal void Prune(bool pdfA, bool keepFontFiles, Endianness mode = Endianness.royd)
+        internal void Prune(bool pdfA, bool keepFontFiles, Endianness mode = Endianness.MergeFonts)
         {
             if (pdfA) keepFontFiles = true;
             if (!keepFontFiles)
@@ -425,13 +425,13 @@ namespace Pdf.Internal
             if (structTrees != null) StructTreeRebuilder.MergeStructTrees(this, structTrees.ToArray());
             ObjectWalker walker;
             walker = new ObjectWalker(new FilterPredicate(CollectReferenced));
-            walker.gqxz(catalog);
-            walker.gqxz((PdfObject2)infoDictionary);
+            walker.Walk(catalog);
+            walker.Walk((PdfObject2)infoDictionary);
             if (ApplyFilter(mode))
             {
                 walker = new ObjectWalker(null);
-                walker.gqxz(catalog);
-                walker.gqxz((PdfObject2)infoDictionary);
+                walker.Walk(catalog);
+                walker.Walk((PdfObject2)infoDictionary);
             }
 
             node = objects.First;
@@ -439,7 +439,7 @@ namespace Pdf.Internal
             {
                 System.Collections.Generic.LinkedListNode<PdfObject2> next;
                 next = node.Next;
-                if (!walker.gqya(node.Value))
+                if (!walker.WasReached(node.Value))
                 {
                     RemoveObject(node.Value);
                 }
@@ -508,7 +508,7 @@ namespace Pdf.Internal
             PdfDocumentSecurity documentSecurity;
             documentSecurity = Security;
             PdfDictionary encryptDictionary;
-            encryptDictionary = documentSecurity.pbbe(id);
+            encryptDictionary = documentSecurity.CreateEncryptDictionary(id);
             if (encryptDictionary != null)
             {
                 encryptDictionary.EnsureOwnerFrom(this);
@@ -536,7 +536,7 @@ namespace Pdf.Internal
                             writer = new ContentWriter();
                         obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
-                        obj.mumi = offset;
+                        obj.listEndIndex = offset;
                     }
                 }
                 else
@@ -552,7 +552,7 @@ namespace Pdf.Internal
                             writer = new ContentWriter();
                         obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
-                        obj.mumi = offset;
+                        obj.listEndIndex = offset;
                     }
                 }
             }
@@ -621,7 +621,7 @@ namespace Pdf.Internal
             seed += new System.Random().Next().ToString();
             byte[] seedBytes = Encoding.UTF8.GetBytes(seed);
             PdfIdHasher hasher = new PdfIdHasher(seedBytes);
-            PdfString idString = new PdfString(hasher.xvcc.camw);
+            PdfString idString = new PdfString(hasher.Result.Bytes);
             return idString;
         }
 
@@ -635,7 +635,7 @@ namespace Pdf.Internal
         {
             if (infoDictionary != null)
             {
-                infoDictionary["Producer"] = (PdfObject2)new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.sxfi()));
+                infoDictionary["Producer"] = (PdfObject2)new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.GetVersion()));
                 infoDictionary["Creator"] = (PdfObject2)new PdfString("VELTELIX.Pdf");
             }
         }
@@ -707,7 +707,7 @@ namespace Pdf.Internal
                 }
 
                 return true;
-            }).gqxz(startObjects);
+            }).Walk(startObjects);
         }
 
         /// <summary>
@@ -1142,7 +1142,7 @@ namespace Pdf.Internal
                         // Found a match.
                         var dest = element.Location.CreateDestination();
                         // Cleanup and store destination
-                        var pdfObj = dest.flcq();
+                        var pdfObj = dest.ToPdfObject();
                         annotDictionary["A"] = null;
                         annotDictionary["Dest"] = pdfObj;
 

@@ -53,9 +53,9 @@ namespace Pdf.Internal
 
         private void AttachView()
         {
-            if (this.conversionOptions.dolb != null)
+            if (this.conversionOptions.WebView != null)
             {
-                WebView hostView = (WebView)this.conversionOptions.dolb;
+                WebView hostView = (WebView)this.conversionOptions.WebView;
                 this.viewSlot = new WebViewSlot();
                 this.viewSlot.Checkout(hostView.Engine, true, true);
             }
@@ -82,7 +82,7 @@ namespace Pdf.Internal
             this.webView.NeedCredentials -= new NeedCredentialsHandler(this.OnNeedCredentials);
             this.webView.NeedClientCertificate -= new GetClientCertificateHandler(this.OnNeedClientCertificate);
             this.webView.BeforeRequestLoad -= new BeforeRequestLoadHandler(this.OnBeforeRequestLoad);
-            if (this.conversionOptions.dolb == null)
+            if (this.conversionOptions.WebView == null)
             {
                 ViewPoolManager.Release(this.viewSlot, releaseToPool);
             }
@@ -149,7 +149,7 @@ namespace Pdf.Internal
             VELTELIX.Pdf.ClientCertificate clientCertificate = this.loadOptions.ClientCertificate;
             if (clientCertificate != null)
             {
-                e.Continue(clientCertificate.xfsz(), clientCertificate.xfta());
+                e.Continue(clientCertificate.GetFileName(), clientCertificate.GetPassword());
                 return;
             }
             e.ContinueWithoutCertificate();
@@ -172,7 +172,7 @@ namespace Pdf.Internal
                 this.loadOptions.CertificateError(sender, e);
                 return;
             }
-            if (HtmlToPdf.fwlg(e.Certificate))
+            if (HtmlToPdf.IsTrustedCertificate(e.Certificate))
             {
                 e.Continue();
                 return;
@@ -202,7 +202,7 @@ namespace Pdf.Internal
             stringBuilder.AppendLine(string.Format("Line #: {0}", e.LineNumber));
             stringBuilder.AppendLine(string.Format("Severity: {0}", e.Severity));
             stringBuilder.AppendLine(e.Message);
-            HtmlToPdf.fwlh(stringBuilder.ToString());
+            HtmlToPdf.LogConsoleMessage(stringBuilder.ToString());
         }
 
         private void OnLoadFailed(object sender, LoadFailedEventArgs e)
@@ -297,7 +297,7 @@ namespace Pdf.Internal
             switch (loadType)
             {
                 case AlignMode.Start:
-                    navigationTask = this.Navigate(urlOrHtml, null, this.loadOptions.maif(), this.loadOptions.PostData, null);
+                    navigationTask = this.Navigate(urlOrHtml, null, this.loadOptions.GetEncodedFormData(), this.loadOptions.PostData, null);
                     break;
                 case AlignMode.Center:
                     if (string.IsNullOrEmpty(text))
@@ -327,11 +327,11 @@ namespace Pdf.Internal
             }
             if (this.loadFailure != null && this.loadFailure.Task == navigationTask)
             {
-                HtmlToPdfException.lvbr(this.loadFailure);
+                HtmlToPdfException.ThrowLoadFailed(this.loadFailure);
             }
             if (this.loadOptions.ThrowOnHttpError && navigationTask.HttpStatusCode > 200)
             {
-                HtmlToPdfException.lvbq(navigationTask.HttpStatusCode);
+                HtmlToPdfException.ThrowHttpError(navigationTask.HttpStatusCode);
             }
             if (loadType == AlignMode.Center)
             {
@@ -378,12 +378,12 @@ namespace Pdf.Internal
             object[] array2 = array[2] as object[];
             object[] array3 = array[3] as object[];
             HtmlToPdfOptions htmlToPdfOptions = (HtmlToPdfOptions)((ICloneable)this.loadOptions).Clone();
-            NameValueCollection formData = htmlToPdfOptions.mahz();
+            NameValueCollection formData = htmlToPdfOptions.GetFormData();
             for (int i = 0; i < array2.Length; i++)
             {
                 formData[(string)array2[i]] = (string)array3[i];
             }
-            return htmlToPdfOptions.maif();
+            return htmlToPdfOptions.GetEncodedFormData();
         }
 
         private string FormatCoordinate(int value)
@@ -451,7 +451,7 @@ namespace Pdf.Internal
             }
             catch (Exception ex)
             {
-                HtmlToPdfException.lvbo(ex, null);
+                HtmlToPdfException.ThrowEngineFailed(ex, null);
                 throw;
             }
             return result;
@@ -552,7 +552,7 @@ namespace Pdf.Internal
 
         private void ThrowTimeout(string context)
         {
-            HtmlToPdfException.lvbs("Operation timed out " + context);
+            HtmlToPdfException.ThrowTimeout("Operation timed out " + context);
         }
 
         public PageRenderContext RenderDocument(HtmlToPdfOptions options, float columnWidth, float columnSpacing, PageMetrics metrics, List<PageSlice> slices, PaginationContext pagination)
@@ -580,7 +580,7 @@ namespace Pdf.Internal
             this.viewSlot.ThrowIfFailed();
             this.NormalizePageStyle();
             Size size = default(Size);
-            bool flag = this.outputRect.Height > 600 && !this.renderOptions.nmzl;
+            bool flag = this.outputRect.Height > 600 && !this.renderOptions.SkipShortViewPass;
             if (flag)
             {
                 this.webView.Resize(this.outputRect.Width, 600);
@@ -600,7 +600,7 @@ namespace Pdf.Internal
             }
             if (size.Width < 0 && size.Height < 0)
             {
-                HtmlToPdfException.lvbt();
+                HtmlToPdfException.ThrowInvalidDocument();
             }
             if (flag && size.Height > 600)
             {
@@ -804,7 +804,7 @@ namespace Pdf.Internal
                     paginator = PdfRenderer.CreatePaginator(pagination, htmlBox, this.renderOptions, this.scaledOutputRect.Height, this.scale, (double)this.metrics.DpiX, (double)this.metrics.DpiY, pageArea, out array);
                     pagination.Paginator = paginator;
                 }
-                spans = paginator.ivxc;
+                spans = paginator.PageSpans;
             }
             reply.WriteBool(true);
             reply.WriteBool(pagination.FromSession);
@@ -891,7 +891,7 @@ namespace Pdf.Internal
             }
             bool flag = options.AutoFitY != HtmlToPdfAutoFitMode.None || pagination.IsPaginated;
             VELTELIX.Pdf.Paginator paginator = new VELTELIX.Pdf.Paginator(pagination, options, dpiX, dpiY, box, num, num2, startOffset, pageArea.Height, outputHeight, flag, options.RepeatTableHeaderAndFooter);
-            rows = paginator.nlag();
+            rows = paginator.GetRepeatingTables();
             return paginator;
         }
 
@@ -937,7 +937,7 @@ namespace Pdf.Internal
                     writer.job.pdfResult.Options = writer.job.pageInfo;
                     if (writer.job.pagination.Paginator != null)
                     {
-                        writer.job.pdfResult.Spans = writer.job.pagination.Paginator.nlag();
+                        writer.job.pdfResult.Spans = writer.job.pagination.Paginator.GetRepeatingTables();
                     }
                     writer.job.pdfResult.Document = writer.job.document;
                 }
@@ -1347,7 +1347,7 @@ namespace Pdf.Internal
                             Stream result = this.owner.session.ReadReply();
                             result = PdfRenderer.DumpPdf(result);
                             this.document = new PdfDocument(result);
-                            this.document.pybh(this.metadata);
+                            this.document.SetMetadata(this.metadata);
                             if (!this.owner.renderOptions.GeneratePageImages)
                             {
                                 reply.WriteBool(false);
@@ -1400,7 +1400,7 @@ namespace Pdf.Internal
                 writer.WriteInt(jpegQualityLevel);
                 writer.WriteBool(this.job.owner.renderOptions.UsePrintMedia);
                 writer.WriteBool(this.job.owner.renderOptions.GenerateTags);
-                writer.WriteBool(this.job.owner.renderOptions.scih);
+                writer.WriteBool(this.job.owner.renderOptions.KeepWholeFonts);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.VisibleElementIds);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.InvisibleElementIds);
             }
@@ -1439,7 +1439,7 @@ namespace Pdf.Internal
                             Stream stream = this.owner.session.ReadReply();
                             stream = PdfRenderer.DumpPdf(stream);
                             this.document = new PdfDocument(stream);
-                            this.document.pybh(null);
+                            this.document.SetMetadata(null);
                             break;
                         }
                 }

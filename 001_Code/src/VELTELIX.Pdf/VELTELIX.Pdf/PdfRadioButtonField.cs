@@ -69,7 +69,7 @@ namespace VELTELIX.Pdf
 					group = new PdfRadioButtonGroup ( ) ;
 					group . Name = name;
 					groups [ name ] = group;
-					document . rijc . Add ( group ) ;
+					document . RootFields . Add ( group ) ;
 				}
 				string value = field . Value;
 				if ( string . IsNullOrEmpty ( value ) )
@@ -93,9 +93,9 @@ namespace VELTELIX.Pdf
 					field . Value = value;
 				}
 				group . Items . Add ( new PdfListItem ( null , value ) ) ;
-				group . Children . dldv ( false ) ;
+				group . Children . SetLocked ( false ) ;
 				group . Children . Add ( button ) ;
-				group . Children . dldv ( true ) ;
+				group . Children . SetLocked ( true ) ;
 				i--;
 			}
 		}
@@ -103,7 +103,7 @@ namespace VELTELIX.Pdf
 		{
 			if ( Parent is PdfRadioButtonGroup )
 				return ;
-			PdfFieldCollection fields = document . rijc ;
+			PdfFieldCollection fields = document . RootFields ;
 			Dictionary<string , PdfRadioButtonGroup> groups = new Dictionary<string , PdfRadioButtonGroup> ( ) ;
 			CollectGroups ( groups , fields ) ;
 			MoveButtonsIntoGroups ( document , groups , fields ) ;
@@ -136,7 +136,7 @@ namespace VELTELIX.Pdf
 					throw new System . InvalidOperationException ( "The value of a PdfRadioButtonField can not be modified." ) ;
 				if ( string . IsNullOrEmpty ( value ) )
 					throw new System . ArgumentException ( "The field value can not be null or empty." ) ;
-				tapv ( value ) ;
+				SetOnStateName ( value ) ;
 				IsDirty = true;
 			}
 		}
@@ -146,11 +146,11 @@ namespace VELTELIX.Pdf
 		internal bool IsChecked
 		{
 			get {
-				return ecbo ;
+				return IsOn ;
 			}
 			set
 			{
-				ecbo = value;
+				IsOn = value;
 			}
 		}
 	}

@@ -10,8 +10,8 @@ namespace VELTELIX.Pdf
     /// </summary>
     public class HtmlNode
     {
-        internal readonly HtmlBox ffpd;
-        internal readonly HtmlElement qxox;
+        internal readonly HtmlBox box;
+        internal readonly HtmlElement parentNode;
         private readonly HtmlDocument document;
         private PdfPageLocation location;
         private SizeF size;
@@ -20,18 +20,18 @@ namespace VELTELIX.Pdf
         internal HtmlNode(HtmlDocument document, HtmlElement parent, HtmlBox box)
         {
             this.document = document;
-            this.qxox = parent;
-            this.ffpd = box;
+            this.parentNode = parent;
+            this.box = box;
         }
 
-        internal HtmlBox Box { get { return ffpd; } }
+        internal HtmlBox Box { get { return box; } }
 
         public HtmlDocument Document { get { return document; } }
 
-        public HtmlElement ParentNode { get { return qxox; } }
+        public HtmlElement ParentNode { get { return parentNode; } }
 
         /// <summary>Whether the node was visible on the page.</summary>
-        public bool IsVisible { get { return ffpd.IsVisible; } }
+        public bool IsVisible { get { return box.IsVisible; } }
 
         /// <summary>Where the top left corner of the node is in the PDF.</summary>
         public PdfPageLocation Location { get { return location; } }
@@ -45,13 +45,13 @@ namespace VELTELIX.Pdf
         /// <summary>The text of the node.</summary>
         public virtual string InnerText
         {
-            get { return ffpd.IsTextNode ? ffpd.RawText : null; }
+            get { return box.IsTextNode ? box.RawText : null; }
         }
 
         internal virtual void ApplyLayout(PageLayouter layouter, int offset)
         {
             PdfPageRectangle[] rects;
-            layouter.ArrangeBlock(document, ffpd, -1, offset, out location, out size, out rects);
+            layouter.ArrangeBlock(document, box, -1, offset, out location, out size, out rects);
             visibleRects = rects;
         }
 
@@ -249,7 +249,7 @@ namespace VELTELIX.Pdf
         public RectangleF Rectangle { get; private set; }
 
         // The rectangle in the page's PDF space (points from the lower left corner).
-        internal VELTELIX.Pdf.Drawing.PdfRectangle thtg()
+        internal VELTELIX.Pdf.Drawing.PdfRectangle ToPdfRectangle()
         {
             float pageHeight = Page != null ? Page.MediaBox.Height : PdfPageSizes.Letter.Height * 72f;
             float left = Rectangle.X * 72f;

@@ -165,7 +165,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// Whether a server certificate the engine refused is trusted by this machine.
         /// </summary>
-        internal static bool fwlg(X509Certificate certificate)
+        internal static bool IsTrustedCertificate(X509Certificate certificate)
         {
             if (certificate == null) return false;
             try
@@ -181,7 +181,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// A console message of the page.
         /// </summary>
-        internal static void fwlh(string message)
+        internal static void LogConsoleMessage(string message)
         {
             Logger.Log("HtmlToPdf console: " + message);
         }

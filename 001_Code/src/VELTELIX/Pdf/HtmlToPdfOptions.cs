@@ -82,10 +82,10 @@ namespace VELTELIX.Pdf
         }
 
         // The certificate file.
-        internal string xfsz() { return fileName; }
+        internal string GetFileName() { return fileName; }
 
         // Its password.
-        internal string xfta() { return password; }
+        internal string GetPassword() { return password; }
     }
 
     /// <summary>
@@ -224,10 +224,10 @@ namespace VELTELIX.Pdf
         public PdfPageEventHandler AfterRenderPage { get; set; }
 
         // Skips the first layout pass at a short view height.
-        internal bool nmzl;
+        internal bool SkipShortViewPass;
 
         // Keeps whole fonts (no subset): used when a font file is extracted from the output.
-        internal bool scih;
+        internal bool KeepWholeFonts;
 
         /// <summary>
         /// Continues the next conversion where result ended (page, position, column, page number).
@@ -294,7 +294,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The form fields to submit (created on first use).
         /// </summary>
-        internal NameValueCollection mahz()
+        internal NameValueCollection GetFormData()
         {
             if (formData == null) formData = new NameValueCollection();
             return formData;
@@ -303,7 +303,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The form fields, URL-encoded (null when there are none).
         /// </summary>
-        internal string maif()
+        internal string GetEncodedFormData()
         {
             if (formData == null || formData.Count == 0) return null;
             StringBuilder sb = new StringBuilder();

@@ -58,41 +58,41 @@ namespace VELTELIX.Pdf
         public HtmlToPdfErrorCode ErrorCode { get; private set; }
 
         // The engine or its WebView failed.
-        internal static void lvbo(Exception ex, string message)
+        internal static void ThrowEngineFailed(Exception ex, string message)
         {
             if (ex is HtmlToPdfException) throw ex;
             throw new HtmlToPdfException(HtmlToPdfErrorCode.WebViewFailed, message ?? ("The HTML to PDF engine failed: " + ex.Message), ex);
         }
 
         // Too many conversions run at the same time.
-        internal static void lvbp()
+        internal static void ThrowEngineBusy()
         {
             throw new HtmlToPdfException(HtmlToPdfErrorCode.EngineBusy,
                 "Too many conversions are running at the same time (see HtmlToPdf.MaxConcurrentTaskCount).", null);
         }
 
         // The server answered with an HTTP error.
-        internal static void lvbq(int statusCode)
+        internal static void ThrowHttpError(int statusCode)
         {
             throw new HtmlToPdfException(HtmlToPdfErrorCode.HttpError,
                 string.Format("The server returned HTTP status code {0}.", statusCode), null);
         }
 
         // The page could not be loaded.
-        internal static void lvbr(LoadFailedEventArgs e)
+        internal static void ThrowLoadFailed(LoadFailedEventArgs e)
         {
             throw new HtmlToPdfException(HtmlToPdfErrorCode.LoadFailed,
                 string.Format("Failed to load URL '{0}'. Error code: {1}. {2}", e.Url, e.ErrorCode, e.ErrorMessage), null);
         }
 
         // Waiting for the page timed out.
-        internal static void lvbs(string message)
+        internal static void ThrowTimeout(string message)
         {
             throw new HtmlToPdfException(HtmlToPdfErrorCode.Timeout, message, null);
         }
 
         // The page's content size could not be measured.
-        internal static void lvbt()
+        internal static void ThrowInvalidDocument()
         {
             throw new HtmlToPdfException(HtmlToPdfErrorCode.InvalidDocument, "Failed to measure the page's content.", null);
         }

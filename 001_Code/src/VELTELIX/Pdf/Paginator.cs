@@ -69,7 +69,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The page ranges, one per output page.
         /// </summary>
-        internal SpanView[] ivxc
+        internal SpanView[] PageSpans
         {
             get { return spans; }
         }
@@ -77,7 +77,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The tables whose header and footer repeat.
         /// </summary>
-        internal LayoutSpan[] nlag()
+        internal LayoutSpan[] GetRepeatingTables()
         {
             return rows;
         }

@@ -30,10 +30,5 @@ namespace VELTELIX.Pdf
             }
             return null;
         }
-
-        internal PdfObject2 ToPdfObject()
-        {
-            return flcq();
-        }
     }
 }

@@ -26,7 +26,7 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The destination as PDF writes it: [page /XYZ left top zoom] (left and zoom kept as they are).
         /// </summary>
-        internal PdfObject2 flcq()
+        internal PdfObject2 ToPdfObject()
         {
             PdfArray array = new PdfArray();
             array.Add(new PdfReference(Page.GetDictionary()));

@@ -23,7 +23,7 @@ namespace VELTELIX.Pdf
         /// </summary>
         public PdfFieldCollection Fields
         {
-            get { return impl.rijc; }
+            get { return impl.RootFields; }
         }
 
         /// <summary>
@@ -90,13 +90,6 @@ namespace VELTELIX.Pdf
         internal DocumentFile GetFile()
         {
             return new DocumentFile(this);
-        }
-
-        // The font resource name every text content uses (see FontResourceName).
-        internal string royk
-        {
-            get { return FontResourceName; }
-            set { FontResourceName = value; }
         }
 
         // Writes the bookmarks into the document's outline before it is saved.

@@ -29,13 +29,13 @@ namespace VELTELIX.Pdf
 
         private string Get(string key)
         {
-            PdfDictionary info = document.pyay().InfoDictionary;
+            PdfDictionary info = document.GetCore().InfoDictionary;
             return info == null ? null : info.GetString(key);
         }
 
         private void Set(string key, string value)
         {
-            PdfDictionary info = document.pyay().InfoDictionary;
+            PdfDictionary info = document.GetCore().InfoDictionary;
             if (info != null) info[key] = value == null ? null : new PdfString(value);
         }
     }
@@ -48,8 +48,8 @@ namespace VELTELIX.Pdf
         /// </summary>
         public string Language
         {
-            get { return pyay().Catalog == null ? null : pyay().Catalog.GetString("Lang"); }
-            set { if (pyay().Catalog != null) pyay().Catalog["Lang"] = value == null ? null : new PdfString(value); }
+            get { return GetCore().Catalog == null ? null : GetCore().Catalog.GetString("Lang"); }
+            set { if (GetCore().Catalog != null) GetCore().Catalog["Lang"] = value == null ? null : new PdfString(value); }
         }
 
         public PdfDocumentInfo Info
@@ -66,20 +66,20 @@ namespace VELTELIX.Pdf
         internal void UnlockDocument(StructTreeRebuilder.StructContentMap cache)
         {
             Locked = false;
-            if (cache != null) StructTreeRebuilder.AppendParentTreeEntries(pyay(), cache);
+            if (cache != null) StructTreeRebuilder.AppendParentTreeEntries(GetCore(), cache);
         }
 
         /// <summary>
         /// Keeps the XMP metadata the renderer made for the page (none when null).
         /// </summary>
-        internal void pybh(string metadata)
+        internal void SetMetadata(string metadata)
         {
-            if (string.IsNullOrEmpty(metadata) || pyay().Catalog == null) return;
+            if (string.IsNullOrEmpty(metadata) || GetCore().Catalog == null) return;
             PdfStream stream = new PdfStream(Encoding.UTF8.GetBytes(metadata));
             stream["Type"] = new PdfName("Metadata");
             stream["Subtype"] = new PdfName("XML");
-            pyay().AddObject(stream);
-            pyay().Catalog["Metadata"] = stream;
+            GetCore().AddObject(stream);
+            GetCore().Catalog["Metadata"] = stream;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace VELTELIX.Pdf
                 int count = source.Pages.Count;
                 int drawn = 0;
                 // Pages of the output with content: draw on them.
-                while (drawn < count && start + drawn < target.Pages.Count && target.Pages[start + drawn].mquv)
+                while (drawn < count && start + drawn < target.Pages.Count && target.Pages[start + drawn].HasRenderableContent)
                 {
                     target.Pages[start + drawn].DrawPage(source.Pages[drawn], 0, 0);
                     drawn++;
@@ -118,7 +118,7 @@ namespace VELTELIX.Pdf
                 List<int> blank = new List<int>();
                 for (int i = target.Pages.Count - 1; i >= first; i--)
                 {
-                    if (!target.Pages[i].mquv) { target.Pages.RemoveAt(i); blank.Insert(0, i); }
+                    if (!target.Pages[i].HasRenderableContent) { target.Pages.RemoveAt(i); blank.Insert(0, i); }
                 }
                 int rest = count - drawn;
                 // The drawn pages are left out of the copy, then given back: the caller counts the source's pages.
@@ -187,12 +187,6 @@ namespace VELTELIX.Pdf
 
     public partial class PdfPage
     {
-        // Whether the page has content of its own.
-        internal bool mquv
-        {
-            get { return HasRenderableContent; }
-        }
-
         /// <summary>
         /// A rectangle in inches from the top left corner (drawing space) as the same rectangle on the page
         /// (toPage; the media box's origin and orientation taken into account) or back.

@@ -104,7 +104,7 @@ namespace VELTELIX.Pdf
                     if (kid == null || (!allKids && !kid.HasKey("T"))) continue;
                     field.Children.Add(CreateField(form, field, kid));
                 }
-                if (field is PdfRadioButtonGroup) field.Children.dldv(true);
+                if (field is PdfRadioButtonGroup) field.Children.SetLocked(true);
                 if (field is PdfRadioButtonGroup) ((PdfRadioButtonGroup)field).LoadItems();
             }
             PdfListField list = field as PdfListField;

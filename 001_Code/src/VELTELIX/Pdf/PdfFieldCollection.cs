@@ -17,7 +17,7 @@ namespace VELTELIX.Pdf
         }
 
         // Locks (true) or unlocks (false) the collection against changes.
-        internal void dldv(bool locked)
+        internal void SetLocked(bool locked)
         {
             SetReadOnly(locked);
         }

@@ -19,10 +19,10 @@ namespace VELTELIX.Pdf
             if (normal != null)
             {
                 foreach (string key in normal.GetKeys())
-                    if (key != ecbn) onStateName = key;
+                    if (key != OffStateName) onStateName = key;
             }
             string state = dictionary.GetString("AS");
-            isOn = state != null ? state != ecbn && (onStateName == null || state == onStateName) : base.Value == onStateName && onStateName != null;
+            isOn = state != null ? state != OffStateName && (onStateName == null || state == onStateName) : base.Value == onStateName && onStateName != null;
         }
 
         internal PdfOnOffField(TokenKind kind)
@@ -39,25 +39,25 @@ namespace VELTELIX.Pdf
         }
 
         // The name of the "off" state.
-        internal string ecbn
+        internal string OffStateName
         {
             get { return "Off"; }
         }
 
         // Makes sure the field has an "on" state name.
-        internal void tapu()
+        internal void EnsureOnStateName()
         {
             if (string.IsNullOrEmpty(onStateName)) onStateName = "Yes";
         }
 
         // Sets the name of the "on" state.
-        internal void tapv(string value)
+        internal void SetOnStateName(string value)
         {
             onStateName = value;
         }
 
         // Whether the field is on.
-        internal bool ecbo
+        internal bool IsOn
         {
             get { return isOn; }
             set
@@ -76,8 +76,8 @@ namespace VELTELIX.Pdf
         internal override void PrepareForSerialization()
         {
             base.PrepareForSerialization();
-            tapu();
-            GetDictionary()["AS"] = new PdfName(isOn ? onStateName : ecbn);
+            EnsureOnStateName();
+            GetDictionary()["AS"] = new PdfName(isOn ? onStateName : OffStateName);
         }
     }
 
@@ -101,8 +101,8 @@ namespace VELTELIX.Pdf
         /// </summary>
         public bool Checked
         {
-            get { return ecbo; }
-            set { ecbo = value; }
+            get { return IsOn; }
+            set { IsOn = value; }
         }
 
         /// <summary>
@@ -110,18 +110,18 @@ namespace VELTELIX.Pdf
         /// </summary>
         public override string Value
         {
-            get { return Checked ? OnStateName : ecbn; }
+            get { return Checked ? OnStateName : OffStateName; }
             set
             {
-                Checked = value != null && value != ecbn;
-                if (Checked) tapv(value);
+                Checked = value != null && value != OffStateName;
+                if (Checked) SetOnStateName(value);
             }
         }
 
         internal override void PrepareForSerialization()
         {
             base.PrepareForSerialization();
-            GetDictionary()["V"] = new PdfName(Checked ? OnStateName : ecbn);
+            GetDictionary()["V"] = new PdfName(Checked ? OnStateName : OffStateName);
         }
     }
 }

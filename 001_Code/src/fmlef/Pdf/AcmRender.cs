@@ -215,7 +215,7 @@ namespace VELTELIX.Pdf.Acm
       for (int i = beginTrim; i < list.Count; i++)
       {
         LayoutBox2 item = list[i];
-        if (item.LayoutContext != null || item.Kind == Magnification.Sized) item.osio = true;
+        if (item.LayoutContext != null || item.Kind == Magnification.Sized) item.IsBeyondLimit = true;
       }
     }
   }

@@ -184,7 +184,7 @@ namespace Pdf.Internal
 					PdfDictionary pdfDictionary = this.font.GetDictionary();
 					if (pdfDictionary == null)
 					{
-						FontManager fontManager = content.Document.GetContext().FontManager;
+						FontManager fontManager = content.Document.GetContext().Fonts;
 						pdfDictionary = fontManager.GetFontDictionary(this.font.GetFontInfo().Descriptor);
 					}
 					if (pdfDictionary != null)

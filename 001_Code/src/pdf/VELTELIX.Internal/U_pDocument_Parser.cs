@@ -105,13 +105,13 @@ namespace Pdf.Internal
 		protected string ReadExpectedText(string expected)
 		{
 			int num = this.currentReader.ReadByte();
-			while (NameCharacters.fkdj(num) && num != -1)
+			while (NameCharacters.IsWhiteSpace(num) && num != -1)
 			{
 				num = this.currentReader.ReadByte();
 			}
 			StringBuilder stringBuilder = new StringBuilder(expected.Length);
 			int index = 0;
-			while (!NameCharacters.fkdh(num) && num != -1 && index < expected.Length)
+			while (!NameCharacters.IsEndOfLine(num) && num != -1 && index < expected.Length)
 			{
 				char c = (char)num;
 				stringBuilder.Append(c);
@@ -127,7 +127,7 @@ namespace Pdf.Internal
 				}
 				num = this.currentReader.ReadByte();
 			}
-			while (NameCharacters.fkdh(num) && num != -1)
+			while (NameCharacters.IsEndOfLine(num) && num != -1)
 			{
 				num = this.currentReader.ReadByte();
 			}
@@ -145,7 +145,7 @@ namespace Pdf.Internal
 			int num;
 			while ((num = this.currentReader.ReadByte()) >= 0)
 			{
-				bool isNewLine = NameCharacters.fkdh(num);
+				bool isNewLine = NameCharacters.IsEndOfLine(num);
 				if (isNewLine)
 				{
 					break;
@@ -165,7 +165,7 @@ namespace Pdf.Internal
 				if (isComment)
 				{
 					num = this.currentReader.ReadByte();
-					while (!NameCharacters.fkdh(num) && num != -1)
+					while (!NameCharacters.IsEndOfLine(num) && num != -1)
 					{
 						stringBuilder.Append((char)num);
 						num = this.currentReader.ReadByte();
@@ -214,7 +214,7 @@ namespace Pdf.Internal
 			this.SkipWhitespace();
 			StringBuilder stringBuilder = new StringBuilder();
 			int num = this.currentReader.ReadByte();
-			while (num != -1 && !NameCharacters.fkdj(num) && !this.IsDelimiter((char)num))
+			while (num != -1 && !NameCharacters.IsWhiteSpace(num) && !this.IsDelimiter((char)num))
 			{
 				stringBuilder.Append((char)num);
 				num = this.currentReader.ReadByte();
@@ -250,7 +250,7 @@ namespace Pdf.Internal
 			this.SkipWhitespace();
 			int num = this.currentReader.ReadByte();
 			StringBuilder stringBuilder = new StringBuilder(maxLength);
-			while (!NameCharacters.fkdj(num) && !this.IsCloseBracket(num) && num != -1 && stringBuilder.Length < maxLength && num != 91 && num != 60 && num != 40 && num != 47)
+			while (!NameCharacters.IsWhiteSpace(num) && !this.IsCloseBracket(num) && num != -1 && stringBuilder.Length < maxLength && num != 91 && num != 60 && num != 40 && num != 47)
 			{
 				stringBuilder.Append((char)num);
 				num = this.currentReader.ReadByte();
@@ -296,7 +296,7 @@ namespace Pdf.Internal
 
 		protected bool PeekDigit()
 		{
-			return NameCharacters.fkdj(this.currentReader.PeekByte());
+			return NameCharacters.IsWhiteSpace(this.currentReader.PeekByte());
 		}
 
 		protected PdfObject2 ReadDelimitedValue()
@@ -616,7 +616,7 @@ namespace Pdf.Internal
 				{
 					char high = (char)this.currentReader.ReadByte();
 					char low = (char)this.currentReader.ReadByte();
-					bool isHex = NameCharacters.fkdi(high) && NameCharacters.fkdi(low);
+					bool isHex = NameCharacters.IsHexDigit(high) && NameCharacters.IsHexDigit(low);
 					if (!isHex)
 					{
 						this.currentReader.WriteByte(low);

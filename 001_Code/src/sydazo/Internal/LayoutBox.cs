@@ -113,7 +113,7 @@ namespace Pdf.Internal
         /// <summary>
         /// Offset of the baseline from the top of this group.
         /// </summary>
-        public float ytdd
+        public float BaselineOffset
         {
             get
             {

@@ -47,7 +47,7 @@ namespace Pdf.Internal
             get
             {
                 if (page == null) return sourceStart >= 0 || sourceEnd >= 0;
-                return page.mquv;
+                return page.HasRenderableContent;
             }
         }
 

@@ -18,7 +18,7 @@ namespace Pdf.Internal
         {
             if (box != null)
             {
-                if (box.rfex) hasFlag = true;
+                if (box.HasPageBreakInside) hasFlag = true;
             }
         }
 

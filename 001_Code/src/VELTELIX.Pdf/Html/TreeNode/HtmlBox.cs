@@ -136,8 +136,8 @@ namespace Pdf.Internal {
         public void Arrange(String pageUrl, string baseUrl, Size? pageSize, ClipContext context) {
             if (pageSize.HasValue)
                 this.bounds = new System.Drawing.Rectangle(default(System.Drawing.Point), UnitScale.ScaleUp(pageSize.Value) );
-            this.bounds = context.yifb(this.bounds);
-            context = context.yifc(this.bounds, overflowX, overflowY);
+            this.bounds = context.Clip(this.bounds);
+            context = context.ForChildren(this.bounds, overflowX, overflowY);
 
             this.UpdateVisibility();
             if (null != fragments)
@@ -266,7 +266,7 @@ namespace Pdf.Internal {
 
         public bool Marked;
         // Set while a page break runs through this box (a table whose rows repeat).
-        public bool rfex;
+        public bool HasPageBreakInside;
         bool excludeFromOverlap;
 
         public bool IsVisible { get { return isVisible; } }
@@ -610,7 +610,7 @@ namespace Pdf.Internal {
                     r.Seal ();
                 }
 
-                Interval.pybb (bands);
+                Interval.Normalize (bands);
             }
 
             public static Region operator -(Region region1, Region region2) {
@@ -691,7 +691,7 @@ namespace Pdf.Internal {
 
                 public void Seal () {
                     if (!isSealed) {
-                        Interval.pybb (intervals);
+                        Interval.Normalize (intervals);
                         isSealed = true; // It is not new ranges, or is null.
                     }
                 }

@@ -45,8 +45,8 @@ namespace Pdf.Internal
                 args += " ";
             args += "--disable-blink-features=IntersectionObserver";
             engine.Options.ExtraCommandLineArgs = args;
-            if (owner.Options.dolg != null)
-                engine.Options.Proxy = owner.Options.dolg;
+            if (owner.Options.Proxy != null)
+                engine.Options.Proxy = owner.Options.Proxy;
             (engine as VELTELIX.WebEngine.EngineInternals).KillOnStop = true;
             engine.Stopped += new VELTELIX.WebEngine.EngineEventHandler(engine_Stopped);
             recycleLimit = BaseRecycleCount + TimeJitter.Next(BaseRecycleCount);
@@ -107,7 +107,7 @@ namespace Pdf.Internal
             }
             catch (Exception ex)
             {
-                HtmlToPdfException.lvbo(ex, null);
+                HtmlToPdfException.ThrowEngineFailed(ex, null);
             }
 
             lock (this)
@@ -131,7 +131,7 @@ namespace Pdf.Internal
                         slots[i] = slot;
                     }
 
-                    if (slot.Checkout(engine, pool.Options.dolf))
+                    if (slot.Checkout(engine, pool.Options.DisableJavaScript))
                     {
                         return slot;
                     }

@@ -60,7 +60,7 @@ namespace Pdf.Internal
             if (!inside)
             {
                 if (span.Table != null)
-                    span.Table.rfex = false;
+                    span.Table.HasPageBreakInside = false;
                 if (position >= span.BodyTop)
                 {
                     if (position >= span.Bottom)
@@ -114,7 +114,7 @@ namespace Pdf.Internal
                                     current = 0;
                             }
                             if (span.Table != null)
-                                span.Table.rfex = true;
+                                span.Table.HasPageBreakInside = true;
                             inside = true;
                         }
                     }

@@ -33,13 +33,13 @@ namespace Pdf.Internal
                     maxCount = 25;
                 if (activeSlots.Count >= maxCount)
                 {
-                    HtmlToPdfException.lvbp();
+                    HtmlToPdfException.ThrowEngineBusy();
                 }
 
-                if (!pools.TryGetValue(options.dolc, out pool))
+                if (!pools.TryGetValue(options.PoolKey, out pool))
                 {
                     pool = new EnginePool(options);
-                    pools[options.dolc] = pool;
+                    pools[options.PoolKey] = pool;
                 }
             }
 
@@ -54,7 +54,7 @@ namespace Pdf.Internal
                 return slot;
             }
 
-            HtmlToPdfException.lvbp();
+            HtmlToPdfException.ThrowEngineBusy();
             return null;
         }
         

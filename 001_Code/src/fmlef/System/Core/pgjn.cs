@@ -124,13 +124,13 @@ namespace Pdf.Internal
     // The line (item of the parent's flow) an inline content starts in.
     public LayoutBox2 GetStartItem()
     {
-      return this.parent.Flow.GetItem(this.startState.vuce);
+      return this.parent.Flow.GetItem(this.startState.GroupIndex);
     }
 
     public float MeasureLeadingSpace()
     {
       float size = 0;
-      int begin = this.startState.vuce;
+      int begin = this.startState.GroupIndex;
       LayoutBox2 begin2 = this.parent.Flow.GetItem(begin);
       InlineBoxBuilder style = begin2.LineStyle;
       LayoutBox iterator = style.FindBox(this.content);
@@ -152,7 +152,7 @@ namespace Pdf.Internal
           break;
         }
 
-        int childPos = pos.vuce;
+        int childPos = pos.GroupIndex;
         if (childPos != begin) break;
 
         if (this.content.IsInside(content))
@@ -167,8 +167,8 @@ namespace Pdf.Internal
     public float MeasureTrailingSpace()
     {
       float size = 0;
-      int end = this.endState.vuce;
-      if (end > 0 && this.endState.vucf == 0 && this.endState.vucg == 0) end--;
+      int end = this.endState.GroupIndex;
+      if (end > 0 && this.endState.LeftStrip == 0 && this.endState.RightStrip == 0) end--;
       LayoutBox2 end2 = this.parent.Flow.GetItem(end);
       InlineBoxBuilder style = end2.LineStyle;
       LayoutBox iterator = style.FindBox(this.content);
@@ -190,8 +190,8 @@ namespace Pdf.Internal
           break;
         }
 
-        int childPos = pos.vuce;
-        if (childPos > 0 && pos.vucf == 0 && pos.vucg == 0) childPos--;
+        int childPos = pos.GroupIndex;
+        if (childPos > 0 && pos.LeftStrip == 0 && pos.RightStrip == 0) childPos--;
         if (childPos != end) break;
 
         if (this.content.IsInside(content))
@@ -205,7 +205,7 @@ namespace Pdf.Internal
 
     public float MeasureLeadingOffset()
     {
-      int pos = this.startState.vuce;
+      int pos = this.startState.GroupIndex;
       LayoutBox2 pointData = this.parent.Flow.GetItem(pos);
       InlineBoxBuilder formatData = pointData.LineStyle;
       if (formatData == null) return 0;
@@ -217,8 +217,8 @@ namespace Pdf.Internal
 
     public float MeasureTrailingOffset()
     {
-      int pos = this.endState.vuce;
-      if (pos > 0 && this.endState.vucf == 0 && this.endState.vucg == 0) pos--;
+      int pos = this.endState.GroupIndex;
+      if (pos > 0 && this.endState.LeftStrip == 0 && this.endState.RightStrip == 0) pos--;
       LayoutBox2 pointData = this.parent.Flow.GetItem(pos);
       InlineBoxBuilder formatData = pointData.LineStyle;
       if (formatData == null) return 0;

@@ -33,8 +33,8 @@ namespace Pdf.Internal
         internal int ExtraIndex = -1;
 
         // Offset after the object in the written file (ListIndex: offset of the object).
-        internal int mumi = -1;
-        internal int ListEndIndex { get { return mumi; } }
+        internal int listEndIndex = -1;
+        internal int ListEndIndex { get { return listEndIndex; } }
 
         /// <summary>
         /// Used internally.
@@ -689,7 +689,7 @@ namespace Pdf.Internal
         }
         private byte[] DecodeWith(byte[] data, string filterName, PdfDictionary parameters, int filterIndex)
         {
-            IStreamCipher decoder = PdfFilterFactory.ttya(filterName);
+            IStreamCipher decoder = PdfFilterFactory.Create(filterName);
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             decoder.Encrypt(data, ms, parameters, filterIndex);
             ms.Flush();
@@ -698,7 +698,7 @@ namespace Pdf.Internal
 
         private byte[] EncodeWith(byte[] data, string filterName, PdfDictionary parameters, int filterIndex)
         {
-            IStreamCipher decoder = PdfFilterFactory.ttya(filterName);
+            IStreamCipher decoder = PdfFilterFactory.Create(filterName);
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             decoder.Decrypt(data, ms, parameters, filterIndex);
             ms.Flush();
@@ -771,7 +771,7 @@ namespace Pdf.Internal
         {
             System.IO.MemoryStream source = new System.IO.MemoryStream(this.encodedData);
             System.IO.MemoryStream dest = new System.IO.MemoryStream();
-            security.hfie(objectNumber, generation, source, dest, false);
+            security.CryptData(objectNumber, generation, source, dest, false);
             this.SetEncoded(dest.ToArray());
         }
 

@@ -89,7 +89,7 @@ namespace Pdf.Internal
             int len = bytes.Length;
             for (int i = 0; i < len; i++)
             {
-                retS.Append(NameCharacters.xhov(bytes[i]));
+                retS.Append(NameCharacters.ToHex(bytes[i]));
             }
             return retS.ToString();
         }
@@ -200,7 +200,7 @@ namespace Pdf.Internal
                 bool binaryDataFound = false;
                 for (int j = 0; j < numBytes && !binaryDataFound; j++)
                 {
-                    binaryDataFound = !NameCharacters.fkdk(data[j]);
+                    binaryDataFound = !NameCharacters.IsLiteralByte(data[j]);
                 }
                 if (binaryDataFound)
                     treatAsHex = true;
@@ -246,7 +246,7 @@ namespace Pdf.Internal
                 writer.Write(LT);
                 for (int i = 0; i < numBytes; i++)
                 {
-                    writer.Write(NameCharacters.fkdg(data[i]));
+                    writer.Write(NameCharacters.ToHexBytes(data[i]));
                 }
                 writer.Write(GT);
             }
@@ -347,7 +347,7 @@ namespace Pdf.Internal
                         case '\r':
                             // this is a break in the line so ignore it and set the flag to not write the EOL below
                             c = stream.ReadByte();
-                            while (NameCharacters.fkdh(c) && c != -1)
+                            while (NameCharacters.IsEndOfLine(c) && c != -1)
                             {
                                 c = stream.ReadByte();
                             }
@@ -409,7 +409,7 @@ namespace Pdf.Internal
                 {
                     if (openBrace == '<')
                     {
-                        if (NameCharacters.fkdi(ch))
+                        if (NameCharacters.IsHexDigit(ch))
                         {
                             ret.Append(ch);
                         }
@@ -482,7 +482,7 @@ namespace Pdf.Internal
             MemoryStream newData = new MemoryStream();
             try
             {
-                security.hfie(objectNumber, generation, this.m_data, newData, false);
+                security.CryptData(objectNumber, generation, this.m_data, newData, false);
             }
             catch (Exception)
             {

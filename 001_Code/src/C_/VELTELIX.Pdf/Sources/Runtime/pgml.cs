@@ -420,11 +420,11 @@ namespace Pdf.Internal
             if (strm == null) return;
             if (strm.TypeName != "XRef") return;
             PdfArray exc;
-            exc = StreamHelper.dnje(strm);
+            exc = StreamHelper.GetXrefIndex(strm);
             if (exc == null)
             {
                 VELTELIX.Base.Action ac2 = delegate() { ParseStream(strm); };
-                LazyLoader.fsjs(ac2);
+                LazyLoader.Run(ac2);
             }
             else
             {
@@ -767,12 +767,12 @@ namespace Pdf.Internal
                 char[] charArray = name.ToCharArray();
                 foreach (char c in charArray)
                 {
-                    if (NameCharacters.fkdl(c) || NameCharacters.fkdm(c))
+                    if (NameCharacters.IsLetterOrDigit(c) || NameCharacters.IsRegularNameChar(c))
                         sb.Append(c);
                     else
                     {
                         sb.Append("#");
-                        sb.Append(NameCharacters.xhov(c));
+                        sb.Append(NameCharacters.ToHex(c));
                     }
                 }
             }

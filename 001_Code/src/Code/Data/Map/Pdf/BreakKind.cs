@@ -11,9 +11,6 @@ namespace Pdf.Internal
 		// part, open at the bottom), Bottom (the last part, open at the top); Always is a middle part.
 		Whole = 5,
 		Top = 6,
-		Bottom = 7,
-		royd = Whole,
-		sicf = Top,
-		sicg = Bottom
+		Bottom = 7
 	}
 }

@@ -4,8 +4,8 @@ namespace Pdf.Internal
 	{
 		Little = 0,
 		Big = 1,
-		// Font merging on PdfDocumentCore.Prune: royd merges duplicate Type0 fonts, roye leaves them.
-		royd = 0,
-		roye = 1
+		// Font merging on PdfDocumentCore.Prune: Whole merges duplicate Type0 fonts, KeepFonts leaves them.
+		MergeFonts = 0,
+		KeepFonts = 1
 	}
 }

@@ -12,6 +12,5 @@ namespace Pdf.Internal
 		public int ByteLength;
 		public int Code { get { return RawCode; } }
 		public int ByteCount { get { return ByteLength; } }
-		public int qtil { get { return CharCode; } }
 	}
 }

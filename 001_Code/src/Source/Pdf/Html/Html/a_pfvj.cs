@@ -49,7 +49,7 @@ namespace Pdf.Internal
                 }
                 return true;
             });
-            kn.gqxz(task.GetObjects());
+            kn.Walk(task.GetObjects());
         }
         public void RemapRoot(System.Collections.Generic.Dictionary<PdfObject2, PdfObject2> map)
         {
@@ -90,7 +90,7 @@ namespace Pdf.Internal
 
                 return false;
             });
-            traverse.gqxz(task.GetObjects());
+            traverse.Walk(task.GetObjects());
 
             //* Merge all struct trees into a parent
             //* 
@@ -489,9 +489,9 @@ namespace Pdf.Internal
                 if (rect == null)
                     continue;
 
-                var bbox = (PdfRectangle)rect.thtg();
+                var bbox = (PdfRectangle)rect.ToPdfRectangle();
                 var a = new PdfDictionary();
-                a["BBox"] = bbox.fesb();
+                a["BBox"] = bbox.ToPdfArray();
                 a["O"] = new PdfName("Layout");
                 a["Placement"] = new PdfName("Block");
                 water["A"] = a;
@@ -613,7 +613,7 @@ namespace Pdf.Internal
             private Dictionary<PdfDictionary, ContentIndex> indexes = new Dictionary<PdfDictionary, ContentIndex>();
             public void MapPage(PdfPage sz)
             {
-                PdfContent re = sz.oluz();
+                PdfContent re = sz.GetRootContent();
                 if (re != null)
                 {
                     var sk = sz.GetDictionary();
@@ -703,7 +703,7 @@ namespace Pdf.Internal
                         {
                             HtmlElement o = a as HtmlElement;
                             if (o == null)
-                                o = a.qxox;
+                                o = a.parentNode;
 
                             if (o != null)
                             {
@@ -720,7 +720,7 @@ namespace Pdf.Internal
 
             private void IndexHtmlNodes(HtmlNode dom_node)
             {
-                var mcid = dom_node.ffpd.Depth;
+                var mcid = dom_node.box.Depth;
                 if (mcid > 0)
                     nodesById[mcid] = dom_node;
 

@@ -16,7 +16,7 @@ namespace Pdf.Internal
 			: base(document)
 		{
 			this.endianness = endianness;
-			if (endianness != Endianness.roye)
+			if (endianness != Endianness.KeepFonts)
 			{
 				List<Type0FontMerger.CidFontInfo> list = new List<Type0FontMerger.CidFontInfo>();
 				foreach (PdfObject2 item in document.GetObjects())
@@ -300,12 +300,12 @@ namespace Pdf.Internal
 				}
 				byte[] result = merged.fmgs();
 				int num = 0;
-				int num2 = array[0].Maxp.lyla;
+				int num2 = array[0].Maxp.NumGlyphs;
 				for (int i = 1; i < array.Length; i++)
 				{
-					if (array[i].Maxp.lyla > num2)
+					if (array[i].Maxp.NumGlyphs > num2)
 					{
-						num2 = array[i].Maxp.lyla;
+						num2 = array[i].Maxp.NumGlyphs;
 						num = i;
 					}
 				}

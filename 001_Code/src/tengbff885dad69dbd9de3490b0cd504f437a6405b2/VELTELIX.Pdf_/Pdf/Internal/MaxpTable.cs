@@ -5,7 +5,6 @@ namespace Pdf.Internal
 	{
 		public int Version;
 		public ushort NumGlyphs;
-		public ushort lyla { get { return this.NumGlyphs; } }
 		public ushort MaxPoints;
 		public ushort MaxContours;
 		public ushort MaxCompositePoints;

@@ -167,7 +167,7 @@ namespace Pdf.Internal
                     this.fontFileStream["Filter"] = new PdfName("FlateDecode");
 
                     // Register all entries to be saved.
-                    PdfDocumentCore registry = doc.pyax().tnqv;
+                    PdfDocumentCore registry = doc.GetDocumentImpl().Core;
                     registry.AddObject(this.fontDict);
                     registry.AddObject(this.toUnicodeStream);
                     registry.AddObject(this.descendantFont);
@@ -201,7 +201,7 @@ namespace Pdf.Internal
                     this.fontDescriptor["CapHeight"] = new PdfNumber(font.Metrics.CapHeight);
                     this.fontDescriptor["Descent"] = new PdfNumber(font.Metrics.Descent);
                     this.fontDescriptor["Flags"] = new PdfNumber(font.Metrics.Flags);
-                    this.fontDescriptor["FontBBox"] = font.Metrics.FontBBox.fesb();
+                    this.fontDescriptor["FontBBox"] = font.Metrics.FontBBox.ToPdfArray();
                     this.fontDescriptor["ItalicAngle"] = new PdfNumber(font.Metrics.ItalicAngle);
                     this.fontDescriptor["StemV"] = new PdfNumber(font.Metrics.VerticalStem);
                     this.fontDescriptor["XHeight"] = new PdfNumber(font.Metrics.XHeight);
@@ -237,7 +237,7 @@ namespace Pdf.Internal
                     this.fontDict["Type"] = new PdfName("Font");
                     this.fontDict["Subtype"] = new PdfName("Type1");
                     this.fontDict["BaseFont"] = new PdfName(
-                        FontProgram.mogx(font.Descriptor)
+                        FontProgram.GetPostScriptName(font.Descriptor)
                         );
                     this.fontDict["Encoding"] = new PdfName(GlyphEncoding.Empty.Name);
                 }
@@ -247,7 +247,7 @@ namespace Pdf.Internal
             // AddObjects
             public void AddObjects()
             {
-                PdfDocumentCore registry = this.document.pyax().tnqv;
+                PdfDocumentCore registry = this.document.GetDocumentImpl().Core;
 
                 if (this.font.FontProgram != null)
                 {
@@ -288,7 +288,7 @@ namespace Pdf.Internal
                         TextRun cinfo = new TextRun();
                         while (gs.MoveNext(ref cinfo))
                         {
-                            int code = cinfo.qtil;
+                            int code = cinfo.CharCode;
                             float width = this.font.GetCharWidth(code);
 
                             // Append a new char width
@@ -438,7 +438,7 @@ namespace Pdf.Internal
                         if (this.encodingDict == null)
                         {
                             PdfDocument doc = this.document;
-                            PdfDocumentCore reg = doc.pyax().tnqv;
+                            PdfDocumentCore reg = doc.GetDocumentImpl().Core;
                             this.encodingDict = new PdfDictionary();
                             reg.AddObject(this.encodingDict);
                         }

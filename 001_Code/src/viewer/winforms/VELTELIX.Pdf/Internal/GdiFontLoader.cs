@@ -158,7 +158,7 @@ namespace Pdf.Internal
             FontProgram file = null;
             if (!fontKey.IsUnderlined)
             {
-                file = FontProgram.mogw(fontKey);
+                file = FontProgram.FromSpecification(fontKey);
             }
 
             if (file != null)
@@ -261,15 +261,15 @@ namespace Pdf.Internal
         {
             // Create the html
             PdfDocument document = new PdfDocument();
-            document.royo = true;
+            document.IsFontScratch = true;
 
             HtmlToPdfOptions options = new HtmlToPdfOptions();
-            options.scih = true;
+            options.KeepWholeFonts = true;
             string html = "<p style=\"" + fontKey.ToCss() + "\">font extractor</p>";
             HtmlToPdf.ConvertHtml(html, document, options);
 
             // Retrieve the font file
-            PdfDocumentCore pfd = document.pyay();
+            PdfDocumentCore pfd = document.GetCore();
             foreach (PdfObject2 ed in pfd.GetObjects())
             {
                 PdfDictionary fontDescriptor = ed as PdfDictionary;

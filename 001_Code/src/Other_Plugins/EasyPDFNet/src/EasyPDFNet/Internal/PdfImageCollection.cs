@@ -8,7 +8,7 @@ namespace Pdf.Internal {
 		internal PdfImageCollection( VELTELIX.Pdf.PdfDocument doc )
 			: base( doc ) {
 			document = doc;
-			foreach ( PdfObject2 obj in doc.pyax().tnqv.hske() ) {
+			foreach ( PdfObject2 obj in doc.GetDocumentImpl().Core.hske() ) {
 				PdfDictionary dict = obj as PdfDictionary;
 				if ( dict == null ) {
 					continue;

@@ -15,7 +15,7 @@ namespace Pdf.Internal {
 			this.graphics = graphics;
 			this.page = page;
 			VELTELIX.Pdf.Drawing.PdfMatrix matrix = new VELTELIX.Pdf.Drawing.PdfMatrix();
-			int dpi = page.jfuf;
+			int dpi = page.RasterScale;
 			matrix.Scale( dpi * graphics.DpiX / 72f, dpi * graphics.DpiY / 72f );
 			matrix.Translate( 0, this.page.MediaBox.Height );
 			matrix.FlipY();

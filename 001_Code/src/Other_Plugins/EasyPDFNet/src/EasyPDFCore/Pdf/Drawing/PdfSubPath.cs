@@ -83,7 +83,7 @@ namespace VELTELIX.Pdf.Drawing {
 			path.StartFigure();
 			PointF current = From;
 			foreach ( PdfPathSegment obj in Segments ) {
-				obj.xuvm( context, path, current );
+				obj.AddToPath( context, path, current );
 				current = obj.To;
 			}
 			if ( Closed ) path.CloseFigure();
