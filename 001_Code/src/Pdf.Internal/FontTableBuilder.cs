@@ -116,7 +116,7 @@ namespace Pdf.Internal
 
         // As a code space map: reads the next character code of the string at ofs into output.
         // As a Unicode map: maps the code in input (length outputLength) to UTF-16BE bytes in output.
-        public bool fmgr(byte[] input, ref int ofs, byte[] output, ref int outputLength)
+        public bool Map(byte[] input, ref int ofs, byte[] output, ref int outputLength)
         {
             if (this.codeSpace.Count > 0 && this.mappings.Count == 0)
             {
@@ -157,7 +157,7 @@ namespace Pdf.Internal
         }
 
         // Adds the mappings of other that merged does not have yet.
-        public static void fmgt(FontTableBuilder merged, FontTableBuilder other)
+        public static void Merge(FontTableBuilder merged, FontTableBuilder other)
         {
             foreach (KeyValuePair<int, string> mapping in other.mappings)
             {
@@ -169,14 +169,14 @@ namespace Pdf.Internal
         }
 
         // Writes the CMap program.
-        public byte[] fmgs()
+        public byte[] ToCMap()
         {
             Dictionary<int, string> map = new Dictionary<int, string>(this.mappings);
             return Write(map);
         }
 
         // Writes the ToUnicode CMap program of a font whose two-byte codes (glyph ids) map to the given characters.
-        public static byte[] fmgs(Dictionary<int, int> charMap)
+        public static byte[] ToCMap(Dictionary<int, int> charMap)
         {
             Dictionary<int, string> map = new Dictionary<int, string>();
             foreach (KeyValuePair<int, int> entry in charMap) map[entry.Key] = char.ConvertFromUtf32(entry.Value);

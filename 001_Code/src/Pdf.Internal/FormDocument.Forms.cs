@@ -40,11 +40,6 @@ namespace Pdf.Internal
             get { return this; }
         }
 
-        public FormDocument tnqw
-        {
-            get { return this; }
-        }
-
         public FontManager Fonts
         {
             get { return fontManager; }

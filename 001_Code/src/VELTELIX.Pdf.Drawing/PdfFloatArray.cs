@@ -81,7 +81,7 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // Returns a copy of the value.
-        internal static T hfhy<T>(T source) where T : PdfFloatArray, new()
+        internal static T CopyOf<T>(T source) where T : PdfFloatArray, new()
         {
             T copy = new T();
             Array.Copy(source.values, copy.values, Math.Min(source.values.Length, copy.values.Length));
@@ -89,9 +89,9 @@ namespace VELTELIX.Pdf.Drawing
         }
 
         // Sets a value field to a copy of the value, owned by the given object.
-        internal static void pbbf<T>(ref T field, T value, BaseObject owner) where T : PdfFloatArray, new()
+        internal static void SetCopy<T>(ref T field, T value, BaseObject owner) where T : PdfFloatArray, new()
         {
-            T copy = value == null ? null : hfhy<T>(value);
+            T copy = value == null ? null : CopyOf<T>(value);
             BaseObject.SetChild<T>(ref field, copy, owner);
         }
 

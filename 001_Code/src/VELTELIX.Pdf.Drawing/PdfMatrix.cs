@@ -136,7 +136,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public PdfMatrix Clone()
         {
-            return hfhy<PdfMatrix>(this);
+            return CopyOf<PdfMatrix>(this);
         }
 
         object ICloneable.Clone()

@@ -53,7 +53,7 @@ namespace VELTELIX.Pdf.Drawing
 
         public PdfRectangle Clone()
         {
-            return hfhy<PdfRectangle>(this);
+            return CopyOf<PdfRectangle>(this);
         }
 
         object ICloneable.Clone()

@@ -54,7 +54,7 @@ namespace VELTELIX.Base
         /// <summary>
         /// Stops the thread once the work posted so far has run; wait blocks until then.
         /// </summary>
-        public void vhmi(bool wait)
+        public void Stop(bool wait)
         {
             lock (queue)
             {

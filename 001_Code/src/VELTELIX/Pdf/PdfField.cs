@@ -25,7 +25,7 @@ namespace VELTELIX.Pdf
             Combo = 1 << 17,
             Edit = 1 << 18,
             // Comb: the text is spread over MaxLen equal cells.
-            tqux = 1 << 24,
+            Comb = 1 << 24,
         }
 
         private FormField formField;

@@ -149,7 +149,7 @@ namespace Pdf.Internal
                 }
             }
 
-            threadRunner.vhmi(false);
+            threadRunner.Stop(false);
         }
         
         public void SetError(string message)

@@ -146,7 +146,7 @@ namespace Pdf.Internal
         Spacing pos = content.GetRenderNode().startState;
 
         if (style.GetEdge(content, true) == default(LayerOrder)
-          && style.GetEdge(content, false) == LayerOrder.ivpp)
+          && style.GetEdge(content, false) == LayerOrder.Middle)
         {
           size += content.GetRenderNode().MeasureTrailingOffset();
           break;
@@ -183,7 +183,7 @@ namespace Pdf.Internal
         AcmContent content = iterator.Content;
         Spacing pos = content.GetRenderNode().endState;
 
-        if (style.GetEdge(content, true) == LayerOrder.ivpp
+        if (style.GetEdge(content, true) == LayerOrder.Middle
           && style.GetEdge(content, false) == LayerOrder.Back)
         {
           size += content.GetRenderNode().MeasureLeadingOffset();

@@ -7,7 +7,6 @@ namespace Pdf.Internal
 		None = 0,
 		Back = 1,
 		Middle = 2,
-		Front = 3,
-		ivpp = Middle
+		Front = 3
 	}
 }

@@ -291,14 +291,14 @@ namespace Pdf.Internal
 					for (int i = 1; i < fonts.Length; i++)
 					{
 						FontTableBuilder other = new FontTableBuilder(fonts[i].toUnicode.DecodedData);
-						FontTableBuilder.fmgt(merged, other);
+						FontTableBuilder.Merge(merged, other);
 					}
 				}
 				catch
 				{
 					return null;
 				}
-				byte[] result = merged.fmgs();
+				byte[] result = merged.ToCMap();
 				int num = 0;
 				int num2 = array[0].Maxp.NumGlyphs;
 				for (int i = 1; i < array.Length; i++)

@@ -394,7 +394,7 @@ namespace Pdf.Internal
                         fontName
                         );
                     // Save the map
-                    this.toUnicodeStream.DecodedData = FontTableBuilder.fmgs(this.charMap);
+                    this.toUnicodeStream.DecodedData = FontTableBuilder.ToCMap(this.charMap);
 
                     // Save the character set if PDF/A applies
                     if (fontMgr.document.Standard == PdfStandard.PDF_A)

@@ -48,7 +48,7 @@ namespace Pdf.Internal
 
             if (this.codeSpaceMap != null)
             {
-                if (!this.codeSpaceMap.fmgr(code, ref ofs, this.codeBuffer, ref obyte))
+                if (!this.codeSpaceMap.Map(code, ref ofs, this.codeBuffer, ref obyte))
                     return oCode;
             }
             else
@@ -65,7 +65,7 @@ namespace Pdf.Internal
 
             // Retrieve map data
             int ofs2 = 0;
-            this.unicodeMap.fmgr(this.codeBuffer, ref ofs2, this.unicodeBuffer, ref obyte);
+            this.unicodeMap.Map(this.codeBuffer, ref ofs2, this.unicodeBuffer, ref obyte);
 
             if (obyte >= 2)
             {

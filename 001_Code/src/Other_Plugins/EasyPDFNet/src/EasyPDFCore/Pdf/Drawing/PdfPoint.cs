@@ -85,7 +85,7 @@ namespace VELTELIX.Pdf.Drawing {
 		}
 
 		public PdfPoint Clone() {
-			return hfhy<PdfPoint>( this );
+			return CopyOf<PdfPoint>( this );
 		}
 		object ICloneable.Clone() { return this.Clone(); }
 

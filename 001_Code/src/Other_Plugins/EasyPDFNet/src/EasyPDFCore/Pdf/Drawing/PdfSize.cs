@@ -75,7 +75,7 @@ namespace VELTELIX.Pdf.Drawing {
 		}
 
 		public PdfSize Clone() {
-			return hfhy<PdfSize>( this );
+			return CopyOf<PdfSize>( this );
 		}
 		object ICloneable.Clone() { return this.Clone(); }
 

@@ -51,7 +51,7 @@ namespace VELTELIX.Pdf.Drawing {
 
 		public PdfPoint From {
 			get { return from; }
-			set { PdfFloatArray.pbbf( ref from, value, this ); }
+			set { PdfFloatArray.SetCopy( ref from, value, this ); }
 		}
 
 		[DefaultValue( false )]
