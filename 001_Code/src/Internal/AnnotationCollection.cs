@@ -33,7 +33,7 @@ namespace Pdf.Internal
             {
                 var item = this[z];
                 item.PopulateDictionary();
-                array.Add(new PdfReference((PdfObject2)item.GetPdfDictionary()));
+                array.Add(new PdfReference(item.GetPdfDictionary()));
             }
             return array;
         }

@@ -263,10 +263,10 @@ namespace Pdf.Internal
                 builder.CollectFragments(fragments);
                 if((updateParent && base.Owner.Parent != null))
                 {
-                    if (((object)item == (object)FirstItem || (object)item == (object)LastItem))
+                    if ((item == FirstItem || item == LastItem))
                     {
                         rect.Offset(item.Bounds.Location);
-                        if ((object)item == (object)FirstItem)
+                        if (item == FirstItem)
                         {
                             LayoutBox2 box = new LayoutBox2(
                                 item.Parent,
@@ -278,7 +278,7 @@ namespace Pdf.Internal
                                 );
                             base.Owner.Parent.AddItem(box);
                         }
-                        if ((object)item == (object)LastItem)
+                        if (item == LastItem)
                         {
                             LayoutBox2 box = new LayoutBox2(
                                 item.Parent,
@@ -290,7 +290,7 @@ namespace Pdf.Internal
                                 );
                             base.Owner.Parent.AddItem(box);
                         }
-                        if ((((object)item == (object)LastItem) && (base.Owner.Content.IsPositioned() == false)))
+                        if (((item == LastItem) && (base.Owner.Content.IsPositioned() == false)))
                             base.Owner.Parent.SetPosition(new PositionedMark(item.Parent, rect.Bottom));
                     }
                 }

@@ -33,7 +33,7 @@ namespace Pdf.Internal
                 if((line.IsOpened != false))
                     continue;
                 LayoutBlock effective = line.EffectiveBlock;
-                if(((object)effective != (object)block))
+                if((effective != block))
                 {
                     if((block != null))
                         ProcessBlock(block, blockHeight);
@@ -42,7 +42,7 @@ namespace Pdf.Internal
                 }
                 bool isCurrent = false;
                 float height = line.Height;
-                if((((object)line == (object)owner.CurrentLine)))
+                if(((line == owner.CurrentLine)))
                 {
                     height = owner.CurrentLineOffset;
                     isCurrent = true;
@@ -50,7 +50,7 @@ namespace Pdf.Internal
                 if((line.HasContinuation))
                 {
                     height = height + line.Bounds.Top - line.EffectiveBlock.Bounds.Top;
-                    if((((object)line.EffectiveBlock == (object)owner.CurrentLine)))
+                    if(((line.EffectiveBlock == owner.CurrentLine)))
                     {
                         height = owner.CurrentLineOffset;
                         isCurrent = true;
@@ -111,7 +111,7 @@ namespace Pdf.Internal
             this.currentOffset = height;
             if((isFirst != false))
             {
-                if(((this.startPosition != null) && ((object)block == (object)FirstItem)))
+                if(((this.startPosition != null) && (block == FirstItem)))
                     height = height - startPosition.Offset;
                 if((height < 0))
                     height = 0;

@@ -79,7 +79,7 @@ namespace Pdf.Internal
             if (bounds != null) this.GetPdfDictionary()["Rect"] = bounds.ToPdfArray();
             //int 4 means print this annotation.
             this.GetPdfDictionary()["F"] = new PdfNumber(4);
-            this.GetPdfDictionary()["P"] = new PdfReference((PdfObject2)Page.GetPdfDictionary());
+            this.GetPdfDictionary()["P"] = new PdfReference(Page.GetPdfDictionary());
         }
         internal void TransformRect(VELTELIX.Pdf.Drawing.PdfMatrix matrixToApply)
         {

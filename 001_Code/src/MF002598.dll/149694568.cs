@@ -477,34 +477,34 @@ namespace Pdf.Internal
 			PointF to;
 			if (side == TextAlignment.Left)
 			{
-				float half = (float)widths.Left / 2f;
-				from = new PointF((float)start.X + half, (float)start.Y);
-				to = new PointF((float)end.X + half, (float)end.Y);
+				float half = widths.Left / 2f;
+				from = new PointF(start.X + half, start.Y);
+				to = new PointF(end.X + half, end.Y);
 			}
 			else if (side == TextAlignment.Top)
 			{
-				float half2 = (float)widths.Top / 2f;
-				from = new PointF((float)start.X, (float)start.Y + half2 + (float)topOffset);
-				to = new PointF((float)end.X, (float)end.Y + half2 + (float)topOffset);
+				float half2 = widths.Top / 2f;
+				from = new PointF(start.X, start.Y + half2 + topOffset);
+				to = new PointF(end.X, end.Y + half2 + topOffset);
 				if (extend)
 				{
-					from.X += (float)widths.Left;
+					from.X += widths.Left;
 				}
 			}
 			else if (side == TextAlignment.Center)
 			{
-				float half3 = (float)widths.Right / 2f;
-				from = new PointF((float)start.X - half3, (float)start.Y);
-				to = new PointF((float)end.X - half3, (float)end.Y);
+				float half3 = widths.Right / 2f;
+				from = new PointF(start.X - half3, start.Y);
+				to = new PointF(end.X - half3, end.Y);
 			}
 			else
 			{
-				float half4 = (float)widths.Bottom / 2f;
-				from = new PointF((float)start.X, (float)start.Y - half4 - (float)bottomOffset);
-				to = new PointF((float)end.X, (float)end.Y - half4 - (float)bottomOffset);
+				float half4 = widths.Bottom / 2f;
+				from = new PointF(start.X, start.Y - half4 - bottomOffset);
+				to = new PointF(end.X, end.Y - half4 - bottomOffset);
 				if (extend)
 				{
-					to.X -= (float)widths.Right;
+					to.X -= widths.Right;
 				}
 			}
 			this.AddLine(path, from, to);

@@ -126,7 +126,7 @@ namespace Pdf.Internal
             else
             {
                 if (
-                  (object)parentLine == (object)parentFlow.LastLine)
+                  parentLine == parentFlow.LastLine)
                     parentFlow.RequestNextLine();
                 parentLine = parentLine.NextBlock;
                 PlaceLine(parentLine);
@@ -174,13 +174,13 @@ namespace Pdf.Internal
             if (inline.IsBlock)
                 throw new InvalidOperationException();
             if (
-              (object)inline.Parent == (object)content)
+              inline.Parent == content)
             {
                 if (currentInline != null)
                     throw new InvalidOperationException();
             }
             else if (
-(object)inline.Parent != (object)currentInline)
+inline.Parent != currentInline)
                 throw new InvalidOperationException();
             currentInline = inline;
             lineBuilder.AppendRun(Token.CreateOpen(inline.GetEffectiveStyle().GetMarginBorderPadding().Left));
@@ -190,7 +190,7 @@ namespace Pdf.Internal
             lineBuilder.AppendRun(Token.CreateClose(currentInline.GetEffectiveStyle().GetMarginBorderPadding().Right));
             currentInline = currentInline.Parent;
             if (
-              (object)currentInline == (object)content)
+              currentInline == content)
                 currentInline = null;
         }
         public Spacing CaptureState()
@@ -298,14 +298,14 @@ namespace Pdf.Internal
                 LayoutBox2 item = items[index];
                 if (item.IsBeyondLimit)
                     continue;
-                if ((object)item.Container != (object)line)
+                if (item.Container != line)
                 {
                     if (line != null)
                         border.CollectFragments(fragments);
                     if (item.Kind == Magnification.Trailing)
                     {
                         line = line.NextBlock;
-                        for (; (object)line != (object)item.Container; line = line.NextBlock)
+                        for (; line != item.Container; line = line.NextBlock)
                         {
                             border = new CellBorderBuilder(line, target);
                             border.AddRectangle(line.Bounds);
@@ -348,7 +348,7 @@ namespace Pdf.Internal
                                 node = node.Parent;
                                 if (node == null)
                                     break;
-                                if ((object)node == (object)content || node.IsBlock)
+                                if (node == content || node.IsBlock)
                                 {
                                     atBlockEnd = true;
                                     break;
@@ -404,7 +404,7 @@ null;
                 if (item.IsBeyondLimit)
                     continue;
                 if (
-                  (object)item.Container.Page != (object)page)
+                  item.Container.Page != page)
                 {
                     page = item.Container.Page;
                     layer = render.GetTextLayer(page);
@@ -481,7 +481,7 @@ null;
         {
             PositionedMark previous = GetPosition();
             LayoutBlock line = currentLine;
-            while ((object)line.Parent != (object)position.Mark)
+            while (line.Parent != position.Mark)
             {
                 if (line.NextBlock == null)
                     RequestNextLine();
@@ -495,7 +495,7 @@ null;
         }
         public virtual bool ArrangeContent(AcmContent target)
         {
-            if ((object)target == (object)content)
+            if (target == content)
                 verticalShift = Math.Max(0, ComputeVerticalShift());
             AcmHorizontalAlign align = content.GetHorizontalAlign();
             if (align != AcmHorizontalAlign.Left)
@@ -665,7 +665,7 @@ null, Magnification.Zoom400, null));
             {
                 while (true)
                 {
-                    if ((object)line != (object)endLine)
+                    if (line != endLine)
                     {
                         if (y < line.Height)
                         {
@@ -880,7 +880,7 @@ new LayoutBox2(line, new RectangleF(0, y, line.Width, endMark.Height), 0f, 0f, 0
             private void SyncLineWidth()
             {
                 if (
-                  (object)widthLine != (object)owner.CurrentLine)
+                  widthLine != owner.CurrentLine)
                 {
                     widthLine = owner.CurrentLine;
                     float left;

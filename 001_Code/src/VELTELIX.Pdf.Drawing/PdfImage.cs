@@ -139,7 +139,7 @@ namespace VELTELIX.Pdf.Drawing
                 }
                 ImageCodecInfo jpeg = Array.Find(ImageCodecInfo.GetImageEncoders(), e => e.FormatID == ImageFormat.Jpeg.Guid);
                 EncoderParameters parameters = new EncoderParameters(1);
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(0, Math.Min(100, quality)));
+                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, Math.Max(0, Math.Min(100, quality)));
                 MemoryStream output = new MemoryStream();
                 bitmap.Save(output, jpeg, parameters);
                 image["ColorSpace"] = new PdfName("DeviceRGB");

@@ -37,7 +37,7 @@ namespace Pdf.Internal
 
 			SubtableHeader table = null;
 			SubtableHeader wideTable = null;
-			for (int i = 0; i < (long)count; i++)
+			for (int i = 0; i < count; i++)
 			{
 				SubtableHeader q = new SubtableHeader(reader);
 				if (q.PlatformId != 3) // Microsoft table

@@ -83,8 +83,8 @@ namespace Pdf.Internal
                 if (objectNodes.TryGetValue(key, out existing))
                 {
                     bool wasCatalog;
-                    wasCatalog = ((PdfObject2)existing.Value) == (PdfObject2)catalog;
-                    RemoveObject(((PdfObject2)existing.Value));
+                    wasCatalog = existing.Value == catalog;
+                    RemoveObject(existing.Value);
                     if (wasCatalog) catalog = obj as PdfDictionary;
                 }
                 IndexNode(node);
@@ -102,8 +102,8 @@ namespace Pdf.Internal
             PdfObjectKey key;
             key = obj.IndirectObject;
             if (key != null) objectNodes.Remove(key);
-            if (((PdfObject2)node.Value) == (PdfObject2)catalog) catalog = null;
-            objectSet.Remove(((PdfObject2)node.Value));
+            if (node.Value == catalog) catalog = null;
+            objectSet.Remove(node.Value);
             objects.Remove(node);
             obj.ListLink = null;
         }
@@ -173,7 +173,7 @@ namespace Pdf.Internal
 
         public PdfObject2 FindObject(int number)
         {
-            return FindObject(new PdfObjectKey(number, (int)(0)));
+            return FindObject(new PdfObjectKey(number, 0));
         }
 
         public PdfDocumentSecurity Security
@@ -204,7 +204,7 @@ namespace Pdf.Internal
             if (recovered && !incremental)
             {
                 recovered = false;
-                RemoveObject(((PdfObject2)parser.GetRecoveredObject()));
+                RemoveObject(parser.GetRecoveredObject());
             }
         }
 
@@ -326,7 +326,7 @@ namespace Pdf.Internal
             value = dictionary[key];
             PdfReference reference;
             reference = value as PdfReference;
-            if (reference != null) return LoadObject(parser, (int)(reference.ReferencedObject.Number));
+            if (reference != null) return LoadObject(parser, reference.ReferencedObject.Number);
             else
                 return value;
         }
@@ -426,12 +426,12 @@ namespace Pdf.Internal
             ObjectWalker walker;
             walker = new ObjectWalker(new FilterPredicate(CollectReferenced));
             walker.Walk(catalog);
-            walker.Walk((PdfObject2)infoDictionary);
+            walker.Walk(infoDictionary);
             if (ApplyFilter(mode))
             {
                 walker = new ObjectWalker(null);
                 walker.Walk(catalog);
-                walker.Walk((PdfObject2)infoDictionary);
+                walker.Walk(infoDictionary);
             }
 
             node = objects.First;
@@ -635,8 +635,8 @@ namespace Pdf.Internal
         {
             if (infoDictionary != null)
             {
-                infoDictionary["Producer"] = (PdfObject2)new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.GetVersion()));
-                infoDictionary["Creator"] = (PdfObject2)new PdfString("VELTELIX.Pdf");
+                infoDictionary["Producer"] = new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.GetVersion()));
+                infoDictionary["Creator"] = new PdfString("VELTELIX.Pdf");
             }
         }
 
@@ -756,7 +756,7 @@ namespace Pdf.Internal
             {
                 if (outlineRoot == null)
                 {
-                    catalog["Outlines"] = (PdfObject2)new PdfReference(bookmark.GetDictionary());
+                    catalog["Outlines"] = new PdfReference(bookmark.GetDictionary());
                     objectTable.MarkDirty(catalog.IndirectObject);
                 }
                 else

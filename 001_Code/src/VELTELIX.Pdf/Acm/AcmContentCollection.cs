@@ -18,7 +18,7 @@ namespace VELTELIX.Pdf.Acm
 			AcmContent content = (AcmContent)value;
 
 			// Can not add owner
-			if ((object)content == (object)this.Owner)
+			if (content == this.Owner)
 			{
 				throw new Exception("Can not add itself into the content collection.");
 			}

@@ -14,7 +14,7 @@ namespace Pdf.Internal
         abstract protected PdfObject2 WrapKey(object key);
         abstract protected NameTreeNode<A> CreateChild(PdfDictionary of,string entry);
         abstract protected int CompareKeys(object a0,object b0);
-        public NameTreeNode(PdfDictionary of,string entry,bool inherited=false):base(of,(string)null)
+        public NameTreeNode(PdfDictionary of,string entry,bool inherited=false):base(of, null)
         {
             _Entry=entry;
             _Inherited=inherited;

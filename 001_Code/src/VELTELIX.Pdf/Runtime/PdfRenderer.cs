@@ -734,11 +734,11 @@ namespace Pdf.Internal
             {
                 if (mode == HtmlToPdfAutoFitMode.ShrinkToFit && actual > available && !this.IsIntegratedMode())
                 {
-                    return (float)available / (float)actual;
+                    return available / (float)actual;
                 }
                 if (mode == HtmlToPdfAutoFitMode.ScaleToFit)
                 {
-                    return (float)available / (float)actual;
+                    return available / (float)actual;
                 }
             }
             return -1f;
@@ -865,9 +865,9 @@ namespace Pdf.Internal
         {
             if (!horizontal)
             {
-                return (int)Math.Round((double)(((float)pixels * zoom * 72f) / (float)this.metrics.DpiY));
+                return (int)Math.Round((double)((pixels * zoom * 72f) / (float)this.metrics.DpiY));
             }
-            return (int)Math.Round((double)(((float)pixels * zoom * 72f) / (float)this.metrics.DpiX));
+            return (int)Math.Round((double)((pixels * zoom * 72f) / (float)this.metrics.DpiX));
         }
 
         private static VELTELIX.Pdf.Paginator CreatePaginator(PaginationContext pagination, HtmlBox box, HtmlToPdfOptions options, int outputHeight, float scale, double dpiX, double dpiY, Size pageArea, out LayoutSpan[] rows)
@@ -1285,7 +1285,7 @@ namespace Pdf.Internal
 
             public void Stop()
             {
-                ((RendererChannel<MessageType, object>)PdfRenderer.server).Close();
+                PdfRenderer.server.Close();
                 PdfRenderer.server = null;
                 PdfRenderer.channelName = null;
             }
@@ -1357,8 +1357,8 @@ namespace Pdf.Internal
                                 reply.WriteBool(true);
                                 reply.WriteInt(CurrentProcess.GetId());
                                 float num = this.owner.renderOptions.ZoomLevel;
-                                reply.WriteInt((int)Math.Round((double)((float)this.owner.scaledPageSize.Width * num)));
-                                reply.WriteInt((int)Math.Round((double)((float)this.owner.scaledPageSize.Height * num)));
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Width * num)));
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Height * num)));
                                 reply.WriteFloat(num);
                             }
                             break;

@@ -53,7 +53,7 @@ namespace Pdf.Internal
 			for ( int i = 0 ; i < this . Count ; i++ )
 			{
 				SubPathDescriptor<T> p = new SubPathDescriptor<T> ( this , i ) ;
-				o . Add ( ( PropertyDescriptor ) p );
+				o . Add (p);
 			}
 			return o;
 		}

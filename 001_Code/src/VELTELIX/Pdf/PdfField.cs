@@ -78,7 +78,7 @@ namespace VELTELIX.Pdf
                 case "Btn":
                     if ((flags & (int)FlagBit.PushButton) != 0) field = new PdfPushButtonField(null, dictionary);
                     else if ((flags & (int)FlagBit.Radio) != 0)
-                        field = hasKids ? (PdfField)new PdfRadioButtonGroup(null, dictionary) : new PdfRadioButtonField(null, dictionary);
+                        field = hasKids ? new PdfRadioButtonGroup(null, dictionary) : new PdfRadioButtonField(null, dictionary);
                     else field = new PdfCheckBoxField(null, dictionary);
                     break;
                 case "Ch":

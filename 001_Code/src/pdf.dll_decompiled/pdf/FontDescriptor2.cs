@@ -10,47 +10,47 @@ namespace Pdf.Internal
 			this.fontSpec = fontSpec;
 			this.metrics = metrics;
 			OpenTypeFont fontProgram = metrics.FontProgram;
-			this.unitsPerEm = (float)fontProgram.Head.UnitsPerEm;
+			this.unitsPerEm = fontProgram.Head.UnitsPerEm;
 			this.capHeight = fontProgram.Post.ItalicAngle;
 			this.isSymbolic = fontProgram.Cmap.IsSymbolic;
 			if (fontProgram.Os2.TypoAscenderFlag != 0)
 			{
-				this.ascender = this.ToPdfUnits((float)fontProgram.Os2.TypoAscender);
+				this.ascender = this.ToPdfUnits(fontProgram.Os2.TypoAscender);
 			}
 			else
 			{
-				this.ascender = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
+				this.ascender = this.ToPdfUnits(fontProgram.Hhea.Ascender);
 			}
 			if (fontProgram.Os2.TypoDescenderFlag != 0)
 			{
-				this.descender = (float)fontProgram.Os2.TypoDescender;
-				this.descender = (float)Math.Abs(this.descender) * (float)Math.Sign(fontProgram.Hhea.Descender);
+				this.descender = fontProgram.Os2.TypoDescender;
+				this.descender = (float)Math.Abs(this.descender) * Math.Sign(fontProgram.Hhea.Descender);
 				this.descender = this.ToPdfUnits(this.descender);
 			}
 			else
 			{
-				this.descender = this.ToPdfUnits((float)fontProgram.Hhea.Descender);
+				this.descender = this.ToPdfUnits(fontProgram.Hhea.Descender);
 			}
-			float num = this.ToPdfUnits((float)fontProgram.Head.XMin);
-			float num2 = this.ToPdfUnits((float)fontProgram.Head.YMin);
-			float num3 = this.ToPdfUnits((float)fontProgram.Head.XMax);
-			float num4 = this.ToPdfUnits((float)fontProgram.Head.YMax);
+			float num = this.ToPdfUnits(fontProgram.Head.XMin);
+			float num2 = this.ToPdfUnits(fontProgram.Head.YMin);
+			float num3 = this.ToPdfUnits(fontProgram.Head.XMax);
+			float num4 = this.ToPdfUnits(fontProgram.Head.YMax);
 			this.boundingBox = new PdfRectangle(num, num2, num3, num4);
 			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.CapHeight != 0)
 			{
-				this.capHeight = this.ToPdfUnits((float)fontProgram.Os2.CapHeight);
+				this.capHeight = this.ToPdfUnits(fontProgram.Os2.CapHeight);
 			}
 			else
 			{
-				this.capHeight = this.ToPdfUnits((float)fontProgram.Hhea.Ascender);
+				this.capHeight = this.ToPdfUnits(fontProgram.Hhea.Ascender);
 			}
-			this.wordSpacing = this.ToPdfUnits((float)fontProgram.Hhea.AdvanceWidthMax);
+			this.wordSpacing = this.ToPdfUnits(fontProgram.Hhea.AdvanceWidthMax);
 			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.XHeight != 0)
 			{
-				this.xHeight = this.ToPdfUnits((float)fontProgram.Os2.XHeight);
+				this.xHeight = this.ToPdfUnits(fontProgram.Os2.XHeight);
 				return;
 			}
-			this.xHeight = (float)((int)(0.66f * this.ascender));
+			this.xHeight = (int)(0.66f * this.ascender);
 		}
 
 		private float ToPdfUnits(float width)

@@ -52,7 +52,7 @@ namespace Pdf.Internal
 
 		private float ToPdfUnits(float width)
 		{
-			return width * 1000f / (float)this.openTypeFont.Head.UnitsPerEm;
+			return width * 1000f / this.openTypeFont.Head.UnitsPerEm;
 		}
 
 		public override float GetCharWidth(int c)
@@ -69,10 +69,10 @@ namespace Pdf.Internal
 					ValueRangeSet.ValueRange valueRange = null;
 					if (!this.widths.TryFind(c, out valueRange))
 					{
-						int num = (int)this.openTypeFont.Hhea.NumberOfHMetrics;
+						int num = this.openTypeFont.Hhea.NumberOfHMetrics;
 						if (c >= num)
 						{
-							c = (int)(num - 1);
+							c = num - 1;
 						}
 						float num2 = this.openTypeFont.Hmtx.HMetrics[c].AdvanceWidth;
 						num2 = this.ToPdfUnits(num2);
@@ -113,7 +113,7 @@ namespace Pdf.Internal
 		internal int ToGlyph(int codeLen, char c0, char c1)
 		{
 			int result = 0;
-			uint num = (uint)c0;
+			uint num = c0;
 			lock (this)
 			{
 				if (!this.codeToGlyph.TryGetValue(num, out result))
@@ -122,7 +122,7 @@ namespace Pdf.Internal
 					{
 						uint num2 = (uint)(c0 - '\ud800');
 						uint num3 = (uint)(c1 - '\udc00');
-						num = (uint)(65536U + num2 * 1024U + num3);
+						num = 65536U + num2 * 1024U + num3;
 					}
 					result = this.GetGlyphIndex(num);
 					this.codeToGlyph[num] = result;
@@ -143,13 +143,13 @@ namespace Pdf.Internal
 			float num = 0f;
 			if (gid < hmtx.HMetrics.Length)
 			{
-				num = (float)hmtx.HMetrics[gid].LeftSideBearing;
+				num = hmtx.HMetrics[gid].LeftSideBearing;
 			}
 			else
 			{
-				num = (float)hmtx.LeftSideBearings[gid - hmtx.HMetrics.Length];
+				num = hmtx.LeftSideBearings[gid - hmtx.HMetrics.Length];
 			}
-			num = num * 1000f / (float)this.openTypeFont.Head.UnitsPerEm;
+			num = num * 1000f / this.openTypeFont.Head.UnitsPerEm;
 			return num;
 		}
 
@@ -179,7 +179,7 @@ namespace Pdf.Internal
 			pos++;
 			if (this.type1Font != null)
 			{
-				return this.type1Font.GetGlyphBox(this.ToUnicodeMap, (int)c);
+				return this.type1Font.GetGlyphBox(this.ToUnicodeMap, c);
 			}
 			int num = 0;
 			if (char.IsSurrogate(c))
@@ -220,9 +220,9 @@ namespace Pdf.Internal
 				num4 = head.XMax;
 				num5 = head.YMax;
 			}
-			float num6 = this.ToPdfUnits((float)num5);
+			float num6 = this.ToPdfUnits(num5);
 			float num7 = this.ToPdfUnits((float)(-(float)num3));
-			float num8 = this.ToPdfUnits((float)num2);
+			float num8 = this.ToPdfUnits(num2);
 			HmtxTable hmtx = this.openTypeFont.Hmtx;
 			float num9 = 0f;
 			if (num < hmtx.HMetrics.Length)

@@ -41,12 +41,12 @@ namespace VELTELIX.Pdf.Acm
                 SizeF size = DefaultSize();
                 if (width == null)
                 {
-                    width = (float?)(size.Width);
+                    width = size.Width;
                     style.Width = width;
                 }
                 if (height == null)
                 {
-                    height = (float?)(size.Height);
+                    height = size.Height;
                     style.Height = height;
                 }
             }

@@ -30,7 +30,7 @@ namespace Pdf.Internal
 		FormField m_rootFormField;
 		bool m_disposedXfa;
 		internal AcroForm(FormDocument form, PdfDictionary pdfObject)
-			: base(pdfObject, (string)null)
+			: base(pdfObject, null)
 		{
 			m_form = form;
 			//

@@ -514,7 +514,7 @@ namespace Pdf.Internal {
 
         public ResourceCollector(string fileName)
         {
-            document = new PdfDocumentCore(fileName, (VELTELIX.Pdf.PdfDocumentSecurity)null);
+            document = new PdfDocumentCore(fileName, null);
             foreach (PdfObject2 obj in document.GetObjects())
             {
                 PdfDictionary dict = obj as PdfDictionary;

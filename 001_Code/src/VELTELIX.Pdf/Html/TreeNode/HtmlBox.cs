@@ -699,7 +699,7 @@ namespace Pdf.Internal {
                 public override Interval Copy () {
                     RegionBand clip = new RegionBand (this.Top, Bottom);
                     foreach (var zone in intervals) {
-                        clip.intervals.Add ((Interval)zone.Copy ());
+                        clip.intervals.Add (zone.Copy());
                     }
 
                     return clip;

@@ -97,8 +97,8 @@ namespace Pdf.Internal
           pageSize = new PdfSize(sizeF.Value.Width, sizeF.Value.Height);
           int newWidth = (int)Math.Round((double)AcmUnit.InchesToPoints(sizeF.Value.Width));
           int newHeight = (int)Math.Round((double)AcmUnit.InchesToPoints(sizeF.Value.Height));
-          page.MediaBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
-          page.CropBox = new PdfRectangle(0, 0, (float)newWidth, (float)newHeight);
+          page.MediaBox = new PdfRectangle(0, 0, newWidth, newHeight);
+          page.CropBox = new PdfRectangle(0, 0, newWidth, newHeight);
         }
       }
       RectangleF rect = new RectangleF(0, 0, pageSize.Width, pageSize.Height);

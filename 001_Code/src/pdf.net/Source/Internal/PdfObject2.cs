@@ -1078,14 +1078,14 @@ itemList.Add(new PdfOperator.TextRun(nameOperationItem, ((PdfOperator.ShowTextOp
 }
 else
 {
-itemList.Add(new PdfOperator.TextRun(nameOperationItem, (byte[])null));
+itemList.Add(new PdfOperator.TextRun(nameOperationItem, null));
 GraphicsState.Dispatch(cn2OperationItem, resources);
 itemList.Add(cn2OperationItem);
 }
 }
 else if (currentItem is PdfOperator.ShowTextOperator)
 {
-itemList.Add(new PdfOperator.TextRun((ITextPositionOperator)null, ((PdfOperator.ShowTextOperator)currentItem).Bytes));
+itemList.Add(new PdfOperator.TextRun(null, ((PdfOperator.ShowTextOperator)currentItem).Bytes));
 }
 else
 itemList.Add(currentItem);

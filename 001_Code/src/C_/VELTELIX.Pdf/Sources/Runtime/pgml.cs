@@ -400,11 +400,11 @@ namespace Pdf.Internal
         private static int Compare(XrefSection x, XrefSection y) {
             if (x.mainSection != null && y.mainSection != null)
                 return Compare(x.mainSection, y.mainSection);
-            else if (x.mainSection != null && (object)x.mainSection == (object)y)
+            else if (x.mainSection != null && x.mainSection == y)
                 return 1;
             else if (x.mainSection != null)
                 return Compare(x.mainSection, y);
-            else if (y.mainSection != null && (object)x == (object)y.mainSection)
+            else if (y.mainSection != null && x == y.mainSection)
                 return -1;
             else if (y.mainSection != null)
                 return Compare(x, y.mainSection);
@@ -463,18 +463,18 @@ namespace Pdf.Internal
                         c = 0;
                         for (int m = 0; m < w1; m++)
                         {
-                            c += (((int)xrefEntryData[m])&255) << (8 * (w1 - m - 1));
+                            c += (xrefEntryData[m] & 255) << (8 * (w1 - m - 1));
                         }
                     }
                     int d = 0;
                     for (int n = 0; n < w2; n++)
                     {
-                        d += (((int)xrefEntryData[n + w1])&255) << (8 * (w2 - n - 1));
+                        d += (xrefEntryData[n + w1] & 255) << (8 * (w2 - n - 1));
                     }
                     int o = 0;
                     for (int p = 0; p < w3; p++)
                     {
-                        o += (((int)xrefEntryData[p + w1 + w2])&255) << (8 * (w3 - p - 1));
+                        o += (xrefEntryData[p + w1 + w2] & 255) << (8 * (w3 - p - 1));
                     }
                     XrefEntry entry;
                     switch (c)

@@ -489,7 +489,7 @@ namespace Pdf.Internal
                 if (rect == null)
                     continue;
 
-                var bbox = (PdfRectangle)rect.ToPdfRectangle();
+                var bbox = rect.ToPdfRectangle();
                 var a = new PdfDictionary();
                 a["BBox"] = bbox.ToPdfArray();
                 a["O"] = new PdfName("Layout");

@@ -202,7 +202,7 @@ namespace VELTELIX.Pdf.Contents
 				PdfContent parent=null;
 				while(current.Parent!=null)
 				{
-					parent=current.Parent as PdfContent;
+					parent=current.Parent;
 					if(parent==null)
 					{
 						break;

@@ -255,7 +255,7 @@ namespace Pdf.Internal
 						this.cidToGidMap = new Dictionary<int, int>();
 					}
 					ushort gid = reader.ReadUShort();
-					this.cidToGidMap[cid] = (int)gid;
+					this.cidToGidMap[cid] = gid;
 					cid++;
 				}
 			}
@@ -324,7 +324,7 @@ namespace Pdf.Internal
 
 			private static bool AreEqual<T>(T first, T second, Type0FontMerger.CidFontInfo.EqualityPredicate<T> predicate) where T : class
 			{
-				return (object)first == second || (first != null && second != null && predicate(first, second));
+				return first == second || (first != null && second != null && predicate(first, second));
 			}
 
 			private static bool AreEqual(FontTable first, FontTable second)

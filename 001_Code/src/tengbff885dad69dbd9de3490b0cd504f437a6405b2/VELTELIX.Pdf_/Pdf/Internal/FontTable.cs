@@ -20,7 +20,7 @@ namespace Pdf.Internal
 			StreamMuxer muxer = new StreamMuxer(reader.BaseStream, true);
 			try
 			{
-				Stream stream = muxer.CreateSubStream(true, false, (long)record.Offset, (long)record.Length);
+				Stream stream = muxer.CreateSubStream(true, false, record.Offset, record.Length);
 				try
 				{
 					reader = new BigEndianReader(stream);

@@ -52,7 +52,7 @@ namespace Pdf.Internal
 		}
 		public int GetGlyphOffset(int glyph)
 		{
-			int numGlyphs = (int)this.Font.Maxp.NumGlyphs;
+			int numGlyphs = this.Font.Maxp.NumGlyphs;
 			int result;
 			if (glyph > numGlyphs)
 			{
@@ -97,9 +97,9 @@ namespace Pdf.Internal
 				return;
 			}
 			MemoryStream memoryStream = new MemoryStream(this.Font.Data);
-			memoryStream.Seek((long)offset, SeekOrigin.Begin);
+			memoryStream.Seek(offset, SeekOrigin.Begin);
 			BigEndianReader reader = new BigEndianReader(memoryStream);
-			int numberOfContours = (int)reader.ReadInt16();
+			int numberOfContours = reader.ReadInt16();
 			if (numberOfContours >= 0)
 			{
 				return;
@@ -107,12 +107,12 @@ namespace Pdf.Internal
 			memoryStream.Seek(8L, SeekOrigin.Current);
 			while (true)
 			{
-				int flags = (int)reader.ReadUInt16();
+				int flags = reader.ReadUInt16();
 				ushort component = reader.ReadUInt16();
-				if (!glyphs.Contains((int)component))
+				if (!glyphs.Contains(component))
 				{
-					glyphs.Add((int)component);
-					this.AddComponentGlyphs(glyphs, (int)component);
+					glyphs.Add(component);
+					this.AddComponentGlyphs(glyphs, component);
 				}
 				if ((flags & 32) == 0)
 				{
@@ -134,7 +134,7 @@ namespace Pdf.Internal
 				{
 					skip += 8;
 				}
-				memoryStream.Seek((long)skip, SeekOrigin.Current);
+				memoryStream.Seek(skip, SeekOrigin.Current);
 			}
 		}
 		public override void Write(BigEndianWriter writer)

@@ -52,21 +52,21 @@ namespace Pdf.Internal
 				return;
 			}
 			writer.WriteInt32(this.Version);
-			writer.WriteInt16((int)this.Ascender);
-			writer.WriteInt16((int)this.Descender);
-			writer.WriteInt16((int)this.LineGap);
+			writer.WriteInt16(this.Ascender);
+			writer.WriteInt16(this.Descender);
+			writer.WriteInt16(this.LineGap);
 			writer.WriteUInt16(this.AdvanceWidthMax);
-			writer.WriteInt16((int)this.MinLeftSideBearing);
-			writer.WriteInt16((int)this.MinRightSideBearing);
-			writer.WriteInt16((int)this.XMaxExtent);
-			writer.WriteInt16((int)this.CaretSlopeRise);
-			writer.WriteInt16((int)this.CaretSlopeRun);
-			writer.WriteInt16((int)this.CaretOffset);
-			writer.WriteInt16((int)this.Reserved1);
-			writer.WriteInt16((int)this.Reserved2);
-			writer.WriteInt16((int)this.Reserved3);
-			writer.WriteInt16((int)this.Reserved4);
-			writer.WriteInt16((int)this.MetricDataFormat);
+			writer.WriteInt16(this.MinLeftSideBearing);
+			writer.WriteInt16(this.MinRightSideBearing);
+			writer.WriteInt16(this.XMaxExtent);
+			writer.WriteInt16(this.CaretSlopeRise);
+			writer.WriteInt16(this.CaretSlopeRun);
+			writer.WriteInt16(this.CaretOffset);
+			writer.WriteInt16(this.Reserved1);
+			writer.WriteInt16(this.Reserved2);
+			writer.WriteInt16(this.Reserved3);
+			writer.WriteInt16(this.Reserved4);
+			writer.WriteInt16(this.MetricDataFormat);
 			writer.WriteUInt16(this.NumberOfHMetrics);
 		}
 		public static bool UnifyHorizontalMetrics(OpenTypeFont[] fonts)

@@ -16,7 +16,7 @@ namespace Pdf.Internal
 				this.Offsets = new int[count];
 				for (int i = 0; i < count; i++)
 				{
-					this.Offsets[i] = (int)(2 * reader.ReadUInt16());
+					this.Offsets[i] = 2 * reader.ReadUInt16();
 				}
 				return;
 			}
@@ -24,7 +24,7 @@ namespace Pdf.Internal
 			this.Offsets = new int[longCount];
 			for (int j = 0; j < longCount; j++)
 			{
-				this.Offsets[j] = (int)reader.ReadInt32();
+				this.Offsets[j] = reader.ReadInt32();
 			}
 		}
 		public override void Write(BigEndianWriter writer)

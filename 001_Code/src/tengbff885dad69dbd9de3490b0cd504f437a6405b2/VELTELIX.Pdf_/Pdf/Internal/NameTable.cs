@@ -26,13 +26,13 @@ namespace Pdf.Internal
 			this.Format = reader.ReadUInt16();
 			this.RecordCount = reader.ReadUInt16();
 			this.StorageOffset = reader.ReadUInt16();
-			for (int i = 0; i < (int)this.RecordCount; i++)
+			for (int i = 0; i < this.RecordCount; i++)
 			{
 				NameTable.NameRecord record = this.ReadNameRecord(reader);
 				Stream stream = reader.BaseStream;
-				byte[] buffer = new byte[(int)record.Length];
+				byte[] buffer = new byte[record.Length];
 				long position = stream.Position;
-				stream.Seek((long)((ulong)this.StorageOffset + (ulong)record.Offset), SeekOrigin.Begin);
+				stream.Seek((long)(this.StorageOffset + (ulong)record.Offset), SeekOrigin.Begin);
 				stream.Read(buffer, 0, buffer.Length);
 				stream.Seek(position, SeekOrigin.Begin);
 				if (record.PlatformId == 0 || record.PlatformId == 3)

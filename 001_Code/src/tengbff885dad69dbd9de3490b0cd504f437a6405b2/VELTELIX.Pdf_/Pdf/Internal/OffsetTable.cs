@@ -19,7 +19,7 @@ namespace Pdf.Internal
 		public void Write(BigEndianWriter writer)
 		{
 			writer.WriteUInt32(this.Version);
-			writer.WriteInt16((int)this.NumTables);
+			writer.WriteInt16(this.NumTables);
 			writer.WriteUInt16(this.SearchRange);
 			writer.WriteUInt16(this.EntrySelector);
 			writer.WriteUInt16(this.RangeShift);

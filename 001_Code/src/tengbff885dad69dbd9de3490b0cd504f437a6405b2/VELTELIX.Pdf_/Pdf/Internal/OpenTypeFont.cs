@@ -49,7 +49,7 @@ namespace Pdf.Internal
 			BigEndianReader reader = new BigEndianReader(memoryStream);
 			if (startOffset > 0)
 			{
-				memoryStream.Seek((long)startOffset, SeekOrigin.Begin);
+				memoryStream.Seek(startOffset, SeekOrigin.Begin);
 			}
 			this.ReadTables(reader);
 			TableRecord record;
@@ -68,7 +68,7 @@ namespace Pdf.Internal
 		{
 			this.offsetTable.Read(reader);
 			Dictionary<string, TableRecord> dictionary = new Dictionary<string, TableRecord>();
-			for (int i = 0; i < (int)this.offsetTable.NumTables; i++)
+			for (int i = 0; i < this.offsetTable.NumTables; i++)
 			{
 				TableRecord value = default(TableRecord);
 				value.Read(reader);
@@ -222,7 +222,7 @@ namespace Pdf.Internal
 			this.cmap = source.cmap;
 			this.loca = new LocaTable();
 			this.loca.IsShortFormat = source.Loca.IsShortFormat;
-			int numGlyphs = (int)source.maxp.NumGlyphs;
+			int numGlyphs = source.maxp.NumGlyphs;
 			this.loca.Offsets = new int[numGlyphs + 1];
 			this.glyf = new GlyfTable();
 		}
@@ -239,7 +239,7 @@ namespace Pdf.Internal
 			this.glyf.GlyphData = new byte[totalLength];
 			int offset = 0;
 			int next = 0;
-			int numGlyphs = (int)source.maxp.NumGlyphs;
+			int numGlyphs = source.maxp.NumGlyphs;
 			for (int glyph = 0; glyph < numGlyphs; glyph++)
 			{
 				this.loca.Offsets[glyph] = offset;
@@ -255,7 +255,7 @@ namespace Pdf.Internal
 		}
 		public OpenTypeFont(OpenTypeFont[] fonts, int baseIndex) : this(fonts[baseIndex])
 		{
-			int numGlyphs = (int)this.maxp.NumGlyphs;
+			int numGlyphs = this.maxp.NumGlyphs;
 			MemoryStream memoryStream = new MemoryStream();
 			for (int i = 0; i < numGlyphs; i++)
 			{
@@ -410,7 +410,7 @@ namespace Pdf.Internal
 					word <<= 8;
 					if (start + j < bytes.Length)
 					{
-						word += (uint)bytes[start + j];
+						word += bytes[start + j];
 					}
 				}
 				sum += word;

@@ -192,7 +192,7 @@ namespace Pdf.Internal
                     PdfDictionary cidSystemInfo = new PdfDictionary();
                     cidSystemInfo["Ordering"] = new PdfString("Identity");
                     cidSystemInfo["Registry"] = new PdfString("Adobe");
-                    cidSystemInfo["Supplement"] = new PdfNumber((int)0);
+                    cidSystemInfo["Supplement"] = new PdfNumber(0);
                     this.descendantFont["CIDSystemInfo"] = cidSystemInfo;
                     this.descendantFont["FontDescriptor"] = new PdfReference(this.fontDescriptor);
 
@@ -349,7 +349,7 @@ namespace Pdf.Internal
                         for (int i = 0; i < 6; i++)
                         {
                             int val = rand.Next(25);
-                            builder.Append((char)((int)'A' + val));
+                            builder.Append((char)('A' + val));
                         }
 
                         randomName = builder.ToString();
@@ -387,7 +387,7 @@ namespace Pdf.Internal
                     this.descendantFont["BaseFont"] = new PdfName(
                         fontName
                         );
-                    this.descendantFont["W"] = (PdfObject2)this.charWidths.ToPdfArray();
+                    this.descendantFont["W"] = this.charWidths.ToPdfArray();
 
                     // Setup the font descriptor entry
                     this.fontDescriptor["FontName"] = new PdfName(
@@ -427,7 +427,7 @@ namespace Pdf.Internal
                                 );
                         }
 
-                        this.fontFileStream.DecodedData = (byte[])font.Data;
+                        this.fontFileStream.DecodedData = font.Data;
                     }
                 }
                 else
@@ -450,7 +450,7 @@ namespace Pdf.Internal
                         PdfArray diffs = new PdfArray();
                         foreach (int key in this.glyphNames.Keys)
                         {
-                            diffs.Add(new PdfNumber((int)key));
+                            diffs.Add(new PdfNumber(key));
                             diffs.Add(new PdfName(this.glyphNames[key]));
                         }
 

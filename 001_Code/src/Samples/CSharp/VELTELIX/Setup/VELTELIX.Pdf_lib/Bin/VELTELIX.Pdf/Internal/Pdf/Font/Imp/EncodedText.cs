@@ -152,7 +152,7 @@ namespace Pdf.Internal
                     {
                         this.unmappedCharNames = new Dictionary<int, string>();
                     }
-                    this.unmappedCharNames[(int)c1] = glyph_name;
+                    this.unmappedCharNames[c1] = glyph_name;
                     cs.Add(c1);
                     stream.WriteByte((byte)c1);
                     block.CharCode = c1;

@@ -16,7 +16,7 @@ namespace Pdf.Internal
                 int code2 = CharCodec.ReadBigEndian(data, offset, 2);
                 text.Append((char)code2);
                 offset += 2;
-                code = (code << 16) + (code2 & (int)0xffff);
+                code = (code << 16) + (code2 & 0xffff);
             }
             return code;
         }
