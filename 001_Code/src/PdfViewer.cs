@@ -727,7 +727,7 @@ namespace Pdf.Internal
                                 {
                                     if (d["SMask"] != null)
                                     {
-                                        PdfImage.latn(d as PdfStream,
+                                        PdfImage.FlattenToJpeg(d as PdfStream,
                                             HtmlToPdf.Options.JpegQualityLevel);
                                         d["SMask"] = null;
                                     }

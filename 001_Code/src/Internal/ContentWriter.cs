@@ -30,8 +30,7 @@ namespace Pdf.Internal {
 
 		//返回内容
 		public byte[] GetBytes() {
-			byte[] b = this.stream.ToArray();
-			return b;
+			return this.stream.ToArray();
 		}
 
 		//输出到指定的流

@@ -343,8 +343,7 @@ namespace Pdf.Internal
 
 		private BorderGeometry.BorderWidths GetBorderWidths(AcmBorder border)
 		{
-			BorderGeometry.BorderWidths result = new BorderGeometry.BorderWidths((int)Math.Round((double)AcmUnit.InchesToPoints(border.Left.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Top.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Right.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Bottom.Width)));
-			return result;
+			return new BorderGeometry.BorderWidths((int)Math.Round((double)AcmUnit.InchesToPoints(border.Left.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Top.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Right.Width)), (int)Math.Round((double)AcmUnit.InchesToPoints(border.Bottom.Width)));
 		}
 
 		private void DrawSide(PointF[] points, PdfPathContent[] paths, bool isLeft, AcmBorder border, float top, float bottom, float upperStep, float lowerStep)

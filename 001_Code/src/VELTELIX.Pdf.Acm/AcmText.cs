@@ -86,12 +86,12 @@ namespace VELTELIX.Pdf.Acm
         }
 
         // A length in glyph space units (1/1000 em) of a font of the given size (points), in inches.
-        internal static float hrel(float fontSize, float units)
+        internal static float GlyphUnitsToInches(float fontSize, float units)
         {
             return AcmUnit.PointsToInches(units * fontSize / 1000f);
         }
 
-        // A length in inches in glyph space units of a font of the given size: the reverse of hrel.
+        // A length in inches in glyph space units of a font of the given size: the reverse of GlyphUnitsToInches.
         internal static float ScaleWidth(float fontSize, float width)
         {
             return AcmUnit.InchesToPoints(width) * 1000f / fontSize;
@@ -104,10 +104,10 @@ namespace VELTELIX.Pdf.Acm
             PdfFont font = PdfFont.Create(style.FontName, style.FontSize, style.FontStyle, false);
             FontMetrics metrics = (FontMetrics)font.GetFontInfo();
             float size = font.Size;
-            float ascent = hrel(size, metrics.Metrics.Ascender);
-            float descent = hrel(size, -metrics.Metrics.Descender);
-            float lineHeight = style.LineHeight > 0 ? style.LineHeight.Value : ascent + descent + hrel(size, metrics.Metrics.LineGap);
-            float spaceWidth = hrel(size, metrics.GetSpaceWidth());
+            float ascent = GlyphUnitsToInches(size, metrics.Metrics.Ascender);
+            float descent = GlyphUnitsToInches(size, -metrics.Metrics.Descender);
+            float lineHeight = style.LineHeight > 0 ? style.LineHeight.Value : ascent + descent + GlyphUnitsToInches(size, metrics.Metrics.LineGap);
+            float spaceWidth = GlyphUnitsToInches(size, metrics.GetSpaceWidth());
 
             ContentFlow flow = node.Flow;
             string text = this.text.Replace("\r\n", "\n");
@@ -147,7 +147,7 @@ namespace VELTELIX.Pdf.Acm
                 FloatQuad glyph = metrics.ReadGlyphInfo(chars, ref index);
                 units += glyph != null ? glyph.Left : metrics.Metrics.MissingWidth;
             }
-            return hrel(fontSize, units);
+            return GlyphUnitsToInches(fontSize, units);
         }
     }
 }

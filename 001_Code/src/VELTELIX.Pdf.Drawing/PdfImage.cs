@@ -117,7 +117,7 @@ namespace VELTELIX.Pdf.Drawing
 
         // Replaces an image with a soft mask by a JPEG of the image laid on white (PDF/A-1 allows
         // no transparency). quality is the JPEG quality level (0-100).
-        internal static void latn(PdfStream image, int quality)
+        internal static void FlattenToJpeg(PdfStream image, int quality)
         {
             if (image == null) return;
             int width = image.GetInt("Width", 0), height = image.GetInt("Height", 0);

@@ -621,8 +621,7 @@ namespace Pdf.Internal
             seed += new System.Random().Next().ToString();
             byte[] seedBytes = Encoding.UTF8.GetBytes(seed);
             PdfIdHasher hasher = new PdfIdHasher(seedBytes);
-            PdfString idString = new PdfString(hasher.Result.Bytes);
-            return idString;
+            return new PdfString(hasher.Result.Bytes);
         }
 
         public void Save3()

@@ -546,8 +546,7 @@ namespace Pdf.Internal
                 string message = string.Format("Conversion failed. error code = {0}.", (int)errorKind);
                 this.viewSlot.SetError(message);
             }
-            Stream result = this.session.ReadReply();
-            return result;
+            return this.session.ReadReply();
         }
 
         private void ThrowTimeout(string context)

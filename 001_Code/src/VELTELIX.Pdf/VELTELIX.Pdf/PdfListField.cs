@@ -126,8 +126,7 @@ namespace VELTELIX.Pdf
 		/// <returns>The selected item index.</returns>
 		protected virtual int ComputeSelectedIndex ( )
 		{
-			int index = -1 ;
-			return index;
+			return -1;
 		}
 		/// <summary>
 		/// Gets or sets the value of the field.

@@ -320,8 +320,7 @@ namespace Pdf.Internal
 
 		protected PdfString ReadStringLiteral()
 		{
-			PdfString result = PdfString.ParseString(this.currentReader);
-			return result;
+			return PdfString.ParseString(this.currentReader);
 		}
 
 		protected virtual PdfObject2 ResolveKeyword(string err)

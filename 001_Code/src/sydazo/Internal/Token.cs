@@ -37,18 +37,15 @@ namespace Pdf.Internal
         }
         public static Token CreateValue(object target, float width, float x, float y, float z)
         {
-            Token item= new Token(TrimMode.Left, target, width, x, y, z);
-            return item;
+            return new Token(TrimMode.Left, target, width, x, y, z);
         }
         public static Token CreateOpen(float width)
         {
-            Token item= new Token(TrimMode.Right, null, width, 0.0f, 0.0f, 0.0f);
-            return item;
+            return new Token(TrimMode.Right, null, width, 0.0f, 0.0f, 0.0f);
         }
         public static Token CreateClose(float width)
         {
-            Token item= new Token(TrimMode.Both, null, width, 0.0f, 0.0f, 0.0f);
-            return item;
+            return new Token(TrimMode.Both, null, width, 0.0f, 0.0f, 0.0f);
         }
         #region IVector3 members
         public TrimMode Kind

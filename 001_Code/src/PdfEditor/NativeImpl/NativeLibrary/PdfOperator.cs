@@ -124,8 +124,7 @@ internal abstract class PdfOperator {
   {
     OperatorFactory factory = null;
     if (!factories.TryGetValue(name, out factory)) return null;
-    PdfOperator op = factory.CreateInstance(operands, resources);
-    return op;
+    return factory.CreateInstance(operands, resources);
   }
   public override string  ToString()
   {

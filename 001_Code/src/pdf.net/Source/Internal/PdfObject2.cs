@@ -739,8 +739,7 @@ namespace Pdf.Internal
             }
 
             ms.Seek(0, System.IO.SeekOrigin.Begin);
-            RewindableStream r = new RewindableStream(ms);
-            return r;
+            return new RewindableStream(ms);
         }
         #endregion
 
