@@ -873,7 +873,7 @@ namespace Pdf.Internal
         {
             outputHeight = UnitScale.ScaleUp(outputHeight);
             pageArea = UnitScale.ScaleUp(pageArea);
-            float num = options.mail(dpiX) * scale;
+            float num = options.GetZoomRatio(dpiX) * scale;
             int startOffset = (int)Math.Round((double)options.StartPosition * dpiY / (double)num);
             int num2 = 1;
             if (options.ColumnCount > 1)

@@ -267,7 +267,7 @@ namespace VELTELIX.Pdf
             return _GetValidzoomlevel(dpi);
         }
 
-        internal float mail(double dpi)
+        internal float GetZoomRatio(double dpi)
         {
             return _GetValidzoomlevel(dpi);
         }
@@ -276,7 +276,7 @@ namespace VELTELIX.Pdf
         /// Column layout: columns per page, the start column on its page, column width and gap (inches);
         /// returns how many whole pages StartColumnIndex passes.
         /// </summary>
-        internal int main(out int columnCount, out int startColumn, out float columnWidth, out float columnGap)
+        internal int GetColumnLayout(out int columnCount, out int startColumn, out float columnWidth, out float columnGap)
         {
             columnCount = ColumnCount < 1 ? 1 : ColumnCount;
             columnGap = columnCount > 1 ? DefaultColumnGap : 0f;
@@ -288,7 +288,7 @@ namespace VELTELIX.Pdf
 
         internal void GetPageMetrics(out int columnCount, out int startColumn, out float columnWidth, out float columnGap)
         {
-            main(out columnCount, out startColumn, out columnWidth, out columnGap);
+            GetColumnLayout(out columnCount, out startColumn, out columnWidth, out columnGap);
         }
 
         /// <summary>

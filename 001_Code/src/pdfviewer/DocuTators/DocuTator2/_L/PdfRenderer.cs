@@ -139,7 +139,7 @@ namespace Pdf.Internal
 			if (options.ColumnCount > 1)
 			{
 				int pageprocessed =
-					options.main(out this._columncount, out startColumn, out this._columnwidth, out this._columngap);
+					options.GetColumnLayout(out this._columncount, out startColumn, out this._columnwidth, out this._columngap);
 				if (options.StartPageIndex >= 0)
 					options.StartPageIndex += pageprocessed;
 				RectangleF outout = options.OutputArea;
