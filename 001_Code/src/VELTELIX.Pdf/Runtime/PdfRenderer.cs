@@ -98,14 +98,14 @@ namespace Pdf.Internal
             {
                 for (int i = 0; i < this.loadOptions.AdditionalHeaders.Length; i++)
                 {
-                    string text = this.loadOptions.AdditionalHeaders[i];
-                    if (!string.IsNullOrEmpty(text))
+                    string header = this.loadOptions.AdditionalHeaders[i];
+                    if (!string.IsNullOrEmpty(header))
                     {
-                        int num = text.IndexOf(":");
-                        if (num > 0)
+                        int colon = header.IndexOf(":");
+                        if (colon > 0)
                         {
-                            string name = text.Substring(0, num).Trim();
-                            string value = text.Substring(num + 1).Trim();
+                            string name = header.Substring(0, colon).Trim();
+                            string value = header.Substring(colon + 1).Trim();
                             e.Request.Headers.Add(name, value);
                         }
                     }
@@ -248,8 +248,8 @@ namespace Pdf.Internal
             command.value = amount;
             if (useScript)
             {
-                string text = string.Format("eoapi.extInvoke('eo.eatMemory', {0});", command.value);
-                this.webView.EvalScript(text, true);
+                string script = string.Format("eoapi.extInvoke('eo.eatMemory', {0});", command.value);
+                this.webView.EvalScript(script, true);
                 return;
             }
             CommandRequest request = new CommandRequest(RendererCommand.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
@@ -272,8 +272,8 @@ namespace Pdf.Internal
             }
             if (!this.IsSessionAlive())
             {
-                string text = string.Format("Failed to load Url or HTML. loadType = {0}, urlOrHtml = {1}", (int)loadType, urlOrHtml);
-                this.viewSlot.SetError(text);
+                string message = string.Format("Failed to load Url or HTML. loadType = {0}, urlOrHtml = {1}", (int)loadType, urlOrHtml);
+                this.viewSlot.SetError(message);
             }
         }
 
@@ -291,7 +291,7 @@ namespace Pdf.Internal
         {
             this.ResetTrigger();
             this.loadFailure = null;
-            string text = this.loadOptions.BaseUrl;
+            string baseUrl = this.loadOptions.BaseUrl;
             this.webView.JSInitCode = this.loadOptions.JSInitCode;
             NavigationTask navigationTask = null;
             switch (loadType)
@@ -300,24 +300,24 @@ namespace Pdf.Internal
                     navigationTask = this.Navigate(urlOrHtml, null, this.loadOptions.GetEncodedFormData(), this.loadOptions.PostData, null);
                     break;
                 case AlignMode.Center:
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(baseUrl))
                     {
-                        text = "file:///HtmlToPdf.Options.BaseUrl/NotSet";
+                        baseUrl = "file:///HtmlToPdf.Options.BaseUrl/NotSet";
                     }
-                    navigationTask = this.webView.LoadHtml(urlOrHtml, text);
+                    navigationTask = this.webView.LoadHtml(urlOrHtml, baseUrl);
                     Log.Write(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
                     break;
                 case AlignMode.End:
                     {
-                        string text2;
-                        string text3;
-                        string value = this.CollectFormData(buttonName, x, y, frameId, out text2, out text3);
-                        navigationTask = this.Navigate(urlOrHtml, text2, value, null, text3);
+                        string actionUrl;
+                        string method;
+                        string value = this.CollectFormData(buttonName, x, y, frameId, out actionUrl, out method);
+                        navigationTask = this.Navigate(urlOrHtml, actionUrl, value, null, method);
                         break;
                     }
             }
-            int num = this.loadOptions.MaxLoadWaitTime;
-            if (!navigationTask.WaitOne(num))
+            int waitTime = this.loadOptions.MaxLoadWaitTime;
+            if (!navigationTask.WaitOne(waitTime))
             {
                 this.ThrowTimeout(string.Format("while waiting the page to be loaded, taskId = {0}", navigationTask.ID));
             }
@@ -338,26 +338,26 @@ namespace Pdf.Internal
                 string str = "(function()\r\n{\r\n    var div = document.createElement(\"DIV\");\r\n    div.style.display = \"none\";\r\n    div.setAttribute(\"eo_dummy\", \"1\");\r\n    var body = document.body;\r\n    if (body)\r\n    {\r\n        var refNode = null;\r\n        if (body.childNodes.length)\r\n            refNode = body.childNodes[0];\r\n        body.insertBefore(div, refNode);\r\n    }\r\n})();";
                 this.BrowserView.EvalScript(str, false);
             }
-            string text4 = this.loadOptions.UserStyleSheet;
+            string styleSheet = this.loadOptions.UserStyleSheet;
             // The first page of a continued conversion starts lower in either mode (Classic's paginator shortens it).
             if (this.IsIntegratedMode() || this.loadOptions.StartPosition != 0f)
             {
                 if (this.loadOptions.StartPosition != 0f)
                 {
-                    if (text4 == null)
+                    if (styleSheet == null)
                     {
-                        text4 = string.Empty;
+                        styleSheet = string.Empty;
                     }
-                    if (text4.Length > 0)
+                    if (styleSheet.Length > 0)
                     {
-                        text4 += " ";
+                        styleSheet += " ";
                     }
-                    text4 = string.Format("{0}@page:first{{margin-top:{1}in}}", text4, this.loadOptions.StartPosition);
+                    styleSheet = string.Format("{0}@page:first{{margin-top:{1}in}}", styleSheet, this.loadOptions.StartPosition);
                 }
             }
-            if (!string.IsNullOrEmpty(text4))
+            if (!string.IsNullOrEmpty(styleSheet))
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(text4);
+                byte[] bytes = Encoding.UTF8.GetBytes(styleSheet);
                 string arg = Convert.ToBase64String(bytes);
                 string script = string.Format("\r\n(function()\r\n{{\r\nvar style = document.createElement('style');\r\nvar css = window.atob('{0}');\r\nstyle.appendChild(document.createTextNode(css));\r\ndocument.head.appendChild(style);\r\n}})();\r\n", arg);
                 this.BrowserView.EvalScript(script, false);
@@ -372,16 +372,16 @@ namespace Pdf.Internal
                 this.FormatCoordinate(x),
                 this.FormatCoordinate(y)
             });
-            object[] array = (object[])this.RunScriptTask(script, -1);
-            actionUrl = (string)array[0];
-            method = (string)array[1];
-            object[] array2 = array[2] as object[];
-            object[] array3 = array[3] as object[];
+            object[] result = (object[])this.RunScriptTask(script, -1);
+            actionUrl = (string)result[0];
+            method = (string)result[1];
+            object[] names = result[2] as object[];
+            object[] values = result[3] as object[];
             HtmlToPdfOptions htmlToPdfOptions = (HtmlToPdfOptions)((ICloneable)this.loadOptions).Clone();
             NameValueCollection formData = htmlToPdfOptions.GetFormData();
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < names.Length; i++)
             {
-                formData[(string)array2[i]] = (string)array3[i];
+                formData[(string)names[i]] = (string)values[i];
             }
             return htmlToPdfOptions.GetEncodedFormData();
         }
@@ -579,8 +579,8 @@ namespace Pdf.Internal
             this.viewSlot.ThrowIfFailed();
             this.NormalizePageStyle();
             Size size = default(Size);
-            bool flag = this.outputRect.Height > 600 && !this.renderOptions.SkipShortViewPass;
-            if (flag)
+            bool shortView = this.outputRect.Height > 600 && !this.renderOptions.SkipShortViewPass;
+            if (shortView)
             {
                 this.webView.Resize(this.outputRect.Width, 600);
             }
@@ -601,7 +601,7 @@ namespace Pdf.Internal
             {
                 HtmlToPdfException.ThrowInvalidDocument();
             }
-            if (flag && size.Height > 600)
+            if (shortView && size.Height > 600)
             {
                 this.webView.Resize(this.outputRect.Size);
                 size = this.MeasureContent();
@@ -622,27 +622,27 @@ namespace Pdf.Internal
         private void WaitForTriggers()
         {
             StopwatchTimer timer = new StopwatchTimer();
-            int num = this.renderOptions.MaxLoadWaitTime * 3;
+            int waitTime = this.renderOptions.MaxLoadWaitTime * 3;
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Auto || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
                 this.autoTrigger.Reset();
-                if (!HandleWaiter.WaitFor(this.autoTrigger, num, new ReadyPredicate(this.PollAutoTrigger)))
+                if (!HandleWaiter.WaitFor(this.autoTrigger, waitTime, new ReadyPredicate(this.PollAutoTrigger)))
                 {
                     this.ThrowTimeout("while waiting the page to be loaded.");
                 }
             }
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Manual || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
-                num -= timer.ElapsedMilliseconds();
-                if (num < 0)
+                waitTime -= timer.ElapsedMilliseconds();
+                if (waitTime < 0)
                 {
-                    num = 100;
+                    waitTime = 100;
                 }
                 if (DebuggerState.IsAttached())
                 {
-                    num = int.MaxValue;
+                    waitTime = int.MaxValue;
                 }
-                if (!HandleWaiter.WaitFor(this.manualTrigger, num, new ReadyPredicate(this.CheckFaultWhileManual)))
+                if (!HandleWaiter.WaitFor(this.manualTrigger, waitTime, new ReadyPredicate(this.CheckFaultWhileManual)))
                 {
                     this.ThrowTimeout("while waiting manual trigger to be called.");
                 }
@@ -677,22 +677,22 @@ namespace Pdf.Internal
                 return;
             }
             List<string> list = new List<string>();
-            string[] array = ids.Split(new char[]
+            string[] parts = ids.Split(new char[]
             {
                 ';'
             });
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
-                string text = array[i];
-                if (!string.IsNullOrEmpty(text))
+                string id = parts[i];
+                if (!string.IsNullOrEmpty(id))
                 {
-                    list.Add(text);
+                    list.Add(id);
                 }
             }
             writer.WriteInt(list.Count);
-            foreach (string text2 in list)
+            foreach (string id in list)
             {
-                writer.WriteString(text2, true);
+                writer.WriteString(id, true);
             }
         }
 
@@ -709,19 +709,19 @@ namespace Pdf.Internal
             this.scale = 1f;
             if (this.renderOptions.AutoFitX != HtmlToPdfAutoFitMode.None || this.renderOptions.AutoFitY != HtmlToPdfAutoFitMode.None)
             {
-                float num = this.GetFitRatio(this.renderOptions.AutoFitX, this.outputRect.Width, size.Width);
-                float num2 = this.GetFitRatio(this.renderOptions.AutoFitY, this.outputRect.Height, size.Height);
-                if (num > 0f && num2 > 0f)
+                float ratioX = this.GetFitRatio(this.renderOptions.AutoFitX, this.outputRect.Width, size.Width);
+                float ratioY = this.GetFitRatio(this.renderOptions.AutoFitY, this.outputRect.Height, size.Height);
+                if (ratioX > 0f && ratioY > 0f)
                 {
-                    this.scale = Math.Min(num, num2);
+                    this.scale = Math.Min(ratioX, ratioY);
                 }
-                else if (num > 0f)
+                else if (ratioX > 0f)
                 {
-                    this.scale = num;
+                    this.scale = ratioX;
                 }
-                else if (num2 > 0f)
+                else if (ratioY > 0f)
                 {
-                    this.scale = num2;
+                    this.scale = ratioY;
                 }
             }
             this.ApplyScale();
@@ -745,9 +745,9 @@ namespace Pdf.Internal
 
         private void ApplyScale()
         {
-            float num = 1f / this.scale;
-            this.scaledOutputRect = GeometryUtil.Scale(this.outputRect, num);
-            this.scaledPageSize = GeometryUtil.Scale(this.pageSize, num);
+            float factor = 1f / this.scale;
+            this.scaledOutputRect = GeometryUtil.Scale(this.outputRect, factor);
+            this.scaledPageSize = GeometryUtil.Scale(this.pageSize, factor);
         }
 
         private void WriteLayoutInfo(RendererMessages<MessageType>.OutgoingMessage reply, string url, string baseUrl, PageRenderContext context, PaginationContext pagination, out HtmlBox box, out string label, out string metadata, out SpanView[] spans)
@@ -780,7 +780,7 @@ namespace Pdf.Internal
             htmlBox.Arrange(url, baseUrl, new Size?(this.contentSize), new ClipContext());
             htmlBox.IndexAnchors(url);
             htmlBox.BuildClipRegions(layoutSize);
-            LayoutSpan[] array = null;
+            LayoutSpan[] rows = null;
             if (this.IsIntegratedMode())
             {
                 Rectangle[] rectangles = context.Style.Rectangles;
@@ -800,7 +800,7 @@ namespace Pdf.Internal
                     {
                         pageArea.Height = 1;
                     }
-                    paginator = PdfRenderer.CreatePaginator(pagination, htmlBox, this.renderOptions, this.scaledOutputRect.Height, this.scale, (double)this.metrics.DpiX, (double)this.metrics.DpiY, pageArea, out array);
+                    paginator = PdfRenderer.CreatePaginator(pagination, htmlBox, this.renderOptions, this.scaledOutputRect.Height, this.scale, (double)this.metrics.DpiX, (double)this.metrics.DpiY, pageArea, out rows);
                     pagination.Paginator = paginator;
                 }
                 spans = paginator.PageSpans;
@@ -809,44 +809,44 @@ namespace Pdf.Internal
             reply.WriteBool(pagination.FromSession);
             if (!pagination.FromSession && !this.IsIntegratedMode())
             {
-                float num = this.renderOptions.ZoomLevel;
-                reply.WriteInt(this.ToPoints(this.pageSize.Width, num, true));
-                reply.WriteInt(this.ToPoints(this.pageSize.Height, num, false));
-                reply.WriteFloat(this.scale * 72f * num / this.metrics.DpiX);
+                float zoom = this.renderOptions.ZoomLevel;
+                reply.WriteInt(this.ToPoints(this.pageSize.Width, zoom, true));
+                reply.WriteInt(this.ToPoints(this.pageSize.Height, zoom, false));
+                reply.WriteFloat(this.scale * 72f * zoom / this.metrics.DpiX);
                 reply.WriteInt(this.scaledOutputRect.Top);
                 reply.WriteInt(this.scaledOutputRect.Left);
-                if (array == null)
+                if (rows == null)
                 {
                     reply.WriteInt(0);
                 }
                 else
                 {
-                    reply.WriteInt(array.Length);
-                    for (int j = 0; j < array.Length; j++)
+                    reply.WriteInt(rows.Length);
+                    for (int j = 0; j < rows.Length; j++)
                     {
-                        LayoutSpan row = array[j];
+                        LayoutSpan row = rows[j];
                         reply.WriteFloat(UnitScale.ScaleDown(row.Top));
                         reply.WriteFloat(UnitScale.ScaleDown(row.BodyBottom));
                         reply.WriteFloat(UnitScale.ScaleDown(row.HeaderHeight));
                         reply.WriteFloat(UnitScale.ScaleDown(row.FooterHeight));
                     }
                 }
-                int num2 = this.renderOptions.ColumnCount;
-                int num3 = this.scaledOutputRect.Width;
-                int num4 = 0;
-                if (num2 <= 1)
+                int columnCount = this.renderOptions.ColumnCount;
+                int columnWidth = this.scaledOutputRect.Width;
+                int columnGap = 0;
+                if (columnCount <= 1)
                 {
-                    num2 = 1;
+                    columnCount = 1;
                 }
                 else
                 {
-                    num4 = this.ToDeviceUnits(this.columnSpacing);
-                    num3 = this.ToDeviceUnits(this.columnWidth);
+                    columnGap = this.ToDeviceUnits(this.columnSpacing);
+                    columnWidth = this.ToDeviceUnits(this.columnWidth);
                 }
                 reply.WriteInt(spans.Length);
-                reply.WriteInt(num2);
-                reply.WriteInt(num3);
-                reply.WriteInt(num4);
+                reply.WriteInt(columnCount);
+                reply.WriteInt(columnWidth);
+                reply.WriteInt(columnGap);
                 reply.WriteInt(this.renderOptions.StartColumnIndex);
                 for (int k = 0; k < spans.Length; k++)
                 {
@@ -873,23 +873,23 @@ namespace Pdf.Internal
         {
             outputHeight = UnitScale.ScaleUp(outputHeight);
             pageArea = UnitScale.ScaleUp(pageArea);
-            float num = options.GetZoomRatio(dpiX) * scale;
-            int startOffset = (int)Math.Round((double)options.StartPosition * dpiY / (double)num);
-            int num2 = 1;
+            float zoom = options.GetZoomRatio(dpiX) * scale;
+            int startOffset = (int)Math.Round((double)options.StartPosition * dpiY / (double)zoom);
+            int columns = 1;
             if (options.ColumnCount > 1)
             {
-                num2 = options.ColumnCount;
+                columns = options.ColumnCount;
                 if (options.StartColumnIndex >= 0)
                 {
-                    num2 -= options.StartColumnIndex;
+                    columns -= options.StartColumnIndex;
                 }
-                if (num2 < 1)
+                if (columns < 1)
                 {
-                    num2 = 1;
+                    columns = 1;
                 }
             }
-            bool flag = options.AutoFitY != HtmlToPdfAutoFitMode.None || pagination.IsPaginated;
-            VELTELIX.Pdf.Paginator paginator = new VELTELIX.Pdf.Paginator(pagination, options, dpiX, dpiY, box, num, num2, startOffset, pageArea.Height, outputHeight, flag, options.RepeatTableHeaderAndFooter);
+            bool singlePage = options.AutoFitY != HtmlToPdfAutoFitMode.None || pagination.IsPaginated;
+            VELTELIX.Pdf.Paginator paginator = new VELTELIX.Pdf.Paginator(pagination, options, dpiX, dpiY, box, zoom, columns, startOffset, pageArea.Height, outputHeight, singlePage, options.RepeatTableHeaderAndFooter);
             rows = paginator.GetRepeatingTables();
             return paginator;
         }
@@ -984,35 +984,35 @@ namespace Pdf.Internal
 
         private string BuildHeaderFooterHtml(bool header)
         {
-            string text = header ? this.renderOptions.HeaderHtmlFormat : this.renderOptions.FooterHtmlFormat;
-            if (text == null)
+            string html = header ? this.renderOptions.HeaderHtmlFormat : this.renderOptions.FooterHtmlFormat;
+            if (html == null)
             {
                 return null;
             }
-            text = text.Replace("{url}", "<span class=url></span>");
-            text = text.Replace("{page_number}", "<span class=pageNumber></span>");
-            text = text.Replace("{total_pages}", "<span class=totalPages></span>");
+            html = html.Replace("{url}", "<span class=url></span>");
+            html = html.Replace("{page_number}", "<span class=pageNumber></span>");
+            html = html.Replace("{total_pages}", "<span class=totalPages></span>");
 
-            int num = (int)Math.Round((double)(this.renderOptions.OutputArea.X * this.metrics.DpiX));
-            int num2;
+            int paddingLeft = (int)Math.Round((double)(this.renderOptions.OutputArea.X * this.metrics.DpiX));
+            int paddingTop;
             if (header)
             {
-                num2 = (int)Math.Round((double)(this.renderOptions.HeaderHtmlPosition * this.metrics.DpiY));
+                paddingTop = (int)Math.Round((double)(this.renderOptions.HeaderHtmlPosition * this.metrics.DpiY));
             }
             else
             {
-                num2 = (int)Math.Round((double)((this.renderOptions.FooterHtmlPosition - this.renderOptions.OutputArea.Bottom) * this.metrics.DpiY));
+                paddingTop = (int)Math.Round((double)((this.renderOptions.FooterHtmlPosition - this.renderOptions.OutputArea.Bottom) * this.metrics.DpiY));
             }
-            int num3 = (int)Math.Round((double)((this.renderOptions.PageSize.Width - this.renderOptions.OutputArea.Right) * this.metrics.DpiX));
+            int paddingRight = (int)Math.Round((double)((this.renderOptions.PageSize.Width - this.renderOptions.OutputArea.Right) * this.metrics.DpiX));
             object[] args = new object[]
             {
-                num,
-                num2,
-                num3,
-                text
+                paddingLeft,
+                paddingTop,
+                paddingRight,
+                html
             };
-            text = string.Format("<div style='padding-left:{0}px;padding-top:{1}px;padding-right:{2}px;font-size:16px;'>{3}</div>", args);
-            return text;
+            html = string.Format("<div style='padding-left:{0}px;padding-top:{1}px;padding-right:{2}px;font-size:16px;'>{3}</div>", args);
+            return html;
         }
 
         private static Stream DumpPdf(Stream pdf)
@@ -1021,24 +1021,24 @@ namespace Pdf.Internal
             {
                 byte[] buffer = new byte[pdf.Length];
                 pdf.Read(buffer, 0, buffer.Length);
-                string text = DebugSettings.DumpFile;
-                string value = text;
-                int num = 1;
+                string path = DebugSettings.DumpFile;
+                string value = path;
+                int number = 1;
                 while (true)
                 {
-                    if (num > 1)
+                    if (number > 1)
                     {
-                        string directoryName = Path.GetDirectoryName(text);
-                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
-                        string extension = Path.GetExtension(text);
-                        fileNameWithoutExtension = string.Format("{0}_{1}{2}", fileNameWithoutExtension, num, extension);
+                        string directoryName = Path.GetDirectoryName(path);
+                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
+                        string extension = Path.GetExtension(path);
+                        fileNameWithoutExtension = string.Format("{0}_{1}{2}", fileNameWithoutExtension, number, extension);
                         value = Path.Combine(directoryName, fileNameWithoutExtension);
                     }
                     if (!File.Exists(value))
                     {
                         break;
                     }
-                    num++;
+                    number++;
                 }
                 File.WriteAllBytes(value, buffer);
                 pdf = new MemoryStream(buffer);
@@ -1152,16 +1152,16 @@ namespace Pdf.Internal
                 this.owner = owner;
                 this.callback = callback;
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     this.id = Interlocked.Increment(ref PdfRenderer.nextRequestId);
                     PdfRenderer.CallbackRegistry.registry[this.id] = this;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
@@ -1179,15 +1179,15 @@ namespace Pdf.Internal
             public void Dispose()
             {
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     PdfRenderer.CallbackRegistry.registry.Remove(this.id);
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
@@ -1203,10 +1203,10 @@ namespace Pdf.Internal
                 closure.reply = PdfRenderer.RenderServer.CreateReply(closure.message, PdfRenderer.MessageType.None);
                 int requestId = closure.message.ReadInt();
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     if (!PdfRenderer.CallbackRegistry.registry.TryGetValue(requestId, out closure.scope))
                     {
                         closure.reply.WriteBool(false);
@@ -1216,7 +1216,7 @@ namespace Pdf.Internal
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
@@ -1355,10 +1355,10 @@ namespace Pdf.Internal
                             {
                                 reply.WriteBool(true);
                                 reply.WriteInt(CurrentProcess.GetId());
-                                float num = this.owner.renderOptions.ZoomLevel;
-                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Width * num)));
-                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Height * num)));
-                                reply.WriteFloat(num);
+                                float zoom = this.owner.renderOptions.ZoomLevel;
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Width * zoom)));
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Height * zoom)));
+                                reply.WriteFloat(zoom);
                             }
                             break;
                         }
