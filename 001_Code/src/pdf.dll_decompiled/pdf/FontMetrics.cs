@@ -69,14 +69,14 @@ namespace Pdf.Internal
 					ValueRangeSet.ValueRange valueRange = null;
 					if (!this.widths.TryFind(c, out valueRange))
 					{
-						int num = this.openTypeFont.Hhea.NumberOfHMetrics;
-						if (c >= num)
+						int numberOfHMetrics = this.openTypeFont.Hhea.NumberOfHMetrics;
+						if (c >= numberOfHMetrics)
 						{
-							c = num - 1;
+							c = numberOfHMetrics - 1;
 						}
-						float num2 = this.openTypeFont.Hmtx.HMetrics[c].AdvanceWidth;
-						num2 = this.ToPdfUnits(num2);
-						valueRange.SetValue(num2);
+						float width = this.openTypeFont.Hmtx.HMetrics[c].AdvanceWidth;
+						width = this.ToPdfUnits(width);
+						valueRange.SetValue(width);
 					}
 					value = valueRange.Value;
 				}
@@ -93,40 +93,40 @@ namespace Pdf.Internal
 					code += (uint)(this.openTypeFont.Os2.FirstCharIndex & 65280);
 				}
 			}
-			int num = 0;
+			int glyph = 0;
 			Format12Subtable format12Subtable = this.openTypeFont.Cmap.Format12;
 			if (format12Subtable != null)
 			{
-				num = (int)format12Subtable.GetGlyphIndex(code);
+				glyph = (int)format12Subtable.GetGlyphIndex(code);
 			}
-			if (num == 0)
+			if (glyph == 0)
 			{
 				Format4Subtable format4Subtable = this.openTypeFont.Cmap.Format4;
 				if (format4Subtable != null)
 				{
-					num = format4Subtable.GetGlyphIndex((int)code);
+					glyph = format4Subtable.GetGlyphIndex((int)code);
 				}
 			}
-			return num;
+			return glyph;
 		}
 
 		internal int ToGlyph(int codeLen, char c0, char c1)
 		{
 			int result = 0;
-			uint num = c0;
+			uint code = c0;
 			lock (this)
 			{
-				if (!this.codeToGlyph.TryGetValue(num, out result))
+				if (!this.codeToGlyph.TryGetValue(code, out result))
 				{
 					if (codeLen > 1)
 					{
-						uint num2 = (uint)(c0 - '\ud800');
-						uint num3 = (uint)(c1 - '\udc00');
-						num = 65536U + num2 * 1024U + num3;
+						uint high = (uint)(c0 - '\ud800');
+						uint low = (uint)(c1 - '\udc00');
+						code = 65536U + high * 1024U + low;
 					}
-					result = this.GetGlyphIndex(num);
-					this.codeToGlyph[num] = result;
-					this.glyphToCode[result] = num;
+					result = this.GetGlyphIndex(code);
+					this.codeToGlyph[code] = result;
+					this.glyphToCode[result] = code;
 				}
 			}
 			return result;
@@ -140,17 +140,17 @@ namespace Pdf.Internal
 				return floatQuad.Top;
 			}
 			HmtxTable hmtx = this.openTypeFont.Hmtx;
-			float num = 0f;
+			float bearing = 0f;
 			if (gid < hmtx.HMetrics.Length)
 			{
-				num = hmtx.HMetrics[gid].LeftSideBearing;
+				bearing = hmtx.HMetrics[gid].LeftSideBearing;
 			}
 			else
 			{
-				num = hmtx.LeftSideBearings[gid - hmtx.HMetrics.Length];
+				bearing = hmtx.LeftSideBearings[gid - hmtx.HMetrics.Length];
 			}
-			num = num * 1000f / this.openTypeFont.Head.UnitsPerEm;
-			return num;
+			bearing = bearing * 1000f / this.openTypeFont.Head.UnitsPerEm;
+			return bearing;
 		}
 
 		public float GetSpaceWidth()
@@ -164,8 +164,8 @@ namespace Pdf.Internal
 					{
 						' '
 					};
-					int num = 0;
-					FloatQuad floatQuad = this.ReadGlyphInfo(array, ref num);
+					int pos = 0;
+					FloatQuad floatQuad = this.ReadGlyphInfo(array, ref pos);
 					this.spaceWidth = new float?(floatQuad.Left);
 				}
 				result = this.spaceWidth.Value;
@@ -181,7 +181,7 @@ namespace Pdf.Internal
 			{
 				return this.type1Font.GetGlyphBox(this.ToUnicodeMap, c);
 			}
-			int num = 0;
+			int glyph = 0;
 			if (char.IsSurrogate(c))
 			{
 				if (pos < chars.Length)
@@ -189,52 +189,52 @@ namespace Pdf.Internal
 					char c2 = chars[pos];
 					if (char.IsSurrogatePair(c, c2))
 					{
-						num = this.ToGlyph(2, c, c2);
+						glyph = this.ToGlyph(2, c, c2);
 					}
 					else
 					{
-						num = this.ToGlyph(1, c2, '\0');
+						glyph = this.ToGlyph(1, c2, '\0');
 					}
 				}
 				pos++;
 			}
 			else
 			{
-				num = this.ToGlyph(1, c, '\0');
+				glyph = this.ToGlyph(1, c, '\0');
 			}
 			GlyfTable glyfTable = this.openTypeFont.Glyf;
-			short num2;
-			short num3;
-			short num4;
-			short num5;
+			short xMin;
+			short yMin;
+			short xMax;
+			short yMax;
 			if (glyfTable != null)
 			{
-				glyfTable.GetGlyphHeader(num, out num2, out num3, out num4, out num5);
+				glyfTable.GetGlyphHeader(glyph, out xMin, out yMin, out xMax, out yMax);
 			}
 			else
 			{
 				// CFF outlines: the font's bounding box stands for the glyph's
 				HeadTable head = this.openTypeFont.Head;
-				num2 = head.XMin;
-				num3 = head.YMin;
-				num4 = head.XMax;
-				num5 = head.YMax;
+				xMin = head.XMin;
+				yMin = head.YMin;
+				xMax = head.XMax;
+				yMax = head.YMax;
 			}
-			float num6 = this.ToPdfUnits(num5);
-			float num7 = this.ToPdfUnits((float)(-(float)num3));
-			float num8 = this.ToPdfUnits(num2);
+			float top = this.ToPdfUnits(yMax);
+			float bottom = this.ToPdfUnits((float)(-(float)yMin));
+			float left = this.ToPdfUnits(xMin);
 			HmtxTable hmtx = this.openTypeFont.Hmtx;
-			float num9 = 0f;
-			if (num < hmtx.HMetrics.Length)
+			float advance = 0f;
+			if (glyph < hmtx.HMetrics.Length)
 			{
-				num9 = hmtx.HMetrics[num].AdvanceWidth;
+				advance = hmtx.HMetrics[glyph].AdvanceWidth;
 			}
 			else
 			{
-				num9 = hmtx.HMetrics[hmtx.HMetrics.Length - 1].AdvanceWidth;
+				advance = hmtx.HMetrics[hmtx.HMetrics.Length - 1].AdvanceWidth;
 			}
-			num9 = this.ToPdfUnits(num9);
-			return new FloatQuad(num9, num6, num7, num8);
+			advance = this.ToPdfUnits(advance);
+			return new FloatQuad(advance, top, bottom, left);
 		}
 
 		public void Remap(Dictionary<int, int> map)
