@@ -26,12 +26,12 @@ namespace Pdf.Internal
 						list.Add((PdfNumber)pdfObject);
 						if (list.Count == 3)
 						{
-							int num = list[0].IntValue;
-							int num2 = list[1].IntValue;
+							int first = list[0].IntValue;
+							int last = list[1].IntValue;
 							float floatValue = list[2].FloatValue;
 							if (!PdfNumber.IsZero(floatValue))
 							{
-								this.ranges.Add(new ValueRangeSet.ValueRange(num, num2, floatValue));
+								this.ranges.Add(new ValueRangeSet.ValueRange(first, last, floatValue));
 							}
 							list = null;
 						}
@@ -39,15 +39,15 @@ namespace Pdf.Internal
 					else if (pdfObject is PdfArray)
 					{
 						PdfArray pdfArray = (PdfArray)pdfObject;
-						int num3 = list[list.Count - 1].IntValue;
+						int code = list[list.Count - 1].IntValue;
 						for (int j = 0; j < pdfArray.Count; j++)
 						{
 							float floatValue2 = ((PdfNumber)pdfArray[j]).FloatValue;
 							if (!PdfNumber.IsZero(floatValue2))
 							{
-								this.ranges.Add(new ValueRangeSet.ValueRange(num3, floatValue2));
+								this.ranges.Add(new ValueRangeSet.ValueRange(code, floatValue2));
 							}
-							num3++;
+							code++;
 						}
 						list = null;
 					}
@@ -77,18 +77,18 @@ namespace Pdf.Internal
 					else
 					{
 						valueRange2.SplitAt(valueRange.End);
-						int num = i + 1;
-						for (int j = num + 1; j < this.ranges.Count; j++)
+						int position = i + 1;
+						for (int j = position + 1; j < this.ranges.Count; j++)
 						{
 							if (valueRange2.CompareTo(this.ranges[j]) <= 0)
 							{
-								num = j;
+								position = j;
 								break;
 							}
 						}
-						if (num != i + 2)
+						if (position != i + 2)
 						{
-							this.ranges.Insert(num, valueRange2);
+							this.ranges.Insert(position, valueRange2);
 							this.ranges.RemoveAt(i + 1);
 							i--;
 						}
@@ -134,20 +134,20 @@ namespace Pdf.Internal
 
 		internal bool TryFind(int index, out ValueRangeSet.ValueRange item)
 		{
-			int num = 0;
-			int num2 = this.ranges.Count - 1;
+			int low = 0;
+			int high = this.ranges.Count - 1;
 			item = null;
-			while (num <= num2)
+			while (low <= high)
 			{
-				int num3 = (num + num2) / 2;
-				ValueRangeSet.ValueRange valueRange = this.ranges[num3];
+				int middle = (low + high) / 2;
+				ValueRangeSet.ValueRange valueRange = this.ranges[middle];
 				if (index < valueRange.Start)
 				{
-					num2 = num3 - 1;
+					high = middle - 1;
 				}
 				else if (index > valueRange.End)
 				{
-					num = num3 + 1;
+					low = middle + 1;
 				}
 				else
 				{
@@ -156,7 +156,7 @@ namespace Pdf.Internal
 				}
 			}
 			item = new ValueRangeSet.ValueRange(index);
-			this.ranges.Insert(num, item);
+			this.ranges.Insert(low, item);
 			this.values = null;
 			return false;
 		}
@@ -253,18 +253,18 @@ namespace Pdf.Internal
 				{
 					return 1;
 				}
-				int num = this.start - other.start;
+				int difference = this.start - other.start;
 				int result;
-				if (num != 0)
+				if (difference != 0)
 				{
-					result = num;
+					result = difference;
 				}
 				else
 				{
-					num = this.end - other.end;
-					if (num != 0)
+					difference = this.end - other.end;
+					if (difference != 0)
 					{
-						result = num;
+						result = difference;
 					}
 					else if (this.value == other.value)
 					{

@@ -44,10 +44,10 @@ namespace Pdf.Internal
 				}
 				list.Sort((Type0FontMerger.CidFontInfo first, Type0FontMerger.CidFontInfo second) =>
 				{
-					int num = string.Compare(first.BaseFontName, second.BaseFontName);
-					if (num != 0)
+					int comparison = string.Compare(first.BaseFontName, second.BaseFontName);
+					if (comparison != 0)
 					{
-						return num;
+						return comparison;
 					}
 					return string.Compare(first.DescriptorMetrics, second.DescriptorMetrics);
 				});
@@ -146,10 +146,10 @@ namespace Pdf.Internal
 				{
 					return;
 				}
-				int num = text.IndexOf("+");
-				if (num >= 0)
+				int plus = text.IndexOf("+");
+				if (plus >= 0)
 				{
-					text = text.Substring(num + 1);
+					text = text.Substring(plus + 1);
 				}
 				this.baseFontName = text;
 				PdfArray descendantFonts = fontDictionary.GetDictionary<PdfArray>("DescendantFonts", false);
@@ -262,25 +262,25 @@ namespace Pdf.Internal
 
 			public static byte[] MergeFonts(Type0FontMerger.CidFontInfo[] fonts)
 			{
-				OpenTypeFont[] array = new OpenTypeFont[fonts.Length];
+				OpenTypeFont[] programs = new OpenTypeFont[fonts.Length];
 				for (int i = 0; i < fonts.Length; i++)
 				{
-					array[i] = fonts[i].openTypeFont;
-					if (!array[i].IsValid)
+					programs[i] = fonts[i].openTypeFont;
+					if (!programs[i].IsValid)
 					{
 						return null;
 					}
 				}
-				MaxpTable.ShareMaxpTable(array);
-				if (!HheaTable.UnifyHorizontalMetrics(array))
+				MaxpTable.ShareMaxpTable(programs);
+				if (!HheaTable.UnifyHorizontalMetrics(programs))
 				{
 					return null;
 				}
-				if (!HmtxTable.MergeFonts(array))
+				if (!HmtxTable.MergeFonts(programs))
 				{
 					return null;
 				}
-				if (!CmapTable.TryMerge(array))
+				if (!CmapTable.TryMerge(programs))
 				{
 					return null;
 				}
@@ -299,20 +299,20 @@ namespace Pdf.Internal
 					return null;
 				}
 				byte[] result = merged.ToCMap();
-				int num = 0;
-				int num2 = array[0].Maxp.NumGlyphs;
-				for (int i = 1; i < array.Length; i++)
+				int largest = 0;
+				int maxGlyphs = programs[0].Maxp.NumGlyphs;
+				for (int i = 1; i < programs.Length; i++)
 				{
-					if (array[i].Maxp.NumGlyphs > num2)
+					if (programs[i].Maxp.NumGlyphs > maxGlyphs)
 					{
-						num2 = array[i].Maxp.NumGlyphs;
-						num = i;
+						maxGlyphs = programs[i].Maxp.NumGlyphs;
+						largest = i;
 					}
 				}
 				byte[] data;
 				try
 				{
-					OpenTypeFont font = new OpenTypeFont(array, num);
+					OpenTypeFont font = new OpenTypeFont(programs, largest);
 					data = font.Data;
 				}
 				catch
