@@ -104,16 +104,16 @@ namespace Pdf.Internal
 
 		protected string ReadExpectedText(string expected)
 		{
-			int num = this.currentReader.ReadByte();
-			while (NameCharacters.IsWhiteSpace(num) && num != -1)
+			int next = this.currentReader.ReadByte();
+			while (NameCharacters.IsWhiteSpace(next) && next != -1)
 			{
-				num = this.currentReader.ReadByte();
+				next = this.currentReader.ReadByte();
 			}
 			StringBuilder stringBuilder = new StringBuilder(expected.Length);
 			int index = 0;
-			while (!NameCharacters.IsEndOfLine(num) && num != -1 && index < expected.Length)
+			while (!NameCharacters.IsEndOfLine(next) && next != -1 && index < expected.Length)
 			{
-				char c = (char)num;
+				char c = (char)next;
 				stringBuilder.Append(c);
 				bool matches = expected[index] == c;
 				if (matches)
@@ -125,15 +125,15 @@ namespace Pdf.Internal
 					this.currentReader.WriteBytes(stringBuilder.ToString());
 					this.ThrowExpected(expected, stringBuilder);
 				}
-				num = this.currentReader.ReadByte();
+				next = this.currentReader.ReadByte();
 			}
-			while (NameCharacters.IsEndOfLine(num) && num != -1)
+			while (NameCharacters.IsEndOfLine(next) && next != -1)
 			{
-				num = this.currentReader.ReadByte();
+				next = this.currentReader.ReadByte();
 			}
-			if (num != -1)
+			if (next != -1)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -142,15 +142,15 @@ namespace Pdf.Internal
 		{
 			this.ThrowUnexpectedEnd("New line");
 			StringBuilder stringBuilder = new StringBuilder(11);
-			int num;
-			while ((num = this.currentReader.ReadByte()) >= 0)
+			int next;
+			while ((next = this.currentReader.ReadByte()) >= 0)
 			{
-				bool isNewLine = NameCharacters.IsEndOfLine(num);
+				bool isNewLine = NameCharacters.IsEndOfLine(next);
 				if (isNewLine)
 				{
 					break;
 				}
-				stringBuilder.Append((char)num);
+				stringBuilder.Append((char)next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -158,27 +158,27 @@ namespace Pdf.Internal
 		protected string SkipWhitespace()
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = this.currentReader.ReadByte();
-			while (num == 0 || num == 9 || num == 12 || num == 10 || num == 13 || num == SpaceChar || num == 37)
+			int next = this.currentReader.ReadByte();
+			while (next == 0 || next == 9 || next == 12 || next == 10 || next == 13 || next == SpaceChar || next == 37)
 			{
-				bool isComment = num == 37;
+				bool isComment = next == 37;
 				if (isComment)
 				{
-					num = this.currentReader.ReadByte();
-					while (!NameCharacters.IsEndOfLine(num) && num != -1)
+					next = this.currentReader.ReadByte();
+					while (!NameCharacters.IsEndOfLine(next) && next != -1)
 					{
-						stringBuilder.Append((char)num);
-						num = this.currentReader.ReadByte();
+						stringBuilder.Append((char)next);
+						next = this.currentReader.ReadByte();
 					}
 				}
 				else
 				{
-					num = this.currentReader.ReadByte();
+					next = this.currentReader.ReadByte();
 				}
 			}
-			if (num != -1)
+			if (next != -1)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -188,15 +188,15 @@ namespace Pdf.Internal
 			this.SkipWhitespace();
 			int result = 0;
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = this.currentReader.ReadByte();
-			while (num != SpaceChar && num != 10 && num != 13 && num != 60 && num != 0 && num != -1)
+			int next = this.currentReader.ReadByte();
+			while (next != SpaceChar && next != 10 && next != 13 && next != 60 && next != 0 && next != -1)
 			{
-				stringBuilder.Append((char)num);
-				num = this.currentReader.ReadByte();
+				stringBuilder.Append((char)next);
+				next = this.currentReader.ReadByte();
 			}
-			if (num != -1)
+			if (next != -1)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			try
 			{
@@ -213,16 +213,16 @@ namespace Pdf.Internal
 		{
 			this.SkipWhitespace();
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = this.currentReader.ReadByte();
-			while (num != -1 && !NameCharacters.IsWhiteSpace(num) && !this.IsDelimiter((char)num))
+			int next = this.currentReader.ReadByte();
+			while (next != -1 && !NameCharacters.IsWhiteSpace(next) && !this.IsDelimiter((char)next))
 			{
-				stringBuilder.Append((char)num);
-				num = this.currentReader.ReadByte();
+				stringBuilder.Append((char)next);
+				next = this.currentReader.ReadByte();
 			}
-			bool flag = num != -1;
-			if (flag)
+			bool notAtEnd = next != -1;
+			if (notAtEnd)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -231,16 +231,16 @@ namespace Pdf.Internal
 		{
 			this.SkipWhitespace();
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = this.currentReader.ReadByte();
-			while (!this.IsDelimiter((char)num) && !this.IsCloseBracket(num) && num != -1)
+			int next = this.currentReader.ReadByte();
+			while (!this.IsDelimiter((char)next) && !this.IsCloseBracket(next) && next != -1)
 			{
-				stringBuilder.Append((char)num);
-				num = this.currentReader.ReadByte();
+				stringBuilder.Append((char)next);
+				next = this.currentReader.ReadByte();
 			}
-			bool flag = num != -1;
-			if (flag)
+			bool notAtEnd = next != -1;
+			if (notAtEnd)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -248,17 +248,17 @@ namespace Pdf.Internal
 		protected string ReadKeywordLimited(int maxLength)
 		{
 			this.SkipWhitespace();
-			int num = this.currentReader.ReadByte();
+			int next = this.currentReader.ReadByte();
 			StringBuilder stringBuilder = new StringBuilder(maxLength);
-			while (!NameCharacters.IsWhiteSpace(num) && !this.IsCloseBracket(num) && num != -1 && stringBuilder.Length < maxLength && num != 91 && num != 60 && num != 40 && num != 47)
+			while (!NameCharacters.IsWhiteSpace(next) && !this.IsCloseBracket(next) && next != -1 && stringBuilder.Length < maxLength && next != 91 && next != 60 && next != 40 && next != 47)
 			{
-				stringBuilder.Append((char)num);
-				num = this.currentReader.ReadByte();
+				stringBuilder.Append((char)next);
+				next = this.currentReader.ReadByte();
 			}
-			bool flag = num != -1;
-			if (flag)
+			bool notAtEnd = next != -1;
+			if (notAtEnd)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return stringBuilder.ToString();
 		}
@@ -302,9 +302,9 @@ namespace Pdf.Internal
 		protected PdfObject2 ReadDelimitedValue()
 		{
 			PdfObject2 result = null;
-			int num = this.currentReader.ReadByte();
+			int next = this.currentReader.ReadByte();
 			char c = (char)this.currentReader.PeekByte();
-			this.currentReader.WriteByte(num);
+			this.currentReader.WriteByte(next);
 			bool isString = c != '<';
 			if (isString)
 			{
@@ -331,14 +331,14 @@ namespace Pdf.Internal
 		protected PdfObject2 ReadNull()
 		{
 			PdfObject2 result = new PdfNull();
-			string text = this.ReadKeyword();
-			bool isOther = text != "null";
+			string keyword = this.ReadKeyword();
+			bool isOther = keyword != "null";
 			if (isOther)
 			{
-				result = this.ResolveKeyword(text);
+				result = this.ResolveKeyword(keyword);
 				if (result == null)
 				{
-					this.ThrowExpected("null", text);
+					this.ThrowExpected("null", keyword);
 				}
 			}
 			return result;
@@ -350,33 +350,33 @@ namespace Pdf.Internal
 			bool isTrue = first == 't';
 			if (isTrue)
 			{
-				string text = this.ReadKeywordLimited(4);
-				if (text == "true")
+				string keyword = this.ReadKeywordLimited(4);
+				if (keyword == "true")
 				{
 					result = new PdfBoolean(true);
 				}
 				else
 				{
-					result = this.ResolveKeyword(text);
+					result = this.ResolveKeyword(keyword);
 					if (result == null)
 					{
-						this.ThrowExpected("true", text);
+						this.ThrowExpected("true", keyword);
 					}
 				}
 			}
 			else
 			{
-				string text2 = this.ReadKeywordLimited(5);
-				if (text2 == "false")
+				string keyword = this.ReadKeywordLimited(5);
+				if (keyword == "false")
 				{
 					result = new PdfBoolean(false);
 				}
 				else
 				{
-					result = this.ResolveKeyword(text2);
+					result = this.ResolveKeyword(keyword);
 					if (result == null)
 					{
-						this.ThrowExpected("false", text2);
+						this.ThrowExpected("false", keyword);
 					}
 				}
 			}
@@ -386,14 +386,14 @@ namespace Pdf.Internal
 		protected PdfObject2 ReadReferenceMarker()
 		{
 			PdfObject2 result = null;
-			string text = this.ReadWord();
-			bool isOther = text != "R";
+			string word = this.ReadWord();
+			bool isOther = word != "R";
 			if (isOther)
 			{
-				result = this.ResolveKeyword(text);
+				result = this.ResolveKeyword(word);
 				if (result == null)
 				{
-					this.ThrowExpected("R", text);
+					this.ThrowExpected("R", word);
 				}
 			}
 			else
@@ -407,12 +407,12 @@ namespace Pdf.Internal
 		{
 			PdfObject2 result = null;
 			this.SkipWhitespace();
-			int num = this.currentReader.PeekByte();
-			if (num == -1)
+			int next = this.currentReader.PeekByte();
+			if (next == -1)
 			{
 				return null;
 			}
-			char c = (char)num;
+			char c = (char)next;
 			switch (c)
 			{
 			case '<':
@@ -444,15 +444,15 @@ namespace Pdf.Internal
 				result = this.ReadNumber(c);
 				if (result == null)
 				{
-					string text = this.ReadWord();
-					if (text == "endobj")
+					string word = this.ReadWord();
+					if (word == "endobj")
 					{
 						return new PdfNull2();
 					}
-					result = this.ResolveKeyword(text);
+					result = this.ResolveKeyword(word);
 					if (result == null)
 					{
-						this.ThrowExpected("number", text);
+						this.ThrowExpected("number", word);
 					}
 				}
 				break;
@@ -469,30 +469,30 @@ namespace Pdf.Internal
 				return result;
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = this.currentReader.ReadByte();
-			char c = (char)num;
+			int next = this.currentReader.ReadByte();
+			char c = (char)next;
 			while (char.IsDigit(c) || c == '-' || c == '+' || c == '.' || c == 'E' || c == 'e')
 			{
 				stringBuilder.Append(c);
-				num = this.currentReader.ReadByte();
-				c = (char)num;
+				next = this.currentReader.ReadByte();
+				c = (char)next;
 			}
-			if (num != -1)
+			if (next != -1)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
-			string text = stringBuilder.ToString();
-			bool isInteger = text.IndexOf(".") < 0;
+			string number = stringBuilder.ToString();
+			bool isInteger = number.IndexOf(".") < 0;
 			if (isInteger)
 			{
 				int value = 0;
-				if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+				if (int.TryParse(number, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
 				{
 					return new PdfNumber(value);
 				}
 			}
 			float value2 = 0f;
-			if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value2))
+			if (float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value2))
 			{
 				return new PdfNumber(value2);
 			}
@@ -523,16 +523,16 @@ namespace Pdf.Internal
 					bool notName = c != '/';
 					if (notName)
 					{
-						int num = this.currentReader.ReadByte();
-						while (num != -1 && num != 47 && num != 62)
+						int next = this.currentReader.ReadByte();
+						while (next != -1 && next != 47 && next != 62)
 						{
-							num = this.currentReader.ReadByte();
+							next = this.currentReader.ReadByte();
 						}
-						if (num == -1)
+						if (next == -1)
 						{
 							break;
 						}
-						this.currentReader.WriteByte(num);
+						this.currentReader.WriteByte(next);
 					}
 					else
 					{
@@ -542,11 +542,11 @@ namespace Pdf.Internal
 						bool startsWithD = (ushort)this.currentReader.PeekByte() == 100;
 						if (startsWithD)
 						{
-							string text = this.ReadKeyword();
-							bool notDef = text != DefKeyword;
+							string keyword = this.ReadKeyword();
+							bool notDef = keyword != DefKeyword;
 							if (notDef)
 							{
-								this.currentReader.WriteBytes(text);
+								this.currentReader.WriteBytes(keyword);
 							}
 							else
 							{
@@ -591,16 +591,16 @@ namespace Pdf.Internal
 
 		protected PdfName ReadName()
 		{
-			int num = this.currentReader.ReadByte();
-			if ((ushort)num != 47)
+			int next = this.currentReader.ReadByte();
+			if ((ushort)next != 47)
 			{
-				this.ThrowExpected("/", num);
+				this.ThrowExpected("/", next);
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			num = this.currentReader.ReadByte();
-			while (num != -1)
+			next = this.currentReader.ReadByte();
+			while (next != -1)
 			{
-				char c = (char)num;
+				char c = (char)next;
 				bool isEscape = c == '#';
 				if (!isEscape)
 				{
@@ -609,7 +609,7 @@ namespace Pdf.Internal
 						break;
 					}
 					stringBuilder.Append(c);
-					num = this.currentReader.ReadByte();
+					next = this.currentReader.ReadByte();
 				}
 				else
 				{
@@ -619,27 +619,27 @@ namespace Pdf.Internal
 					if (!isHex)
 					{
 						this.currentReader.WriteByte(low);
-						num = high;
+						next = high;
 						stringBuilder.Append(c);
 					}
 					else
 					{
-						string text = high.ToString() + low.ToString();
+						string hex = high.ToString() + low.ToString();
 						try
 						{
-							stringBuilder.Append((char)ArrayHelper.ParseHex(text));
+							stringBuilder.Append((char)ArrayHelper.ParseHex(hex));
 						}
 						catch (Exception)
 						{
-							this.ThrowExpected("hex number", text);
+							this.ThrowExpected("hex number", hex);
 						}
-						num = this.currentReader.ReadByte();
+						next = this.currentReader.ReadByte();
 					}
 				}
 			}
-			if (num != -1)
+			if (next != -1)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			return new PdfName(stringBuilder.ToString());
 		}
@@ -670,8 +670,8 @@ namespace Pdf.Internal
 				bool isObject = false;
 				if (marker == 'o')
 				{
-					string text = this.currentReader.ReadString(2);
-					if (text == "bj")
+					string rest = this.currentReader.ReadString(2);
+					if (rest == "bj")
 					{
 						isObject = true;
 						this.ReadObject();
@@ -696,8 +696,8 @@ namespace Pdf.Internal
 			List<PdfObject2> list = new List<PdfObject2>();
 			PdfObject2 item = null;
 			this.SkipWhitespace();
-			int num;
-			while ((num = this.currentReader.PeekByte()) > 0 && (ushort)num != 93)
+			int next;
+			while ((next = this.currentReader.PeekByte()) > 0 && (ushort)next != 93)
 			{
 				item = this.ReadObject();
 				if (item is PdfReferenceKeyword)
@@ -762,27 +762,27 @@ namespace Pdf.Internal
 
 		protected PdfStream ReadStream(PdfDictionary dictionary)
 		{
-			string text = this.ReadKeyword();
-			if (text != "stream")
+			string keyword = this.ReadKeyword();
+			if (keyword != "stream")
 			{
-				this.ThrowExpected("stream", text);
+				this.ThrowExpected("stream", keyword);
 			}
-			int num = this.currentReader.ReadByte();
-			while (num == SpaceChar)
+			int next = this.currentReader.ReadByte();
+			while (next == SpaceChar)
 			{
-				num = this.currentReader.ReadByte();
+				next = this.currentReader.ReadByte();
 			}
-			if (num == 13)
+			if (next == 13)
 			{
-				num = this.currentReader.ReadByte();
-				if (num != 10)
+				next = this.currentReader.ReadByte();
+				if (next != 10)
 				{
-					this.currentReader.WriteByte(num);
+					this.currentReader.WriteByte(next);
 				}
 			}
-			else if (num != 10)
+			else if (next != 10)
 			{
-				this.currentReader.WriteByte(num);
+				this.currentReader.WriteByte(next);
 			}
 			byte[] bytes = null;
 			int? length = this.ResolveLength(dictionary, null);
@@ -842,16 +842,16 @@ namespace Pdf.Internal
 				data = memoryStream.ToArray();
 			}
 			this.SkipWhitespace();
-			string text = this.ReadKeyword();
-			if (text != "endstream")
+			string keyword = this.ReadKeyword();
+			if (keyword != "endstream")
 			{
-				if (text.StartsWith("endobj"))
+				if (keyword.StartsWith("endobj"))
 				{
-					this.currentReader.WriteBytes(text);
+					this.currentReader.WriteBytes(keyword);
 				}
-				else if (text.StartsWith("endstream"))
+				else if (keyword.StartsWith("endstream"))
 				{
-					string rest = text.Substring(9);
+					string rest = keyword.Substring(9);
 					this.currentReader.WriteBytes(rest);
 				}
 				else if (hasLength)
@@ -860,10 +860,10 @@ namespace Pdf.Internal
 					MemoryStream memoryStream2 = new MemoryStream();
 					order = this.DecodeStream(memoryStream2);
 					data = memoryStream2.ToArray();
-					string text2 = this.ReadKeyword();
-					if (text2 != "endstream")
+					string endKeyword = this.ReadKeyword();
+					if (endKeyword != "endstream")
 					{
-						this.currentReader.WriteBytes(text2);
+						this.currentReader.WriteBytes(endKeyword);
 					}
 				}
 			}
@@ -879,35 +879,35 @@ namespace Pdf.Internal
 
 		private void CopyStreamData(PdfLineWriter writer)
 		{
-			int num;
+			int next;
 			do
 			{
-				num = this.currentReader.ReadByte();
-				if (num == 101)
+				next = this.currentReader.ReadByte();
+				if (next == 101)
 				{
-					num = this.currentReader.ReadByte();
-					if (num == 110)
+					next = this.currentReader.ReadByte();
+					if (next == 110)
 					{
-						num = this.currentReader.ReadByte();
-						if (num == 100)
+						next = this.currentReader.ReadByte();
+						if (next == 100)
 						{
-							num = this.currentReader.ReadByte();
-							if (num == 115)
+							next = this.currentReader.ReadByte();
+							if (next == 115)
 							{
-								num = this.currentReader.ReadByte();
-								if (num == 116)
+								next = this.currentReader.ReadByte();
+								if (next == 116)
 								{
-									num = this.currentReader.ReadByte();
-									if (num == 114)
+									next = this.currentReader.ReadByte();
+									if (next == 114)
 									{
-										num = this.currentReader.ReadByte();
-										if (num == 101)
+										next = this.currentReader.ReadByte();
+										if (next == 101)
 										{
-											num = this.currentReader.ReadByte();
-											if (num == 97)
+											next = this.currentReader.ReadByte();
+											if (next == 97)
 											{
-												num = this.currentReader.ReadByte();
-												if (num == 109)
+												next = this.currentReader.ReadByte();
+												if (next == 109)
 												{
 													this.currentReader.WriteBytes(EndStreamKeyword);
 													break;
@@ -939,13 +939,13 @@ namespace Pdf.Internal
 							}
 							else
 							{
-								if (num == 111)
+								if (next == 111)
 								{
-									num = this.currentReader.ReadByte();
-									if (num == 98)
+									next = this.currentReader.ReadByte();
+									if (next == 98)
 									{
-										num = this.currentReader.ReadByte();
-										if (num == 106)
+										next = this.currentReader.ReadByte();
+										if (next == 106)
 										{
 											this.currentReader.WriteBytes(EndObjKeyword);
 											break;
@@ -979,12 +979,12 @@ namespace Pdf.Internal
 						writer.WriteByte(101);
 					}
 				}
-				if (num != -1)
+				if (next != -1)
 				{
-					writer.WriteByte((byte)num);
+					writer.WriteByte((byte)next);
 				}
 			}
-			while (num != -1);
+			while (next != -1);
 		}
 	}
 }
