@@ -367,8 +367,8 @@ namespace VELTELIX.Pdf.Contents
                 }
                 endOperator = new PdfOperator.EndMarkedContentOperator();
             }
-            bool flag = this.ShouldWriteState();
-            if (flag)
+            bool writeState = this.ShouldWriteState();
+            if (writeState)
             {
                 writer.Write(PdfOperator.SaveStateInstance);
             }
@@ -379,7 +379,7 @@ namespace VELTELIX.Pdf.Contents
             PdfRawContent.PrepareContents(this.Container as PdfPage, this.Contents);
             this.contentOutput = writer.SaveState();
             this.WriteBody(output);
-            if (flag)
+            if (writeState)
             {
                 writer.Write(PdfOperator.RestoreStateInstance);
             }
@@ -410,14 +410,14 @@ namespace VELTELIX.Pdf.Contents
 
         internal void Draw(RenderContext context)
         {
-            bool flag = this.graphicsState.IsDefault;
-            if (!flag)
+            bool isDefault = this.graphicsState.IsDefault;
+            if (!isDefault)
             {
                 GraphicsState.Save(this.graphicsState);
             }
             this.currentState = GraphicsState.Current;
-            bool flag2 = this.ShouldWriteState();
-            if (flag2 && !context.HasContentSource)
+            bool writeState = this.ShouldWriteState();
+            if (writeState && !context.HasContentSource)
             {
                 context.GraphicsTarget.ResetTransform();
                 context.GraphicsTarget.MultiplyTransform(context.DeviceMatrix);
@@ -428,7 +428,7 @@ namespace VELTELIX.Pdf.Contents
                 }
             }
             this.DrawChildren(context);
-            if (!flag)
+            if (!isDefault)
             {
                 GraphicsState.Restore();
             }

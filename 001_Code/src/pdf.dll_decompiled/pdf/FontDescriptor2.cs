@@ -31,11 +31,11 @@ namespace Pdf.Internal
 			{
 				this.descender = this.ToPdfUnits(fontProgram.Hhea.Descender);
 			}
-			float num = this.ToPdfUnits(fontProgram.Head.XMin);
-			float num2 = this.ToPdfUnits(fontProgram.Head.YMin);
-			float num3 = this.ToPdfUnits(fontProgram.Head.XMax);
-			float num4 = this.ToPdfUnits(fontProgram.Head.YMax);
-			this.boundingBox = new PdfRectangle(num, num2, num3, num4);
+			float xMin = this.ToPdfUnits(fontProgram.Head.XMin);
+			float yMin = this.ToPdfUnits(fontProgram.Head.YMin);
+			float xMax = this.ToPdfUnits(fontProgram.Head.XMax);
+			float yMax = this.ToPdfUnits(fontProgram.Head.YMax);
+			this.boundingBox = new PdfRectangle(xMin, yMin, xMax, yMax);
 			if (fontProgram.Os2.Version >= 2 && fontProgram.Os2.CapHeight != 0)
 			{
 				this.capHeight = this.ToPdfUnits(fontProgram.Os2.CapHeight);

@@ -114,14 +114,14 @@ namespace Pdf.Internal
                 this.sections.Sort();
                 h = this.sections[this.sections.Count - 1];
                 if (h.mainSection != null) h = h.mainSection;
-                int num = 0;
-                if (h.Trailer.HasKey("Size")) num = ((PdfNumber)h.Trailer["Size"]).IntValue;
+                int size = 0;
+                if (h.Trailer.HasKey("Size")) size = ((PdfNumber)h.Trailer["Size"]).IntValue;
                 else
                 {
-                    num = document.GetMaxObjectNumber() + 1;
+                    size = document.GetMaxObjectNumber() + 1;
                 }
-                this.entries = new List<XrefEntry>(new XrefEntry[num]);
-                this.dirty = new List<bool>(new bool[num]);
+                this.entries = new List<XrefEntry>(new XrefEntry[size]);
+                this.dirty = new List<bool>(new bool[size]);
                 foreach (XrefSection j in this.sections)
                 {
                     for (int i = 0; i < j.SubsectionCount; i++)
@@ -218,16 +218,16 @@ namespace Pdf.Internal
             if (this.entries == null)
                 throw new InvalidOperationException();
 
-            int num = this.entries[0].NextFree;
-            if (num > 0)
+            int free = this.entries[0].NextFree;
+            if (free > 0)
             {
-                XrefEntry i = this.entries[num];
-                this.entries[num] = XrefEntry.CreateUsed(-1, i.Generation);
+                XrefEntry i = this.entries[free];
+                this.entries[free] = XrefEntry.CreateUsed(-1, i.Generation);
                 this.entries[0] = XrefEntry.CreateFree(i.NextFree, 65535);
-                if (num == this.lastFree) this.lastFree = 0;
-                this.dirty[num] = true;
+                if (free == this.lastFree) this.lastFree = 0;
+                this.dirty[free] = true;
                 this.dirty[0] = true;
-                return new PdfObjectKey(num, i.Generation);
+                return new PdfObjectKey(free, i.Generation);
             }
             XrefEntry k = XrefEntry.CreateUsed(-1, 0);
             PdfObjectKey j = new PdfObjectKey(this.entries.Count, 0);
