@@ -126,7 +126,7 @@ namespace Pdf.Internal
             else
             {
                 if (
-                  (object)parentLine == (object)parentFlow.LastLine)
+                  parentLine == parentFlow.LastLine)
                     parentFlow.RequestNextLine();
                 parentLine = parentLine.NextBlock;
                 PlaceLine(parentLine);
@@ -174,23 +174,23 @@ namespace Pdf.Internal
             if (inline.IsBlock)
                 throw new InvalidOperationException();
             if (
-              (object)inline.Parent == (object)content)
+              inline.Parent == content)
             {
                 if (currentInline != null)
                     throw new InvalidOperationException();
             }
             else if (
-(object)inline.Parent != (object)currentInline)
+inline.Parent != currentInline)
                 throw new InvalidOperationException();
             currentInline = inline;
-            lineBuilder.AppendRun(Token.CreateOpen(inline.iwgj().iwgl().Left));
+            lineBuilder.AppendRun(Token.CreateOpen(inline.GetEffectiveStyle().GetMarginBorderPadding().Left));
         }
         public void EndBlock()
         {
-            lineBuilder.AppendRun(Token.CreateClose(currentInline.iwgj().iwgl().Right));
+            lineBuilder.AppendRun(Token.CreateClose(currentInline.GetEffectiveStyle().GetMarginBorderPadding().Right));
             currentInline = currentInline.Parent;
             if (
-              (object)currentInline == (object)content)
+              currentInline == content)
                 currentInline = null;
         }
         public Spacing CaptureState()
@@ -199,9 +199,9 @@ namespace Pdf.Internal
         }
         public Spacing ResolvePosition(Spacing state)
         {
-            int itemIndex = state.vuce;
-            int lineIndex = state.vucf;
-            int tokenIndex = state.vucg;
+            int itemIndex = state.GroupIndex;
+            int lineIndex = state.LeftStrip;
+            int tokenIndex = state.RightStrip;
             itemIndex += verticalShift;
             while (tokenIndex > 0 || lineIndex > 0)
             {
@@ -270,7 +270,7 @@ namespace Pdf.Internal
             node = node.Parent;
             while (node != null && node.IsInline)
             {
-                AcmPadding padding = node.iwgl();
+                AcmPadding padding = node.GetMarginBorderPadding();
                 left += padding.Left;
                 right += padding.Right;
                 node = node.Parent;
@@ -284,28 +284,28 @@ namespace Pdf.Internal
                 end = new Spacing(items.Count, 0, 0);
             LayoutBlock line = null;
             CellBorderBuilder border = null;
-            int first = start.vuce;
-            int last = end.vuce;
-            if (end.vuch)
+            int first = start.GroupIndex;
+            int last = end.GroupIndex;
+            if (end.IsGoodSplit)
                 last++;
             float leftPadding = 0;
             float rightPadding = 0;
             GetInlinePadding(target, out leftPadding, out rightPadding);
-            AcmStyle style = target.iwgj();
+            AcmStyle style = target.GetEffectiveStyle();
             List<CellBorderBuilder> fragments = new List<CellBorderBuilder>();
             for (int index = first; index < last; index++)
             {
                 LayoutBox2 item = items[index];
-                if (item.osio)
+                if (item.IsBeyondLimit)
                     continue;
-                if ((object)item.Container != (object)line)
+                if (item.Container != line)
                 {
                     if (line != null)
                         border.CollectFragments(fragments);
                     if (item.Kind == Magnification.Trailing)
                     {
                         line = line.NextBlock;
-                        for (; (object)line != (object)item.Container; line = line.NextBlock)
+                        for (; line != item.Container; line = line.NextBlock)
                         {
                             border = new CellBorderBuilder(line, target);
                             border.AddRectangle(line.Bounds);
@@ -330,14 +330,14 @@ namespace Pdf.Internal
                     right -= rightPadding;
                     if (right < left)
                         right = left;
-                    if (index == first && start.vuch)
+                    if (index == first && start.IsGoodSplit)
                     {
-                        left = item.MeasureOffset(start.vucf, start.vucg);
+                        left = item.MeasureOffset(start.LeftStrip, start.RightStrip);
                     }
                     if (index == last - 1)
                     {
-                        if (end.vuch)
-                            right = item.MeasureOffset(end.vucf, end.vucg);
+                        if (end.IsGoodSplit)
+                            right = item.MeasureOffset(end.LeftStrip, end.RightStrip);
                         else
                         {
                             bool atBlockEnd = false;
@@ -348,7 +348,7 @@ namespace Pdf.Internal
                                 node = node.Parent;
                                 if (node == null)
                                     break;
-                                if ((object)node == (object)content || node.IsBlock)
+                                if (node == content || node.IsBlock)
                                 {
                                     atBlockEnd = true;
                                     break;
@@ -377,13 +377,13 @@ namespace Pdf.Internal
             {
                 CellBorderBuilder fragment = fragments[index];
                 if (fragments.Length == 1)
-                    fragment.SetSplitMode(BreakKind.royd);
+                    fragment.SetSplitMode(BreakKind.Whole);
                 else if (
 index == 0)
-                    fragment.SetSplitMode(BreakKind.sicf);
+                    fragment.SetSplitMode(BreakKind.Top);
                 else if (
 index == fragments.Length - 1)
-                    fragment.SetSplitMode(BreakKind.sicg);
+                    fragment.SetSplitMode(BreakKind.Bottom);
                 else
                     fragment.SetSplitMode(BreakKind.Always);
             }
@@ -401,10 +401,10 @@ null;
                     continue;
                 if (!item.HasText)
                     continue;
-                if (item.osio)
+                if (item.IsBeyondLimit)
                     continue;
                 if (
-                  (object)item.Container.Page != (object)page)
+                  item.Container.Page != page)
                 {
                     page = item.Container.Page;
                     layer = render.GetTextLayer(page);
@@ -481,7 +481,7 @@ null;
         {
             PositionedMark previous = GetPosition();
             LayoutBlock line = currentLine;
-            while ((object)line.Parent != (object)position.Mark)
+            while (line.Parent != position.Mark)
             {
                 if (line.NextBlock == null)
                     RequestNextLine();
@@ -495,9 +495,9 @@ null;
         }
         public virtual bool ArrangeContent(AcmContent target)
         {
-            if ((object)target == (object)content)
+            if (target == content)
                 verticalShift = Math.Max(0, ComputeVerticalShift());
-            AcmHorizontalAlign align = content.iqjs();
+            AcmHorizontalAlign align = content.GetHorizontalAlign();
             if (align != AcmHorizontalAlign.Left)
             {
                 for (int index = 0; index < items.Count; index++)
@@ -516,7 +516,7 @@ null;
         {
             if (items.Count == 0)
                 return 0;
-            AcmVerticalAlign align = content.iqjt();
+            AcmVerticalAlign align = content.GetVerticalAlign();
             if (align == AcmVerticalAlign.Top)
                 return 0;
             if (spacerHeight + seekGap == 0)
@@ -550,7 +550,7 @@ null;
                 while (enumerator.MoveNext())
                 {
                     AcmContent child = enumerator.Current;
-                    if (child.iwgm())
+                    if (child.IsPositioned())
                         return false;
                     if (child is AcmPageBreak)
                         return false;
@@ -639,7 +639,7 @@ null, Magnification.Zoom400, null));
                     item.SetContainerAndBounds(line, new RectangleF(0, y, line.Width,
 0));
                     nested.LayoutBlock(line, y);
-                    nested = nested.Content.iwgk().Flow;
+                    nested = nested.Content.GetRenderNode().Flow;
                     index++;
                     item = items[index];
                     line = nested.CurrentLine.Parent;
@@ -665,7 +665,7 @@ null, Magnification.Zoom400, null));
             {
                 while (true)
                 {
-                    if ((object)line != (object)endLine)
+                    if (line != endLine)
                     {
                         if (y < line.Height)
                         {
@@ -750,7 +750,7 @@ new RectangleF(0, y, line.Width, endOffset - y), 0, 0, 0, null, Magnification.Zo
             }
             if (sizedStart != null)
                 contentHeight += Math.Max(y - sizedStart.Value, 0);
-            height = content.iwgj().Height;
+            height = content.GetEffectiveStyle().Height;
             if (height != null &&
               height.Value > contentHeight)
             {
@@ -880,7 +880,7 @@ new LayoutBox2(line, new RectangleF(0, y, line.Width, endMark.Height), 0f, 0f, 0
             private void SyncLineWidth()
             {
                 if (
-                  (object)widthLine != (object)owner.CurrentLine)
+                  widthLine != owner.CurrentLine)
                 {
                     widthLine = owner.CurrentLine;
                     float left;
@@ -988,7 +988,7 @@ null;
                     }
                 }
                 LayoutBox2 item = CommitLine(lastIndex, lineBox.RootBox.Height, lineBox.RootBox.Z,
-lineBox.LeftInset, lineBox.RightInset, lineBox.RootBox.ytdd, Magnification.Sized, null);
+lineBox.LeftInset, lineBox.RightInset, lineBox.RootBox.BaselineOffset, Magnification.Sized, null);
                 item.SetLineStyle(lineBox);
             }
             private void CommitLine(int lastIndex)

@@ -33,7 +33,7 @@ namespace Pdf.Internal
 
       AcmStyle parentStyle = null;
       AcmContent parentContent = this.content.Parent;
-      if (parentContent != null) parentStyle = parentContent.iwgj();
+      if (parentContent != null) parentStyle = parentContent.GetEffectiveStyle();
       if (this.content.StyleSheet != null) this.styleLookup = new ChainedStyleLookup(this.parent.styleLookup, this.content.StyleSheet);
       else this.styleLookup = this.parent.styleLookup;
       AcmStyle linkedStyle = null;
@@ -41,11 +41,11 @@ namespace Pdf.Internal
       {
         linkedStyle = this.styleLookup[this.content.StyleName];
       }
-      AcmStyle mergedStyle = this.content.iqjr();
+      AcmStyle mergedStyle = this.content.CreateOwnStyle();
       
-      mergedStyle = AcmStyle.emci(linkedStyle, mergedStyle, false);
-      mergedStyle = AcmStyle.emci(parentStyle, mergedStyle, true);
-      this.content.lvvt(mergedStyle);
+      mergedStyle = AcmStyle.Merge(linkedStyle, mergedStyle, false);
+      mergedStyle = AcmStyle.Merge(parentStyle, mergedStyle, true);
+      this.content.SetEffectiveStyle(mergedStyle);
     }
 
     public AcmRender Renderer
@@ -124,13 +124,13 @@ namespace Pdf.Internal
     // The line (item of the parent's flow) an inline content starts in.
     public LayoutBox2 GetStartItem()
     {
-      return this.parent.Flow.GetItem(this.startState.vuce);
+      return this.parent.Flow.GetItem(this.startState.GroupIndex);
     }
 
     public float MeasureLeadingSpace()
     {
       float size = 0;
-      int begin = this.startState.vuce;
+      int begin = this.startState.GroupIndex;
       LayoutBox2 begin2 = this.parent.Flow.GetItem(begin);
       InlineBoxBuilder style = begin2.LineStyle;
       LayoutBox iterator = style.FindBox(this.content);
@@ -143,21 +143,21 @@ namespace Pdf.Internal
       {
         iterator = list[i];
         AcmContent content = iterator.Content;
-        Spacing pos = content.iwgk().startState;
+        Spacing pos = content.GetRenderNode().startState;
 
         if (style.GetEdge(content, true) == default(LayerOrder)
-          && style.GetEdge(content, false) == LayerOrder.ivpp)
+          && style.GetEdge(content, false) == LayerOrder.Middle)
         {
-          size += content.iwgk().MeasureTrailingOffset();
+          size += content.GetRenderNode().MeasureTrailingOffset();
           break;
         }
 
-        int childPos = pos.vuce;
+        int childPos = pos.GroupIndex;
         if (childPos != begin) break;
 
-        if (this.content.pbbl(content))
+        if (this.content.IsInside(content))
         {
-          AcmStyle style3 = content.iwgj();
+          AcmStyle style3 = content.GetEffectiveStyle();
           size += style3.Margin.Top + style3.Border.Top.Width;
         }
       }
@@ -167,8 +167,8 @@ namespace Pdf.Internal
     public float MeasureTrailingSpace()
     {
       float size = 0;
-      int end = this.endState.vuce;
-      if (end > 0 && this.endState.vucf == 0 && this.endState.vucg == 0) end--;
+      int end = this.endState.GroupIndex;
+      if (end > 0 && this.endState.LeftStrip == 0 && this.endState.RightStrip == 0) end--;
       LayoutBox2 end2 = this.parent.Flow.GetItem(end);
       InlineBoxBuilder style = end2.LineStyle;
       LayoutBox iterator = style.FindBox(this.content);
@@ -181,22 +181,22 @@ namespace Pdf.Internal
       {
         iterator = list[i];
         AcmContent content = iterator.Content;
-        Spacing pos = content.iwgk().endState;
+        Spacing pos = content.GetRenderNode().endState;
 
-        if (style.GetEdge(content, true) == LayerOrder.ivpp
+        if (style.GetEdge(content, true) == LayerOrder.Middle
           && style.GetEdge(content, false) == LayerOrder.Back)
         {
-          size += content.iwgk().MeasureLeadingOffset();
+          size += content.GetRenderNode().MeasureLeadingOffset();
           break;
         }
 
-        int childPos = pos.vuce;
-        if (childPos > 0 && pos.vucf == 0 && pos.vucg == 0) childPos--;
+        int childPos = pos.GroupIndex;
+        if (childPos > 0 && pos.LeftStrip == 0 && pos.RightStrip == 0) childPos--;
         if (childPos != end) break;
 
-        if (this.content.pbbl(content))
+        if (this.content.IsInside(content))
         {
-          AcmStyle style3 = content.iwgj();
+          AcmStyle style3 = content.GetEffectiveStyle();
           size += style3.Margin.Bottom + style3.Border.Bottom.Width;
         }
       }
@@ -205,26 +205,26 @@ namespace Pdf.Internal
 
     public float MeasureLeadingOffset()
     {
-      int pos = this.startState.vuce;
+      int pos = this.startState.GroupIndex;
       LayoutBox2 pointData = this.parent.Flow.GetItem(pos);
       InlineBoxBuilder formatData = pointData.LineStyle;
       if (formatData == null) return 0;
       float offset = 0;
       AcmContent parentContent = this.content.Parent;
-      this.AccumulateOffset(ref offset, formatData, parentContent, true, this.content.ofbm, parentContent.Children.Count);
+      this.AccumulateOffset(ref offset, formatData, parentContent, true, this.content.ItemIndex, parentContent.Children.Count);
       return offset;
     }
 
     public float MeasureTrailingOffset()
     {
-      int pos = this.endState.vuce;
-      if (pos > 0 && this.endState.vucf == 0 && this.endState.vucg == 0) pos--;
+      int pos = this.endState.GroupIndex;
+      if (pos > 0 && this.endState.LeftStrip == 0 && this.endState.RightStrip == 0) pos--;
       LayoutBox2 pointData = this.parent.Flow.GetItem(pos);
       InlineBoxBuilder formatData = pointData.LineStyle;
       if (formatData == null) return 0;
       float offset = 0;
       AcmContent parentContent = this.content.Parent;
-      this.AccumulateOffset(ref offset, formatData, parentContent, false, 0, this.content.ofbm + 1);
+      this.AccumulateOffset(ref offset, formatData, parentContent, false, 0, this.content.ItemIndex + 1);
       return offset;
     }
 
@@ -237,7 +237,7 @@ namespace Pdf.Internal
           AcmContent childCont = parentCont.Children[i];
           if (formatData.GetEdge(childCont, !before) == LayerOrder.Back)
           {
-            AcmStyle childStyle = childCont.iwgj();
+            AcmStyle childStyle = childCont.GetEffectiveStyle();
             if (before)
             {
               offset += childStyle.Margin.Top;
@@ -255,7 +255,7 @@ namespace Pdf.Internal
 
         if (formatData.GetEdge(parentCont, !before) != default(LayerOrder))
         {
-          AcmStyle parentStyle = parentCont.iwgj();
+          AcmStyle parentStyle = parentCont.GetEffectiveStyle();
           if (before)
           {
             offset += parentStyle.Margin.Bottom;
@@ -266,7 +266,7 @@ namespace Pdf.Internal
             offset += parentStyle.Margin.Top;
             offset += parentStyle.Border.Top.Width;
           }
-          int childPos = parentCont.ofbm;
+          int childPos = parentCont.ItemIndex;
           parentCont = parentCont.Parent;
           if (parentCont.IsBlock) return;
           if (before)

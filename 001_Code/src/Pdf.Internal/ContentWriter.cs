@@ -30,13 +30,7 @@ namespace Pdf.Internal {
 
 		//返回内容
 		public byte[] GetBytes() {
-			byte[] b = this.stream.ToArray();
-			return b;
-		}
-
-		// The content written so far (as GetBytes).
-		public byte[] yqhq() {
-			return this.GetBytes();
+			return this.stream.ToArray();
 		}
 
 		//输出到指定的流
@@ -128,7 +122,7 @@ namespace Pdf.Internal {
 			MemoryStream input = new MemoryStream(data);
 			MemoryStream output = new MemoryStream();
 
-			this.security.hfie(this.objectKey.mumg, this.objectKey.lixe, input, output, true);
+			this.security.CryptData(this.objectKey.Number, this.objectKey.Generation, input, output, true);
 
 			return output.ToArray();
 		}

@@ -283,9 +283,9 @@ namespace Pdf.Internal
 			// Convert to page
 			pt = this.ToAbsolutePoint(pt);
 			// Convert to the original physical unit.
-			pt = this.page.kkwx(pt);
+			pt = this.page.ToBottomUp(pt);
 			// Convert from device unit to user unit
-			pt = VELTELIX.Pdf.Acm.AcmUnit.oykj(pt);
+			pt = VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(pt);
 			return pt;
 		}
 		
@@ -296,8 +296,8 @@ namespace Pdf.Internal
 			pt = this.ConvertToUnits(pt);
 			return new RectangleF(pt.X, 
 				pt.Y, 
-				VELTELIX.Pdf.Acm.AcmUnit.oykj(rt.Width), 
-				-VELTELIX.Pdf.Acm.AcmUnit.oykj(rt.Height));
+				VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(rt.Width), 
+				-VELTELIX.Pdf.Acm.AcmUnit.InchesToPoints(rt.Height));
 		}
 
 		// Check whether this node or one of its ancestors is a push statement
@@ -496,13 +496,6 @@ namespace Pdf.Internal
 				return leftStrip > 0 || rightStrip > 0;
 			}
 		}
-
-		// The names the ACM layout (ContentFlow, ContentRenderNode) uses: item index, words and
-		// tokens not yet committed, and whether the position is inside an item.
-		public int vuce { get { return groupIndex; } }
-		public int vucf { get { return leftStrip; } }
-		public int vucg { get { return rightStrip; } }
-		public bool vuch { get { return IsGoodSplit; } }
 		#endregion
 
 		#region Implement

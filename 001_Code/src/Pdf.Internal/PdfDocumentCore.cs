@@ -44,7 +44,7 @@ namespace Pdf.Internal
 
         public PdfDocumentCore(System.IO.Stream stream, PdfDocumentSecurity documentSecurity, bool incremental, bool parserFlag)
         {
-            if (documentSecurity != null) security = documentSecurity.hfhy();
+            if (documentSecurity != null) security = documentSecurity.Copy();
             Load(stream, incremental, parserFlag);
         }
 
@@ -55,7 +55,7 @@ namespace Pdf.Internal
 
         public PdfDocumentCore(string path, PdfDocumentSecurity documentSecurity = null)
         {
-            if (documentSecurity != null) security = documentSecurity.hfhy();
+            if (documentSecurity != null) security = documentSecurity.Copy();
             Load(path);
         }
 
@@ -83,14 +83,14 @@ namespace Pdf.Internal
                 if (objectNodes.TryGetValue(key, out existing))
                 {
                     bool wasCatalog;
-                    wasCatalog = ((PdfObject2)existing.Value) == (PdfObject2)catalog;
-                    RemoveObject(((PdfObject2)existing.Value));
+                    wasCatalog = existing.Value == catalog;
+                    RemoveObject(existing.Value);
                     if (wasCatalog) catalog = obj as PdfDictionary;
                 }
                 IndexNode(node);
             }
 
-            objectSet.xkvi(obj);
+            objectSet.Add(obj);
         }
 
         public void RemoveObject(PdfObject2 obj)
@@ -102,8 +102,8 @@ namespace Pdf.Internal
             PdfObjectKey key;
             key = obj.IndirectObject;
             if (key != null) objectNodes.Remove(key);
-            if (((PdfObject2)node.Value) == (PdfObject2)catalog) catalog = null;
-            objectSet.rkdj(((PdfObject2)node.Value));
+            if (node.Value == catalog) catalog = null;
+            objectSet.Remove(node.Value);
             objects.Remove(node);
             obj.ListLink = null;
         }
@@ -173,7 +173,7 @@ namespace Pdf.Internal
 
         public PdfObject2 FindObject(int number)
         {
-            return FindObject(new PdfObjectKey(number, (int)(0)));
+            return FindObject(new PdfObjectKey(number, 0));
         }
 
         public PdfDocumentSecurity Security
@@ -197,14 +197,14 @@ namespace Pdf.Internal
             input = new RewindableStream(stream);
             StreamHelper parser;
             parser = new StreamHelper(this, input);
-            parser.fesa(incremental, parserFlag, Security);
+            parser.ReadFile(incremental, parserFlag, Security);
             BuildDocument(parser);
-            recovered = parser.dnjb() != null;
-            unencryptedDictionary = parser.dnjc();
+            recovered = parser.GetRecoveredObject() != null;
+            unencryptedDictionary = parser.GetEncryptDictionary();
             if (recovered && !incremental)
             {
                 recovered = false;
-                RemoveObject(((PdfObject2)parser.dnjb()));
+                RemoveObject(parser.GetRecoveredObject());
             }
         }
 
@@ -230,8 +230,8 @@ namespace Pdf.Internal
             objectTable.Rebuild(this);
             if (incrementalUpdate)
             {
-                if (infoKey != null) infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.mumg));
-                LoadObject(parser, rootKey.mumg);
+                if (infoKey != null) infoDictionary = ((PdfDictionary)LoadObject(parser, infoKey.Number));
+                LoadObject(parser, rootKey.Number);
                 SetCatalog(null);
                 PdfDictionary pages;
                 pages = ((PdfDictionary)GetResolvedEntry(parser, catalog, "Pages"));
@@ -247,7 +247,7 @@ namespace Pdf.Internal
             }
 
             SetCatalog(null);
-            new ObjectWalker(new FilterPredicate(ResolveReference)).gqxz(this);
+            new ObjectWalker(new FilterPredicate(ResolveReference)).Walk(this);
             if (incrementalUpdate)
             {
                 lastLoadedNode = objects.Last;
@@ -281,7 +281,7 @@ namespace Pdf.Internal
             PdfDocumentCore.PdfMaxNumberTracker tracker;
             tracker = new PdfDocumentCore.PdfMaxNumberTracker();
             tracker.maxNumber = -(1);
-            new ObjectWalker(new FilterPredicate(tracker.VisitObject)).gqxz(this);
+            new ObjectWalker(new FilterPredicate(tracker.VisitObject)).Walk(this);
             return tracker.maxNumber;
         }
 
@@ -306,15 +306,15 @@ namespace Pdf.Internal
                 {
                     LoadObject(parser, entry.StreamNumber);
                     objectStream = ((PdfStream)FindObject(key));
-                    StreamHelper.dnjo(this, objectStream);
+                    StreamHelper.ReadObjectStream(this, objectStream);
                 }
 
                 return FindObject(new PdfObjectKey(number, 0));
             }
             else
             {
-                parser.hgyt.Position = entry.Number;
-                obj = parser.dnjn();
+                parser.CurrentReader.Position = entry.Number;
+                obj = parser.ReadIndirectObject();
                 AddObject(obj);
                 return obj;
             }
@@ -326,7 +326,7 @@ namespace Pdf.Internal
             value = dictionary[key];
             PdfReference reference;
             reference = value as PdfReference;
-            if (reference != null) return LoadObject(parser, (int)(reference.ReferencedObject.mumg));
+            if (reference != null) return LoadObject(parser, reference.ReferencedObject.Number);
             else
                 return value;
         }
@@ -359,7 +359,7 @@ namespace Pdf.Internal
             PdfObject2 obj;
             obj = node.Value;
             objectNodes[obj.IndirectObject] = node;
-            generations[obj.IndirectObject.mumg] = obj.IndirectObject.lixe;
+            generations[obj.IndirectObject.Number] = obj.IndirectObject.Generation;
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace Pdf.Internal
             if (version > pdfVersion) pdfVersion = version;
         }
 
-        internal void Prune(bool pdfA, bool keepFontFiles, Endianness mode = Endianness.royd)
+        internal void Prune(bool pdfA, bool keepFontFiles, Endianness mode = Endianness.MergeFonts)
         {
             if (pdfA) keepFontFiles = true;
             if (!keepFontFiles)
@@ -425,13 +425,13 @@ namespace Pdf.Internal
             if (structTrees != null) StructTreeRebuilder.MergeStructTrees(this, structTrees.ToArray());
             ObjectWalker walker;
             walker = new ObjectWalker(new FilterPredicate(CollectReferenced));
-            walker.gqxz(catalog);
-            walker.gqxz((PdfObject2)infoDictionary);
+            walker.Walk(catalog);
+            walker.Walk(infoDictionary);
             if (ApplyFilter(mode))
             {
                 walker = new ObjectWalker(null);
-                walker.gqxz(catalog);
-                walker.gqxz((PdfObject2)infoDictionary);
+                walker.Walk(catalog);
+                walker.Walk(infoDictionary);
             }
 
             node = objects.First;
@@ -439,7 +439,7 @@ namespace Pdf.Internal
             {
                 System.Collections.Generic.LinkedListNode<PdfObject2> next;
                 next = node.Next;
-                if (!walker.gqya(node.Value))
+                if (!walker.WasReached(node.Value))
                 {
                     RemoveObject(node.Value);
                 }
@@ -467,8 +467,8 @@ namespace Pdf.Internal
                 PdfObjectKey key;
                 key = objectTable.AllocateObject();
                 obj.SetOwner(key);
-                generations[key.mumg] = key.lixe;
-                objectSet.xkvi(obj);
+                generations[key.Number] = key.Generation;
+                objectSet.Add(obj);
                 objectNodes[key] = node;
                 node = node.Next;
             }
@@ -508,7 +508,7 @@ namespace Pdf.Internal
             PdfDocumentSecurity documentSecurity;
             documentSecurity = Security;
             PdfDictionary encryptDictionary;
-            encryptDictionary = documentSecurity.pbbe(id);
+            encryptDictionary = documentSecurity.CreateEncryptDictionary(id);
             if (encryptDictionary != null)
             {
                 encryptDictionary.EnsureOwnerFrom(this);
@@ -534,9 +534,9 @@ namespace Pdf.Internal
                             writer = new ContentWriter(obj.IndirectObject, documentSecurity);
                         else
                             writer = new ContentWriter();
-                        obj.pbbe(writer);
+                        obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
-                        obj.mumi = offset;
+                        obj.listEndIndex = offset;
                     }
                 }
                 else
@@ -550,9 +550,9 @@ namespace Pdf.Internal
                             writer = new ContentWriter(obj.IndirectObject, documentSecurity);
                         else
                             writer = new ContentWriter();
-                        obj.pbbe(writer);
+                        obj.WriteObject(writer);
                         offset += writer.WriteTo(output);
-                        obj.mumi = offset;
+                        obj.listEndIndex = offset;
                     }
                 }
             }
@@ -567,7 +567,7 @@ namespace Pdf.Internal
                 trailer["Encrypt"] = new PdfReference(encryptDictionary);
             objectTable.Write(writer, incrementalUpdate, objectNodes, generations, trailer);
             writer.WriteLine("trailer");
-            trailer.pbbe(writer);
+            trailer.WriteObject(writer);
             writer.WriteLine("startxref");
             writer.WriteLine(string.Format("{0}", offset));
             writer.WriteLine("%%EOF");
@@ -621,8 +621,7 @@ namespace Pdf.Internal
             seed += new System.Random().Next().ToString();
             byte[] seedBytes = Encoding.UTF8.GetBytes(seed);
             PdfIdHasher hasher = new PdfIdHasher(seedBytes);
-            PdfString idString = new PdfString(hasher.xvcc.camw);
-            return idString;
+            return new PdfString(hasher.Result.Bytes);
         }
 
         public void Save3()
@@ -635,8 +634,8 @@ namespace Pdf.Internal
         {
             if (infoDictionary != null)
             {
-                infoDictionary["Producer"] = (PdfObject2)new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.sxfi()));
-                infoDictionary["Creator"] = (PdfObject2)new PdfString("VELTELIX.Pdf");
+                infoDictionary["Producer"] = new PdfString(string.Format("VELTELIX.Pdf {0}", PdfVersionInfo.GetVersion()));
+                infoDictionary["Creator"] = new PdfString("VELTELIX.Pdf");
             }
         }
 
@@ -646,7 +645,7 @@ namespace Pdf.Internal
             System.Collections.Generic.List<PdfObject2> copies = new System.Collections.Generic.List<PdfObject2>();
             foreach (PdfObject2 objCImport in GetObjects())
             {
-                if (filter != null && !filter.lpog(objCImport)) continue;
+                if (filter != null && !filter.Contains(objCImport)) continue;
                 if (excludeCatalog)
                 {
                     if (objCImport == infoDictionary || objCImport == catalog) continue;
@@ -707,7 +706,7 @@ namespace Pdf.Internal
                 }
 
                 return true;
-            }).gqxz(startObjects);
+            }).Walk(startObjects);
         }
 
         /// <summary>
@@ -752,11 +751,11 @@ namespace Pdf.Internal
 #if PDFBOOKMARKS // bookmarks (PdfBookmark)
         internal void SetOutlines(PdfBookmark bookmark, int level)
         {
-            if (!bookmark.ofbk)
+            if (!bookmark.HasChildItems)
             {
                 if (outlineRoot == null)
                 {
-                    catalog["Outlines"] = (PdfObject2)new PdfReference(bookmark.ngkx());
+                    catalog["Outlines"] = new PdfReference(bookmark.GetDictionary());
                     objectTable.MarkDirty(catalog.IndirectObject);
                 }
                 else
@@ -818,7 +817,7 @@ namespace Pdf.Internal
             {
                 this.document = document;
                 this.dictionary = dictionary;
-                visited.xkvi(dictionary);
+                visited.Add(dictionary);
                 PdfDictionary item = document.GetResolvedEntry(parser, dictionary, "First") as PdfDictionary;
                 PdfDictionary last = document.GetResolvedEntry(parser, dictionary, "Last") as PdfDictionary;
                 List<PdfOutlineNode> items = new List<PdfOutlineNode>();
@@ -826,7 +825,7 @@ namespace Pdf.Internal
                 {
                     while (true)
                     {
-                        if (visited.lpog(item)) break;
+                        if (visited.Contains(item)) break;
                         PdfOutlineNode child = new PdfOutlineNode(document, parser, item, visited);
                         if (child.IsIndirect) items.Add(child);
                         PdfDictionary next = document.GetResolvedEntry(parser, item, "Next") as PdfDictionary;
@@ -876,18 +875,18 @@ namespace Pdf.Internal
                 if (children.Length > 0)
                 {
                     PdfOutlineNode lastChild = children[children.Length - 1];
-                    lastChild.dictionary["Next"] = new PdfReference(bookmarks[0].ngkx());
+                    lastChild.dictionary["Next"] = new PdfReference(bookmarks[0].GetDictionary());
                     document.objectTable.MarkDirty(lastChild.dictionary);
                 }
                 else
                 {
-                    dictionary["First"] = new PdfReference(bookmarks[0].ngkx());
+                    dictionary["First"] = new PdfReference(bookmarks[0].GetDictionary());
                 }
 
-                dictionary["Last"] = new PdfReference(bookmarks[bookmarks.Count - 1].ngkx());
+                dictionary["Last"] = new PdfReference(bookmarks[bookmarks.Count - 1].GetDictionary());
                 document.objectTable.MarkDirty(dictionary);
                 foreach (PdfBookmark bookmark in bookmarks)
-                    bookmark.ngkx()["Parent"] = new PdfReference(dictionary);
+                    bookmark.GetDictionary()["Parent"] = new PdfReference(dictionary);
             }
 
 #endif
@@ -1018,12 +1017,12 @@ namespace Pdf.Internal
                         string fieldName;
                         fieldName = afr.GetString("T");
                         if (fieldName == null) continue;
-                        if (fieldNames.lpog(fieldName))
+                        if (fieldNames.Contains(fieldName))
                         {
                             for (int i = 2; ; i++)
                             {
                                 var f2 = string.Format("{0}_{1}", fieldName, i);
-                                if (!fieldNames.lpog(f2))
+                                if (!fieldNames.Contains(f2))
                                 {
                                     fieldName = f2;
                                     afr.SetString("T", fieldName);
@@ -1033,7 +1032,7 @@ namespace Pdf.Internal
                         }
 
                         // Add to existing fields.
-                        fieldNames.xkvi(fieldName);
+                        fieldNames.Add(fieldName);
                     }
                 }
             }
@@ -1102,7 +1101,7 @@ namespace Pdf.Internal
             {
                 if (obj.IndirectObject != null)
                 {
-                    int number = obj.IndirectObject.mumg;
+                    int number = obj.IndirectObject.Number;
                     if (number > maxNumber) maxNumber = number;
                 }
 
@@ -1142,7 +1141,7 @@ namespace Pdf.Internal
                         // Found a match.
                         var dest = element.Location.CreateDestination();
                         // Cleanup and store destination
-                        var pdfObj = dest.flcq();
+                        var pdfObj = dest.ToPdfObject();
                         annotDictionary["A"] = null;
                         annotDictionary["Dest"] = pdfObj;
 
@@ -1232,7 +1231,7 @@ namespace Pdf.Internal
             if (reference != null)
             {
                 var target = reference.Resolved;
-                if (target != null && !objectSet.lpog(target))
+                if (target != null && !objectSet.Contains(target))
                 {
                     AddObject(target);
                 }

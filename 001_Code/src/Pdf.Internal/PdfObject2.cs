@@ -33,8 +33,8 @@ namespace Pdf.Internal
         internal int ExtraIndex = -1;
 
         // Offset after the object in the written file (ListIndex: offset of the object).
-        internal int mumi = -1;
-        internal int ListEndIndex { get { return mumi; } }
+        internal int listEndIndex = -1;
+        internal int ListEndIndex { get { return listEndIndex; } }
 
         /// <summary>
         /// Used internally.
@@ -120,7 +120,7 @@ namespace Pdf.Internal
         {
             ContentWriter pdfFile = (ContentWriter)output;
             if(objectKey!=null)
-                pdfFile.WriteLine(string.Format("{0} {1} obj", objectKey.mumg, objectKey.lixe));
+                pdfFile.WriteLine(string.Format("{0} {1} obj", objectKey.Number, objectKey.Generation));
             WriteBody(pdfFile);
             if (objectKey != null)
             {
@@ -355,7 +355,7 @@ namespace Pdf.Internal
             if (info == null)
                 writer.Write("null");
             else
-                writer.Write("{0} {1} R", info.mumg, info.lixe);
+                writer.Write("{0} {1} R", info.Number, info.Generation);
         }
         internal override void CollectReferences(IDispatcher dispatcher)
         {
@@ -689,7 +689,7 @@ namespace Pdf.Internal
         }
         private byte[] DecodeWith(byte[] data, string filterName, PdfDictionary parameters, int filterIndex)
         {
-            IStreamCipher decoder = PdfFilterFactory.ttya(filterName);
+            IStreamCipher decoder = PdfFilterFactory.Create(filterName);
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             decoder.Encrypt(data, ms, parameters, filterIndex);
             ms.Flush();
@@ -698,7 +698,7 @@ namespace Pdf.Internal
 
         private byte[] EncodeWith(byte[] data, string filterName, PdfDictionary parameters, int filterIndex)
         {
-            IStreamCipher decoder = PdfFilterFactory.ttya(filterName);
+            IStreamCipher decoder = PdfFilterFactory.Create(filterName);
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             decoder.Decrypt(data, ms, parameters, filterIndex);
             ms.Flush();
@@ -739,8 +739,7 @@ namespace Pdf.Internal
             }
 
             ms.Seek(0, System.IO.SeekOrigin.Begin);
-            RewindableStream r = new RewindableStream(ms);
-            return r;
+            return new RewindableStream(ms);
         }
         #endregion
 
@@ -771,7 +770,7 @@ namespace Pdf.Internal
         {
             System.IO.MemoryStream source = new System.IO.MemoryStream(this.encodedData);
             System.IO.MemoryStream dest = new System.IO.MemoryStream();
-            security.hfie(objectNumber, generation, source, dest, false);
+            security.CryptData(objectNumber, generation, source, dest, false);
             this.SetEncoded(dest.ToArray());
         }
 
@@ -1078,14 +1077,14 @@ itemList.Add(new PdfOperator.TextRun(nameOperationItem, ((PdfOperator.ShowTextOp
 }
 else
 {
-itemList.Add(new PdfOperator.TextRun(nameOperationItem, (byte[])null));
+itemList.Add(new PdfOperator.TextRun(nameOperationItem, null));
 GraphicsState.Dispatch(cn2OperationItem, resources);
 itemList.Add(cn2OperationItem);
 }
 }
 else if (currentItem is PdfOperator.ShowTextOperator)
 {
-itemList.Add(new PdfOperator.TextRun((ITextPositionOperator)null, ((PdfOperator.ShowTextOperator)currentItem).Bytes));
+itemList.Add(new PdfOperator.TextRun(null, ((PdfOperator.ShowTextOperator)currentItem).Bytes));
 }
 else
 itemList.Add(currentItem);

@@ -22,7 +22,7 @@ namespace Pdf.Internal
         private WebViewSlot viewSlot;
         private WebView webView;
         private PdfEngineHost engineHost;
-        private fgtr.bioh session;
+        private SharedMemorySessions.Session session;
         private HtmlToPdfOptions loadOptions;
         private HtmlToPdfOptions renderOptions;
         private Size pageSize;
@@ -40,7 +40,7 @@ namespace Pdf.Internal
 
         static PdfRenderer()
         {
-            AppHost.ybhg(new ServerLifetime());
+            AppHost.Register(new ServerLifetime());
         }
 
         public PdfRenderer(ConversionOptions options, HtmlToPdfOptions htmlOptions)
@@ -48,14 +48,14 @@ namespace Pdf.Internal
             this.conversionOptions = options;
             this.loadOptions = htmlOptions;
             this.AttachView();
-            this.session = fgtr.uwpm();
+            this.session = SharedMemorySessions.Open();
         }
 
         private void AttachView()
         {
-            if (this.conversionOptions.dolb != null)
+            if (this.conversionOptions.WebView != null)
             {
-                WebView hostView = (WebView)this.conversionOptions.dolb;
+                WebView hostView = (WebView)this.conversionOptions.WebView;
                 this.viewSlot = new WebViewSlot();
                 this.viewSlot.Checkout(hostView.Engine, true, true);
             }
@@ -82,7 +82,7 @@ namespace Pdf.Internal
             this.webView.NeedCredentials -= new NeedCredentialsHandler(this.OnNeedCredentials);
             this.webView.NeedClientCertificate -= new GetClientCertificateHandler(this.OnNeedClientCertificate);
             this.webView.BeforeRequestLoad -= new BeforeRequestLoadHandler(this.OnBeforeRequestLoad);
-            if (this.conversionOptions.dolb == null)
+            if (this.conversionOptions.WebView == null)
             {
                 ViewPoolManager.Release(this.viewSlot, releaseToPool);
             }
@@ -98,14 +98,14 @@ namespace Pdf.Internal
             {
                 for (int i = 0; i < this.loadOptions.AdditionalHeaders.Length; i++)
                 {
-                    string text = this.loadOptions.AdditionalHeaders[i];
-                    if (!string.IsNullOrEmpty(text))
+                    string header = this.loadOptions.AdditionalHeaders[i];
+                    if (!string.IsNullOrEmpty(header))
                     {
-                        int num = text.IndexOf(":");
-                        if (num > 0)
+                        int colon = header.IndexOf(":");
+                        if (colon > 0)
                         {
-                            string name = text.Substring(0, num).Trim();
-                            string value = text.Substring(num + 1).Trim();
+                            string name = header.Substring(0, colon).Trim();
+                            string value = header.Substring(colon + 1).Trim();
                             e.Request.Headers.Add(name, value);
                         }
                     }
@@ -149,7 +149,7 @@ namespace Pdf.Internal
             VELTELIX.Pdf.ClientCertificate clientCertificate = this.loadOptions.ClientCertificate;
             if (clientCertificate != null)
             {
-                e.Continue(clientCertificate.xfsz(), clientCertificate.xfta());
+                e.Continue(clientCertificate.GetFileName(), clientCertificate.GetPassword());
                 return;
             }
             e.ContinueWithoutCertificate();
@@ -172,7 +172,7 @@ namespace Pdf.Internal
                 this.loadOptions.CertificateError(sender, e);
                 return;
             }
-            if (HtmlToPdf.fwlg(e.Certificate))
+            if (HtmlToPdf.IsTrustedCertificate(e.Certificate))
             {
                 e.Continue();
                 return;
@@ -202,7 +202,7 @@ namespace Pdf.Internal
             stringBuilder.AppendLine(string.Format("Line #: {0}", e.LineNumber));
             stringBuilder.AppendLine(string.Format("Severity: {0}", e.Severity));
             stringBuilder.AppendLine(e.Message);
-            HtmlToPdf.fwlh(stringBuilder.ToString());
+            HtmlToPdf.LogConsoleMessage(stringBuilder.ToString());
         }
 
         private void OnLoadFailed(object sender, LoadFailedEventArgs e)
@@ -248,11 +248,11 @@ namespace Pdf.Internal
             command.value = amount;
             if (useScript)
             {
-                string text = string.Format("eoapi.extInvoke('eo.eatMemory', {0});", command.value);
-                this.webView.EvalScript(text, true);
+                string script = string.Format("eoapi.extInvoke('eo.eatMemory', {0});", command.value);
+                this.webView.EvalScript(script, true);
                 return;
             }
-            oeut request = new oeut(oeur.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
+            CommandRequest request = new CommandRequest(RendererCommand.EatMemory); command.WriteValue(request); this.webView.SendRendererCommand(request, false);
         }
 
         public object InvokeCallback(WebViewCallback callback, object args)
@@ -272,8 +272,8 @@ namespace Pdf.Internal
             }
             if (!this.IsSessionAlive())
             {
-                string text = string.Format("Failed to load Url or HTML. loadType = {0}, urlOrHtml = {1}", (int)loadType, urlOrHtml);
-                this.viewSlot.SetError(text);
+                string message = string.Format("Failed to load Url or HTML. loadType = {0}, urlOrHtml = {1}", (int)loadType, urlOrHtml);
+                this.viewSlot.SetError(message);
             }
         }
 
@@ -291,33 +291,33 @@ namespace Pdf.Internal
         {
             this.ResetTrigger();
             this.loadFailure = null;
-            string text = this.loadOptions.BaseUrl;
+            string baseUrl = this.loadOptions.BaseUrl;
             this.webView.JSInitCode = this.loadOptions.JSInitCode;
             NavigationTask navigationTask = null;
             switch (loadType)
             {
                 case AlignMode.Start:
-                    navigationTask = this.Navigate(urlOrHtml, null, this.loadOptions.maif(), this.loadOptions.PostData, null);
+                    navigationTask = this.Navigate(urlOrHtml, null, this.loadOptions.GetEncodedFormData(), this.loadOptions.PostData, null);
                     break;
                 case AlignMode.Center:
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(baseUrl))
                     {
-                        text = "file:///HtmlToPdf.Options.BaseUrl/NotSet";
+                        baseUrl = "file:///HtmlToPdf.Options.BaseUrl/NotSet";
                     }
-                    navigationTask = this.webView.LoadHtml(urlOrHtml, text);
-                    Log.rsyt(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
+                    navigationTask = this.webView.LoadHtml(urlOrHtml, baseUrl);
+                    Log.Write(string.Format("LoadHtml, task_id = {0}", navigationTask.ID));
                     break;
                 case AlignMode.End:
                     {
-                        string text2;
-                        string text3;
-                        string value = this.CollectFormData(buttonName, x, y, frameId, out text2, out text3);
-                        navigationTask = this.Navigate(urlOrHtml, text2, value, null, text3);
+                        string actionUrl;
+                        string method;
+                        string value = this.CollectFormData(buttonName, x, y, frameId, out actionUrl, out method);
+                        navigationTask = this.Navigate(urlOrHtml, actionUrl, value, null, method);
                         break;
                     }
             }
-            int num = this.loadOptions.MaxLoadWaitTime;
-            if (!navigationTask.WaitOne(num))
+            int waitTime = this.loadOptions.MaxLoadWaitTime;
+            if (!navigationTask.WaitOne(waitTime))
             {
                 this.ThrowTimeout(string.Format("while waiting the page to be loaded, taskId = {0}", navigationTask.ID));
             }
@@ -327,37 +327,37 @@ namespace Pdf.Internal
             }
             if (this.loadFailure != null && this.loadFailure.Task == navigationTask)
             {
-                HtmlToPdfException.lvbr(this.loadFailure);
+                HtmlToPdfException.ThrowLoadFailed(this.loadFailure);
             }
             if (this.loadOptions.ThrowOnHttpError && navigationTask.HttpStatusCode > 200)
             {
-                HtmlToPdfException.lvbq(navigationTask.HttpStatusCode);
+                HtmlToPdfException.ThrowHttpError(navigationTask.HttpStatusCode);
             }
             if (loadType == AlignMode.Center)
             {
                 string str = "(function()\r\n{\r\n    var div = document.createElement(\"DIV\");\r\n    div.style.display = \"none\";\r\n    div.setAttribute(\"eo_dummy\", \"1\");\r\n    var body = document.body;\r\n    if (body)\r\n    {\r\n        var refNode = null;\r\n        if (body.childNodes.length)\r\n            refNode = body.childNodes[0];\r\n        body.insertBefore(div, refNode);\r\n    }\r\n})();";
                 this.BrowserView.EvalScript(str, false);
             }
-            string text4 = this.loadOptions.UserStyleSheet;
+            string styleSheet = this.loadOptions.UserStyleSheet;
             // The first page of a continued conversion starts lower in either mode (Classic's paginator shortens it).
             if (this.IsIntegratedMode() || this.loadOptions.StartPosition != 0f)
             {
                 if (this.loadOptions.StartPosition != 0f)
                 {
-                    if (text4 == null)
+                    if (styleSheet == null)
                     {
-                        text4 = string.Empty;
+                        styleSheet = string.Empty;
                     }
-                    if (text4.Length > 0)
+                    if (styleSheet.Length > 0)
                     {
-                        text4 += " ";
+                        styleSheet += " ";
                     }
-                    text4 = string.Format("{0}@page:first{{margin-top:{1}in}}", text4, this.loadOptions.StartPosition);
+                    styleSheet = string.Format("{0}@page:first{{margin-top:{1}in}}", styleSheet, this.loadOptions.StartPosition);
                 }
             }
-            if (!string.IsNullOrEmpty(text4))
+            if (!string.IsNullOrEmpty(styleSheet))
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(text4);
+                byte[] bytes = Encoding.UTF8.GetBytes(styleSheet);
                 string arg = Convert.ToBase64String(bytes);
                 string script = string.Format("\r\n(function()\r\n{{\r\nvar style = document.createElement('style');\r\nvar css = window.atob('{0}');\r\nstyle.appendChild(document.createTextNode(css));\r\ndocument.head.appendChild(style);\r\n}})();\r\n", arg);
                 this.BrowserView.EvalScript(script, false);
@@ -367,23 +367,23 @@ namespace Pdf.Internal
         private string CollectFormData(string buttonName, int x, int y, string frameId, out string actionUrl, out string method)
         {
             string script = string.Format("\r\n(function(frameId, buttonName, x, y)\r\n{{\r\n    var actionUrl = null;\r\n    var method = null;\r\n    var names = new Array();\r\n    var values = new Array();\r\n    \r\n    var addValue = function(name, value) \r\n    {{\r\n        if (name == null)\r\n            name = \"\";\r\n        if (value == null)\r\n            value = \"\";\r\n        names.push(name.toString());\r\n        values.push(value.toString());\r\n    }}\r\n\r\n    var checkOptions = function(e, name)\r\n    {{\r\n        var len = e.childNodes.length;\r\n        for(var i = 0; i < len; i++)\r\n        {{\r\n            var e2 = e.childNodes[j];\r\n            if (e2.tagName)\r\n            {{\r\n\t\t\t    var tagName = e2.tagName.toLowerCase();\r\n\t\t\t    if (tagName == \"optgroup\")\r\n                    checkOptions(e2, name);\r\n\t\t\t    else if ((tagName == \"option\") && (e2.selected == true))\r\n                    addValue(name, e2.value);\r\n            }}\r\n        }}\r\n    }};\r\n\r\n    var combineName = function(s1, s2)\r\n    {{\r\n        if (s1)\r\n            return s1 + \".\" + s2;\r\n        else\r\n            return s2;\r\n    }}\r\n\r\n    var collectNodeData = function(node)\r\n    {{\r\n        if (node.nodeType != 1)\r\n            return;\r\n\r\n\t\tvar tagName = node.tagName.toLowerCase();\r\n\t\tif (tagName == \"input\")\r\n\t\t{{\r\n\t\t\tvar type = node.type;\r\n\t\t\tif ((type == \"textarea\") || \r\n                (type == \"text\") || \r\n                (type == \"email\") || \r\n                (type == \"hidden\") || \r\n                (type == \"password\") || \r\n                (type == \"textarea\") ||\r\n\t\t\t    ((type == \"checkbox\" || type == \"radio\") && node.checked))\r\n\t\t\t{{\r\n                addValue(node.name, node.value);\r\n\t\t\t}}\r\n            else if (type == \"select\")\r\n            {{\r\n                checkOptions(node, node.name);\r\n            }}\r\n            else if (type == \"submit\")\r\n            {{\r\n                if (!buttonName || (node.name == buttonName))\r\n                    addValue(node.name, node.value);\r\n            }}\r\n            else if (type == \"image\")\r\n            {{\r\n                if (!buttonName || (node.name == buttonName))\r\n                {{\r\n                    if (node.name)\r\n                        addValue(node.name, node.value);\r\n                    if (x != null)\r\n                        addValue(combineName(node.name, \"x\"), x);\r\n                    if (y != null)\r\n                        addValue(combineName(node.name, \"y\"), y);\r\n                }}\r\n            }}\r\n\t\t}}                        \r\n\r\n        for (var i = 0; i < node.childNodes.length; i++)\r\n            collectNodeData(node.childNodes[i]);\r\n    }}\r\n\r\n    var collectFormData = function(doc)\r\n    {{\r\n        var forms = doc.getElementsByTagName(\"FORM\");\r\n        if (forms && forms.length)\r\n        {{\r\n            var form = forms[0];\r\n            actionUrl = form.action;\r\n            method = form.method;\r\n            collectNodeData(form);\r\n        }};\r\n    }}\r\n\r\n    var doc = document;\r\n    if (frameId)\r\n    {{\r\n        var iframe = document.getElementById(frameId);\r\n        if (!iframe)\r\n            iframe = window.frames[frameId];\r\n        if (iframe)\r\n            doc = iframe.contentWindow.document;\r\n    }}\r\n    if (doc)\r\n        collectFormData(doc);\r\n\r\n    return [actionUrl, method, names, values];\r\n}})({0}, {1}, {2}, {3});\r\n", new object[]{
-                fgqg.gfrb(frameId),
-                fgqg.gfrb(buttonName),
+                JavaScriptLiteral.Quote(frameId),
+                JavaScriptLiteral.Quote(buttonName),
                 this.FormatCoordinate(x),
                 this.FormatCoordinate(y)
             });
-            object[] array = (object[])this.RunScriptTask(script, -1);
-            actionUrl = (string)array[0];
-            method = (string)array[1];
-            object[] array2 = array[2] as object[];
-            object[] array3 = array[3] as object[];
+            object[] result = (object[])this.RunScriptTask(script, -1);
+            actionUrl = (string)result[0];
+            method = (string)result[1];
+            object[] names = result[2] as object[];
+            object[] values = result[3] as object[];
             HtmlToPdfOptions htmlToPdfOptions = (HtmlToPdfOptions)((ICloneable)this.loadOptions).Clone();
-            NameValueCollection formData = htmlToPdfOptions.mahz();
-            for (int i = 0; i < array2.Length; i++)
+            NameValueCollection formData = htmlToPdfOptions.GetFormData();
+            for (int i = 0; i < names.Length; i++)
             {
-                formData[(string)array2[i]] = (string)array3[i];
+                formData[(string)names[i]] = (string)values[i];
             }
-            return htmlToPdfOptions.maif();
+            return htmlToPdfOptions.GetEncodedFormData();
         }
 
         private string FormatCoordinate(int value)
@@ -446,12 +446,12 @@ namespace Pdf.Internal
             try
             {
                 NavigationTask navigationTask = this.webView.LoadRequest(request, this.loadOptions.NoCache);
-                Log.rsyt(string.Format("Blink.Session.Load, url = {0}, taskId = {1}", url, navigationTask.ID));
+                Log.Write(string.Format("Blink.Session.Load, url = {0}, taskId = {1}", url, navigationTask.ID));
                 result = navigationTask;
             }
             catch (Exception ex)
             {
-                HtmlToPdfException.lvbo(ex, null);
+                HtmlToPdfException.ThrowEngineFailed(ex, null);
                 throw;
             }
             return result;
@@ -504,26 +504,26 @@ namespace Pdf.Internal
             {
                 return null;
             }
-            this.session.cnys();
-            oeur command = oeur.cyoa;
+            this.session.Touch();
+            RendererCommand command = RendererCommand.Convert;
             if (step == StepKind.Fourth && this.IsIntegratedMode())
             {
-                command = oeur.cyog;
+                command = RendererCommand.ConvertIntegrated;
             }
-            oeut request = new oeut(command);
-            request.wvmd(PdfRenderer.channelName, false);
-            request.yvoi(this.session.yffq);
-            request.wvmd(this.session.txvu, false);
-            Stream stream = this.session.udlj();
+            CommandRequest request = new CommandRequest(command);
+            request.WriteString(PdfRenderer.channelName, false);
+            request.WriteInt(this.session.Id);
+            request.WriteString(this.session.Name, false);
+            Stream stream = this.session.BeginRequest();
             BinaryWriter binaryWriter = new BinaryWriter(stream);
-            fgtk writer = new fgtk(binaryWriter);
-            writer.yvoi((int)step);
+            CommandArgsWriter writer = new CommandArgsWriter(binaryWriter);
+            writer.WriteInt((int)step);
             if (writeArgs != null)
             {
                 writeArgs(writer);
             }
             stream.Close();
-            oeuu response = this.webView.SendRendererCommand(request, true);
+            CommandResponse response = this.webView.SendRendererCommand(request, true);
             if (response == null)
             {
                 if (quiet)
@@ -536,7 +536,7 @@ namespace Pdf.Internal
             {
                 registry.RethrowIfFailed();
             }
-            ErrorKind errorKind = (ErrorKind)response.xqti();
+            ErrorKind errorKind = (ErrorKind)response.ReadInt();
             if (errorKind != default(ErrorKind))
             {
                 if (quiet)
@@ -546,13 +546,12 @@ namespace Pdf.Internal
                 string message = string.Format("Conversion failed. error code = {0}.", (int)errorKind);
                 this.viewSlot.SetError(message);
             }
-            Stream result = this.session.udlk();
-            return result;
+            return this.session.ReadReply();
         }
 
         private void ThrowTimeout(string context)
         {
-            HtmlToPdfException.lvbs("Operation timed out " + context);
+            HtmlToPdfException.ThrowTimeout("Operation timed out " + context);
         }
 
         public PageRenderContext RenderDocument(HtmlToPdfOptions options, float columnWidth, float columnSpacing, PageMetrics metrics, List<PageSlice> slices, PaginationContext pagination)
@@ -580,8 +579,8 @@ namespace Pdf.Internal
             this.viewSlot.ThrowIfFailed();
             this.NormalizePageStyle();
             Size size = default(Size);
-            bool flag = this.outputRect.Height > 600 && !this.renderOptions.nmzl;
-            if (flag)
+            bool shortView = this.outputRect.Height > 600 && !this.renderOptions.SkipShortViewPass;
+            if (shortView)
             {
                 this.webView.Resize(this.outputRect.Width, 600);
             }
@@ -600,9 +599,9 @@ namespace Pdf.Internal
             }
             if (size.Width < 0 && size.Height < 0)
             {
-                HtmlToPdfException.lvbt();
+                HtmlToPdfException.ThrowInvalidDocument();
             }
-            if (flag && size.Height > 600)
+            if (shortView && size.Height > 600)
             {
                 this.webView.Resize(this.outputRect.Size);
                 size = this.MeasureContent();
@@ -622,28 +621,28 @@ namespace Pdf.Internal
 
         private void WaitForTriggers()
         {
-            fgrt fgrt = new fgrt();
-            int num = this.renderOptions.MaxLoadWaitTime * 3;
+            StopwatchTimer timer = new StopwatchTimer();
+            int waitTime = this.renderOptions.MaxLoadWaitTime * 3;
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Auto || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
                 this.autoTrigger.Reset();
-                if (!HandleWaiter.WaitFor(this.autoTrigger, num, new ReadyPredicate(this.PollAutoTrigger)))
+                if (!HandleWaiter.WaitFor(this.autoTrigger, waitTime, new ReadyPredicate(this.PollAutoTrigger)))
                 {
                     this.ThrowTimeout("while waiting the page to be loaded.");
                 }
             }
             if (this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Manual || this.renderOptions.TriggerMode == HtmlToPdfTriggerMode.Dual)
             {
-                num -= fgrt.fyvp();
-                if (num < 0)
+                waitTime -= timer.ElapsedMilliseconds();
+                if (waitTime < 0)
                 {
-                    num = 100;
+                    waitTime = 100;
                 }
-                if (dlts.glal())
+                if (DebuggerState.IsAttached())
                 {
-                    num = int.MaxValue;
+                    waitTime = int.MaxValue;
                 }
-                if (!HandleWaiter.WaitFor(this.manualTrigger, num, new ReadyPredicate(this.CheckFaultWhileManual)))
+                if (!HandleWaiter.WaitFor(this.manualTrigger, waitTime, new ReadyPredicate(this.CheckFaultWhileManual)))
                 {
                     this.ThrowTimeout("while waiting manual trigger to be called.");
                 }
@@ -670,30 +669,30 @@ namespace Pdf.Internal
             return (int)Math.Round((double)(value * this.metrics.DpiX / this.scale));
         }
 
-        private void WriteIdList(fgtk writer, string ids)
+        private void WriteIdList(CommandArgsWriter writer, string ids)
         {
             if (string.IsNullOrEmpty(ids))
             {
-                writer.yvoi(0);
+                writer.WriteInt(0);
                 return;
             }
             List<string> list = new List<string>();
-            string[] array = ids.Split(new char[]
+            string[] parts = ids.Split(new char[]
             {
                 ';'
             });
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
-                string text = array[i];
-                if (!string.IsNullOrEmpty(text))
+                string id = parts[i];
+                if (!string.IsNullOrEmpty(id))
                 {
-                    list.Add(text);
+                    list.Add(id);
                 }
             }
-            writer.yvoi(list.Count);
-            foreach (string text2 in list)
+            writer.WriteInt(list.Count);
+            foreach (string id in list)
             {
-                writer.wvmd(text2, true);
+                writer.WriteString(id, true);
             }
         }
 
@@ -710,19 +709,19 @@ namespace Pdf.Internal
             this.scale = 1f;
             if (this.renderOptions.AutoFitX != HtmlToPdfAutoFitMode.None || this.renderOptions.AutoFitY != HtmlToPdfAutoFitMode.None)
             {
-                float num = this.GetFitRatio(this.renderOptions.AutoFitX, this.outputRect.Width, size.Width);
-                float num2 = this.GetFitRatio(this.renderOptions.AutoFitY, this.outputRect.Height, size.Height);
-                if (num > 0f && num2 > 0f)
+                float ratioX = this.GetFitRatio(this.renderOptions.AutoFitX, this.outputRect.Width, size.Width);
+                float ratioY = this.GetFitRatio(this.renderOptions.AutoFitY, this.outputRect.Height, size.Height);
+                if (ratioX > 0f && ratioY > 0f)
                 {
-                    this.scale = Math.Min(num, num2);
+                    this.scale = Math.Min(ratioX, ratioY);
                 }
-                else if (num > 0f)
+                else if (ratioX > 0f)
                 {
-                    this.scale = num;
+                    this.scale = ratioX;
                 }
-                else if (num2 > 0f)
+                else if (ratioY > 0f)
                 {
-                    this.scale = num2;
+                    this.scale = ratioY;
                 }
             }
             this.ApplyScale();
@@ -734,11 +733,11 @@ namespace Pdf.Internal
             {
                 if (mode == HtmlToPdfAutoFitMode.ShrinkToFit && actual > available && !this.IsIntegratedMode())
                 {
-                    return (float)available / (float)actual;
+                    return available / (float)actual;
                 }
                 if (mode == HtmlToPdfAutoFitMode.ScaleToFit)
                 {
-                    return (float)available / (float)actual;
+                    return available / (float)actual;
                 }
             }
             return -1f;
@@ -746,14 +745,14 @@ namespace Pdf.Internal
 
         private void ApplyScale()
         {
-            float num = 1f / this.scale;
-            this.scaledOutputRect = GeometryUtil.Scale(this.outputRect, num);
-            this.scaledPageSize = GeometryUtil.Scale(this.pageSize, num);
+            float factor = 1f / this.scale;
+            this.scaledOutputRect = GeometryUtil.Scale(this.outputRect, factor);
+            this.scaledPageSize = GeometryUtil.Scale(this.pageSize, factor);
         }
 
-        private void WriteLayoutInfo(fgxh<MessageType>.upsm reply, string url, string baseUrl, PageRenderContext context, PaginationContext pagination, out HtmlBox box, out string label, out string metadata, out SpanView[] spans)
+        private void WriteLayoutInfo(RendererMessages<MessageType>.OutgoingMessage reply, string url, string baseUrl, PageRenderContext context, PaginationContext pagination, out HtmlBox box, out string label, out string metadata, out SpanView[] spans)
         {
-            Stream stream = this.session.udlk();
+            Stream stream = this.session.ReadReply();
             BinaryReader binaryReader = new BinaryReader(stream);
             int width = binaryReader.ReadInt32();
             int height = binaryReader.ReadInt32();
@@ -762,13 +761,13 @@ namespace Pdf.Internal
             {
                 this.ComputeScale(layoutSize);
             }
-            string documentUrl = CookieStringIO.ebst(binaryReader);
+            string documentUrl = CookieStringIO.ReadStringOrNull(binaryReader);
             if (string.IsNullOrEmpty(baseUrl))
             {
-                baseUrl = UrlUtil.ppkf(documentUrl);
+                baseUrl = UrlUtil.GetBaseUrl(documentUrl);
             }
-            label = CookieStringIO.ebst(binaryReader);
-            metadata = CookieStringIO.ebst(binaryReader);
+            label = CookieStringIO.ReadStringOrNull(binaryReader);
+            metadata = CookieStringIO.ReadStringOrNull(binaryReader);
             HtmlBox htmlBox = new HtmlBox(binaryReader);
             box = htmlBox;
             if (binaryReader.ReadBoolean())
@@ -781,7 +780,7 @@ namespace Pdf.Internal
             htmlBox.Arrange(url, baseUrl, new Size?(this.contentSize), new ClipContext());
             htmlBox.IndexAnchors(url);
             htmlBox.BuildClipRegions(layoutSize);
-            LayoutSpan[] array = null;
+            LayoutSpan[] rows = null;
             if (this.IsIntegratedMode())
             {
                 Rectangle[] rectangles = context.Style.Rectangles;
@@ -801,62 +800,62 @@ namespace Pdf.Internal
                     {
                         pageArea.Height = 1;
                     }
-                    paginator = PdfRenderer.CreatePaginator(pagination, htmlBox, this.renderOptions, this.scaledOutputRect.Height, this.scale, (double)this.metrics.DpiX, (double)this.metrics.DpiY, pageArea, out array);
+                    paginator = PdfRenderer.CreatePaginator(pagination, htmlBox, this.renderOptions, this.scaledOutputRect.Height, this.scale, (double)this.metrics.DpiX, (double)this.metrics.DpiY, pageArea, out rows);
                     pagination.Paginator = paginator;
                 }
-                spans = paginator.ivxc;
+                spans = paginator.PageSpans;
             }
-            reply.bhwf(true);
-            reply.bhwf(pagination.FromSession);
+            reply.WriteBool(true);
+            reply.WriteBool(pagination.FromSession);
             if (!pagination.FromSession && !this.IsIntegratedMode())
             {
-                float num = this.renderOptions.ZoomLevel;
-                reply.yvoi(this.ToPoints(this.pageSize.Width, num, true));
-                reply.yvoi(this.ToPoints(this.pageSize.Height, num, false));
-                reply.bhwd(this.scale * 72f * num / this.metrics.DpiX);
-                reply.yvoi(this.scaledOutputRect.Top);
-                reply.yvoi(this.scaledOutputRect.Left);
-                if (array == null)
+                float zoom = this.renderOptions.ZoomLevel;
+                reply.WriteInt(this.ToPoints(this.pageSize.Width, zoom, true));
+                reply.WriteInt(this.ToPoints(this.pageSize.Height, zoom, false));
+                reply.WriteFloat(this.scale * 72f * zoom / this.metrics.DpiX);
+                reply.WriteInt(this.scaledOutputRect.Top);
+                reply.WriteInt(this.scaledOutputRect.Left);
+                if (rows == null)
                 {
-                    reply.yvoi(0);
+                    reply.WriteInt(0);
                 }
                 else
                 {
-                    reply.yvoi(array.Length);
-                    for (int j = 0; j < array.Length; j++)
+                    reply.WriteInt(rows.Length);
+                    for (int j = 0; j < rows.Length; j++)
                     {
-                        LayoutSpan row = array[j];
-                        reply.bhwd(UnitScale.ScaleDown(row.sicf));
-                        reply.bhwd(UnitScale.ScaleDown(row.pinh));
-                        reply.bhwd(UnitScale.ScaleDown(row.rwme));
-                        reply.bhwd(UnitScale.ScaleDown(row.rwmf));
+                        LayoutSpan row = rows[j];
+                        reply.WriteFloat(UnitScale.ScaleDown(row.Top));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.BodyBottom));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.HeaderHeight));
+                        reply.WriteFloat(UnitScale.ScaleDown(row.FooterHeight));
                     }
                 }
-                int num2 = this.renderOptions.ColumnCount;
-                int num3 = this.scaledOutputRect.Width;
-                int num4 = 0;
-                if (num2 <= 1)
+                int columnCount = this.renderOptions.ColumnCount;
+                int columnWidth = this.scaledOutputRect.Width;
+                int columnGap = 0;
+                if (columnCount <= 1)
                 {
-                    num2 = 1;
+                    columnCount = 1;
                 }
                 else
                 {
-                    num4 = this.ToDeviceUnits(this.columnSpacing);
-                    num3 = this.ToDeviceUnits(this.columnWidth);
+                    columnGap = this.ToDeviceUnits(this.columnSpacing);
+                    columnWidth = this.ToDeviceUnits(this.columnWidth);
                 }
-                reply.yvoi(spans.Length);
-                reply.yvoi(num2);
-                reply.yvoi(num3);
-                reply.yvoi(num4);
-                reply.yvoi(this.renderOptions.StartColumnIndex);
+                reply.WriteInt(spans.Length);
+                reply.WriteInt(columnCount);
+                reply.WriteInt(columnWidth);
+                reply.WriteInt(columnGap);
+                reply.WriteInt(this.renderOptions.StartColumnIndex);
                 for (int k = 0; k < spans.Length; k++)
                 {
                     SpanView span = spans[k];
-                    reply.bhwd(UnitScale.ScaleDown(span.Start));
-                    reply.bhwd(UnitScale.ScaleDown(span.Length));
-                    reply.bhwd(UnitScale.ScaleDown(span.Marker));
-                    reply.yvoi(span.SourceStart);
-                    reply.yvoi(span.SourceEnd);
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Start));
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Length));
+                    reply.WriteFloat(UnitScale.ScaleDown(span.Marker));
+                    reply.WriteInt(span.SourceStart);
+                    reply.WriteInt(span.SourceEnd);
                 }
             }
         }
@@ -865,33 +864,33 @@ namespace Pdf.Internal
         {
             if (!horizontal)
             {
-                return (int)Math.Round((double)(((float)pixels * zoom * 72f) / (float)this.metrics.DpiY));
+                return (int)Math.Round((double)((pixels * zoom * 72f) / (float)this.metrics.DpiY));
             }
-            return (int)Math.Round((double)(((float)pixels * zoom * 72f) / (float)this.metrics.DpiX));
+            return (int)Math.Round((double)((pixels * zoom * 72f) / (float)this.metrics.DpiX));
         }
 
         private static VELTELIX.Pdf.Paginator CreatePaginator(PaginationContext pagination, HtmlBox box, HtmlToPdfOptions options, int outputHeight, float scale, double dpiX, double dpiY, Size pageArea, out LayoutSpan[] rows)
         {
             outputHeight = UnitScale.ScaleUp(outputHeight);
             pageArea = UnitScale.ScaleUp(pageArea);
-            float num = options.mail(dpiX) * scale;
-            int startOffset = (int)Math.Round((double)options.StartPosition * dpiY / (double)num);
-            int num2 = 1;
+            float zoom = options.GetZoomRatio(dpiX) * scale;
+            int startOffset = (int)Math.Round((double)options.StartPosition * dpiY / (double)zoom);
+            int columns = 1;
             if (options.ColumnCount > 1)
             {
-                num2 = options.ColumnCount;
+                columns = options.ColumnCount;
                 if (options.StartColumnIndex >= 0)
                 {
-                    num2 -= options.StartColumnIndex;
+                    columns -= options.StartColumnIndex;
                 }
-                if (num2 < 1)
+                if (columns < 1)
                 {
-                    num2 = 1;
+                    columns = 1;
                 }
             }
-            bool flag = options.AutoFitY != HtmlToPdfAutoFitMode.None || pagination.IsPaginated;
-            VELTELIX.Pdf.Paginator paginator = new VELTELIX.Pdf.Paginator(pagination, options, dpiX, dpiY, box, num, num2, startOffset, pageArea.Height, outputHeight, flag, options.RepeatTableHeaderAndFooter);
-            rows = paginator.nlag();
+            bool singlePage = options.AutoFitY != HtmlToPdfAutoFitMode.None || pagination.IsPaginated;
+            VELTELIX.Pdf.Paginator paginator = new VELTELIX.Pdf.Paginator(pagination, options, dpiX, dpiY, box, zoom, columns, startOffset, pageArea.Height, outputHeight, singlePage, options.RepeatTableHeaderAndFooter);
+            rows = paginator.GetRepeatingTables();
             return paginator;
         }
 
@@ -937,7 +936,7 @@ namespace Pdf.Internal
                     writer.job.pdfResult.Options = writer.job.pageInfo;
                     if (writer.job.pagination.Paginator != null)
                     {
-                        writer.job.pdfResult.Spans = writer.job.pagination.Paginator.nlag();
+                        writer.job.pdfResult.Spans = writer.job.pagination.Paginator.GetRepeatingTables();
                     }
                     writer.job.pdfResult.Document = writer.job.document;
                 }
@@ -985,61 +984,61 @@ namespace Pdf.Internal
 
         private string BuildHeaderFooterHtml(bool header)
         {
-            string text = header ? this.renderOptions.HeaderHtmlFormat : this.renderOptions.FooterHtmlFormat;
-            if (text == null)
+            string html = header ? this.renderOptions.HeaderHtmlFormat : this.renderOptions.FooterHtmlFormat;
+            if (html == null)
             {
                 return null;
             }
-            text = text.Replace("{url}", "<span class=url></span>");
-            text = text.Replace("{page_number}", "<span class=pageNumber></span>");
-            text = text.Replace("{total_pages}", "<span class=totalPages></span>");
+            html = html.Replace("{url}", "<span class=url></span>");
+            html = html.Replace("{page_number}", "<span class=pageNumber></span>");
+            html = html.Replace("{total_pages}", "<span class=totalPages></span>");
 
-            int num = (int)Math.Round((double)(this.renderOptions.OutputArea.X * this.metrics.DpiX));
-            int num2;
+            int paddingLeft = (int)Math.Round((double)(this.renderOptions.OutputArea.X * this.metrics.DpiX));
+            int paddingTop;
             if (header)
             {
-                num2 = (int)Math.Round((double)(this.renderOptions.HeaderHtmlPosition * this.metrics.DpiY));
+                paddingTop = (int)Math.Round((double)(this.renderOptions.HeaderHtmlPosition * this.metrics.DpiY));
             }
             else
             {
-                num2 = (int)Math.Round((double)((this.renderOptions.FooterHtmlPosition - this.renderOptions.OutputArea.Bottom) * this.metrics.DpiY));
+                paddingTop = (int)Math.Round((double)((this.renderOptions.FooterHtmlPosition - this.renderOptions.OutputArea.Bottom) * this.metrics.DpiY));
             }
-            int num3 = (int)Math.Round((double)((this.renderOptions.PageSize.Width - this.renderOptions.OutputArea.Right) * this.metrics.DpiX));
+            int paddingRight = (int)Math.Round((double)((this.renderOptions.PageSize.Width - this.renderOptions.OutputArea.Right) * this.metrics.DpiX));
             object[] args = new object[]
             {
-                num,
-                num2,
-                num3,
-                text
+                paddingLeft,
+                paddingTop,
+                paddingRight,
+                html
             };
-            text = string.Format("<div style='padding-left:{0}px;padding-top:{1}px;padding-right:{2}px;font-size:16px;'>{3}</div>", args);
-            return text;
+            html = string.Format("<div style='padding-left:{0}px;padding-top:{1}px;padding-right:{2}px;font-size:16px;'>{3}</div>", args);
+            return html;
         }
 
         private static Stream DumpPdf(Stream pdf)
         {
-            if (fgpk.foyp != null)
+            if (DebugSettings.DumpFile != null)
             {
                 byte[] buffer = new byte[pdf.Length];
                 pdf.Read(buffer, 0, buffer.Length);
-                string text = fgpk.foyp;
-                string value = text;
-                int num = 1;
+                string path = DebugSettings.DumpFile;
+                string value = path;
+                int number = 1;
                 while (true)
                 {
-                    if (num > 1)
+                    if (number > 1)
                     {
-                        string directoryName = Path.GetDirectoryName(text);
-                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
-                        string extension = Path.GetExtension(text);
-                        fileNameWithoutExtension = string.Format("{0}_{1}{2}", fileNameWithoutExtension, num, extension);
+                        string directoryName = Path.GetDirectoryName(path);
+                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
+                        string extension = Path.GetExtension(path);
+                        fileNameWithoutExtension = string.Format("{0}_{1}{2}", fileNameWithoutExtension, number, extension);
                         value = Path.Combine(directoryName, fileNameWithoutExtension);
                     }
                     if (!File.Exists(value))
                     {
                         break;
                     }
-                    num++;
+                    number++;
                 }
                 File.WriteAllBytes(value, buffer);
                 pdf = new MemoryStream(buffer);
@@ -1082,26 +1081,26 @@ namespace Pdf.Internal
             return this.viewSlot.HasFault;
         }
 
-        private class RenderServer : fgxj<PdfRenderer.MessageType>
+        private class RenderServer : NamedPipeChannel<PdfRenderer.MessageType>
         {
             public RenderServer(string name) : base(name)
             {
             }
 
-            public static fgxh<PdfRenderer.MessageType>.upsm CreateReply(fgxh<PdfRenderer.MessageType>.upsl message, PdfRenderer.MessageType type = PdfRenderer.MessageType.None)
+            public static RendererMessages<PdfRenderer.MessageType>.OutgoingMessage CreateReply(RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, PdfRenderer.MessageType type = PdfRenderer.MessageType.None)
             {
-                return new fgxh<PdfRenderer.MessageType>.upsm(type)
+                return new RendererMessages<PdfRenderer.MessageType>.OutgoingMessage(type)
                 {
-                    pqbt = message.pqbt
+                    Id = message.Id
                 };
             }
 
             protected override void OnMessage(object channel, object message)
             {
-                fgxi<PdfRenderer.MessageType, object>.xwyy typedChannel = (fgxi<PdfRenderer.MessageType, object>.xwyy)channel;
-                fgxh<PdfRenderer.MessageType>.upsl typedMessage = (fgxh<PdfRenderer.MessageType>.upsl)message;
-                Log.rsyt("Session.Server.OnMessage:type=" + ((int)typedMessage.lfrc.uqwm).ToString());
-                switch (typedMessage.lfrc.uqwm)
+                RendererChannel<PdfRenderer.MessageType, object>.Connection typedChannel = (RendererChannel<PdfRenderer.MessageType, object>.Connection)channel;
+                RendererMessages<PdfRenderer.MessageType>.IncomingMessage typedMessage = (RendererMessages<PdfRenderer.MessageType>.IncomingMessage)message;
+                Log.Write("Session.Server.OnMessage:type=" + ((int)typedMessage.Header.Type).ToString());
+                switch (typedMessage.Header.Type)
                 {
                     case PdfRenderer.MessageType.OpenSession:
                         this.HandleOpenSession(typedChannel, typedMessage);
@@ -1115,34 +1114,34 @@ namespace Pdf.Internal
                 }
             }
 
-            private void HandleOpenSession(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            private void HandleOpenSession(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
-                int id = message.xqti();
-                fgtr.bioh session = fgtr.uwpn(id);
-                fgxh<PdfRenderer.MessageType>.upsm reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
+                int id = message.ReadInt();
+                SharedMemorySessions.Session session = SharedMemorySessions.Find(id);
+                RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
                 if (session == null)
                 {
-                    reply.bhwf(false);
+                    reply.WriteBool(false);
                 }
                 else
                 {
-                    session.cnys();
-                    reply.bhwf(true);
+                    session.Touch();
+                    reply.WriteBool(true);
                 }
-                channel.jmor(reply);
+                channel.Send(reply);
             }
 
-            private void HandleSessionInfo(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            private void HandleSessionInfo(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
-                int id = message.xqti();
-                fgtr.bioh session = fgtr.uwpn(id);
-                fgxh<PdfRenderer.MessageType>.upsm reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
+                int id = message.ReadInt();
+                SharedMemorySessions.Session session = SharedMemorySessions.Find(id);
+                RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply = PdfRenderer.RenderServer.CreateReply(message, PdfRenderer.MessageType.None);
                 if (session != null)
                 {
-                    fgtr.bioi info = session.udli();
-                    reply.wvmd(info.vjdh, true);
+                    SharedMemorySessions.SessionInfo info = session.GetInfo();
+                    reply.WriteString(info.MemoryName, true);
                 }
-                channel.jmor(reply);
+                channel.Send(reply);
             }
         }
 
@@ -1153,16 +1152,16 @@ namespace Pdf.Internal
                 this.owner = owner;
                 this.callback = callback;
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     this.id = Interlocked.Increment(ref PdfRenderer.nextRequestId);
                     PdfRenderer.CallbackRegistry.registry[this.id] = this;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
@@ -1180,44 +1179,44 @@ namespace Pdf.Internal
             public void Dispose()
             {
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     PdfRenderer.CallbackRegistry.registry.Remove(this.id);
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
                 }
             }
 
-            public static void DispatchReply(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message)
+            public static void DispatchReply(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message)
             {
                 HandlerClosure closure = new HandlerClosure();
                 closure.channel = channel;
                 closure.message = message;
                 closure.scope = null;
                 closure.reply = PdfRenderer.RenderServer.CreateReply(closure.message, PdfRenderer.MessageType.None);
-                int requestId = closure.message.xqti();
+                int requestId = closure.message.ReadInt();
                 Type typeFromHandle = typeof(PdfRenderer.CallbackRegistry);
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(typeFromHandle, ref flag);
+                    Monitor.Enter(typeFromHandle, ref lockTaken);
                     if (!PdfRenderer.CallbackRegistry.registry.TryGetValue(requestId, out closure.scope))
                     {
-                        closure.reply.bhwf(false);
-                        closure.channel.jmor(closure.reply);
+                        closure.reply.WriteBool(false);
+                        closure.channel.Send(closure.reply);
                         return;
                     }
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(typeFromHandle);
                     }
@@ -1247,11 +1246,11 @@ namespace Pdf.Internal
             {
                 public PdfRenderer.CallbackRegistry scope;
 
-                public fgxi<PdfRenderer.MessageType, object>.xwyy channel;
+                public RendererChannel<PdfRenderer.MessageType, object>.Connection channel;
 
-                public fgxh<PdfRenderer.MessageType>.upsl message;
+                public RendererMessages<PdfRenderer.MessageType>.IncomingMessage message;
 
-                public fgxh<PdfRenderer.MessageType>.upsm reply;
+                public RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply;
 
                 internal void RunHandler(object state)
                 {
@@ -1263,29 +1262,29 @@ namespace Pdf.Internal
                     {
                         this.scope.error = ex;
                         this.reply = PdfRenderer.RenderServer.CreateReply(this.message, PdfRenderer.MessageType.None);
-                        this.reply.bhwf(false);
+                        this.reply.WriteBool(false);
                     }
-                    this.channel.jmor(this.reply);
+                    this.channel.Send(this.reply);
                 }
             }
         }
 
-        private class ServerLifetime : AppHost.pfwc
+        private class ServerLifetime : AppHost.IService
         {
-            public AppHost.pfwb ServiceOrder
+            public AppHost.StopOrder ServiceOrder
             {
-                get { return (AppHost.pfwb)3; }
+                get { return AppHost.StopOrder.Last; }
             }
 
             public void Start()
             {
-                PdfRenderer.channelName = fgtq.uula(true);
+                PdfRenderer.channelName = ChannelNames.CreateUniqueName(true);
                 PdfRenderer.server = new RenderServer(PdfRenderer.channelName);
             }
 
             public void Stop()
             {
-                ((fgxi<MessageType, object>)PdfRenderer.server).vhmi();
+                PdfRenderer.server.Close();
                 PdfRenderer.server = null;
                 PdfRenderer.channelName = null;
             }
@@ -1295,9 +1294,9 @@ namespace Pdf.Internal
         {
             public int value;
 
-            internal void WriteValue(oeut command)
+            internal void WriteValue(CommandRequest command)
             {
-                command.yvoi(this.value);
+                command.WriteInt(this.value);
             }
         }
 
@@ -1305,9 +1304,9 @@ namespace Pdf.Internal
         {
             public bool flag;
 
-            internal void WriteFlag(fgtk writer)
+            internal void WriteFlag(CommandArgsWriter writer)
             {
-                writer.bhwf(this.flag);
+                writer.WriteBool(this.flag);
             }
         }
 
@@ -1333,9 +1332,9 @@ namespace Pdf.Internal
 
             public List<Image> pageImages;
 
-            internal void HandleMessage(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message, fgxh<PdfRenderer.MessageType>.upsm reply)
+            internal void HandleMessage(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply)
             {
-                switch (message.lfrc.uqwm)
+                switch (message.Header.Type)
                 {
                     case PdfRenderer.MessageType.Layout:
                         this.owner.WriteLayoutInfo(reply, this.url, this.owner.renderOptions.BaseUrl, this.pdfResult, this.pagination, out this.pageInfo, out this.label, out this.metadata, out this.spans);
@@ -1343,23 +1342,23 @@ namespace Pdf.Internal
                         break;
                     case PdfRenderer.MessageType.GeneratePdf:
                         {
-                            reply.bhwf(true);
-                            Stream result = this.owner.session.udlk();
+                            reply.WriteBool(true);
+                            Stream result = this.owner.session.ReadReply();
                             result = PdfRenderer.DumpPdf(result);
                             this.document = new PdfDocument(result);
-                            this.document.pybh(this.metadata);
+                            this.document.SetMetadata(this.metadata);
                             if (!this.owner.renderOptions.GeneratePageImages)
                             {
-                                reply.bhwf(false);
+                                reply.WriteBool(false);
                             }
                             else
                             {
-                                reply.bhwf(true);
-                                reply.yvoi(fgry.kvoq());
-                                float num = this.owner.renderOptions.ZoomLevel;
-                                reply.yvoi((int)Math.Round((double)((float)this.owner.scaledPageSize.Width * num)));
-                                reply.yvoi((int)Math.Round((double)((float)this.owner.scaledPageSize.Height * num)));
-                                reply.bhwd(num);
+                                reply.WriteBool(true);
+                                reply.WriteInt(CurrentProcess.GetId());
+                                float zoom = this.owner.renderOptions.ZoomLevel;
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Width * zoom)));
+                                reply.WriteInt((int)Math.Round((double)(this.owner.scaledPageSize.Height * zoom)));
+                                reply.WriteFloat(zoom);
                             }
                             break;
                         }
@@ -1369,13 +1368,13 @@ namespace Pdf.Internal
                             {
                                 this.pageImages = new List<Image>();
                             }
-                            Stream stream = this.owner.session.udlk();
+                            Stream stream = this.owner.session.ReadReply();
                             BinaryReader binaryReader = new BinaryReader(stream);
                             IntPtr handle = new IntPtr(binaryReader.ReadInt64());
                             int width = binaryReader.ReadInt32();
                             int height = binaryReader.ReadInt32();
                             this.pageImages.Add(WebView.CopyPageImage(handle, width, height));
-                            reply.bhwf(true);
+                            reply.WriteBool(true);
                             break;
                         }
                 }
@@ -1388,19 +1387,19 @@ namespace Pdf.Internal
 
             public PdfRenderer.ConvertJob job;
 
-            internal void WriteOptions(fgtk writer)
+            internal void WriteOptions(CommandArgsWriter writer)
             {
-                writer.yvoi(this.scope.RequestId);
-                writer.bhwf(this.job.owner.renderOptions.RetrieveNodeText);
+                writer.WriteInt(this.scope.RequestId);
+                writer.WriteBool(this.job.owner.renderOptions.RetrieveNodeText);
                 int jpegQualityLevel = this.job.owner.renderOptions.JpegQualityLevel;
                 if (jpegQualityLevel < 0)
                 {
                     jpegQualityLevel = -1;
                 }
-                writer.yvoi(jpegQualityLevel);
-                writer.bhwf(this.job.owner.renderOptions.UsePrintMedia);
-                writer.bhwf(this.job.owner.renderOptions.GenerateTags);
-                writer.bhwf(this.job.owner.renderOptions.scih);
+                writer.WriteInt(jpegQualityLevel);
+                writer.WriteBool(this.job.owner.renderOptions.UsePrintMedia);
+                writer.WriteBool(this.job.owner.renderOptions.GenerateTags);
+                writer.WriteBool(this.job.owner.renderOptions.KeepWholeFonts);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.VisibleElementIds);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.InvisibleElementIds);
             }
@@ -1426,20 +1425,20 @@ namespace Pdf.Internal
 
             public PdfDocument document;
 
-            internal void HandleMessage(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl message, fgxh<PdfRenderer.MessageType>.upsm reply)
+            internal void HandleMessage(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage message, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply)
             {
-                switch (message.lfrc.uqwm)
+                switch (message.Header.Type)
                 {
                     case PdfRenderer.MessageType.Layout:
                         this.owner.WriteLayoutInfo(reply, this.url, this.owner.renderOptions.BaseUrl, this.pdfResult, this.pagination, out this.pageInfo, out this.label, out this.metadata, out this.spans);
                         break;
                     case PdfRenderer.MessageType.GeneratePdf:
                         {
-                            reply.bhwf(true);
-                            Stream stream = this.owner.session.udlk();
+                            reply.WriteBool(true);
+                            Stream stream = this.owner.session.ReadReply();
                             stream = PdfRenderer.DumpPdf(stream);
                             this.document = new PdfDocument(stream);
-                            this.document.pybh(null);
+                            this.document.SetMetadata(null);
                             break;
                         }
                 }
@@ -1452,25 +1451,25 @@ namespace Pdf.Internal
 
             public PdfRenderer.PdfJob job;
 
-            internal void WriteLayout(fgtk writer)
+            internal void WriteLayout(CommandArgsWriter writer)
             {
-                writer.yvoi(this.scope.RequestId);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Width);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Height);
-                writer.bhwd(this.job.owner.renderOptions.OutputArea.Left);
-                writer.bhwd(this.job.owner.renderOptions.OutputArea.Top);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Width - this.job.owner.renderOptions.OutputArea.Right);
-                writer.bhwd(this.job.owner.renderOptions.PageSize.Height - this.job.owner.renderOptions.OutputArea.Bottom);
-                writer.bhwd(this.job.owner.renderOptions.ZoomLevel * this.job.owner.scale);
-                writer.bhwf(this.job.owner.renderOptions.GenerateTags);
-                writer.wvmd(this.job.owner.BuildHeaderFooterHtml(true));
-                writer.wvmd(this.job.owner.BuildHeaderFooterHtml(false));
-                writer.yvoi(this.scope.RequestId);
+                writer.WriteInt(this.scope.RequestId);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Width);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Height);
+                writer.WriteFloat(this.job.owner.renderOptions.OutputArea.Left);
+                writer.WriteFloat(this.job.owner.renderOptions.OutputArea.Top);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Width - this.job.owner.renderOptions.OutputArea.Right);
+                writer.WriteFloat(this.job.owner.renderOptions.PageSize.Height - this.job.owner.renderOptions.OutputArea.Bottom);
+                writer.WriteFloat(this.job.owner.renderOptions.ZoomLevel * this.job.owner.scale);
+                writer.WriteBool(this.job.owner.renderOptions.GenerateTags);
+                writer.WriteString(this.job.owner.BuildHeaderFooterHtml(true));
+                writer.WriteString(this.job.owner.BuildHeaderFooterHtml(false));
+                writer.WriteInt(this.scope.RequestId);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.VisibleElementIds);
                 this.job.owner.WriteIdList(writer, this.job.owner.renderOptions.InvisibleElementIds);
-                writer.bhwf(this.job.owner.renderOptions.RetrieveNodeText);
-                writer.yvoi((int)this.job.owner.renderOptions.AutoFitX);
-                writer.yvoi((int)this.job.owner.renderOptions.AutoFitY);
+                writer.WriteBool(this.job.owner.renderOptions.RetrieveNodeText);
+                writer.WriteInt((int)this.job.owner.renderOptions.AutoFitX);
+                writer.WriteInt((int)this.job.owner.renderOptions.AutoFitY);
             }
         }
 
@@ -1484,8 +1483,8 @@ namespace Pdf.Internal
             CapturePage = 5
         }
 
-        private delegate void ChannelCallback(fgxi<PdfRenderer.MessageType, object>.xwyy channel, fgxh<PdfRenderer.MessageType>.upsl msg, fgxh<PdfRenderer.MessageType>.upsm reply);
+        private delegate void ChannelCallback(RendererChannel<PdfRenderer.MessageType, object>.Connection channel, RendererMessages<PdfRenderer.MessageType>.IncomingMessage msg, RendererMessages<PdfRenderer.MessageType>.OutgoingMessage reply);
 
-        private delegate void WriterAction(fgtk writer);
+        private delegate void WriterAction(CommandArgsWriter writer);
     }
 }

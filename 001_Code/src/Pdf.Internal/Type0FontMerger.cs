@@ -16,7 +16,7 @@ namespace Pdf.Internal
 			: base(document)
 		{
 			this.endianness = endianness;
-			if (endianness != Endianness.roye)
+			if (endianness != Endianness.KeepFonts)
 			{
 				List<Type0FontMerger.CidFontInfo> list = new List<Type0FontMerger.CidFontInfo>();
 				foreach (PdfObject2 item in document.GetObjects())
@@ -44,10 +44,10 @@ namespace Pdf.Internal
 				}
 				list.Sort((Type0FontMerger.CidFontInfo first, Type0FontMerger.CidFontInfo second) =>
 				{
-					int num = string.Compare(first.BaseFontName, second.BaseFontName);
-					if (num != 0)
+					int comparison = string.Compare(first.BaseFontName, second.BaseFontName);
+					if (comparison != 0)
 					{
-						return num;
+						return comparison;
 					}
 					return string.Compare(first.DescriptorMetrics, second.DescriptorMetrics);
 				});
@@ -146,10 +146,10 @@ namespace Pdf.Internal
 				{
 					return;
 				}
-				int num = text.IndexOf("+");
-				if (num >= 0)
+				int plus = text.IndexOf("+");
+				if (plus >= 0)
 				{
-					text = text.Substring(num + 1);
+					text = text.Substring(plus + 1);
 				}
 				this.baseFontName = text;
 				PdfArray descendantFonts = fontDictionary.GetDictionary<PdfArray>("DescendantFonts", false);
@@ -248,39 +248,39 @@ namespace Pdf.Internal
 				MemoryStream input = new MemoryStream(data);
 				BigEndianReader reader = new BigEndianReader(input);
 				int cid = 0;
-				while (!reader.itdz)
+				while (!reader.AtEnd)
 				{
 					if (this.cidToGidMap == null)
 					{
 						this.cidToGidMap = new Dictionary<int, int>();
 					}
-					ushort gid = reader.mkkj();
-					this.cidToGidMap[cid] = (int)gid;
+					ushort gid = reader.ReadUShort();
+					this.cidToGidMap[cid] = gid;
 					cid++;
 				}
 			}
 
 			public static byte[] MergeFonts(Type0FontMerger.CidFontInfo[] fonts)
 			{
-				OpenTypeFont[] array = new OpenTypeFont[fonts.Length];
+				OpenTypeFont[] programs = new OpenTypeFont[fonts.Length];
 				for (int i = 0; i < fonts.Length; i++)
 				{
-					array[i] = fonts[i].openTypeFont;
-					if (!array[i].IsValid)
+					programs[i] = fonts[i].openTypeFont;
+					if (!programs[i].IsValid)
 					{
 						return null;
 					}
 				}
-				MaxpTable.ShareMaxpTable(array);
-				if (!HheaTable.UnifyHorizontalMetrics(array))
+				MaxpTable.ShareMaxpTable(programs);
+				if (!HheaTable.UnifyHorizontalMetrics(programs))
 				{
 					return null;
 				}
-				if (!HmtxTable.MergeFonts(array))
+				if (!HmtxTable.MergeFonts(programs))
 				{
 					return null;
 				}
-				if (!CmapTable.TryMerge(array))
+				if (!CmapTable.TryMerge(programs))
 				{
 					return null;
 				}
@@ -291,28 +291,28 @@ namespace Pdf.Internal
 					for (int i = 1; i < fonts.Length; i++)
 					{
 						FontTableBuilder other = new FontTableBuilder(fonts[i].toUnicode.DecodedData);
-						FontTableBuilder.fmgt(merged, other);
+						FontTableBuilder.Merge(merged, other);
 					}
 				}
 				catch
 				{
 					return null;
 				}
-				byte[] result = merged.fmgs();
-				int num = 0;
-				int num2 = array[0].Maxp.lyla;
-				for (int i = 1; i < array.Length; i++)
+				byte[] result = merged.ToCMap();
+				int largest = 0;
+				int maxGlyphs = programs[0].Maxp.NumGlyphs;
+				for (int i = 1; i < programs.Length; i++)
 				{
-					if (array[i].Maxp.lyla > num2)
+					if (programs[i].Maxp.NumGlyphs > maxGlyphs)
 					{
-						num2 = array[i].Maxp.lyla;
-						num = i;
+						maxGlyphs = programs[i].Maxp.NumGlyphs;
+						largest = i;
 					}
 				}
 				byte[] data;
 				try
 				{
-					OpenTypeFont font = new OpenTypeFont(array, num);
+					OpenTypeFont font = new OpenTypeFont(programs, largest);
 					data = font.Data;
 				}
 				catch
@@ -324,7 +324,7 @@ namespace Pdf.Internal
 
 			private static bool AreEqual<T>(T first, T second, Type0FontMerger.CidFontInfo.EqualityPredicate<T> predicate) where T : class
 			{
-				return (object)first == second || (first != null && second != null && predicate(first, second));
+				return first == second || (first != null && second != null && predicate(first, second));
 			}
 
 			private static bool AreEqual(FontTable first, FontTable second)

@@ -114,14 +114,14 @@ namespace Pdf.Internal
                 this.sections.Sort();
                 h = this.sections[this.sections.Count - 1];
                 if (h.mainSection != null) h = h.mainSection;
-                int num = 0;
-                if (h.Trailer.HasKey("Size")) num = ((PdfNumber)h.Trailer["Size"]).IntValue;
+                int size = 0;
+                if (h.Trailer.HasKey("Size")) size = ((PdfNumber)h.Trailer["Size"]).IntValue;
                 else
                 {
-                    num = document.GetMaxObjectNumber() + 1;
+                    size = document.GetMaxObjectNumber() + 1;
                 }
-                this.entries = new List<XrefEntry>(new XrefEntry[num]);
-                this.dirty = new List<bool>(new bool[num]);
+                this.entries = new List<XrefEntry>(new XrefEntry[size]);
+                this.dirty = new List<bool>(new bool[size]);
                 foreach (XrefSection j in this.sections)
                 {
                     for (int i = 0; i < j.SubsectionCount; i++)
@@ -218,16 +218,16 @@ namespace Pdf.Internal
             if (this.entries == null)
                 throw new InvalidOperationException();
 
-            int num = this.entries[0].NextFree;
-            if (num > 0)
+            int free = this.entries[0].NextFree;
+            if (free > 0)
             {
-                XrefEntry i = this.entries[num];
-                this.entries[num] = XrefEntry.CreateUsed(-1, i.Generation);
+                XrefEntry i = this.entries[free];
+                this.entries[free] = XrefEntry.CreateUsed(-1, i.Generation);
                 this.entries[0] = XrefEntry.CreateFree(i.NextFree, 65535);
-                if (num == this.lastFree) this.lastFree = 0;
-                this.dirty[num] = true;
+                if (free == this.lastFree) this.lastFree = 0;
+                this.dirty[free] = true;
                 this.dirty[0] = true;
-                return new PdfObjectKey(num, i.Generation);
+                return new PdfObjectKey(free, i.Generation);
             }
             XrefEntry k = XrefEntry.CreateUsed(-1, 0);
             PdfObjectKey j = new PdfObjectKey(this.entries.Count, 0);
@@ -240,8 +240,8 @@ namespace Pdf.Internal
         {
             // An object not numbered yet (a new document) or not by this table (a document loaded whole, which is
             // renumbered on saving) is written whole anyway.
-            if (key == null || key.mumg >= this.dirty.Count) return;
-            this.dirty[key.mumg] = true;
+            if (key == null || key.Number >= this.dirty.Count) return;
+            this.dirty[key.Number] = true;
         }
 
         public void MarkDirty(PdfObject2 obj)
@@ -400,11 +400,11 @@ namespace Pdf.Internal
         private static int Compare(XrefSection x, XrefSection y) {
             if (x.mainSection != null && y.mainSection != null)
                 return Compare(x.mainSection, y.mainSection);
-            else if (x.mainSection != null && (object)x.mainSection == (object)y)
+            else if (x.mainSection != null && x.mainSection == y)
                 return 1;
             else if (x.mainSection != null)
                 return Compare(x.mainSection, y);
-            else if (y.mainSection != null && (object)x == (object)y.mainSection)
+            else if (y.mainSection != null && x == y.mainSection)
                 return -1;
             else if (y.mainSection != null)
                 return Compare(x, y.mainSection);
@@ -420,11 +420,11 @@ namespace Pdf.Internal
             if (strm == null) return;
             if (strm.TypeName != "XRef") return;
             PdfArray exc;
-            exc = StreamHelper.dnje(strm);
+            exc = StreamHelper.GetXrefIndex(strm);
             if (exc == null)
             {
                 VELTELIX.Base.Action ac2 = delegate() { ParseStream(strm); };
-                LazyLoader.fsjs(ac2);
+                LazyLoader.Run(ac2);
             }
             else
             {
@@ -463,18 +463,18 @@ namespace Pdf.Internal
                         c = 0;
                         for (int m = 0; m < w1; m++)
                         {
-                            c += (((int)xrefEntryData[m])&255) << (8 * (w1 - m - 1));
+                            c += (xrefEntryData[m] & 255) << (8 * (w1 - m - 1));
                         }
                     }
                     int d = 0;
                     for (int n = 0; n < w2; n++)
                     {
-                        d += (((int)xrefEntryData[n + w1])&255) << (8 * (w2 - n - 1));
+                        d += (xrefEntryData[n + w1] & 255) << (8 * (w2 - n - 1));
                     }
                     int o = 0;
                     for (int p = 0; p < w3; p++)
                     {
-                        o += (((int)xrefEntryData[p + w1 + w2])&255) << (8 * (w3 - p - 1));
+                        o += (xrefEntryData[p + w1 + w2] & 255) << (8 * (w3 - p - 1));
                     }
                     XrefEntry entry;
                     switch (c)
@@ -767,12 +767,12 @@ namespace Pdf.Internal
                 char[] charArray = name.ToCharArray();
                 foreach (char c in charArray)
                 {
-                    if (NameCharacters.fkdl(c) || NameCharacters.fkdm(c))
+                    if (NameCharacters.IsLetterOrDigit(c) || NameCharacters.IsRegularNameChar(c))
                         sb.Append(c);
                     else
                     {
                         sb.Append("#");
-                        sb.Append(NameCharacters.xhov(c));
+                        sb.Append(NameCharacters.ToHex(c));
                     }
                 }
             }

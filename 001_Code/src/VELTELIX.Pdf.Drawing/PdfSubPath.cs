@@ -46,17 +46,17 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[Browsable( false )]
 		public PdfPath Path {
-			get { return this.pbbk<PdfPath>(); }
+			get { return this.GetOwner<PdfPath>(); }
 		}
 
 		public PdfPoint From {
 			get { return from; }
-			set { PdfFloatArray.pbbf( ref from, value, this ); }
+			set { PdfFloatArray.SetCopy( ref from, value, this ); }
 		}
 
 		[DefaultValue( false )]
 		public bool Closed {
-			get { return ofbk && ofbl.Count == 1 && ofbl[0] is PdfPathRectSegment ? true : closed; }
+			get { return HasChildItems && ChildItems.Count == 1 && ChildItems[0] is PdfPathRectSegment ? true : closed; }
 			set {
 				if ( closed != value ) {
 					closed = value;
@@ -66,12 +66,12 @@ namespace VELTELIX.Pdf.Drawing {
 
 		[Browsable( false )]
 		public PdfPathSegmentCollection Segments {
-			get { return (PdfPathSegmentCollection)ofbl; }
+			get { return (PdfPathSegmentCollection)ChildItems; }
 		}
 
 		public PdfPoint To {
 			get {
-				if ( ofbk ) {
+				if ( HasChildItems ) {
 					return this.Segments[this.Segments.Count - 1].To;
 				} else {
 					return from;
@@ -83,7 +83,7 @@ namespace VELTELIX.Pdf.Drawing {
 			path.StartFigure();
 			PointF current = From;
 			foreach ( PdfPathSegment obj in Segments ) {
-				obj.xuvm( context, path, current );
+				obj.AddToPath( context, path, current );
 				current = obj.To;
 			}
 			if ( Closed ) path.CloseFigure();
@@ -96,7 +96,7 @@ namespace VELTELIX.Pdf.Drawing {
 					st = true;
 					if ( !( seg is PdfPathRectSegment ) ) writer.Write( new PdfOperator.MoveToOperator( from.X, from.Y ) );
 				}
-				seg.pbbe( writer );
+				seg.WriteObject( writer );
 			}
 			if ( closed ) writer.Write( new PdfOperator.ClosePathOperator() );
 		}

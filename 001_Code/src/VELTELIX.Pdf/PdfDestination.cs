@@ -26,10 +26,10 @@ namespace VELTELIX.Pdf
         /// <summary>
         /// The destination as PDF writes it: [page /XYZ left top zoom] (left and zoom kept as they are).
         /// </summary>
-        internal PdfObject2 flcq()
+        internal PdfObject2 ToPdfObject()
         {
             PdfArray array = new PdfArray();
-            array.Add(new PdfReference(Page.ngkx()));
+            array.Add(new PdfReference(Page.GetDictionary()));
             array.Add(new PdfName("XYZ"));
             array.Add(new PdfNumber(0));
             array.Add(new PdfNumber(float.IsNaN(Top) ? Page.MediaBox.Top : Top));

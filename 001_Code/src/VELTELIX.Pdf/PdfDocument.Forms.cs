@@ -23,7 +23,7 @@ namespace VELTELIX.Pdf
         /// </summary>
         public PdfFieldCollection Fields
         {
-            get { return impl.rijc; }
+            get { return impl.RootFields; }
         }
 
         /// <summary>
@@ -92,18 +92,11 @@ namespace VELTELIX.Pdf
             return new DocumentFile(this);
         }
 
-        // The font resource name every text content uses (see FontResourceName).
-        internal string royk
-        {
-            get { return FontResourceName; }
-            set { FontResourceName = value; }
-        }
-
         // Writes the bookmarks into the document's outline before it is saved.
         internal void WriteOutline()
         {
             if (outline == null || outline.ChildNodes.Count == 0) return;
-            PdfDictionary root = outline.ngkx();
+            PdfDictionary root = outline.GetDictionary();
             root.Clear();
             root.TypeName = "Outlines";
             root["Count"] = new PdfNumber(outline.WriteOutline());

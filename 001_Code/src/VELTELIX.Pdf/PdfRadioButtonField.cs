@@ -14,7 +14,7 @@ namespace VELTELIX.Pdf
 		internal PdfRadioButtonField ( global::Pdf.Internal.FormField formField , global::Pdf.Internal.PdfDictionary dictionary ) : base ( formField , global::Pdf.Internal.TokenKind.Operator , dictionary )
 		{
 			loadedFromDocument = true;
-			appearanceCharacteristics = ngkx ( ) . GetDictionary<global::Pdf.Internal.PdfDictionary> ( "MK" , false ) ;
+			appearanceCharacteristics = GetDictionary ( ) . GetDictionary<global::Pdf.Internal.PdfDictionary> ( "MK" , false ) ;
 		}
 		public PdfRadioButtonField ( ) : base ( global::Pdf.Internal.TokenKind . Operator  )
 		{
@@ -25,7 +25,7 @@ namespace VELTELIX.Pdf
 		public PdfRadioButtonGroup Group
 		{
 			get {
-				return ofbj as PdfRadioButtonGroup; 
+				return ParentField as PdfRadioButtonGroup; 
 			}
 		}
 		static void CollectGroups ( Dictionary<string , PdfRadioButtonGroup> groups , PdfFieldCollection fields )
@@ -35,7 +35,7 @@ namespace VELTELIX.Pdf
 				PdfRadioButtonGroup group = field as PdfRadioButtonGroup ;
 				if ( group == null )
 				{
-					if ( ! field . ofbk )
+					if ( ! field . HasChildItems )
 						CollectGroups ( groups , field . Children ) ;
 				}
 				else
@@ -56,7 +56,7 @@ namespace VELTELIX.Pdf
 				PdfRadioButtonField button = field as PdfRadioButtonField ;
 				if ( button == null )
 				{
-					if ( ! field . ofbk )
+					if ( ! field . HasChildItems )
 						MoveButtonsIntoGroups ( document , groups , field . Children ) ;
 					continue ;
 				}
@@ -69,7 +69,7 @@ namespace VELTELIX.Pdf
 					group = new PdfRadioButtonGroup ( ) ;
 					group . Name = name;
 					groups [ name ] = group;
-					document . rijc . Add ( group ) ;
+					document . RootFields . Add ( group ) ;
 				}
 				string value = field . Value;
 				if ( string . IsNullOrEmpty ( value ) )
@@ -93,9 +93,9 @@ namespace VELTELIX.Pdf
 					field . Value = value;
 				}
 				group . Items . Add ( new PdfListItem ( null , value ) ) ;
-				group . Children . dldv ( false ) ;
+				group . Children . SetLocked ( false ) ;
 				group . Children . Add ( button ) ;
-				group . Children . dldv ( true ) ;
+				group . Children . SetLocked ( true ) ;
 				i--;
 			}
 		}
@@ -103,7 +103,7 @@ namespace VELTELIX.Pdf
 		{
 			if ( Parent is PdfRadioButtonGroup )
 				return ;
-			PdfFieldCollection fields = document . rijc ;
+			PdfFieldCollection fields = document . RootFields ;
 			Dictionary<string , PdfRadioButtonGroup> groups = new Dictionary<string , PdfRadioButtonGroup> ( ) ;
 			CollectGroups ( groups , fields ) ;
 			MoveButtonsIntoGroups ( document , groups , fields ) ;
@@ -111,12 +111,12 @@ namespace VELTELIX.Pdf
 		internal override void PrepareForSerialization ( )
 		{
 			base . PrepareForSerialization ( );
-			ngkx ( ) . AddExcludedKey ( "T" ) ;
+			GetDictionary ( ) . AddExcludedKey ( "T" ) ;
 			if ( appearanceCharacteristics == null )
 			{
 				global::Pdf.Internal.PdfDictionary characteristics = new global::Pdf.Internal.PdfDictionary ( ) ;
 				characteristics [ "CA" ] = new global::Pdf.Internal.PdfString ( "l" ) ;
-				ngkx ( ) [ "MK" ] = characteristics;
+				GetDictionary ( ) [ "MK" ] = characteristics;
 			}
 		}
 		/// <summary>
@@ -136,8 +136,8 @@ namespace VELTELIX.Pdf
 					throw new System . InvalidOperationException ( "The value of a PdfRadioButtonField can not be modified." ) ;
 				if ( string . IsNullOrEmpty ( value ) )
 					throw new System . ArgumentException ( "The field value can not be null or empty." ) ;
-				tapv ( value ) ;
-				sewx = true;
+				SetOnStateName ( value ) ;
+				IsDirty = true;
 			}
 		}
 		/// <summary>
@@ -146,11 +146,11 @@ namespace VELTELIX.Pdf
 		internal bool IsChecked
 		{
 			get {
-				return ecbo ;
+				return IsOn ;
 			}
 			set
 			{
-				ecbo = value;
+				IsOn = value;
 			}
 		}
 	}
