@@ -8,7 +8,7 @@ namespace Pdf.Internal
         private AcroForm acroForm;
 
         // The document's AcroForm; read from the catalog, or a new one (put into the catalog when saved).
-        public AcroForm apju
+        public AcroForm AcroForm
         {
             get
             {
@@ -16,23 +16,23 @@ namespace Pdf.Internal
                 {
                     PdfDictionary dictionary = core.Catalog.GetDictionary<PdfDictionary>("AcroForm", false) ?? new PdfDictionary();
                     acroForm = new AcroForm(this, dictionary);
-                    acroForm.pbbh(this);
+                    acroForm.SetOwner(this);
                     // The form's root field belongs to the AcroForm: its fields find the document through it.
-                    acroForm.RootFields.OwnerField.pbbh(acroForm);
+                    acroForm.RootFields.OwnerField.SetOwner(acroForm);
                 }
                 return acroForm;
             }
         }
 
         // The top-level fields of the form.
-        public PdfFieldCollection rijc
+        public PdfFieldCollection RootFields
         {
-            get { return apju.RootFields; }
+            get { return AcroForm.RootFields; }
         }
 
         public PdfFieldCollection Fields
         {
-            get { return rijc; }
+            get { return RootFields; }
         }
 
         public FormDocument Form
@@ -40,17 +40,7 @@ namespace Pdf.Internal
             get { return this; }
         }
 
-        public FormDocument tnqw
-        {
-            get { return this; }
-        }
-
         public FontManager Fonts
-        {
-            get { return fontManager; }
-        }
-
-        public FontManager tnqz
         {
             get { return fontManager; }
         }
@@ -62,7 +52,7 @@ namespace Pdf.Internal
             {
                 acroForm.WriteFields();
                 acroForm.UpdateTree();
-                core.Catalog["AcroForm"] = new PdfReference(acroForm.ngkx());
+                core.Catalog["AcroForm"] = new PdfReference(acroForm.GetDictionary());
             }
             foreach (PdfPage page in pages) page.WriteAnnotations();
             PdfDocument document = Document;

@@ -117,7 +117,7 @@ namespace VELTELIX.Pdf.Drawing
 
         // Replaces an image with a soft mask by a JPEG of the image laid on white (PDF/A-1 allows
         // no transparency). quality is the JPEG quality level (0-100).
-        internal static void latn(PdfStream image, int quality)
+        internal static void FlattenToJpeg(PdfStream image, int quality)
         {
             if (image == null) return;
             int width = image.GetInt("Width", 0), height = image.GetInt("Height", 0);
@@ -139,7 +139,7 @@ namespace VELTELIX.Pdf.Drawing
                 }
                 ImageCodecInfo jpeg = Array.Find(ImageCodecInfo.GetImageEncoders(), e => e.FormatID == ImageFormat.Jpeg.Guid);
                 EncoderParameters parameters = new EncoderParameters(1);
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(0, Math.Min(100, quality)));
+                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, Math.Max(0, Math.Min(100, quality)));
                 MemoryStream output = new MemoryStream();
                 bitmap.Save(output, jpeg, parameters);
                 image["ColorSpace"] = new PdfName("DeviceRGB");

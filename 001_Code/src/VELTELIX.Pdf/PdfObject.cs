@@ -44,11 +44,6 @@ namespace VELTELIX.Pdf
             return this.dictionary;
         }
 
-        internal PdfDictionary ngkx()
-        {
-            return this.GetDictionary();
-        }
-
         /// <summary>
         /// Gets the document this object belongs to; null if it is not in a document.
         /// </summary>
@@ -62,7 +57,7 @@ namespace VELTELIX.Pdf
         {
         }
 
-        // Forms and annotations (issue 8): the dictionary under the names their files use, the nearest owner
+        // Forms and annotations: the dictionary under the names their files use, the nearest owner
         // of a type, and the writing of their dictionaries before the document is saved.
         internal PdfDictionary GetRawDictionary()
         {
