@@ -12,33 +12,33 @@ namespace VELTELIX.Web {
     public abstract class NavigationItemCollection : System.Collections.IEnumerable, IList, System.Collections.ICollection, IPartProvider {
 
         private NavigationItem parentItem;
-        private ManagedStateList itemv;
+        private ManagedStateList items;
 
         internal abstract NavigationItem CreateItem();
-        StateNode IPartProvider.GetPart() { return ((IPartProvider)this.itemv).GetPart(); }
+        StateNode IPartProvider.GetPart() { return ((IPartProvider)this.items).GetPart(); }
 
-        private void OnItemAdded(int aes, NavigationItem aet) {
-            this.AttachItem(aet);
+        private void OnItemAdded(int index, NavigationItem item) {
+            this.AttachItem(item);
             this.UpdateIndexes();
-            if (aet.Selected) {
-                aet.OnFlagChanged(NavigationStyle.Bit16, true);
+            if (item.Selected) {
+                item.OnFlagChanged(NavigationStyle.Bit16, true);
             }
-            if (aet.Expanded) {
-                aet.OnFlagChanged(NavigationStyle.Bit20, true);
+            if (item.Expanded) {
+                item.OnFlagChanged(NavigationStyle.Bit20, true);
             }
         }
 
-        private void OnItemReplacing(int aeu, NavigationItem aev) {
-            this.DetachItem(aev);
+        private void OnItemReplacing(int index, NavigationItem item) {
+            this.DetachItem(item);
         }
 
-        private void OnItemRemoving(int aew) {
+        private void OnItemRemoving(int index) {
             this.UpdateIndexes();
         }
     
         private void OnCleared() {
-            for (int i = 0; i < this.itemv.Count2; i++) {
-                this.DetachItem((NavigationItem)this.itemv[i]);
+            for (int i = 0; i < this.items.Count2; i++) {
+                this.DetachItem((NavigationItem)this.items[i]);
             }
         }
     
@@ -46,12 +46,12 @@ namespace VELTELIX.Web {
         /// <exclude/>
         public NavigationItemCollection() {Control.ThrowConstructorNotSupported();}
 
-        internal NavigationItemCollection(NavigationItem ael) {
-            this.itemv = new NavigationItemCollectionAdapter(this);
-            if (ael == null) {
+        internal NavigationItemCollection(NavigationItem parent) {
+            this.items = new NavigationItemCollectionAdapter(this);
+            if (parent == null) {
                 throw new ArgumentException();
             }
-            this.parentItem = ael;
+            this.parentItem = parent;
         }
         #region IEnumerable Members
 
@@ -60,7 +60,7 @@ namespace VELTELIX.Web {
         /// </summary>
         /// <returns>An enumerator that can be used to iterate through the collection.</returns>
         public IEnumerator GetEnumerator() {
-            return this.itemv.GetEnumerator();
+            return this.items.GetEnumerator();
         }
 
         #endregion
@@ -78,8 +78,8 @@ namespace VELTELIX.Web {
         }
 
         int IList.Add(object value) {
-            this.itemv.Add3((IPartProvider)value);
-            return this.itemv.Count2 - 1;
+            this.items.Add3((IPartProvider)value);
+            return this.items.Count2 - 1;
         }
         /// <summary>
         /// Determines the index of a specific item in the IList.
@@ -87,14 +87,14 @@ namespace VELTELIX.Web {
         /// <param name="value">The object to locate in the IList.</param>
         /// <returns>The index of the item if found in the IList; otherwise, -1.</returns>
         int IList.IndexOf(object value) {
-            return this.itemv.IndexOfItem(value);
+            return this.items.IndexOfItem(value);
         }
 
         object IList.this[int index]
         {
             get
             {
-                return this.itemv[index];
+                return this.items[index];
             }
             set
             {
@@ -102,8 +102,8 @@ namespace VELTELIX.Web {
             }
 
         }
-        internal NavigationItem GetItem(int aey) {
-            return (NavigationItem)this.itemv[aey];
+        internal NavigationItem GetItem(int index) {
+            return (NavigationItem)this.items[index];
         }
 
         
@@ -112,15 +112,15 @@ namespace VELTELIX.Web {
         /// </summary>
         /// <param name="index">Index of the item to remove.</param>
         public void RemoveAt(int index) {
-            this.itemv.RemoveItemAt(index);
+            this.items.RemoveItemAt(index);
         }
 
         void IList.Insert(int index, object value) {
-            this.itemv.InsertItem(index, (IPartProvider)value);
+            this.items.InsertItem(index, (IPartProvider)value);
         }
 
         void IList.Remove(object value) {
-            this.itemv.RemoveItem(value);
+            this.items.RemoveItem(value);
         }
         /// <summary>
         /// Determines whether the IList contains a specific value.
@@ -128,14 +128,14 @@ namespace VELTELIX.Web {
         /// <param name="value">The object to locate in the IList.</param>
         /// <returns>True if the Object is found in the IList; otherwise, false.</returns>
         bool IList.Contains(object value) {
-            return (this.itemv.IndexOfItem(value) >= 0);
+            return (this.items.IndexOfItem(value) >= 0);
         }
 
         /// <summary>
         /// Removes all items from the IList.
         /// </summary>
         public void Clear() {
-            this.itemv.ClearItems();
+            this.items.ClearItems();
         }
         #endregion
 
@@ -165,7 +165,7 @@ namespace VELTELIX.Web {
         /// </summary>
         public int Count {
             get {
-                return this.itemv.Count2;
+                return this.items.Count2;
             }
         }
 
@@ -175,7 +175,7 @@ namespace VELTELIX.Web {
         /// <param name="array">The one-dimensional Array that is the destination of the values copied from ICollection.</param>
         /// <param name="index">The index of array at which copying begins.</param>
         public void CopyTo(Array array, int index) {
-            this.itemv.CopyItemsTo(array, index);
+            this.items.CopyItemsTo(array, index);
         }
 
         /// <summary>
@@ -189,24 +189,24 @@ namespace VELTELIX.Web {
         }
         #endregion
         void UpdateIndexes() {
-            for (int i = 0; i < this.itemv.Count2; i++) {
-                NavigationItem mt = (NavigationItem)this.itemv[i];
+            for (int i = 0; i < this.items.Count2; i++) {
+                NavigationItem mt = (NavigationItem)this.items[i];
                 mt.index = i;
             }
         }
-        private void AttachItem(NavigationItem aez) {
-            aez.parentItem = this.parentItem;
-            if (aez.navigator != null) {
-                string txt = aez.ItemID;
+        private void AttachItem(NavigationItem item) {
+            item.parentItem = this.parentItem;
+            if (item.navigator != null) {
+                string txt = item.ItemID;
                 if (txt != null) txt += " ";
                 throw new Exception(string.Format("Command item {0}already belongs to a control.", txt));
             }
             if (this.parentItem.navigator != null) {
-                aez.SetNavigator(parentItem.navigator, false);
+                item.SetNavigator(parentItem.navigator, false);
             }
         }
-        private void DetachItem(NavigationItem afa) {
-            afa.SetNavigator(null, true);
+        private void DetachItem(NavigationItem item) {
+            item.SetNavigator(null, true);
         }
         /// <summary>
         /// Adds a range of items to the end of current collection.
@@ -218,7 +218,7 @@ namespace VELTELIX.Web {
             try {
                 while (en.MoveNext()) {
                     NavigationItem mt = (NavigationItem)en.Current;
-                    this.itemv.Add3(mt);
+                    this.items.Add3(mt);
                 }
             } finally {
                 IDisposable disposable = en as IDisposable;
@@ -258,23 +258,22 @@ namespace VELTELIX.Web {
         }
         
         private class NavigationItemCollectionAdapter : ManagedStateList {
-            NavigationItemCollection mmmm;
-            public NavigationItemCollectionAdapter(NavigationItemCollection mmm) { this.mmmm = mmm;}
-            protected override IPartProvider CreateItem(string eoi) {
-                var tvoo = this.mmmm.CreateItem();
-                return tvoo;
+            NavigationItemCollection owner;
+            public NavigationItemCollectionAdapter(NavigationItemCollection owner) { this.owner = owner;}
+            protected override IPartProvider CreateItem(string key) {
+                return this.owner.CreateItem();
             }
-            protected override void OnItemAdded(int epe, IPartProvider epf) {
-                this.mmmm.OnItemAdded(epe, (NavigationItem)epf);
+            protected override void OnItemAdded(int index, IPartProvider item) {
+                this.owner.OnItemAdded(index, (NavigationItem)item);
             }
-            protected override void OnItemReplacing(int eps, IPartProvider ept) {
-                this.mmmm.OnItemReplacing(eps, (NavigationItem)ept);
+            protected override void OnItemReplacing(int index, IPartProvider item) {
+                this.owner.OnItemReplacing(index, (NavigationItem)item);
             }
-            protected override void OnItemRemoving(int epu) {
-                this.mmmm.OnItemRemoving(epu);
+            protected override void OnItemRemoving(int index) {
+                this.owner.OnItemRemoving(index);
             }
             protected override void OnCleared() {
-                this.mmmm.OnCleared();
+                this.owner.OnCleared();
             }
         }
     }

@@ -13,7 +13,7 @@ namespace VELTELIX.Web {
     [TypeConverter(typeof(NavigationItemTextConverter))]
     [RefreshProperties(RefreshProperties.All)]
     public class NavigationItemText : IPropertyFilter, ITypeResolver, IPartProvider {
-        private NavigationItem itemv;
+        private NavigationItem item;
         private ElementPaddings paddings2;
         private PairedStateNode layout2;
         private SerializableStateBag GetState() { return this.layout2.State; }
@@ -29,7 +29,7 @@ namespace VELTELIX.Web {
         }
         internal NavigationItemText(NavigationItem item) {
             this.layout2 = this.CreateState();
-            this.itemv = item;
+            this.item = item;
         }
         internal void CopyFrom(NavigationItemText toCopy) {
             if (toCopy.paddings2 != null) {
@@ -127,17 +127,17 @@ namespace VELTELIX.Web {
             get { return (VerticalAlign)SerializableStateBag.GetInt(this.GetState(), 3, (int)VerticalAlign.NotSet); }
             set { this.GetEnsuredState()[3] = (int)value; }
         }
-        PropertyDescriptor IPropertyFilter.FilterProperty(PropertyDescriptor egm) {
-            if (this.itemv != null && this.itemv.IsLookItem) {
-                if (egm.Name == "Html") {
+        PropertyDescriptor IPropertyFilter.FilterProperty(PropertyDescriptor property) {
+            if (this.item != null && this.item.IsLookItem) {
+                if (property.Name == "Html") {
                     return null;
                 }
             }
-            return egm;
+            return property;
         }
-        object ITypeResolver.Resolve(Type eis) {
-            if (eis == typeof(IComponent) && this.itemv != null) {
-                return this.itemv.navigator;
+        object ITypeResolver.Resolve(Type type) {
+            if (type == typeof(IComponent) && this.item != null) {
+                return this.item.navigator;
             }
             return null;
         }
@@ -202,7 +202,7 @@ namespace VELTELIX.Web {
     [EditorAttribute(typeof(NavigationItemImagesUrlEditor), typeof(UITypeEditor))]
     [RefreshProperties(RefreshProperties.All)]
     public class NavigationItemImages : ITypeResolver, IPartProvider {
-        private NavigationItem itemv;
+        private NavigationItem item;
         private ElementPaddings paddings2;
         private PairedStateNode layout2;
         private const int StateSize = 10;
@@ -346,7 +346,7 @@ namespace VELTELIX.Web {
         }
         internal NavigationItemImages(NavigationItem item) {
             this.layout2 = CreateState();
-            this.itemv = item;
+            this.item = item;
         }
         internal virtual void CopyFrom(NavigationItemImages src) {
             if (src.paddings2 != null) {
@@ -399,7 +399,7 @@ namespace VELTELIX.Web {
             }
         }
         internal void ResolveUrls() {
-            BaseNavigator pag = this.itemv.navigator;
+            BaseNavigator pag = this.item.navigator;
             if (this.GetState() != null && pag != null)
                 for (int i = 0; i < 7; i++) {
                     string mmm = SerializableStateBag.GetString(this.GetState(), i);
@@ -417,26 +417,26 @@ namespace VELTELIX.Web {
         }
 
         /// <exclude/>
-        object ITypeResolver.Resolve(Type eit) {
-            if (eit == typeof(IComponent) && this.itemv != null) {
-                return this.itemv.navigator;
+        object ITypeResolver.Resolve(Type type) {
+            if (type == typeof(IComponent) && this.item != null) {
+                return this.item.navigator;
             }
             return null;
         }
 
         private class NavigationItemImagesChildren : PairedStateNode {
-            NavigationItemImages mmmm;
-            public NavigationItemImagesChildren(NavigationItemImages mmm) : base(null, 0, StateSize) {this.mmmm = mmm;}
+            NavigationItemImages owner;
+            public NavigationItemImagesChildren(NavigationItemImages owner) : base(null, 0, StateSize) {this.owner = owner;}
             protected override IPartProvider[] GetChildren() {
-                return new IPartProvider[] { this.mmmm.paddings2 };
+                return new IPartProvider[] { this.owner.paddings2 };
             }
-            protected override IPartProvider CreateChild(int ehh) {
-                return this.mmmm.Padding;
+            protected override IPartProvider CreateChild(int index) {
+                return this.owner.Padding;
             }
         }
         internal abstract class NavigationItemImagesConverterBase : global::App.Internal.BorderImagesConverter {
             protected abstract NavigationItemImages CreateItem();
-            public NavigationItemImagesConverterBase(string aer) : base(null, aer) { }
+            public NavigationItemImagesConverterBase(string propertyNames) : base(null, propertyNames) { }
             public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
                 if (sourceType == typeof(string)) {
                     return true;
@@ -445,9 +445,9 @@ namespace VELTELIX.Web {
             }
             public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
                 if (value is string) {
-                    var niiw = this.CreateItem();
-                    niiw.Url = (string)value;
-                    return niiw;
+                    var images = this.CreateItem();
+                    images.Url = (string)value;
+                    return images;
                 }
                 return base.ConvertFrom(context, culture, value);
             }
