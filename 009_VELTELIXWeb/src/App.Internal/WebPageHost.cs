@@ -155,35 +155,35 @@ namespace App.Internal
         Hashtable IWebPageHost.GetSettings(bool create) { return ContextStore.GetTable(false); }
 
         // Members no control of VELTELIX.Web uses: they throw NotSupportedException.
-        string IWebPageHost.GetCssClass() { throw Later(); }
-        string IWebPageHost.GetScriptPath() { throw Later(); }
-        string IWebPageHost.GetHtmlOf(System.Web.UI.Control control, string html) { throw Later(); }
-        void IWebPageHost.RegisterCallback(Guid id, Type type, string name, NameValueCollection parameters) { throw Later(); }
-        void IWebPageHost.WriteDownload(HttpRequest request, HttpResponse response, string fileName, int size, NameValueCollection parameters) { throw Later(); }
-        IAsyncResult IWebPageHost.BeginDownload(HttpContext context, AsyncCallback callback, object state) { throw Later(); }
-        void IWebPageHost.EndDownload(IAsyncResult result) { throw Later(); }
-        bool IWebPageHost.TryParse(string text, out string first, out string second, out string third) { throw Later(); }
-        long IWebPageHost.ToNumber(string address) { throw Later(); }
-        IPAddress IWebPageHost.ToAddress(long number) { throw Later(); }
-        string IWebPageHost.Encode(string text) { throw Later(); }
-        DateTime IWebPageHost.GetTimestamp() { throw Later(); }
-        int IWebPageHost.GetCount(bool reset) { throw Later(); }
-        string IWebPageHost.JoinParts(string text, params char[] separators) { throw Later(); }
-        string IWebPageHost.TrimParts(string text, params char[] separators) { throw Later(); }
-        string IWebPageHost.Escape(string text) { throw Later(); }
-        void IWebPageHost.WriteHeader(object source, HttpResponse response, string header) { throw Later(); }
-        void IWebPageHost.PadText(string text, string padding, int length) { throw Later(); }
+        string IWebPageHost.GetCssClass() { throw NotUsedByAnyControl(); }
+        string IWebPageHost.GetScriptPath() { throw NotUsedByAnyControl(); }
+        string IWebPageHost.GetHtmlOf(System.Web.UI.Control control, string html) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.RegisterCallback(Guid id, Type type, string name, NameValueCollection parameters) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.WriteDownload(HttpRequest request, HttpResponse response, string fileName, int size, NameValueCollection parameters) { throw NotUsedByAnyControl(); }
+        IAsyncResult IWebPageHost.BeginDownload(HttpContext context, AsyncCallback callback, object state) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.EndDownload(IAsyncResult result) { throw NotUsedByAnyControl(); }
+        bool IWebPageHost.TryParse(string text, out string first, out string second, out string third) { throw NotUsedByAnyControl(); }
+        long IWebPageHost.ToNumber(string address) { throw NotUsedByAnyControl(); }
+        IPAddress IWebPageHost.ToAddress(long number) { throw NotUsedByAnyControl(); }
+        string IWebPageHost.Encode(string text) { throw NotUsedByAnyControl(); }
+        DateTime IWebPageHost.GetTimestamp() { throw NotUsedByAnyControl(); }
+        int IWebPageHost.GetCount(bool reset) { throw NotUsedByAnyControl(); }
+        string IWebPageHost.JoinParts(string text, params char[] separators) { throw NotUsedByAnyControl(); }
+        string IWebPageHost.TrimParts(string text, params char[] separators) { throw NotUsedByAnyControl(); }
+        string IWebPageHost.Escape(string text) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.WriteHeader(object source, HttpResponse response, string header) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.PadText(string text, string padding, int length) { throw NotUsedByAnyControl(); }
         void IWebPageHost.Log(string message) { Logger.Write(message); }
-        bool IWebPageHost.IsValid(string value) { throw Later(); }
-        void IWebPageHost.SetCookie(string name, string value, bool persistent) { throw Later(); }
-        string IWebPageHost.FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value) { throw Later(); }
-        void IWebPageHost.SetEmoticons(string path, VELTELIX.Web.Emoticon[] emoticons) { throw Later(); }
-        ICallbackControl IWebPageHost.CreateState() { throw Later(); }
-        string IWebPageHost.ResolveDownload(VELTELIX.Web.Downloader downloader, string path) { throw Later(); }
-        void IWebPageHost.GenerateCaptcha(VELTELIX.Web.Captcha captcha, out string code, out string imageUrl) { throw Later(); }
-        VELTELIX.Web.ASPXToPDF IWebPageHost.CreateConverter() { throw Later(); }
+        bool IWebPageHost.IsValid(string value) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.SetCookie(string name, string value, bool persistent) { throw NotUsedByAnyControl(); }
+        string IWebPageHost.FormatSegment(VELTELIX.Web.MaskedEditSegment segment, string value) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.SetEmoticons(string path, VELTELIX.Web.Emoticon[] emoticons) { throw NotUsedByAnyControl(); }
+        ICallbackControl IWebPageHost.CreateState() { throw NotUsedByAnyControl(); }
+        string IWebPageHost.ResolveDownload(VELTELIX.Web.Downloader downloader, string path) { throw NotUsedByAnyControl(); }
+        void IWebPageHost.GenerateCaptcha(VELTELIX.Web.Captcha captcha, out string code, out string imageUrl) { throw NotUsedByAnyControl(); }
+        VELTELIX.Web.ASPXToPDF IWebPageHost.CreateConverter() { throw NotUsedByAnyControl(); }
 
-        private static Exception Later()
+        private static Exception NotUsedByAnyControl()
         {
             return new NotSupportedException("No control of VELTELIX.Web uses this engine member.");
         }
