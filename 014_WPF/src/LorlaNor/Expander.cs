@@ -93,9 +93,9 @@ namespace LorlaNor
                                                           }
                                                       }));
             CollapsedEvent = EventManager.RegisterRoutedEvent(
-                "Expanded", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Expander));
-            ExpandedEvent = EventManager.RegisterRoutedEvent(
                 "Collapsed", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Expander));
+            ExpandedEvent = EventManager.RegisterRoutedEvent(
+                "Expanded", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Expander));
             ExpandEffectProperty = DependencyProperty.Register(
                 "ExpandEffect", typeof(Effect), typeof(Expander));
             CollapseEffectProperty = DependencyProperty.Register(
