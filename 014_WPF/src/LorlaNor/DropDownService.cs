@@ -128,24 +128,22 @@ namespace LorlaNor {
         }
 
         /// <summary>
-        /// Gets the element that is displayed relative to a target 
-        /// element of the drop-down.
+        /// Gets how the drop-down is placed relative to its target.
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
 		[System.Reflection.Obfuscation(Feature = "rename", Exclude = true)]
-        public static UIElement GetPlacement(FrameworkElement e)
+        public static PlacementMode GetPlacement(FrameworkElement e)
         {
-            return (UIElement)e.GetValue(PlacementProperty);
+            return (PlacementMode)e.GetValue(PlacementProperty);
         }
         /// <summary>
-        /// Sets the element that is displayed relative to a target 
-        /// element of the drop-down.
+        /// Sets how the drop-down is placed relative to its target.
         /// </summary>
         /// <param name="e"></param>
         /// <param name="value"></param>
 		[System.Reflection.Obfuscation(Feature = "rename", Exclude = true)]
-        public static void SetPlacement(FrameworkElement e,UIElement value)
+        public static void SetPlacement(FrameworkElement e,PlacementMode value)
         {
             e.SetValue(PlacementProperty,value);
         }
