@@ -46,9 +46,9 @@ namespace Controls.Internal
 
         public event Func<bool> CanStartDrag;
 
-        public event Action DragCompleted;
+        public event Action DragDelta;
 
-        public event Action DragCancelled;
+        public event Action DragCompleted;
 
         public event Action<KeyEventArgs> KeyDown;
 
@@ -215,7 +215,7 @@ namespace Controls.Internal
         {
             if (!DoubleComparer.AreClose(this.m_currentPoint, this.m_startPoint))
             {
-                DragCompleted?.Invoke();
+                DragDelta?.Invoke();
             }
         }
 
@@ -228,7 +228,7 @@ namespace Controls.Internal
                 this.IsCancelled = canceled;
                 if (state == DragState.Dragging)
                 {
-                    DragCancelled?.Invoke();
+                    DragCompleted?.Invoke();
                 }
             }
         }

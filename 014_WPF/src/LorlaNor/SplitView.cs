@@ -829,8 +829,8 @@ public class SplitView : FrameworkElement, IThemedControl
 
         dragTracker = new DragTracker(FindSplitterPart("PART_Thumb"));
         dragTracker.CanStartDrag += OnDragStarting;
-        dragTracker.DragCompleted += UpdateDragIndicator;
-        dragTracker.DragCancelled += FinishDrag;
+        dragTracker.DragDelta += UpdateDragIndicator;
+        dragTracker.DragCompleted += FinishDrag;
     }
 
     private FrameworkElement FindSplitterPart(string name)
