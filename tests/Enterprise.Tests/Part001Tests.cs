@@ -262,5 +262,52 @@ namespace Enterprise.Tests
             // fontconfig reads the merged program's character map: the text's characters are mapped.
             Assert.StartsWith("20-7e ", Run("fc-query", "--format %{charset} " + Quote(font)));
         }
+
+        [Fact]
+        public void SubStreamWritesInsideItsWindow()
+        {
+            MemoryStream inner = new MemoryStream(Encoding.ASCII.GetBytes("0123456789"));
+            Stream window = new Pdf.Internal.StreamMuxer(inner, true).CreateSubStream(true, true, 4, 3);
+            window.Write(Encoding.ASCII.GetBytes("ab"), 0, 2);
+            Assert.Equal("0123ab6789", Encoding.ASCII.GetString(inner.ToArray()));
+            // a write past the window's end is refused and changes nothing
+            Assert.Throws<NotSupportedException>(() => window.Write(Encoding.ASCII.GetBytes("cd"), 0, 2));
+            Assert.Equal("0123ab6789", Encoding.ASCII.GetString(inner.ToArray()));
+            window.Position = 0;
+            byte[] read = new byte[3];
+            Assert.Equal(3, window.Read(read, 0, 3));
+            Assert.Equal("ab6", Encoding.ASCII.GetString(read));
+        }
+
+        [Fact]
+        public void StreamGuardsCheckTheCapabilityTheyName()
+        {
+            MemoryStream readOnly = new MemoryStream(new byte[4], false);
+            using (FileStream writeOnly = new FileStream(TempFile("write-only.bin"), FileMode.Create, FileAccess.Write))
+            {
+                Pdf.Internal.StreamMuxer.Guard.RequireReadable(readOnly, "stream");
+                Pdf.Internal.StreamMuxer.Guard.RequireWritable(writeOnly, "stream", true);
+                Assert.Throws<ArgumentException>(() => Pdf.Internal.StreamMuxer.Guard.RequireReadable(writeOnly, "stream"));
+                Assert.Throws<ArgumentException>(() => Pdf.Internal.StreamMuxer.Guard.RequireWritable(readOnly, "stream"));
+            }
+        }
+
+        [Fact]
+        public void AFinalizedMuxerLeavesItsStreamAlone()
+        {
+            var finalize = typeof(Pdf.Internal.StreamMuxer).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            // the stream was closed (and finalized) before the muxer built on it
+            FileStream closed = new FileStream(TempFile("muxed.bin"), FileMode.Create);
+            var muxer = new Pdf.Internal.StreamMuxer(closed, true);
+            closed.Dispose();
+            GC.SuppressFinalize(muxer);
+            finalize.Invoke(muxer, null);
+            // an undisposed muxer that owns a stream another object still uses
+            MemoryStream open = new MemoryStream();
+            muxer = new Pdf.Internal.StreamMuxer(open);
+            GC.SuppressFinalize(muxer);
+            finalize.Invoke(muxer, null);
+            Assert.True(open.CanWrite);
+        }
     }
 }

@@ -111,6 +111,8 @@ namespace Pdf.Internal {
 		/// True if calling from Dispose().
 		/// </param>
 		protected void CloseInner(bool disposing) {
+			if (!disposing)
+				return;
 			inner.Flush();
 			if (!leaveOpen) {
 				inner.Close();
@@ -406,19 +408,19 @@ namespace Pdf.Internal {
 			}
 
 			public static void RequireReadable(Stream stream, string name) {
-				RequireStreamCapabilities(stream, name, false, true, false);
-			}
-
-			public static void RequireReadable(Stream stream, string name, bool need_seek) {
-				RequireStreamCapabilities(stream, name, false, true, need_seek);
-			}
-
-			public static void RequireWritable(Stream stream, string name) {
 				RequireStreamCapabilities(stream, name, true, false, false);
 			}
 
-			public static void RequireWritable(Stream stream, string name, bool need_seek) {
+			public static void RequireReadable(Stream stream, string name, bool need_seek) {
 				RequireStreamCapabilities(stream, name, true, false, need_seek);
+			}
+
+			public static void RequireWritable(Stream stream, string name) {
+				RequireStreamCapabilities(stream, name, false, true, false);
+			}
+
+			public static void RequireWritable(Stream stream, string name, bool need_seek) {
+				RequireStreamCapabilities(stream, name, false, true, need_seek);
 			}
 
 			public static void RequireMutable(bool is_read_only) {
@@ -581,7 +583,10 @@ namespace Pdf.Internal {
 				if (!CanWrite)
 					throw new MuxerNotWritableException();
 
-				streammuxer.WriteAt(buffer, offset, count, this.Position);
+				if (m_size != -1 && this.Position + count > m_size)
+					throw new NotSupportedException("Write is past the end of the sub-stream");
+
+				streammuxer.WriteAt(buffer, offset, count, m_offset + this.Position);
         
 				this.Position += count;
 			}
