@@ -204,5 +204,26 @@ namespace Enterprise.Tests
             Assert.Contains("Page size:       612 x 792 pts (letter)", PdfInfo(b));
             Assert.Contains("Footer of page 1", Text(b));
         }
+
+        [Fact]
+        public void SubmittingTheFormPostsEachCheckedBoxOfAGroup()
+        {
+            const string form = "<form method='post' action='/send'><input type='text' name='who' value='Alice'>"
+                + "<input type='checkbox' name='day' value='Mon' checked><input type='checkbox' name='day' value='Tue' checked>"
+                + "<input type='submit' name='go' value='Send'></form>";
+            string posted = null;
+            using (Serve(request => request.HttpMethod != "POST" ? form : "<p>" + (posted = new StreamReader(request.InputStream).ReadToEnd()) + "</p>", out string url))
+            {
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                Type alignMode = typeof(HtmlToPdfSession).Assembly.GetType("Pdf.Internal.AlignMode");
+                var setHtml = typeof(HtmlToPdfSession).GetMethod("SetHtml", flags);
+                using (var session = (HtmlToPdfSession)Activator.CreateInstance(typeof(HtmlToPdfSession), flags, null, new object[] { NewOptions() }, null))
+                {
+                    setHtml.Invoke(session, new object[] { Enum.Parse(alignMode, "Start"), url, null, false });
+                    setHtml.Invoke(session, new object[] { Enum.Parse(alignMode, "End"), null, null, false });
+                }
+            }
+            Assert.Equal("who=Alice&day=Mon&day=Tue&go=Send", posted);
+        }
     }
 }

@@ -381,7 +381,11 @@ namespace Pdf.Internal
             NameValueCollection formData = htmlToPdfOptions.GetFormData();
             for (int i = 0; i < names.Length; i++)
             {
-                formData[(string)names[i]] = (string)values[i];
+                formData.Remove((string)names[i]);
+            }
+            for (int i = 0; i < names.Length; i++)
+            {
+                formData.Add((string)names[i], (string)values[i]);
             }
             return htmlToPdfOptions.GetEncodedFormData();
         }
