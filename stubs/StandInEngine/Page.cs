@@ -283,8 +283,9 @@ namespace StandIn
 
         /// <summary>
         /// The answer of VELTELIX.Pdf's form script (PdfRenderer.CollectFormData), computed from the page's first
-        /// form as the script does: [action URL, method, names, values] of its inputs (text, email, hidden,
-        /// password, checked checkboxes and radios, the submit button named (or any), an image button's x/y).
+        /// form as the script does for its inputs: [action URL, method, names, values] of text, email, hidden,
+        /// password, checked checkboxes and radios, the submit button named (or any), an image button's x/y
+        /// (the script's textarea and select values are not emulated).
         /// </summary>
         private object[] CollectFormData(string script)
         {
