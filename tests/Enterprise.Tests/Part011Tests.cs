@@ -574,6 +574,38 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DiagnosticTools_LineLoggedWhileTheLogStopsIsNoError()
+        {
+            Exception error = null;
+            bool done = false;
+            Thread logger = new Thread(() =>
+            {
+                try
+                {
+                    while (!Volatile.Read(ref done))
+                    {
+                        DiagnosticHelper.Log("line");
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            logger.Start();
+            string file = TempFile("stopped.log");
+            for (int i = 0; i < 200 && Volatile.Read(ref error) == null; i++)
+            {
+                VELTELIX.Base.DiagnosticTools.StartDiagnosticLog();
+                Thread.Sleep(1);
+                VELTELIX.Base.DiagnosticTools.StopAndSaveDiagnosticLog(file);
+            }
+            Volatile.Write(ref done, true);
+            logger.Join();
+            Assert.Null(error);
+        }
+
+        [Fact]
         public void DiagnosticTools_RunCustomTestRunsTheServersTestAndSubmitsItsOutput()
         {
             using (VendorServer server = new VendorServer())

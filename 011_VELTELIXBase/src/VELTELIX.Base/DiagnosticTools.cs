@@ -17,9 +17,9 @@ namespace VELTELIX.Base
 
         internal static void AddLine(string line)
         {
-            if (diagnosticLines != null)
+            lock (typeof(DiagnosticTools))
             {
-                lock (typeof(DiagnosticTools))
+                if (diagnosticLines != null)
                 {
                     diagnosticLines.Add(line);
                 }
