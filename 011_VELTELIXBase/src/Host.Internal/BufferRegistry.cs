@@ -119,6 +119,10 @@ namespace Host.Internal
                 }
                 public override void Write(byte[] buffer, int offset, int count)
                 {
+                    if (count > section.Capacity - length)
+                    {
+                        throw new NotSupportedException();
+                    }
                     Marshal.Copy(buffer, offset, current, count);
                     current = MarshalHelper.OffsetPointer(current, count);
                     length += count;
@@ -539,6 +543,14 @@ namespace Host.Internal
                 get
                 {
                     return header.Length2;
+                }
+            }
+
+            public int Capacity
+            {
+                get
+                {
+                    return header.Capacity;
                 }
             }
 
