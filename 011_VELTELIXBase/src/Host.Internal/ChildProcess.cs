@@ -237,7 +237,9 @@ namespace Host.Internal
                 Process process = Process.GetProcessById(child.ProcessId);
                 child.Resume(false);
                 process.WaitForExit();
+                child.pipeMonitor.WaitForOutput();
             }
+            child.Dispose();
             return child.output.ToString();
         }
 
@@ -265,6 +267,7 @@ namespace Host.Internal
         private const int InvalidHandleValue = (-1);
         private const int ErrorBrokenPipe = 109;
         private const int ErrorInvalidHandle = 6;
+        private const int ErrorIoPending = 997;
 
         private ChildState state;
 
@@ -364,6 +367,11 @@ namespace Host.Internal
 
             private bool monitoring;
 
+            /// <summary>
+            /// Set when the stdout pipe has been read to its end, or the monitor is released.
+            /// </summary>
+            private ManualResetEvent outputClosed = new ManualResetEvent(false);
+
             static PipeMonitor()
             {
                 if (IntPtr.Size == 4)
@@ -414,6 +422,7 @@ namespace Host.Internal
                 if (disposing)
                 {
                     this.Unregister();
+                    this.outputClosed.Set();
                 }
                 CloseHandleSafe(ref this.stdOutputReadHandle);
                 CloseHandleSafe(ref this.stdInputWriteHandle);
@@ -458,6 +467,19 @@ namespace Host.Internal
                         ChildProcess.CreateIoCompletionPort(stdOutputReadHandle, completionPort, stdOutputReadHandle, 1);
                         ChildProcess.PostQueuedCompletionStatus(completionPort, 0, stdOutputReadHandle, IntPtr.Zero);
                     }
+                }
+            }
+
+            /// <summary>
+            /// Closes this process's copies of the child's stdout ends, then waits until the child's output is read to its end.
+            /// </summary>
+            public void WaitForOutput()
+            {
+                CloseHandleSafe(ref this.startupInfo.StdOutput);
+                CloseHandleSafe(ref this.startupInfo.StdError);
+                if (this.monitoring && completionPort != IntPtr.Zero)
+                {
+                    this.outputClosed.WaitOne();
                 }
             }
 
@@ -513,6 +535,10 @@ namespace Host.Internal
                         if (error_ == ErrorBrokenPipe)
                         {
                             DiagnosticHelper.Log("Pipe disconnected. Handle = {0}", key_);
+                            if (monitor_ != null)
+                            {
+                                monitor_.outputClosed.Set();
+                            }
                             continue;
                         }
                         if (error_ == ErrorInvalidHandle)
@@ -545,8 +571,12 @@ namespace Host.Internal
                 }
                 if (!buffer.IsOpen)
                 {
-                    NativeMethods.ReadFile(handle, buffer.NativeBuffer,
-                        ChunkBuffer2.BufferSize, IntPtr.Zero, buffer.PinnedAddress);
+                    if (!NativeMethods.ReadFile(handle, buffer.NativeBuffer,
+                        ChunkBuffer2.BufferSize, IntPtr.Zero, buffer.PinnedAddress) && Marshal.GetLastWin32Error() != ErrorIoPending)
+                    {
+                        // A read that fails at once queues no completion: nothing more is read.
+                        this.outputClosed.Set();
+                    }
                     buffer.IsOpen = true;
                 }
             }
