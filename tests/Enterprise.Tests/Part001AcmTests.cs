@@ -250,5 +250,24 @@ namespace Enterprise.Tests
             Exception e = Assert.ThrowsAny<Exception>(() => new AcmText("leaf").Children.Add(new AcmText("child")));
             Assert.Contains("can not contain other content", e.Message);
         }
+
+        [Fact]
+        public void RadioButtonAsTallAsItsLineIsDrawnInItsField()
+        {
+            AcmRadioButton radio = new AcmRadioButton();
+            radio.Name = "choice";
+            radio.Style.Width = radio.Style.Height = 0.5f;
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(radio));
+            string file = TempFile("radio.pdf");
+            doc.Save(file);
+
+            // The line is as tall as the half inch button: its circle is stroked inside the field's rectangle.
+            PdfRectangle bounds = new PdfDocument(file).Pages[0].Annotations[0].Bounds;
+            Assert.Equal(36f, bounds.Height, 1);
+            Match circle = Regex.Match(Streams(file), @"([0-9.]+) ([0-9.]+) m( [0-9. ]+ c){4} S");
+            Assert.True(circle.Success);
+            Assert.InRange(float.Parse(circle.Groups[2].Value, CultureInfo.InvariantCulture), bounds.Bottom, bounds.Top);
+        }
     }
 }

@@ -134,6 +134,10 @@ namespace VELTELIX.Pdf.Acm
                 {
                     offset = ((height - offset) / 2);
                 }
+                else
+                {
+                    offset = 0;
+                }
                 y = (y + offset);
                 height = (height - (offset * 2));
             }
