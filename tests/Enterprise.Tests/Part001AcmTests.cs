@@ -269,5 +269,27 @@ namespace Enterprise.Tests
             Assert.True(circle.Success);
             Assert.InRange(float.Parse(circle.Groups[2].Value, CultureInfo.InvariantCulture), bounds.Bottom, bounds.Top);
         }
+
+        [Fact]
+        public void FontDescriptorsStateTheFontsAscentDescentAndItalicAngle()
+        {
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(new AcmText("Upright "), new AcmItalic(new AcmText("italic"))));
+            string file = TempFile("descriptors.pdf");
+            doc.Save(file);
+
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            MatchCollection descriptors = Regex.Matches(raw, @"/Type /FontDescriptor.*?/FontName /\w+\+(\S+)", RegexOptions.Singleline);
+            Assert.NotEmpty(descriptors);
+            foreach (Match descriptor in descriptors)
+            {
+                Func<string, float> number = key => float.Parse(Regex.Match(descriptor.Value, "/" + key + @" (-?[0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+                Assert.InRange(number("Ascent"), 500f, 1200f);
+                Assert.InRange(number("Descent"), -500f, -100f);
+                if (descriptor.Groups[1].Value.Contains("Italic")) Assert.InRange(number("ItalicAngle"), -30f, -1f);
+                else Assert.Equal(0f, number("ItalicAngle"));
+            }
+            Assert.Matches(@"/FontName /\w+\+\S*Italic", raw);
+        }
     }
 }

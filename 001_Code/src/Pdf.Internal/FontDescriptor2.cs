@@ -11,7 +11,7 @@ namespace Pdf.Internal
 			this.metrics = metrics;
 			OpenTypeFont fontProgram = metrics.FontProgram;
 			this.unitsPerEm = fontProgram.Head.UnitsPerEm;
-			this.capHeight = fontProgram.Post.ItalicAngle;
+			this.italicAngle = fontProgram.Post.ItalicAngle;
 			this.isSymbolic = fontProgram.Cmap.IsSymbolic;
 			if (fontProgram.Os2.TypoAscenderFlag != 0)
 			{
@@ -58,7 +58,7 @@ namespace Pdf.Internal
 			return width * 1000f / this.unitsPerEm;
 		}
 
-		public override float Ascender
+		public override float Ascent
 		{
 			get
 			{
@@ -74,7 +74,7 @@ namespace Pdf.Internal
 			}
 		}
 
-		public override float Descender
+		public override float Descent
 		{
 			get
 			{
@@ -134,6 +134,14 @@ namespace Pdf.Internal
 			}
 		}
 
+		public override float ItalicAngle
+		{
+			get
+			{
+				return this.italicAngle;
+			}
+		}
+
 		public override float XHeight
 		{
 			get
@@ -159,6 +167,8 @@ namespace Pdf.Internal
 		private bool isSymbolic;
 
 		private float capHeight;
+
+		private float italicAngle;
 
 		private float wordSpacing;
 
