@@ -5,8 +5,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using Pdf.Internal;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Acm;
+using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
 using Xunit;
 using static Enterprise.Tests.TestSupport;
@@ -290,6 +292,26 @@ namespace Enterprise.Tests
                 else Assert.Equal(0f, number("ItalicAngle"));
             }
             Assert.Matches(@"/FontName /\w+\+\S*Italic", raw);
+        }
+
+        // Contents drawn without the ACM layout.
+        [Fact]
+        public void TextLayerWritesItsLeadingAndRenderingMode()
+        {
+            PdfDocument doc = new PdfDocument();
+            PdfTextLayer text = new PdfTextLayer();
+            text.Font = new PdfFont("DejaVu Sans", 18);
+            text.TextLeading = 20;
+            text.TextRenderingMode = CursorShape.Arrow; // mode 1: the glyphs' outlines are stroked
+            text.Contents.Add(new PdfTextContent("Outlined") { Offset = new PdfPoint(72, 720) });
+            doc.Pages.Add().Contents.Add(text);
+            string file = TempFile("text-state.pdf");
+            doc.Save(file);
+
+            Assert.StartsWith("Outlined", PageText(file, 1));
+            string streams = Streams(file);
+            Assert.Contains("20 TL", streams);
+            Assert.Contains("1 Tr", streams);
         }
     }
 }

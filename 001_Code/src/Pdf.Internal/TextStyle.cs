@@ -213,6 +213,14 @@ namespace Pdf.Internal
 			{
 				writer.Write(new PdfOperator.WordSpacingOperator(this.wordSpacing.Value));
 			}
+			if (this.leading != null)
+			{
+				writer.Write(new PdfOperator.LeadingOperator(this.leading.Value));
+			}
+			if (this.renderingMode != null)
+			{
+				writer.Write(new PdfOperator.RenderModeOperator(this.renderingMode.Value));
+			}
 		}
 
 		public bool IsEmpty
