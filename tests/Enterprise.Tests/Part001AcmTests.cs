@@ -5,8 +5,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using Pdf.Internal;
 using VELTELIX.Pdf;
 using VELTELIX.Pdf.Acm;
+using VELTELIX.Pdf.Contents;
 using VELTELIX.Pdf.Drawing;
 using Xunit;
 using static Enterprise.Tests.TestSupport;
@@ -249,6 +251,67 @@ namespace Enterprise.Tests
         {
             Exception e = Assert.ThrowsAny<Exception>(() => new AcmText("leaf").Children.Add(new AcmText("child")));
             Assert.Contains("can not contain other content", e.Message);
+        }
+
+        [Fact]
+        public void RadioButtonAsTallAsItsLineIsDrawnInItsField()
+        {
+            AcmRadioButton radio = new AcmRadioButton();
+            radio.Name = "choice";
+            radio.Style.Width = radio.Style.Height = 0.5f;
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(radio));
+            string file = TempFile("radio.pdf");
+            doc.Save(file);
+
+            // The line is as tall as the half inch button: its circle is stroked inside the field's rectangle.
+            PdfRectangle bounds = new PdfDocument(file).Pages[0].Annotations[0].Bounds;
+            Assert.Equal(36f, bounds.Height, 1);
+            Match circle = Regex.Match(Streams(file), @"([0-9.]+) ([0-9.]+) m( [0-9. ]+ c){4} S");
+            Assert.True(circle.Success);
+            Assert.InRange(float.Parse(circle.Groups[2].Value, CultureInfo.InvariantCulture), bounds.Bottom, bounds.Top);
+        }
+
+        [Fact]
+        public void FontDescriptorsStateTheFontsAscentDescentAndItalicAngle()
+        {
+            PdfDocument doc = new PdfDocument();
+            new AcmRender(doc, new AcmPageLayout(new AcmPadding(1f))).Render(new AcmParagraph(new AcmText("Upright "), new AcmItalic(new AcmText("italic"))));
+            string file = TempFile("descriptors.pdf");
+            doc.Save(file);
+
+            string raw = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file));
+            MatchCollection descriptors = Regex.Matches(raw, @"/Type /FontDescriptor.*?/FontName /\w+\+(\S+)", RegexOptions.Singleline);
+            Assert.NotEmpty(descriptors);
+            foreach (Match descriptor in descriptors)
+            {
+                Func<string, float> number = key => float.Parse(Regex.Match(descriptor.Value, "/" + key + @" (-?[0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+                Assert.InRange(number("Ascent"), 500f, 1200f);
+                Assert.InRange(number("Descent"), -500f, -100f);
+                if (descriptor.Groups[1].Value.Contains("Italic")) Assert.InRange(number("ItalicAngle"), -30f, -1f);
+                else Assert.Equal(0f, number("ItalicAngle"));
+            }
+            Assert.Matches(@"/FontName /\w+\+\S*Italic", raw);
+        }
+
+        // Contents drawn without the ACM layout.
+        [Fact]
+        public void TextLayerWritesItsLeadingAndRenderingMode()
+        {
+            PdfDocument doc = new PdfDocument();
+            PdfTextLayer text = new PdfTextLayer();
+            text.Font = new PdfFont("DejaVu Sans", 18);
+            text.TextLeading = 20;
+            text.TextRenderingMode = CursorShape.Arrow; // mode 1: the glyphs' outlines are stroked
+            text.Contents.Add(new PdfTextContent("Outlined") { Offset = new PdfPoint(72, 720) });
+            doc.Pages.Add().Contents.Add(text);
+            string file = TempFile("text-state.pdf");
+            doc.Save(file);
+
+            Assert.StartsWith("Outlined", PageText(file, 1));
+            string streams = Streams(file);
+            Assert.Contains("20 TL", streams);
+            Assert.Contains("1 Tr", streams);
         }
     }
 }
