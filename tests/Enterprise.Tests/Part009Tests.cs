@@ -77,6 +77,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ElementStyle_FontOverlineAndUnderlineWriteTheirOwnDecoration()
+        {
+            VELTELIX.Web.ElementStyle style = new VELTELIX.Web.ElementStyle();
+            style.Font.Overline = true;
+            Assert.Equal("overline", style.InlineStyle["text-decoration"]);
+            Assert.False(style.Font.Underline);
+            style.Font.Overline = false;
+            style.Font.Underline = true;
+            Assert.Equal("underline", style.InlineStyle["text-decoration"]);
+            Assert.False(style.Font.Overline);
+        }
+
+        [Fact]
         public void Runtime_ServesScriptModuleAndImageByVirtualUrl()
         {
             using (ExampleSite site = SiteHost())

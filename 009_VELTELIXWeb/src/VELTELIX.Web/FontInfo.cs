@@ -101,11 +101,11 @@ namespace VELTELIX.Web
         {
             get
             {
-                return this.fontInfo.IsUnderline;
+                return this.fontInfo.IsOverline;
             }
             set
             {
-                this.fontInfo.IsUnderline = value;
+                this.fontInfo.IsOverline = value;
             }
         }
 
@@ -140,11 +140,11 @@ namespace VELTELIX.Web
         {
             get
             {
-                return this.fontInfo.IsOverline;
+                return this.fontInfo.IsUnderline;
             }
             set
             {
-                this.fontInfo.IsOverline = value;
+                this.fontInfo.IsUnderline = value;
             }
         }
     }
