@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using App.Internal;
 using Xunit;
@@ -107,6 +108,37 @@ namespace Enterprise.Tests
                 SiteResponse image = site.Request("eo_web.ashx?id=DEF6B367-A60D-4f60-BE29-99C8A5D3FD0D");
                 Assert.Equal("image/gif", image.ContentType);
                 Assert.Equal("GIF89a", Encoding.ASCII.GetString(image.Body, 0, 6));
+            }
+        }
+
+        [Fact]
+        public void Runtime_OverlayImageTakesOnlyTheSitesOwnImages()
+        {
+            int outsideRequests = 0;
+            using (ExampleSite site = SiteHost())
+            using (Serve(request => { outsideRequests++; return string.Empty; }, out string outsideUrl))
+            {
+                byte[] gif = site.Request("eo_web.ashx?id=DEF6B367-A60D-4f60-BE29-99C8A5D3FD0D").Body;
+                File.WriteAllBytes(Path.Combine(site.Root, "own.gif"), gif);
+                string outsideFile = Path.Combine(Path.GetTempPath(), "veltelix-outside-" + Guid.NewGuid().ToString("N") + ".gif");
+                File.WriteAllBytes(outsideFile, gif);
+                // no page of the site makes the image overlay generator's URL: this one registers it
+                File.WriteAllText(Path.Combine(site.Root, "Overlay.aspx"), "<%@ Page Language=\"C#\" %><% typeof(VELTELIX.Web.Runtime).Assembly" +
+                    ".GetType(\"App.Internal.CacheRegistry\").GetMethod(\"Initialize\").Invoke(null, null); %>");
+                site.Request("Overlay.aspx");
+                Func<string, byte[]> overlay = image => site.Request("eo_web.ashx?id=477ED26A-2FF3-44e9-8659-87854008F167&type=2&img1=" + Uri.EscapeDataString(image)).Body;
+                try
+                {
+                    Assert.Equal("GIF", Encoding.ASCII.GetString(overlay("own.gif"), 0, 3));
+                    Assert.Equal("GIF", Encoding.ASCII.GetString(overlay(site.Url("own.gif")), 0, 3));
+                    Assert.Empty(overlay(outsideFile));
+                    Assert.Empty(overlay(outsideUrl));
+                    Assert.Equal(0, outsideRequests);
+                }
+                finally
+                {
+                    File.Delete(outsideFile);
+                }
             }
         }
 

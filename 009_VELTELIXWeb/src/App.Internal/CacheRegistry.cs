@@ -303,6 +303,9 @@ namespace App.Internal {
                         url=string.Format("{0}://{1}{2}", request.Url.Scheme, request.Url.Authority, url);
                     }
                 }
+                if(request!=null && string.Compare(new Uri(url).GetLeftPart(UriPartial.Authority), request.Url.GetLeftPart(UriPartial.Authority), true)!=0){
+                    return null;
+                }
                 WebRequest webRequest= WebRequest.Create(url);
                 using(WebResponse webResponse=webRequest.GetResponse()){
                      Stream stream=webResponse.GetResponseStream();
@@ -314,6 +317,9 @@ namespace App.Internal {
             }else{
                 if ((!PathHelper.IsRooted(url))) {
                      url=request.MapPath(url);
+                }
+                if(request!=null && VELTELIX.Web.PathMapping.MatchLength(Path.GetFullPath(request.PhysicalApplicationPath), Path.GetFullPath(url)) < 0){
+                    return null;
                 }
                 using(FileStream file=new FileStream(url, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)){
                      byte[] data=new byte[file.Length];
