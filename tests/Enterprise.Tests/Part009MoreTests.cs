@@ -191,6 +191,49 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Captcha_KeepsItsAnswerOutOfTheViewState_AndTakesTheRightOne()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // the page shows the answer the server keeps (Captcha.Text), so that the browser can type it
+                File.WriteAllText(Path.Combine(site.Root, "CaptchaAnswer.aspx"), @"<%@ Page Language=""C#"" %>
+<script runat=""server"">
+    void Page_PreRenderComplete(object sender, EventArgs e)
+    {
+        answer.Text = IsPostBack ? (Captcha1.IsValid ? ""accepted"" : ""rejected"") : Captcha1.Text;
+    }
+</script>
+<html><body><form runat=""server""><eo:ScriptManager ID=""ScriptManager1"" runat=""server"" />
+<eo:Captcha runat=""server"" ID=""Captcha1"" /><asp:Button runat=""server"" ID=""btnCheck"" Text=""Check"" /><asp:Label runat=""server"" ID=""answer"" />
+</form></body></html>");
+                string result = site.RunInBrowser("CaptchaAnswer.aspx", @"
+                    if (step == 0) {
+                        result = d.getElementById('answer').textContent + ' ' + d.getElementById('__VIEWSTATE').value;
+                        d.getElementById('Captcha1_i').value = d.getElementById('answer').textContent;
+                        d.getElementById('btnCheck').click();
+                    } else done(result + ' ' + d.getElementById('answer').textContent);");
+                string[] parts = result.Split(' ');
+                Assert.Equal(6, parts[0].Length);
+                Assert.DoesNotContain(parts[0], ViewStateText(parts[1]));
+                Assert.Equal("accepted", parts[2]);
+            }
+        }
+
+        // the strings a view state holds, the controls' own states in it (LosFormatter text again) opened too
+        private static string ViewStateText(object state)
+        {
+            if (state is string text)
+                return text.StartsWith("/wE") ? ViewStateText(new System.Web.UI.LosFormatter().Deserialize(text)) : text;
+            if (state is System.Web.UI.Pair pair)
+                return ViewStateText(pair.First) + " " + ViewStateText(pair.Second);
+            if (state is System.Web.UI.Triplet triplet)
+                return ViewStateText(triplet.First) + " " + ViewStateText(triplet.Second) + " " + ViewStateText(triplet.Third);
+            if (state is System.Collections.IEnumerable list)
+                return string.Join(" ", list.Cast<object>().Select(ViewStateText));
+            return System.Convert.ToString(state);
+        }
+
+        [Fact]
         public void Downloader_SendsTheFileAndRefusesAForgedTicket()
         {
             using (ExampleSite site = MoreSite())

@@ -129,7 +129,6 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 		IStyle().Validate();
 		if(_ImageUrl==null)
 			App.Internal.DesignerServices.CaptchaImages.CreateChallenge(this, out _ImageUrl, out _ImageText);
-		IInlineStyle()[(int)StyleSlot.Text]=_ImageText;
 		IInlineStyle()[(int)StyleSlot.ImageUrl]=_ImageUrl;
 		IInlineStyle()[(int)StyleSlot.AudioUrl]=_ImageUrl+"&a=1";
 	}
@@ -284,7 +283,7 @@ public class Captcha : WebControl, IValidator, App.Internal.IStringSink
 	[DefaultValue(null)]
 	public string Text
 	{
-		get {return App.Internal.SerializableStateBag.GetString(IStylePropertyMap(), (int)StyleSlot.Text);}
+		get {App.Internal.CaptchaChallenge challenge=string.IsNullOrEmpty(StoredImageUrl)?null:App.Internal.DesignerServices.CaptchaImages.FindChallenge(StoredImageUrl); return challenge==null?null:challenge.Answer;}
 	}
 	/// <summary>
 	/// Gets or sets the font name used to generate text in the CAPTCHA image.
