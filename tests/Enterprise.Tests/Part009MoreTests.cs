@@ -483,6 +483,38 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void FileExplorer_ListsAndUploadsIntoNoFolderOutsideItsRootFolders()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                // the site's folder ("~/") named as the explorer's folder: by the grid's "update" command, by the tree's
+                // populate callback and as the folder the uploader uploads into
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    var x = w.eo_explorers.FileExplorer1, root = tree.querySelector('.eo_item'), toggle = root.querySelector('.eo_toggle');
+                    if (step == 0) {
+                        x.folder = '~/';
+                        x.list();
+                        when(function () { return text('FileExplorer1_FileGrid').indexOf('readme.txt') < 0; }, function () {
+                            result = text('FileExplorer1_FileGrid');
+                            root.setAttribute('data-eo-path', '~/');
+                            x.refresh(root);
+                            when(function () { return toggle.textContent != '\u2026'; }, function () {
+                                result += ' | ' + folders();
+                                var input = d.getElementById('FileExplorer1_FileUploader_f_0');
+                                var dt = new w.DataTransfer();
+                                dt.items.add(new w.File(['not for the site folder'], 'new.txt', {type: 'text/plain'}));
+                                input.files = dt.files;
+                                input.dispatchEvent(new w.Event('change'));
+                                d.getElementById('FileExplorer1_FileUploader_UploadButton').click();
+                            });
+                        });
+                    } else done(result + ' | ' + text('FileExplorer1_FileGrid'));");
+                Assert.Equal("Name Size | /App_Data/Files, /App_Data/Shared | Name Size", result);
+                Assert.False(File.Exists(Path.Combine(site.Root, "new.txt")));
+            }
+        }
+
+        [Fact]
         public void ToolBar_ItemClickPostsBack()
         {
             using (ExampleSite site = MoreSite())

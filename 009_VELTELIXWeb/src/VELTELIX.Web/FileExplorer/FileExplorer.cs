@@ -755,6 +755,20 @@ namespace VELTELIX.Web
             return PathMapping.MatchLength(Path.GetFullPath(PathMappings.ResolvePath(_EnsurePath(root))), Path.GetFullPath(PathMappings.ResolvePath(path))) >= 0;
         }
 
+        // under the root folder or one of the browse-only root folders
+        private bool _IsUnderRootFolders(string path)
+        {
+            if (_IsUnderRoot(path)) { return true; }
+            string browseOnlyRootFolders = BrowseOnlyRootFolders;
+            if (!StringHelpers.IsNonEmpty(browseOnlyRootFolders)) { browseOnlyRootFolders = ConfigReader.GetSetting(applicationPath, "controls/FileExplorer", "browseOnlyRootFolders", false, null); }
+            if (browseOnlyRootFolders == null) { return false; }
+            foreach (string rf in browseOnlyRootFolders.Split('|'))
+            {
+                if (PathMapping.MatchLength(Path.GetFullPath(PathMappings.ResolvePath(_EnsurePath(rf))), Path.GetFullPath(PathMappings.ResolvePath(path))) >= 0) { return true; }
+            }
+            return false;
+        }
+
         private System.Web.UI.Control FindInnerControl(System.Web.UI.Control parent, string id, System.Type type)
         {
             foreach (System.Web.UI.Control c in parent.Controls)
@@ -784,7 +798,7 @@ namespace VELTELIX.Web
             }
             try
             {
-                if (Directory.Exists(folderPath))
+                if (Directory.Exists(folderPath) && _IsUnderRootFolders(folderInfo))
                 {
                     string[] fpList = Directory.GetDirectories(folderPath);
                     Array.Sort(fpList, StringComparer.OrdinalIgnoreCase); // by name, as Windows lists them (Mono: as the file system does)
@@ -1083,7 +1097,7 @@ namespace VELTELIX.Web
                     fileNameFilter = new Regex(FileNameFilter, RegexOptions.IgnoreCase);
                 }
 
-                if (Directory.Exists(dir))
+                if (Directory.Exists(dir) && _IsUnderRootFolders(newDir))
                 {
                     string[] fpList = Directory.GetFiles(dir);
                     for (int i = 0; i < fpList.Length; i++)
@@ -1122,7 +1136,7 @@ namespace VELTELIX.Web
             try
             {
                 string op = _selectedFolder;
-                if (StringHelpers.IsNonEmpty(op) && _IsAllowed(ControlOptionKey.AllowUploadKey, FolderPermissions.AllowUpload2, "allowUpload"))
+                if (StringHelpers.IsNonEmpty(op) && _IsUnderRoot(op) && _IsAllowed(ControlOptionKey.AllowUploadKey, FolderPermissions.AllowUpload2, "allowUpload"))
                 {
                     op = PathMappings.ResolvePath(op);
                     AJAXPostedFile[] list = u.PostedFiles;
