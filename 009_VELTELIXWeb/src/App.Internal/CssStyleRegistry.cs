@@ -89,6 +89,8 @@ namespace App.Internal {
 
                     result.Add(string.Format(".{0}|{1}", classNames[i], text));
                 } else if (o is string) {
+                    sb.Append(string.Format(".{0} {{", classNames[i]));
+                    sb.Append((string)o);
                     result.Add(string.Format(".{0}|{1}", classNames[i], (string)o));
                 }
                 sb.Append("}\r\n");
