@@ -191,6 +191,49 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Captcha_KeepsItsAnswerOutOfTheViewState_AndTakesTheRightOne()
+        {
+            using (ExampleSite site = ContainersSite())
+            {
+                // the page shows the answer the server keeps (Captcha.Text), so that the browser can type it
+                File.WriteAllText(Path.Combine(site.Root, "CaptchaAnswer.aspx"), @"<%@ Page Language=""C#"" %>
+<script runat=""server"">
+    void Page_PreRenderComplete(object sender, EventArgs e)
+    {
+        answer.Text = IsPostBack ? (Captcha1.IsValid ? ""accepted"" : ""rejected"") : Captcha1.Text;
+    }
+</script>
+<html><body><form runat=""server""><eo:ScriptManager ID=""ScriptManager1"" runat=""server"" />
+<eo:Captcha runat=""server"" ID=""Captcha1"" /><asp:Button runat=""server"" ID=""btnCheck"" Text=""Check"" /><asp:Label runat=""server"" ID=""answer"" />
+</form></body></html>");
+                string result = site.RunInBrowser("CaptchaAnswer.aspx", @"
+                    if (step == 0) {
+                        result = d.getElementById('answer').textContent + ' ' + d.getElementById('__VIEWSTATE').value;
+                        d.getElementById('Captcha1_i').value = d.getElementById('answer').textContent;
+                        d.getElementById('btnCheck').click();
+                    } else done(result + ' ' + d.getElementById('answer').textContent);");
+                string[] parts = result.Split(' ');
+                Assert.Equal(6, parts[0].Length);
+                Assert.DoesNotContain(parts[0], ViewStateText(parts[1]));
+                Assert.Equal("accepted", parts[2]);
+            }
+        }
+
+        // the strings a view state holds, the controls' own states in it (LosFormatter text again) opened too
+        private static string ViewStateText(object state)
+        {
+            if (state is string text)
+                return text.StartsWith("/wE") ? ViewStateText(new System.Web.UI.LosFormatter().Deserialize(text)) : text;
+            if (state is System.Web.UI.Pair pair)
+                return ViewStateText(pair.First) + " " + ViewStateText(pair.Second);
+            if (state is System.Web.UI.Triplet triplet)
+                return ViewStateText(triplet.First) + " " + ViewStateText(triplet.Second) + " " + ViewStateText(triplet.Third);
+            if (state is System.Collections.IEnumerable list)
+                return string.Join(" ", list.Cast<object>().Select(ViewStateText));
+            return System.Convert.ToString(state);
+        }
+
+        [Fact]
         public void Downloader_SendsTheFileAndRefusesAForgedTicket()
         {
             using (ExampleSite site = MoreSite())
@@ -436,6 +479,38 @@ namespace Enterprise.Tests
                 Assert.Equal("Name Size b2.txt 1K c.txt 1K readme.txt 1K | Delete the 1 checked file(s)? | Name Size b2.txt 1K readme.txt 1K" +
                     " | Explorer events: App_Data/Files/b.txt -> App_Data/Files/b2.txt; App_Data/Files/c.txt;", result);
                 Assert.Equal(new[] { "b2.txt", "readme.txt" }, Directory.GetFiles(files).Select(Path.GetFileName).OrderBy(n => n));
+            }
+        }
+
+        [Fact]
+        public void FileExplorer_ListsAndUploadsIntoNoFolderOutsideItsRootFolders()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                // the site's folder ("~/") named as the explorer's folder: by the grid's "update" command, by the tree's
+                // populate callback and as the folder the uploader uploads into
+                string result = site.RunInBrowser("More.aspx", ExplorerHelpers + @"
+                    var x = w.eo_explorers.FileExplorer1, root = tree.querySelector('.eo_item'), toggle = root.querySelector('.eo_toggle');
+                    if (step == 0) {
+                        x.folder = '~/';
+                        x.list();
+                        when(function () { return text('FileExplorer1_FileGrid').indexOf('readme.txt') < 0; }, function () {
+                            result = text('FileExplorer1_FileGrid');
+                            root.setAttribute('data-eo-path', '~/');
+                            x.refresh(root);
+                            when(function () { return toggle.textContent != '\u2026'; }, function () {
+                                result += ' | ' + folders();
+                                var input = d.getElementById('FileExplorer1_FileUploader_f_0');
+                                var dt = new w.DataTransfer();
+                                dt.items.add(new w.File(['not for the site folder'], 'new.txt', {type: 'text/plain'}));
+                                input.files = dt.files;
+                                input.dispatchEvent(new w.Event('change'));
+                                d.getElementById('FileExplorer1_FileUploader_UploadButton').click();
+                            });
+                        });
+                    } else done(result + ' | ' + text('FileExplorer1_FileGrid'));");
+                Assert.Equal("Name Size | /App_Data/Files, /App_Data/Shared | Name Size", result);
+                Assert.False(File.Exists(Path.Combine(site.Root, "new.txt")));
             }
         }
 
