@@ -123,7 +123,12 @@ namespace Enterprise.Tests
             HtmlToPdfOptions options = NewOptions();
             HtmlToPdfResult first = HtmlToPdf.ConvertHtml("<p>First part</p><p>More of the first part</p>", doc, options);
             options.Follow(first);
-            HtmlToPdfResult second = HtmlToPdf.ConvertHtml("<p id='second'>Second part</p>", doc, options);
+            // on a machine whose numbers have a decimal comma as well
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            HtmlToPdfResult second;
+            try { second = HtmlToPdf.ConvertHtml("<p id='second'>Second part</p>", doc, options); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 
             Assert.Equal(first.EndPageIndex, second.StartPageIndex);
             HtmlElement element = second.HtmlDocument.GetElementById("second");

@@ -352,7 +352,7 @@ namespace Pdf.Internal
                     {
                         styleSheet += " ";
                     }
-                    styleSheet = string.Format("{0}@page:first{{margin-top:{1}in}}", styleSheet, this.loadOptions.StartPosition);
+                    styleSheet = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}@page:first{{margin-top:{1}in}}", styleSheet, this.loadOptions.StartPosition);
                 }
             }
             if (!string.IsNullOrEmpty(styleSheet))
