@@ -112,6 +112,16 @@ namespace Enterprise.Tests
 
                 Assert.True(view.LoadRequest(request).WaitOne(10000));
                 Assert.Equal("POST report=q3&year=2024", view.Title);
+
+                // post data read from a file: its length is the file's
+                Request fromFile = new Request(url);
+                fromFile.Method = "POST";
+                string file = TempFile("post.txt");
+                File.WriteAllText(file, "report=q4");
+                fromFile.PostData.Add(new PostDataItem(file));
+                Assert.Equal(9, fromFile.PostData[0].DataLength);
+                Assert.True(view.LoadRequest(fromFile).WaitOne(10000));
+                Assert.Equal("POST report=q4", view.Title);
             }
         }
 

@@ -59,7 +59,7 @@ namespace VELTELIX.WebBrowser {
     }
     public int DataLength {
       get {
-        if (filePath != null) return filePath.Length;
+        if (filePath != null) return System.IO.File.Exists(filePath) ? (int)new System.IO.FileInfo(filePath).Length : 0;
         if (rawData != null) return rawData.Length;
         if (type == PostDataItemType.Byte) return dataLength;
         return 0;
