@@ -313,6 +313,23 @@ namespace Enterprise.Tests
             }
         }
 
+        [Fact]
+        public void FileExplorer_ListsAMappedFolderThatHasNoUrl()
+        {
+            using (ExampleSite site = MoreSite())
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(site.Root, "App_Data", "Mapped")).FullName;
+                File.WriteAllText(Path.Combine(folder, "mapped.txt"), "a file of a mapped folder");
+                // More.aspx with its explorer rooted in that folder, mapped with no URL
+                File.WriteAllText(Path.Combine(site.Root, "Mapped.aspx"), File.ReadAllText(Path.Combine(site.Root, "More.aspx"))
+                    .Replace("RootFolder=\"~/App_Data/Files\"", "RootFolder=\"" + folder + "\"")
+                    .Replace("OnFileUploaded=\"FileExplorer1_Changed\">", "OnFileUploaded=\"FileExplorer1_Changed\"><PathMappings><eo:PathMapping Path=\"" + folder + "\" /></PathMappings>"));
+                string result = site.RunInBrowser("Mapped.aspx", @"
+                    done(d.getElementById('FileExplorer1_FileGrid').innerText.replace(/\s+/g, ' ').trim());");
+                Assert.Equal("Name Size mapped.txt 1K", result);
+            }
+        }
+
         // FileExplorer1 of More.aspx: when(cond, then) polls; text(id) is an element's text; folders() lists the tree's folders;
         // folder(name) clicks one; command(n) clicks item n of its tool bar (New folder, Rename folder, Delete folder, Refresh);
         // commands() shows which of them are enabled and whether the uploader is;

@@ -70,11 +70,12 @@ namespace Enterprise.Tests
         public void ElementStyle_CssTextShorthandsSetTheirParts()
         {
             VELTELIX.Web.ElementStyle style = new VELTELIX.Web.ElementStyle();
-            style.CssText = "font: bold small Verdana; padding: 1px 2px 3px; background: url(a.gif) right 5px";
+            style.CssText = "font: bold small Verdana; padding: 1px 2px 3px; background: url(a.gif) fixed right 5px";
             VELTELIX.Web.InlineStyle parsed = style.InlineStyle;
             Assert.Equal("small", parsed["font-size"]);
             Assert.Equal(new[] { "1px", "2px", "3px", "2px" }, new[] { parsed["padding-top"], parsed["padding-right"], parsed["padding-bottom"], parsed["padding-left"] });
             Assert.Equal(new[] { "right", "5px" }, new[] { parsed["background-position-x"], parsed["background-position-y"] });
+            Assert.Equal("fixed", parsed["background-attachment"]);
         }
 
         [Fact]

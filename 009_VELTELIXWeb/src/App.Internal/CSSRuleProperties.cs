@@ -170,7 +170,7 @@ namespace App.Internal
 				new S.CssProperty("background-color"),
 				new S.CssProperty("background-image"),
 				new S.CssProperty("background-repeat"),
-				new S.CssProperty("background-attachement"),
+				new S.CssProperty("background-attachment"),
 				new S.BackgroundPositionProperty())
 			{
 			}

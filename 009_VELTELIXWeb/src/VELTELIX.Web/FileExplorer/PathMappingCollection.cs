@@ -93,6 +93,11 @@ namespace VELTELIX.Web
 					{
 						string result;
 						result = mapping.Url;
+						if (result == null && !forDisplay)
+						{
+							// a mapping with no URL has no client address, as a path outside the mappings has none
+							return "?~" + digits + path;
+						}
 						if (forDisplay)
 						{
 							if (App.Internal.StringHelpers.IsNonEmpty(mapping.DisplayName))
