@@ -225,7 +225,7 @@ namespace Host.Internal
 
         protected virtual void OnError(string message)
         {
-            AppendOutput(message);
+            if (this.output != null) AppendOutput(message);
         }
 
         public static string RunAndCapture(string fileName, string arguments, string workingDirectory)

@@ -66,17 +66,17 @@ public class MessageBoxDialog : DialogBase {
 	public static void ShowInfo(string message, string titleOrNull = null) {
 		ShowInfo(nint.Zero, message, titleOrNull);
 	}
-	public static void ShowQuestion(nint hwndOwner, string message, string titleOrNull = null) {
+	public static int ShowQuestion(nint hwndOwner, string message, string titleOrNull = null) {
 		using (ActivationContext context = new ActivationContext()) {
 			MessageBoxDialog c = new MessageBoxDialog(message, titleOrNull);
 			c.AddMessage(message);
 			c.AddButton(6, "&Yes");
 			c.AddButton(7, "&No");
-			c.lajb(hwndOwner);
+			return c.lajb(hwndOwner);
 		}
 	}
-	public static void ShowQuestion(string message, string titleOrNull = null) {
-		ShowQuestion(nint.Zero, message, titleOrNull);
+	public static int ShowQuestion(string message, string titleOrNull = null) {
+		return ShowQuestion(nint.Zero, message, titleOrNull);
 	}
 	protected override void CalculateSize(nint hwnd, int clientWidth, int clientHeight, ref int dlgWidth, ref int dlgHeight) {
 		//calc optimal width:

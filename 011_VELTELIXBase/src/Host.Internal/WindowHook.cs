@@ -6,9 +6,9 @@ namespace Host.Internal {
 	internal class WindowHook : NativeWindow {
 		private PopupMenu menu;
 		private nint userData;
-		public static void AddStaticControl(DialogBase dialog, int id, int x, int y, int width, int height, string text, DialogBase.CreateOptions options) {
-			uint sStaticStyle = 0x0001000Cu;
-			dialog.laim(DialogBase.ControlClass.bnte, id, sStaticStyle, x, y, width, height, text, options);
+		public static void AddSplitButton(DialogBase dialog, int id, int x, int y, int width, int height, string text, DialogBase.CreateOptions options) {
+			uint splitButtonStyle = 0x0001000Cu; // WS_TABSTOP | BS_SPLITBUTTON: its drop-down arrow (BCN_DROPDOWN) shows the menu
+			dialog.laim(DialogBase.ControlClass.bnte, id, splitButtonStyle, x, y, width, height, text, options);
 		}
 		public WindowHook(nint hCtrl) : base(hCtrl) {
 		}
